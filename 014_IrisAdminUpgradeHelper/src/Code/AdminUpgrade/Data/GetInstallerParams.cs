@@ -1,0 +1,7 @@
+namespace IrisAdminUpgradeHelper.Code.AdminUpgrade.Data
+{
+	public class GetInstallerParams
+	{
+		public string download_path;
+	}
+}

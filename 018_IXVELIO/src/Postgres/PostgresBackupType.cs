@@ -1,0 +1,9 @@
+namespace IXVELIO.Postgres
+{
+    public enum PostgresBackupType
+    {
+        Unknown,
+        PlainText,
+        CustomBinary
+    }
+}

@@ -1,0 +1,9 @@
+namespace IXVELIO.ProgramPattern
+{
+    public enum HandledState
+    {
+        NOT_HANDLED,
+        HANDLED,
+        CANCELLED
+    }
+}

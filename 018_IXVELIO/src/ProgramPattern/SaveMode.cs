@@ -1,0 +1,8 @@
+namespace IXVELIO.ProgramPattern
+{
+    public enum SaveMode
+    {
+        NEW,
+        OVERWRITE
+    }
+}

@@ -1,0 +1,7 @@
+namespace IXVELIO.Serialization
+{
+    public interface ISerializable
+    {
+        string Serialize();
+    }
+}

@@ -1,0 +1,51 @@
+using System;
+using System.IO;
+using System.Text;
+using System.Xml;
+using System.Xml.Xsl;
+using IXVELIO.IO;
+
+namespace IXVELIO.Util
+{
+    public class XMLHelper
+    {
+        /// <summary>
+        /// Compiles the stylesheet on every call; reuse the overload taking a compiled transform
+        /// when applying one stylesheet many times.
+        /// </summary>
+        public static String TransformByXSLT(String xml, String xslt, Encoding encoding = null)
+        {
+            using (var strReader1 = new StringReader(xslt))
+            using (XmlReader xReader1 = XmlReader.Create(strReader1))
+            {
+                //create xslt object passing the transfor object thru a string
+                var transformer = new XslCompiledTransform();
+                transformer.Load(xReader1);
+
+                return TransformByXSLT(xml, transformer, encoding);
+            }
+        }
+
+        /// <summary>
+        /// Encoding defaults to UTF-8 and is handed to the writer, so the output declaration
+        /// matches it.
+        /// </summary>
+        public static String TransformByXSLT(String xml, XslCompiledTransform transform, Encoding encoding = null)
+        {
+            if (encoding == null)
+            {
+                encoding = Encoding.UTF8;
+            }
+
+            using (var strReader1 = new StringReader(xml))
+            using (XmlReader xReader1 = XmlReader.Create(strReader1))
+            using (var stringWriter = new ExtentedStringWriter(encoding))
+            {
+                // Empty argument list: the stylesheet receives no parameters.
+                transform.Transform(xReader1, new XsltArgumentList(), stringWriter);
+
+                return stringWriter.ToString();
+            }
+        }
+    }
+}

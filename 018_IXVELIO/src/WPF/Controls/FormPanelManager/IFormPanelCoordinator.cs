@@ -1,0 +1,7 @@
+namespace IXVELIO.WPF.Controls.FormPanelManager
+{
+    public interface IFormPanelCoordinator
+    {
+        void ControlOrLabelSizeChanged(FormPanel sender);
+    }
+}

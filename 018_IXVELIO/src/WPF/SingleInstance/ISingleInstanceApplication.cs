@@ -1,0 +1,7 @@
+namespace IXVELIO.WPF.SingleInstance
+{
+    public interface ISingleInstanceApplication
+    {
+        void OnStartupNextInstance(string[] args);
+    }
+}

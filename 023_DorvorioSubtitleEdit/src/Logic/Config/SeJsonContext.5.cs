@@ -1,0 +1,16 @@
+using System.Text.Json;
+using System.Text.Json.Serialization;
+
+namespace Dorvorio.SubtitleEdit.Logic.Config;
+
+[JsonSourceGenerationOptions(
+    PropertyNameCaseInsensitive = true,
+    AllowTrailingCommas = true,
+    ReadCommentHandling = JsonCommentHandling.Skip,
+    UnmappedMemberHandling = JsonUnmappedMemberHandling.Skip,
+    WriteIndented = true)]
+[JsonSerializable(typeof(Settings2))]
+[JsonSerializable(typeof(SeBatchConvert))]
+internal partial class SeJsonContext : JsonSerializerContext
+{
+}

@@ -1,0 +1,10 @@
+using CommonControls.Code.IMF.Datas.MCManager;
+using IXVELIO.DataTypeHandle;
+
+namespace CommonControls.Code.IMF.Datas
+{
+    public interface IMediaAsset
+    {
+        string SourceEncoding { get; set; }
+    }
+}

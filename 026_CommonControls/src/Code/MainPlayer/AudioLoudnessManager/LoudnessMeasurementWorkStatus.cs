@@ -1,0 +1,11 @@
+using IXVELIO.DataTypeHandle;
+
+namespace CommonControls.Code.MainPlayer.AudioLoudnessManager
+{
+    public enum LoudnessMeasurementWorkStatus
+    {
+        Pending,
+        Started,
+        Completed
+    }
+}

@@ -1,0 +1,271 @@
+using CommonControls.Code.MainPlayer.ApplicationSettings;
+using CommonControls.Code.MainPlayer.Applications;
+using CommonControls.Code.MainPlayer.Data.Subtitles;
+using CommonControls.Code.MainPlayer.Data.WavefrormOutput;
+using CommonControls.Code.Utils;
+using CommonControls.Controls;
+using CommonControls.Controls.CustomMessageBox;
+using CommonControls.Controls.SubtitleCaption;
+using IrisDB.DataType;
+using Newtonsoft.Json;
+using IXVELIO.DataTypeHandle;
+using IXVELIO.FileHandling;
+using IXVELIO.Network.Server;
+using IXVELIO.ProgramPattern;
+using IXVELIO.Util;
+using IXVELIO.Util.Converter;
+using IXVELIO.Util.Logger;
+using SubtitleEdit.Subtitle.Enums;
+using SubtitleEdit.Subtitle.Helpers;
+using SubtitleEdit.Subtitle.Objects;
+using SubtitleEdit.Subtitle.TimedText;
+using SubtitleEdit.Subtitle.Utils;
+using SubtitleEdit.Subtitle.ValueObjects;
+using SubtitleEdit.Subtitle.Whisper;
+using System;
+using System.IO;
+using System.Runtime.InteropServices;
+using System.Windows;
+using System.Windows.Controls;
+using Console = System.Console;
+using HandleRef = System.Runtime.InteropServices.HandleRef;
+using IOPath = System.IO.Path;
+using JsonSerializer = Newtonsoft.Json.JsonSerializer;
+using Path = System.Windows.Shapes.Path;
+using TextBox = System.Windows.Controls.TextBox;
+using Timer = System.Timers.Timer;
+
+namespace CommonControls.Code.MainPlayer.Data
+{
+    public partial class AXPlayerController : AXPlayerWrapper
+    {
+        public enum eScreenGrabMode
+        {
+            DISPLAY_SIZE,
+            ACTUAL_SIZE
+        }
+
+        public enum AudioSource
+        {
+            [System.ComponentModel.Description("Default")]
+            Default,
+
+            [System.ComponentModel.Description("Input")]
+            Input,
+
+            [System.ComponentModel.Description("Output")]
+            Output,
+        }
+
+        public enum LoadingDialogState
+        {
+            PREPARING_SUBTITLES,
+            LOADING_FILE,
+            LOADING_AUDIO_WAVEFORM,
+            LOADING_DOLBY_VISION_METADATA
+        }
+
+        private sealed partial class bxa
+        {
+            internal void oks()
+            {
+                // Shown only on 32-bit builds for files flagged higher than HD, and only while the
+                // user has not opted out through the setting below.
+                if (!Config.IS_64_BIT_BUILD && okr.oko.okm.oka.isHigherThanHDFiles && appSet.general.showPlayHigherThanHD_in_32bitPlayer_Notice)
+                {
+                    CustomMessageBox noticeBox = new CustomMessageBox();
+                    noticeBox.Title = CommonControls.resources.Strings.PlayHigherThanHD_in_32bitPlayer_Notice_MessageBoxTitle;
+                    TextBlock noticeText = new TextBlock()
+                    {
+                        Text = CommonControls.resources.Strings.PlayHigherThanHD_in_32bitPlayer_Notice_MessageBoxContent,
+                        Margin = new Thickness(0, 0, 0, 20),
+                        TextWrapping = TextWrapping.Wrap
+                    };
+                    noticeBox.Content = noticeText;
+                    noticeBox.Width = 400;
+                    noticeBox.SizeToContent = SizeToContent.Height;
+                    noticeBox.icon = MessageBoxImage.Exclamation;
+                    // The labels are swapped on purpose: the OK result carries the "don't show
+                    // again" text, so only that button turns the notice off; the Cancel button
+                    // reads as a plain OK.
+                    noticeBox.TEXT_Okay = CommonControls.resources.Strings.DontShowAgain;
+                    noticeBox.TEXT_Cancel = CommonControls.resources.Strings.OK;
+                    noticeBox.button = MessageBoxButton.OKCancel;
+                    noticeBox.Owner = okr.loadingDialog;
+                    noticeBox.CanMaximize = false;
+                    noticeBox.CanMinimize = false;
+                    // Outside GUI mode the dialog is never shown, so the setting stays unchanged
+                    // and the notice can appear again on a later load.
+                    if (okr.oko.okm.oka.isGUIMode() && noticeBox.ShowDialog() == MessageBoxResult.OK)
+                    {
+                        appSet.general.showPlayHigherThanHD_in_32bitPlayer_Notice = false;
+                        appSet.Save();
+                    }
+                }
+
+                // A volume stored in the asset package wins; with none stored, the player's
+                // current volume is written back so the package always holds a value after this
+                // step.
+                if (okr.oko.okm.assetPackage.volume.HasValue)
+                {
+                    okr.oko.okm.oka.volume = okr.oko.okm.assetPackage.volume.Value;
+                }
+                else
+                {
+                    okr.oko.okm.assetPackage.volume = okr.oko.okm.oka.volume;
+                }
+
+                // Both positions start at the play start frame as it stands now, before any mark
+                // in below can move it.
+                okr.oko.okm.oka.positionForTrack = okr.oko.okm.oka.playStartFrame;
+                okr.oko.okm.oka.currentPosition = okr.oko.okm.oka.playStartFrame;
+
+                AssetPackage.MarkInOutPosition markInPosition = okr.oko.okm.assetPackage.markInPosition;
+                // A mark in already set as a frame is kept; the stored position is converted only
+                // when no frame exists and it is not marked handled. Timecode is tried first, then
+                // control timecode, then time, and only the first non-empty one is used.
+                if (!okr.oko.okm.assetPackage.markIn.HasValue && markInPosition != null && !markInPosition.handled)
+                {
+                    long? markInFrame = null;
+                    if (!markInPosition.timecode.IsNullOrEmpty(false))
+                    {
+                        markInFrame = okr.oko.okm.oka.GetFrameNoBySearch(SearchTC_Mode.TCR_BLOCKING, markInPosition.timecode);
+                    }
+                    else if (!markInPosition.controlTimecode.IsNullOrEmpty(false))
+                    {
+                        markInFrame = okr.oko.okm.oka.GetFrameNoBySearch(SearchTC_Mode.CTC_BLOCKING, markInPosition.controlTimecode);
+                    }
+                    else if (!markInPosition.time.IsNullOrEmpty(false))
+                    {
+                        markInFrame = okr.oko.okm.oka.GetFrameNoBySearch(SearchTC_Mode.TIME_BLOCKING, markInPosition.time);
+                    }
+                    // A search that yields no frame leaves markIn unset, so playStartFrame keeps
+                    // its earlier value.
+                    if (markInFrame.HasValue)
+                    {
+                        okr.oko.okm.assetPackage.markIn = markInFrame;
+                    }
+                }
+
+                AssetPackage.MarkInOutPosition markOutPosition = okr.oko.okm.assetPackage.markOutPosition;
+                // Same rule as mark in: an existing frame wins, and the sources are tried in the
+                // order timecode, control timecode, time.
+                if (!okr.oko.okm.assetPackage.markOut.HasValue && markOutPosition != null && !markOutPosition.handled)
+                {
+                    long? markOutFrame = null;
+                    if (!markOutPosition.timecode.IsNullOrEmpty(false))
+                    {
+                        markOutFrame = okr.oko.okm.oka.GetFrameNoBySearch(SearchTC_Mode.TCR_BLOCKING, markOutPosition.timecode);
+                    }
+                    else if (!markOutPosition.controlTimecode.IsNullOrEmpty(false))
+                    {
+                        markOutFrame = okr.oko.okm.oka.GetFrameNoBySearch(SearchTC_Mode.CTC_BLOCKING, markOutPosition.controlTimecode);
+                    }
+                    else if (!markOutPosition.time.IsNullOrEmpty(false))
+                    {
+                        markOutFrame = okr.oko.okm.oka.GetFrameNoBySearch(SearchTC_Mode.TIME_BLOCKING, markOutPosition.time);
+                    }
+                    if (markOutFrame.HasValue)
+                    {
+                        okr.oko.okm.assetPackage.markOut = markOutFrame;
+                    }
+                }
+
+                if (okr.oko.okm.assetPackage.markIn.HasValue)
+                {
+                    okr.oko.okm.oka.playStartFrame = okr.oko.okm.assetPackage.markIn.Value;
+                }
+                if (okr.oko.okm.assetPackage.markOut.HasValue)
+                {
+                    okr.oko.okm.oka.playEndFrame = okr.oko.okm.assetPackage.markOut.Value;
+                }
+                // Raised for both properties even when neither mark was set, so bindings always
+                // refresh after a load.
+                okr.oko.okm.oka.OnPropertyChanged("playStartFrame");
+                okr.oko.okm.oka.OnPropertyChanged("playEndFrame");
+
+                // The start position is handled once; the handled flag stops a later pass from
+                // seeking again. A frame number wins over timecode, control timecode and time.
+                // Unlike the blocking mark lookups, these searches use the non-blocking modes.
+                AssetPackage.StartPosition startPosition = okr.oko.okm.assetPackage.startPosition;
+                if (startPosition != null && !startPosition.handled)
+                {
+                    if (startPosition.frame.HasValue)
+                    {
+                        okr.oko.okm.oka.Search(0, 0, 0, 0, SearchTC_Mode.FRAME, startPosition.frame.Value);
+                        doSearch = true;
+                    }
+                    else if (!startPosition.timecode.IsNullOrEmpty(false))
+                    {
+                        okr.oko.okm.oka.SearchByTimeOrTimecodeString(SearchTC_Mode.TCR_NON_BLOCKING, startPosition.timecode);
+                        doSearch = true;
+                    }
+                    else if (!startPosition.controlTimecode.IsNullOrEmpty(false))
+                    {
+                        okr.oko.okm.oka.SearchByTimeOrTimecodeString(SearchTC_Mode.CTC_NON_BLOCKING, startPosition.controlTimecode);
+                        doSearch = true;
+                    }
+                    else if (!startPosition.time.IsNullOrEmpty(false))
+                    {
+                        okr.oko.okm.oka.SearchByTimeOrTimecodeString(SearchTC_Mode.TIME_NON_BLOCKING, startPosition.time);
+                        doSearch = true;
+                    }
+                    // Set even when every field is empty, so an empty start position is not
+                    // revisited.
+                    startPosition.handled = true;
+                }
+            }
+
+            /// <summary>
+            /// Runs after the load work: calls the optional hook, hides the loading dialog, then
+            /// decides whether to start playback.
+            /// </summary>
+            internal void okt()
+            {
+                if (okr.oko.okm.methodBeforePlay != null)
+                {
+                    okr.oko.okm.methodBeforePlay?.Invoke();
+                }
+                okr.loadingDialog.Hide();
+
+                InstanceManager instanceManager = Singleton<InstanceManager>.Instance;
+                // A forced play request is honoured once and skips the auto-play check, so it
+                // plays even when a start seek ran or auto-play is off.
+                if (!instanceManager.currentReceivedArgs.forcePlay_HANDLED && instanceManager.currentReceivedArgs.forcePlay)
+                {
+                    // The flag is read from currentReceivedArgs but written to args; the read and
+                    // the write go through different members.
+                    instanceManager.args.forcePlay_HANDLED = true;
+                    okr.oko.okm.oka.Play(1, 1, false);
+                    return;
+                }
+
+                // A start-position seek blocks auto-play, so the player rests on the requested
+                // point. Auto-play also needs the setting on and the asset not disabling it.
+                if (!doSearch && appSet.playback.autoPlayOnLoad && !okr.oko.okm.disableAutoPlay)
+                {
+                    // The two log items around Play record how long the playback start took within
+                    // the load statistics.
+                    okr.oko.okm.stats.LogItems.Add(new LoadFileProcessingTimeStatisticsLogItem() { Description = "Starting playback", LogTime = DateTime.Now });
+                    okr.oko.okm.oka.Play(1, 1, false);
+                    okr.oko.okm.stats.LogItems.Add(new LoadFileProcessingTimeStatisticsLogItem() { Description = "Playback started", LogTime = DateTime.Now });
+                }
+            }
+        }
+
+        private sealed class bxb
+        {
+            public string msg;
+            public bxa oku;
+
+            /// <summary>
+            /// Logs msg as an error through the player's log handler; nothing is logged when no
+            /// handler is set.
+            /// </summary>
+            internal void okv()
+            {
+                oku.okr.oko.okm.oka.logHandler?.LogData(msg, LogState.Error, null, false);
+            }
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using CommonControls.Code.MainPlayer.MediaMatch.MediaMatchWeb.Wamp.Services;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Converters;
+using Newtonsoft.Json.Linq;
+using IXVELIO.DataTypeHandle;
+
+namespace CommonControls.Code.MainPlayer.WebSocket.Data.Timeline.ExtData
+{
+    public enum ExtDataType
+    {
+        Asset, DolbyVision, Encompass, ISRReport, QCReport, Annotations, IMF
+    }
+}

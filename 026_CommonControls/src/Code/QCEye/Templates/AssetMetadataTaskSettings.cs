@@ -1,0 +1,10 @@
+namespace CommonControls.Code.QCEye.Templates
+{
+    /// <summary>
+    /// No options beyond the task type.
+    /// </summary>
+    public class AssetMetadataTaskSettings : TaskSettings
+    {
+
+    }
+}

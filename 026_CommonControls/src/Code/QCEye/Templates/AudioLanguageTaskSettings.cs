@@ -1,0 +1,9 @@
+namespace CommonControls.Code.QCEye.Templates
+{
+    /// <summary>
+    /// No options beyond the task type.
+    /// </summary>
+    public class AudioLanguageTaskSettings : TaskSettings
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using CommonControls.Code.QuameRo;
+
+namespace CommonControls.Code.QCEye.Templates
+{
+    /// <summary>
+    /// No options beyond the task type.
+    /// </summary>
+    public class DigitalSlatesTaskSettings : TaskSettings
+    {
+    }
+}

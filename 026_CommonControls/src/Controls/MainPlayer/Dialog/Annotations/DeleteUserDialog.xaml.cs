@@ -1,0 +1,30 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using IXVELIO.WPF.Windows.RWindow;
+using CommonControls.Controls.MainPlayer.Dialog.Annotations;
+
+namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
+{
+	/// <summary>
+	/// Interaction logic for DeleteUserDialog.xaml
+	/// </summary>
+	public partial class DeleteUserDialog : RWindow
+	{
+		/// <summary>
+		/// Hosts the DeleteUser control and closes when it raises ExitEvent.
+		/// </summary>
+		public DeleteUserDialog()
+		{
+			InitializeComponent();
+			// The handler is attached only after the child's constructor has run, so an ExitEvent
+			// raised during its initial load does not close this window.
+			this.deleteUser.ExitEvent += new EventHandler<EventArgs>(projectUsersManagement_ExitEvent);
+		}
+
+		void projectUsersManagement_ExitEvent(object sender, EventArgs e)
+		{
+			this.Close();
+		}
+	}
+}

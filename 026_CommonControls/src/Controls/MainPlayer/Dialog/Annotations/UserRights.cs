@@ -1,0 +1,26 @@
+namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
+{
+    using IXVELIO.WPF.Controls.ViewModel;
+
+    /// <summary>
+    /// Holds a user's ID, login and rights value together.
+    /// </summary>
+    public class UserRights
+    {
+        public int UserID
+        {
+            get;
+            set;
+        }
+        public int Rights
+        {
+            get;
+            set;
+        }
+        public string UserLogin
+        {
+            get;
+            set;
+        }
+    }
+}
