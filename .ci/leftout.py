@@ -1,0 +1,20 @@
+#!/usr/bin/env python3
+"""Rewrites README.md's "Left out of the build" table from the <Compile/Page Remove> entries
+and their comments in each part's .csproj. Run from the repository root."""
+import glob, re
+rows = []
+for proj in sorted(glob.glob("[0-9][0-9][0-9]_*/*.csproj")):
+    part = proj.split("/")[0]
+    why = ""
+    for line in open(proj, encoding="utf-8"):
+        m = re.search(r"<!--\s*(.*?)\s*-->", line)
+        if m:
+            why = m.group(1)
+        m = re.search(r'<(Compile|Page|ApplicationDefinition) Remove="([^"]+)"', line)
+        if m and not (m.group(1) == "Compile" and m.group(2).endswith(".xaml.cs")):
+            rows.append(f"| {part} | `{m.group(2)}` | {why.replace('|', '/')} |")
+readme = open("README.md", encoding="utf-8").read()
+head, sep, _ = readme.partition("## Left out of the build\n")
+table = "\n".join(["", "| part | file | why |", "|---|---|---|"] + rows) + "\n"
+open("README.md", "w", encoding="utf-8").write(head + sep + table)
+print(len(rows), "rows")
