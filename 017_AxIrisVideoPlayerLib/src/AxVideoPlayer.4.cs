@@ -656,7 +656,7 @@ namespace AxIrisVideoPlayerLib
                 // Lock-free subscribe: read a snapshot, build a new combined delegate, and swap it
                 // in atomically. Delegates are immutable, so the snapshot is never changed in
                 // place and only the field reference moves.
-                _DVideoPlayerEvents_AddLogEventEventHandler current = this.h;
+                _DVideoPlayerEvents_AddLogEventEventHandler current = this.addLogEventHandler;
                 _DVideoPlayerEvents_AddLogEventEventHandler previous;
                 do
                 {
@@ -669,7 +669,7 @@ namespace AxIrisVideoPlayerLib
                     // above. If another thread changed it in between, CompareExchange returns that
                     // newer value and the loop retries with it, so a concurrent subscription is
                     // never lost.
-                    current = Interlocked.CompareExchange(ref this.h, combined, previous);
+                    current = Interlocked.CompareExchange(ref this.addLogEventHandler, combined, previous);
                 }
                 while (!ReferenceEquals(current, previous));
             }
@@ -678,7 +678,7 @@ namespace AxIrisVideoPlayerLib
                 // Unsubscribe follows the same snapshot-and-swap pattern as the add accessor.
                 // Reads and writes of this field must keep going through CompareExchange, or a
                 // concurrent add could be overwritten.
-                _DVideoPlayerEvents_AddLogEventEventHandler current = this.h;
+                _DVideoPlayerEvents_AddLogEventEventHandler current = this.addLogEventHandler;
                 _DVideoPlayerEvents_AddLogEventEventHandler previous;
                 do
                 {
@@ -690,7 +690,7 @@ namespace AxIrisVideoPlayerLib
                     // If nothing was removed, the reduced list is the same reference as the
                     // snapshot. The swap then succeeds trivially and the loop exits after one
                     // pass.
-                    current = Interlocked.CompareExchange(ref this.h, reduced, previous);
+                    current = Interlocked.CompareExchange(ref this.addLogEventHandler, reduced, previous);
                 }
                 while (!ReferenceEquals(current, previous));
             }
@@ -703,13 +703,13 @@ namespace AxIrisVideoPlayerLib
                 // Same lock-free subscribe as AddLogEvent, applied to its own field. Each event
                 // keeps a separate field, so handlers for one event never receive another's
                 // notifications.
-                _DVideoPlayerEvents_NameDropperChangedEventEventHandler current = this.d;
+                _DVideoPlayerEvents_NameDropperChangedEventEventHandler current = this.nameDropperChangedEventHandler;
                 _DVideoPlayerEvents_NameDropperChangedEventEventHandler previous;
                 do
                 {
                     previous = current;
                     _DVideoPlayerEvents_NameDropperChangedEventEventHandler combined = (_DVideoPlayerEvents_NameDropperChangedEventEventHandler)Delegate.Combine(previous, value);
-                    current = Interlocked.CompareExchange(ref this.d, combined, previous);
+                    current = Interlocked.CompareExchange(ref this.nameDropperChangedEventHandler, combined, previous);
                 }
                 while (!ReferenceEquals(current, previous));
             }
@@ -717,13 +717,13 @@ namespace AxIrisVideoPlayerLib
             {
                 // Lock-free unsubscribe. The retry loop keeps a remove that overlaps an add from
                 // discarding either change.
-                _DVideoPlayerEvents_NameDropperChangedEventEventHandler current = this.d;
+                _DVideoPlayerEvents_NameDropperChangedEventEventHandler current = this.nameDropperChangedEventHandler;
                 _DVideoPlayerEvents_NameDropperChangedEventEventHandler previous;
                 do
                 {
                     previous = current;
                     _DVideoPlayerEvents_NameDropperChangedEventEventHandler reduced = (_DVideoPlayerEvents_NameDropperChangedEventEventHandler)Delegate.Remove(previous, value);
-                    current = Interlocked.CompareExchange(ref this.d, reduced, previous);
+                    current = Interlocked.CompareExchange(ref this.nameDropperChangedEventHandler, reduced, previous);
                 }
                 while (!ReferenceEquals(current, previous));
             }
@@ -735,13 +735,13 @@ namespace AxIrisVideoPlayerLib
             {
                 // Lock-free subscribe for subtitle preprocessing progress notifications. The
                 // pattern matches the other events in this class.
-                _DVideoPlayerEvents_PreProcessedSubtitleProgressEventEventHandler current = this.g;
+                _DVideoPlayerEvents_PreProcessedSubtitleProgressEventEventHandler current = this.preProcessedSubtitleProgressEventHandler;
                 _DVideoPlayerEvents_PreProcessedSubtitleProgressEventEventHandler previous;
                 do
                 {
                     previous = current;
                     _DVideoPlayerEvents_PreProcessedSubtitleProgressEventEventHandler combined = (_DVideoPlayerEvents_PreProcessedSubtitleProgressEventEventHandler)Delegate.Combine(previous, value);
-                    current = Interlocked.CompareExchange(ref this.g, combined, previous);
+                    current = Interlocked.CompareExchange(ref this.preProcessedSubtitleProgressEventHandler, combined, previous);
                 }
                 while (!ReferenceEquals(current, previous));
             }
@@ -749,13 +749,13 @@ namespace AxIrisVideoPlayerLib
             {
                 // Lock-free unsubscribe. An empty result leaves the field null, and any code that
                 // raises this event has to check for null first.
-                _DVideoPlayerEvents_PreProcessedSubtitleProgressEventEventHandler current = this.g;
+                _DVideoPlayerEvents_PreProcessedSubtitleProgressEventEventHandler current = this.preProcessedSubtitleProgressEventHandler;
                 _DVideoPlayerEvents_PreProcessedSubtitleProgressEventEventHandler previous;
                 do
                 {
                     previous = current;
                     _DVideoPlayerEvents_PreProcessedSubtitleProgressEventEventHandler reduced = (_DVideoPlayerEvents_PreProcessedSubtitleProgressEventEventHandler)Delegate.Remove(previous, value);
-                    current = Interlocked.CompareExchange(ref this.g, reduced, previous);
+                    current = Interlocked.CompareExchange(ref this.preProcessedSubtitleProgressEventHandler, reduced, previous);
                 }
                 while (!ReferenceEquals(current, previous));
             }
@@ -767,13 +767,13 @@ namespace AxIrisVideoPlayerLib
             {
                 // Lock-free subscribe for status changes. It uses the same compare-and-swap retry
                 // loop as the other events.
-                _DVideoPlayerEvents_StatusChangedEventEventHandler current = this.c;
+                _DVideoPlayerEvents_StatusChangedEventEventHandler current = this.statusChangedEventHandler;
                 _DVideoPlayerEvents_StatusChangedEventEventHandler previous;
                 do
                 {
                     previous = current;
                     _DVideoPlayerEvents_StatusChangedEventEventHandler combined = (_DVideoPlayerEvents_StatusChangedEventEventHandler)Delegate.Combine(previous, value);
-                    current = Interlocked.CompareExchange(ref this.c, combined, previous);
+                    current = Interlocked.CompareExchange(ref this.statusChangedEventHandler, combined, previous);
                 }
                 while (!ReferenceEquals(current, previous));
             }
@@ -781,13 +781,13 @@ namespace AxIrisVideoPlayerLib
             {
                 // Lock-free unsubscribe for status changes. Removing a handler that was never
                 // added has no effect.
-                _DVideoPlayerEvents_StatusChangedEventEventHandler current = this.c;
+                _DVideoPlayerEvents_StatusChangedEventEventHandler current = this.statusChangedEventHandler;
                 _DVideoPlayerEvents_StatusChangedEventEventHandler previous;
                 do
                 {
                     previous = current;
                     _DVideoPlayerEvents_StatusChangedEventEventHandler reduced = (_DVideoPlayerEvents_StatusChangedEventEventHandler)Delegate.Remove(previous, value);
-                    current = Interlocked.CompareExchange(ref this.c, reduced, previous);
+                    current = Interlocked.CompareExchange(ref this.statusChangedEventHandler, reduced, previous);
                 }
                 while (!ReferenceEquals(current, previous));
             }
@@ -798,26 +798,26 @@ namespace AxIrisVideoPlayerLib
             add
             {
                 // Lock-free subscribe for received subtitles.
-                _DVideoPlayerEvents_SubtitleReceivedEventEventHandler current = this.f;
+                _DVideoPlayerEvents_SubtitleReceivedEventEventHandler current = this.subtitleReceivedEventHandler;
                 _DVideoPlayerEvents_SubtitleReceivedEventEventHandler previous;
                 do
                 {
                     previous = current;
                     _DVideoPlayerEvents_SubtitleReceivedEventEventHandler combined = (_DVideoPlayerEvents_SubtitleReceivedEventEventHandler)Delegate.Combine(previous, value);
-                    current = Interlocked.CompareExchange(ref this.f, combined, previous);
+                    current = Interlocked.CompareExchange(ref this.subtitleReceivedEventHandler, combined, previous);
                 }
                 while (!ReferenceEquals(current, previous));
             }
             remove
             {
                 // Lock-free unsubscribe for received subtitles.
-                _DVideoPlayerEvents_SubtitleReceivedEventEventHandler current = this.f;
+                _DVideoPlayerEvents_SubtitleReceivedEventEventHandler current = this.subtitleReceivedEventHandler;
                 _DVideoPlayerEvents_SubtitleReceivedEventEventHandler previous;
                 do
                 {
                     previous = current;
                     _DVideoPlayerEvents_SubtitleReceivedEventEventHandler reduced = (_DVideoPlayerEvents_SubtitleReceivedEventEventHandler)Delegate.Remove(previous, value);
-                    current = Interlocked.CompareExchange(ref this.f, reduced, previous);
+                    current = Interlocked.CompareExchange(ref this.subtitleReceivedEventHandler, reduced, previous);
                 }
                 while (!ReferenceEquals(current, previous));
             }
@@ -829,26 +829,26 @@ namespace AxIrisVideoPlayerLib
             {
                 // Lock-free subscribe for timecode updates. Handlers added here may be invoked at
                 // a high rate, so they should return quickly.
-                _DVideoPlayerEvents_TimecodeUpdateEventEventHandler current = this.a;
+                _DVideoPlayerEvents_TimecodeUpdateEventEventHandler current = this.timecodeUpdateEventHandler;
                 _DVideoPlayerEvents_TimecodeUpdateEventEventHandler previous;
                 do
                 {
                     previous = current;
                     _DVideoPlayerEvents_TimecodeUpdateEventEventHandler combined = (_DVideoPlayerEvents_TimecodeUpdateEventEventHandler)Delegate.Combine(previous, value);
-                    current = Interlocked.CompareExchange(ref this.a, combined, previous);
+                    current = Interlocked.CompareExchange(ref this.timecodeUpdateEventHandler, combined, previous);
                 }
                 while (!ReferenceEquals(current, previous));
             }
             remove
             {
                 // Lock-free unsubscribe for timecode updates.
-                _DVideoPlayerEvents_TimecodeUpdateEventEventHandler current = this.a;
+                _DVideoPlayerEvents_TimecodeUpdateEventEventHandler current = this.timecodeUpdateEventHandler;
                 _DVideoPlayerEvents_TimecodeUpdateEventEventHandler previous;
                 do
                 {
                     previous = current;
                     _DVideoPlayerEvents_TimecodeUpdateEventEventHandler reduced = (_DVideoPlayerEvents_TimecodeUpdateEventEventHandler)Delegate.Remove(previous, value);
-                    current = Interlocked.CompareExchange(ref this.a, reduced, previous);
+                    current = Interlocked.CompareExchange(ref this.timecodeUpdateEventHandler, reduced, previous);
                 }
                 while (!ReferenceEquals(current, previous));
             }
@@ -859,26 +859,26 @@ namespace AxIrisVideoPlayerLib
             add
             {
                 // Lock-free subscribe for cue completion.
-                _DVideoPlayerEvents_CueCompleteEventEventHandler current = this.b;
+                _DVideoPlayerEvents_CueCompleteEventEventHandler current = this.cueCompleteEventHandler;
                 _DVideoPlayerEvents_CueCompleteEventEventHandler previous;
                 do
                 {
                     previous = current;
                     _DVideoPlayerEvents_CueCompleteEventEventHandler combined = (_DVideoPlayerEvents_CueCompleteEventEventHandler)Delegate.Combine(previous, value);
-                    current = Interlocked.CompareExchange(ref this.b, combined, previous);
+                    current = Interlocked.CompareExchange(ref this.cueCompleteEventHandler, combined, previous);
                 }
                 while (!ReferenceEquals(current, previous));
             }
             remove
             {
                 // Lock-free unsubscribe for cue completion.
-                _DVideoPlayerEvents_CueCompleteEventEventHandler current = this.b;
+                _DVideoPlayerEvents_CueCompleteEventEventHandler current = this.cueCompleteEventHandler;
                 _DVideoPlayerEvents_CueCompleteEventEventHandler previous;
                 do
                 {
                     previous = current;
                     _DVideoPlayerEvents_CueCompleteEventEventHandler reduced = (_DVideoPlayerEvents_CueCompleteEventEventHandler)Delegate.Remove(previous, value);
-                    current = Interlocked.CompareExchange(ref this.b, reduced, previous);
+                    current = Interlocked.CompareExchange(ref this.cueCompleteEventHandler, reduced, previous);
                 }
                 while (!ReferenceEquals(current, previous));
             }

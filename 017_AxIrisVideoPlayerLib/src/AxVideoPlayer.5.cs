@@ -9,28 +9,28 @@ namespace AxIrisVideoPlayerLib {
         /// one never retries against another.
         /// </summary>
         public event _DVideoPlayerEvents_AddTimelineEventEventHandler AddTimelineEvent {
-            add { ChangeHandler(ref this.i, value, true); }
-            remove { ChangeHandler(ref this.i, value, false); }
+            add { ChangeHandler(ref this.addTimelineEventHandler, value, true); }
+            remove { ChangeHandler(ref this.addTimelineEventHandler, value, false); }
         }
 
         public event _DVideoPlayerEvents_LineRangeMarkerChangedEventEventHandler LineRangeMarkerChangedEvent {
-            add { ChangeHandler(ref this.j, value, true); }
-            remove { ChangeHandler(ref this.j, value, false); }
+            add { ChangeHandler(ref this.lineRangeMarkerChangedEventHandler, value, true); }
+            remove { ChangeHandler(ref this.lineRangeMarkerChangedEventHandler, value, false); }
         }
 
         public event _DVideoPlayerEvents_LoudnessStatusChangedEventEventHandler LoudnessStatusChangedEvent {
-            add { ChangeHandler(ref this.k, value, true); }
-            remove { ChangeHandler(ref this.k, value, false); }
+            add { ChangeHandler(ref this.loudnessStatusChangedEventHandler, value, true); }
+            remove { ChangeHandler(ref this.loudnessStatusChangedEventHandler, value, false); }
         }
 
         public event _DVideoPlayerEvents_LanguageDetectChangedEventEventHandler LanguageDetectChangedEvent {
-            add { ChangeHandler(ref this.l, value, true); }
-            remove { ChangeHandler(ref this.l, value, false); }
+            add { ChangeHandler(ref this.languageDetectChangedEventHandler, value, true); }
+            remove { ChangeHandler(ref this.languageDetectChangedEventHandler, value, false); }
         }
 
         public event _DVideoPlayerEvents_MediaMatchEventEventHandler MediaMatchEvent {
-            add { ChangeHandler(ref this.m, value, true); }
-            remove { ChangeHandler(ref this.m, value, false); }
+            add { ChangeHandler(ref this.mediaMatchEventHandler, value, true); }
+            remove { ChangeHandler(ref this.mediaMatchEventHandler, value, false); }
         }
 
         /// <summary>
@@ -38,13 +38,13 @@ namespace AxIrisVideoPlayerLib {
         /// to one are never raised by the other.
         /// </summary>
         public event _DVideoPlayerEvents_LoudnessStatusChangedEventExEventHandler LoudnessStatusChangedEventEx {
-            add { ChangeHandler(ref this.n, value, true); }
-            remove { ChangeHandler(ref this.n, value, false); }
+            add { ChangeHandler(ref this.loudnessStatusChangedExEventHandler, value, true); }
+            remove { ChangeHandler(ref this.loudnessStatusChangedExEventHandler, value, false); }
         }
 
         public event _DVideoPlayerEvents_FileDurationChangedEventEventHandler FileDurationChangedEvent {
-            add { ChangeHandler(ref this.o, value, true); }
-            remove { ChangeHandler(ref this.o, value, false); }
+            add { ChangeHandler(ref this.fileDurationChangedEventHandler, value, true); }
+            remove { ChangeHandler(ref this.fileDurationChangedEventHandler, value, false); }
         }
 
         /// <summary>

@@ -892,9 +892,9 @@ namespace AxIrisVideoPlayerLib
         {
             // The field is read once for the null test and again for the call. It is invoked only
             // when something is assigned, so raising the event with no handler is a no-op.
-            if ((this.a != null))
+            if ((this.timecodeUpdateEventHandler != null))
             {
-                this.a(sender, e);
+                this.timecodeUpdateEventHandler(sender, e);
             }
         }
     }

@@ -57,6 +57,12 @@ namespace AxIrisVideoPlayerLib
             //Initialize the About Box information
             //
             this.SetAboutBoxDelegate(new AxHost.AboutBoxDelegate(this.AboutBox));
+            // Off Windows AxHost creates no COM control (Mono has no COM): the player stand-in
+            // takes its place from the start.
+            if (System.Environment.OSVersion.Platform != System.PlatformID.Win32NT)
+            {
+                this.AttachPlayer(new IrisVideoPlayer.VideoPlayerStandIn());
+            }
         }
 
         /// <summary>

@@ -11,7 +11,7 @@ namespace IrisVideoPlayerLib
     TypeLibType(TypeLibTypeFlags.FDispatchable), 
     Guid("3C090707-30E0-4440-BD1F-BE22C836EDDD"), 
     InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
-    public interface _DVideoPlayer
+    public partial interface _DVideoPlayer
     {
         /// <summary>
         /// DispId -552 is the standard OLE DISPID_ABOUTBOX, so this keeps the reserved negative id
