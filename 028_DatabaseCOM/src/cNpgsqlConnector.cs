@@ -308,9 +308,16 @@ namespace DatabaseCOM
                 System.Threading.Thread.Sleep(1);
                 // An empty action is pumped through the dispatcher at background priority on each
                 // pass, so the UI thread keeps handling messages while it waits.
-                Application.Current.Dispatcher.Invoke(DispatcherPriority.Background, new Action(() => { }));
+                PumpDispatcher();
             }
 
+        }
+
+        // Kept apart so that WPF is loaded only when the keep-alive runs: this method is compiled
+        // on its first call, and Mono, which has no WPF, never reaches it.
+        private static void PumpDispatcher()
+        {
+            Application.Current.Dispatcher.Invoke(DispatcherPriority.Background, new Action(() => { }));
         }
 
         private void ResumeKeepAlive()
@@ -520,7 +527,8 @@ namespace DatabaseCOM
 
                 if (val != null)
                 {
-                    m_cmd.Parameters.AddWithValue(key, val.type, val.value);
+                    // A null value goes in as DBNull, as for untyped values.
+                    m_cmd.Parameters.AddWithValue(key, val.type, val.value ?? DBNull.Value);
                 }
                 else
                 {

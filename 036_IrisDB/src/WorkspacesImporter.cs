@@ -596,7 +596,8 @@ namespace IrisDB
                             string sFolderLocation = projectElement.Element("FolderLocation").Value;
                             string sDescription = projectElement.Element("Description").Value;
                             string sSegmentDataList = null;
-                            if (projectElement.Element("SegmentDataList") != null)
+                            // The exporter writes an empty element for a project without one, which is no json.
+                            if (!string.IsNullOrEmpty(projectElement.Element("SegmentDataList")?.Value))
                             {
                                 sSegmentDataList = projectElement.Element("SegmentDataList").Value;
                             }

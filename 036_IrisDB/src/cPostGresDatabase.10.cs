@@ -6,7 +6,7 @@ using System.Data;
 using IXVELIO;
 using IXVELIO.DataTypeHandle;
 using DatabaseCOM;
-using WorkspacesExporter;
+using static IrisDB.WorkspacesExporter;
 
 namespace IrisDB
 {
@@ -27,11 +27,7 @@ namespace IrisDB
             // Project IDs are ints, so the joined list holds only digits and commas and is spliced
             // straight into the IN clause. The list is non-empty here, so the IN clause is never
             // empty.
-            string sItems = projectIDs.Select(x => x.ToString()).sJoin(
-                ',',
-                defaultValue: "",
-                wrappingText: "",
-                delimiter: "");
+            string sItems = projectIDs.Select(x => x.ToString()).sJoin(',', "", "", "");
             string query = null;
             // Four outcomes: messages without thumbnails, messages with thumbnails, thumbnails
             // only, or nothing (null) when both options are off.
@@ -114,35 +110,7 @@ namespace IrisDB
             return m_DBConnector.ExecuteSQL_to_DataTable(query, (Dictionary<string, object>)null);
         }
 
-        /// <summary>
-        /// One message row for bulk copy. The bulk insert writes NewSenderID and NewProjectID, not
-        /// SenderID and ProjectID. SentMessageID, MessageSource, SenderID and ProjectID are not
-        /// written by the insert.
-        /// </summary>
-        public class GeneralMessageDetails
-        {
-            public int? SentMessageID { get; set; }
-
-            public int Status { get; set; }
-            public int? ProjectID { get; set; }
-            public string MessageText { get; set; }
-            public int SenderID { get; set; }
-            public DateTime? SentTime { get; set; }
-
-            public int? NewSenderID { get; set; }
-            public int? NewProjectID { get; set; }
-            public int? MessageSource { get; set; }
-
-            public int? AttachmentType { get; set; } = null;
-            public string Filename { get; set; } = null;
-            public string AttachmentProperties { get; set; } = null;
-            public byte[] AttachmentThumbnail { get; set; } = null;
-
-            public string FolderLocation { get; set; } = null;
-            public string AttachmentDownloadedPath { get; set; } = null;
-
-            public byte[] Attachment { get; set; } = null;
-        }
+        // GeneralMessageDetails: one class with the importer's members, in cPostGresDatabase.15.cs.
 
         /// <summary>
         /// Builds one multi-row INSERT and returns the generated message_id values, one row per
@@ -445,21 +413,7 @@ namespace IrisDB
             return null;
         }
 
-        /// <summary>
-        /// One received entry for bulk copy. The insert writes NewReceiverID and NewSentMessageID,
-        /// so those must already hold the IDs of the copied rows.
-        /// </summary>
-        public class GeneralReceivedMessageDetails
-        {
-            public int? SentMessageID { get; set; }
-            public int ReceiverID { get; set; }
-
-            public int? NewSentMessageID { get; set; }
-            public int? NewReceiverID { get; set; }
-
-            public bool MessageReceived { get; set; }
-            public string AttachmentDownloadedPath { get; set; }
-        }
+        // GeneralReceivedMessageDetails: in cPostGresDatabase.15.cs.
 
         /// <summary>
         /// Bulk insert of received entries, built the same way as the message bulk insert. Returns

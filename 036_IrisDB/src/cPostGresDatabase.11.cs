@@ -125,6 +125,34 @@ namespace IrisDB
         /// This builds a single multi-row insert. The rows returned by "returning message_id" are
         /// expected in the same order as the input list, so callers can map old IDs to new ones.
         /// </summary>
+        /// <summary>
+        /// The annotations of the given projects, one row per shape (shape columns empty for an
+        /// annotation without shapes, or for all when drawings are not exported), ordered by
+        /// annotation.
+        /// </summary>
+        public DataTable annotations_GetAnnotationsAndShapes(List<int> projectIDs, WorkspacesExporter.WorkspaceExportOptions workspaceExportOptions)
+        {
+            if (projectIDs == null || projectIDs.Count == 0)
+            {
+                return null;
+            }
+
+            string sProjectIDs = projectIDs.Select(x => x.ToString()).sJoin(',');
+            string sSQL = "select annotations.annotation_id,annotations.project_id,annotations.frame_number,annotations.frame_number_end,\r\n" +
+                "annotations.timecode,annotations.timecode_end,annotations.time,annotations.time_end,annotations.username,annotations.colour,\r\n" +
+                "annotations.time_stamp,annotations.annotation_text,annotations.priority,annotations.ctc,annotations.type,annotations.data_detection,\r\n" +
+                "annotationshapes.shape_id,annotationshapes.annotation_id as original_annotation_id,annotationshapes.colour as shape_colour,\r\n" +
+                "annotationshapes.shape,annotationshapes.annotation_shape_text,annotationshapes.line_type,annotationshapes.line_thickness,\r\n" +
+                "annotationshapes.font_name,annotationshapes.font_size,annotationshapes.xpos,annotationshapes.ypos,annotationshapes.width,\r\n" +
+                "annotationshapes.length,annotationshapes.original_height\r\n" +
+                "from annotations\r\n" +
+                "left join annotationshapes on annotationshapes.annotation_id = annotations.annotation_id" +
+                (workspaceExportOptions.AnnotationDrawings ? "" : " and false") + "\r\n" +
+                "where annotations.project_id in (" + sProjectIDs + ") order by annotations.annotation_id, annotationshapes.shape_id";
+
+            return m_DBConnector.ExecuteSQL_to_DataTable(sSQL, (Dictionary<string, object>)null);
+        }
+
         public DataTable Messages_InsertMessages(List<MessageDetails> messages)
         {
             if (messages == null || messages.Count == 0)

@@ -12,10 +12,8 @@ using System.Runtime.InteropServices;
 
 namespace IrisDB
 {
-    [ComVisible(true), ClassInterface(ClassInterfaceType.None), Guid("8F1F0C6F-FD61-47E2-A6C6-E1D6641B1D83")]
     public partial class cPostGresDatabase : IcDatabase, IDisposable
     {
-        protected DatabaseCOM.cDBConnector m_DBConnector { get; set; }
         public DataRow Project_GetProjectByID(Int32 iProjectID)
         {
             Dictionary<String, Object> param = new Dictionary<String, Object>();

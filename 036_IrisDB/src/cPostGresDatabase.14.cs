@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using DatabaseCOM;
 using IXVELIO.DataTypeHandle;
-using IXVELIO.File;
 
 namespace IrisDB
 {

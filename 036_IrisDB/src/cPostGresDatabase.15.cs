@@ -2,7 +2,6 @@ using DatabaseCOM;
 using Newtonsoft.Json;
 using Npgsql;
 using IXVELIO.DataTypeHandle;
-using IXVELIO.Util.Cryptography;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -610,6 +609,8 @@ WHERE id NOT IN (SELECT folder_id FROM folders)", aParams);
       public int NewProjectID { get; set; }
       public int NewMessageID { get; set; }
       public int NewSenderID { get; set; }
+      public int? SentMessageID { get; set; }
+      public int? MessageSource { get; set; }
     }
 
     public class GeneralReceivedMessageDetails

@@ -4,20 +4,16 @@ using System.Collections.Concurrent;
 using System.Runtime.InteropServices;
 using System.Diagnostics.CodeAnalysis;
 
-using DATABASECONFIGLib;
-using DATABASESERVERLib;
 
 using Npgsql;
 
 using Newtonsoft.Json; //Newtonsoft.Json require reference
-using LicencesHandle;
 using IXVELIO.DataTypeHandle;
 
 
 
 namespace IrisDB
 {
-    [ComVisible(true), ClassInterface(ClassInterfaceType.None), Guid("8F1F0C6F-FD61-47E2-A6C6-E1D6641B1D83")]
     public partial class cPostGresDatabase : IcDatabase, IDisposable
     {
         private enum ACCOUNTTYPE
@@ -30,6 +26,21 @@ namespace IrisDB
         {
             STANDARD = 0,
             DATA_DETECTION = 1,
+        }
+
+        /// <summary>
+        /// attachment_type of messages, as the chat stores it; IMAGE_FILE is an image sent as a
+        /// file, which becomes IMAGE once its thumbnail is made.
+        /// </summary>
+        public enum ATTACHMENT_TYPE
+        {
+            BINARY = 0,
+            IMAGE = 1,
+            TEXT = 2,
+            VIDEO = 3,
+            BINARY_WITH_THUMBNAIL_DEPRECATED = 4,
+            BINARY_WITH_THUMBNAIL = 5,
+            IMAGE_FILE = 6,
         }
 
         public enum LogLevel
@@ -48,11 +59,6 @@ namespace IrisDB
             /// </summary>
             DefaultFromInstaller = -1,
         }
-
-        public delegate void ExecutedBeginTransactionHandler(object sender);
-        public delegate void ExecutedDataReadyHandler(object sender);
-        public delegate void ExecutedHandler(object sender);
-        public delegate void PreExecuteHandler(object sender, string sql);
     }
 
     public class DBConnectionSettings

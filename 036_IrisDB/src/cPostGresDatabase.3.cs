@@ -13,7 +13,6 @@ using System.Reflection;
 using System.Security.Cryptography.X509Certificates;
 using System.Net.Security;
 using Newtonsoft.Json;
-using IrisDB.Utility;
 using Newtonsoft.Json.Linq;
 using System.Runtime.CompilerServices;
 
@@ -54,7 +53,8 @@ WHERE NOT EXISTS (SELECT 1 FROM IrisSystem WHERE type = @type)", parms);
             parms = new Dictionary<string, object>();
 
             parms.Add("@type", "DBVersion");
-            parms.Add("@value1", System.Reflection.Assembly.GetEntryAssembly().GetName().Version.ToString());
+            // A COM client or a test host has no managed entry assembly; this one stands in then.
+            parms.Add("@value1", (System.Reflection.Assembly.GetEntryAssembly() ?? System.Reflection.Assembly.GetExecutingAssembly()).GetName().Version.ToString());
 
             // Update when the row exists, insert otherwise. The insert's NOT EXISTS guard also
             // keeps a duplicate out if another Setup added the row in between.
@@ -150,7 +150,7 @@ FOREIGN KEY(group_id) references Groups(group_id) on update cascade on delete ca
                 m_DBConnector.ExecuteNonQuery(@"create table if not exists Workspaces (workspace_id serial, name nchar varying(100) default null not null, creation_date timestamp not null, settings text, CONSTRAINT workspace_id_constraint PRIMARY KEY(workspace_id))", null);
                 // The projects.workspace_id column is added only on the run that creates
                 // Workspaces.
-                InsertNewColumnIfNotAvailable("projects", "workspace_id", "int", "null");
+                InsertNewColumnIfNotAvailable("projects", "workspace_id", "int", "null", false);
             }
 
             if (!TableExists("WorkspaceRightsOverrides"))
@@ -165,7 +165,7 @@ FOREIGN KEY(group_id) references Groups(group_id) on update cascade on delete ca
                 m_DBConnector.ExecuteNonQuery(@"CREATE UNIQUE INDEX unique_workspace_override_idx ON WorkspaceRightsOverrides (workspace_id, LOWER(TRIM(login)))", null);
             }
 
-            InsertNewColumnIfNotAvailable("Workspaces", "metadata_template_id", "int", "null");
+            InsertNewColumnIfNotAvailable("Workspaces", "metadata_template_id", "int", "null", false);
 
             // Must be created before UserGroupRelationship, whose check constraint calls it. It
             // rejects users whose account_type is not 0, whose first name starts with 'Auto Sign

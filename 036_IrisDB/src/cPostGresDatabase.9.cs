@@ -14,10 +14,8 @@ using System.Linq;
 using System.Net.Sockets;
 using System.Net.NetworkInformation;
 using IXVELIO.Security.Cryptography;
-using static IXVELIO.DataTypeHandle.DataRowExtensions;
 using DatabaseCOM;
 using static IXVELIO.DataTypeHandle.EnumerableExtensions;
-using RC_ComServer;
 
 
 namespace IrisDB

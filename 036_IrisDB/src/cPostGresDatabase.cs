@@ -1,7 +1,6 @@
 using Npgsql;
 using NpgsqlTypes;
 using IXVELIO.DataTypeHandle;
-using IXVELIO.DataTypeHandle.Logging;
 using System;
 using System.IO;
 using System.Net;
@@ -10,7 +9,6 @@ using System.Text;
 using System.Data;
 using System.Data.SqlClient;
 using Newtonsoft.Json.Linq;
-using IrisDB.Properties;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using System.Net.NetworkInformation;
@@ -302,7 +300,7 @@ from users where lower(login)=lower(@login) and (password=md5(@password) or rese
             parameters.Add("@login", sLogin);
             parameters.Add("@password", sPassword);
             parameters.Add("@appID", sAppID);
-            parameters.Add("@accountTypeAD", (int)(AccountTypes.Local));
+            parameters.Add("@accountTypeAD", (int)(ACCOUNTTYPE.IRIS));
             parameters.Add("@noPasswordRequired", bUsernameAuthenticated);
 
             var dataTable = m_DBConnector.ExecuteSQL_to_DataTable(
@@ -358,8 +356,8 @@ on trim(lower(users.login))=trim(lower(users_whitelist.email))", parameters);
         {
             var parameters = new Dictionary<string, object>();
             parameters.Add("@userID", iID);
-            parameters.Add("@accountTypeAD", (int)(AccountTypes.ActiveDirectory));
-            parameters.Add("@accountTypeLocal", (int)(AccountTypes.Local));
+            parameters.Add("@accountTypeAD", (int)(ACCOUNTTYPE.ACTIVEDIRECTORY));
+            parameters.Add("@accountTypeLocal", (int)(ACCOUNTTYPE.IRIS));
 
             var result = $"UPDATE users " +
                 $"SET account_type=@accountTypeLocal " +
@@ -372,8 +370,8 @@ on trim(lower(users.login))=trim(lower(users_whitelist.email))", parameters);
         {
             var parameters = new Dictionary<string, object>();
             parameters.Add("@userID", iID);
-            parameters.Add("@accountTypeAD", (int)(AccountTypes.ActiveDirectory));
-            parameters.Add("@accountTypeLocal", (int)(AccountTypes.Local));
+            parameters.Add("@accountTypeAD", (int)(ACCOUNTTYPE.ACTIVEDIRECTORY));
+            parameters.Add("@accountTypeLocal", (int)(ACCOUNTTYPE.IRIS));
             parameters.Add("@guid", sGUID);
             string guidParam = null;
             if (sGUID != null)
@@ -396,7 +394,7 @@ on trim(lower(users.login))=trim(lower(users_whitelist.email))", parameters);
             parameters.Add("@login", sLogin);
             parameters.Add("@appID", sAppID);
             parameters.Add("@guid", sGUID);
-            parameters.Add("@accountTypeAD", (int)(AccountTypes.ActiveDirectory));
+            parameters.Add("@accountTypeAD", (int)(ACCOUNTTYPE.ACTIVEDIRECTORY));
 
             DataTable dataTable = null;
 
@@ -780,6 +778,55 @@ order by heartbeat desc", parameters);
 
             var dataTable = m_DBConnector.ExecuteSQL_to_DataTable(sql, parameters);
             return dataTable;
+        }
+
+        /// <summary>
+        /// The user_id and login of each imported user that exists by login.
+        /// </summary>
+        public DataTable Users_GetUserIDs(List<UserDetails> users)
+        {
+            if (users == null)
+            {
+                return null;
+            }
+
+            return Users_GetUserIDs(users.Select(x => x.Login.Trim().ToLower()).ToList());
+        }
+
+        /// <summary>
+        /// Inserts each imported user whose login does not exist yet, in the first group, without
+        /// a password.
+        /// </summary>
+        public void Users_InsertUsersIfNotExists(List<UserDetails> users)
+        {
+            if (users == null || users.Count == 0)
+            {
+                return;
+            }
+
+            foreach (UserDetails user in users)
+            {
+                var parameters = new Dictionary<string, object>();
+                parameters.Add("@statusId", user.StatusID);
+                parameters.Add("@name", user.Name);
+                parameters.Add("@login", user.Login);
+                parameters.Add("@rights", user.UserRights);
+                parameters.Add("@firstName", user.FirstName);
+                parameters.Add("@lastName", user.LastName);
+                parameters.Add("@company", user.Company);
+                parameters.Add("@diallingCode", user.DiallingCode);
+                parameters.Add("@phoneNumber", user.TelephoneNumber);
+                parameters.Add("@extension", user.Extension);
+                parameters.Add("@country", user.Country);
+                parameters.Add("@licenseType", user.LicenseType);
+                parameters.Add("@license", user.License);
+                m_DBConnector.ExecuteNonQuery(
+                @"INSERT INTO users (status_id, group_id, name, login, user_rights,
+first_name,last_name,company,dialling_code,telephone_number,extension,country,license_type,license)
+            SELECT @statusId, (select min(group_id) from groups), @name, @login, @rights,
+@firstName,@lastName,@company,@diallingCode,@phoneNumber,@extension,@country,@licenseType,@license
+            WHERE NOT EXISTS (SELECT 1 FROM users WHERE trim(lower(login)) = trim(lower(@login)))", parameters);
+            }
         }
         #endregion
 

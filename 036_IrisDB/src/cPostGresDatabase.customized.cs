@@ -19,13 +19,16 @@ namespace IrisDB
     public partial class cPostGresDatabase : IcDatabase, IDisposable
     {
         public const string APIServer_SETTING_NAME = "APIServerConfig";
-        public static int AllPrivileges;
-        public static string MinIrisClientVersion;
+        // Every user right set: the 13 rights of CreateUser.eUserRights, bits 0 to 12.
+        public static int AllPrivileges = (1 << 13) - 1;
+        // The suite's assemblies carry version 1.0.0.0, so every client of this build passes.
+        public static string MinIrisClientVersion = "1.0.0.0";
         private const int iDBTimeOut = 25;
         private const int iCreateDBTimeOut = 120;
         private const int iCreateDBCommandTimeOut = 86400;
         public static int iInactiveMinsToDBHeartbeat;
-        private static string m_sDBName;
+        // The database the setup programs (021, 030, 033) create and check.
+        private static string m_sDBName = "Britedex QC Player";
         public const string m_sCloudIP = "cloudservice.example";
 
         private DatabaseCOM.cDBConnector _m_DBConnector;

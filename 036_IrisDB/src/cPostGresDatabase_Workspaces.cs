@@ -17,7 +17,6 @@ using static IrisDB.cPostGresDatabase;
 using static IrisDB.IcDatabase;
 using System.Diagnostics.Tracing;
 using Npgsql;
-using DateTimeHandle;
 
 #endregion
 

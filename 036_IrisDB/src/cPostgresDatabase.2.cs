@@ -6,7 +6,6 @@ using NpgsqlTypes;
 using System.Text;
 using Newtonsoft.Json;
 using System.Data.Common;
-using IrisDB.Workspace;
 using IXVELIO.DataTypeHandle;
 
 namespace IrisDB
@@ -86,6 +85,42 @@ namespace IrisDB
                 dupCount++;
             }
             return m_DBConnector.ExecuteSQL_to_DataTable(strBuilder.ToString() + " returning shape_id", parasDict);
+        }
+
+        /// <summary>
+        /// Inserts the imported annotations in one statement, under their NewProjectID, and
+        /// returns the new annotation_id values in the order given.
+        /// </summary>
+        public DataTable Annotations_InsertAnnotations(List<AnnotationDetails> annotations)
+        {
+            if (annotations == null || annotations.Count == 0) return null;
+            int dupCount = 0;
+            var parasDict = new Dictionary<string, object>();
+            StringBuilder strBuilder = new StringBuilder("insert into annotations \r\n" +
+                "(project_id,frame_number,frame_number_end,username,colour,time_stamp,annotation_text,priority,ctc,timecode,timecode_end,time,time_end,type,data_detection) \r\n" +
+                "values ");
+            foreach (var item in annotations)
+            {
+                string[] names = { "@ProjectID", "@FrameNumber", "@FrameNumberEnd", "@Username", "@Colour", "@TimeStamp", "@AnnotationText",
+                    "@Priority", "@CTC", "@Timecode", "@TimecodeEnd", "@Time", "@TimeEnd", "@Type", "@SegmentData" };
+                object[] values = { item.NewProjectID, item.FrameNumber, item.FrameNumberEnd, item.Username, item.Colour, item.TimeStamp, item.AnnotationText,
+                    item.Priority, item.CTC, item.Timecode, item.TimecodeEnd, item.Time, item.TimeEnd, (int)item.Type, item.SegmentData };
+                for (int i = 0; i < names.Length; i++)
+                {
+                    names[i] += dupCount;
+                    parasDict.Add(names[i], values[i]);
+                }
+                // time_stamp is text in the export's "yyyy-MM-dd HH:mm:ss" layout; data_detection is
+                // json text, empty when the annotation has none.
+                names[5] = "TO_TIMESTAMP(" + names[5] + ",'YYYY-MM-DD HH24:MI:SS')";
+                names[14] = "cast(nullif(" + names[14] + ",'') as json)";
+
+                if (dupCount > 0) strBuilder.Append(',');
+                strBuilder.Append('(').Append(string.Join(",", names)).Append(')');
+
+                dupCount++;
+            }
+            return m_DBConnector.ExecuteSQL_to_DataTable(strBuilder.ToString() + " returning annotation_id", parasDict);
         }
 
         public DataRow GetSessionTimeOutTime()

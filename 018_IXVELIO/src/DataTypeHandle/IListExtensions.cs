@@ -12,6 +12,24 @@ namespace IXVELIO.DataTypeHandle
 	public static class IListExtensions
 	{
 		/// <summary>
+		/// List&lt;T&gt;.RemoveAll for any list (an ObservableCollection raises one change per
+		/// removed item). Returns how many were removed.
+		/// </summary>
+		public static int RemoveAll<T>(this IList<T> self, Predicate<T> match)
+		{
+			int removed = 0;
+			for (int i = self.Count - 1; i >= 0; i--)
+			{
+				if (match(self[i]))
+				{
+					self.RemoveAt(i);
+					removed++;
+				}
+			}
+			return removed;
+		}
+
+		/// <summary>
 		/// Default way to get the index of an item in the observable collection.
 		/// </summary>
 		/// <typeparam name="T">The type of item</typeparam>

@@ -116,6 +116,15 @@ namespace IXVELIO.DataTypeHandle
             return all == null ? null : all.FirstOrDefault();
         }
 
+        /// <summary>
+        /// For a receiver typed object: the clone is read back as T, the type named by the caller.
+        /// </summary>
+        public static T CloneByJsonSerialization<T>(this object source, bool ignoreError = false, Action<JsonSerializerSettings> overrideJsonSerializerSettingsCallback = null)
+        {
+            T typedSource = (T)source;
+            return typedSource.CloneByJsonSerialization(ignoreError, overrideJsonSerializerSettingsCallback);
+        }
+
         public static T CloneByJsonSerializationWithoutParameters<T>(this T source)
         {
             return CloneByJsonSerialization(source);

@@ -3,7 +3,7 @@ using System.Windows.Interop;
 using System.Windows.Threading;
 
 namespace IXVELIO.DataTypeHandle {
-    public static class WindowExtensions {
+    public static partial class WindowExtensions {
         public static System.Windows.Forms.Screen GetScreen(this Window win) {
             if (win == null)
                 return null;

@@ -4,6 +4,10 @@ namespace IXVELIO.ProgramPattern
     {
         NOT_HANDLED,
         HANDLED,
-        CANCELLED
+        CANCELLED,
+        PartiallyHandled,
+
+        Cancelled = CANCELLED,
+        Cancel = CANCELLED,
     }
 }

@@ -68,7 +68,7 @@ namespace IXVELIO.RestAPI {
             try {
                 // EndPoint and parameters are plain string concatenation, with no separator added.
                 var request = (HttpWebRequest)WebRequest.Create(EndPoint + parameters);
-                request.Method = Method.ToString();
+                request.Method = HttpMethodName(Method);
                 // ContentLength is 0 for bodyless requests and is replaced by the byte count when
                 // a body is sent.
                 request.ContentLength = 0;
@@ -164,6 +164,11 @@ namespace IXVELIO.RestAPI {
         }
 
 
+        /// <summary>
+        /// The HTTP verbs; Get, Create, Update and Delete are the CRUD spellings of GET, POST,
+        /// PUT and DELETE. An alias shares its verb's value, so the verb sent is taken from
+        /// HttpMethodName, not from ToString (which may give either name).
+        /// </summary>
         public enum Methods {
             DELETE,
             GET,
@@ -171,7 +176,24 @@ namespace IXVELIO.RestAPI {
             OPTIONS,
             PATCH,
             PUT,
-            POST
+            POST,
+
+            Get = GET,
+            Create = POST,
+            Update = PUT,
+            Delete = DELETE
+        }
+
+        private static string HttpMethodName(Methods method) {
+            switch (method) {
+                case Methods.DELETE: return "DELETE";
+                case Methods.GET: return "GET";
+                case Methods.HEAD: return "HEAD";
+                case Methods.OPTIONS: return "OPTIONS";
+                case Methods.PATCH: return "PATCH";
+                case Methods.PUT: return "PUT";
+                default: return "POST";
+            }
         }
     }
 }

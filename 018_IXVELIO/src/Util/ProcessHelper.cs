@@ -6,7 +6,6 @@ using System.Linq;
 using System.Management;
 using System.Text;
 using IXVELIO.DataTypeHandle;
-using IXVELIO.Windows;
 
 namespace IXVELIO.Util
 {

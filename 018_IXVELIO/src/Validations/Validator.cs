@@ -5,9 +5,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 
 using IXVELIO.DataTypeHandle;
-using IXVELIO.ViewModels;
-using IXVELIO.MVVM;
-using IXVELIO.MVVM.Commands;
 using IXVELIO.Object;
 
 using IXVELIO.Validations.ValidationRules;

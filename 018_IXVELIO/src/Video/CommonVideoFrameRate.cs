@@ -22,7 +22,7 @@ namespace IXVELIO.Video
         /// rate alone cannot tell them apart.
         /// </summary>
         [Description("29.97 (DF)")]
-        [CommonVideoFrameRateData(frameRate: 29.97002997002997, dropFrame: true)]
+        [CommonVideoFrameRateData(inFrameRate: 29.97002997002997, inIsDropFrame: true)]
       
         F29_97_DF,
         [Description("29.97")]
@@ -45,7 +45,7 @@ namespace IXVELIO.Video
         /// Same as 29.97: the DF member differs from F59_94 only in the dropFrame flag.
         /// </summary>
         [Description("59.94 (DF)")]
-        [CommonVideoFrameRateData(frameRate: 59.94005994005994, dropFrame: true)]
+        [CommonVideoFrameRateData(inFrameRate: 59.94005994005994, inIsDropFrame: true)]
 
         F59_94_DF,
         [Description("59.94")]

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Collections.ObjectModel;
-using IXVELIO.Exceptions;
 using Newtonsoft.Json;
 using IXVELIO.Object;
 using IXVELIO.Network;

@@ -7,7 +7,6 @@ using IXVELIO.DataTypeHandle;
 using IXVELIO.Object;
 using IXVELIO.Util;
 using IXVELIO.Text.RegularExpressions;
-using IXVELIO.MVVM;
 
 #nullable enable
 

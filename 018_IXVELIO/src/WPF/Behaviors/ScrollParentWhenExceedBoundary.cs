@@ -65,7 +65,7 @@ namespace IXVELIO.WPF.Behaviors
                 
                 e.Handled = true;
                 MouseWheelEventArgs scrollEvent = new MouseWheelEventArgs(e.MouseDevice, e.Timestamp, e.Delta);
-                scrollEvent.RoutedEvent = MouseWheelEvent;
+                scrollEvent.RoutedEvent = UIElement.MouseWheelEvent;
                 AssociatedObject.RaiseEvent(scrollEvent);
 
                 

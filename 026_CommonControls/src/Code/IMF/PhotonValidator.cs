@@ -2,7 +2,6 @@ using Newtonsoft.Json;
 using IXVELIO.DataTypeHandle;
 using IXVELIO.Serialization.JsonNet;
 using IXVELIO.Util;
-using IXVELIO.Util.Thread.CancellationTask;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

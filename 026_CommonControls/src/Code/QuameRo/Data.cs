@@ -1,4 +1,3 @@
-using IXVELIO.DContext;
 using IXVELIO.Video;
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 using IXVELIO;
 using IXVELIO.DataTypeHandle;
-using IXVELIO.DContext;
 using System;
 using System.Linq;
 using System.Windows;

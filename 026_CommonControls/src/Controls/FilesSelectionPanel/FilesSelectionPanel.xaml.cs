@@ -1,8 +1,6 @@
 using Microsoft.WindowsAPICodePack.Dialogs;
 using IXVELIO.DataTypeHandle;
-using IXVELIO.ExceptionHandle;
 using IXVELIO.ProgramPattern;
-using IXVELIO.PropertyManager;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -9,7 +9,6 @@ using IrisDB;
 using IXVELIO.DataTypeHandle;
 using System.Windows;
 using ixvelio = CommonControls.resources.Strings;
-using IXVELIO.ExceptionHandle;
 
 namespace CommonControls.Controls.MainPlayer
 {

@@ -10,13 +10,11 @@ using System.Windows.Media.Animation;
 using System.ComponentModel;
 using System.Collections.ObjectModel;
 using IrisWebServerLibrary;
-using IXVELIO.Native.Win32;
 using IrisWebServerLibrary.Service;
 using IXVELIO.ProgramPattern;
 using IrisWebServerConfigManager.Themes;
 using IXVELIO.WPF.Commands;
 using IXVELIO.DataTypeHandle;
-using IXVELIO.Validation.Compiler;
 
 namespace IrisWebServerConfigManager.Controls.WebServer
 {

@@ -20,7 +20,7 @@ namespace IXVELIO.WPF.Bindings.Converters
                 return false;
 
             object enumValue = Enum.Parse(value.GetType(), param);
-            return Util.Bitwise.isBitEnable(System.Convert.ToInt64(value), enumValue);
+            return IXVELIO.Util.Bitwise.isBitEnable(System.Convert.ToInt64(value), enumValue);
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)

@@ -2,6 +2,7 @@ using IXVELIO.DataTypeHandle;
 using System;
 using System.Windows.Controls;
 using System.Windows.Data;
+using System.Windows.Media;
 
 namespace IXVELIO.WPF.Bindings.Converters
 {

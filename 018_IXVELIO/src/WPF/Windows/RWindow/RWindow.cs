@@ -39,6 +39,13 @@ namespace IXVELIO.WPF.Windows.RWindow
         #endregion
 
 
+        static RWindow()
+        {
+            // Windows derived from RWindow keep RWindow as their default style key, so
+            // ControlHelper.GetDefaultStyleKey finds the RWindow style of the theme dictionary.
+            DefaultStyleKeyProperty.OverrideMetadata(typeof(RWindow), new FrameworkPropertyMetadata(typeof(RWindow)));
+        }
+
         public RWindow()
         {
             SetResourceReference(StyleProperty, ControlHelper.GetDefaultStyleKey(this));

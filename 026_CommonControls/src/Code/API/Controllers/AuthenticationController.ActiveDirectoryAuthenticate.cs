@@ -4,7 +4,7 @@ using CommonControls.Code.API.Data;
 using CommonControls.Code.MainPlayer.Projects.AccountManager;
 using IrisDB.Encryption;
 using Newtonsoft.Json;
-using IXVELIO.Util.ActiveDirectory;
+using static IXVELIO.Util.ActiveDirectory;
 using System;
 using System.IO;
 using System.Net;

@@ -3,7 +3,6 @@ using DCPManagerData;
 using Newtonsoft.Json;
 using IXVELIO.DataTypeHandle;
 using IXVELIO.IO;
-using IXVELIO.Network.WMI.FileTransfer;
 using IXVELIO.Object;
 using IXVELIO.XML;
 using System;

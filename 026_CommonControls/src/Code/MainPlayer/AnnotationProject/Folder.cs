@@ -2,15 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using IXVELIO;
-using IXVELIO.Data;
 using IXVELIO.DataTypeHandle;
 using CommonControls.Code.MainPlayer.GenericObjects;
-using IXVELIO.Data.Collection;
 using CommonControls.Code.MainPlayer.Database;
-using IXVELIO.CollectionChangeEvents;
 using System.Windows;
-using IXVELIO.Process;
-using IXVELIO.CollectionManagement;
 
 namespace CommonControls.Code.MainPlayer.AnnotationProject
 {

@@ -6,7 +6,6 @@ using IXVELIO;
 using CommonControls.Code.MainPlayer.GenericObjects;
 using CommonControls.Code.MainPlayer.Database;
 using IXVELIO.DataTypeHandle;
-using IXVELIO.Utilities.General;
 using IXVELIO.Object;
 using Newtonsoft.Json;
 

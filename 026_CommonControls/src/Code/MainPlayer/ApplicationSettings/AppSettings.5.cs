@@ -13,7 +13,6 @@ using CommonControls.Drawing;
 using TwoFactorAuth.Net;
 using System.ComponentModel.DataAnnotations;
 using IXVELIO.Util;
-using IXVELIO.Data.PersistingObject;
 using System.Windows;
 using System.Xml.Serialization;
 using CommonControls.Code.MainPlayer.Data.Loading;

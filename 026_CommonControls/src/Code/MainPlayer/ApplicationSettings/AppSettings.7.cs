@@ -1,8 +1,6 @@
 using CommonControls.Code.MainPlayer.Data.AXPlayerController;
 using CommonControls.Code.MainPlayer.Data.AXPlayerWrapper;
 using IXVELIO.Attributes;
-using IXVELIO.Extensions.Converters;
-using IXVELIO.Helpers;
 using IXVELIO.Object;
 using System;
 using System.Collections.ObjectModel;

@@ -2,7 +2,6 @@
 
 namespace CommonControls.Code.MainPlayer.ApplicationSettings {
     using IXVELIO.Object;
-    using IXVELIO.Object.XMLAttribute;
     using System.Configuration;
     using System.ComponentModel;
     using System.Runtime.CompilerServices;

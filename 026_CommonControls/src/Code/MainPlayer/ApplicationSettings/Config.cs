@@ -1,5 +1,5 @@
 using IXVELIO.DataTypeHandle;
-using IXVELIO.DataTypeHandle.FileDialogExtensions;
+using static IXVELIO.DataTypeHandle.FileDialogExtensions;
 using IXVELIO.IO;
 using System;
 using System.Collections.Generic;

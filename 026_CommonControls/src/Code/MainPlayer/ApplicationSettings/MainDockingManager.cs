@@ -8,8 +8,6 @@ using CommonControls.Code.MainPlayer.Data;
 using CommonControls.Code.MainPlayer.Data.Subtitles;
 using CommonControls.Controls.MainPlayer.Dialog.Subtitles;
 using IXVELIO.WPF.Controls;
-using IXVELIO.WPF.Controls.App;
-using IXVELIO.WPF.Controls.App.ApplicationSettings;
 using Xceed.Wpf.AvalonDock;
 
 namespace CommonControls.Code.MainPlayer.ApplicationSettings

@@ -1,12 +1,7 @@
 using System;
 using IXVELIO.Object;
 using IXVELIO.DataTypeHandle;
-using IXVELIO.Arithmetic;
-using IXVELIO.Configuration.Data.Schema.Annotations;
-using IXVELIO.Configuration.Data;
 using IXVELIO.IO;
-using IXVELIO.Configuration.SettingsProviders.ConfigurationSectionHandleCollections;
-using IXVELIO.DataTypeHandle.Collections.DictionaryExtensions;
 using System.Xml.Serialization;
 
 namespace CommonControls.Code.MainPlayer.ApplicationSettings

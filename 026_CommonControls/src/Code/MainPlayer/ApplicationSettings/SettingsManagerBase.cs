@@ -1,5 +1,3 @@
-using IXVELIO.Interface;
-using IXVELIO.Logging;
 using IXVELIO.Object;
 using System;
 using System.Configuration;

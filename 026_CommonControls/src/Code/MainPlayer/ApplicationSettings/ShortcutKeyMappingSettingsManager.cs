@@ -1,5 +1,4 @@
 using IXVELIO.IO;
-using IXVELIO.PresentationFramework.Data;
 using IXVELIO.WPF.Input;
 using IXVELIO.DataTypeHandle;
 using Newtonsoft.Json;

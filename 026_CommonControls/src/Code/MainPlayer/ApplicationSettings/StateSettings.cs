@@ -1,6 +1,7 @@
 using IXVELIO.Object;
 using IXVELIO.WPF.Controls;
 using IXVELIO.WPF.UI;
+using UIHelper = IXVELIO.WPF.UI.UIHelper;
 using IXVELIO.DataTypeHandle;
 using System.Collections.ObjectModel;
 using System.ComponentModel;

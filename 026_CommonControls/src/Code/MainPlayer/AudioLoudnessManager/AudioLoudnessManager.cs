@@ -9,7 +9,6 @@ using CommonControls.resources;
 using Newtonsoft.Json;
 using IXVELIO.DataTypeHandle;
 using IXVELIO.Events;
-using IXVELIO.MVVM.Application;
 using IXVELIO.Object;
 using IXVELIO.ProgramPattern;
 using IXVELIO.ProgramPattern.Threads;

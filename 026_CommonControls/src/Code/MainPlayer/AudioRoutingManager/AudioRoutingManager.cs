@@ -11,7 +11,6 @@ using IXVELIO.DataTypeHandle;
 using IXVELIO.Events;
 using IXVELIO.ProgramPattern;
 using IXVELIO.WPF.Windows;
-using IXVELIO.WPF.Windows.RMessageBox;
 using IXVELIO.WPF.Windows.RWindow;
 using Setting = CommonControls.Code.MainPlayer.AudioRoutingManager.AudioRoutingProfile.Setting;
 using CommonControls.Code.MainPlayer.AudioMixerManager;

@@ -1,7 +1,5 @@
 using IXVELIO.DataTypeHandle;
-using IXVELIO.ExceptionHandling;
 using IXVELIO.IO;
-using IXVELIO.OperatingSystemHandle;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

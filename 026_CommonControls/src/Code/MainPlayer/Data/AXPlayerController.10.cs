@@ -16,7 +16,6 @@ using CommonControls.Code.MainPlayer.LanguageDetection.AudioLanguageDetection;
 using CommonControls.Controls.MainPlayer.Markers.Markers;
 using CommonControls.Controls.MainPlayer.OverlayManager;
 using CommonControls.Controls.MainPlayer.VideoToolComponents;
-using IXVELIO.CollectionsHandle;
 using IXVELIO.DataTypeHandle;
 using IXVELIO.IO;
 using IXVELIO.ProgramPattern;

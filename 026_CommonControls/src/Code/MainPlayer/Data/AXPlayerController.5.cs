@@ -2,7 +2,6 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using IXVELIO.DataTypeHandle;
 using IXVELIO.ProgramPattern;
-using IXVELIO.TimeWatching;
 using IXVELIO.Util;
 using System;
 using System.Collections.Concurrent;

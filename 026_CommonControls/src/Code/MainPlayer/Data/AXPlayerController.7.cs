@@ -14,7 +14,6 @@ using IrisDB;
 using Microsoft.Win32;
 using Dorvorio.SubtitleEdit.Core;
 using Dorvorio.SubtitleEdit.Logic;
-using IXVELIO.Controls.ExtendColorPanel;
 using IXVELIO.DataTypeHandle;
 using IXVELIO.ProgramPattern;
 using IXVELIO.Util;

@@ -28,7 +28,6 @@ using CommonControls.Controls.MainPlayer.InstanceSyncManage;
 using Microsoft.Win32;
 using IXVELIO;
 using IXVELIO.DataTypeHandle;
-using IXVELIO.Watchdog;
 using CommonControls.resources;
 
 namespace CommonControls.Code.MainPlayer.Data

@@ -7,7 +7,6 @@ using IXVELIO.DataTypeHandle;
 using System.Linq;
 using IXVELIO.Object;
 using AxIrisVideoPlayerLib;
-using IXVELIO.Object.Img;
 
 #pragma warning disable CS0162 // Unreachable code detected
 namespace CommonControls.Code.MainPlayer.Data

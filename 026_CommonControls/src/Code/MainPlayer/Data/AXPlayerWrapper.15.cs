@@ -5,10 +5,6 @@ using System.Windows.Controls;
 using System.Linq;
 using System.Windows.Forms;
 using IXVELIO.Attributes;
-using IXVELIO.Conversions;
-using IXVELIO.Drawing;
-using IXVELIO.Language.Extensions;
-using IXVELIO.Media.Audio.Helpers;
 namespace CommonControls.Code.MainPlayer.Data{
     public partial class AXPlayerWrapper : IXVELIO.Object.ObjectWithApplyDefaultValue, INotifyPropertyChanged{
         /// <summary>

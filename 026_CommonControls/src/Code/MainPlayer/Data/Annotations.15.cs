@@ -36,7 +36,6 @@ using CaptionsDecoderLibrary;
 using CommonControls.Code.MainPlayer.WebSocket.Services;
 using WampSharp.V2.Rpc;
 using static CommonControls.Controls.MainPlayer.Dialog.Annotations.AnnotationFrame;
-using Group = IXVELIO.Group;
 
 namespace CommonControls.Code.MainPlayer.Data
 {

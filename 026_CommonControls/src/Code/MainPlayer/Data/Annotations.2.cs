@@ -18,7 +18,6 @@ using Newtonsoft.Json;
 using Npgsql;
 using IXVELIO;
 using IXVELIO.Object;
-using IXVELIO.Server;
 using SubtitleConverter;
 using SubtitleEdit;
 using System;

@@ -34,7 +34,6 @@ using IrisLicenseGenerator;
 using static CommonControls.Code.MainPlayer.Data.IFramePayloadDataForIA;
 using static CommonControls.Code.MainPlayer.Database.cPostGresDatabase;
 using static IXVELIO.Util.VideoMaths;
-using static IXVELIO.Object.NotifyChange;
 using Path = System.IO.Path;
 using ComboBoxItem = System.Windows.Controls.ComboBoxItem;
 

@@ -6,7 +6,6 @@ using Npgsql;
 using System.IO;
 using IXVELIO.Util;
 using DatabaseCOM;
-using IXVELIO.Util.UI;
 using CommonControls.Code.MainPlayer.Database;
 using CommonControls.resources;
 using Newtonsoft.Json;

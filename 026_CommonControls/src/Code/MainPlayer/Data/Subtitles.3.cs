@@ -23,7 +23,6 @@ using Dorvorio.SubtitleEdit.Logic.SubtitleFormats;
 using Dorvorio.SubtitleEdit.Logic;
 using Dorvorio.SubtitleEdit.Resources;
 using IXVELIO.DataTypeHandle;
-using IXVELIO.Net.Lan;
 using IXVELIO.Object;
 using IXVELIO.ProgramPattern;
 using IXVELIO.Util;

@@ -18,7 +18,6 @@ using System.Xml.Schema;
 using WampSharp.Core.Serialization;
 using WampSharp.Core;
 using IXVELIO.Video;
-using IXVELIO.Logging;
 using System.Runtime.CompilerServices;
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;

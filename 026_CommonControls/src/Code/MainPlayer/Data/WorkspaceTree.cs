@@ -5,7 +5,6 @@ using System.Windows;
 using System.ComponentModel;
 using System.Linq;
 using System.Collections.ObjectModel;
-using IXVELIO.Dialogs.Themediate.MainPlayer.Dialog.Annotations.FileExplorer;
 using CommonControls.Controls.MainPlayer.Dialog.Annotations;
 using IXVELIO.DataTypeHandle;
 using CommonControls.Code.MainPlayer.ApplicationSettings;

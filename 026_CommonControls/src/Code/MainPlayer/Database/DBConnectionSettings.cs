@@ -1,9 +1,7 @@
 using IrisDB.Enum;
 using IrisDB.Model;
 using IXVELIO.Object;
-using IXVELIO.Util.AssemblyExtension;
-using IXVELIO.Util.Loadings;
-using IXVELIO.Util.Logger;
+using static IXVELIO.Util.Logger;
 using System.Windows;
 using Xceed.Wpf.Toolkit;
 

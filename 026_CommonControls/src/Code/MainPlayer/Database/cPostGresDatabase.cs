@@ -19,7 +19,6 @@ using CommonControls.Code.MainPlayer.Diagnostics.Log;
 using CommonControls.Controls.MainPlayer.Dialog.Chat;
 using CommonControls.Controls.MainPlayer.Dialog.Annotations.usersSelector;
 using Npgsql;
-using IXVELIO.MiscExtensions.DataType;
 using IXVELIO.Util;
 using IXVELIO.ProgramPattern;
 using DatabaseCOM;
@@ -29,7 +28,6 @@ using IXVELIO.Security.Cryptography;
 using Newtonsoft.Json;
 using static CommonControls.Code.MainPlayer.ApplicationSettings.MainDockingManager;
 using IXVELIO.DataTypeHandle;
-using static IXVELIO.MiscExtensions.TypesExtensions;
 namespace CommonControls.Code.MainPlayer.Database
 {
     using Data;

@@ -1,10 +1,8 @@
 using IXVELIO.Object;
 using IXVELIO.DataTypeHandle;
-using IXVELIO.Log.Type;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using IXVELIO.DataType;
 using System.IO;
 using CommonControls.Code.MainPlayer.Data;
 using CommonControls.Controls.MainPlayer.Markers.Markers;

@@ -1,8 +1,6 @@
 using Newtonsoft.Json;
 using IXVELIO.DataTypeHandle;
-using IXVELIO.Exceptions;
 using IXVELIO.Object;
-using IXVELIO.Reflection;
 using IXVELIO.Serialization;
 using System;
 using System.Runtime.Serialization;

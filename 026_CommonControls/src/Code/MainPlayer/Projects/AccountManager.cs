@@ -17,7 +17,7 @@ using CommonControls.Code.MainPlayer.Database;
 using System.Linq;
 using CommonControls.Code.MainPlayer.Diagnostics;
 using CommonControls.resources;
-using IXVELIO.Util.ActiveDirectory;
+using static IXVELIO.Util.ActiveDirectory;
 using Log = CommonControls.Code.MainPlayer.Diagnostics.Log;
 
 namespace CommonControls.Code.MainPlayer.Projects

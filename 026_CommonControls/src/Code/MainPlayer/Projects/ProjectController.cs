@@ -1,5 +1,4 @@
 using System;
-using IXVELIO.WPF.Threading;
 using System.Windows;
 using System.Collections.Generic;
 using CommonControls.Code.MainPlayer.Diagnostics;

@@ -9,7 +9,6 @@ using IrisQCManagerWebAPI.Data;
 using IrisQCManagerWebAPI.Manager;
 using SelvaTec.CommonClass;
 using IXVELIO.Diagnostics;
-using IXVELIO.IO.FileExtension;
 using IXVELIO.ProgramPattern;
 using IXVELIO.WPF.Windows;
 using IXVELIO.WPF.Windows.RWindow;

@@ -3,7 +3,6 @@ using CommonControls.Controls.MainPlayer.Timeline.TimelineRuler;
 using CommonControls.Code.MainPlayer.TimelineManager;
 using WPF = System.Windows;
 using IXVELIO.WPF.Bindings.Converters;
-using IXVELIO.WPF.Controls.MediaTransportControls;
 using IXVELIO.Object;
 using IXVELIO.WPF.PropertyValueChangedMonitor;
 using System;

@@ -1,6 +1,5 @@
 using CommonControls.Code.MainPlayer.Data;
 using IXVELIO.Object;
-using IXVELIO.Object.Object.DataManagment;
 
 namespace CommonControls.Code.MainPlayer.TimelineManager
 {

@@ -4,7 +4,6 @@ using System.Linq;
 using CommonControls.Code.MainPlayer.Data;
 using CommonControls.Controls.MainPlayer.Timeline.Data;
 using IXVELIO.DataTypeHandle;
-using IXVELIO.Object.Object.DataManagment;
 
 namespace CommonControls.Code.MainPlayer.TimelineManager
 {

@@ -9,7 +9,6 @@ using System.ComponentModel;
 using IXVELIO.DataTypeHandle;
 using System.Windows;
 using System.Windows.Data;
-using IXVELIO.DataTypeHandle.UI;
 using CommonClass.Data.AssetPackage;
 
 namespace CommonControls.Code.MainPlayer.TimelineManager

@@ -24,8 +24,6 @@ using CommonControls.Controls.MainPlayer.Timeline.UnsavedTimelinePrompt;
 using IXVELIO;
 using IXVELIO.WPF.Bindings.Converters;
 using IXVELIO.DataTypeHandle;
-using IXVELIO.Database.Operations;
-using IXVELIO.DataTypeHandle.StringHandle;
 
 namespace CommonControls.Code.MainPlayer.TimelineManager
 {

@@ -20,17 +20,12 @@ using System.ServiceModel.Description;
 
 using Class.XMLSerialization;
 
-using IXVELIO.Exceptions;
 using IXVELIO.DataTypeHandle;
-using IXVELIO.WPF.Events;
 using IXVELIO.WPF.Transversing;
 using IXVELIO.WPF.Bindings.Converters;
-using IXVELIO.WPF.Bindings.Flyout;
 using IXVELIO.Validations;
 using IXVELIO.ProgramPattern;
 using IXVELIO.WPF;
-using IXVELIO.WPF.Walk;
-using IXVELIO.VectorMath;
 
 using CommonControls.Controls.MainPlayer.Util.UI;
 using CommonControls.Code.MainPlayer.Data;

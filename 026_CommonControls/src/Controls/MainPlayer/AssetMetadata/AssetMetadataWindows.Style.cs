@@ -12,7 +12,6 @@ using CommonControls.Code.MainPlayer.Data;
 using IXVELIO;
 using IXVELIO.DataTypeHandle;
 using IXVELIO.ProgramPattern;
-using IXVELIO.Win.Forms.Extensions;
 using IXVELIO.WPF.Bindings.Converters;
 using IXVELIO.WPF.AttachedProperty;
 using IXVELIO.WPF.Transversing;

@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Markup;
 using CommonControls.Code.MainPlayer.AssetMetadataValidations;
 using IXVELIO.Validations;
-using IXVELIO.VectorMath;
 using IXVELIO.DataTypeHandle;
 
 namespace CommonControls.Controls.MainPlayer.AssetMetadata

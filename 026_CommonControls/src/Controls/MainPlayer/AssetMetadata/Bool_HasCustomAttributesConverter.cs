@@ -12,7 +12,6 @@ using static CommonControls.Code.MainPlayer.Data.AssetMetadata;
 using IXVELIO.DataTypeHandle;
 using IXVELIO.ProgramPattern;
 using IXVELIO.Object;
-using IXVELIO.Interface;
 
 namespace CommonControls.Controls.MainPlayer.AssetMetadata
 {

@@ -2,7 +2,6 @@ using CommonControls.Code.MainPlayer.AssetMetadataValidations;
 using CommonControls.Controls.MainPlayer.Util.UI;
 using IXVELIO.DataTypeHandle;
 using IXVELIO.WPF.Commands;
-using IXVELIO.WPF.Controls.LogViewer;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

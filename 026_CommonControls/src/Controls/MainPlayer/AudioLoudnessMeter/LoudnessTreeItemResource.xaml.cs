@@ -1,5 +1,4 @@
 using System.Windows;
-using IXVELIO.Setting;
 using CommonControls.Code.MainPlayer.ApplicationSettings;
 using Xceed.Wpf.AvalonDock.Controls;
 

@@ -1,7 +1,6 @@
 using CommonControls.Code.MainPlayer.AudioRoutingManager;
 using CommonControls.Code.MainPlayer.Data;
 using CommonControls.resources;
-using IXVELIO.Linq;
 using IXVELIO.Object;
 using IXVELIO.ProgramPattern;
 using System;

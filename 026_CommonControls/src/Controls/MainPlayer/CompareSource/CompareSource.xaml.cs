@@ -13,7 +13,7 @@ using Util = CommonControls.Code.MainPlayer.Data.Util;
 using CommonClass.Applications;
 using IXVELIO;
 using Microsoft.WindowsAPICodePack.Dialogs;
-using IXVELIO.WPF.ContextMenus.Util;
+using static IXVELIO.WPF.ContextMenus.Util;
 using IXVELIO.WPF.Transversing;
 using CommonClass;
 

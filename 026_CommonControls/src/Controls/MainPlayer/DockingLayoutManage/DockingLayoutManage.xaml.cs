@@ -1,7 +1,6 @@
 using CommonControls.Code.MainPlayer.AnnotationProject;
 using CommonControls.Controls.MainPlayer.DockingLayoutManage.LayoutManage;
 using IXVELIO.ProgramPattern;
-using IXVELIO.WPF.Datas.Converters;
 using System;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;

@@ -4,7 +4,6 @@ using CommonControls.Code.PackageReader;
 using CommonControls.Code.PackageReader.Datas;
 using libMXF.RP2052.TimedTextXML.Structs;
 using IXVELIO;
-using IXVELIO.BaseDataType.Classes;
 using IXVELIO.DataTypeHandle;
 using IXVELIO.Object;
 using IXVELIO.WPF;

@@ -1,7 +1,6 @@
 using CommonControls.Code.MainPlayer.Playlist;
 using CommonControls.resources;
 using IXVELIO.DataTypeHandle;
-using IXVELIO.Misc;
 using System;
 using System.Globalization;
 using System.Windows.Data;

@@ -1,9 +1,7 @@
 using CommonControls.Code.MainPlayer.Data;
 using CommonControls.Code.QuameRo;
 using IXVELIO;
-using IXVELIO.Camera;
 using IXVELIO.DataTypeHandle;
-using IXVELIO.Date_Time;
 using IXVELIO.Network;
 using System;
 using System.Windows;

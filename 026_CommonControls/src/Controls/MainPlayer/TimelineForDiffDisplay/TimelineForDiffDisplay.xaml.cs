@@ -13,7 +13,6 @@ using IXVELIO.DataTypeHandle;
 using IXVELIO.Object;
 using IXVELIO.WPF;
 using IXVELIO.WPF.Commands;
-using IXVELIO.WPF.Dialogs;
 using IXVELIO.WPF.Transversing;
 using IXVELIO.WPF.UI.UIHelper;
 using IXVELIO.WPF.Windows.RWindow;

@@ -4,7 +4,6 @@ using CommonControls.Code.MainPlayer.TranscodeVideoExport;
 using Microsoft.WindowsAPICodePack.Dialogs;
 using IXVELIO.DataTypeHandle;
 using IXVELIO.WPF.Commands;
-using IXVELIO.WPF.MVVMPattern.ViewModel;
 using IXVELIO.WPF.Windows.RWindow;
 using System;
 using System.ComponentModel;

@@ -3,7 +3,6 @@
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
-using IXVELIO.WPF.ValueConverters;
 
 using ContextMenu = System.Windows.Controls.ContextMenu;
 using MenuItem = System.Windows.Controls.MenuItem;

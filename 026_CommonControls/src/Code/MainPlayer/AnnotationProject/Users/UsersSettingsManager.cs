@@ -3,7 +3,6 @@ using IXVELIO.DataTypeHandle;
 using IXVELIO.Object;
 using IXVELIO.Serialization.JsonNet;
 using IXVELIO.Util;
-using IXVELIO_User32;
 using System;
 using System.ComponentModel;
 using System.Configuration;

@@ -4,7 +4,6 @@ using Newtonsoft.Json.Linq;
 using IXVELIO.Attributes;
 using IXVELIO.DataTypeHandle;
 using IXVELIO.Object;
-using IXVELIO.Serialization.Json;
 using IXVELIO.Serialization.JsonNet;
 using System;
 using System.Collections.Generic;

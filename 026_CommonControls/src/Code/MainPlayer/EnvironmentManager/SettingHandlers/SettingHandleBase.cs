@@ -1,6 +1,5 @@
 using CommonControls.Code.MainPlayer.ApplicationSettings;
 using CommonControls.Code.MainPlayer.EnvironmentManager.Data;
-using IXVELIO.EventManager;
 
 using System.Windows;
 using System.Windows.Controls;

@@ -2,7 +2,6 @@ using System;
 using Newtonsoft.Json;
 using IXVELIO.DataTypeHandle;
 using CommonControls.Code.MainPlayer.Data;
-using IXVELIO.Util.Helper;
 
 namespace CommonControls.Code.MainPlayer.OpenFileManager.Handlers
 {

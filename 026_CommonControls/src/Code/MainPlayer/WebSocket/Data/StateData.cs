@@ -22,7 +22,6 @@ using IXVELIO.Video;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using static IXVELIO.Object.ExObservableCollection;
 using static CommonControls.Code.MainPlayer.AudioMixerManager.MixingHandlers.AudioMixerMix_2_0_Handler;
 using static CommonControls.Code.MainPlayer.AudioMixerManager.MixingHandlers.AudioMixerMix_1_Handler;
 using static CommonControls.Code.MainPlayer.ApplicationSettings.AppSettings;

@@ -9,7 +9,6 @@ namespace CommonControls.Code.MainPlayer.WebSocket.Publish
     using CommonControls.Code.MainPlayer.Data;
     using IXVELIO.Object;
     using System.Windows.Media;
-    using IXVELIO.Object.Data;
     using CommonControls.RenvoniaVideoPlayer2Lib;
     using CommonControls.Code.MainPlayer.Data.AXPlayerController;
     using CommonControls.Code.MainPlayer.Data.AXPlayerController.ModuleSpecifics.Video_Capturing;

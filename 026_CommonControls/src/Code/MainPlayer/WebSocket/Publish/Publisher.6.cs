@@ -1,5 +1,4 @@
 using IXVELIO;
-using IXVELIO.EnumPublisher;
 using IXVELIO.Object;
 using IXVELIO.WPF.PropertyValueChangedMonitor;
 using CommonControls.Code.MainPlayer.ApplicationSettings;

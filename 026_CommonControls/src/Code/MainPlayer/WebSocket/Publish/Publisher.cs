@@ -33,7 +33,6 @@ using CommonControls.Code.IMF;
 using System.Reactive.Linq;
 using System;
 using System.Collections.Generic;
-using IXVELIO.Object.Encryption;
 using Newtonsoft.Json;
 using CommonControls.Code.MainPlayer.WebSocket.Data.Timeline;
 using CommonControls.Code.MainPlayer.FileListManager;

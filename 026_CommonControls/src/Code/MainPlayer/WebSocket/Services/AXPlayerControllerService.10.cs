@@ -41,16 +41,9 @@ using IXVELIO.Database;
 using IXVELIO.DataTypeHandle;
 using IXVELIO.Diagnostics;
 using IXVELIO.IO;
-using IXVELIO.IO.Serialization;
-using IXVELIO.MultiLanguage;
-using IXVELIO.Networking;
 using IXVELIO.ProgramPattern;
-using IXVELIO.Rendering.D3D9;
 using IXVELIO.Security;
-using IXVELIO.Time_and_Date;
 using IXVELIO.WPF;
-using IXVELIO.WPF.Forms;
-using IXVELIO.WPF.Forms.MessageBox;
 using SubtitleConverter;
 using SubtitleConverter.IConvertModule.IrisCaptionSettings;
 using System;
@@ -89,7 +82,6 @@ using static CommonControls.Code.MainPlayer.WebSocket.IrisAppSettings.WebClientS
 using static CommonControls.Code.MainPlayer.WebSocket.IrisAppSettings.WebHooks;
 using static CommonControls.Code.TaskController.Data.TaskData;
 using static CommonControls.Player.WebSocket.IrisPlayerWebSocketService;
-using static IXVELIO.MultiLanguage.MultiLanguageDef;
 
 
 namespace CommonControls.Code.MainPlayer.WebSocket.Services

@@ -29,7 +29,6 @@ using static CommonControls.Code.MainPlayer.Data.AXPlayerWrapper;
 using static CommonControls.Code.MainPlayer.Data.Subtitles.LiveSubtitlesHandler;
 using static CommonControls.Code.MainPlayer.Monitors.LegacySocket.MonitorsSocket;
 using static CommonControls.Code.MainPlayer.WebSocket.Services.IAXPlayerControllerService;
-using static IXVELIO.Util.WindowsAudioDevices;
 using static WampSharp.V2.Core.Contracts.WampRpcOperationCalleeRegistrationInterceptor;
 using static WampSharp.V2.Rpc.RemoteProcedure;
 

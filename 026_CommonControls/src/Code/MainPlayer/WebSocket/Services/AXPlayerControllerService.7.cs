@@ -8,7 +8,7 @@ using CommonControls.Code.MainPlayer.WebSocket.Account;
 using CommonControls.Code.MainPlayer.WebSocket.AssetsErrors;
 using CommonControls.resources;
 using IrisDB;
-using IXVELIO.Util.Logger;
+using static IXVELIO.Util.Logger;
 using System;
 using System.Collections.Generic;
 using System.Data;

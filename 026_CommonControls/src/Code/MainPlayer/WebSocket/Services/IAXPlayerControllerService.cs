@@ -31,7 +31,7 @@ using Microsoft.Web.WebView2.Wpf;
 using Newtonsoft.Json;
 using IXVELIO.Database;
 using IXVELIO.Object;
-using IXVELIO.Util.Logger;
+using static IXVELIO.Util.Logger;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

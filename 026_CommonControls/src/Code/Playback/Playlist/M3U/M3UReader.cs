@@ -1,6 +1,5 @@
 using CommonControls.Code.Playback.Playlist.M3U.Datas;
 using IXVELIO.DataTypeHandle;
-using IXVELIO.Text.Parsers;
 using System;
 using System.Collections.Generic;
 using System.Linq;

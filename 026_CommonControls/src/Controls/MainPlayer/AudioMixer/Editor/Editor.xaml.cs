@@ -13,10 +13,8 @@ using CommonControls.Code.MainPlayer.AudioMixerManager.MixingHandlers;
 using CommonControls.Code.MainPlayer.AudioMixerManager;
 using CommonControls.Code.MainPlayer.AudioMixerManager.Data;
 using IXVELIO.ProgramPattern;
-using IXVELIO.WPFController;
 using IXVELIO.DataTypeHandle;
 using CommonControls.Code.MainPlayer.ApplicationSettings;
-using IXVELIO.LoggingManagement;
 using static CommonControls.Code.MainPlayer.AudioMixerManager.MixingHandlers.MixingHandler_MIX_2_0;
 
 namespace CommonControls.Controls.MainPlayer.AudioMixer.Editor

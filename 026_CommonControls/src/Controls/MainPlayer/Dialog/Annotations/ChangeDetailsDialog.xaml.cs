@@ -9,7 +9,6 @@ using CommonControls.Code.MainPlayer.Projects;
 using CommonControls.Code.MainPlayer.Projects.AccountManager;
 
 using IXVELIO.WPF.Windows.RWindow;
-using IXVELIO.WPF.Windows.RDialogHeader;
 
 namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
 {

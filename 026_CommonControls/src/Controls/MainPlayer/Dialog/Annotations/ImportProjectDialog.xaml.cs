@@ -15,7 +15,6 @@ using DatabaseCOM;
 
 using IXVELIO.WPF.Commands;
 using IXVELIO.WPF.Windows.RWindow;
-using IXVELIO.WPF.Windows.RDialogHeader;
 
 using CommonControls.Code.MainPlayer.ApplicationSettings;
 using CommonControls.Code.MainPlayer.Database;

@@ -5,7 +5,6 @@ using CommonControls.Code.MainPlayer.Database;
 using CommonControls.Controls.MainPlayer.Dialog.Chat;
 using CommonControls.Controls.MainPlayer.Popups.AnnotationsExport;
 using IXVELIO.Util;
-using IXVELIO.WPF.Behaviours.IDataGridHeaderColumnExtension;
 using IXVELIO.WPF.Transversing;
 using System;
 using System.Collections.Generic;

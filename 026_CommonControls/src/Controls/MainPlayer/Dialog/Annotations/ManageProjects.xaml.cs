@@ -14,7 +14,6 @@ using Newtonsoft.Json;
 using IXVELIO.DataTypeHandle;
 using IXVELIO.ProgramPattern;
 using IXVELIO.WPF.Behaviors;
-using IXVELIO.WPF.Threading;
 using IXVELIO.WPF.Transversing;
 using System;
 using System.Collections.Generic;

@@ -10,7 +10,6 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
     using CommonControls.Code.MainPlayer.Data;
 
     using IXVELIO.WPF.Commands;
-    using IXVELIO.WPF.Controls.ViewModel;
 
     /// <summary>
     /// Interaction logic for SendProjectInvite.xaml

@@ -1,6 +1,5 @@
 namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
 {
-    using IXVELIO.WPF.Controls.ViewModel;
 
     /// <summary>
     /// Holds a user's ID, login and rights value together.

@@ -6,7 +6,6 @@ using Npgsql;
 using IXVELIO;
 using IXVELIO.DataTypeHandle;
 using IXVELIO.ProgramPattern;
-using IXVELIO.Threading;
 using IXVELIO.Util;
 using IXVELIO.WPF.Controls.DataGrids;
 using IXVELIO.WPF.Transversing;

@@ -20,7 +20,6 @@ using CommonControls.Code.MainPlayer.Rotating;
 using DatabaseCOM;
 using IXVELIO.DataTypeHandle;
 using IXVELIO.WPF.Controls.DataGrids;
-using IXVELIO.WPF.Controls.Dialog;
 using System.Threading;
 using System.Runtime.Serialization;
 using Xceed.Wpf.Toolkit;

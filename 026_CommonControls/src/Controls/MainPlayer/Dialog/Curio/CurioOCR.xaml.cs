@@ -7,7 +7,6 @@ using CommonControls.Code;
 using CommonControls.Code.MainPlayer.Data;
 using CommonControls.Code.MainPlayer.ApplicationSettings;
 using TwoFactorAuthNet;
-using IXVELIO.Delegate;
 
 namespace CommonControls.Controls.MainPlayer.Dialog.Curio
 {

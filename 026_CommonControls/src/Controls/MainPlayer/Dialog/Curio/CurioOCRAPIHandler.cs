@@ -7,7 +7,6 @@ using IXVELIO.Object;
 using Ionic.Zip;
 using System.Windows;
 using Newtonsoft.Json;
-using IXVELIO.Utility.Serializer.Settings;
 using CurioAPI.Data;
 using System.Windows.Threading;
 using CommonControls.Code.MainPlayer.Data.Curio;

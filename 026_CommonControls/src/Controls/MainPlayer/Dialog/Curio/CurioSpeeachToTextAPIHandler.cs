@@ -20,7 +20,6 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Curio
     using IrisDB.Common.SearchWords;
     using IrisDB.Common.SearchWords.Data.Media;
     using IrisDB.Security.Payload.LicenseInfo;
-    using IXVELIO.Object.Print.Media;
     using resources;
     using System;
     using System.Collections.Generic;

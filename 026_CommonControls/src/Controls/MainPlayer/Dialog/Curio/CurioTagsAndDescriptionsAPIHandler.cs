@@ -8,7 +8,6 @@ using IXVELIO.Object;
 using Ionic.Zip;
 using System.Windows;
 using Newtonsoft.Json;
-using IXVELIO.Utility.Serializer.Settings;
 using CurioAPI.Data;
 using CurioAPI.Data.TagnDescription;
 using System.Windows.Threading;

@@ -25,7 +25,6 @@ using System.Xml.XPath;
 using Path = System.IO.Path;
 
 using CommonControls.Code.MainPlayer.ApplicationSettings;
-using IXVELIO.HelperClass;
 
 using System.IO;
 using Microsoft.Win32;

@@ -3,7 +3,6 @@ using CommonControls.Code.MainPlayer.AnnotationProject.QCReport;
 using CommonControls.Code.MainPlayer.Data;
 using IXVELIO;
 using IXVELIO.DataTypeHandle;
-using IXVELIO.DataTypeHandle.CollectionExtensions;
 using IXVELIO.Video;
 using IXVELIO.WPF;
 using IXVELIO.WPF.Commands;

@@ -5,8 +5,6 @@ using CommonControls.Code.MainPlayer.AnnotationProject;
 using CommonControls.Code.MainPlayer.AnnotationProject.DockingLayoutManager;
 using IXVELIO.DataTypeHandle;
 using IXVELIO.WPF;
-using IXVELIO.WPF.Datas.Converters;
-using IXVELIO.WPF.Extensions;
 using System;
 using System.ComponentModel;
 using System.Globalization;

@@ -12,7 +12,6 @@ using CommonControls.Code.MainPlayer.EnvironmentManager.Profiles.Data;
 using CommonControls.Code.Utilities.WPF.Commands;
 using IXVELIO.DataTypeHandle;
 using IXVELIO.ProgramPattern;
-using IXVELIO.WPF.Binding;
 using IXVELIO.WPF.Commands;
 using IXVELIO.WPF.Controls.TextBlockExtended;
 using IXVELIO.WPF.Transversing;

@@ -1,8 +1,4 @@
 using IXVELIO.DataTypeHandle;
-using IXVELIO.DataTypeHandle.String;
-using IXVELIO.Helper;
-using IXVELIO.OS.Windows.Management;
-using IXVELIO.OS.Windows.RegistryManagement;
 using System.Security.Principal;
 using System.Windows;
 using System.Windows.Controls;

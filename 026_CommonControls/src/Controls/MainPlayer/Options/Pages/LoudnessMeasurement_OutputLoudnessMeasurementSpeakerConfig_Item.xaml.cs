@@ -1,5 +1,4 @@
 using IXVELIO.DataTypeHandle;
-using IXVELIO.Helper;
 using IXVELIO.Object;
 using IXVELIO.WPF.Windows.RWindow;
 using System;

@@ -1,0 +1,11 @@
+namespace IXVELIO.WPF.Windows
+{
+    /// <summary>
+    /// How WindowExtensions.ApplyWindowChrome treats a window's chrome.
+    /// </summary>
+    public enum ApplyWindowChromeMode
+    {
+        Manual,
+        Auto
+    }
+}

@@ -1,0 +1,152 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+using DatabaseCOM;
+using Xunit;
+
+namespace IrisDB.Tests
+{
+    [Collection("IrisDB")]
+    public class IrisDBTests
+    {
+        const string AppID = "IrisDB.Tests";
+        readonly IrisDatabase fixture;
+        cPostGresDatabase db => fixture.Db;
+
+        public IrisDBTests(IrisDatabase fixture)
+        {
+            this.fixture = fixture;
+        }
+
+        static string Unique(string name) => name + "-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+
+        int NewUser(string login, string password)
+        {
+            int groupID = Convert.ToInt32(db.Groups_GetGroups().Rows[0]["group_id"]);
+            return db.Users_InsertUser(1, groupID, login, login, password, cPostGresDatabase.AllPrivileges);
+        }
+
+        [Fact]
+        public void SetupAndPrepareBuildTheSchemaAndCanRunAgain()
+        {
+            Assert.True(db.TableExists("users"));
+            Assert.True(db.TableExists("qc_result_status"));
+            Assert.Equal(cPostGresDatabase.MinIrisClientVersion, db.System_GetSystemInfo("MinIrisVersion")["value1"].ToString().Trim());
+            string besideAssembly = Path.GetDirectoryName(typeof(cPostGresDatabase).Assembly.Location);
+            Assert.Equal(File.ReadAllBytes(Path.Combine(besideAssembly, "QCReportConfig.zip")), db.QCReport_GetConfig_ForIris(null).data);
+            Assert.Equal(File.ReadAllBytes(Path.Combine(besideAssembly, "QCResultForm.zip")), db.QCResult_GetDefaultForm().data);
+
+            db.BeginTransaction();
+            db.Setup();
+            db.PrepareIrisDB();
+            db.Commit();
+            Assert.Single(db.QCReport_GetConfig(null, new[] { cPostGresDatabase.QCReport_ConfigID.DefaultFromInstaller }));
+        }
+
+        [Fact]
+        public void AdminAndUserLogInAndResetPassword()
+        {
+            string admin = Unique("admin") + "@example.com";
+            db.SetAdmin(admin, "first");
+            db.SetAdmin(admin, "second");
+            Assert.Null(db.Users_GetUserByLogin(admin, "first"));
+            Assert.NotNull(db.Users_GetUserByLogin(admin, "second"));
+
+            string login = Unique("user") + "@example.com";
+            NewUser(login, "secret");
+            Assert.Single(db.Users_GetLocalUserDetailsByLogin(login, "secret", AppID).Rows);
+            Assert.Null(db.Users_GetLocalUserDetailsByLogin(login, "wrong", AppID));
+
+            int userID = Convert.ToInt32(db.PasswordReset_GetUserByEmail(login.ToUpper())["user_id"]);
+            db.PasswordReset_UpdatePassword(userID, "renewed");
+            Assert.Null(db.Users_GetUserByLogin(login, "secret"));
+            Assert.Equal(userID, Convert.ToInt32(db.Users_GetUserByLogin(login, "renewed")["user_id"]));
+        }
+
+        [Fact]
+        public void GroupProjectMembersAndWorkspaceTreeWithCopy()
+        {
+            int organisationID = db.Organisations_InsertOrganisation(1, Unique("org"));
+            int groupID = db.Groups_InsertGroup(1, organisationID, Unique("group"), 0, cPostGresDatabase.AllPrivileges);
+            int ownerID = NewUser(Unique("owner") + "@example.com", "pw");
+            int memberID = NewUser(Unique("member") + "@example.com", "pw");
+            db.Groups_UpdateUserGroup(groupID, memberID);
+
+            int folderID = db.Workspace_InsertFolder(Unique("folder"), DateTime.Now.ToString("MM-dd-yyyy HH:mm:ss"), 0, ownerID);
+            string workspaceName = Unique("workspace");
+            int workspaceID = Convert.ToInt32(db.Workspace_CreateWorkspace(workspaceName, cPostGresDatabase.AllPrivileges, folderID, ownerID, new List<int> { groupID }, 1)["ws_id"]);
+            int projectID = Convert.ToInt32(db.InsertProjectBasedOnAssetsIntoWorkspace("[]", "project", 1, ownerID, workspaceID, false, 0)["proj_id"]);
+            db.ProjectMembers_InsertProjectMember(projectID, memberID, 3);
+
+            Assert.Equal(workspaceID, db.Workspaces_GetWorkspaceIDFromProjectID(projectID));
+            Assert.Contains(memberID, db.ProjectMembers_GetMembersByProjectID(projectID).Rows.Cast<DataRow>().Select(r => Convert.ToInt32(r["member_id"])));
+
+            // The copy stays in the workspace and takes the workspace's members.
+            int copyID = db.Projects_CopyProject(projectID);
+            Assert.Equal("Copy of project", db.Project_GetProjectDetails(copyID).Rows[0]["name"].ToString());
+            Assert.Equal(workspaceID, db.Workspaces_GetWorkspaceIDFromProjectID(copyID));
+            Assert.Contains(ownerID, db.ProjectMembers_GetMembersByProjectID(copyID).Rows.Cast<DataRow>().Select(r => Convert.ToInt32(r["member_id"])));
+        }
+
+        [Fact]
+        public void MessageIsSentAndReceived()
+        {
+            int senderID = NewUser(Unique("sender") + "@example.com", "pw");
+            int receiverID = NewUser(Unique("receiver") + "@example.com", "pw");
+            int workspaceID = Convert.ToInt32(db.Workspace_CreateWorkspace(Unique("chat"), cPostGresDatabase.AllPrivileges, -1, senderID, null, 1)["ws_id"]);
+            int projectID = Convert.ToInt32(db.InsertProjectBasedOnAssetsIntoWorkspace("[]", "chat", 1, senderID, workspaceID, false, 0)["proj_id"]);
+
+            int messageID = Convert.ToInt32(db.GeneralMessages_InsertGeneralMessage("hello", senderID, projectID)["mess_id"]);
+            int receivedID = db.GeneralReceivedMessages_InsertGeneralReceivedMessage(receiverID, messageID, false);
+
+            DataRow waiting = db.GeneralReceivedMessages_GetNewGeneralReceivedMessages(receiverID, projectID).Rows.Cast<DataRow>().Single();
+            Assert.Equal("hello", waiting["message_text"].ToString().Trim());
+            db.GeneralReceivedMessages_SetGeneralReceivedMessageAsReceived(receivedID);
+            Assert.Empty(db.GeneralReceivedMessages_GetNewGeneralReceivedMessages(receiverID, projectID).Rows);
+        }
+
+        [Fact]
+        public void DomainLicenceIsStoredAndRead()
+        {
+            string code = Unique("CODE");
+            int userID = NewUser(Unique("licensed") + "@example.com", "pw");
+            db.LicenseImporter_UpdateLicenses(new List<LicenceActivationCodeRelationship> { new LicenceActivationCodeRelationship { ActivationCode = code, License = "licence-text" } },
+                (list, existing, toDelete) => { });
+            db.Domain_InsertUserIntoDomain(userID, code);
+
+            Assert.True(db.Domain_DomainCodeExists(code));
+            Assert.Equal("licence-text", db.Domain_GetDomainLicenseDetails(code).Rows[0]["license"]);
+            Assert.Equal("licence-text", db.Users_GetDomainLicensesByUser(userID).Rows[0]["domainlicense"]);
+        }
+
+        [Fact]
+        public void LogEntryIsWrittenAndReadBack()
+        {
+            string text = Unique("log");
+            DateTime start = DateTime.Now.AddMinutes(-1);
+            int logID = db.LogUser("tester", cPostGresDatabase.LogLevel.WARNING, text, "1.0", AppID);
+
+            DataRow row = db.GetLogs(start, DateTime.Now.AddMinutes(1)).Rows.Cast<DataRow>().Single(r => Convert.ToInt32(r["log_id"]) == logID);
+            Assert.Equal(text, row["log_text"].ToString());
+            Assert.Equal("WARNING", row["severity"].ToString().Trim());
+        }
+
+        [Fact]
+        public void StoredFrameIsReadAsBase64()
+        {
+            byte[] frame = { 0x89, 0x50, 0x4e, 0x47, 1, 2, 3 };
+            long frameID;
+            using (var connector = new cNpgsqlConnector(Server.ConnectionString(cPostGresDatabase.DBName)))
+            {
+                frameID = connector.ExecuteSQL_to<long>("insert into proxy_frames (frame) values (@frame) returning frame_id", new Dictionary<string, object> { { "@frame", frame } });
+            }
+
+            Assert.Equal(frame.Length, db.COMGetFrame(frameID, out string image));
+            Assert.Equal(Convert.ToBase64String(frame), image);
+            Assert.Null(db.GetFrame(frameID + 1000));
+        }
+    }
+}
