@@ -1,7 +1,5 @@
-using IXVELIO.ColorSpace;
 using System.Collections.Generic;
 using System.Linq;
-using static IXVELIO.ColorSpace.ColorSpace;
 
 namespace DoviXML
 {

@@ -1,4 +1,4 @@
-using Validation;
+using static DoviXML.Validation;
 
 namespace DoviXML
 {

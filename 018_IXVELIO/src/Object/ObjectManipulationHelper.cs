@@ -12,7 +12,7 @@ namespace IXVELIO.Object
         /// </summary>
         /// <param name="objectCopiedTo"> copy objectCopiedFrom's values to this object </param>
         /// <param name="objectCopiedFrom"> copy values to objectCopiedTo </param>
-        public static void CopyAndSetPropertyValue<T>(T objectCopiedTo, T objectCopiedFrom, bool useJsonSerializeCompareBeforeSetValue = false)
+        public static void CopyAndSetPropertyValue<T>(this T objectCopiedTo, T objectCopiedFrom, bool useJsonSerializeCompareBeforeSetValue = false)
         {
             var type = objectCopiedTo.GetType();
 

@@ -61,6 +61,13 @@ namespace IXVELIO.Util
             APP_BASIC_GROUP     = 0x00000010,
             APP_QUERY_GROUP     = 0x00000020,
             SECURITY_ENABLED    = 0x80000000,
+
+            // The ADS_GROUP_TYPE_ENUM names for the same bits.
+            ADS_GROUP_TYPE_BUILTIN_LOCAL_GROUP = BUILTIN_LOCAL_GROUP,
+            ADS_GROUP_TYPE_GLOBAL_GROUP        = ACCOUNT_GROUP,
+            ADS_GROUP_TYPE_LOCAL_GROUP         = RESOURCE_GROUP,
+            ADS_GROUP_TYPE_UNIVERSAL_GROUP     = UNIVERSAL_GROUP,
+            ADS_GROUP_TYPE_SECURITY_ENABLED    = SECURITY_ENABLED,
         }
 
         public class GroupDetails

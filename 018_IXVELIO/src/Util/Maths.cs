@@ -3,7 +3,7 @@ using IXVELIO.DataTypeHandle;
 
 namespace IXVELIO.Util
 {
-    public class Maths
+    public static class Maths
     {
         /// <summary>
         /// Euclid's algorithm. Example: 48 and 18 give remainders 12, 6, 0, so the result is 6. A
@@ -31,7 +31,7 @@ namespace IXVELIO.Util
         /// <summary>
         /// Decimal steps of 1000 for rates, e.g. 1500000 gives "1.5 M".
         /// </summary>
-        public static String FormatInUnitsForBitRate(Double value, String finalStrFmt = "{0:0.##} {1}", String[] unit = null)
+        public static String FormatInUnitsForBitRate(this Double value, String finalStrFmt = "{0:0.##} {1}", String[] unit = null)
         {
             if (unit == null)
             {
@@ -41,7 +41,7 @@ namespace IXVELIO.Util
             return FormatInUnits(value, finalStrFmt, 1000, unit);
         }
 
-        public static String FormatInUnits(Double value, String finalStrFmt = "{0:0.##} {1}", int stepSize = 1024, String[] unit = null)
+        public static String FormatInUnits(this Double value, String finalStrFmt = "{0:0.##} {1}", int stepSize = 1024, String[] unit = null)
         {
             double prevFormattedValue = value;
 

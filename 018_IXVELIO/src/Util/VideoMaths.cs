@@ -9,7 +9,7 @@ namespace IXVELIO.Util
     /// frame; a time is HH:MM:SS,mmm or HH:MM:SS.mmm. Drop frame (29.97, 59.94) skips the first
     /// 2 (or 4) frame numbers of every minute except each tenth minute.
     /// </summary>
-    public class VideoMaths
+    public static class VideoMaths
     {
         public const double NTSC24 = 24000.0 / 1001.0;
         public const double NTSC30 = 30000.0 / 1001.0;
@@ -60,7 +60,7 @@ namespace IXVELIO.Util
         /// A timecode to its frame number. Without bIsDropFrame a ';' in the timecode marks it
         /// drop frame. Anything that is not four numeric fields throws FormatException.
         /// </summary>
-        public static long ConvertTimeCodeToFrame(string sTimeCode, double dblFrameRate, bool? bIsDropFrame = null)
+        public static long ConvertTimeCodeToFrame(this string sTimeCode, double dblFrameRate, bool? bIsDropFrame = null)
         {
             int[] parts = SplitTimeCode(sTimeCode);
             if (parts == null)

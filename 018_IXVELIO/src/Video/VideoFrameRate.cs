@@ -14,7 +14,7 @@ namespace IXVELIO.Video
         }
     }
 
-    public class CommonVideoFrameRateHelper
+    public static class CommonVideoFrameRateHelper
     {
         public static CommonVideoFrameRate? GetCommonVideoFrameRate(double frameRate, bool isDropFrame)
         {
@@ -39,7 +39,7 @@ namespace IXVELIO.Video
             return result;
         }
 
-        public static double GetAccurateVideoFrameRate(double frameRate)
+        public static double GetAccurateVideoFrameRate(this double frameRate)
         {
             foreach (var value in Enum.GetValues(typeof(CommonVideoFrameRate)))
             {
