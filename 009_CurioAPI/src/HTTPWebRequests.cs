@@ -145,6 +145,49 @@ namespace CurioAPI
 
         }
         /// <summary>
+        /// Same contract as GetResponseStringFromPost, but uses the PUT verb.
+        /// </summary>
+        public string GetResponseStringFromPut(string sUrl, string sPutData, string sTokenType = null, string sToken = null)
+        {
+            if (sUrl == null || sPutData == null)
+            {
+                return null;
+            }
+
+            var httpWebRequest = (HttpWebRequest)WebRequest.Create(sUrl);
+            var data = System.Text.Encoding.UTF8.GetBytes(sPutData);
+            httpWebRequest.ServicePoint.ConnectionLimit = MAX_CONNECTIONS;
+            httpWebRequest.Method = "PUT";
+            httpWebRequest.ContentType = "application/x-www-form-urlencoded";
+            httpWebRequest.ContentLength = data.Length;
+            if (sTokenType != null && sToken != null)
+                httpWebRequest.Headers.Add("Authorization", sTokenType + " " + sToken);
+
+            using (var stream = httpWebRequest.GetRequestStream())
+            {
+                stream.Write(data, 0, data.Length);
+
+            }
+
+            try
+            {
+                using (HttpWebResponse response = (HttpWebResponse)httpWebRequest.GetResponse())
+                {
+                    OnResponseReceivedEvent(response);
+                    return new StreamReader(response.GetResponseStream()).ReadToEnd();
+                }
+            }
+            catch (WebException wex)
+            {
+                if (wex.Response != null)
+                {
+                    OnResponseReceivedEvent((HttpWebResponse)wex.Response);
+                }
+                throw wex;
+            }
+
+        }
+        /// <summary>
         /// No null check here. A null URL makes WebRequest.Create throw.
         /// </summary>
         public string GetResponseStringFromGet(string sUrl, string sTokenType = null, string sToken = null)
@@ -299,6 +342,13 @@ namespace CurioAPI
             Uri resAddress = new Uri(m_sUri);
             string sReqUrl = CreateRequestURL(resAddress) + sPatchRequestString;
             return GetResponseStringFromPatch(sReqUrl, sPatchData, m_sTokenType, m_sToken);
+        }
+
+        public string Put(string sPutData, string sPutRequestString)
+        {
+            Uri resAddress = new Uri(m_sUri);
+            string sReqUrl = CreateRequestURL(resAddress) + sPutRequestString;
+            return GetResponseStringFromPut(sReqUrl, sPutData, m_sTokenType, m_sToken);
         }
 
         public string Post(string sPostData, string sPostRequestString)

@@ -181,7 +181,7 @@ namespace IXVELIO.IO
         /// A null path gives null and a blank one gives an empty string. "C:\data\logs\" gives
         /// "logs".
         /// </summary>
-        public static string GetFolderName(string dirPath)
+        public static string GetFolderName(this string dirPath)
         {
             if (dirPath == null)
                 return null;

@@ -83,7 +83,7 @@ namespace CurioAPI.API.Audit
                 }
             }
 
-            return null;
+            return webRequest.Get(sFullURL);
         }
 
         public AuditContent GetAudit(HTTPWebRequests webRequest, AuditParameters parameters, string sItemID = null)

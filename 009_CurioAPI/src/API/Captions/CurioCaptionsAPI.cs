@@ -1,5 +1,4 @@
 using CurioAPI.API.Items;
-using CurioAPI.Data.Collections;
 using CurioAPI.Data.Captions;
 using Newtonsoft.Json;
 using System;

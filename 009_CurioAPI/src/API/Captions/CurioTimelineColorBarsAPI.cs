@@ -1,5 +1,4 @@
 using CurioAPI.Data.Items;
-using CurioAPI.Data.search;
 using Newtonsoft.Json;
 using System;
 

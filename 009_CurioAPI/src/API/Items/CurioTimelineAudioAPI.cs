@@ -1,6 +1,4 @@
-using CurioAPI.API.Collections;
 using CurioAPI.Data;
-using CurioAPI.Data.Collections;
 using CurioAPI.Data.Items;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

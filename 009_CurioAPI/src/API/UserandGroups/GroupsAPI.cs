@@ -11,8 +11,8 @@ namespace CurioAPI.API.UserandGroups
     /// </summary>
     class GroupsAPI
     {
-        public static string m_sGetAllandPostGroupRequestString = "api/data/groups";
-        public static string m_sGetandPutandDeleteGroupRequestString = "api/data/groups/{0}";
+        public static string m_sGetAllandPostGroupRequestString = "/api/data/groups";
+        public static string m_sGetandPutandDeleteGroupRequestString = "/api/data/groups/{0}";
 
 
         public string CreateGroup(HTTPWebRequests webRequest, Postgroup data)
@@ -27,8 +27,7 @@ namespace CurioAPI.API.UserandGroups
         {
             string rsAddress = String.Format(m_sGetandPutandDeleteGroupRequestString, sID);
             var resultant = JsonConvert.SerializeObject(data);
-            // Put takes the address first and the body second, the reverse of Post.
-            return webRequest.Put(rsAddress, resultant);
+            return webRequest.Put(resultant, rsAddress);
         }
 
         public string GetAllGroupsWithResponse(HTTPWebRequests webRequest)

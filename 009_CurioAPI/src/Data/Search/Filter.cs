@@ -37,7 +37,7 @@ namespace CurioAPI.Data.Search
         }
     }
 
-    public class Filters : INotifyPropertyChanged
+    public partial class Filters : INotifyPropertyChanged
     {
         /// <summary>
         /// This is a public field, not a property, so replacing the list raises no PropertyChanged.

@@ -3,9 +3,10 @@ using System.Collections.Generic;
 namespace CurioAPI.Data.Search
 {
     /// <summary>
-    /// Filter data for a search; plain properties without change notification.
+    /// Filter data for a search: the other half of Filters in Filter.cs, which adds multi_terms
+    /// and change notification.
     /// </summary>
-    public class Filters
+    public partial class Filters
     {
         public List<Excludes> excludes { get; set; }
         public List<FilterArray> filterArray { get; set; }
