@@ -912,6 +912,9 @@ namespace IrisWebServerLibrary
 				}
 			}
 
+			// Replaced, not filled: reading into the list in place would append the saved ports
+			// to the defaults (the shared DEFAULT_CGI_PORTS itself).
+			[JsonProperty(ObjectCreationHandling = ObjectCreationHandling.Replace)]
 			public List<int> cgiPorts
 			{
 				get

@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using System.Reflection;
 using IrisDB.Encryption;
-using IrisWebServerLibrary.Config;
+using IrisWebServerLibrary;
 using Newtonsoft.Json;
 using Npgsql;
 using IXVELIO.Util;

@@ -7,7 +7,7 @@ using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using System.Collections.Generic;
-using IrisWebServerLibrary.Config;
+using static IrisWebServerLibrary.Config;
 using IrisAdminManager.Code;
 using IrisWebServerLibrary.Database;
 using IXVELIO;

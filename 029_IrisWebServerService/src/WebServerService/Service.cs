@@ -13,9 +13,9 @@ using NLog.Targets;
 using IXVELIO.DataTypeHandle;
 using IXVELIO.IO;
 using IXVELIO.Util;
-using IrisWebServerLibrary.Config;
+using static IrisWebServerLibrary.Config;
 using IrisWebServerLibrary.License;
-using IrisWebServerLibrary.Configurations;
+using static IrisWebServerLibrary.Configurations;
 
 namespace IrisWebServerService.WebServerService
 {

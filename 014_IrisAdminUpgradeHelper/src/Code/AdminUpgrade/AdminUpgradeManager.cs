@@ -7,7 +7,7 @@ using System.Threading;
 
 using IrisAdminUpgradeHelper.Code.AdminUpgrade.Data;
 
-using IrisWebServerLibrary.Config;
+using static IrisWebServerLibrary.Config;
 
 using IXVELIO.DataTypeHandle;
 using IXVELIO.IO;
