@@ -16,6 +16,15 @@ namespace SubtitleConverter {
             ROLL,
             POP_ON,
             PAINT_ON,
+            /// <summary>608 text mode: its lines are not written out as captions.</summary>
+            Text,
+            // The decoders in 016 name the same modes so: each alias is the mode above.
+            Unknown = NONE,
+            ROLL_UP = ROLL,
+            VerticalScrollUp = ROLL,
+            POPON = POP_ON,
+            pop = POP_ON,
+            PaintOn = PAINT_ON,
         }
         public CaptioningMode608 DisplayFormat { get; set; }
         public bool Discard { get; set; }

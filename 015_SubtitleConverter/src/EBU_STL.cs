@@ -144,7 +144,7 @@ namespace SubtitleConverter
                     Buffer.BlockCopy(sSubtitleByteData, 0, textBytes, 0, sSubtitleText.Length);
                     // Each CR LF pair is replaced by one 0x8A byte, which shortens the text by one
                     // byte per line break.
-                    byte[] replacedBytes = ByteArrayFuncs.Replace(textBytes, new byte[] { 0x0D, 0x0A }, new byte[] { 0x8A });
+                    byte[] replacedBytes = ByteArrayFuncs.Replace(textBytes.Take(sSubtitleText.Length).ToArray(), new byte[] { 0x0D, 0x0A }, new byte[] { 0x8A });
                     Buffer.BlockCopy(replacedBytes, 0, textBytes, 0, replacedBytes.Length);
                     // The rest of the 112-byte text field is filled with 143 (0x8F). Bytes left
                     // over from the copy before the CR LF replacement are overwritten by this

@@ -232,7 +232,9 @@ namespace Captions_Decoder
             ROLL = 0,
             POP_ON,
             PAINT_ON,
-            OFF
+            OFF,
+            // CaptionsDecoders.6.cs names roll-up so, as ASTSubtitleProperty.CaptioningMode608 does.
+            ROLL_UP = ROLL
         }
         /// <summary>
         /// These values are the two-bit cc_type field of each caption triple. Types 0 and 1 carry

@@ -524,7 +524,7 @@ namespace SubtitleConverter.Converters
 						this.m_file.WriteLine("Text=");
 					}
 
-                    this.m_file.WriteLine("TextDirection=" + ((int)property.TextDirection).ToString());
+                    this.m_file.WriteLine("TextDirection=" + (property.TextDirection ?? 0).ToString()); // unset is 0, left to right
 								
 					if (bIgnorePositioning || property.X == -1)
 					{
@@ -562,8 +562,8 @@ namespace SubtitleConverter.Converters
 						// A YExtent of -1 with percent or character units means no extent was
 						// given. The extent becomes the space left below Y, so Y=70 gives 30, and
 						// the text is centred vertically.
-						if (property.YExtent == -1 && (property.PositioningMeasurementUnit == PositionAndStyle.POSITION_UNIT.Percent ||
-                            property.PositioningMeasurementUnit == PositionAndStyle.POSITION_UNIT.Character))
+						if (property.YExtent == -1 && (property.PositioningMeasurementUnit == (int)PositionAndStyle.POSITION_UNIT.Percent ||
+                            property.PositioningMeasurementUnit == (int)PositionAndStyle.POSITION_UNIT.Character))
                         {
                             yExtent = 100 - property.Y;
                             this.m_file.WriteLine("DisplayAlign=1"); // Center
@@ -578,8 +578,8 @@ namespace SubtitleConverter.Converters
                         // The same rule applies horizontally. X=20 gives an extent of 80, and the
                         // line forces "Justify=1". A Justify line may already have been written
                         // above, so the entry can end up holding two Justify keys.
-                        if (property.XExtent == -1 && (property.PositioningMeasurementUnit == PositionAndStyle.POSITION_UNIT.Percent ||
-                                                                      property.PositioningMeasurementUnit == PositionAndStyle.POSITION_UNIT.Character))
+                        if (property.XExtent == -1 && (property.PositioningMeasurementUnit == (int)PositionAndStyle.POSITION_UNIT.Percent ||
+                                                                      property.PositioningMeasurementUnit == (int)PositionAndStyle.POSITION_UNIT.Character))
                         {
                             xExtent = 100 - property.X;
                             this.m_file.WriteLine("Justify=1"); // Center

@@ -7,7 +7,7 @@ namespace Dorvorio.SubtitleEdit.Logic
     /// Settings for one styled piece of subtitle text. Nullable members mean "not set", so a writer
     /// can leave them out instead of emitting a default.
     /// </summary>
-    public class PositionAndStyle : ICloneable
+    public partial class PositionAndStyle : ICloneable
     {
 
         /// <summary>
@@ -76,8 +76,8 @@ namespace Dorvorio.SubtitleEdit.Logic
             set { backgroundColour = value; }
         }
 
-        private int? fontSize;
-        public int? font_size
+        private double? fontSize;
+        public double? font_size
         {
             get { return fontSize; }
             set { fontSize = value; }

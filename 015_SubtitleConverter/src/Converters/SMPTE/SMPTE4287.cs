@@ -553,7 +553,7 @@ namespace SubtitleConverter.Converters.SMPTE
                     {//Process text
                         PositionAndStyle paragraphProperties = new PositionAndStyle();
                         //Default values from specification
-                        paragraphProperties.PositioningMeasurementUnit = PositionAndStyle.POSITION_UNIT.Percent;
+                        paragraphProperties.PositioningMeasurementUnit = (int)PositionAndStyle.POSITION_UNIT.Percent;
                         // These defaults place the text region across the whole screen in percent
                         // units. Alignment and position below can narrow or shift it.
                         paragraphProperties.XExtent = 100;
@@ -687,7 +687,7 @@ namespace SubtitleConverter.Converters.SMPTE
                             }
                             else if (directionAtrrib.Value == "vertical")
                             {
-                                paragraphProperties.TextDirection = eTextDirection.vertical_lr_tb;
+                                paragraphProperties.TextDirection = (int)eTextDirection.vertical_lr_tb;
                             }
                         }
                         if (lineOfText != null)

@@ -1156,7 +1156,7 @@ namespace SubtitleConverter.Converters.ScenaristClosedCaption
                         // The row is the position of the matched high byte in
                         // iInstructionHighByte, so a value from 0 to 14.
                         m_paragraph.properties[m_iCurrentStyleIndex].Y = iHighIndex;
-                        m_paragraph.properties[m_iCurrentStyleIndex].PositioningMeasurementUnit = PositionAndStyle.POSITION_UNIT.Cell;
+                        m_paragraph.properties[m_iCurrentStyleIndex].PositioningMeasurementUnit = (int)PositionAndStyle.POSITION_UNIT.Cell;
                     }
                     #endregion
                 }
@@ -1713,7 +1713,7 @@ namespace SubtitleConverter.Converters.ScenaristClosedCaption
 
             paragraph.properties[m_iCurrentStyleIndex].Y = iRow;
 
-            paragraph.properties[m_iCurrentStyleIndex].PositioningMeasurementUnit = PositionAndStyle.POSITION_UNIT.Cell;
+            paragraph.properties[m_iCurrentStyleIndex].PositioningMeasurementUnit = (int)PositionAndStyle.POSITION_UNIT.Cell;
 
         } // End of void HandlePreambleAddress
 

@@ -109,7 +109,7 @@ namespace SubtitleConverter.Converters.SpruceSTL
             m_prevParagraph = null;
             m_CurrentStyle = new PositionAndStyle();
             // New paragraphs inherit these defaults until a command in the file overrides them.
-            m_CurrentStyle.PositioningMeasurementUnit = PositionAndStyle.POSITION_UNIT.POSITION_UNIT_PERCENTAGE;
+            m_CurrentStyle.PositioningMeasurementUnit = (int)PositionAndStyle.POSITION_UNIT.POSITION_UNIT_PERCENTAGE;
             m_CurrentStyle.fontUnitOfMeasurement = "2";
             m_CurrentStyle.DisplayFormat = "Pop On";
 

@@ -309,9 +309,9 @@ namespace SubtitleConverter.Converters.son
                             pas.Justify = 1;
                             pas.VerticalAlign = 1;
                             pas.Text = sPNGFilename;
-                            pas.SubtitleType = SubtitleType.Graphics;
+                            pas.SubtitleType = (int)Subtitle.SUBTITLE_TYPE.Graphics;
                             // Any one graphic title marks the whole subtitle as graphical.
-                            m_subtitle.SubtitleType = SubtitleType.Graphics;
+                            m_subtitle.SubtitleType = (int)Subtitle.SUBTITLE_TYPE.Graphics;
 
                             pRetval.properties.Add(pas);
 

@@ -1,0 +1,61 @@
+using System;
+using System.Collections.Generic;
+using System.Text.RegularExpressions;
+
+namespace Dorvorio.SubtitleEdit.Logic.SubtitleFormats
+{
+    /// <summary>
+    /// WebVTT: a "WEBVTT" first line, then cues of an optional id line, a
+    /// "[hh:]mm:ss.mmm --> [hh:]mm:ss.mmm [settings]" line and text lines up to a blank line. The
+    /// fraction is read as a decimal fraction of a second, so ".5" and ".50" are 500 ms.
+    /// NOTE blocks and STYLE blocks carry no timing line and are skipped.
+    /// </summary>
+    public class WebVTT : SubtitleFormat
+    {
+        private static readonly Regex TimeLine = new Regex(@"^\s*(?:(\d+):)?(\d\d):(\d\d)\.(\d{1,3})\s*-->\s*(?:(\d+):)?(\d\d):(\d\d)\.(\d{1,3})");
+
+        public override string Name
+        {
+            get { return "WebVTT"; }
+        }
+
+        public override bool IsMine(List<string> lines, string fileName)
+        {
+            foreach (string line in lines)
+            {
+                if (line.Trim().Length > 0)
+                    return line.TrimStart('\uFEFF').StartsWith("WEBVTT", StringComparison.Ordinal) && base.IsMine(lines, fileName);
+            }
+            return false;
+        }
+
+        public override void LoadSubtitle(Subtitle subtitle, List<string> lines, string fileName)
+        {
+            Paragraph paragraph = null;
+            foreach (string line in lines)
+            {
+                Match match = TimeLine.Match(line);
+                if (match.Success)
+                {
+                    paragraph = new Paragraph(ReadTime(match, 1), ReadTime(match, 5), "");
+                    subtitle.Paragraphs.Add(paragraph);
+                }
+                else if (line.Trim().Length == 0)
+                {
+                    paragraph = null;
+                }
+                else if (paragraph != null)
+                {
+                    paragraph.Text = paragraph.Text.Length == 0 ? line.TrimEnd() : paragraph.Text + Environment.NewLine + line.TrimEnd();
+                }
+            }
+        }
+
+        private static TimeCode ReadTime(Match match, int first)
+        {
+            int hours = match.Groups[first].Success ? int.Parse(match.Groups[first].Value) : 0;
+            string milliseconds = match.Groups[first + 3].Value.PadRight(3, '0');
+            return new TimeCode(hours, int.Parse(match.Groups[first + 1].Value), int.Parse(match.Groups[first + 2].Value), int.Parse(milliseconds));
+        }
+    }
+}
