@@ -1,5 +1,3 @@
-using System.Windows.Forms;
-
 namespace Dorvorio.SubtitleEdit.Core
 {
     internal partial class LanguageDeserializer

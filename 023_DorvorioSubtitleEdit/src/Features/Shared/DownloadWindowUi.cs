@@ -49,7 +49,7 @@ public static class DownloadWindowUi
     /// </summary>
     public static Button MakeButtonRetry(IRelayCommand command)
     {
-        var b = UiUtil.MakeButton(Settings2.Language.General.Retry, command);
+        var b = UiUtil.MakeButton(Se.Language.General.Retry, command);
         // Shares the Error binding with MakeErrorText, so the retry button and the message always
         // appear and disappear together.
         b.Bind(Visual.IsVisibleProperty, new Binding(ErrorPropertyName) { Converter = StringConverters.IsNotNullOrEmpty });

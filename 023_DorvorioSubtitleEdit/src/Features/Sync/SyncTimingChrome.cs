@@ -22,9 +22,9 @@ internal static class SyncTimingChrome
             Spacing = 0,
         };
 
-        panel.Children.Add(MakeRadioButton(Settings2.Language.Sync.AdjustAll, adjustAll, false, isSelectionAvailable));
-        panel.Children.Add(MakeRadioButton(Settings2.Language.Sync.AdjustSelectedLines, adjustSelectedLines, true, isSelectionAvailable));
-        panel.Children.Add(MakeRadioButton(Settings2.Language.Sync.AdjustSelectedLinesAndForward, adjustSelectedLinesAndForward, true, isSelectionAvailable));
+        panel.Children.Add(MakeRadioButton(Se.Language.Sync.AdjustAll, adjustAll, false, isSelectionAvailable));
+        panel.Children.Add(MakeRadioButton(Se.Language.Sync.AdjustSelectedLines, adjustSelectedLines, true, isSelectionAvailable));
+        panel.Children.Add(MakeRadioButton(Se.Language.Sync.AdjustSelectedLinesAndForward, adjustSelectedLinesAndForward, true, isSelectionAvailable));
 
         return panel;
     }

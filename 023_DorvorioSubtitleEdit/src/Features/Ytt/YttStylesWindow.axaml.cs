@@ -11,7 +11,6 @@ using Avalonia.Layout;
 using Avalonia.Media;
 using Avalonia.Styling;
 using Avalonia.VisualTree;
-using Dorvorio.SubtitleEdit.Core.Ytt;
 using Dorvorio.SubtitleEdit.Features.Shared.ColorPicker;
 using Dorvorio.SubtitleEdit.Logic;
 using Dorvorio.SubtitleEdit.Logic.Config;
@@ -151,9 +150,9 @@ public class YttStylesWindow : Window
         list.ItemsSource = items;
         // Column bindings use YttPen member names for all three lists, so positions and window
         // styles must have members with the same names.
-        list.Columns.Add(Column(Se.Language.General.Id, nameof(YttPen.IdText), new GridLength(50)));
-        list.Columns.Add(Column(Se.Language.General.Description, nameof(YttPen.Description), GridLength.Star));
-        list.Columns.Add(Column(Se.Language.General.Usages, nameof(YttPen.UsageCount), new GridLength(70)));
+        list.Columns.Add(Column(Se.Language.General.Id, nameof(YttPenDisplay.IdText), new GridLength(50)));
+        list.Columns.Add(Column(Se.Language.General.Description, nameof(YttPenDisplay.Description), GridLength.Star));
+        list.Columns.Add(Column(Se.Language.General.Usages, nameof(YttPenDisplay.UsageCount), new GridLength(70)));
         // The selection is bound two-way to the view model property named by selectedProperty. The
         // editor visibility in TabVisible reads the same property.
         list.Bind(SelectingItemsControl.SelectedItemProperty, new Binding(selectedProperty) { Source = vm, Mode = BindingMode.TwoWay });
@@ -222,13 +221,13 @@ public class YttStylesWindow : Window
     {
         // Font size is limited to 0-1000. The label below shows the derived RealSizeText from the
         // view model.
-        NumericUpDown size = EditorChrome.MakeField(Pen + nameof(YttPen.Size), 0, 1000, 90, "sz", "0");
+        NumericUpDown size = EditorChrome.MakeField(Pen + nameof(YttPenDisplay.Size), 0, 1000, 90, "sz", "0");
         AutomationProperties.SetName(size, Se.Language.File.Ytt.Size);
 
-        var fontStyle = MakeIndexCombo(YttStylesViewModel.FontStyleNames, Pen + nameof(YttStylesViewModel.YttPenViewModel.FontStyleIndex), Se.Language.File.Ytt.FontStyle);
+        var fontStyle = MakeIndexCombo(YttStylesViewModel.FontStyleNames, Pen + nameof(YttPenDisplay.FontStyleIndex), Se.Language.File.Ytt.FontStyle);
 
         var realSize = EditorChrome.MakeDimLabel(string.Empty, new Thickness(0));
-        realSize.Bind(TextBlock.TextProperty, new Binding(Pen + nameof(YttStylesViewModel.YttPenViewModel.RealSizeText)));
+        realSize.Bind(TextBlock.TextProperty, new Binding(Pen + nameof(YttPenDisplay.RealSizeText)));
 
         var fontStyles = new StackPanel { Orientation = Orientation.Horizontal, Spacing = 4 };
         // These paths are plain strings, not nameof, so a renamed pen property breaks the binding
@@ -237,7 +236,7 @@ public class YttStylesWindow : Window
         fontStyles.Children.Add(Toggle("I", Pen + "Italic", Se.Language.General.Italic, style: FontStyle.Italic));
         fontStyles.Children.Add(Toggle("U", Pen + "Underline", Se.Language.General.Underline, decorations: TextDecorations.Underline));
 
-        var offset = MakeIndexCombo(YttStylesViewModel.OffsetNames, Pen + nameof(YttStylesViewModel.YttPenViewModel.OffsetIndex), Se.Language.File.Ytt.Offset);
+        var offset = MakeIndexCombo(YttStylesViewModel.OffsetNames, Pen + nameof(YttPenDisplay.OffsetIndex), Se.Language.File.Ytt.Offset);
 
         var font = new StackPanel { Spacing = 8 };
         font.Children.Add(EditorChrome.MakePropertyRow(Se.Language.File.Ytt.FontStyle, [fontStyle]));
@@ -247,16 +246,16 @@ public class YttStylesWindow : Window
         font.Children.Add(EditorChrome.MakePropertyRow(Se.Language.File.Ytt.Offset, [offset]));
 
         var color = new StackPanel { Spacing = 6 };
-        color.Children.Add(MakeColorRow(vm, Se.Language.File.Ytt.TextColor, Pen + nameof(YttStylesViewModel.YttPenViewModel.UseForeColor), Pen + nameof(YttStylesViewModel.YttPenViewModel.ForeColor), Pen + nameof(YttStylesViewModel.YttPenViewModel.ForeOpacity)));
-        color.Children.Add(MakeColorRow(vm, Se.Language.File.Ytt.BackgroundColor, Pen + nameof(YttStylesViewModel.YttPenViewModel.UseBackColor), Pen + nameof(YttStylesViewModel.YttPenViewModel.BackColor), Pen + nameof(YttStylesViewModel.YttPenViewModel.BackOpacity)));
+        color.Children.Add(MakeColorRow(vm, Se.Language.File.Ytt.TextColor, Pen + nameof(YttPenDisplay.UseForeColor), Pen + nameof(YttPenDisplay.ForeColor), Pen + nameof(YttPenDisplay.ForeOpacity)));
+        color.Children.Add(MakeColorRow(vm, Se.Language.File.Ytt.BackgroundColor, Pen + nameof(YttPenDisplay.UseBackColor), Pen + nameof(YttPenDisplay.BackColor), Pen + nameof(YttPenDisplay.BackOpacity)));
 
-        var edge = MakeIndexCombo(YttStylesViewModel.EdgeTypeNames, Pen + nameof(YttStylesViewModel.YttPenViewModel.EdgeTypeIndex), Se.Language.File.Ytt.Edge);
+        var edge = MakeIndexCombo(YttStylesViewModel.EdgeTypeNames, Pen + nameof(YttPenDisplay.EdgeTypeIndex), Se.Language.File.Ytt.Edge);
         var outline = new StackPanel { Spacing = 6 };
         outline.Children.Add(EditorChrome.MakePropertyRow(Se.Language.File.Ytt.Edge, [edge]));
-        var edgeColor = MakeColorRow(vm, Se.Language.General.Color, Pen + nameof(YttStylesViewModel.YttPenViewModel.UseEdgeColor), Pen + nameof(YttStylesViewModel.YttPenViewModel.EdgeColor));
+        var edgeColor = MakeColorRow(vm, Se.Language.General.Color, Pen + nameof(YttPenDisplay.UseEdgeColor), Pen + nameof(YttPenDisplay.EdgeColor));
         // Edge colour is enabled only for an edge type index above 0, so index 0 is the entry with
         // no edge.
-        edgeColor.Bind(IsEnabledProperty, new Binding(Pen + nameof(YttStylesViewModel.YttPenViewModel.EdgeTypeIndex)) { Converter = new FuncValueConverter<int, bool>(i => i > 0) });
+        edgeColor.Bind(IsEnabledProperty, new Binding(Pen + nameof(YttPenDisplay.EdgeTypeIndex)) { Converter = new FuncValueConverter<int, bool>(i => i > 0) });
         outline.Children.Add(edgeColor);
 
         return Columns([
@@ -268,15 +267,15 @@ public class YttStylesWindow : Window
 
     private static Control MakePositionEditor(YttStylesViewModel vm)
     {
-        var anchorPoint = MakeIndexCombo(YttStylesViewModel.AnchorPointNames, Position + nameof(YttStylesViewModel.YttWindowPositionViewModel.AnchorPointIndex), Se.Language.File.Ytt.AnchorPoint);
+        var anchorPoint = MakeIndexCombo(YttStylesViewModel.AnchorPointNames, Position + nameof(YttPositionDisplay.AnchorPointIndex), Se.Language.File.Ytt.AnchorPoint);
 
         // Anchor offsets are limited to 0-100 on both axes.
-        var horizontal = EditorChrome.MakeField(Position + nameof(YttWindowPosition.Horizontal), 0, 100, 90, "ah", "0");
+        var horizontal = EditorChrome.MakeField(Position + nameof(YttPositionDisplay.Horizontal), 0, 100, 90, "ah", "0");
         AutomationProperties.SetName(horizontal, Se.Language.File.Ytt.Horizontal);
-        var vertical = EditorChrome.MakeField(Position + nameof(YttWindowPosition.Vertical), 0, 100, 90, "av", "0");
+        var vertical = EditorChrome.MakeField(Position + nameof(YttPositionDisplay.Vertical), 0, 100, 90, "av", "0");
         AutomationProperties.SetName(vertical, Se.Language.File.Ytt.Vertical);
         var realPosition = EditorChrome.MakeDimLabel(string.Empty, new Thickness(0));
-        realPosition.Bind(TextBlock.TextProperty, new Binding(Position + nameof(YttStylesViewModel.YttWindowPositionViewModel.RealPositionText)));
+        realPosition.Bind(TextBlock.TextProperty, new Binding(Position + nameof(YttPositionDisplay.RealPositionText)));
 
         var actual = new StackPanel { Spacing = 8 };
         actual.Children.Add(EditorChrome.MakePropertyRow(Se.Language.File.Ytt.AnchorPoint, [anchorPoint]));
@@ -291,19 +290,19 @@ public class YttStylesWindow : Window
 
     private static Control MakeWindowStyleEditor(YttStylesViewModel vm)
     {
-        var justify = MakeIndexCombo(YttStylesViewModel.JustifyNames, WindowStyle + nameof(YttStylesViewModel.YttWindowStyleViewModel.JustifyIndex), Se.Language.File.Ytt.Justify);
-        var direction = MakeIndexCombo(YttStylesViewModel.PrintDirectionNames, WindowStyle + nameof(YttStylesViewModel.YttWindowStyleViewModel.PrintDirectionIndex), Se.Language.File.Ytt.TextDirection);
+        var justify = MakeIndexCombo(YttStylesViewModel.JustifyNames, WindowStyle + nameof(YttWindowStyleDisplay.JustifyIndex), Se.Language.File.Ytt.Justify);
+        var direction = MakeIndexCombo(YttStylesViewModel.PrintDirectionNames, WindowStyle + nameof(YttWindowStyleDisplay.PrintDirectionIndex), Se.Language.File.Ytt.TextDirection);
         var reverse = new CheckBox { Content = Se.Language.File.Ytt.ColumnsRightToLeft };
-        reverse.Bind(ToggleButton.IsCheckedProperty, new Binding(WindowStyle + nameof(YttWindowStyle.ReverseColumns)) { Mode = BindingMode.TwoWay });
+        reverse.Bind(ToggleButton.IsCheckedProperty, new Binding(WindowStyle + nameof(YttWindowStyleDisplay.ReverseColumns)) { Mode = BindingMode.TwoWay });
         // Column reversal is enabled only for print direction indexes 3 and up. This depends on
         // the order of PrintDirectionNames.
-        reverse.Bind(IsEnabledProperty, new Binding(WindowStyle + nameof(YttStylesViewModel.YttWindowStyleViewModel.PrintDirectionIndex)) { Converter = new FuncValueConverter<int, bool>(i => i >= 3) });
+        reverse.Bind(IsEnabledProperty, new Binding(WindowStyle + nameof(YttWindowStyleDisplay.PrintDirectionIndex)) { Converter = new FuncValueConverter<int, bool>(i => i >= 3) });
         var opacity = new ToggleSwitch { OnContent = null, OffContent = null, MinWidth = 0, VerticalAlignment = VerticalAlignment.Center };
-        opacity.Bind(ToggleButton.IsCheckedProperty, new Binding(WindowStyle + nameof(YttWindowStyle.UseWindowOpacity)) { Mode = BindingMode.TwoWay });
+        opacity.Bind(ToggleButton.IsCheckedProperty, new Binding(WindowStyle + nameof(YttWindowStyleDisplay.UseWindowOpacity)) { Mode = BindingMode.TwoWay });
         AutomationProperties.SetName(opacity, Se.Language.File.Ytt.WindowOpacity);
         // Window opacity uses the 0-255 range and is enabled only while UseWindowOpacity is on.
-        var windowOpacity = EditorChrome.MakeField(WindowStyle + nameof(YttWindowStyle.WindowOpacity), 0, 255, 90, null, "0");
-        windowOpacity.Bind(IsEnabledProperty, new Binding(WindowStyle + nameof(YttWindowStyle.UseWindowOpacity)));
+        var windowOpacity = EditorChrome.MakeField(WindowStyle + nameof(YttWindowStyleDisplay.WindowOpacity), 0, 255, 90, null, "0");
+        windowOpacity.Bind(IsEnabledProperty, new Binding(WindowStyle + nameof(YttWindowStyleDisplay.UseWindowOpacity)));
         AutomationProperties.SetName(windowOpacity, Se.Language.File.Ytt.WindowOpacity);
 
         var windowStyle = new StackPanel { Spacing = 8 };

@@ -1,4 +1,3 @@
-using Dorvorio.SubtitleEdit.Core.SpellCheck;
 using Dorvorio.SubtitleEdit.Features.Main.Layout.InitLayout;
 using System.Collections.Generic;
 
@@ -10,7 +9,7 @@ namespace Dorvorio.SubtitleEdit.Logic.Config;
 /// Property names are matched without regard to case, and unknown names are skipped. Renaming a
 /// property therefore drops the saved value silently rather than failing the load.
 /// </summary>
-public class Settings2
+public partial class Settings2
 {
     /// <summary>
     /// Section objects are replaced, not merged, when present in the JSON. Members a section leaves
@@ -27,6 +26,7 @@ public class Settings2
     public SeElevenLabs ElevenLabs { get; set; } = new();
     public SePiper Piper { get; set; } = new();
     public SeAppearance Appearance { get; set; } = new();
+    public SeSynchronization Synchronization { get; set; } = new();
 
     /// <summary>
     /// Words to ignore during spell check
@@ -66,6 +66,8 @@ public class SeGeneral
     public bool ListViewShowColumnWpm { get; set; } = false;
     public bool ListViewShowColumnDuration { get; set; } = false;
     public bool ListViewShowColumnLanguage { get; set; } = false;
+    public bool CustomErrorRulesHighlight { get; set; } = true;
+    public List<SeCustomErrorRule> CustomErrorRules { get; set; } = new();
 
 }
 
@@ -142,6 +144,10 @@ public class SeAppearance
     public string GridAlternatingRowColorDark { get; set; } = "#272727";
 
     public bool ShowHorizontalLineAboveToolbar { get; set; } = false;
+    public bool ShowHints { get; set; } = true;
+    public string Theme { get; set; } = "System";
+    public string DarkModeBackgroundColor { get; set; } = "#1E1E1E";
+    public string DarkModeForegroundColor { get; set; } = "#DCDCDC";
     public string SpellCheckHighlightColor { get; set; } = "#E8443A";
 
     public bool ToolbarShowFileNew { get; set; } = true;

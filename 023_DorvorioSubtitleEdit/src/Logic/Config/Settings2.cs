@@ -8,13 +8,12 @@ namespace Dorvorio.SubtitleEdit.Logic.Config;
 /// Property names are the JSON keys, matched case-insensitively on read. Renaming one makes older
 /// files lose that value without error, because unknown keys are skipped.
 /// </summary>
-public class Settings2
+/// <summary>
+/// The shortcut, colour, surround and custom search half of the settings root; the sections are in Settings2.2.cs,
+/// which also holds General.
+/// </summary>
+public partial class Settings2
 {
-    /// <summary>
-    /// No initializer, so this stays null when the file has no "General" entry.
-    /// </summary>
-    public SeGeneral General { get; set; }
-
     /// <summary>
     /// Both lists stay null, not empty, when absent from the file.
     /// </summary>

@@ -285,15 +285,15 @@ public static class AdvancedEffectCatalog
 
     /// <summary>
     /// Builds a new array on every call, with All first and the rest in picker order. Labels are
-    /// read from Settings2.Language when called, so they follow the current language. Counts start
+    /// read from Se.Language when called, so they follow the current language. Counts start
     /// at zero.
     /// </summary>
     public static AdvancedEffectCategoryItem[] MakeCategories()
     {
-        var ae = Settings2.Language.Assa;
+        var ae = Se.Language.Assa;
         return
         [
-            new AdvancedEffectCategoryItem(AdvancedEffectCategory.All, Settings2.Language.General.All, "mdi-view-grid", Color.FromRgb(96, 107, 125)),
+            new AdvancedEffectCategoryItem(AdvancedEffectCategory.All, Se.Language.General.All, "mdi-view-grid", Color.FromRgb(96, 107, 125)),
             new AdvancedEffectCategoryItem(AdvancedEffectCategory.Words, ae.AdvancedEffectCategoryWords, "mdi-music-note", Color.FromRgb(224, 79, 139)),
             new AdvancedEffectCategoryItem(AdvancedEffectCategory.InOut, ae.AdvancedEffectCategoryInOut, "mdi-animation-play", Color.FromRgb(47, 143, 224)),
             new AdvancedEffectCategoryItem(AdvancedEffectCategory.TextFx, ae.AdvancedEffectCategoryTextFx, "mdi-creation", Color.FromRgb(155, 89, 214)),

@@ -40,9 +40,9 @@ internal static class AssaDrawAnimationPanel
 
         // in / loop / out segmented picker
         var mode = new Grid { ColumnDefinitions = new ColumnDefinitions("*,*,*"), ColumnSpacing = 4 };
-        var modeIn = MakeSegment(Settings2.Language.Assa.DrawAnimationIn, vm.EditInEffectCommand, Part.In);
-        var modeLoop = MakeSegment(Settings2.Language.Assa.DrawAnimationLoop, vm.EditLoopEffectCommand, Part.Loop);
-        var modeOut = MakeSegment(Settings2.Language.Assa.DrawAnimationOut, vm.EditOutEffectCommand, Part.Out);
+        var modeIn = MakeSegment(Se.Language.Assa.DrawAnimationIn, vm.EditInEffectCommand, Part.In);
+        var modeLoop = MakeSegment(Se.Language.Assa.DrawAnimationLoop, vm.EditLoopEffectCommand, Part.Loop);
+        var modeOut = MakeSegment(Se.Language.Assa.DrawAnimationOut, vm.EditOutEffectCommand, Part.Out);
         Grid.SetColumn(modeLoop, 1);
         Grid.SetColumn(modeOut, 2);
         mode.Children.Add(modeIn);
@@ -80,7 +80,7 @@ internal static class AssaDrawAnimationPanel
         // timing + preview of the edited effect
         var duration = EditorChrome.MakeField("EditedEffectMs", 1, 60000, double.NaN, "ms", "0");
         duration.Increment = 50;
-        AutomationProperties.SetName(duration, Settings2.Language.General.Duration);
+        AutomationProperties.SetName(duration, Se.Language.General.Duration);
 
         var play = new Button
         {
@@ -101,24 +101,24 @@ internal static class AssaDrawAnimationPanel
         };
         play.Bind(AutomationProperties.NameProperty, new Binding("IsPlayingAnimation")
         {
-            Converter = new FuncValueConverter<bool, string>(playing => playing ? Settings2.Language.Assa.DrawAnimationStop : Settings2.Language.Assa.DrawAnimationPlay)
+            Converter = new FuncValueConverter<bool, string>(playing => playing ? Se.Language.Assa.DrawAnimationStop : Se.Language.Assa.DrawAnimationPlay)
         });
         // The tooltip is attached only if hints were enabled when the panel was built; toggling
         // the setting later does not add or remove it.
-        if (Settings2.Settings.Appearance.ShowHints)
+        if (Se.Settings.Appearance.ShowHints)
         {
             play.Bind(ToolTip.TipProperty, new Binding("IsPlayingAnimation")
             {
-                Converter = new FuncValueConverter<bool, string>(playing => playing ? Settings2.Language.Assa.DrawAnimationStop : Settings2.Language.Assa.DrawAnimationPlay)
+                Converter = new FuncValueConverter<bool, string>(playing => playing ? Se.Language.Assa.DrawAnimationStop : Se.Language.Assa.DrawAnimationPlay)
             });
         }
 
-        root.Children.Add(EditorChrome.MakePropertyRow(Settings2.Language.General.Duration, duration, play));
+        root.Children.Add(EditorChrome.MakePropertyRow(Se.Language.General.Duration, duration, play));
 
         // shown while the loop is blocked
         var loopBlocked = new TextBlock
         {
-            Text = Settings2.Language.Assa.DrawAnimationLoopBlocked,
+            Text = Se.Language.Assa.DrawAnimationLoopBlocked,
             FontSize = 11.5,
             TextWrapping = TextWrapping.Wrap,
             Foreground = new SolidColorBrush(Color.FromRgb(230, 160, 40))
@@ -129,7 +129,7 @@ internal static class AssaDrawAnimationPanel
         // layer hint
         root.Children.Add(new TextBlock
         {
-            Text = Settings2.Language.Assa.DrawAnimationLayerHint,
+            Text = Se.Language.Assa.DrawAnimationLayerHint,
             FontSize = 11,
             TextWrapping = TextWrapping.Wrap,
             Foreground = EditorChrome.FaintTextBrush
@@ -185,7 +185,7 @@ internal static class AssaDrawAnimationPanel
 
         header.Children.Add(chevron);
 
-        var title = EditorChrome.MakeSectionHeader(Settings2.Language.Assa.DrawAnimation);
+        var title = EditorChrome.MakeSectionHeader(Se.Language.Assa.DrawAnimation);
         Grid.SetColumn(title, 1);
         header.Children.Add(title);
 
@@ -204,7 +204,7 @@ internal static class AssaDrawAnimationPanel
             Padding = new Thickness(0),
             HorizontalAlignment = HorizontalAlignment.Stretch,
             HorizontalContentAlignment = HorizontalAlignment.Stretch,
-            [AutomationProperties.NameProperty] = Settings2.Language.Assa.DrawAnimation
+            [AutomationProperties.NameProperty] = Se.Language.Assa.DrawAnimation
         };
     }
 
@@ -307,7 +307,7 @@ internal static class AssaDrawAnimationPanel
     /// </summary>
     public static string GetLoopName(DrawLoopEffect effect)
     {
-        var language = Settings2.Language.Assa;
+        var language = Se.Language.Assa;
         return effect switch
         {
             DrawLoopEffect.Spin => language.DrawAnimationSpin,
@@ -317,7 +317,7 @@ internal static class AssaDrawAnimationPanel
             DrawLoopEffect.Shake => language.DrawAnimationShake,
             DrawLoopEffect.Swing => language.DrawAnimationSwing,
             DrawLoopEffect.Flip => language.DrawAnimationFlip,
-            _ => Settings2.Language.General.None
+            _ => Se.Language.General.None
         };
     }
 
@@ -395,7 +395,7 @@ internal static class AssaDrawAnimationPanel
     /// </summary>
     public static string GetName(DrawAnimationEffect effect, bool isOut)
     {
-        var language = Settings2.Language.Assa;
+        var language = Se.Language.Assa;
         return effect switch
         {
             DrawAnimationEffect.Fade => language.DrawAnimationFade,
@@ -406,7 +406,7 @@ internal static class AssaDrawAnimationPanel
             DrawAnimationEffect.Right => isOut ? language.DrawAnimationToRight : language.DrawAnimationFromRight,
             DrawAnimationEffect.Top => isOut ? language.DrawAnimationToTop : language.DrawAnimationFromTop,
             DrawAnimationEffect.Bottom => isOut ? language.DrawAnimationToBottom : language.DrawAnimationFromBottom,
-            _ => Settings2.Language.General.None
+            _ => Se.Language.General.None
         };
     }
 }

@@ -64,7 +64,7 @@ namespace Dorvorio.SubtitleEdit.Features.Edit.MultipleReplace
             // Every add or remove refreshes the count text, including removals done by edit.
             Rules.CollectionChanged += (_, _) => UpdateRulesInfo();
             RulesInfo = string.Empty;
-            Title = Settings2.Language.Edit.MultipleReplace.AddRules;
+            Title = Se.Language.Edit.MultipleReplace.AddRules;
 
             UpdateRulesInfo();
         }
@@ -74,7 +74,7 @@ namespace Dorvorio.SubtitleEdit.Features.Edit.MultipleReplace
         /// </summary>
         public void Initialize(string categoryName, MultipleReplaceType type, bool wholeWord)
         {
-            Title = string.Format(Settings2.Language.Edit.MultipleReplace.AddRulesToX, categoryName);
+            Title = string.Format(Se.Language.Edit.MultipleReplace.AddRulesToX, categoryName);
             SetType(type);
             IsWholeWord = wholeWord;
         }
@@ -103,7 +103,7 @@ namespace Dorvorio.SubtitleEdit.Features.Edit.MultipleReplace
 
         private void UpdateRulesInfo()
         {
-            RulesInfo = string.Format(Settings2.Language.Edit.MultipleReplace.XRules, Rules.Count);
+            RulesInfo = string.Format(Se.Language.Edit.MultipleReplace.XRules, Rules.Count);
         }
 
         [RelayCommand]
@@ -200,8 +200,8 @@ namespace Dorvorio.SubtitleEdit.Features.Edit.MultipleReplace
             {
                 var result = await MessageBox.Show(
                     Window,
-                    Settings2.Language.General.DiscardChangesTitle,
-                    string.Format(Settings2.Language.Edit.MultipleReplace.DiscardXRules, Rules.Count),
+                    Se.Language.General.DiscardChangesTitle,
+                    string.Format(Se.Language.Edit.MultipleReplace.DiscardXRules, Rules.Count),
                     MessageBoxButtons.YesNo,
                     MessageBoxIcon.Question);
 

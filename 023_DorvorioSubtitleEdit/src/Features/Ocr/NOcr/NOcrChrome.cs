@@ -82,8 +82,8 @@ namespace Dorvorio.SubtitleEdit.Features.Ocr.NOcr
 
         internal static StackPanel MakeZoomBar(ICommand zoomOut, ICommand zoomIn, string zoomInfoProperty, string? isEnabledProperty = null)
         {
-            var minus = EditorChrome.CreateToolButton("mdi-magnify-minus", Settings2.Language.Ocr.NOcrZoomOut, zoomOut);
-            var plus = EditorChrome.CreateToolButton("mdi-magnify-plus", Settings2.Language.Ocr.NOcrZoomIn, zoomIn);
+            var minus = EditorChrome.CreateToolButton("mdi-magnify-minus", Se.Language.Ocr.NOcrZoomOut, zoomOut);
+            var plus = EditorChrome.CreateToolButton("mdi-magnify-plus", Se.Language.Ocr.NOcrZoomIn, zoomIn);
 
             if (isEnabledProperty != null)
             {
@@ -112,12 +112,12 @@ namespace Dorvorio.SubtitleEdit.Features.Ocr.NOcr
         internal static Button MakeDrawingTipsButton(Func<Task> showDrawingTips)
         {
             var button = EditorChrome.CreateToolButton(
-                "mdi-information", Settings2.Language.General.Help, null);
+                "mdi-information", Se.Language.General.Help, null);
             // The tooltip is attached only if hints are enabled when the button is built. Changing
             // the setting later does not add or remove it.
-            if (Settings2.Settings.Appearance.ShowHints)
+            if (Se.Settings.Appearance.ShowHints)
             {
-                ToolTip.SetTip(button, Settings2.Language.Ocr.NOcrDrawHelp);
+                ToolTip.SetTip(button, Se.Language.Ocr.NOcrDrawHelp);
             }
 
             // The button is created without a command, so this click handler is the only thing
@@ -157,7 +157,7 @@ namespace Dorvorio.SubtitleEdit.Features.Ocr.NOcr
                 VerticalAlignment = VerticalAlignment.Center,
                 Children =
                 {
-                    EditorChrome.MakeDimLabel(Settings2.Language.Ocr.DrawMode, new Thickness(0, 0, 2, 0)),
+                    EditorChrome.MakeDimLabel(Se.Language.Ocr.DrawMode, new Thickness(0, 0, 2, 0)),
                     foreground,
                     background,
                 },

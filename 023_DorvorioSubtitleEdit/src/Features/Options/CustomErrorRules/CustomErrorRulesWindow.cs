@@ -18,7 +18,7 @@ namespace Dorvorio.SubtitleEdit.Features.Options.CustomErrorRules
 
         public CustomErrorRulesWindow(CustomErrorRulesViewModel vm)
         {
-            var l = Settings2.Language.Options.Settings;
+            var l = Se.Language.Options.Settings;
             UiUtil.InitializeWindow(this, GetType().Name);
             Title = l.CustomErrorRules;
             CanResize = true;
@@ -44,12 +44,12 @@ namespace Dorvorio.SubtitleEdit.Features.Options.CustomErrorRules
             toHighlightPanel.Children.Add(EditorChrome.MakeWrappingDimLabel(l.CustomErrorRulesHint));
 
             // Rules list + toolbar
-            var addButton = EditorChrome.MakeTextToolButton("mdi-plus", Settings2.Language.General.Add, vm.AddCommand);
+            var addButton = EditorChrome.MakeTextToolButton("mdi-plus", Se.Language.General.Add, vm.AddCommand);
             // Remove, move up and move down stay disabled while HasSelectedRule is false, so those
             // commands are only offered when a rule is selected.
-            var removeButton = UiUtil.WithBindIsEnabled(EditorChrome.MakeTextToolButton("mdi-trash-can-outline", Settings2.Language.General.Remove, vm.RemoveCommand), nameof(CustomErrorRulesViewModel.HasSelectedRule));
-            var upButton = UiUtil.WithBindIsEnabled(EditorChrome.MakeTextToolButton("mdi-arrow-up-thin", Settings2.Language.General.MoveUp, vm.MoveUpCommand), nameof(CustomErrorRulesViewModel.HasSelectedRule));
-            var downButton = UiUtil.WithBindIsEnabled(EditorChrome.MakeTextToolButton("mdi-arrow-down-thin", Settings2.Language.General.MoveDown, vm.MoveDownCommand), nameof(CustomErrorRulesViewModel.HasSelectedRule));
+            var removeButton = UiUtil.WithBindIsEnabled(EditorChrome.MakeTextToolButton("mdi-trash-can-outline", Se.Language.General.Remove, vm.RemoveCommand), nameof(CustomErrorRulesViewModel.HasSelectedRule));
+            var upButton = UiUtil.WithBindIsEnabled(EditorChrome.MakeTextToolButton("mdi-arrow-up-thin", Se.Language.General.MoveUp, vm.MoveUpCommand), nameof(CustomErrorRulesViewModel.HasSelectedRule));
+            var downButton = UiUtil.WithBindIsEnabled(EditorChrome.MakeTextToolButton("mdi-arrow-down-thin", Se.Language.General.MoveDown, vm.MoveDownCommand), nameof(CustomErrorRulesViewModel.HasSelectedRule));
 
             var buttonsPanel = new StackPanel
             {
@@ -75,7 +75,7 @@ namespace Dorvorio.SubtitleEdit.Features.Options.CustomErrorRules
                 Children =
                 {
                     EditorChrome.MakeEditorSection(l.CustomErrorRules, toHighlightPanel, null, true),
-                    EditorChrome.MakeEditorSection(Settings2.Language.General.Rules, rulesGrid, buttonsPanel, false),
+                    EditorChrome.MakeEditorSection(Se.Language.General.Rules, rulesGrid, buttonsPanel, false),
                     EditorChrome.MakeEditorSection(l.CustomErrorRuleSelected, editRuleSettingsPanel, null, false),
                     EditorChrome.MakeEditorSection(l.CustomErrorRuleTest, testPanel, null, false),
                 }
@@ -115,7 +115,7 @@ namespace Dorvorio.SubtitleEdit.Features.Options.CustomErrorRules
             grid.ItemsSource = vm.Rules;
             grid.Columns.Add(new SeTableViewColumn
             {
-                Header = Settings2.Language.General.Enabled,
+                Header = Se.Language.General.Enabled,
                 Width = new GridLength(80),
                 CellTheme = UiUtil.TableViewNoPaddingCellTheme,
                 HeaderTheme = UiUtil.TableViewColumnHeaderTheme,
@@ -129,13 +129,13 @@ namespace Dorvorio.SubtitleEdit.Features.Options.CustomErrorRules
                         VerticalAlignment = VerticalAlignment.Center,
                         [!ToggleButton.IsCheckedProperty] = new Binding(nameof(CustomErrorRuleItem.IsEnabled)) { Mode = BindingMode.TwoWay },
                     };
-                    AutomationProperties.SetName(cbx, Settings2.Language.General.Enabled);
+                    AutomationProperties.SetName(cbx, Se.Language.General.Enabled);
                     return cbx;
                 }, false),
             });
             grid.Columns.Add(new SeTableViewColumn
             {
-                Header = Settings2.Language.General.Name,
+                Header = Se.Language.General.Name,
                 Binding = new Binding(nameof(CustomErrorRuleItem.Name)),
                 Width = new GridLength(1, GridUnitType.Star),
                 CellTheme = UiUtil.TableViewCellTheme,
@@ -143,7 +143,7 @@ namespace Dorvorio.SubtitleEdit.Features.Options.CustomErrorRules
             });
             grid.Columns.Add(new SeTableViewColumn
             {
-                Header = Settings2.Language.General.RegularExpression,
+                Header = Se.Language.General.RegularExpression,
                 Binding = new Binding(nameof(CustomErrorRuleItem.Pattern)),
                 Width = new GridLength(2, GridUnitType.Star),
                 CellTheme = UiUtil.TableViewCellTheme,
@@ -153,7 +153,7 @@ namespace Dorvorio.SubtitleEdit.Features.Options.CustomErrorRules
             // fields, HasSelectedRule and the remove and move buttons all follow; the explicit
             // Source is needed because the grid's rows take each rule as their data context.
             grid.Bind(Avalonia.Controls.Primitives.SelectingItemsControl.SelectedItemProperty, new Binding(nameof(CustomErrorRulesViewModel.SelectedRule)) { Source = vm, Mode = BindingMode.TwoWay });
-            AutomationProperties.SetName(grid, Settings2.Language.Options.Settings.CustomErrorRules);
+            AutomationProperties.SetName(grid, Se.Language.Options.Settings.CustomErrorRules);
 
             return EditorChrome.MakeListFrame(grid, true);
         }
@@ -172,20 +172,20 @@ namespace Dorvorio.SubtitleEdit.Features.Options.CustomErrorRules
                 HorizontalAlignment = HorizontalAlignment.Stretch,
                 [!TextBox.TextProperty] = new Binding(nameof(CustomErrorRulesViewModel.SelectedRule) + "." + nameof(CustomErrorRuleItem.Name)) { Mode = BindingMode.TwoWay },
             };
-            textBoxName = EditorChrome.AsTextField(textBoxNameTemp, Settings2.Language.General.Name);
+            textBoxName = EditorChrome.AsTextField(textBoxNameTemp, Se.Language.General.Name);
 
             var textBoxPattern = EditorChrome.AsTextField(new TextBox
             {
                 HorizontalAlignment = HorizontalAlignment.Stretch,
                 [!TextBox.TextProperty] = new Binding(nameof(CustomErrorRulesViewModel.SelectedRule) + "." + nameof(CustomErrorRuleItem.Pattern)) { Mode = BindingMode.TwoWay },
-            }, Settings2.Language.General.RegularExpression);
+            }, Se.Language.General.RegularExpression);
 
             // The label is shown only when the selected rule reports IsPatternValid as false. When
             // no rule is selected the path cannot resolve, and FallbackValue false keeps the label
             // hidden rather than flagging an empty editor as invalid.
             var invalidRegExLabel = new TextBlock
             {
-                Text = Settings2.Language.SourceView.InvalidRegularExpression,
+                Text = Se.Language.SourceView.InvalidRegularExpression,
                 Foreground = EditorChrome.DimTextBrush,
                 [!Visual.IsVisibleProperty] = new Binding(nameof(CustomErrorRulesViewModel.SelectedRule) + "." + nameof(CustomErrorRuleItem.IsPatternValid))
                 {
@@ -194,24 +194,24 @@ namespace Dorvorio.SubtitleEdit.Features.Options.CustomErrorRules
                 },
             };
 
-            var checkBoxMatchCase = EditorChrome.MakeToggleRow(nameof(CustomErrorRulesViewModel.SelectedRule) + "." + nameof(CustomErrorRuleItem.MatchCase), Settings2.Language.General.CaseSensitive);
+            var checkBoxMatchCase = EditorChrome.MakeToggleRow(nameof(CustomErrorRulesViewModel.SelectedRule) + "." + nameof(CustomErrorRuleItem.MatchCase), Se.Language.General.CaseSensitive);
 
             // The color picker is given the view model together with the SelectedRule.Color path,
             // so the chosen color goes onto the selected rule.
             var colorComboBox = UiUtil.MakeColorPickerButton(vm, nameof(CustomErrorRulesViewModel.SelectedRule) + "." + nameof(CustomErrorRuleItem.Color), true);
             colorComboBox.HorizontalAlignment = HorizontalAlignment.Left;
-            AutomationProperties.SetName(colorComboBox, Settings2.Language.General.Color);
+            AutomationProperties.SetName(colorComboBox, Se.Language.General.Color);
 
             var panel = new StackPanel
             {
                 Spacing = 8,
                 Children =
                 {
-                    EditorChrome.MakeLabeledRow(Settings2.Language.General.Name, textBoxName, LabelWidth),
-                    EditorChrome.MakeLabeledRow(Settings2.Language.General.RegularExpression, textBoxPattern, LabelWidth),
+                    EditorChrome.MakeLabeledRow(Se.Language.General.Name, textBoxName, LabelWidth),
+                    EditorChrome.MakeLabeledRow(Se.Language.General.RegularExpression, textBoxPattern, LabelWidth),
                     invalidRegExLabel,
                     checkBoxMatchCase,
-                    EditorChrome.MakeLabeledRow(Settings2.Language.General.Color, colorComboBox, LabelWidth)
+                    EditorChrome.MakeLabeledRow(Se.Language.General.Color, colorComboBox, LabelWidth)
                 }
             };
             // With no rule selected the whole editor is disabled, so no field can be typed into
@@ -232,7 +232,7 @@ namespace Dorvorio.SubtitleEdit.Features.Options.CustomErrorRules
                 AcceptsReturn = true,
                 Height = 60,
                 [!TextBox.TextProperty] = new Binding(nameof(CustomErrorRulesViewModel.TestText)) { Mode = BindingMode.TwoWay },
-            }, Settings2.Language.General.SampleText);
+            }, Se.Language.General.SampleText);
 
             var resultLabel = new TextBlock
             {
@@ -244,7 +244,7 @@ namespace Dorvorio.SubtitleEdit.Features.Options.CustomErrorRules
                 Spacing = 8,
                 Children =
                 {
-                    EditorChrome.MakeLabeledRow(Settings2.Language.General.SampleText, sampleTextBox, LabelWidth),
+                    EditorChrome.MakeLabeledRow(Se.Language.General.SampleText, sampleTextBox, LabelWidth),
                     resultLabel,
                 }
             };

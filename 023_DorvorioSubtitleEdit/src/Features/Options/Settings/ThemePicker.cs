@@ -229,7 +229,7 @@ internal static class ThemePicker
             case "Dark":
                 // Dark reads the user's configured dark colors, so its preview follows the
                 // settings as they were when the card was built.
-                var appearance = Settings2.Settings.Appearance;
+                var appearance = Se.Settings.Appearance;
                 var bg = TryParse(appearance.DarkModeBackgroundColor, EditorChrome.DefaultDarkBase);
                 var fg = TryParse(appearance.DarkModeForegroundColor, Color.FromRgb(0xDC, 0xDC, 0xDC));
                 return new Palette(

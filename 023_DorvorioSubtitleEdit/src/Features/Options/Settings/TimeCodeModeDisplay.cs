@@ -19,9 +19,9 @@ public class TimeCodeModeDisplay
     {
         return
         [
-            new TimeCodeModeDisplay { Name = Settings2.Language.Options.Settings.TimeCodeModeTime, Mode = TimeCodeMode.Time },
-            new TimeCodeModeDisplay { Name = Settings2.Language.Options.Settings.TimeCodeModeFrames, Mode = TimeCodeMode.Frames },
-            new TimeCodeModeDisplay { Name = Settings2.Language.Options.Settings.TimeCodeModeFrameNumbers, Mode = TimeCodeMode.FrameNumbers },
+            new TimeCodeModeDisplay { Name = Se.Language.Options.Settings.TimeCodeModeTime, Mode = TimeCodeMode.Time },
+            new TimeCodeModeDisplay { Name = Se.Language.Options.Settings.TimeCodeModeFrames, Mode = TimeCodeMode.Frames },
+            new TimeCodeModeDisplay { Name = Se.Language.Options.Settings.TimeCodeModeFrameNumbers, Mode = TimeCodeMode.FrameNumbers },
         ];
     }
 }

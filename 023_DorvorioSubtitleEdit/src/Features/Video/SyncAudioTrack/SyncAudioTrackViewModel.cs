@@ -70,7 +70,7 @@ public partial class SyncAudioTrackViewModel : ObservableObject
     private double _durationSeconds;
     private List<int> _streamIndexes = new();
     private CancellationTokenSource? _cancellationTokenSource;
-    private readonly SleepInhibitorScope _sleepInhibitor = new(Settings2.Language.Video.SyncAudioTrackTitle);
+    private readonly SleepInhibitorScope _sleepInhibitor = new(Se.Language.Video.SyncAudioTrackTitle);
 
     public SyncAudioTrackViewModel(IFileHelper fileHelper, IWindowService windowService)
     {
@@ -127,7 +127,7 @@ public partial class SyncAudioTrackViewModel : ObservableObject
 
         IsAudioTrackPickerVisible = AudioTracks.Count > 1;
 #pragma warning disable CA1863
-        ErrorText = AudioTracks.Count == 0 ? Settings2.Language.Video.SyncAudioTrackNoAudio : string.Empty;
+        ErrorText = AudioTracks.Count == 0 ? Se.Language.Video.SyncAudioTrackNoAudio : string.Empty;
 #pragma warning restore CA1863
         SelectedAudioTrack = AudioTracks.FirstOrDefault();
     }
@@ -166,7 +166,7 @@ public partial class SyncAudioTrackViewModel : ObservableObject
 
         var extension = Path.GetExtension(_videoFileName);
         var suggestedFileName = Path.Combine(Path.GetDirectoryName(_videoFileName) ?? string.Empty, Path.GetFileNameWithoutExtension(_videoFileName) + "_synced" + extension);
-        var outputFileName = await _fileHelper.PickSaveFile(Window!, extension, suggestedFileName, Settings2.Language.Video.SyncAudioTrackSaveVideoDotDotDot);
+        var outputFileName = await _fileHelper.PickSaveFile(Window!, extension, suggestedFileName, Se.Language.Video.SyncAudioTrackSaveVideoDotDotDot);
         if (string.IsNullOrEmpty(outputFileName))
         {
             return;
@@ -177,7 +177,7 @@ public partial class SyncAudioTrackViewModel : ObservableObject
         // name differing only in case is refused too.
         if (string.Equals(Path.GetFullPath(outputFileName), Path.GetFullPath(_videoFileName), StringComparison.OrdinalIgnoreCase))
         {
-            await MessageBox.Show(Window!, Settings2.Language.General.Error, string.Format(Settings2.Language.General.CouldNotSaveFileXErrorY, outputFileName, string.Empty), MessageBoxButtons.OK, MessageBoxIcon.Error);
+            await MessageBox.Show(Window!, Se.Language.General.Error, string.Format(Se.Language.General.CouldNotSaveFileXErrorY, outputFileName, string.Empty), MessageBoxButtons.OK, MessageBoxIcon.Error);
             return;
         }
 
@@ -190,7 +190,7 @@ public partial class SyncAudioTrackViewModel : ObservableObject
         IsSaving = true;
         ProgressValue = 0;
 #pragma warning disable CA1863
-        ProgressText = Settings2.Language.Video.SyncAudioTrackSaving;
+        ProgressText = Se.Language.Video.SyncAudioTrackSaving;
 #pragma warning restore CA1863
 
         Process? process = null;
@@ -270,13 +270,13 @@ public partial class SyncAudioTrackViewModel : ObservableObject
             TryDelete(outputFileName);
             // Only the last 6 non-blank ffmpeg lines go into the message box; the full output goes
             // to the log.
-            await MessageBox.Show(Window!, Settings2.Language.General.Error, string.Format(Settings2.Language.General.CouldNotSaveFileXErrorY, outputFileName, LastLines(errors, 6)), MessageBoxButtons.OK, MessageBoxIcon.Error);
+            await MessageBox.Show(Window!, Se.Language.General.Error, string.Format(Se.Language.General.CouldNotSaveFileXErrorY, outputFileName, LastLines(errors, 6)), MessageBoxButtons.OK, MessageBoxIcon.Error);
             return;
         }
 
         SavedFileName = outputFileName;
         await _windowService.ShowDialogAsync<PromptFileSavedWindow, PromptFileSavedViewModel>(Window!, vm =>
-            vm.Initialize(Settings2.Language.General.FileSaved, string.Format(Settings2.Language.General.FileSavedToX, outputFileName), outputFileName, true, true));
+            vm.Initialize(Se.Language.General.FileSaved, string.Format(Se.Language.General.FileSavedToX, outputFileName), outputFileName, true, true));
     }
 
     /// <summary>
@@ -376,7 +376,7 @@ public partial class SyncAudioTrackViewModel : ObservableObject
             }
             catch (Exception exception)
             {
-                Settings2.LogError(exception, "Sync audio track: unable to open " + _videoFileName);
+                Se.LogError(exception, "Sync audio track: unable to open " + _videoFileName);
             }
         });
     }

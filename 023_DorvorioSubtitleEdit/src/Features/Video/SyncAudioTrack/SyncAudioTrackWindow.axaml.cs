@@ -20,7 +20,7 @@ public class SyncAudioTrackWindow : Window
     public SyncAudioTrackWindow(SyncAudioTrackViewModel vm)
     {
         UiUtil.InitializeWindow(this, GetType().Name);
-        Title = Settings2.Language.Video.SyncAudioTrackTitle;
+        Title = Se.Language.Video.SyncAudioTrackTitle;
         CanResize = true;
         Width = 900;
         Height = 700;
@@ -37,7 +37,7 @@ public class SyncAudioTrackWindow : Window
         vm.VideoPlayer = InitVideoPlayer.MakeVideoPlayer();
         vm.VideoPlayer.FullScreenIsVisible = false;
 
-        var lng = Settings2.Language.Video;
+        var lng = Se.Language.Video;
 
         // The track picker - its visibility is driven by the view model.
         var trackLabel = EditorChrome.MakeDimLabel(lng.SyncAudioTrackAudioTrack, new Thickness(0, 0, 8, 0));
@@ -65,7 +65,7 @@ public class SyncAudioTrackWindow : Window
         offsetRow.Children.Add(MakeNudgeButton(vm, "+10"));
         offsetRow.Children.Add(MakeNudgeButton(vm, "+100"));
         offsetRow.Children.Add(MakeNudgeButton(vm, "+1000"));
-        offsetRow.Children.Add(EditorChrome.MakeTextToolButton("mdi-restore", Settings2.Language.General.Reset, vm.ResetOffsetCommand));
+        offsetRow.Children.Add(EditorChrome.MakeTextToolButton("mdi-restore", Se.Language.General.Reset, vm.ResetOffsetCommand));
 
         var hint = new TextBlock
         {
@@ -105,7 +105,7 @@ public class SyncAudioTrackWindow : Window
         saveButton.Classes.Add("primary");
         // Disabling Save while IsSaving is true keeps a second save from starting over one already
         // running.
-        saveButton.Bind(InputElement.IsEnabledProperty, new Avalonia.Data.Binding(nameof(SyncAudioTrackViewModel.IsSaving)) { Converter = ValueConverters.InverseBooleanConverter.Instance });
+        saveButton.Bind(InputElement.IsEnabledProperty, new Avalonia.Data.Binding(nameof(SyncAudioTrackViewModel.IsSaving)) { Converter = Logic.ValueConverters.InverseBooleanConverter.Instance });
         var cancelButton = UiUtil.MakeButtonCancel(vm.CancelCommand);
         var buttonBar = EditorChrome.MakeButtonBar(null, cancelButton, saveButton);
 

@@ -22,7 +22,7 @@ namespace Dorvorio.SubtitleEdit.Features.Video.SyncToAudio;
 public partial class SyncToAudioViewModel : ObservableObject
 {
     private readonly IFileHelper _fileHelper;
-    private readonly SleepInhibitorScope _sleepInhibitor = new(Settings2.Language.Video.SyncToAudioTitle);
+    private readonly SleepInhibitorScope _sleepInhibitor = new(Se.Language.Video.SyncToAudioTitle);
     private WavePeakData2 _wavePeaks;
     private double[] _speechSignal;
     private bool _speechSignalComputed;
@@ -89,11 +89,11 @@ public partial class SyncToAudioViewModel : ObservableObject
     {
         _fileHelper = fileHelper;
 
-        ReferenceSubtitleDisplayName = Settings2.Language.Video.SyncToAudioNoReferenceSubtitle;
+        ReferenceSubtitleDisplayName = Se.Language.Video.SyncToAudioNoReferenceSubtitle;
         // A stored setting outside 1 to 36000 seconds is pulled back into range before it reaches
         // the search options.
-        MaxOffsetSeconds = Math.Clamp(Settings2.Settings.Synchronization.SyncToAudioMaxOffsetSeconds, 1, 36000);
-        TryFrameRates = Settings2.Settings.Synchronization.SyncToAudioTryFrameRates;
+        MaxOffsetSeconds = Math.Clamp(Se.Settings.Synchronization.SyncToAudioMaxOffsetSeconds, 1, 36000);
+        TryFrameRates = Se.Settings.Synchronization.SyncToAudioTryFrameRates;
     }
 
     public void Initialize(IEnumerable<SubtitleLineViewModel> lines, WavePeakData2 wavePeaks, double videoFrameRate, string lastOpenedFilePath)
@@ -114,7 +114,7 @@ public partial class SyncToAudioViewModel : ObservableObject
         {
             UseAudioReference = false;
             UseSubtitleReference = true;
-            ErrorText = Settings2.Language.Video.SyncToAudioNoWaveform;
+            ErrorText = Se.Language.Video.SyncToAudioNoWaveform;
         }
     }
 
@@ -146,7 +146,7 @@ public partial class SyncToAudioViewModel : ObservableObject
 
         var fileName = await _fileHelper.PickOpenSubtitleFile(
             Window,
-            Settings2.Language.General.OpenSubtitleFileTitle,
+            Se.Language.General.OpenSubtitleFileTitle,
             false,
             _lastOpenedFilePath,
             false);
@@ -178,7 +178,7 @@ public partial class SyncToAudioViewModel : ObservableObject
         // work starts.
         if (_lines.Count == 0)
         {
-            ErrorText = Settings2.Language.Video.SyncToAudioNoLines;
+            ErrorText = Se.Language.Video.SyncToAudioNoLines;
             return;
         }
 
@@ -189,7 +189,7 @@ public partial class SyncToAudioViewModel : ObservableObject
         var referenceFileName = ReferenceSubtitleFileName;
         if (!useAudio && string.IsNullOrEmpty(referenceFileName))
         {
-            ErrorText = Settings2.Language.Video.SyncToAudioPickReferenceSubtitle;
+            ErrorText = Se.Language.Video.SyncToAudioPickReferenceSubtitle;
             return;
         }
 
@@ -201,7 +201,7 @@ public partial class SyncToAudioViewModel : ObservableObject
 
         IsAnalyzing = true;
         ProgressValue = 0;
-        ProgressText = Settings2.Language.Video.SyncToAudioAnalyzing;
+        ProgressText = Se.Language.Video.SyncToAudioAnalyzing;
         var progress = new Progress<double>(p => ProgressValue = p * 100);
         try
         {
@@ -224,8 +224,8 @@ public partial class SyncToAudioViewModel : ObservableObject
             if (result == null)
             {
                 ErrorText = useAudio
-                    ? Settings2.Language.Video.SyncToAudioNoSpeechFound
-                    : Settings2.Language.Video.SyncToAudioReferenceSubtitleEmpty;
+                    ? Se.Language.Video.SyncToAudioNoSpeechFound
+                    : Se.Language.Video.SyncToAudioReferenceSubtitleEmpty;
                 return;
             }
 
@@ -236,7 +236,7 @@ public partial class SyncToAudioViewModel : ObservableObject
         }
         catch (Exception exception)
         {
-            Settings2.LogError(exception, "Sync subtitle to audio failed");
+            Se.LogError(exception, "Sync subtitle to audio failed");
             ErrorText = exception.Message;
         }
         finally
@@ -278,11 +278,11 @@ public partial class SyncToAudioViewModel : ObservableObject
     private void ShowResult(AudioSubtitleSync.Result result)
     {
         Result = result;
-        ResultOffsetText = string.Format(CultureInfo.CurrentCulture, Settings2.Language.Video.SyncToAudioResultOffsetX, FormatOffset(result.OffsetSeconds));
+        ResultOffsetText = string.Format(CultureInfo.CurrentCulture, Se.Language.Video.SyncToAudioResultOffsetX, FormatOffset(result.OffsetSeconds));
         ResultFrameRateText = result.IsFrameRateChanged
-            ? string.Format(CultureInfo.CurrentCulture, Settings2.Language.Video.SyncToAudioResultFrameRateXToY, FormatFrameRate(result.FromFrameRate), FormatFrameRate(result.ToFrameRate))
-            : Settings2.Language.Video.SyncToAudioResultFrameRateUnchanged;
-        ResultConfidenceText = string.Format(CultureInfo.CurrentCulture, Settings2.Language.Video.SyncToAudioResultConfidenceX, Math.Round(result.Confidence * 100).ToString(CultureInfo.CurrentCulture));
+            ? string.Format(CultureInfo.CurrentCulture, Se.Language.Video.SyncToAudioResultFrameRateXToY, FormatFrameRate(result.FromFrameRate), FormatFrameRate(result.ToFrameRate))
+            : Se.Language.Video.SyncToAudioResultFrameRateUnchanged;
+        ResultConfidenceText = string.Format(CultureInfo.CurrentCulture, Se.Language.Video.SyncToAudioResultConfidenceX, Math.Round(result.Confidence * 100).ToString(CultureInfo.CurrentCulture));
         // Confidence is a 0–1 fraction shown as a percentage. Below 0.25 the UI flags the result
         // as low confidence.
         IsLowConfidence = result.Confidence < 0.25;
@@ -293,7 +293,7 @@ public partial class SyncToAudioViewModel : ObservableObject
     {
         // Zero is shown with a plus sign, for example "+0.00".
         var sign = seconds < 0 ? "-" : "+";
-        return sign + Math.Abs(seconds).ToString("0.00", CultureInfo.CurrentCulture) + " " + Settings2.Language.General.Seconds.ToLowerInvariant();
+        return sign + Math.Abs(seconds).ToString("0.00", CultureInfo.CurrentCulture) + " " + Se.Language.General.Seconds.ToLowerInvariant();
     }
 
     private static string FormatFrameRate(double frameRate)
@@ -340,9 +340,9 @@ public partial class SyncToAudioViewModel : ObservableObject
             return;
         }
 
-        Settings2.Settings.Synchronization.SyncToAudioMaxOffsetSeconds = MaxOffsetSeconds;
-        Settings2.Settings.Synchronization.SyncToAudioTryFrameRates = TryFrameRates;
-        Settings2.SaveSettings();
+        Se.Settings.Synchronization.SyncToAudioMaxOffsetSeconds = MaxOffsetSeconds;
+        Se.Settings.Synchronization.SyncToAudioTryFrameRates = TryFrameRates;
+        Se.SaveSettings();
 
         OkPressed = true;
         Window?.Close();

@@ -20,7 +20,7 @@ namespace Dorvorio.SubtitleEdit.Features.Video.SyncToAudio
         public SyncToAudioWindow(SyncToAudioViewModel vm)
         {
             UiUtil.InitializeWindow(this, GetType().Name);
-            Title = UiUtil.MakeWindowTitle(Settings2.Language.Video.SyncToAudioTitle);
+            Title = UiUtil.MakeWindowTitle(Se.Language.Video.SyncToAudioTitle);
             SizeToContent = SizeToContent.Height;
             Width = 560;
             CanResize = false;
@@ -31,7 +31,7 @@ namespace Dorvorio.SubtitleEdit.Features.Video.SyncToAudio
             vm.Window = this;
             DataContext = vm;
 
-            var c = Settings2.Language.Video;
+            var c = Se.Language.Video;
 
             var rbAudio = new RadioButton
             {
@@ -172,7 +172,7 @@ namespace Dorvorio.SubtitleEdit.Features.Video.SyncToAudio
                 Children =
                 {
                     EditorChrome.MakeEditorSection(c.SyncToAudioReference, referenceBody, first: true),
-                    EditorChrome.MakeEditorSection(Settings2.Language.General.Options, optionsBody),
+                    EditorChrome.MakeEditorSection(Se.Language.General.Options, optionsBody),
                     EditorChrome.MakeEditorSection(c.SyncToAudioResult, resultBody),
                 },
             };
@@ -188,7 +188,7 @@ namespace Dorvorio.SubtitleEdit.Features.Video.SyncToAudio
             {
                 Converter = InverseBooleanConverter.Instance,
             });
-            var btnOk = UiUtil.MakeButton(Settings2.Language.General.Apply, vm.OkCommand);
+            var btnOk = UiUtil.MakeButton(Se.Language.General.Apply, vm.OkCommand);
             btnOk.Classes.Add("primary");
             // Apply depends only on HasResult, so it stays enabled during a re-run if an earlier
             // result is still held.

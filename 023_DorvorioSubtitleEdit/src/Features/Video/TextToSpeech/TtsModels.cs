@@ -106,7 +106,7 @@ internal static class TtsMainEditorLook
     internal static string SettingsName(string what)
     {
         // For example, "Voice" gives "Voice - " followed by the localized word for settings.
-        return what + " - " + Settings2.Language.General.Settings;
+        return what + " - " + Se.Language.General.Settings;
     }
 }
 

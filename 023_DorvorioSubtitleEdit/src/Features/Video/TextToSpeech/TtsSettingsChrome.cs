@@ -227,7 +227,7 @@ internal static class TtsSettingsChrome
         button.Classes.Add("tool");
         // The visible text comes from a binding, so screen readers get the fixed Download name
         // instead.
-        AutomationProperties.SetName(button, Settings2.Language.General.Download);
+        AutomationProperties.SetName(button, Se.Language.General.Download);
         return button;
     }
 
@@ -240,7 +240,7 @@ internal static class TtsSettingsChrome
         // The tooltip and accessible text both name the model, so buttons in a list of models can
         // be told apart.
         var button = EditorChrome.CreateToolButton(
-           "mdi-download", Settings2.Language.General.Download + " " + modelKey, command, 26);
+           "mdi-download", Se.Language.General.Download + " " + modelKey, command, 26);
         // The model key is passed as the parameter, so a single command can serve every model's
         // button and tell which model to download.
         button.CommandParameter = modelKey;
@@ -373,7 +373,7 @@ internal static class TtsSettingsChrome
             FontSize = 12,
         };
         text[!TextBox.TextProperty] = new Binding(bindingPath);
-        AutomationProperties.SetName(text, Settings2.Language.General.InstallFolder);
+        AutomationProperties.SetName(text, Se.Language.General.InstallFolder);
 
         var grid = new Grid
         {
@@ -385,7 +385,7 @@ internal static class TtsSettingsChrome
         grid.ColumnDefinitions.Add(new ColumnDefinition(new GridLength(1, GridUnitType.Star)));
         grid.ColumnDefinitions.Add(new ColumnDefinition(GridLength.Auto));
         grid.Add(text, 0, 0);
-        grid.Add(MakeFolderButton(Settings2.Language.General.OpenContainingFolder, openCommand), 0, 1);
+        grid.Add(MakeFolderButton(Se.Language.General.OpenContainingFolder, openCommand), 0, 1);
         return grid;
     }
 

@@ -240,4 +240,24 @@ public class LanguageVideo
     /// deserialize without error.
     /// </summary>
     public string? VideoProperties { get; set; } = null;
+
+    public string? SyncToAudioHint { get; set; } = "Finds the offset between the subtitle lines and the speech in the audio (or a reference subtitle)";
+
+    public string? SyncToAudioLowConfidence { get; set; } = "Low confidence: check the result before applying it";
+
+    public string? SyncToAudioNoLines { get; set; } = "The subtitle has no timed lines";
+
+    public string? SyncToAudioNoSpeechFound { get; set; } = "No speech was found in the audio";
+
+    public string? SyncToAudioNoWaveform { get; set; } = "No waveform: load a video with audio first";
+
+    public string? SyncToAudioReferenceSubtitleEmpty { get; set; } = "The reference subtitle has no timed lines";
+
+    public string? SyncToAudioResultConfidenceX { get; set; } = "Confidence: {0}";
+
+    public string? SyncToAudioResultFrameRateUnchanged { get; set; } = "Frame rate unchanged";
+
+    public string? SyncToAudioResultFrameRateXToY { get; set; } = "Frame rate changed from {0} to {1}";
+
+    public string? SyncToAudioResultOffsetX { get; set; } = "Offset: {0}";
 }

@@ -1,0 +1,9 @@
+namespace Dorvorio.SubtitleEdit.Logic.Config.Language;
+
+/// <summary>
+/// Texts of the source view.
+/// </summary>
+public class LanguageSourceView
+{
+    public string InvalidRegularExpression { get; set; } = "Invalid regular expression";
+}
