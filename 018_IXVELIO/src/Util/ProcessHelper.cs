@@ -52,8 +52,8 @@ namespace IXVELIO.Util
 
             ProcessStartInfo startInfo = new ProcessStartInfo();
             startInfo.CreateNoWindow = true;
-            // Quoted so a path with spaces is taken as one file name.
-            startInfo.FileName = @"""" + filepath + @"""";
+            // Process quotes the file name itself, so a path with spaces is taken as one file name.
+            startInfo.FileName = filepath;
             if (args != null)
                 startInfo.Arguments = args;
 
