@@ -3,7 +3,7 @@ using IrisLicenseGenerator;
 using IrisWebServerFromDotNetUtil.Code.License;
 using IrisWebServerLibrary.Database;
 using IrisWebServerLibrary.License;
-using IrisWebServerLibrary.License.ImportLicense;
+using static IrisWebServerLibrary.License.ImportLicense;
 using IXVELIO.ProgramPattern;
 using System;
 using System.Collections.Generic;
