@@ -15,7 +15,6 @@ using BidiSharp;
 using Captions_Decoder;
 using Dorvorio.SubtitleEdit.Forms;
 using Dorvorio.SubtitleEdit.Logic;
-using Dorvorio.SubtitleEdit.Logic.VobSub;
 using IXVELIO.DataTypeHandle;
 using IXVELIO.Text;
 using IXVELIO.Util;

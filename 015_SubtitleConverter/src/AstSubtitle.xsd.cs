@@ -369,6 +369,18 @@ namespace SubtitleConverter {
 
             /// <remarks/>
             Teletext,
+
+            /// <remarks/>
+            UP1_608,
+
+            /// <remarks/>
+            UP2_608,
+
+            /// <remarks/>
+            PO_608,
+
+            /// <remarks/>
+            PP_608,
         }
     }
 

@@ -1,8 +1,7 @@
 using System;
 using System.IO;
+using Dorvorio.SubtitleEdit.Logic.TransportStream;
 using System.Text;
-using SubtitleFormatConverter;
-using SubtitleFormatConverter.ARIB_Caption;
 using StreamReader = System.IO.StreamReader;
 using Color = System.Drawing.Color;
 

@@ -1,10 +1,9 @@
 using System;
 using System.IO;
+using Dorvorio.SubtitleEdit.Logic.TransportStream;
 using System.Collections.Generic;
-using Cinegy.TsDecoder.TransportStream;
 using SubtitleConverter;
 using SubtitleConverter.Converters;
-using SubtitleEdit;
 
 namespace Captions_Decoder
 {

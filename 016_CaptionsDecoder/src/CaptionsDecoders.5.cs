@@ -8,9 +8,7 @@ namespace Captions_Decoder
     #region Other Namespaces
     using SubtitleConverter;
     using IXVELIO.Util;
-    using Cinegy.TsDecoder.Descriptors;
     using Captions_Decoder;
-    using Cinegy.TsDecoder.Descriptors.Teletext;
     #endregion
 
     public partial class CaptionsDecoders

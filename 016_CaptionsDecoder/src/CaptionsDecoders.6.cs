@@ -3,9 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using SubtitleConverter;
-using ATSCClosedCaption;
-using Cinegy.TsDecoder.TransportStream;
-using EBUTTDModule;
 
 namespace Captions_Decoder
 {

@@ -1,9 +1,3 @@
-using Cinegy.TsDecoder.Buffers;
-using Cinegy.TsDecoder.Descriptors;
-using Cinegy.TsDecoder.Descriptors.SubtitlingDescriptor;
-using Cinegy.TsDecoder.Tables;
-using DVBSubtitles;
-using Dorvorio.SubtitleEdit.Core.Common;
 using Dorvorio.SubtitleEdit.Logic;
 using SubtitleConverter;
 using System;
@@ -12,7 +6,6 @@ using System.Diagnostics.CodeAnalysis;
 using System.Drawing;
 using System.Linq;
 using System.Text;
-using TeletextSubtitle;
 
 namespace Captions_Decoder
 {

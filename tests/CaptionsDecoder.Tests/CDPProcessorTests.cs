@@ -1,0 +1,111 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using CDPProcessor;
+using Xunit;
+
+namespace CaptionsDecoder.Tests
+{
+    /// <summary>
+    /// CDPProcessor as the player drives it through COM: a track is initialised, packets are fed
+    /// frame by frame and the AST text that became ready comes back.
+    /// </summary>
+    public class CDPProcessorTests
+    {
+        private const ulong Track = 7;
+
+        private static CDPProcessor_Interface NewProcessor()
+        {
+            Exports.GetClass(out CDPProcessor_Interface processor);
+            processor.Initialise(false, Track);
+            return processor;
+        }
+
+        [Fact]
+        public void Cea608PacketsGiveTheCaptionOfChannel1()
+        {
+            var processor = NewProcessor();
+            var output = new StringBuilder();
+            var pairs = Streams.HelloPairs();
+            for (int frame = 0; frame < pairs.Count; frame++)
+                output.Append(processor.ProcessCDP(Streams.Triple(pairs[frame]), 0x01, 0, frame, 29.97, Track));
+
+            Assert.Contains("Text=HELLO", output.ToString());
+        }
+
+        /// <summary>
+        /// A DTVCC packet for service 1: DefineWindow 0 (visible, one row of 32 columns), "HI",
+        /// ETX; a later packet deletes the window.
+        /// </summary>
+        [Fact]
+        public void Cea708PacketGivesTheTextOfService1()
+        {
+            var processor = NewProcessor();
+            byte[] block = { 0x98, 0x20, 0x00, 0x00, 0x00, 0x1F, 0x09, (byte)'H', (byte)'I', 0x03 };
+            var show = new List<byte> { 0xFF, 0x06, (byte)(0x20 | block.Length), 0xFE, block[0], block[1] };
+            for (int i = 2; i < block.Length; i += 2)
+                show.AddRange(new byte[] { 0xFE, block[i], block[i + 1] });
+            byte[] delete = { 0xFF, 0x42, 0x22, 0xFE, 0x8C, 0xFF };
+
+            var output = new StringBuilder();
+            output.Append(processor.ProcessCDP(show.ToArray(), 0, 0x01, 10, 29.97, Track));
+            for (int frame = 11; frame < 40; frame++)
+                output.Append(processor.ProcessCDP(new byte[] { 0xFA, 0, 0 }, 0, 0x01, frame, 29.97, Track));
+            output.Append(processor.ProcessCDP(delete, 0, 0x01, 40, 29.97, Track));
+            output.Append(processor.ProcessCDP(new byte[] { 0xFA, 0, 0 }, 0, 0x01, 41, 29.97, Track));
+
+            Assert.Contains("Text=HI", output.ToString());
+        }
+
+        private static readonly byte[] Hamming = { 0x15, 0x02, 0x49, 0x5E, 0x64, 0x73, 0x38, 0x2F, 0xD0, 0xC7, 0x8C, 0x9B, 0xA1, 0xB6, 0xFD, 0xEA };
+
+        private static byte Reverse(byte b)
+        {
+            int r = 0;
+            for (int i = 0; i < 8; i++) r = (r << 1) | ((b >> i) & 1);
+            return (byte)r;
+        }
+
+        /// <summary>One EN 300 472 data unit of magazine 8 (sent as 0).</summary>
+        private static byte[] TeletextLine(int packet, byte[] data)
+        {
+            var line = new List<byte> { Hamming[(packet & 1) << 3], Hamming[packet >> 1] };
+            line.AddRange(data);
+            while (line.Count < 42) line.Add(0x20);
+            return new byte[] { 0x03, 0x2C, 0xF5, 0xE4 }.Concat(line.Select(Reverse)).ToArray();
+        }
+
+        private static byte[] Header() => TeletextLine(0, new[] { Hamming[8], Hamming[8], Hamming[0], Hamming[0], Hamming[0], Hamming[0], Hamming[0], Hamming[0] });
+
+        private static byte[] Row(string text) => Encoding.ASCII.GetBytes(text).Select(b =>
+        {
+            int bits = 0;
+            for (int i = 0; i < 7; i++) bits += (b >> i) & 1;
+            return (byte)(bits % 2 == 0 ? b | 0x80 : b);
+        }).ToArray();
+
+        [Fact]
+        public void TeletextPageBecomesAnEntryWhenTheNextHeaderComes()
+        {
+            var processor = NewProcessor();
+            byte[] page = Header().Concat(TeletextLine(22, Row("HELLO TELETEXT"))).ToArray();
+
+            Assert.Null(processor.ProcessTeletextPacket(page, 25, 25.0, 888, Track));
+            string ast = processor.ProcessTeletextPacket(Header(), 75, 25.0, 888, Track);
+
+            Assert.Contains("Text=HELLO TELETEXT", ast);
+            Assert.Contains("{00:00:01.000-00:00:03.000}", ast);
+
+            string folder = Path.Combine(Path.GetTempPath(), "CDPProcessorTests", Guid.NewGuid().ToString("N"));
+            processor.ResetCDPProcessor(false, 0x80, "OP-47 (eng)", Track, null);
+            processor.ProcessPreProcessedTeletextPacket(page, 100, 25.0, 888, Track);
+            processor.ProcessPreProcessedTeletextPacket(Header(), 150, 25.0, 888, Track);
+            processor.WriteASTFiles(folder);
+            string file = Path.Combine(folder, "PreProcessed", "Track1", "Teletext888.ast");
+            Assert.Contains("Text=HELLO TELETEXT", File.ReadAllText(file));
+            Directory.Delete(folder, true);
+        }
+    }
+}
