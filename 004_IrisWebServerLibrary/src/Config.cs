@@ -81,6 +81,9 @@ namespace IrisWebServerLibrary
 	{
 		public static string DEFAULT_BASE_DIR = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "IrisWebServer");
 		string _baseDir;
+		// Left out of the JSON when it is the default (ShouldSerializebaseDir), so loading must keep
+		// the constructor's value rather than populate it with null.
+		[JsonProperty(DefaultValueHandling = DefaultValueHandling.Ignore)]
 		public string baseDir
 		{
 			get

@@ -2,6 +2,7 @@ using IrisDB;
 using IrisServer;
 using IrisWebServerLibrary;
 using IrisWebServerLibrary.Database;
+using Config = IrisWebServerLibrary.Config;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using IXVELIO;
@@ -55,6 +56,10 @@ namespace IrisDBSetup
         const int KEEPALIVES_INTERVAL_LINE_NUMBER = 82;
         const int KEEPALIVES_COUNT_LINE_NUMBER = 84;
         const string sIrisDBSetup = "IrisDBSetup";
+        // The programs the database runs through CallPasswordReset and CallImportPLIC; the
+        // installer puts them beside this one.
+        const string sPasswordResetExe = "IrisPasswordResetNew.exe";
+        const string sPLICImporterExe = "IrisPLICImporter.exe";
 
         /// <summary>
         /// Maps a PostgreSQL major version (9, 14, 17) to its Windows service name. It stays empty
@@ -474,7 +479,8 @@ namespace IrisDBSetup
 
         /// <summary>
         /// Must run before any service helper is used. Otherwise GetPostgresInfo returns null and
-        /// every version looks uninstalled. Process only calls it on the install and migrate paths.
+        /// every version looks uninstalled. Process calls it on the requires-migration, install
+        /// and migrate paths.
         /// </summary>
         private static void InitPostgresInfo()
         {
@@ -496,7 +502,7 @@ namespace IrisDBSetup
         /// </summary>
         private static int InitPostgresDatabase(string sBinDir, string sDataFolder, string sDBUser, string sDBPassword, string sTempDir)
         {
-            string exePath = Path.Combine(sBinDir, "initdb.exe");
+            string exePath = ToolPath(sBinDir, "initdb.exe");
             string sTempFilename = Path.Combine(sTempDir, "pwfile");
             int exitCode = -999;
             try
@@ -549,7 +555,7 @@ namespace IrisDBSetup
         /// </summary>
         private static int CreatePostgresUser(string sBinDir, string sDbHost, string sPortNo, string sDbUsername, string sDbPassword, string sTempDir)
         {
-            string exePath = Path.Combine(sBinDir, "psql.exe");
+            string exePath = ToolPath(sBinDir, "psql.exe");
             int exitCode = -999;
 
             // The name is put into both the SQL text and the connection string without quoting.
@@ -645,7 +651,7 @@ namespace IrisDBSetup
         /// </summary>
         private static int GetAdminUserRecord(string sBinDir, string sDbHost, string sPortNo, string sDbUsername, string sDbPassword, string sTempDir)
         {
-            string exePath = Path.Combine(sBinDir, "psql.exe");
+            string exePath = ToolPath(sBinDir, "psql.exe");
             int exitCode = -999;
 
             // LIMIT 1 keeps the output to a single JSON object even if several rows match.
@@ -1181,6 +1187,15 @@ namespace IrisDBSetup
         }
 
         /// <summary>
+        /// The PostgreSQL tools carry ".exe" only on Windows; elsewhere the name without it is run.
+        /// </summary>
+        private static string ToolPath(string sBinDir, string sExeName)
+        {
+            string sPath = Path.Combine(sBinDir, sExeName);
+            return File.Exists(sPath) ? sPath : Path.ChangeExtension(sPath, null);
+        }
+
+        /// <summary>
         /// Null, empty and whitespace-only strings all count as empty.
         /// </summary>
         private static bool isNullOrEmpty(string s)
@@ -1264,8 +1279,9 @@ namespace IrisDBSetup
                                 IrisWebServerLibrary.Manager.UpdateNginxPortNo(iHTTPPort, iHTTPSPort);
                             }
 
-                            PostGresDataBase.StorePasswordResetFileLocations("", "");
-                            PostGresDataBase.StorePLICImporterFileLocation("", "");
+                            string sProgramDir = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+                            PostGresDataBase.StorePasswordResetFileLocations(sProgramDir, sPasswordResetExe);
+                            PostGresDataBase.StorePLICImporterFileLocation(sProgramDir, sPLICImporterExe);
 
                             // Now prepare for running Iris.
                             PostGresDataBase.PrepareIrisDB();
@@ -1349,7 +1365,13 @@ namespace IrisDBSetup
         /// </summary>
         private static int Process(string[] args)
         {
-            
+            // wedge in our migration/installer code
+            if (args != null && args.Count() == iNumRequireMigrateArgs)
+            {
+                InitPostgresInfo();
+                return RequiresMigration() ? 1 : 0;
+            }
+
             if (args != null && args.Count() >= 4)
             {
                 string sDbHost = args[0];
@@ -1362,9 +1384,9 @@ namespace IrisDBSetup
                     bPasswordEncrypted = args[4] == "1";
                 }
 
-                string sPasswordResetUrl = null;
-                string sPasswordResetPath = null;
-                string sPLICImporterPath = null;
+                string sPasswordResetUrl = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+                string sPasswordResetPath = sPasswordResetExe;
+                string sPLICImporterPath = sPLICImporterExe;
                 string sAdminUserName = null;
                 string sAdminPassword = null;
                 bool bAdminPasswordIsEncrypted = false;
@@ -1392,12 +1414,6 @@ namespace IrisDBSetup
 
                 bool bMigrateDb = false;
                 bool bInstallDb = false;
-
-                // wedge in our migration/installer code
-                if (args.Count() == iNumRequireMigrateArgs)
-                {
-                    return RequiresMigration() ? 1 : 0;
-                }
 
                 if (args.Count() > iNumDBArgs)
                 {
@@ -1617,9 +1633,8 @@ namespace IrisDBSetup
                                         IrisWebServerLibrary.Manager.UpdateNginxPortNo(iHTTPPort, iHTTPSPort);
                                     }
 
-                                    // sPasswordResetUrl and the related paths are never set in
-                                    // this method, so the empty-string branches are the ones that
-                                    // run.
+                                    // sPasswordResetUrl is this program's folder, where the
+                                    // password-reset and licence-import programs sit beside it.
                                     if (!isNullOrEmpty(sPasswordResetUrl) && !isNullOrEmpty(sPasswordResetPath))
                                     {
                                         PostGresDataBase.StorePasswordResetFileLocations(sPasswordResetUrl, sPasswordResetPath);

@@ -262,8 +262,17 @@ namespace VDCPService.CommService
                     bProxyConnected = false;
                     client.ChannelFactory.Opened += client_Opened;
                     client.ChannelFactory.Closed += client_Closed;
-                    proxy = client.ChannelFactory.CreateChannel();
-                    ((ICommunicationObject)proxy).Faulted += client_Closed;
+                    try
+                    {
+                        proxy = client.ChannelFactory.CreateChannel();
+                        ((ICommunicationObject)proxy).Faulted += client_Closed;
+                    }
+                    catch (Exception)
+                    {
+                        // Mono connects in CreateChannel (after the factory's Opened), so a player
+                        // not listening yet throws here; the next pass tries again.
+                        bProxyConnected = false;
+                    }
                 }
 
                 Thread.Sleep(5000);
@@ -287,6 +296,9 @@ namespace VDCPService.CommService
                 {
                     switch (sendVTRStatus)
                     {
+                        // The contract has no eject or standby call: both stop the player.
+                        case VTRStatus.vtrEMGSTOP:
+                        case VTRStatus.vtrEJECT:
                         case VTRStatus.Stop:
                             Stop();
                             break;

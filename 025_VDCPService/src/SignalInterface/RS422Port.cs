@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO.Ports;
 using Microsoft.Win32;
 
@@ -30,6 +31,8 @@ namespace VDCPService.SignalInterface
 
         SerialPort ioPort;
         object sendDataLock;
+        // Bytes of a frame not yet complete, kept across DataReceived events.
+        List<byte> receiveBuffer = new List<byte>();
 
         public event EventHandler<SerialDataEventArgs> serialDataRecieved;
         public event EventHandler<SerialDataEventArgs> serialDataReply;
@@ -233,7 +236,35 @@ namespace VDCPService.SignalInterface
         /// <param name="e"></param>
         private void ioPort_SerialDataRecieved(object sender, SerialDataEventArgs e)
         {
+            // A VDCP frame is STX (0x02), a byte count, that many command and data bytes, and a
+            // checksum that brings their sum to zero. Each whole frame is answered with ACK, or
+            // with NAK when its checksum is wrong; bytes outside a frame are dropped with a NAK.
+            lock (receiveBuffer)
+            {
+                receiveBuffer.AddRange(e.Data);
+                while (receiveBuffer.Count > 0)
+                {
+                    if (receiveBuffer[0] != 0x02)
+                    {
+                        receiveBuffer.Clear();
+                        SendNAK(ErrorType.ERR_UNDEF);
+                        return;
+                    }
+                    if (receiveBuffer.Count < 2 || receiveBuffer.Count < receiveBuffer[1] + 3)
+                        return;
 
+                    int frameLength = receiveBuffer[1] + 3;
+                    byte checkSum = 0;
+                    for (int i = 2; i < frameLength; i++)
+                        checkSum += receiveBuffer[i];
+                    receiveBuffer.RemoveRange(0, frameLength);
+
+                    if (checkSum == 0)
+                        SendACK();
+                    else
+                        SendNAK(ErrorType.ERR_CHKSUM);
+                }
+            }
         }
 
         /// <param name="sender"></param>

@@ -106,10 +106,18 @@ namespace VDCPService.SignalInterface
             ioPort.Parity = Parity.Odd;
             ioPort.StopBits = StopBits.One;
             ioPort.Handshake = Handshake.None;
-            ioPort.DiscardNull = false;
-            // DataReceived fires once 3 bytes are queued, which is the shortest frame: command,
-            // code, checksum.
-            ioPort.ReceivedBytesThreshold = 3;
+            // Mono's SerialPort throws NotImplementedException for these two; it keeps nulls anyway
+            // and never raises DataReceived.
+            try
+            {
+                ioPort.DiscardNull = false;
+                // DataReceived fires once 3 bytes are queued, which is the shortest frame: command,
+                // code, checksum.
+                ioPort.ReceivedBytesThreshold = 3;
+            }
+            catch (NotImplementedException)
+            {
+            }
             // A 5 ms timeout makes each Read in the frame loop return or throw quickly instead of
             // blocking the retry count.
             ioPort.ReadTimeout = 5;
