@@ -1,5 +1,4 @@
-using CommonClass.Data.AssetPackage;
-using CommonControls.Code.CaptionParser.PAC;
+using static CommonClass.Data.AssetPackage;
 using CommonControls.Code.MainPlayer.ApplicationSettings;
 using CommonControls.Code.MainPlayer.Data;
 using IXVELIO;

@@ -1,8 +1,8 @@
 using CommonControls.Code.IMF.Datas;
 using CommonControls.Code.IMF.Datas.Descriptors;
 using CommonControls.Code.IMF.Datas.Descriptors.Audio;
-using CommonControls.Code.PackageReader.AParser;
-using CommonControls.Code.PackageReader.AReader;
+using static CommonControls.Code.PackageReader.AParser;
+using static CommonControls.Code.PackageReader.AReader;
 using IXVELIO.DataTypeHandle;
 using IXVELIO.XML;
 using System;

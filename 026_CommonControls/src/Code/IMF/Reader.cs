@@ -9,7 +9,7 @@ using System.Xml.XPath;
 
 namespace CommonControls.Code.IMF
 {
-    public class Reader : CommonControls.Code.PackageReader.Reader<Data, AssetMap, CPL<Segment>, Parser>
+    public class Reader : CommonControls.Code.PackageReader.Reader<Data, AssetMap, Datas.CPL<Segment>, Parser>
     {
         /// <summary>
         /// Builds a single root node from the first asset map; an empty assetMapList throws here.

@@ -1,5 +1,5 @@
 using CommonControls.Code.PackageReader.Datas;
-using CommonControls.Code.PackageReader.Datas.PackingList;
+using static CommonControls.Code.PackageReader.Datas.PackingList;
 using IXVELIO.ComponentModel;
 using IXVELIO.DataTypeHandle;
 using IXVELIO.Security.Cryptography;

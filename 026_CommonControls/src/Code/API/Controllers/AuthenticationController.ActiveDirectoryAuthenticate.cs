@@ -1,7 +1,5 @@
-using CommonControls.Code.API.Controllers.ActiveServices;
-using CommonControls.Code.API.Controllers.ActiveServices.Data;
 using CommonControls.Code.API.Data;
-using CommonControls.Code.MainPlayer.Projects.AccountManager;
+using static CommonControls.Code.MainPlayer.Projects.AccountManager;
 using IrisDB.Encryption;
 using Newtonsoft.Json;
 using static IXVELIO.Util.ActiveDirectory;

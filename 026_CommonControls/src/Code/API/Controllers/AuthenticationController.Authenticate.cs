@@ -1,8 +1,7 @@
-using CommonControls.Code.API.Controllers.ActiveServices;
 using CommonControls.Code.API.Data;
 using CommonControls.Code.MainPlayer.Data;
-using CommonControls.Code.MainPlayer.Data.Annotations;
-using CommonControls.Code.MainPlayer.Projects.AccountManager;
+using static CommonControls.Code.MainPlayer.Data.Annotations;
+using static CommonControls.Code.MainPlayer.Projects.AccountManager;
 using IrisDB.Encryption;
 using Newtonsoft.Json;
 using IXVELIO.DataTypeHandle;

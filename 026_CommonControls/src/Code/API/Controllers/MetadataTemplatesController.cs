@@ -121,7 +121,7 @@ namespace CommonControls.Code.API.Controllers
 
                         // A batch whose response is missing or not successful adds nothing, so its
                         // ids are not reported deleted.
-                        if (theResult.APIResponse != null && theResult.APIResponse.Status == Data.APIResponseStatus.Success)
+                        if (theResult.APIResponse != null && theResult.APIResponse.Status == Data.APIResponse.eStatus.SUCCESS)
                         {
                             List<GetMetadataTemplates_APIResult.GetMetadataTemplates_APIResponse.MetadataTemplate_Data> remainingMetadataTemplates = theResult.APIResponse.data?.metadata_templates;
                             // A successful but empty result means every id in the batch is gone.

@@ -1,7 +1,7 @@
 using CommonClass;
-using CommonClass.Config;
+using static CommonClass.Config;
 using CommonControls.Code.MainPlayer.AnnotationProject;
-using CommonControls.Code.MainPlayer.ApplicationSettings.Config;
+using static CommonControls.Code.MainPlayer.ApplicationSettings.Config;
 using IXVELIO.DataTypeHandle;
 using IXVELIO.IO;
 using System;

@@ -1,5 +1,5 @@
-using CertificateManager;
-using DCPManagerData;
+using static CommonControls.Code.DCP.Encryption.CertificateManager;
+using static CommonControls.Code.DCP.Encryption.DCPManagerData;
 using Newtonsoft.Json;
 using IXVELIO.DataTypeHandle;
 using IXVELIO.IO;
@@ -116,13 +116,13 @@ namespace CommonControls.Code.DCP.Encryption
 
                     public static Func<byte[], string> ToUUID = d =>
                     {
-                        string data = d.Select(dd => dd.ToString("x2")).sJoin();
+                        string data = d.Select(dd => dd.ToString("x2")).sJoin("");
 
                         return new List<string>() { data.Substring(0, 8), data.Substring(8, 4), data.Substring(12, 4), data.Substring(16, 4), data.Substring(20, 12) }.sJoin("-");
                     };
                     
 
-                    public static Func<byte[], string> structureID = d => d.Select(dd => dd.ToString("x2")).sJoin();
+                    public static Func<byte[], string> structureID = d => d.Select(dd => dd.ToString("x2")).sJoin("");
                     public static Func<byte[], string> signerThumbprint = d =>
                     {
                         return Convert.ToBase64String(d);
@@ -133,7 +133,7 @@ namespace CommonControls.Code.DCP.Encryption
                     public static Func<byte[], string> keyID = d => ToUUID(d);
                     public static Func<byte[], DateTime> notValidBefore = d => DateTime.Parse(Encoding.ASCII.GetString(d));
                     public static Func<byte[], DateTime> notValidAfter = d => DateTime.Parse(Encoding.ASCII.GetString(d));
-                    public static Func<byte[], string> keyData = d => d.Select(dd => dd.ToString("x2")).sJoin();
+                    public static Func<byte[], string> keyData = d => d.Select(dd => dd.ToString("x2")).sJoin("");
                 }
 
                 

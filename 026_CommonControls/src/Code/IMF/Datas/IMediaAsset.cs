@@ -1,4 +1,3 @@
-using CommonControls.Code.IMF.Datas.MCManager;
 using IXVELIO.DataTypeHandle;
 
 namespace CommonControls.Code.IMF.Datas

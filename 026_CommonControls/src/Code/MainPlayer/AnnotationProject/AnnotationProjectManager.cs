@@ -5,7 +5,7 @@ using CommonControls.Code.MainPlayer.AnnotationProject.ProjectWorklist;
 using CommonControls.Code.MainPlayer.AnnotationProject.QCReport;
 using CommonControls.Code.MainPlayer.AnnotationProject.QCResultManager;
 using CommonControls.Code.MainPlayer.AnnotationProject.Users;
-using CommonControls.Code.MainPlayer.ApplicationSettings.Config;
+using static CommonControls.Code.MainPlayer.ApplicationSettings.Config;
 using CommonControls.Code.MainPlayer.Data;
 using CommonControls.Code.MainPlayer.Database;
 using DatabaseCOM;
@@ -824,7 +824,7 @@ namespace CommonControls.Code.MainPlayer.AnnotationProject
             }
             else
             {
-                Annotations.ResetLastActivityTimeStamp();
+                CommonControls.Code.MainPlayer.Data.Annotations.ResetLastActivityTimeStamp();
                 annotations.IgnoreUserTimeOut = false;
             }
         }
@@ -847,6 +847,41 @@ namespace CommonControls.Code.MainPlayer.AnnotationProject
         public void DoActionWithTransaction(Action<DBActionEvent> action, Action<Exception> dbExceptionCallback = null, Action<Exception> dbExceptionDoReconnectionCallback = null, Action<Exception> dbExceptionIgnoreReconnectionCallback = null, Action<Exception> exceptionCallback = null, cPostGresDatabase db = null, bool showIsBusy = true)
         {
             DoAction(action, dbExceptionCallback, dbExceptionDoReconnectionCallback, dbExceptionIgnoreReconnectionCallback, exceptionCallback, true, db, showIsBusy);
+        }
+
+        /// <summary>
+        /// The form DockingLayoutManager calls. onException gets any exception of the action,
+        /// database ones included, and faild runs after it; onCancel runs when the action ends
+        /// with CANCEL; finallyCall and close run at the end. An exception that onException
+        /// rethrows is shown in a message box when usePopupMsgBox is set, else it leaves this call.
+        /// </summary>
+        public void DoActionWithTransaction(Action<DBActionEvent> action, Action faild, Action finallyCall, Action onCancel, Action<Exception> onException, Action close, bool usePopupMsgBox)
+        {
+            Exception rethrown = null;
+            Action<Exception> onError = ex =>
+            {
+                try { onException?.Invoke(ex); }
+                catch (Exception e) { rethrown = e; }
+                faild?.Invoke();
+            };
+            var result = DBActionEvent.ResultState.OKAY;
+            try
+            {
+                DoAction(e => { action(e); result = e.result; }, onError, null, null, onError, true);
+            }
+            finally
+            {
+                finallyCall?.Invoke();
+            }
+            if (result == DBActionEvent.ResultState.CANCEL)
+                onCancel?.Invoke();
+            close?.Invoke();
+            if (rethrown != null)
+            {
+                if (!usePopupMsgBox)
+                    throw rethrown;
+                MessageBox.Show(rethrown.Message);
+            }
         }
 
         /// <summary>

@@ -2,7 +2,7 @@ using CommonControls.Code.API;
 using CommonControls.Code.MainPlayer.ApplicationSettings;
 using static CommonControls.Code.MainPlayer.ApplicationSettings.MainDockingManager;
 using CommonControls.Code.MainPlayer.Data;
-using CommonControls.Code.MainPlayer.Data.IrisUser;
+using static CommonControls.Code.MainPlayer.Data.IrisUser;
 using CommonControls.Code.MainPlayer.Database;
 using IXVELIO.DataTypeHandle;
 using IXVELIO.Object;
@@ -118,8 +118,7 @@ namespace CommonControls.Code.MainPlayer.AnnotationProject
                 rs.status = TaskResult.Status.Success;
 
                 return;
-            },
-                onCancel: null);
+            });
         }
         void LoadLayoutsTaskResultHandle(LoadLayoutsTaskResult rs)
         {

@@ -1,6 +1,5 @@
 using CommonControls.Code.MainPlayer.AnnotationProject;
-using CommonControls.Code.MainPlayer.Annotations.Models;
-using CommonControls.Code.MainPlayer.Applications.CommandLineArgs;
+using static CommonControls.Code.MainPlayer.Applications.CommandLineArgs;
 using CommonControls.Code.MainPlayer.ApplicationSettings;
 using CommonControls.Code.MainPlayer.Data;
 using IXVELIO.DataTypeHandle;

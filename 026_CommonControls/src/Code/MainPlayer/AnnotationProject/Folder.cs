@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using IXVELIO;
 using IXVELIO.DataTypeHandle;
-using CommonControls.Code.MainPlayer.GenericObjects;
 using CommonControls.Code.MainPlayer.Database;
 using System.Windows;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Text.RegularExpressions;
 using IXVELIO.DataTypeHandle;
-using CommonControls.Code.MainPlayer.GenericObjects;
 using CommonControls.Code.MainPlayer.Data;
 using System.Xml.XPath;
 using CommonControls.Code.MainPlayer.Database;
@@ -11,9 +10,6 @@ using IXVELIO.Object;
 using Npgsql;
 using System.Data.Common;
 using IXVELIO.Util;
-using CommonControls.Practice;
-using CommonControls.Code.MainPlayer.Database.AnnotationTable;
-using CommonControls.Code.MainPlayer.Database.Collection;
 using IXVELIO.Windows;
 
 namespace CommonControls.Code.MainPlayer.AnnotationProject

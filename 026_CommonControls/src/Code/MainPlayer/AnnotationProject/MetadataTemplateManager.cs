@@ -1,9 +1,7 @@
 using CommonControls.Code.API.Controllers;
 using CommonControls.Code.MainPlayer.AssetMetadataValidations;
-using CommonControls.Code.MainPlayer.Constraints;
 using CommonControls.Code.MainPlayer.Data;
-using CommonControls.Code.MainPlayer.Data.AnnotationSheetData;
-using CommonControls.Code.MainPlayer.Data.IrisUser;
+using static CommonControls.Code.MainPlayer.Data.IrisUser;
 using CommonControls.Code.MainPlayer.Database;
 using IXVELIO.DataTypeHandle;
 using IXVELIO.Object;
@@ -55,7 +53,7 @@ namespace CommonControls.Code.MainPlayer.AnnotationProject
             // The null-conditional covers only the missing api. If api is null, the awaited task
             // is null and the await throws.
             var apiResult = await AXPlayerController.Instance().api?.MetadataTemplates.GetMetadataTemplates(refLastUpdatedAt);
-            if (apiResult is null || apiResult.APIResponse is null || apiResult.APIResponse.Status == API.Data.APIResponse.eStatus.INVALID_ENDPOINT)
+            if (apiResult is null || apiResult.APIResponse is null || apiResult.APIResponse.Status == Code.API.Data.APIResponse.eStatus.INVALID_ENDPOINT)
             {
                 rs.isApiAvailable = false;
             }
@@ -64,11 +62,11 @@ namespace CommonControls.Code.MainPlayer.AnnotationProject
             // list, with no database fallback.
             if (apiResult != null && apiResult.APIResponse != null)
             {
-                if (apiResult.APIResponse.Status == API.Data.APIResponse.eStatus.INVALID_ENDPOINT)
+                if (apiResult.APIResponse.Status == Code.API.Data.APIResponse.eStatus.INVALID_ENDPOINT)
                 {
                     rs.isApiAvailable = false;
                 }
-                else if (apiResult.APIResponse.Status == API.Data.APIResponse.eStatus.SUCCESS)
+                else if (apiResult.APIResponse.Status == Code.API.Data.APIResponse.eStatus.SUCCESS)
                 {
                     rs.isApiAvailable = true;
                     var templates = apiResult.APIResponse?.data?.metadata_templates;

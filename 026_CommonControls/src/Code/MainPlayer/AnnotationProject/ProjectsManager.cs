@@ -711,7 +711,7 @@ namespace CommonControls.Code.MainPlayer.AnnotationProject
                     // an error. Any other failure, including no response, is treated as the server
                     // being unreachable.
                     if (callResult.APIResponse != null
-                        && callResult.APIResponse?.Status != CommonControls.Code.API.Data.APIResponse.ResponseStatus.Success)
+                        && callResult.APIResponse?.Status != CommonControls.Code.API.Data.APIResponse.eStatus.SUCCESS)
                     {
                         string errMsg = "Failed to send notification";
                         var errs = callResult.APIResponse?.errors;
@@ -1028,6 +1028,23 @@ namespace CommonControls.Code.MainPlayer.AnnotationProject
             public bool FilesImported { get { if (NoOfSegmentDataFilesImported > 0) return true; if (NoOfQcReportFilesImported > 0) return true; return false; } }
             List<string> _errorMsgs = new List<string>();
             public List<string> ErrorMsgs { get => _errorMsgs; set => SetObjectProperty(ref _errorMsgs, value); }
+
+            void SetObjectProperty<T>(ref T field, T value, [System.Runtime.CompilerServices.CallerMemberName] string propertyName = null)
+            {
+                SetObjectProperty(ref field, value, new[] { propertyName });
+            }
+
+            /// <summary>
+            /// Stores the value and, only when it differs, raises PropertyChanged for each name.
+            /// </summary>
+            void SetObjectProperty<T>(ref T field, T value, string[] propertyNames)
+            {
+                if (EqualityComparer<T>.Default.Equals(field, value))
+                    return;
+                field = value;
+                foreach (var name in propertyNames)
+                    OnPropertyChanged(name);
+            }
         }
         /// <summary>
         /// Imports each attached segment data file and QC report file into the project. Files that

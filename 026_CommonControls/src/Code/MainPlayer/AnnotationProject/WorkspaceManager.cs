@@ -3,7 +3,6 @@ using Xceed.Wpf.AvalonDock;
 using Xceed.Wpf.AvalonDock.Layout;
 using System.Collections.Generic;
 using IXVELIO;
-using CommonControls.Code.MainPlayer.GenericObjects;
 using CommonControls.Code.MainPlayer.Database;
 using IXVELIO.DataTypeHandle;
 using IXVELIO.Object;

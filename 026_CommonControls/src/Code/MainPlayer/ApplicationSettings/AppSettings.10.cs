@@ -1,5 +1,4 @@
-using CommonControls.Code.MainPlayer.Data.AudioWaveformDisplay;
-using CommonControls.Code.MainPlayer.Data.AXPlayerController;
+using static CommonControls.Code.MainPlayer.Data.AXPlayerController;
 using CommonControls.Code.MainPlayer.WebSocket.Options;
 using IXVELIO.Object;
 using System;

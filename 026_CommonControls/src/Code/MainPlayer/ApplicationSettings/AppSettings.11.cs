@@ -1,4 +1,3 @@
-using CommonControls.Code.MainPlayer.AnnotationProject.DocumentViewer.Data;
 using IXVELIO.DataTypeHandle;
 using IXVELIO.Object;
 using System;

@@ -1,25 +1,20 @@
-using CommonControls.Code.Configuration;
 using System.Timers;
-using CommonControls.Code.MainPlayer.Data.Subtitles;
+using static CommonControls.Code.MainPlayer.Data.Subtitles;
 using IXVELIO.Object;
 using CommonControls.Code.MainPlayer.Data;
-using CommonControls.Code.MainPlayer.Data.AXPlayerWrapper;
+using static CommonControls.Code.MainPlayer.Data.AXPlayerWrapper;
 using System.Collections.ObjectModel;
 using System;
 using System.ComponentModel;
 using System.Windows.Forms;
-using CommonControls.Code.MainPlayer.NDI;
-using CommonControls.Drawing;
-using TwoFactorAuth.Net;
+using TwoFactorAuthNet;
 using System.ComponentModel.DataAnnotations;
 using IXVELIO.Util;
 using System.Windows;
 using System.Xml.Serialization;
-using CommonControls.Code.MainPlayer.Data.Loading;
 using System.Configuration;
 using CommonControls.Code.MainPlayer.WebSocket;
 
-using CommonControls.Code.ApplicationSettings;
 using CommonControls.Code.MainPlayer.WebSocket.Options;
 
 namespace CommonControls.Code.MainPlayer.ApplicationSettings

@@ -1,5 +1,5 @@
-using CommonControls.Code.MainPlayer.Data.AXPlayerController;
-using CommonControls.Code.MainPlayer.Data.AXPlayerWrapper;
+using static CommonControls.Code.MainPlayer.Data.AXPlayerController;
+using static CommonControls.Code.MainPlayer.Data.AXPlayerWrapper;
 using IXVELIO.Attributes;
 using IXVELIO.Object;
 using System;

@@ -6,16 +6,13 @@ namespace CommonControls.Code.MainPlayer.ApplicationSettings {
     using System.ComponentModel;
     using System.Runtime.CompilerServices;
     using System.Windows;
-    using CommonControls.Code.MainPlayer.Data.AXPlayerWrapper;
-    using CommonControls.Code.MainPlayer.Data.HTTPRequest;
-    using CommonControls.Code.MainPlayer.Data.Interfaces;
+    using static CommonControls.Code.MainPlayer.Data.AXPlayerWrapper;
     using SubtitlesParser.Classes;
     using SubtitlesParser.Classes.Parsers;
     using CommonControls.Code.MainPlayer.AudioLoudnessManager;
     using System.Windows.Threading;
     using System.Windows.Controls;
     using VideoFrameAPI;
-    using CommonControls.Code.MainPlayer.Options.ChannelSelectorOption;
     using CommonControls.Code.MainPlayer.WebSocket.Options;
 
     /// <summary>

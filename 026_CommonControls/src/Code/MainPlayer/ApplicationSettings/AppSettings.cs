@@ -4,12 +4,12 @@ using System.Configuration;
 using System.Linq;
 using CommonControls.Code.MainPlayer.WebSocket.Options;
 using IXVELIO.DataTypeHandle;
-using CommonControls.Code.MainPlayer.Data.AssetPackage;
+using static CommonControls.Code.MainPlayer.Data.AssetPackage;
 using System.Reflection;
 using IXVELIO.Object;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
-using CommonControls.Code.MainPlayer.Data.AXPlayerWrapper;
+using static CommonControls.Code.MainPlayer.Data.AXPlayerWrapper;
 using IXVELIO.Security.Cryptography;
 
 namespace CommonControls.Code.MainPlayer.ApplicationSettings

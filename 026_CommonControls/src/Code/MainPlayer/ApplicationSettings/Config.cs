@@ -10,8 +10,8 @@ using System.Linq;
 using System.Security.Cryptography;
 using System.Threading.Tasks;
 using System.Windows;
-using CommonClass.Applications.Products;
-using CommonControls.Code.MainPlayer.Applications.LicenseMgr.OnlineActivation;
+using static CommonClass.Applications.Products;
+using static CommonControls.Code.MainPlayer.Applications.LicenseMgr.OnlineActivation;
 
 namespace CommonControls.Code.MainPlayer.ApplicationSettings
 {

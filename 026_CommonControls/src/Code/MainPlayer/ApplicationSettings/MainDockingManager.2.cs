@@ -4,18 +4,9 @@ using System.ComponentModel;
 using System.Windows;
 using System.Xml.Serialization;
 using CommonClass.Applications;
-using CommonClass.Applications.FeaturesMgr;
+using static CommonClass.Applications.FeaturesMgr;
 using CommonClass.DataObject.Schedule;
-using CommonControls.Code.MainPlayer.ApplicationController;
-using CommonControls.Code.MainPlayer.Audio;
-using CommonControls.Code.MainPlayer.Configs;
 using CommonControls.Code.MainPlayer.Data;
-using CommonControls.Code.MainPlayer.Data.SubtitlesModels;
-using CommonControls.Controls.MainPlayer.InstantMessaging;
-using CommonControls.Controls.MainPlayer.Toolbars;
-using CommonControls.Custom;
-using CommonControls.Interfaces.Popup;
-using CommonControls.Views.Utilities;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using IXVELIO;
@@ -24,7 +15,6 @@ using IXVELIO.ProgramPattern;
 using Xceed.Wpf.AvalonDock;
 using Xceed.Wpf.AvalonDock.Layout.Serialization;
 using Xceed.Wpf.AvalonDock.Layout;
-using CommonControls.Models.MainPlayer.Captions;
 using static CommonControls.Code.MainPlayer.ApplicationSettings.MainDockingManager.AppDockPanel;
 
 namespace CommonControls.Code.MainPlayer.ApplicationSettings

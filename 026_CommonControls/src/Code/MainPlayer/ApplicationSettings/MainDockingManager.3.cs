@@ -7,7 +7,6 @@ using Xceed.Wpf.AvalonDock.Layout.Serialization;
 using Xceed.Wpf.AvalonDock.Controls;
 using System;
 using CommonControls.Code.MainPlayer.Applications;
-using CommonControls.Controls.MainPlayer.Dock;
 using IXVELIO;
 using IXVELIO.DataTypeHandle;
 using IXVELIO.WPF;
@@ -33,7 +32,6 @@ using System.Xml.Schema;
 using IXVELIO.WPF.Commands;
 using System.Xml.XPath;
 using CommonClass.Code.MainPlayer.Data;
-using CommonControls.Controls.Control.MediaControl;
 
 namespace CommonControls.Code.MainPlayer.ApplicationSettings
 {

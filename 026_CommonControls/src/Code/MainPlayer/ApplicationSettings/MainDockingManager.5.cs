@@ -27,7 +27,6 @@ using System.Collections;
 using System.Text.RegularExpressions;
 using CommonControls.Controls.CustomMessageBox;
 using CommonControls.resources;
-using CommonControls.Controls.WindowsFeeder;
 
 namespace CommonControls.Code.MainPlayer.ApplicationSettings
 {

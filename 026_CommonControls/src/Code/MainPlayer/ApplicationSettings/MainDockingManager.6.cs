@@ -9,39 +9,29 @@ using Xceed.Wpf.AvalonDock.Controls;
 using System.ComponentModel;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using CommonControls.Code.MainPlayer.Arguments;
 using CommonClass.Applications;
 
 namespace CommonControls.Code.MainPlayer.ApplicationSettings
 {
-	using CommonControls.Controls.MainPlayer.Subtitle;
 	using CurioAPI;
 	using IXVELIO;
 	using IXVELIO.DataTypeHandle;
 	using System.Xml.Serialization;
-	using CommonControls.Code.MainPlayer.Data.Subtitles;
-	using CommonControls.Code.MainPlayer.Data.IrisUser;
+	using static CommonControls.Code.MainPlayer.Data.Subtitles;
+	using static CommonControls.Code.MainPlayer.Data.IrisUser;
 	using CommonControls.Controls.MainPlayer.AnnotationProject;
 	using CommonControls.Controls.MainPlayer.AssetMetadata;
-	using CommonControls.Controls.MainPlayer.Granary;
 	using CommonControls.Controls.MainPlayer.NameDropper;
 	using CommonControls.Controls.MainPlayer.AudioRouting;
 	using CommonControls.Controls.MainPlayer.AudioMeter;
-	using CommonControls.Controls.MainPlayer.LoudnessMonitor;
 	using CommonControls.Controls.MainPlayer.AudioMixer;
 	using CommonControls.Controls.MainPlayer.Dialog.Annotations;
-	using CommonControls.Controls.MainPlayer.VectorScope;
 	using CommonControls.Controls.MainPlayer.Spectrascope;
 	using CommonControls.Controls.MainPlayer.StatusPanel;
 	using CommonControls.Controls.MainPlayer.AudioPhaseMeter;
-	using CommonControls.Controls.MainPlayer.AudioWaveforms;
 	using CommonControls.Controls.MainPlayer.ReportViewer;
-	using CommonControls.Controls.MainPlayer.Waveform;
-	using CommonControls.Controls.MainPlayer.PlayList;
-	using CommonControls.Controls.MainPlayer.Tachyon;
 	using CommonControls.Controls.MainPlayer.DorsaDexFarm;
 	using CommonControls.Controls.MainPlayer.DocumentViewer;
-	using CommonControls.Controls.Miscellaneous;
 	
 	public partial class MainDockingManager : INotifyPropertyChanged
 	{

@@ -1,4 +1,4 @@
-using CommonControls.Code.MainPlayer.Data.Subtitles;
+using static CommonControls.Code.MainPlayer.Data.Subtitles;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;

@@ -5,7 +5,7 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using CommonControls.Code.MainPlayer.Data;
-using CommonControls.Code.MainPlayer.Data.Subtitles;
+using static CommonControls.Code.MainPlayer.Data.Subtitles;
 using CommonControls.Controls.MainPlayer.Dialog.Subtitles;
 using IXVELIO.WPF.Controls;
 using Xceed.Wpf.AvalonDock;

@@ -6,7 +6,7 @@ using IXVELIO.DataTypeHandle;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using CommonControls.Code.MainPlayer.Data;
-using CommonControls.Controls.MainPlayer.Dialog.Annotations.InstantMessaging;
+using static CommonControls.Controls.MainPlayer.Dialog.Annotations.InstantMessaging;
 using System.Configuration;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;

@@ -35,9 +35,8 @@ using Xceed.Wpf.AvalonDock.Controls;
 using Xceed.Wpf.AvalonDock.Themes.Archimedia;
 using static CommonControls.Code.MainPlayer.ApplicationSettings.AppSettingsManager;
 using IXVELIO.DataTypeHandle;
-using CommonClass.Applications.Products;
-using CommonControls.Code.MainPlayer.Data.AXPlayerWrapper;
-using CommonControls.Code.MainPlayer.Licensing;
+using static CommonClass.Applications.Products;
+using static CommonControls.Code.MainPlayer.Data.AXPlayerWrapper;
 using CommonControls.Code.MainPlayer.AudioRoutingManager;
 using CommonControls.Code.MainPlayer.AssetMetadataValidations;
 using CommonControls.Code.MainPlayer.AudioLoudnessManager;
@@ -253,13 +252,14 @@ namespace CommonControls.Code.MainPlayer.Applications
                     LayoutFloatingWindowControl.UseWindowContentHost = false;
 
                     AXPlayerController axPlayerController = AXPlayerController.Instance(axPlayer);
+                    axPlayerController.InitCompleteEvent += Initialization_InitCompleteEvent;
 
                     im.SetAXPlayerControllerSDI();
 
                     if (IsQuit) return;
 
                     var vdcpManager = VDCPManager.Instance;
-                    Commands.PrepareInstance(axPlayerController);
+                    Data.Commands.PrepareInstance(axPlayerController);
                     StateSettingsManager.Instance.Load();
                     DCPManager.Instance(licenseManager.hostID);
                     _ = ShortcutKeyMappingSettingsManager.Instance;
@@ -286,7 +286,7 @@ namespace CommonControls.Code.MainPlayer.Applications
 
                     if (im.args?.irisCloudConfig != null)
                     {
-                        axPlayerController.wampHostManager = new WampHostManager(axPlayerController, FeaturesMgr.Instance, Commands.Instance, im.args.irisCloudConfig, EnvironmentManager.EnvironmentManager.Instance, annotationProjectManager, audioRoutingManager);
+                        axPlayerController.wampHostManager = new WampHostManager(axPlayerController, FeaturesMgr.Instance, Data.Commands.Instance, im.args.irisCloudConfig, EnvironmentManager.EnvironmentManager.Instance, annotationProjectManager, audioRoutingManager);
                     }
                 }
                 catch (Exception ex)

@@ -5,7 +5,7 @@ using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
-using CommonControls.Code.MainPlayer.Data.AssetMetadata;
+using static CommonControls.Code.MainPlayer.Data.AssetMetadata;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
 using IXVELIO;

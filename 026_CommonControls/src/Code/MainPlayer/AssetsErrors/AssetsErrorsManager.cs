@@ -1,6 +1,4 @@
 using CommonControls.Code.MainPlayer.Data;
-using CommonControls.Controls.MainPlayer.MonitorCanvasesHost;
-using CommonControls.Controls.MainPlayer.MonitorCanvasesHost.Data;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

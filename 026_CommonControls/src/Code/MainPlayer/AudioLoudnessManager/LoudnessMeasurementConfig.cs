@@ -1,4 +1,4 @@
-using CommonControls.Code.MainPlayer.Data.AXPlayerWrapper;
+using static CommonControls.Code.MainPlayer.Data.AXPlayerWrapper;
 using IXVELIO.DataTypeHandle;
 using IXVELIO.Object;
 using System;

@@ -1,6 +1,6 @@
 using CommonControls.Code.MainPlayer.AssetMetadataValidations;
-using CommonControls.Code.MainPlayer.Data.AssetMetadata;
-using CommonControls.Code.MainPlayer.Data.AXPlayerWrapper;
+using static CommonControls.Code.MainPlayer.Data.AssetMetadata;
+using static CommonControls.Code.MainPlayer.Data.AXPlayerWrapper;
 using IXVELIO.DataTypeHandle;
 using IXVELIO.Object;
 using System;

@@ -15,7 +15,6 @@ using IXVELIO.WPF.Windows.RWindow;
 using Setting = CommonControls.Code.MainPlayer.AudioRoutingManager.AudioRoutingProfile.Setting;
 using CommonControls.Code.MainPlayer.AudioMixerManager;
 using CommonControls.Code.MainPlayer.Data;
-using CommonControls.Controls.MainPlayer.VtrClips;
 using System.Windows.Documents;
 using CommonControls.Code.MainPlayer.AudioMixerManager.Data;
 

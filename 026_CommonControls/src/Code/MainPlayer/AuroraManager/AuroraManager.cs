@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using CommonControls.Code.MainPlayer.AnnotationProject.Import3rdPartyReportHelper;
+using static CommonControls.Code.MainPlayer.AnnotationProject.Import3rdPartyReportHelper;
 using CommonControls.Code.MainPlayer.Data;
 using IXVELIO.ProgramPattern;
 using System.ComponentModel;

@@ -1,6 +1,5 @@
 using CommonControls.Code.MainPlayer.Data;
 using CommonControls.Code.MainPlayer.DolbyVision.Data;
-using CommonControls.Code.MainPlayer.Service;
 using CommonControls.Code.MainPlayer.Data;
 using IXVELIO.ProgramPattern;
 

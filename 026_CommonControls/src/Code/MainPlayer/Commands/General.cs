@@ -14,7 +14,7 @@ using CommonControls.Code.MainPlayer.AnnotationProject;
 using CommonControls.Code.MainPlayer.Applications;
 using CommonControls.Code.MainPlayer.Data;
 
-using CommonControls.Controls.MainPlayer.Options.Options;
+using static CommonControls.Controls.MainPlayer.Options.Options;
 
 using CommonControls.resources;
 

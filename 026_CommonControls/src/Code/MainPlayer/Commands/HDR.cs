@@ -1,11 +1,7 @@
 using CommonControls.Code.MainPlayer.ApplicationSettings;
 using CommonControls.Code.MainPlayer.Data;
 using CommonControls.Code.MainPlayer.EnvironmentManager;
-using CommonControls.Code.MainPlayer.Service;
 using CommonControls.Code.MainPlayer.Data;
-using CommonControls.Code.MainPlayer.SnapShot;
-using CommonControls.Code.MainPlayer.View;
-using CommonControls.Code.MainPlayer.View.ThumbnailView;
 using CommonControls.resources;
 using IXVELIO;
 using IXVELIO.ProgramPattern;

@@ -1,7 +1,7 @@
 using CommonClass.Applications;
 using CommonControls.Code.MainPlayer;
 using CommonControls.Code.MainPlayer.ApplicationSettings;
-using CommonControls.Code.MainPlayer.ApplicationSettings.Config;
+using static CommonControls.Code.MainPlayer.ApplicationSettings.Config;
 using CommonControls.Code.MainPlayer.Applications;
 using CommonControls.Code.MainPlayer.AnnotationProject;
 using CommonControls.Code.MainPlayer.AnnotationProject.QCReport;

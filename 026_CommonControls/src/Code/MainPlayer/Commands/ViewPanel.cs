@@ -11,7 +11,6 @@ using CommonControls.Code.MainPlayer.Data;
 using CommonControls.Controls.MainPlayer.Dialog.Subtitles;
 using CommonControls.Code.MainPlayer.ApplicationSettings;
 using CommonControls.Code.MainPlayer.AnnotationProject;
-using CommonControls.VSCFSDK;
 using CommonControls.Controls.MainPlayer.Dialog;
 
 namespace CommonControls.Code.MainPlayer.Commands

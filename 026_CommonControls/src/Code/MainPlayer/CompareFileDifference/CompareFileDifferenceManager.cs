@@ -1,4 +1,4 @@
-using CommonClass.Data.AssetPackage;
+using static CommonClass.Data.AssetPackage;
 using CommonControls.Code.MainPlayer.AnnotationProject.QCReport;
 using CommonControls.Code.MainPlayer.AnnotationProject.QCReport.Data;
 using CommonControls.Code.MainPlayer.ApplicationSettings;
@@ -20,6 +20,7 @@ using IXVELIO.Object;
 using IXVELIO.ProgramPattern;
 using IXVELIO.Util;
 using IXVELIO.Video;
+using TimecodeData = IXVELIO.Video.TimecodeData;
 using IXVELIO.WPF.PropertyValueChangedMonitor;
 using System;
 using System.Collections.Generic;

@@ -5,7 +5,7 @@ using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using CommonClass.Applications;
-using CommonClass.Data.AssetPackage;
+using static CommonClass.Data.AssetPackage;
 using CommonControls.Code.GraphicsMgr;
 using CommonControls.Code.IMF.Datas;
 using CommonControls.Code.MainPlayer.Applications;
@@ -13,7 +13,7 @@ using CommonControls.Code.MainPlayer.ApplicationSettings;
 using CommonControls.Code.MainPlayer.Data.AssetMarkers;
 using CommonControls.Code.MainPlayer.Data.IMFMarkers;
 using CommonControls.Code.MainPlayer.LanguageDetection.AudioLanguageDetection;
-using CommonControls.Controls.MainPlayer.Markers.Markers;
+using static CommonControls.Controls.MainPlayer.Markers.Markers;
 using CommonControls.Controls.MainPlayer.OverlayManager;
 using CommonControls.Controls.MainPlayer.VideoToolComponents;
 using IXVELIO.DataTypeHandle;
@@ -61,7 +61,7 @@ namespace CommonControls.Code.MainPlayer.Data
 
             // When deinterlacing is disabled the mode is forced to Off, so the saved mode has no
             // effect.
-            deinterlaceMode = playback.deinterlace.enabled ? playback.deinterlace.mode : DeinterlaceMode.Off;
+            deinterlaceMode = playback.deinterlace.enabled ? playback.deinterlace.mode : DeinterlaceMode.OFF;
 
             forceStripedTCR = playback.forceStripedTCR;
             useDropFrameForAutoTimecodeTrack = playback.useDropFrameForAutoTimecodeTrack;
@@ -520,7 +520,7 @@ namespace CommonControls.Code.MainPlayer.Data
         /// audio ending at 120, segment 1 starts at 150. Assets must arrive in segment order, or
         /// segments are treated as new each time their index reappears.
         /// </summary>
-        private void GettingMarkersFromCompositionData<T>(ObservableCollection<Marker> markers, IEnumerable<T> assets,Asset.Type assetType) where T : Asset
+        private void GettingMarkersFromCompositionData<T>(ObservableCollection<CommonControls.Controls.MainPlayer.Markers.Markers.Marker> markers, IEnumerable<T> assets,Asset.Type assetType) where T : Asset
         {
             if (assets.IsNullOrEmpty())
                 return;
@@ -559,11 +559,11 @@ namespace CommonControls.Code.MainPlayer.Data
                     duration = valueInFrames.duration;
                 }
 
-                var marker = new Marker();
+                var marker = new CommonControls.Controls.MainPlayer.Markers.Markers.Marker();
                 
                 // Any asset type other than video, audio or subtitle gets a marker with no extra
                 // data.
-                if (assetType == Asset.Type.Video)
+                if (assetType == Asset.Type.VIDEO)
                 {
                     var videoMarkerEx = new VideoAssetMarker()
                     {
@@ -571,7 +571,7 @@ namespace CommonControls.Code.MainPlayer.Data
                     };
                     marker.extData = videoMarkerEx;
                 }
-                else if (assetType == Asset.Type.Audio)
+                else if (assetType == Asset.Type.AUDIO)
                 {
                     var audioMarkerEx = new AudioAssetMarker()
                     {
@@ -580,7 +580,7 @@ namespace CommonControls.Code.MainPlayer.Data
 
                     marker.extData = audioMarkerEx;
                 }
-                else if(assetType == Asset.Type.Subtitle)
+                else if(assetType == Asset.Type.SUBTITLE)
                 {
                     var subtitleMarkerEx = new SubtitleAssetMarker()
                     {
@@ -608,7 +608,7 @@ namespace CommonControls.Code.MainPlayer.Data
         /// returns markers whose positions follow the same segment and sequence rule as
         /// GettingMarkersFromCompositionData.
         /// </summary>
-        private IEnumerable<Marker> GettingMarkersFromIMF(AssetPackage assetPackage)
+        private IEnumerable<CommonControls.Controls.MainPlayer.Markers.Markers.Marker> GettingMarkersFromIMF(AssetPackage assetPackage)
         {
             if (assetPackage == null)
                 return null;
@@ -657,7 +657,7 @@ namespace CommonControls.Code.MainPlayer.Data
                 list.Add(withCD);
             }
 
-            var markers = new List<Marker>();
+            var markers = new List<CommonControls.Controls.MainPlayer.Markers.Markers.Marker>();
             var currentStartTC = 0.0; // dont calculate with start time code (IRIS-6941 - CPL)
 
             var sequencePosition = new Dictionary<int, double>();
@@ -697,7 +697,7 @@ namespace CommonControls.Code.MainPlayer.Data
 
                 foreach (var markerData in markerResourceCD.markerResource.Markers)
                 {
-                    var marker = new Marker()
+                    var marker = new CommonControls.Controls.MainPlayer.Markers.Markers.Marker()
                     {
                         extData = new IMFMarker()
                         {                      
@@ -730,7 +730,7 @@ namespace CommonControls.Code.MainPlayer.Data
         /// </summary>
         public void RefreshMarkers()
         {
-            var newMarkers = new ObservableCollection<Marker>();
+            var newMarkers = new ObservableCollection<CommonControls.Controls.MainPlayer.Markers.Markers.Marker>();
 
             var ap = this.currentAssetPackage;
 
@@ -741,18 +741,18 @@ namespace CommonControls.Code.MainPlayer.Data
             }    
 
             var videos = ap.videos.Where(a => a.compositionData != null);
-            GettingMarkersFromCompositionData(newMarkers, videos, Asset.Type.Video);
+            GettingMarkersFromCompositionData(newMarkers, videos, Asset.Type.VIDEO);
 
             // Only the first audio channel contributes audio markers.
             var assetAudioChannel = ap.audioChannels.FirstOrDefault();
             if(assetAudioChannel != null)
             {
                 var audios = assetAudioChannel.audios.Where(a => a.compositionData != null);
-                GettingMarkersFromCompositionData(newMarkers, audios, Asset.Type.Audio);
+                GettingMarkersFromCompositionData(newMarkers, audios, Asset.Type.AUDIO);
             }
 
             var subtitles = ap.subtitles.Where(a => a.compositionData != null);
-            GettingMarkersFromCompositionData(newMarkers, subtitles, Asset.Type.Subtitle);
+            GettingMarkersFromCompositionData(newMarkers, subtitles, Asset.Type.SUBTITLE);
 
             var imfMarkers = GettingMarkersFromIMF(ap);
             if (!imfMarkers.IsNullOrEmpty())

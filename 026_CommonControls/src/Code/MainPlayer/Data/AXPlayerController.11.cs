@@ -5,7 +5,7 @@ using CommonControls.Code.MainPlayer.AnnotationProject;
 using CommonControls.Code.MainPlayer.AnnotationProject.VideoIssue;
 using CommonControls.Code.MainPlayer.Applications;
 using CommonControls.Code.MainPlayer.Applications.ControlRoom;
-using CommonControls.Code.MainPlayer.Applications.Initialization;
+using static CommonControls.Code.MainPlayer.Applications.Initialization;
 using CommonControls.Code.MainPlayer.ApplicationSettings;
 using CommonControls.Code.MainPlayer.AssetMetadataValidations;
 using CommonControls.Code.MainPlayer.CurioWindows.CaptionSearch;
@@ -22,7 +22,7 @@ using CommonControls.Controls.MainPlayer.FlagIntervalSetup;
 using CommonControls.Controls.MainPlayer.ImportAudio;
 using CommonControls.Controls.MainPlayer.IngestQC;
 using CommonControls.Controls.MainPlayer.IssueTracking;
-using CommonControls.Controls.MainPlayer.Markers.Markers;
+using static CommonControls.Controls.MainPlayer.Markers.Markers;
 using CommonControls.Controls.MainPlayer.OnlineActivation;
 using CommonControls.Controls.MainPlayer.Preview.VideoLoop;
 using CommonControls.Controls.MainPlayer.Preview.VideoLoopCoordinator;
@@ -75,10 +75,10 @@ namespace CommonControls.Code.MainPlayer.Data
     /// </summary>
     public partial class AXPlayerController : AXPlayerWrapper
     {
-        public void ReplaceMarkers(ObservableCollection<Marker> new_markers, Type replaceMarkerType)
+        public void ReplaceMarkers(ObservableCollection<CommonControls.Controls.MainPlayer.Markers.Markers.Marker> new_markers, Type replaceMarkerType)
         {
             if (markers == null)
-                markers = new ObservableCollection<Marker>();
+                markers = new ObservableCollection<CommonControls.Controls.MainPlayer.Markers.Markers.Marker>();
 
             // Only markers whose extData has exactly replaceMarkerType are removed; subclasses of
             // that type and markers with null extData are kept.
@@ -88,7 +88,7 @@ namespace CommonControls.Code.MainPlayer.Data
             // Assigning a new collection instead of keeping the edited one gives the property a
             // new instance, so anything bound to it or watching it sees one replacement rather
             // than a stream of per-item changes.
-            markers = new ObservableCollection<Marker>(markers);
+            markers = new ObservableCollection<CommonControls.Controls.MainPlayer.Markers.Markers.Marker>(markers);
         }
 
         public static string GetAssetPackageDisplayName(AssetPackage assetPackage)

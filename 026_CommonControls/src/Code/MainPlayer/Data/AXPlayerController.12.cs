@@ -561,6 +561,7 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
+        private object odo;
         /// <summary>
         /// This property will be updated whenever there is any language detection state of external subtitles changed.
         /// </summary>

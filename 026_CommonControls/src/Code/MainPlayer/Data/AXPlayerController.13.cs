@@ -4,7 +4,7 @@ using CaptionsDecoderLibrary.Implementations.Common;
 using CaptionsDecoderLibrary.Implementations.Format608.Screen;
 using Cinegy;
 using CommonClass.Applications;
-using CommonClass.Applications.Products;
+using static CommonClass.Applications.Products;
 using CommonControls.Code.IMF.Datas;
 using CommonControls.Code.LicenseServer.Cinegy.Enums;
 using CommonControls.Code.LicenseServer.Cinegy.Model;
@@ -31,7 +31,7 @@ using CommonControls.Code.MainPlayer.Applications.CommandLineArgs.SockController
 using CommonControls.Code.MainPlayer.Applications.MarkersManager.Controller;
 using CommonControls.Code.MainPlayer.Applications.SockControllerUISelector;
 using CommonControls.Code.MainPlayer.ApplicationSettings;
-using CommonControls.Code.MainPlayer.ApplicationSettings.MainDockingManager;
+using static CommonControls.Code.MainPlayer.ApplicationSettings.MainDockingManager;
 using CommonControls.Code.MainPlayer.AudioMixerManager.Data;
 using CommonControls.Code.MainPlayer.AudioPannerManager.Data;
 using CommonControls.Code.MainPlayer.Data.AssetContentConvert;

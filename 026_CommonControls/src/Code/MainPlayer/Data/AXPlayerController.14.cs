@@ -4,7 +4,7 @@ using CommonClass.Algorithm;
 using CommonClass.Applications;
 using CommonClass.Collections.Generic;
 using CommonClass.CommonObject;
-using CommonClass.Data.AssetPackage;
+using static CommonClass.Data.AssetPackage;
 using CommonClass.Delegates;
 using CommonClass.Extensions;
 using CommonClass.Handles;
@@ -51,6 +51,7 @@ using WampSharp.V2;
 using Xceed.Wpf.AvalonDock.Layout;
 using Point = System.Windows.Point;
 using System.Windows.Threading;
+using Config = CommonControls.Code.MainPlayer.ApplicationSettings.Config;
 
 namespace CommonControls.Code.MainPlayer.Data {
 	public partial class AXPlayerController: AXPlayerWrapper {

@@ -1,6 +1,6 @@
 using CommonControls.Code.MainPlayer.ApplicationSettings;
 using CommonControls.Code.MainPlayer.Applications;
-using CommonControls.Code.MainPlayer.Data.Subtitles;
+using static CommonControls.Code.MainPlayer.Data.Subtitles;
 using CommonControls.Code.MainPlayer.Data.WavefrormOutput;
 using CommonControls.Code.Utils;
 using CommonControls.Controls;

@@ -28,7 +28,6 @@ namespace CommonControls.Code.MainPlayer.Data
 
     public partial class AXPlayerController : AXPlayerWrapper
     {
-        public OCXHost ocxHost { get; set; }
         public CommonControls.Code.MainPlayer.ApplicationSettings.AppSettings.Annotations annotationSettings
         {
             get { return och; }
@@ -49,6 +48,7 @@ namespace CommonControls.Code.MainPlayer.Data
                 OnPropertyChanged(nameof(loginSettings));
             }
         }
+        private bool ocj;
         public bool isToolWindowVisibleChanged
         {
             get { return ocj; }
@@ -59,6 +59,7 @@ namespace CommonControls.Code.MainPlayer.Data
                 OnPropertyChanged(nameof(isToolWindowVisibleChanged));
             }
         }
+        private bool ock;
         public bool inClearTrackBarState
         {
             get { return ock; }
@@ -94,6 +95,7 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
+        private bool ocn;
         public bool optionsChangedForNextPlay
         {
             get { return ocn; }
@@ -105,6 +107,7 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
+        private object oco;
         public object displayFrameNoRefresh
         {
             get { return oco; }
@@ -161,6 +164,7 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
+        private bool ocp;
         public bool closeWithoutPrompt
         {
             get { return ocp; }
@@ -172,6 +176,7 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
+        private bool ocq;
         public bool options_ShowLoading
         {
             get { return ocq; }
@@ -183,6 +188,7 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
+        private string ocr;
         public string options_LoadingText
         {
             get { return ocr; }
@@ -195,6 +201,7 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
+        private PositionInfo ocs;
         public PositionInfo positionInfo
         {
             get { return ocs; }
@@ -206,6 +213,7 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
+        private PositionInfo oct;
         public PositionInfo markInPositionInfo
         {
             get { return oct; }
@@ -217,6 +225,7 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
+        private PositionInfo ocu;
         public PositionInfo markOutPositionInfo
         {
             get { return ocu; }
@@ -239,6 +248,7 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
+        private bool ocw;
         public bool isMute
         {
             get { return ocw; }
@@ -269,6 +279,7 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
+        private List<string> ocy;
         public List<string> subtitleNames
         {
             get { return ocy; }
@@ -342,6 +353,7 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
+        private int odf;
         public int TabIndex
         {
             get { return odf; }

@@ -372,6 +372,7 @@ namespace CommonControls.Code.MainPlayer.Data
         }
         #endregion        
         #region assetMetadataAudioExtraMetadataChanged
+        private Object odh;
         public Object assetMetadataAudioExtraMetadataChanged
         {
             get

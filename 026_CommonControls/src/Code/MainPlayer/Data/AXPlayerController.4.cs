@@ -14,6 +14,7 @@ namespace CommonControls.Code.MainPlayer.Data
 {
     public partial class AXPlayerController : AXPlayerWrapper
     {
+        private bool odi;
         public bool UseSearchWithErrorPrompt {
             get { return odi; }
             set {
@@ -51,7 +52,7 @@ namespace CommonControls.Code.MainPlayer.Data
 
             // Non-blocking modes hand the search to SearchTC_ForCurrentDisplay. A result of zero
             // or less ends the search at once. Otherwise the status stays Searching here.
-            if (mode == SearchTC_Mode.TCR ||
+            if (mode == SearchTC_Mode.TCR_NON_BLOCKING ||
                 mode == SearchTC_Mode.CTC_NON_BLOCKING || mode == SearchTC_Mode.TIME_NON_BLOCKING) {
                 vtrStatus = VTRStatus.Searching;
 
@@ -199,7 +200,7 @@ namespace CommonControls.Code.MainPlayer.Data
 
         public void Cue(short nHH, short nMM, short nSS, short nFF) {
             // A cue searches in whichever timecode the display currently shows.
-            SearchTC_Mode mode = positionDisplayMode == PositionDisplayMode.CTC ? SearchTC_Mode.CTC : SearchTC_Mode.TCR;
+            SearchTC_Mode mode = positionDisplayMode == PositionDisplayMode.CTC ? SearchTC_Mode.CTC_NON_BLOCKING : SearchTC_Mode.TCR_NON_BLOCKING;
             Search(nHH, nMM, nSS, nFF, mode);
         }
 

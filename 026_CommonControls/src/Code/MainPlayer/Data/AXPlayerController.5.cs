@@ -404,6 +404,7 @@ namespace CommonControls.Code.MainPlayer.Data
 
         #endregion
 
+        private bool odj;
         /// <summary>
         /// True if loading is currently in progress. Used to prevent duplicate calls to <see cref="Load"/> (like multiple asset package launch from command line).
         /// </summary>
@@ -419,6 +420,7 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
+        private LoadingDialogState odk;
         public LoadingDialogState loadingDialogState
         {
             get => odk;

@@ -675,7 +675,7 @@ namespace CommonControls.Code.MainPlayer.Data
 
             if (doPause)
             {
-                if (dblPrevPlayState > (long)PlayState.PAUSED)
+                if (dblPrevPlayState > (long)PlayState.Pause)
                     Play(1, 1, false);
             }
         }

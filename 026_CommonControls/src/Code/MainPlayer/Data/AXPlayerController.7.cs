@@ -43,6 +43,7 @@ using CommonControls.Code.MainPlayer.AudioMixerManager.Win32;
 using CommonControls.Code.MainPlayer.AudioMixerManager.Data;
 using Newtonsoft.Json;
 using CommonControls.Code.MainPlayer.ApplicationSettings.ConfigTool;
+using Config = CommonControls.Code.MainPlayer.ApplicationSettings.Config;
 
 namespace CommonControls.Code.MainPlayer.Data
 {
@@ -404,6 +405,7 @@ namespace CommonControls.Code.MainPlayer.Data
         //
         // 摘要:
         //     Open Network Stream dialog request last open url
+        private string odl;
         public string lastOpenUrl
         {
             get { return this.odl; }

@@ -7,7 +7,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Interop;
 
-using CommonClass.Data.AssetPackage;
+using static CommonClass.Data.AssetPackage;
 using CommonControls.Code.JSON;
 using CommonControls.Code.MainPlayer.Applications;
 using CommonControls.Code.MainPlayer.ApplicationSettings;
@@ -108,6 +108,7 @@ namespace CommonControls.Code.MainPlayer.Data
         }
         #endregion
         #region [LoginDialog]
+        private bool odm;
         public bool LoginDialogOpened
         {
             get { return odm; }
@@ -270,7 +271,7 @@ namespace CommonControls.Code.MainPlayer.Data
             ((ExportSingleWorkspaceDialog)dlg).SetWorkspace(iWorkspaceID);
             dlg.ShowDialog();
 
-            if (oldPlayStatus > PlayState.Stopped)
+            if (oldPlayStatus > PlayState.Stop)
             {
                 //restore playing state
                 Play();
@@ -835,13 +836,13 @@ namespace CommonControls.Code.MainPlayer.Data
             CustomImageOverlay imageOverlay = o.imageOverlay;
             if (imageOverlay != null)
             {
-                SetImageOverlay(imageOverlay: imageOverlay);
+                SetImageOverlay(overlay: imageOverlay);
             }
 
             CustomTextOverlay textOverlay = o.textOverlay;
             if (textOverlay != null)
             {
-                SetTextOverlay(textOverlay: textOverlay);
+                SetTextOverlay(overlay: textOverlay);
             }
         }
 

@@ -4,7 +4,7 @@ using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Threading;
 using AxIrisVideoPlayerLib;
-using CommonControls.Code.IMF.Datas.Data;
+using static CommonControls.Code.IMF.Datas.Data;
 using CommonControls.Code.MainPlayer.ApplicationSettings;
 using CommonControls.Code.MainPlayer.Data.Curio;
 using CommonControls.Code.MainPlayer.FileCache;
@@ -244,9 +244,9 @@ namespace CommonControls.Code.MainPlayer.Data {
         public OCXHost ocxHost
         {
             get { return _ocxHost; }
-            // setField is expected to handle the equality check and notification, so this property
+            // SetValue is expected to handle the equality check and notification, so this property
             // raises no extra names.
-            set { setField(ref _ocxHost, value, "ocxHost"); }
+            set { SetValue(ref _ocxHost, value, "ocxHost"); }
         }
         #endregion
 
@@ -332,7 +332,7 @@ namespace CommonControls.Code.MainPlayer.Data {
             }
         }
 
-        private Scaling _scaling;
+        private Scaling odg;
 
         #region appSet
 
@@ -353,7 +353,7 @@ namespace CommonControls.Code.MainPlayer.Data {
 		/// </summary>
         public CurioInfo curioInfo {
             get { return _curioInfo; }
-            set { setField(ref _curioInfo, value, "curioInfo"); }
+            set { SetValue(ref _curioInfo, value, "curioInfo"); }
         }
         #endregion curioInfo
 
@@ -362,7 +362,7 @@ namespace CommonControls.Code.MainPlayer.Data {
 		public CurioManager curioManager
 		{
 			get { return _curioManager; }
-			set { setField(ref _curioManager, value, "curioManager"); }
+			set { SetValue(ref _curioManager, value, "curioManager"); }
 		}
         #endregion curioManager
 
@@ -445,7 +445,7 @@ namespace CommonControls.Code.MainPlayer.Data {
         /// </summary>
         public CommonControls.Controls.MainPlayer.MainPlayer mainPlayer {
             get { return _mainPlayer; }
-            set { setField(ref _mainPlayer, value, "mainPlayer"); }
+            set { SetValue(ref _mainPlayer, value, "mainPlayer"); }
         }
         #endregion
 
@@ -523,7 +523,7 @@ namespace CommonControls.Code.MainPlayer.Data {
         /// </summary>
         public WindowFullscreenHelper fullscreenHelper {
             get { return _fullscreenHelper; }
-            set { setField(ref _fullscreenHelper, value, "fullscreenHelper");}
+            set { SetValue(ref _fullscreenHelper, value, "fullscreenHelper");}
         }
         #endregion
 
@@ -536,7 +536,7 @@ namespace CommonControls.Code.MainPlayer.Data {
 		public CommonControls.Code.MainPlayer.TimelineManager.TimelineManager timelineManager
 		{
 			get { return _timelineManager; }
-			set { setField(ref _timelineManager, value, "timelineManager"); }
+			set { SetValue(ref _timelineManager, value, "timelineManager"); }
 		}
 		#endregion
 		#endregion
@@ -547,7 +547,7 @@ namespace CommonControls.Code.MainPlayer.Data {
         public CommonControls.Code.MainPlayer.TimelineForFileDifferenceManager.TimelineForFileDifferenceManager timelineForFileDifferenceManager
         {
             get { return _timelineForFileDifferenceManager; }
-            set { setField(ref _timelineForFileDifferenceManager, value, "timelineForFileDifferenceManager"); }
+            set { SetValue(ref _timelineForFileDifferenceManager, value, "timelineForFileDifferenceManager"); }
         }
 
         #endregion
@@ -557,7 +557,7 @@ namespace CommonControls.Code.MainPlayer.Data {
         public WampHostManager wampHostManager
         {
             get { return _wampHostManager; }
-            set { setField(ref _wampHostManager, value, "wampHostManager"); }
+            set { SetValue(ref _wampHostManager, value, "wampHostManager"); }
         }
         #endregion webSocketManager
 
@@ -567,7 +567,7 @@ namespace CommonControls.Code.MainPlayer.Data {
         public MediaMatchWampHostManager wampHostForMediaMatchWebManager
         {
             get { return _wampHostForMediaMatchWebManager; }
-            set { setField(ref _wampHostForMediaMatchWebManager, value, "wampHostForMediaMatchWebManager"); }
+            set { SetValue(ref _wampHostForMediaMatchWebManager, value, "wampHostForMediaMatchWebManager"); }
         }
         #endregion webSocketManager
         #endregion MediaMatch
@@ -577,7 +577,7 @@ namespace CommonControls.Code.MainPlayer.Data {
         private CommonControls.Code.MainPlayer.OpenFileManager.OpenFileManager openFileManager
         {
             get { return _openFileManager; }
-            set { setField(ref _openFileManager, value, "openFileManager"); }
+            set { SetValue(ref _openFileManager, value, "openFileManager"); }
         }
         #endregion openFileManager
 
@@ -587,7 +587,7 @@ namespace CommonControls.Code.MainPlayer.Data {
         public CommonControls.Code.MainPlayer.MXFDumpManager.MXFDumpManager mxfDumpManager
         {
             get { return _mxfDumpManager; }
-            set { setField(ref _mxfDumpManager, value, "mxfDumpManager"); }
+            set { SetValue(ref _mxfDumpManager, value, "mxfDumpManager"); }
         }
         #endregion mxfDumpManager
         #endregion MXFDump
@@ -600,7 +600,7 @@ namespace CommonControls.Code.MainPlayer.Data {
         public CommonControls.Code.API.API api
         {
             get { return _api; }
-            set { setField(ref _api, value, "api"); }
+            set { SetValue(ref _api, value, "api"); }
         }
         #endregion api
         #endregion api
@@ -610,7 +610,7 @@ namespace CommonControls.Code.MainPlayer.Data {
         public QCReportManager qcReportManager
         {
             get { return _qcReportManager; }
-            set { setField(ref _qcReportManager, value, "qcReportManager"); }
+            set { SetValue(ref _qcReportManager, value, "qcReportManager"); }
         }
         #endregion QCReportManager
 
@@ -621,7 +621,7 @@ namespace CommonControls.Code.MainPlayer.Data {
         public FileCacheManager fileCacheManager
         {
             get { return _fileCacheManager; }
-            set { setField(ref _fileCacheManager, value, "fileCacheManager"); }
+            set { SetValue(ref _fileCacheManager, value, "fileCacheManager"); }
         }
 
         #endregion fileCacheManager
@@ -633,7 +633,7 @@ namespace CommonControls.Code.MainPlayer.Data {
         public TranscodeVideoExportManager transcodeVideoExportManager
         {
             get { return _transcodeVideoExportManager; }
-            set { setField(ref _transcodeVideoExportManager, value, "transcodeVideoExportManager"); }
+            set { SetValue(ref _transcodeVideoExportManager, value, "transcodeVideoExportManager"); }
         }
 
         #endregion transcodeVideoExportManager
@@ -645,7 +645,7 @@ namespace CommonControls.Code.MainPlayer.Data {
         /// playing state must be declared after Paused, and adding a new state before Paused would
         /// silently change what counts as playing.
         /// </summary>
-        public bool isPlaying { get { return playState > PlayState.Paused; } }
+        public bool isPlaying { get { return playState > PlayState.Pause; } }
         public bool isNormalPlaying { get { return playState == PlayState.PlayNormal; } }
 
         public bool isLoadedButNotLoadingFile
@@ -685,9 +685,9 @@ namespace CommonControls.Code.MainPlayer.Data {
             set
             {
                 if (Equals(_loadFileFinished, value)) { return; }
-                // The equality check is already done here, so setField only runs when the
+                // The equality check is already done here, so SetValue only runs when the
                 // reference actually changes.
-                setField(ref _loadFileFinished, value, (nameof(loadFileFinished)));
+                SetValue(ref _loadFileFinished, value, (nameof(loadFileFinished)));
             }
         }
 
@@ -701,7 +701,7 @@ namespace CommonControls.Code.MainPlayer.Data {
             set
             {
                 if (Equals(_subtitleChanged, value)) { return; }
-                setField(ref _subtitleChanged, value, (nameof(subtitleChanged)));
+                SetValue(ref _subtitleChanged, value, (nameof(subtitleChanged)));
             }
         }
 
@@ -715,7 +715,7 @@ namespace CommonControls.Code.MainPlayer.Data {
             set
             {
                 if (Equals(_subtitleTrackDetailsChanged, value)) { return; }
-                setField(ref _subtitleTrackDetailsChanged, value, (nameof(subtitleTrackDetailsChanged)));
+                SetValue(ref _subtitleTrackDetailsChanged, value, (nameof(subtitleTrackDetailsChanged)));
             }
         }
 
@@ -729,7 +729,7 @@ namespace CommonControls.Code.MainPlayer.Data {
             set
             {
                 if (Equals(_ttxPageNumbersChanged, value)) { return; }
-                setField(ref _ttxPageNumbersChanged, value, (nameof(teletextPageNumbersChanged)));
+                SetValue(ref _ttxPageNumbersChanged, value, (nameof(teletextPageNumbersChanged)));
             }
         }
         #endregion
@@ -743,7 +743,7 @@ namespace CommonControls.Code.MainPlayer.Data {
             set
             {
                 if (Equals(_audioPhaseMeterProfilesChanged, value)) { return; }
-                setField(ref _audioPhaseMeterProfilesChanged, value, "audioPhaseMeterProfilesChanged");
+                SetValue(ref _audioPhaseMeterProfilesChanged, value, "audioPhaseMeterProfilesChanged");
             }
         }
 
@@ -759,7 +759,7 @@ namespace CommonControls.Code.MainPlayer.Data {
             set
             {
                 if (Equals(_liveLoudnessData, value)) { return; }
-                setField(ref _liveLoudnessData, value, (nameof(liveLoudnessData)));
+                SetValue(ref _liveLoudnessData, value, (nameof(liveLoudnessData)));
             }
         }
         #endregion
@@ -772,7 +772,7 @@ namespace CommonControls.Code.MainPlayer.Data {
             set
             {
                 if (Equals(_loudnessProfile, value)) { return; }
-                setField(ref _loudnessProfile, value, (nameof(loudnessProfile)));
+                SetValue(ref _loudnessProfile, value, (nameof(loudnessProfile)));
             }
         }
         #endregion
@@ -785,7 +785,7 @@ namespace CommonControls.Code.MainPlayer.Data {
             set
             {
                 if (Equals(_loudnessReset, value)) { return; }
-                setField(ref _loudnessReset, value, (nameof(loudnessReset)));
+                SetValue(ref _loudnessReset, value, (nameof(loudnessReset)));
             }
         }
 
@@ -801,7 +801,7 @@ namespace CommonControls.Code.MainPlayer.Data {
             set
             {
                 if (Equals(_oneSecondTimerHit, value)) { return; }
-                setField(ref _oneSecondTimerHit, value, (nameof(oneSecondTimerHit)));
+                SetValue(ref _oneSecondTimerHit, value, (nameof(oneSecondTimerHit)));
             }
         }
 
@@ -878,15 +878,15 @@ namespace CommonControls.Code.MainPlayer.Data {
         #endregion
 
         #region Settings
-        private AppSettings.Annotations _annotationSettings;
-        private AppSettings.Login _loginSettings;
+        private AppSettings.Annotations och;
+        private AppSettings.Login oci;
         private bool _userLoggedIn;
         private bool _userLoginChecked;
         #endregion
 
         #region Markers and QC jobs
-        private ObservableCollection<CommonControls.Controls.MainPlayer.Markers.Markers.Marker> _markers;
-        private CommonControls.Code.MainPlayer.QcJobManager.QcJobManager _qcJobManager;
+        private ObservableCollection<CommonControls.Controls.MainPlayer.Markers.Markers.Marker> ocl;
+        private CommonControls.Code.MainPlayer.QcJobManager.QcJobManager ocm;
         private bool _qcJobActive;
         #endregion
 
@@ -903,12 +903,12 @@ namespace CommonControls.Code.MainPlayer.Data {
         private PositionInfo _markInPosition;
         private PositionInfo _markOutPosition;
         private PositionInfo _lastPosition;
-        private ResumePlaybackState _resumePlaybackState;
+        private ResumePlaybackState ocv;
         private bool _resumePlaybackPending;
         #endregion
 
         #region Load Subtitles & Subtitle Flag
-        private LiveSubtitlesHandler _liveSubtitlesHandler;
+        private LiveSubtitlesHandler ocx;
         #endregion
 
         #region Load Burnin Subtitles & Subtitle Flag
@@ -916,17 +916,17 @@ namespace CommonControls.Code.MainPlayer.Data {
         #endregion
 
         #region Check subtitles & burnin subtitle tracks
-        private Subtitles subtitles;
-        private SubtitleViewerManager subtitleViewerManager;
-        private TerminalSubtitleViewerManager terminalSubtitleViewerManager;
+        private Subtitles ocz;
+        private SubtitleViewerManager oda;
+        private TerminalSubtitleViewerManager odb;
         #endregion
 
         #region logHandler
-        private LogHandler _logHandler;
+        private LogHandler odd;
         #endregion logHandler
 
         #region Annotations
-        private Annotations _Annotations;
+        private Annotations ode;
         private bool m_bAnnotationsMode;
         private int _m_iCurrentSelectedAnnotation;
         #endregion
@@ -1000,7 +1000,7 @@ namespace CommonControls.Code.MainPlayer.Data {
         private bool m_bInitialisingQuamero;
 
         #region LanguageDetection
-        private List<ExternalSubtitlesLanguageDetectionState> _externalSubtitlesLanguageDetectionStates;
+        private List<ExternalSubtitlesLanguageDetectionState> odn;
         private object _externalSubtitlesLanguageDetectionLock;
         #endregion
 

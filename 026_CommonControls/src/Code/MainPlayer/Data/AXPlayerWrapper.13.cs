@@ -90,6 +90,7 @@ public partial class AXPlayerWrapper : ObjectWithApplyDefaultValue, INotifyPrope
             }
         }
 
+        private string ntv;
         /// <summary>
         /// Every master value below is kept as raw text. Numbers such as room sizes, sample counts
         /// or dialnorm are not parsed or range-checked here, and whatever the reader supplied is
@@ -113,6 +114,7 @@ public partial class AXPlayerWrapper : ObjectWithApplyDefaultValue, INotifyPrope
             }
         }
 
+        private string ntw;
         [Description("Created With Dolby Tools")]
         [XmlElement("Created_With_Dolby_Tools")]
         public string Created_With_Dolby_Tools
@@ -131,6 +133,7 @@ public partial class AXPlayerWrapper : ObjectWithApplyDefaultValue, INotifyPrope
             }
         }
 
+        private string ntx;
         [Description("Creation Tool")]
         [XmlElement("Creation_Tool")]
         public string Creation_Tool
@@ -149,6 +152,7 @@ public partial class AXPlayerWrapper : ObjectWithApplyDefaultValue, INotifyPrope
             }
         }
 
+        private string nty;
         [Description("Creation Tool Version")]
         [XmlElement("Creation_Tool_Version")]
         public string Creation_Tool_Version
@@ -167,6 +171,7 @@ public partial class AXPlayerWrapper : ObjectWithApplyDefaultValue, INotifyPrope
             }
         }
 
+        private string ntz;
         [Description("Monitor Renderer")]
         [XmlElement("Monitor_Renderer")]
         public string Monitor_Renderer
@@ -185,6 +190,7 @@ public partial class AXPlayerWrapper : ObjectWithApplyDefaultValue, INotifyPrope
             }
         }
 
+        private string nua;
         [Description("Monitor Renderer Version")]
         [XmlElement("Monitor_Renderer_Version")]
         public string Monitor_Renderer_Version
@@ -203,6 +209,7 @@ public partial class AXPlayerWrapper : ObjectWithApplyDefaultValue, INotifyPrope
             }
         }
 
+        private string nub;
         [Description("Content Type")]
         [XmlElement("Content_Type")]
         public string Content_Type
@@ -221,6 +228,7 @@ public partial class AXPlayerWrapper : ObjectWithApplyDefaultValue, INotifyPrope
             }
         }
 
+        private string nuc;
         /// <summary>
         /// The XML element is "Frame_Rate" but the change notification uses the property name
         /// "Video_Frame_Rate", because property views bind by property name, not by element name.
@@ -245,6 +253,7 @@ public partial class AXPlayerWrapper : ObjectWithApplyDefaultValue, INotifyPrope
             }
         }
 
+        private string nud;
         /// <summary>
         /// Latency, sample counts and length are held as text, so any arithmetic on them has to
         /// parse first and cope with null or non-numeric content.
@@ -267,6 +276,7 @@ public partial class AXPlayerWrapper : ObjectWithApplyDefaultValue, INotifyPrope
             }
         }
 
+        private string nue;
         [Description("Master Samples")]
         [XmlElement("Master_Samples")]
         public string Master_Samples
@@ -285,6 +295,7 @@ public partial class AXPlayerWrapper : ObjectWithApplyDefaultValue, INotifyPrope
             }
         }
 
+        private string nuf;
         [Description("Master Length")]
         [XmlElement("Master_Length")]
         public string Master_Length
@@ -303,6 +314,7 @@ public partial class AXPlayerWrapper : ObjectWithApplyDefaultValue, INotifyPrope
             }
         }
 
+        private string nug;
         [Description("Start Time")]
         [XmlElement("Start_Time")]
         public string Start_Time
@@ -321,6 +333,7 @@ public partial class AXPlayerWrapper : ObjectWithApplyDefaultValue, INotifyPrope
             }
         }
 
+        private string nuh;
         /// <summary>
         /// The XML element is "First_Frame_Of_Action" but the notification name is
         /// "First_Action_Time", which matches the property. A rename has to keep the two apart in
@@ -344,6 +357,7 @@ public partial class AXPlayerWrapper : ObjectWithApplyDefaultValue, INotifyPrope
             }
         }
 
+        private string nui;
         /// <summary>
         /// Flags such as this one are text rather than bool. A missing flag therefore stays null
         /// instead of turning into false, and the XML keeps whatever wording came in.
@@ -366,6 +380,7 @@ public partial class AXPlayerWrapper : ObjectWithApplyDefaultValue, INotifyPrope
             }
         }
 
+        private string nuj;
         [Description("Is Position Smoothed")]
         [XmlElement("Is_Position_Smoothed")]
         public string Is_Position_Smoothed
@@ -384,6 +399,7 @@ public partial class AXPlayerWrapper : ObjectWithApplyDefaultValue, INotifyPrope
             }
         }
 
+        private string nuk;
         [Description("DialNorm")]
         [XmlElement("DialNorm")]
         public string DialNorm
@@ -402,6 +418,7 @@ public partial class AXPlayerWrapper : ObjectWithApplyDefaultValue, INotifyPrope
             }
         }
 
+        private string nul;
         /// <summary>
         /// Room width, length and height are three separate values with no check that they are set
         /// together. Any of them may be null while the others hold text.
@@ -424,6 +441,7 @@ public partial class AXPlayerWrapper : ObjectWithApplyDefaultValue, INotifyPrope
             }
         }
 
+        private string num;
         [Description("Room Length")]
         [XmlElement("Room_Length")]
         public string Room_Length
@@ -442,6 +460,7 @@ public partial class AXPlayerWrapper : ObjectWithApplyDefaultValue, INotifyPrope
             }
         }
 
+        private string nun;
         [Description("Room Height")]
         [XmlElement("Room_Height")]
         public string Room_Height
@@ -460,6 +479,7 @@ public partial class AXPlayerWrapper : ObjectWithApplyDefaultValue, INotifyPrope
             }
         }
 
+        private string nuo;
         [Description("Monitored Spatial Processing Mode")]
         [XmlElement("Monitored_Spatial_Processing_Mode")]
         public string Monitored_Spatial_Processing_Mode
@@ -478,6 +498,7 @@ public partial class AXPlayerWrapper : ObjectWithApplyDefaultValue, INotifyPrope
             }
         }
 
+        private string nup;
         [Description("Monitored Spatial Processing Bed Config")]
         [XmlElement("Monitored_Spatial_Processing_Bed_Config")]
         public string Monitored_Spatial_Processing_Bed_Config
@@ -496,6 +517,7 @@ public partial class AXPlayerWrapper : ObjectWithApplyDefaultValue, INotifyPrope
             }
         }
 
+        private string nuq;
         [Description("Monitored Spatial Processing Element Count")]
         [XmlElement("Monitored_Spatial_Processing_Element_Count")]
         public string Monitored_Spatial_Processing_Element_Count
@@ -514,6 +536,7 @@ public partial class AXPlayerWrapper : ObjectWithApplyDefaultValue, INotifyPrope
             }
         }
 
+        private string nur;
         /// <summary>
         /// Each downmix and render setting is separate text with no link enforced between them.
         /// Setting one never changes or clears another.
@@ -536,6 +559,7 @@ public partial class AXPlayerWrapper : ObjectWithApplyDefaultValue, INotifyPrope
             }
         }
 
+        private string nus;
         [Description("Phase Shift 90 Degrees 5 to 2")]
         [XmlElement("Phase_Shift_90Degrees_5to2")]
         public string Phase_Shift_90Degrees_5to2
@@ -554,6 +578,7 @@ public partial class AXPlayerWrapper : ObjectWithApplyDefaultValue, INotifyPrope
             }
         }
 
+        private string nut;
         [Description("Downmix type 7 to 5")]
         [XmlElement("Downmix_type_7to5")]
         public string Downmix_type_7to5
@@ -572,6 +597,7 @@ public partial class AXPlayerWrapper : ObjectWithApplyDefaultValue, INotifyPrope
             }
         }
 
+        private string nuu;
         [Description("Render Bed Distribution")]
         [XmlElement("Render_Bed_Distribution")]
         public string Render_Bed_Distribution
@@ -590,6 +616,7 @@ public partial class AXPlayerWrapper : ObjectWithApplyDefaultValue, INotifyPrope
             }
         }
 
+        private string nuv;
         [Description("Render Warp Mode")]
         [XmlElement("Render_Warp_Mode")]
         public string Render_Warp_Mode
@@ -608,6 +635,7 @@ public partial class AXPlayerWrapper : ObjectWithApplyDefaultValue, INotifyPrope
             }
         }
 
+        private List<ChannelInformation> nuw;
         /// <summary>
         /// This has no XmlElement attribute, so XmlSerializer writes it under the property name
         /// "Channel_Information", with one child element per item named after the

@@ -11,6 +11,7 @@ namespace CommonControls.Code.MainPlayer.Data
         {
             public partial class ProgramData : ObjectWithApplyDefaultValue
             {
+                private string nvt;
 				/// <summary>
 				/// Every ProgramData property is a raw string bound to an XML element; the setters
 				/// skip notification when the new value is ordinally equal, so repeated identical
@@ -38,6 +39,7 @@ namespace CommonControls.Code.MainPlayer.Data
                     }
                 }
 
+                private string nvu;
 				/// <summary>
 				/// Same equality-guarded pattern as DolbySurroundMode; the XmlElement name is what
 				/// the serialized form uses, so renaming the property leaves the stored data
@@ -62,6 +64,7 @@ namespace CommonControls.Code.MainPlayer.Data
                     }
                 }
 
+				private string nvv;
 				[XmlElement(ElementName = "Center_Mix_Level")]
 				[Description("Center Mix Level")]
 				public string CenterMixLevel
@@ -81,6 +84,7 @@ namespace CommonControls.Code.MainPlayer.Data
                     }
                 }
 
+				private string nvw;
 				[XmlElement(ElementName = "Surround_Mix_Level")]
 				[Description("Surround Mix Level")]
 				public string SurroundMixLevel
@@ -100,6 +104,7 @@ namespace CommonControls.Code.MainPlayer.Data
                     }
                 }
 
+                private string nvx;
 				[XmlElement(ElementName = "Mix_Level")]
 				[Description("Mix Level")]
                 public string MixLevel
@@ -119,6 +124,7 @@ namespace CommonControls.Code.MainPlayer.Data
                     }
                 }
 
+				private string nvy;
 				[XmlElement(ElementName = "Downmix_Preference")]
 				[Description("Downmix Preference")]
 				public string DownmixPreference
@@ -138,6 +144,7 @@ namespace CommonControls.Code.MainPlayer.Data
                     }
                 }
 
+				private string nvz;
 				[XmlElement(ElementName = "LoRo_Center_Mix")]
 				[Description("Lo/Ro Center Mix")]
 				public string LoRoCenterMix
@@ -157,6 +164,7 @@ namespace CommonControls.Code.MainPlayer.Data
                     }
                 }
 
+				private string nwa;
 				[XmlElement(ElementName = "LoRo_Surround_Mix")]
 				[Description("Lo/Ro Surround Mix")]
 				public string LoRoSurroundMix
@@ -176,6 +184,7 @@ namespace CommonControls.Code.MainPlayer.Data
                     }
                 }
 
+				private string nwb;
 				[XmlElement(ElementName = "LtRt_Center_Mix")]
 				[Description("Lt/Rt Center Mix")]
 				public string LtRtCenterMix
@@ -195,6 +204,7 @@ namespace CommonControls.Code.MainPlayer.Data
                     }
                 }
 
+				private string nwc;
 				[XmlElement(ElementName = "LtRt_Surround_Mix")]
 				[Description("Lt/Rt Surround Mix")]
 				public string LtRtSurroundMix
@@ -214,6 +224,7 @@ namespace CommonControls.Code.MainPlayer.Data
                     }
                 }
 
+				private string nwd;
 				[XmlElement(ElementName = "Dolby_Digital_Surround_EX_Mode")]
 				[Description("Dolby Digital Surround EX Mode")]
 				public string DolbyDigitalSurroundEXMode
@@ -233,6 +244,7 @@ namespace CommonControls.Code.MainPlayer.Data
                     }
                 }
 
+				private string nwe;
 				[XmlElement(ElementName = "Headphone_Mode")]
 				[Description("Headphone Mode")]
 				public string HeadphoneMode
@@ -252,6 +264,7 @@ namespace CommonControls.Code.MainPlayer.Data
                     }
                 }
 
+				private string nwf;
 				[XmlElement(ElementName = "ADC_Type")]
 				[Description("ADC Type")]
 				public string ADCType
@@ -271,6 +284,7 @@ namespace CommonControls.Code.MainPlayer.Data
                     }
                 }
 
+				private string nwg;
 				[XmlElement(ElementName = "Audio_Production_Info")]
 				[Description("Audio Production Info")]
 				public string AudioProductionInfo
@@ -290,6 +304,7 @@ namespace CommonControls.Code.MainPlayer.Data
                     }
                 }
 
+				private string nwh;
 				[XmlElement(ElementName = "Original_Bitstream")]
 				[Description("Original Bitstream")]
 				public string OriginalBitstream
@@ -309,6 +324,7 @@ namespace CommonControls.Code.MainPlayer.Data
                     }
                 }
 
+				private string nwi;
 				[XmlElement(ElementName = "Copyright_Bit")]
 				[Description("Copyright Bit")]
 				public string CopyrightBit
@@ -328,6 +344,7 @@ namespace CommonControls.Code.MainPlayer.Data
                     }
                 }
 
+				private string nwj;
 				[XmlElement(ElementName = "RF_Compression_Profile")]
 				[Description("RF Compression Profile")]
 				public string RFCompressionProfile
@@ -347,6 +364,7 @@ namespace CommonControls.Code.MainPlayer.Data
                     }
                 }
 
+				private string nwk;
 				[XmlElement(ElementName = "Line_Mode_Compression_Profile")]
 				[Description("Line Mode Compression Profile")]
 				public string LineModeCompressionProfile
@@ -366,6 +384,7 @@ namespace CommonControls.Code.MainPlayer.Data
                     }
                 }
 
+				private string nwl;
 				[XmlElement(ElementName = "DC_Highpass_Filter")]
 				[Description("DC Highpass Filter")]
 				public string DCHighpassFilter
@@ -385,6 +404,7 @@ namespace CommonControls.Code.MainPlayer.Data
                     }
                 }
 
+				private string nwm;
 				[XmlElement(ElementName = "Bandwidth_Lowpass_Filter")]
 				[Description("Bandwidth Lowpass Filter")]
 				public string BandwidthLowpassFilter
@@ -404,6 +424,7 @@ namespace CommonControls.Code.MainPlayer.Data
                     }
                 }
 
+				private string nwn;
 				[XmlElement(ElementName = "LFE_Lowpass_Filter")]
 				[Description("LFE Lowpass Filter")]
 				public string LFELowpassFilter
@@ -423,6 +444,7 @@ namespace CommonControls.Code.MainPlayer.Data
                     }
                 }
 
+				private string nwo;
 				[XmlElement(ElementName = "Surround_90_Degree_Phase_Shift_Filter")]
 				[Description("Surround 90 Degree Phase Shift Filter")]
 				public string Surround90DegreePhaseShiftFilter
@@ -442,6 +464,7 @@ namespace CommonControls.Code.MainPlayer.Data
                     }
                 }
 
+				private string nwp;
 				/// <summary>
 				/// The property name here keeps underscores, and the notified name must match it
 				/// exactly or bound views will not refresh.
@@ -465,6 +488,7 @@ namespace CommonControls.Code.MainPlayer.Data
                     }
                 }
 
+				private string nwq;
 				/// <summary>
 				/// As with Surround_3dB_Attenuator, the notification string must stay identical to
 				/// the underscored property name.

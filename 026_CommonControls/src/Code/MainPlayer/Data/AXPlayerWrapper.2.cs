@@ -641,6 +641,7 @@ namespace CommonControls.Code.MainPlayer.Data
 
         #endregion
 
+        private bool nlb;
         public bool loudnessEntireWaveformsCalculating
         {
             get { return nlb; }
@@ -652,6 +653,7 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
+        private bool nlc;
         public bool outputLoudnessEntireWaveformsCalculating
         {
             get { return nlc; }
@@ -663,6 +665,7 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
+        private bool nld;
         public bool assetAudioTrackLoudnessCalculating
         {
             get { return nld; }

@@ -8,7 +8,6 @@ using IXVELIO.DataTypeHandle;
 using CommonControls.Code.MainPlayer.ApplicationSettings;
 using CommonControls.Code.MainPlayer.AudioLoudnessManager;
 using System.Windows.Forms;
-using CommonControls.Code.MainPlayerControl.VideoPlayer;
 using ProgramPatternSingletonNamespace = IXVELIO.ProgramPattern;
 using CommonControls.Code.MainPlayer;
 
@@ -453,6 +452,7 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
+        private bool nlg;
         public bool loudnessLiveLastFetched
         {
             get
@@ -1156,7 +1156,7 @@ namespace CommonControls.Code.MainPlayer.Data
         /// </summary>
         public static Boolean DolbyE_ProgramFlags_IsEnable(Byte flagsValue, DolbyE_ProgramFlag flag)
         {
-            return Util.Bitwise.isBitEnable(flagsValue, (byte)flag);
+            return IXVELIO.Util.Bitwise.isBitEnable(flagsValue, (byte)flag);
         }
 
 
@@ -1169,11 +1169,11 @@ namespace CommonControls.Code.MainPlayer.Data
             Byte flagAsByteValue = (Byte)flag;
             if (!disable)
             {
-                return Util.Bitwise.setBitEnable(flagAsByteValue, flagsValue);
+                return IXVELIO.Util.Bitwise.setBitEnable(flagAsByteValue, flagsValue);
             }
             else
             {
-                return Util.Bitwise.setBitDisable(flagAsByteValue, flagsValue);
+                return IXVELIO.Util.Bitwise.setBitDisable(flagAsByteValue, flagsValue);
             }
         }
 

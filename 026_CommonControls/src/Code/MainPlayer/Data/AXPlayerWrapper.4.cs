@@ -29,6 +29,7 @@ namespace CommonControls.Code.MainPlayer.Data
     {
         #region Timecode Tracks
 
+        private TimecodeTracksInfo nli;
         public TimecodeTracksInfo currentTimecodeTracksInfo
         {
             get { return nli; }
@@ -44,6 +45,7 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
+        private object nlj;
         public object currentTimecodeTracksInfoHasChanged
         {
             get { return nlj; }
@@ -63,6 +65,7 @@ namespace CommonControls.Code.MainPlayer.Data
 
         #region Audio Tracks
 
+        private AudioTracksInfo nlk;
         public AudioTracksInfo currentAudioTracksInfo
         {
             get { return nlk; }
@@ -78,6 +81,7 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
+        private object nll;
         public object currentAudioTracksInfoHasChanged
         {
             get { return nll; }
@@ -98,6 +102,7 @@ namespace CommonControls.Code.MainPlayer.Data
 
 
         #region Audio Channels
+        private AudioChannelsInfo nlm;
         public AudioChannelsInfo currentAudioChannelsInfo
         {
             get { return nlm; }
@@ -114,6 +119,7 @@ namespace CommonControls.Code.MainPlayer.Data
         }
         #endregion
         #region HDR Setting
+        private AssetMetadata nln;
         public AssetMetadata assetMetadata
         {
             get { return this.nln; }
@@ -873,6 +879,7 @@ namespace CommonControls.Code.MainPlayer.Data
                 OnPropertyChanged();
             }
         }
+        private double? nlh;
         public double? volumeMute
         {
             get { return this.nlh; }

@@ -216,7 +216,7 @@ namespace CommonControls.Code.MainPlayer.Data
 
             // A frame delay is used as it is. A time delay is converted using the current frame
             // rate.
-            if (audioDelay.delayType == AssetPackage.AudioDelay.DelayType.Frames)
+            if (audioDelay.delayType == AssetPackage.AudioDelay.DelayType.Frame)
             {
                 audioStartOffset = audioDelay.frames;
             }

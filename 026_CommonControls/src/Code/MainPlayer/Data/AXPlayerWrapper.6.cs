@@ -564,17 +564,17 @@ namespace CommonControls.Code.MainPlayer.Data
             if (LicenseMgr.Instance().HasFlag(LicenseFlag.HDR))
             {
                 if (graphType == WaveformEOTFModeGraphType.PQ_LightLevel)
-                    DisplayType = combined ? WaveformEOTFMode.PQRGBCombine_LightLevel : WaveformEOTFMode.PQRGBParade_LightLevel;
+                    DisplayType = combined ? WaveformEOTFMode.PQ_Combine_Light_Level : WaveformEOTFMode.PQ_Separate_Light_Level;
                 else if (graphType == WaveformEOTFModeGraphType.PQ_PercentRGB)
-                    DisplayType = combined ? WaveformEOTFMode.PQRGBCombine_PercentRGB : WaveformEOTFMode.PQRGBParade_PercentRGB;
+                    DisplayType = combined ? WaveformEOTFMode.PQ_Combine_Percent_RGB : WaveformEOTFMode.PQ_Separate_Percent_RGB;
                 else if (graphType == WaveformEOTFModeGraphType.PQ_PercentLightLevel)
-                    DisplayType = combined ? WaveformEOTFMode.PQRGBCombine_PercentLightLevel : WaveformEOTFMode.PQRGBParade_PercentLightLevel;
+                    DisplayType = combined ? WaveformEOTFMode.PQ_Combine_Percent_Light_Level : WaveformEOTFMode.PQ_Separate_Percent_Light_Level;
                 else if (graphType == WaveformEOTFModeGraphType.HLG_LightLevel)
-                    DisplayType = combined ? WaveformEOTFMode.HLGRGBCombine_LightLevel : WaveformEOTFMode.HLGRGBParade_LightLevel;
+                    DisplayType = combined ? WaveformEOTFMode.HLG_Combine_Light_Level : WaveformEOTFMode.HLG_Separate_Light_Level;
                 else if (graphType == WaveformEOTFModeGraphType.HLG_PercentRGB)
-                    DisplayType = combined ? WaveformEOTFMode.HLGRGBCombine_PercentRGB : WaveformEOTFMode.HLGRGBParade_PercentRGB;
+                    DisplayType = combined ? WaveformEOTFMode.HLG_Combine_Percent_RGB : WaveformEOTFMode.HLG_Separate_Percent_RGB;
                 else if (graphType == WaveformEOTFModeGraphType.HLG_PercentLightLevel)
-                    DisplayType = combined ? WaveformEOTFMode.HLGRGBCombine_PercentLightLevel : WaveformEOTFMode.HLGRGBParade_PercentLightLevel;
+                    DisplayType = combined ? WaveformEOTFMode.HLG_Combine_Percent_Light_Level : WaveformEOTFMode.HLG_Separate_Percent_Light_Level;
                 else if (graphType == WaveformEOTFModeGraphType.SDR_Percent)
                     DisplayType = WaveformEOTFMode.Auto;
                 else if (graphType == WaveformEOTFModeGraphType.SDR_MilliVolts)

@@ -380,6 +380,7 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
+        private LanguageDetectionState nlq;
         public LanguageDetectionState languageDetectionState
         {
             get { return nlq; }
@@ -391,6 +392,7 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
+        private LanguageDetectionManager.LanguageDetectionAPIInstalledState nlr;
         public LanguageDetectionManager.LanguageDetectionAPIInstalledState languageDetectionAPIInstalledState
         {
             get { return nlr; }
@@ -413,6 +415,7 @@ namespace CommonControls.Code.MainPlayer.Data
             RefreshLanguageDetectionModelNames();
         }
 
+        private LanguageDetectionManager.LanguageDetectionAPIInstalledState nls;
         public LanguageDetectionManager.LanguageDetectionAPIInstalledState textLanguageDetectionAPIInstalledState
         {
             get { return nls; }
@@ -640,6 +643,7 @@ namespace CommonControls.Code.MainPlayer.Data
             ocxStatus = status;
         }
 
+        private bool nlt;
         public bool audioWaveformLoadingData
         {
             get { return nlt; }

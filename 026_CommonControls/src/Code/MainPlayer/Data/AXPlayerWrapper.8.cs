@@ -4,7 +4,7 @@ using CaptionsDecoder.Containers.Image;
 using CaptionsDecoder.Containers.Text;
 using CommonClass.Applications;
 using CommonClass.Applications.AssetPackageMgr;
-using CommonClass.Data.AssetPackage;
+using static CommonClass.Data.AssetPackage;
 using CommonClass.HTTP.Authentications;
 using CommonControls.Code.Compare;
 using CommonControls.Code.IAInterface.ApplicationSyncServer;
@@ -25,7 +25,7 @@ using CommonControls.Code.MainPlayer.Datas.CaptionDisplay;
 using CommonControls.Code.MainPlayer.Datas.TOD;
 using CommonControls.Code.MainPlayer.Dialogs;
 using CommonControls.Code.MainPlayer.IrisCloud;
-using CommonControls.Code.MainPlayer.IrisCloud.ScalingForStreaming;
+using static CommonControls.Code.MainPlayer.IrisCloud.ScalingForStreaming;
 using CommonControls.Code.MainPlayer.Playback;
 using CommonControls.Code.MainPlayer.Playback._3rdParty;
 using CommonControls.Code.MainPlayer.Playback.Command;
@@ -571,11 +571,11 @@ namespace CommonControls.Code.MainPlayer.Data
                     // types are filtered out earlier, so every entry reaches one of the two Add
                     // calls.
                     int currentSegmentIndex = -99;
-                    if (assetType == Asset.Type.AudioM2)
+                    if (assetType == Asset.Type.AUDIO)
                     {
                         currentSegmentIndex = _AXPlayer.AddAudioSegment(fileIndex, startTime, duration, createSegmentIndex, acs.sequenceIndex);
                     }
-                    else if (assetType == Asset.Type.Subtitle)
+                    else if (assetType == Asset.Type.SUBTITLE)
                     {
                         currentSegmentIndex = _AXPlayer.AddSubtitleSegment(fileIndex, startTime, duration, createSegmentIndex, acs.sequenceIndex);
                     }
@@ -599,7 +599,7 @@ namespace CommonControls.Code.MainPlayer.Data
             {
                 return;
             }
-            if ((assetType != Asset.Type.AudioM2) && (assetType != Asset.Type.Subtitle))
+            if ((assetType != Asset.Type.AUDIO) && (assetType != Asset.Type.SUBTITLE))
             {
                 return;
             }
@@ -678,8 +678,8 @@ namespace CommonControls.Code.MainPlayer.Data
                 addedAssetCnt++;
             }
 
-            SetCompositionDataForAsset(audioList, Asset.Type.AudioM2, audioListForOCX);
-            SetCompositionDataForAsset(subtitleList, Asset.Type.Subtitle, subtitleListForOCX);
+            SetCompositionDataForAsset(audioList, Asset.Type.AUDIO, audioListForOCX);
+            SetCompositionDataForAsset(subtitleList, Asset.Type.SUBTITLE, subtitleListForOCX);
         }
 
         /// <summary>
@@ -870,6 +870,7 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
+        private StreamingResolution? _IAStreamingResolution;
         public StreamingResolution? IAStreamingResolution
         {
             get { return _IAStreamingResolution; }
@@ -985,6 +986,7 @@ namespace CommonControls.Code.MainPlayer.Data
             return config;
         }
 
+        private bool _isLoadingFile;
         public bool isLoadingFile
         {
             get { return _isLoadingFile; }

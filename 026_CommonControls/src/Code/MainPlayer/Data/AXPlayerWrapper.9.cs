@@ -1,5 +1,5 @@
 using AxIrisVideoPlayerLib;
-using CommonClass.Data.AssetPackage;
+using static CommonClass.Data.AssetPackage;
 using CommonControls.Code.MainPlayer.ApplicationSettings;
 using CommonControls.Code.MainPlayer.Applications;
 using DatabaseCOM.SubtitleConverter;

@@ -104,6 +104,7 @@ namespace CommonControls.Code.MainPlayer.Data
 				}
 			}
 
+			private int? nms;
 			public int? DbValue
 			{
 				get => nms;
@@ -116,6 +117,7 @@ namespace CommonControls.Code.MainPlayer.Data
 				}
 			}
 
+			private int nmt;
 			public int ChannelNo
 			{
 				get => nmt;

@@ -365,6 +365,7 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
+        private ObservableCollection<string> nlw;
         public ObservableCollection<string> languageDetectionModelNames
         {
             get => this.nlw;
@@ -381,6 +382,7 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
+        private string nlx;
         public string languageDetectionDefaultModelName
         {
             get => this.nlx;
@@ -424,6 +426,7 @@ namespace CommonControls.Code.MainPlayer.Data
             return _AXPlayer.SetLanguageDetectParams(startOffsetPercent, normalizedModelName, confidenceThreshold, maxNoOfInstances, maxDurationSec, cpuThreadPercent);
         }
 
+        private bool nly;
         public bool enableTextLanguageDetect
         {
             get => this.nly;

@@ -14,10 +14,10 @@ using IXVELIO.DataTypeHandle;
 using IXVELIO;
 using IXVELIO.Util;
 using IXVELIO.Object;
-using CommonControls.Controls.MainPlayer.Dialog.Annotations.InstantMessaging;
+using static CommonControls.Controls.MainPlayer.Dialog.Annotations.InstantMessaging;
 using System.IO;
 using System.Reflection.Emit;
-using AnnotationsXML;
+using static CommonControls.Code.MainPlayer.Data.AnnotationsXML;
 using DatabaseCOM;
 using CommonControls.Controls.MainPlayer.Dialog.Annotations;
 using CommonControls.Code.MainPlayer.ApplicationSettings;
@@ -884,7 +884,7 @@ namespace CommonControls.Code.MainPlayer.Data
 
                         // Log message
                         string sAnnotationList = annotationsToDelete.Select(x => (x.frameNumber + 1).ToString())
-                            .sJoin();
+                            .sJoin(",");
 
                         // Perform bulk removal from ObservableCollection
                         annotations.RemoveAll(x => annotationIDsToDelete.Select(y => y).Contains(x.AnnotationID));

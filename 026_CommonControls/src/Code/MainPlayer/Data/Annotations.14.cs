@@ -19,7 +19,6 @@ using CommonControls.Code.MainPlayer.DataTypeHandle;
 using System.Windows.Media;
 using CommonControls.Controls.MainPlayer.Dialog.Chat;
 using CommonControls.Code.MainPlayer.AnnotationProject;
-using CommonControls.Code.MainPlayer.AnnotationProject.KeywordsManager;
 using CommonControls.Code.MainPlayer.ApplicationSettings;
 using CommonControls.Code.MainPlayer.Data;
 using static IrisDB.WorkspacesImporter;

@@ -1,25 +1,18 @@
 using CaptionsDecoderLibrary;
-using CommonClass.Util;
-using CommonControls.Code.Callbacks;
 using CommonControls.Code.MainPlayer;
-using CommonControls.Code.MainPlayer.Annotation;
 using CommonControls.Code.MainPlayer.ApplicationSettings;
-using CommonControls.Code.MainPlayer.Controller;
 using CommonControls.Code.MainPlayer.Database;
-using CommonControls.Code.Util;
 using CommonControls.Controls.MainPlayer;
 using CommonControls.Controls.MainPlayer.Dialog.Chat;
 using CommonControls.resources;
 using DatabaseCOM;
 using Ionic.Zip;
 using IrisDB;
-using IrisWebServerLibrary.HelperClasses;
 using Newtonsoft.Json;
 using Npgsql;
 using IXVELIO;
 using IXVELIO.Object;
 using SubtitleConverter;
-using SubtitleEdit;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -30,6 +23,7 @@ using System.Linq;
 using System.Text;
 using System.Windows;
 using System.Xml.Linq;
+using cPostGresDatabase = CommonControls.Code.MainPlayer.Database.cPostGresDatabase;
 
 namespace CommonControls.Code.MainPlayer.Data
 {
@@ -177,6 +171,7 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
+        private bool mrb;
         public bool SignedOutFromClosingIris
         {
             get
@@ -193,6 +188,7 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
+        private bool m_bForcedSignout;
         public bool SignedOutFromAnotherPlace
         {
             get { return m_bForcedSignout; }
@@ -205,6 +201,7 @@ namespace CommonControls.Code.MainPlayer.Data
                 OnPropertyChanged("SignedOutFromAnotherPlace");
             }
         }
+        private bool m_bTimedOut;
         public bool SignedOutDueToInactivity
         {
             get { return m_bTimedOut; }
@@ -217,6 +214,7 @@ namespace CommonControls.Code.MainPlayer.Data
                 OnPropertyChanged("SignedOutDueToInactivity");
             }
         }
+        private Nullable<Int32> mrc;
         public Nullable<Int32> SystemUserID
         {
             get
@@ -233,12 +231,14 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
+        private static DateTime m_dtLastActivityTimeStamp;
         public static DateTime LastActivityTimeStamp
         {
             get { return m_dtLastActivityTimeStamp; }
             set { m_dtLastActivityTimeStamp = value; }
         }
 
+        private bool mrd;
         public bool GeneralMessagesLoaded
         {
             get
@@ -255,6 +255,7 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
+        private string m_sLogMessage;
         public string LogMessage
         {
             get { return m_sLogMessage; }
@@ -265,6 +266,7 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
+        private GeneralMessagesToLoad mre;
         public GeneralMessagesToLoad generalMessagesToLoad
         {
             get
@@ -281,6 +283,7 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
+        private AnnotationMessagesToLoad mrf;
         public AnnotationMessagesToLoad messagesToLoad
         {
             get
@@ -297,6 +300,7 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
+        private AnnotationMessagesToLoad mrg;
         public AnnotationMessagesToLoad dataDetectionsMessagesToLoad
         {
             get
@@ -313,6 +317,7 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
+        private bool mrh;
         public bool bRefreshGeneralMessages
         {
             get
@@ -329,6 +334,7 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
+        private bool mri;
         public bool bRefreshAnnotationMessages
         {
             get
@@ -345,6 +351,7 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
+        private bool mrj;
         public bool bRefreshUsers
         {
             get
@@ -376,6 +383,7 @@ namespace CommonControls.Code.MainPlayer.Data
             OnPropertyChanged("bRefreshUsers");
         }
 
+        private DateTime mrk;
         public DateTime ReadAnnotationMessagesTimeStamp
         {
             get
@@ -392,6 +400,7 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
+        private DateTime mrl;
         public DateTime ReadGeneralMessagesTimeStamp
         {
             get
@@ -407,6 +416,7 @@ namespace CommonControls.Code.MainPlayer.Data
                 OnPropertyChanged("ReadGeneralMessagesTimeStamp");
             }
         }
+        private bool mrm;
         /// <summary>
         /// Just a flag for loading a workspace from the list of workspaces in the tray
         /// </summary>
@@ -426,6 +436,7 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
+        private CommonControls.Controls.MainPlayer.Dialog.Chat.ChatHistory mrn;
         public CommonControls.Controls.MainPlayer.Dialog.Chat.ChatHistory AnnotationChatHistory
         {
             get
@@ -442,6 +453,7 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
+        private CommonControls.Controls.MainPlayer.Dialog.Chat.ChatHistory mro;
         public CommonControls.Controls.MainPlayer.Dialog.Chat.ChatHistory GeneralChatHistory
         {
             get
@@ -639,6 +651,7 @@ namespace CommonControls.Code.MainPlayer.Data
             return null;
         }
 
+        private bool mrp;
         public bool UserLogout
         {
             get
@@ -655,6 +668,7 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
+        private double mrq;
         public double dpiX
         {
             get
@@ -671,6 +685,7 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
+        private double mrr;
         public double dpiY
         {
             get
@@ -687,6 +702,7 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
+        private bool mrt;
         public bool AnnotationListChanged
         {
             get
@@ -726,6 +742,7 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
+        private bool mru;
         public bool SignOutInitiated
         {
             get
@@ -742,6 +759,7 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
+        private bool mrv;
         public bool IgnoreUserTimeOut
         {
             get
@@ -758,6 +776,7 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
+        private bool mrw;
         public bool LoggingOut
         {
             get
@@ -774,6 +793,7 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
+        private bool bClosingProject;
         /// <summary>
         /// Just a flag to mean that a project is being closed, then some more routines that rely on the Project to be open my be avoided.
         /// </summary>
@@ -793,6 +813,7 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
+        private Dictionary<int, FileAttachmentsForUpload> m_FileAttachments;
         public Dictionary<int, FileAttachmentsForUpload> FileAttachments
         {
             get
@@ -809,6 +830,7 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
+        private Dictionary<int, FileAttachmentsForUpload> m_GeneralFileAttachments;
         public Dictionary<int, FileAttachmentsForUpload> GeneralFileAttachments
         {
             get
@@ -825,6 +847,7 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
+        private Dictionary<int, PackageAttachment> m_packagesForUpload;
         public Dictionary<int, PackageAttachment> PackagesForUpload
         {
             get

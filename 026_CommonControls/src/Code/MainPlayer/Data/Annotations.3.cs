@@ -21,7 +21,7 @@ using CommonControls.Code.MainPlayer.ApplicationSettings;
 using CommonControls.Code.MainPlayer.AnnotationProject;
 using CommonControls.Code.MainPlayer.Database;
 using CommonControls.Code.MainPlayer.Messaging;
-using CommonControls.Controls.MainPlayer.Dialog.Annotations.folderGroupsSelector;
+using static CommonControls.Controls.MainPlayer.Dialog.Annotations.folderGroupsSelector;
 using CommonControls.Controls.MainPlayer.Dialog.Chat.General;
 using CommonControls.resources;
 using IXVELIO.Object;

@@ -4,7 +4,7 @@ using CommonControls.Code.MainPlayer.Connections;
 using CommonControls.Code.MainPlayer.Database;
 using CommonControls.Code.MainPlayer.WorkspacesAndProjectsHelper;
 using CommonControls.Controls.MainPlayer.Dialog.Chat;
-using CommonControls.Controls.MainPlayer.Dialog.Chat.ChatMessage.Attachments;
+using static CommonControls.Controls.MainPlayer.Dialog.Chat.ChatMessage.Attachments;
 using CommonControls.Helpers;
 using CommonControls.resources;
 using CommonControls.Themes;
@@ -28,7 +28,7 @@ using System.Windows;
 using System.Windows.Data;
 using System.Windows.Markup;
 using System.Windows.Threading;
-using AnnotationsXML;
+using static CommonControls.Code.MainPlayer.Data.AnnotationsXML;
 using Ionic.Zip;
 using IrisLicenseGenerator;
 using static CommonControls.Code.MainPlayer.Data.IFramePayloadDataForIA;
@@ -36,6 +36,7 @@ using static CommonControls.Code.MainPlayer.Database.cPostGresDatabase;
 using static IXVELIO.Util.VideoMaths;
 using Path = System.IO.Path;
 using ComboBoxItem = System.Windows.Controls.ComboBoxItem;
+using cPostGresDatabase = CommonControls.Code.MainPlayer.Database.cPostGresDatabase;
 
 namespace CommonControls.Code.MainPlayer.Data
 {
@@ -534,6 +535,7 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
+        private List<GeneralMessageInfo> m_unreadGeneralMessages;
         /// <summary>
         /// Get a list of all unread messages relating to the user
         /// </summary>
@@ -553,6 +555,7 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
+        private DataTable m_unreadAnnotationMessages;
         public DataTable UnreadAnnotationMessages
         {
             get
@@ -569,6 +572,7 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
+        private DataTable m_unreadDataDetectionMessages;
         public DataTable UnreadDataDetectionMessages
         {
             get
@@ -584,6 +588,7 @@ namespace CommonControls.Code.MainPlayer.Data
                 }
             }
         }
+        private bool m_bDBConnectionEstablished;
         public bool DBConnectionEstablished
         {
             get { return m_bDBConnectionEstablished; }
@@ -735,6 +740,7 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
+        private WorkspaceDetails m_currentWorkspace;
         public WorkspaceDetails currentWorkspace
         {
             get
@@ -775,6 +781,7 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
+        private bool m_workspaceChangedMade;
         public bool workspaceChangedMade
         {
             get
@@ -791,6 +798,7 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
+        private bool m_projectChangedMade;
         public bool projectChangedMade
         {
             get
@@ -806,6 +814,7 @@ namespace CommonControls.Code.MainPlayer.Data
                 }
             }
         }
+        private ListCollectionView m_groupedDataDetectionsTypes;
         public ListCollectionView groupedDataDetectionsTypes
         {
             get
@@ -822,6 +831,7 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
+        private List<string> m_dataDetectionTypes;
         public List<string> dataDetectionTypes
         {
             get
@@ -838,6 +848,7 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
+        private PersonalProjectDetails m_currentProject;
         public PersonalProjectDetails currentProject
         {
             get
@@ -894,6 +905,7 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
+        private int m_workspaceID;
         public int workspaceIDForIA
         {
             get { return m_workspaceID; }
@@ -907,6 +919,7 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
+        private int m_projectID;
         public int projectIDForIA
         {
             get { return m_projectID; }
@@ -920,6 +933,7 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
+        private int m_folderID;
         public int folderIDForIA
         {
             get { return m_folderID; }
@@ -933,6 +947,7 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
+        private int m_workspacePageNumber;
         public int workspacePageNumberForIA
         {
             get { return m_workspacePageNumber; }
@@ -946,6 +961,7 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
+        private int m_projectPageNumber;
         public int projectPageNumberForIA
         {
             get { return m_projectPageNumber; }
@@ -981,6 +997,7 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
+        private IrisUser m_loggedInUser;
         public IrisUser loggedInUser
         {
             get
@@ -1013,6 +1030,7 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
+        private IrisUser m_AutoLoggedInUser;
         public IrisUser AutoLoggedInUser
         {
             get
@@ -1042,6 +1060,7 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
+        private int m_iNumUnreadMessages;
         public int NumUnreadMessages
         {
             get { return m_iNumUnreadMessages; }
@@ -1105,6 +1124,7 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
+        private bool m_ResyncAnnotations;
         public bool ResyncAnnotations
         {
             get { return m_ResyncAnnotations; }

@@ -11,13 +11,12 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
-using AnnotationsXML;
+using static CommonControls.Code.MainPlayer.Data.AnnotationsXML;
 using CommonControls.Controls.MainPlayer.Dialog.Annotations;
 using IrisServer;
 using Microsoft.WindowsAPICodePack.Shell.PropertySystem;
 using IXVELIO.Object;
 using IXVELIO.Util;
-using CommonControls.Code.Util;
 using Point = System.Windows.Point;
 
 namespace CommonControls.Code.MainPlayer.Data
@@ -68,6 +67,7 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
+        private Dictionary<string, int> msm;
         /// <summary>
         /// Stores the number of Data Detection
         /// </summary>
@@ -86,6 +86,7 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
+        private ObservableCollection<AnnotationsXML.ImportedAnnotation> msn;
         public ObservableCollection<AnnotationsXML.ImportedAnnotation> dataDetections
         {
             get { return msn; }
@@ -99,6 +100,7 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
+        private ObservableCollection<AnnotationTimings> mso;
         public ObservableCollection<AnnotationTimings> annotationsTimings
         {
             get { return mso; }
@@ -112,6 +114,7 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
+        private ObservableCollection<Annotation> msp;
         public ObservableCollection<Annotation> annotations
         {
             get { return msp; }
@@ -129,6 +132,7 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
+        private List<Annotation> msq;
         public List<Annotation> syncedAnnotations
         {
             get { return msq; }
@@ -142,6 +146,7 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
+        private List<AnnotationsXML.ImportedAnnotation> msr;
         public List<AnnotationsXML.ImportedAnnotation> syncedDataDetections
         {
             get { return msr; }
@@ -238,6 +243,7 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
+        private List<Annotation> mss;
         public List<Annotation> annotationsAtCurrentPos
         {
             get { return mss; }
@@ -251,6 +257,7 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
+        private bool mst;
         public bool standardAnnotationsAtSamePosition
         {
             get { return mst; }
@@ -282,6 +289,7 @@ namespace CommonControls.Code.MainPlayer.Data
                 }
             }
         }
+        private long msu;
         public long dataDetectionID
         {
             get { return msu; }
@@ -295,6 +303,7 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
+        private bool m_bUseDatabase;
         public bool UseDatabase
         {
             get { return m_bUseDatabase; }
@@ -308,6 +317,7 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
+        private int? msv;
         public int? SelectedAnnotationIndex
         {
             get
@@ -325,6 +335,7 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
         #region prev and next annotations
+        private int? m_iAnnotationIndex;
         public int? AnnotationIndexAtCurrentPos
         {
             get { return m_iAnnotationIndex; }
@@ -345,6 +356,7 @@ namespace CommonControls.Code.MainPlayer.Data
         }
         #endregion
 
+        private AnnotationControl m_annotationDrawing;
         public AnnotationControl annotationDrawing
         {
             get { return m_annotationDrawing; }

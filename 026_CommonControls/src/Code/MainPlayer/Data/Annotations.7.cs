@@ -526,6 +526,7 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
+        private Boolean msw;
         public Boolean CancelGenerateXMLFromAnnotations
         {
             get

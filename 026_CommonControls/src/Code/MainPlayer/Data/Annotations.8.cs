@@ -17,9 +17,8 @@ using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
-using WorkspaceDetails;
-using WorkspaceDetails.AssetPackage;
-using WorkspaceDetails.Settings;
+using static CommonControls.Code.MainPlayer.Data.WorkspaceDetails;
+using static CommonControls.Code.MainPlayer.Data.WorkspaceDetails.Settings;
 
 namespace CommonControls.Code.MainPlayer.Data
 {

@@ -16,7 +16,7 @@ using CommonControls.Controls.AnnotationSidebar.AnnotationSketch;
 using CommonControls.Controls.AnnotationSidebar.AnnotationList;
 using CommonControls.Controls.AnnotationSidebar.AnnotationDetail;
 using IrisXMLFiles;
-using AnnotationsXML;
+using static CommonControls.Code.MainPlayer.Data.AnnotationsXML;
 using CommonControls.Code.MainPlayer.PlayerWebClient;
 using CommonControls.Code.General;
 using CommonControls.Code.MainPlayer.AltevexManagement;
@@ -531,19 +531,19 @@ namespace CommonControls.Code.MainPlayer.Data
         {
             return new Rights()
             {
-                ManageProjectUsersAndGroups = CreateUser.CanManageUsers(iRights),
-                CreateProjects = CreateUser.CanCreateProjects(iRights),
-                MessageBoard = CreateUser.CanUseMessageBoard(iRights),
-                AnnotationMessages = CreateUser.CanUseAnnotationMessages(iRights),
-                AnnotationDrawings = CreateUser.CanUseAnnotationDrawings(iRights),
-                DeleteMessages = CreateUser.CanDeleteMessages(iRights),
-                AddAttachments = CreateUser.CanAddAttachments(iRights),
-                ImportSegmentData = CreateUser.CanImportSegmentData(iRights),
-                EditProjects = CreateUser.CanEditProjects(iRights),
-                DeleteProjects = CreateUser.CanDeleteProjects(iRights),
-                RenameProjects = CreateUser.CanRenameProjects(iRights),
-                SetQCResult = CreateUser.CanSetQCResult(iRights),
-                EditImageOrTextOverlay = CreateUser.CanEditImageOrTextOverlay(iRights)
+                ManageProjectUsersAndGroups = CommonControls.Controls.MainPlayer.Dialog.Annotations.CreateUser.CanManageUsers(iRights),
+                CreateProjects = CommonControls.Controls.MainPlayer.Dialog.Annotations.CreateUser.CanCreateProjects(iRights),
+                MessageBoard = CommonControls.Controls.MainPlayer.Dialog.Annotations.CreateUser.CanUseMessageBoard(iRights),
+                AnnotationMessages = CommonControls.Controls.MainPlayer.Dialog.Annotations.CreateUser.CanUseAnnotationMessages(iRights),
+                AnnotationDrawings = CommonControls.Controls.MainPlayer.Dialog.Annotations.CreateUser.CanUseAnnotationDrawings(iRights),
+                DeleteMessages = CommonControls.Controls.MainPlayer.Dialog.Annotations.CreateUser.CanDeleteMessages(iRights),
+                AddAttachments = CommonControls.Controls.MainPlayer.Dialog.Annotations.CreateUser.CanAddAttachments(iRights),
+                ImportSegmentData = CommonControls.Controls.MainPlayer.Dialog.Annotations.CreateUser.CanImportSegmentData(iRights),
+                EditProjects = CommonControls.Controls.MainPlayer.Dialog.Annotations.CreateUser.CanEditProjects(iRights),
+                DeleteProjects = CommonControls.Controls.MainPlayer.Dialog.Annotations.CreateUser.CanDeleteProjects(iRights),
+                RenameProjects = CommonControls.Controls.MainPlayer.Dialog.Annotations.CreateUser.CanRenameProjects(iRights),
+                SetQCResult = CommonControls.Controls.MainPlayer.Dialog.Annotations.CreateUser.CanSetQCResult(iRights),
+                EditImageOrTextOverlay = CommonControls.Controls.MainPlayer.Dialog.Annotations.CreateUser.CanEditImageOrTextOverlay(iRights)
             };
         }
 

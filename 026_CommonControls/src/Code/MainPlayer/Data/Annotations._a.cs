@@ -27,7 +27,7 @@ using System.Data.SqlTypes;
 using IXVELIO.Util;
 using CommonClass.Classes;
 using System.Collections;
-using CommonClass.Data.AssetPackage;
+using static CommonClass.Data.AssetPackage;
 using CommonClass.Security;
 using IrisLicenseGenerator.Data;
 using CommonControls.Code.MainPlayer.QC.Report.Item;
@@ -52,6 +52,7 @@ using CommonControls.Controls.MainPlayer.Dialog.AccountManagement;
 using Xceed.Wpf.AvalonDock.Controls;
 using CommonControls.Code.MainPlayer.Old.AnnotationTool_v1.Collector;
 using CommonControls.Code.MainPlayer.Persistence;
+using Config = CommonControls.Code.MainPlayer.ApplicationSettings.Config;
 
 namespace CommonControls.Code.MainPlayer.Data
 {
@@ -665,11 +666,6 @@ namespace CommonControls.Code.MainPlayer.Data
             return false;
         }
 
-        public class OpenProjectResult
-        {
-            public bool success;
-            public string errorMessage;
-        }
         /// <summary>
         /// success stays false unless every step completes. errorMessage carries the reason for a
         /// date refusal or an exception.

@@ -40,6 +40,7 @@ namespace CommonControls.Code.MainPlayer.Data
                 return true;
             return false;
         }
+        private long mqv;
         public long MaxFileAttachmentSize
         {
             get { return mqv; }
@@ -51,6 +52,7 @@ namespace CommonControls.Code.MainPlayer.Data
                 OnPropertyChanged("MaxFileAttachmentSize");
             }
         }
+        private string mqw;
         public string FTPIPAddress
         {
             get { return mqw; }
@@ -62,6 +64,7 @@ namespace CommonControls.Code.MainPlayer.Data
                 OnPropertyChanged("FTPIPAddress");
             }
         }
+        private string mqx;
         public string FTPPort
         {
             get { return mqx; }
@@ -73,6 +76,7 @@ namespace CommonControls.Code.MainPlayer.Data
                 OnPropertyChanged("FTPPort");
             }
         }
+        private string mqy;
         public string FTPUsername
         {
             get { return mqy; }
@@ -84,6 +88,7 @@ namespace CommonControls.Code.MainPlayer.Data
                 OnPropertyChanged("FTPUsername");
             }
         }
+        private string mqz;
         public string FTPPassword
         {
             get { return mqz; }
@@ -95,6 +100,7 @@ namespace CommonControls.Code.MainPlayer.Data
                 OnPropertyChanged("FTPPassword");
             }
         }
+        private bool mra;
         public bool FTPUseSSL
         {
             get { return mra; }
@@ -596,13 +602,13 @@ namespace CommonControls.Code.MainPlayer.Data
             List<ChatMessage.Attachments> attachmentsToDelete = new List<ChatMessage.Attachments>();
 
             foreach (ChatMessage.Attachments attachment in attachmentsToUpload)
-                if (attachment.MessageType == ChatMessage.Attachments.eMessageType.PROJECT)
+                if (attachment.MessageType == ChatMessage.Attachments.eMessageType.ANNOTATION)
                     attachmentsToDelete.Add(attachment);
 
             foreach (ChatMessage.Attachments attachment in attachmentsToDelete)
                 attachmentsToUpload.Remove(attachment);
 
-            if (CurrentAttachmentUploading != null && CurrentAttachmentUploading.MessageType == ChatMessage.Attachments.eMessageType.PROJECT)
+            if (CurrentAttachmentUploading != null && CurrentAttachmentUploading.MessageType == ChatMessage.Attachments.eMessageType.ANNOTATION)
                 CancelAttachmentUpload(CurrentAttachmentUploading);
         }
 
@@ -626,13 +632,13 @@ namespace CommonControls.Code.MainPlayer.Data
             List<ChatMessage.Attachments> attachmentsToDelete = new List<ChatMessage.Attachments>();
 
             foreach (ChatMessage.Attachments attachment in attachmentsToDownload)
-                if (attachment.MessageType == ChatMessage.Attachments.eMessageType.PROJECT)
+                if (attachment.MessageType == ChatMessage.Attachments.eMessageType.ANNOTATION)
                     attachmentsToDelete.Add(attachment);
 
             foreach (ChatMessage.Attachments attachment in attachmentsToDelete)
                 attachmentsToDownload.Remove(attachment);
 
-            if (CurrentAttachmentDownloading != null && CurrentAttachmentDownloading.MessageType == ChatMessage.Attachments.eMessageType.PROJECT)
+            if (CurrentAttachmentDownloading != null && CurrentAttachmentDownloading.MessageType == ChatMessage.Attachments.eMessageType.ANNOTATION)
                 CancelAttachmentDownload(CurrentAttachmentDownloading);
         }
 

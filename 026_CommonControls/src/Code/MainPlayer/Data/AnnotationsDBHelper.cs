@@ -279,7 +279,7 @@ namespace CommonControls.Code.MainPlayer.Data
 		{
 			// ANNOTATIONS messages live in the message tables; every other message type is read
 			// from the general message tables.
-			if (messageType == CommonControls.Controls.MainPlayer.Dialog.Chat.ChatMessage.Attachments.eMessageType.ANNOTATIONS)
+			if (messageType == CommonControls.Controls.MainPlayer.Dialog.Chat.ChatMessage.Attachments.eMessageType.ANNOTATION)
 				return m_db.Messages_GetFTPFolderLocation(iMessageID);
 			return m_db.GeneralMessages_GetFTPFolderLocation(iMessageID);
 		}
@@ -305,7 +305,7 @@ namespace CommonControls.Code.MainPlayer.Data
 		{
 			// Only ANNOTATIONS and GENERAL are handled; any other message type leaves the upload
 			// path unchanged without error.
-			if (MessageType == CommonControls.Controls.MainPlayer.Dialog.Chat.ChatMessage.Attachments.eMessageType.ANNOTATIONS)
+			if (MessageType == CommonControls.Controls.MainPlayer.Dialog.Chat.ChatMessage.Attachments.eMessageType.ANNOTATION)
 				m_db.Messages_UpdateMessageAttachmentUploadPath(iMessageID, sUploadPath);
 			else if (MessageType == CommonControls.Controls.MainPlayer.Dialog.Chat.ChatMessage.Attachments.eMessageType.GENERAL)
 				m_db.GeneralMessages_UpdateMessageAttachmentUploadPath(iMessageID, sUploadPath);
@@ -315,7 +315,7 @@ namespace CommonControls.Code.MainPlayer.Data
 		{
 			// Unlike SetUploadedPath, every type other than ANNOTATIONS falls through to the
 			// general tables.
-			if (MessageType == CommonControls.Controls.MainPlayer.Dialog.Chat.ChatMessage.Attachments.eMessageType.ANNOTATIONS)
+			if (MessageType == CommonControls.Controls.MainPlayer.Dialog.Chat.ChatMessage.Attachments.eMessageType.ANNOTATION)
 				m_db.Messages_UpdateMessageAttachmentDownloadPath(iMessageID, iUserID, sDownloadPath);
 			else
 				m_db.GeneralMessages_UpdateMessageAttachmentDownloadPath(iMessageID, iUserID, sDownloadPath);

@@ -1,4 +1,4 @@
-using AXPlayerWrapper;
+using static CommonControls.Code.MainPlayer.Data.AXPlayerWrapper;
 using CommonControls.Code.MainPlayer.ApplicationSettings;
 using IXVELIO.Object;
 using System;

@@ -184,7 +184,7 @@ namespace CommonControls.Code.MainPlayer.Data
                         // if user account is an active directory account, check whether the account is
                         // valid on AD. if it is valid, mark the account as an iris account and retrieve the account details.
                         // else, return error
-                        if (Convert.ToInt32(dt.Rows[0]["account_type"]) == (int)Annotations.ACCOUNTTYPE.AD)
+                        if (Convert.ToInt32(dt.Rows[0]["account_type"]) == (int)Annotations.ACCOUNTTYPE.ACTIVEDIRECTORY)
                         {
                             // An AD account is converted to a local account and then reloaded,
                             // because the first result still holds the AD account type.
@@ -385,7 +385,7 @@ namespace CommonControls.Code.MainPlayer.Data
                                                                               Annotations.sLICGENKEY, licenseAppVersion);
                             if (sServerLicense != null)
                             {
-                                db.Users_UpdateUserLicense(sLoginUsername, sServerLicense, (int)Annotations.ACCOUNTTYPE.AD);
+                                db.Users_UpdateUserLicense(sLoginUsername, sServerLicense, (int)Annotations.ACCOUNTTYPE.ACTIVEDIRECTORY);
                                 iMaxNumberOfUsers = -1;
                             }
                         }

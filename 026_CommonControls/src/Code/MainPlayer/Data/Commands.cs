@@ -79,8 +79,8 @@ namespace CommonControls.Code.MainPlayer.Data
         private InstanceSync instanceSync_;
         public InstanceSync instanceSync { get { return instanceSync_; } set { if (object.Equals(instanceSync_, value)) return; instanceSync_ = value; OnPropertyChanged("instanceSync"); } }
 
-        private MediaMatch mediaMatch_;
-        public MediaMatch mediaMatch { get { return mediaMatch_; } set { if (object.Equals(mediaMatch_, value)) return; mediaMatch_ = value; OnPropertyChanged("mediaMatch"); } }
+        private CommonControls.Code.MainPlayer.Commands.MediaMatch mediaMatch_;
+        public CommonControls.Code.MainPlayer.Commands.MediaMatch mediaMatch { get { return mediaMatch_; } set { if (object.Equals(mediaMatch_, value)) return; mediaMatch_ = value; OnPropertyChanged("mediaMatch"); } }
 
         public Commands(AXPlayerController inAXPlayerController)
         {

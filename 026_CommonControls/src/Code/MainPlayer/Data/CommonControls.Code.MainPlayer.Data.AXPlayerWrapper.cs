@@ -28,6 +28,7 @@ namespace CommonControls.Code.MainPlayer.Data
                 ActualImageDimension
             }
 
+            private int nqc;
             /// <summary>
             /// The DefaultValue and Range attributes are metadata only. The setter does not clamp
             /// or reject values outside 1 to 100, so validation must happen wherever the Range
@@ -52,6 +53,7 @@ namespace CommonControls.Code.MainPlayer.Data
                 }
             }
 
+            private int nqd;
             /// <summary>
             /// OpacityPercent may be 0, unlike the size percentages, whose lower bound is 1.
             /// </summary>
@@ -74,6 +76,7 @@ namespace CommonControls.Code.MainPlayer.Data
                 }
             }
 
+            private DimensionMode nqe;
             /// <summary>
             /// With the default Custom mode, the percentage values apply as set. The other modes
             /// are named for deriving a dimension from the image's aspect ratio or its actual size.

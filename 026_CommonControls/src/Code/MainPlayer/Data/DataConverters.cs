@@ -1,6 +1,5 @@
-using AssetPackage;
-using AssetPackage.FileSequencesProperties.FileSequenceProperties;
-using AssetPackage.TrackMetadata;
+using static CommonControls.Code.MainPlayer.Data.AssetPackage;
+using static CommonControls.Code.MainPlayer.Data.AssetPackage.FileSequencesProperties.FileSequenceProperties;
 using IXVELIO.DataTypeHandle;
 using SubtitleConverter;
 using System;
@@ -10,6 +9,7 @@ using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Data;
+using Type = System.Type;
 
 namespace CommonControls.Code.MainPlayer.Data {
 	public class LiveSubtitlesUserDefineMetadataConverter : IValueConverter {
@@ -37,7 +37,7 @@ namespace CommonControls.Code.MainPlayer.Data {
 			// value makes the dictionary lookup throw before the asset package is consulted.
 			var defaultText = trackSubTypeToString[(GetSubtitleTrackParam.TrackSubType)iSub];
 			AXPlayerController axPlayerController = AXPlayerController.Instance();
-			AssetPackage.AssetPackage assetPackage = axPlayerController.currentAssetPackage;
+			AssetPackage assetPackage = axPlayerController.currentAssetPackage;
 			if (assetPackage != null) {
 				GetSubtitleTrackParam filter = new GetSubtitleTrackParam();
 				filter.trackSubType = (GetSubtitleTrackParam.TrackSubType)iSub;

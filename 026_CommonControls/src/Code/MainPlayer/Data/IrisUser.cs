@@ -3,10 +3,10 @@ namespace CommonControls.Code.MainPlayer.Data
     using System;
     using System.Collections.Generic;
     using System.Linq;
-    using CommonClass.Applications.FeaturesMgr;
+    using static CommonClass.Applications.FeaturesMgr;
     using CommonClass;
     using CommonClass.Applications;
-    using CommonControls.Controls.MainPlayer.Dialog.Annotations.CreateUser;
+    using static CommonControls.Controls.MainPlayer.Dialog.Annotations.CreateUser;
     using IrisLicenseGenerator;
     using Newtonsoft.Json;
     using IXVELIO.DataTypeHandle;

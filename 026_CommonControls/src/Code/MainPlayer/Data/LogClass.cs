@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using IXVELIO.Object;
-using CommonClass.Structs;
 using IXVELIO.Util;
 using CommonControls.Code.MainPlayer.Data;
 

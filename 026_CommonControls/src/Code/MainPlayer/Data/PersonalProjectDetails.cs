@@ -1,4 +1,4 @@
-using AxIRISVIDEOPLAYERLib;
+using AxIrisVideoPlayerLib;
 using CommonControls.Code.MainPlayer.DataTypeHandle;
 using CommonControls.Controls.MainPlayer.Dialog.Annotations;
 using IrisDB;

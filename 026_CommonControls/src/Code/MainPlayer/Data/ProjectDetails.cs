@@ -6,8 +6,8 @@ using Newtonsoft.Json.Linq;
 using IXVELIO.Object;
 using System.Collections.ObjectModel;
 using CommonControls.Controls.MainPlayer.Dialog.Annotations;
-using CommonControls.Controls.MainPlayer.Dialog.Annotations.groupsSelector;
-using CommonControls.Controls.MainPlayer.Dialog.Annotations.folderGroupsSelector;
+using static CommonControls.Controls.MainPlayer.Dialog.Annotations.groupsSelector;
+using static CommonControls.Controls.MainPlayer.Dialog.Annotations.folderGroupsSelector;
 
 
 namespace CommonControls.Code.MainPlayer.Data

@@ -1,5 +1,5 @@
-using AssetPackage.FileSequencesProperties.FileSequenceProperties;
-using AssetPackage.FileSequencesProperties;
+using static CommonControls.Code.MainPlayer.Data.AssetPackage.FileSequencesProperties.FileSequenceProperties;
+using static CommonControls.Code.MainPlayer.Data.AssetPackage.FileSequencesProperties;
 using CaptionsDecoderLibrary;
 using CommonClass.Applications;
 using CommonControls.Code.MainPlayer.AnnotationProject;
@@ -49,6 +49,8 @@ using static CommonControls.Code.MainPlayer.Data.Subtitles;
 using static CommonControls.Controls.MainPlayer.Dialog.Subtitles.SubtitleSelectContext;
 using static Dorvorio.SubtitleEdit.Logic.Subtitle.CalbeSetting;
 using static Dorvorio.SubtitleEdit.Logic.TimeCode;
+using Paragraph = Dorvorio.SubtitleEdit.Logic.Paragraph;
+using SubtitleCache = CaptionsDecoderLibrary.SubtitleCache;
 
 namespace CommonControls.Code.MainPlayer.Data
 {

@@ -1,4 +1,4 @@
-using AssetPackage;
+using static CommonControls.Code.MainPlayer.Data.AssetPackage;
 using CaptionsDecoderLibrary;
 using CommonControls.Code.MainPlayer.ApplicationSettings;
 using Newtonsoft.Json;
@@ -16,7 +16,7 @@ using System.Web.UI.WebControls;
 using System.Windows;
 using System.Windows.Interop;
 using SubtitleConverter;
-using AssetPackage.FileSequencesProperties.FileSequenceProperties;
+using static CommonControls.Code.MainPlayer.Data.AssetPackage.FileSequencesProperties.FileSequenceProperties;
 using FileSequenceProperties = AssetPackage.FileSequencesProperties.FileSequenceProperties.FileSequenceProperties;
 using GetSubtitleTrackParam = AssetPackage.FileSequencesProperties.FileSequenceProperties.GetSubtitleTrackParam;
 
@@ -651,7 +651,7 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
-        public void SetSubtitleUserDefinedMetadata(AssetPackage.AssetPackage assetPackage)
+        public void SetSubtitleUserDefinedMetadata(AssetPackage assetPackage)
         {
             foreach (var s in m_subtitlesList)
             {
@@ -665,7 +665,7 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
-        public void SetSubtitleOffsetsFromAssetPackage(AssetPackage.AssetPackage assetPackage)
+        public void SetSubtitleOffsetsFromAssetPackage(AssetPackage assetPackage)
         {
             // The mapping is cleared first, so SetSubtitleUserDefinedMetadata sees only subtitles
             // processed in this pass.

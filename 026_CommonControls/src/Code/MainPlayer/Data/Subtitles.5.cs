@@ -6,8 +6,8 @@ using System.Linq;
 using System.Net.NetworkInformation;
 using System.Runtime.InteropServices;
 using System.Windows;
-using AssetPackage;
-using AssetPackage.FileSequencesProperties.FileSequenceProperties;
+using static CommonControls.Code.MainPlayer.Data.AssetPackage;
+using static CommonControls.Code.MainPlayer.Data.AssetPackage.FileSequencesProperties.FileSequenceProperties;
 using CaptionsDecoderLibrary.Decoder;
 using CaptionsDecoderLibrary.Decoder.Cea608;
 using CaptionsDecoderLibrary.Decoder.SCC;
@@ -47,7 +47,7 @@ namespace CommonControls.Code.MainPlayer.Data
         /// <summary>
         /// Set the Offset from file sequence identifier
         /// </summary>
-		public void SetOffsetFromFileSequenceIdentifier(Subtitle subtitle, AssetPackage.AssetPackage assetPackage) {
+		public void SetOffsetFromFileSequenceIdentifier(Subtitle subtitle, AssetPackage assetPackage) {
 
 			GetSubtitleTrackParam fileSequencePropertyParams = GenerateFileSequencePropertyParams(subtitle);
 			if (fileSequencePropertyParams != null) {

@@ -14,7 +14,7 @@ using AxIrisVideoPlayerLib;
 using CommonClass.Applications;
 using CommonControls.Code.MainPlayer.Workspace;
 using CommonControls.Code.MainPlayer.ApplicationSettings;
-using CommonControls.Code.MainPlayer.ApplicationSettings.MainDockingManager;
+using static CommonControls.Code.MainPlayer.ApplicationSettings.MainDockingManager;
 using CommonControls.Controls.MainPlayer.Dialog.Subtitles;
 using Captions_Decoder;
 using static Captions_Decoder.ScenaristClosedCaption;

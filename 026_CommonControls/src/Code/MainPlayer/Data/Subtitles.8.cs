@@ -1,12 +1,12 @@
 namespace CommonControls.Code.MainPlayer.Data
 {
-	using Captions_Decoder.ScenaristClosedCaption;
+	using static Captions_Decoder.ScenaristClosedCaption;
 
 	using CaptionsDecoder;
 
 	using CaptionsDecoderLibrary;
 
-	using CommonClass.Data.AssetPackage.Asset;
+	using static CommonClass.Data.AssetPackage.Asset;
 
 	using CommonControls.Code.MainPlayer.ApplicationSettings;
 	using CommonControls.Code.MainPlayer.Commands;
@@ -37,6 +37,7 @@ namespace CommonControls.Code.MainPlayer.Data
 	using System.Windows.Input;
 
 	using static SubtitleConverter.Converters.SubtitleUtilities;
+	using SubtitleProperties = CommonClass.Data.AssetPackage.Asset.SubtitleProperties;
 
 	public partial class Subtitles : ObjectWithNotifyChanges
 	{

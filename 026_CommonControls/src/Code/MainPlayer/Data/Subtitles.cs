@@ -11,7 +11,7 @@ using Dorvorio.SubtitleEdit.Logic;
 using CommonControls.Code.MainPlayer.Data.Methods;
 using SubtitleConverter.Commands;
 using System.Windows.Threading;
-using CommonControls.Controls.MainPlayer.Dialog.Subtitles.SubtitlesViewer;
+using static CommonControls.Controls.MainPlayer.Dialog.Subtitles.SubtitlesViewer;
 using System.Windows.Controls;
 using CommonControls.Controls.MainPlayer.Dialog.Subtitles.Timelines;
 using CommonControls.Controls.MainPlayer.Dialog.Subtitles.Subtitles;
@@ -551,7 +551,7 @@ namespace CommonControls.Code.MainPlayer.Data
                 //stripped out and not transfered.
 
                 if (sSubtitleText != null)
-                    sSubtitleText = Util.strings.StripTagsCharArray(sSubtitleText, remove).TrimEnd(Environment.NewLine.ToCharArray())
+                    sSubtitleText = IXVELIO.Util.strings.StripTagsCharArray(sSubtitleText, remove).TrimEnd(Environment.NewLine.ToCharArray())
                                                .Replace("&lt;", "<")
                                                .Replace("&gt;", ">")
                                                .Replace("&amp;", "&")
@@ -594,7 +594,7 @@ namespace CommonControls.Code.MainPlayer.Data
                 // The control time code offset applies only when the setting is on and a start is
                 // configured; otherwise frames count from zero.
                 if (appSettings.subtitle.useCTCtimecode && appSettings.playback.controlTimeCodeStart != null)
-                    iControlTimeCode = (Int32)Util.VideoMaths.ConvertTimeToFrame(appSettings.playback.controlTimeCodeStart.hour, appSettings.playback.controlTimeCodeStart.min, appSettings.playback.controlTimeCodeStart.sec, appSettings.playback.controlTimeCodeStart.frame
+                    iControlTimeCode = (Int32)IXVELIO.Util.VideoMaths.ConvertTimeToFrame(appSettings.playback.controlTimeCodeStart.hour, appSettings.playback.controlTimeCodeStart.min, appSettings.playback.controlTimeCodeStart.sec, appSettings.playback.controlTimeCodeStart.frame
                                                                       , axPlayerController.isDropFrame, axPlayerController.FrameRate);
 
                 if (subtitles.UseTimeCode == false)
@@ -653,7 +653,7 @@ namespace CommonControls.Code.MainPlayer.Data
                     Double? dbOutInSeconds = null;
                     // Rows whose in or out text fails the numeric check are never built, and the
                     // method returns null for them. Callers must handle a null row.
-                    if (Util.VideoMaths.TCIsNumericOrNull(sInPoint) && Util.VideoMaths.TCIsNumericOrNull(sOutPoint))
+                    if (IXVELIO.Util.VideoMaths.TCIsNumericOrNull(sInPoint) && IXVELIO.Util.VideoMaths.TCIsNumericOrNull(sOutPoint))
                     {
                         bool bInTimeInvalid = false;
                         bool bOutTimeInvalid = false;
@@ -679,7 +679,7 @@ namespace CommonControls.Code.MainPlayer.Data
                             else
                             {
                                 dbInInSeconds = Math.Round(paragraph.ConvertTCToDouble(sInPoint), 3);
-                                long lTempFrame = Util.VideoMaths.ConvertTimeCodeToFrame(sInPoint, axPlayerController.FrameRate) - iControlTimeCode;
+                                long lTempFrame = IXVELIO.Util.VideoMaths.ConvertTimeCodeToFrame(sInPoint, axPlayerController.FrameRate) - iControlTimeCode;
                                 // When the control time code is in use it has already been
                                 // subtracted as the origin, so the start offset and rollover step
                                 // are skipped to avoid shifting the frame twice.
@@ -722,7 +722,7 @@ namespace CommonControls.Code.MainPlayer.Data
                             else
                             {
                                 dbOutInSeconds = Math.Round(paragraph.ConvertTCToDouble(sOutPoint), 3);
-                                long lTempFrame = Util.VideoMaths.ConvertTimeCodeToFrame(sOutPoint, axPlayerController.FrameRate) - iControlTimeCode;
+                                long lTempFrame = IXVELIO.Util.VideoMaths.ConvertTimeCodeToFrame(sOutPoint, axPlayerController.FrameRate) - iControlTimeCode;
                                 if (appSettings.subtitle.useCTCtimecode == false)
                                 {                                    
                                     lTempFrame -= iStartFrameOffset;
@@ -777,7 +777,7 @@ namespace CommonControls.Code.MainPlayer.Data
             if (lFrames < 0L && iStartFrameOffset > 0L)
             {
                 //one 24 hour day
-                long dayframes = Util.VideoMaths.ConvertTimeToFrame(24, 0, 0, 0, this.axPlayerController.isDropFrame, this.axPlayerController.FrameRate);
+                long dayframes = IXVELIO.Util.VideoMaths.ConvertTimeToFrame(24, 0, 0, 0, this.axPlayerController.isDropFrame, this.axPlayerController.FrameRate);
                 // If the 24 hour conversion yields zero or less, for example with a zero frame
                 // rate, the frame is returned unchanged rather than shifted by a meaningless
                 // amount.

@@ -4,7 +4,7 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Data;
 using IXVELIO.Object;
-using Subtitles;
+using static CommonControls.Code.MainPlayer.Data.Subtitles;
 using CommonControls.Code.MainPlayer;
 using CommonControls.Code.MainPlayer.ApplicationSettings;
 

@@ -10,7 +10,7 @@ using IXVELIO.DataTypeHandle;
 using CommonControls.Code.MainPlayer.ApplicationSettings;
 using static CommonControls.Controls.MainPlayer.Dialog.Annotations.folderGroupsSelector;
 using static CommonControls.Controls.MainPlayer.Dialog.Annotations.WorkspaceViewer;
-using Annotations = IrisDB.Annotations;
+using Annotations = CommonControls.Code.MainPlayer.Data.Annotations;
 using System.Linq.Expressions;
 using System.Text;
 using System.Windows.Controls;

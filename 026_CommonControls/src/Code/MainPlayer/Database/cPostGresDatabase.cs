@@ -9,15 +9,14 @@ using System.Security.AccessControl;
 using System.Security.Cryptography;
 using System.Text;
 using System.Windows;
-using CommonControls.Code.MainPlayer.Annotations;
 using CommonControls.Code.MainPlayer.AnnotationProject.ProjectWorklist;
 using CommonControls.Code.MainPlayer.AnnotationProject.ProjectWorklist.Data;
 using CommonControls.Code.MainPlayer.AssetMetadataValidations;
 using CommonControls.Code.MainPlayer.Data;
-using CommonControls.Code.MainPlayer.Data.IAProjectsResults;
-using CommonControls.Code.MainPlayer.Diagnostics.Log;
+using static CommonControls.Code.MainPlayer.Data.IAProjectsResults;
+using static CommonControls.Code.MainPlayer.Diagnostics.Log;
 using CommonControls.Controls.MainPlayer.Dialog.Chat;
-using CommonControls.Controls.MainPlayer.Dialog.Annotations.usersSelector;
+using static CommonControls.Controls.MainPlayer.Dialog.Annotations.usersSelector;
 using Npgsql;
 using IXVELIO.Util;
 using IXVELIO.ProgramPattern;
@@ -33,10 +32,6 @@ namespace CommonControls.Code.MainPlayer.Database
     using Data;
     using CommonControls.Code.MainPlayer.ApplicationSettings;
     using CommonControls.Code.MainPlayer.Applications;
-    using Controls.MainPlayer.Dialog.Assets;
-    using Controls.MainPlayer.Dialog.Assets.Files;
-    using AssetMetadataValidations.Output;
-    using MetadataTemplates = CommonControls.Controls.MainPlayer.Dialog.Assets.MetadataTemplates;
     public class cPostGresDatabase : IrisDB.cPostGresDatabase
     {
         #region USERDEFINEDFUNCTIONS
@@ -657,11 +652,11 @@ p.last_updated_at > @project_last_updated_at
         /// <param name="users">List of iris users present in the current project.</param>
         /// <param name="iWorkspaceID">ID of the current workspace.</param>
         /// <returns>This function returns the SQL string used to populate 'generalreceivedmessages' table where general messages are channel related</returns>
-        public string GeneralReceivedMessages_UpdateGeneralReceivedMessageSQLString(List<WorkspaceDetails.WorkspaceUser> users, int iWorkspaceID)
+        public string GeneralReceivedMessages_UpdateGeneralReceivedMessageSQLString(List<CommonControls.Code.MainPlayer.Data.WorkspaceDetails.WorkspaceUser> users, int iWorkspaceID)
         {
             // this sql function is going to make sure the message is sent to the users if the receiver is not a member of the project
             StringBuilder usercolumns = new StringBuilder();
-            foreach (WorkspaceDetails.WorkspaceUser u in users)
+            foreach (CommonControls.Code.MainPlayer.Data.WorkspaceDetails.WorkspaceUser u in users)
             {
                 string column = "select " + u.workspaceUser.ID.ToString() + " as userID";
                 if (usercolumns.Length != 0)
@@ -798,7 +793,7 @@ where a.column_b not in (select upsert.member_id from upsert)";
         /// <param name="usersToAdd">Theses are the users to add to the projects.</param>
         /// <param name="membersToDelete">Theses are the current members to add to the projects.</param>
         /// <param name="usersInWorkspace">Theses are the users to delete from the projects.</param>
-        public void ProjectMembers_AddAndRemoveProjectMembers(int iWorkspaceID, List<WorkspaceDetails.WorkspaceUser> usersToAdd, IEnumerable<int> membersToDelete, List<WorkspaceDetails.WorkspaceUser> usersInWorkspace)
+        public void ProjectMembers_AddAndRemoveProjectMembers(int iWorkspaceID, List<CommonControls.Code.MainPlayer.Data.WorkspaceDetails.WorkspaceUser> usersToAdd, IEnumerable<int> membersToDelete, List<CommonControls.Code.MainPlayer.Data.WorkspaceDetails.WorkspaceUser> usersInWorkspace)
         {
             StringBuilder sbQuery = new StringBuilder();
 
@@ -825,7 +820,7 @@ where a.column_b not in (select upsert.member_id from upsert)";
             // insert statement reaches the batch.
             for (int iIndex = 0; iIndex < usersToAdd.Count; iIndex++)
             {
-                WorkspaceDetails.WorkspaceUser user = usersToAdd[iIndex];
+                CommonControls.Code.MainPlayer.Data.WorkspaceDetails.WorkspaceUser user = usersToAdd[iIndex];
                 parameters.Add("@userID" + iIndex.ToString(), user.workspaceUser.ID);
                 parameters.Add("@userRights" + iIndex.ToString(), user.workspaceUser.individualRights);
 
@@ -917,7 +912,7 @@ where a.column_c not in (select upsert.user_id from upsert)";
                 // strings were already used above.
                 for (int iIndex = 0; iIndex < usersInWorkspace.Count; iIndex++)
                 {
-                    WorkspaceDetails.WorkspaceUser user = usersInWorkspace[iIndex];
+                    CommonControls.Code.MainPlayer.Data.WorkspaceDetails.WorkspaceUser user = usersInWorkspace[iIndex];
 
                     parameters.Add("@userInWorkspaceID" + iIndex.ToString(), user.workspaceUser.ID);
                     parameters.Add("@userInWorkspaceRights" + iIndex.ToString(), user.workspaceUser.individualRights);
@@ -1267,7 +1262,7 @@ where a.column_c not in (select upsert.user_id from upsert)";
         /// This function updates the selected workspace in the database.
         /// </summary>
         /// <param name="workspace">This parameter is the workspace object that we want to modify.</param>
-        public void Workspace_UpdateWorkspaceSettings(WorkspaceDetails workspace)
+        public void Workspace_UpdateWorkspaceSettings(CommonControls.Code.MainPlayer.Data.WorkspaceDetails workspace)
         {
             //This is the SQL query that we want to execute on the database
             string qry   =   "\r\n" +
@@ -2529,11 +2524,11 @@ where a.udomain in (select lower(trim(SUBSTRING(login FROM POSITION('@' IN login
         /// <summary>
         /// This function adds receivers to the database.
         /// </summary>
-        public string ReceivedMessages_UpdateReceivedMessageSQLString(List<WorkspaceDetails.WorkspaceUser> users, int iWorkspaceID)
+        public string ReceivedMessages_UpdateReceivedMessageSQLString(List<CommonControls.Code.MainPlayer.Data.WorkspaceDetails.WorkspaceUser> users, int iWorkspaceID)
         {
             // this sql function is going to make sure the message is sent to the users if the receiver is not a member of the project
             StringBuilder usercolumns = new StringBuilder();
-            foreach (WorkspaceDetails.WorkspaceUser u in users)
+            foreach (CommonControls.Code.MainPlayer.Data.WorkspaceDetails.WorkspaceUser u in users)
             {
                 string column = "select " + u.workspaceUser.ID.ToString() + " as userID";
                 if (usercolumns.Length != 0)

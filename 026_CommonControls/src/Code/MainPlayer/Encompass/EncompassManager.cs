@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.IO;
 using CommonControls.Code.MainPlayer.Data;
-using CommonControls.Controls.MainPlayer.Markers.Markers;
+using static CommonControls.Controls.MainPlayer.Markers.Markers;
 using CommonControls.Controls.MainPlayer.Timeline.Data;
 using CommonControls.Controls.MainPlayer.Timeline;
 using System.Xml.Linq;

@@ -1,5 +1,5 @@
 using CommonControls.Code.MainPlayer.Data;
-using CommonControls.Controls.MainPlayer.Markers.Markers;
+using static CommonControls.Controls.MainPlayer.Markers.Markers;
 using CommonControls.Controls.MainPlayer.Timeline.Data;
 using IXVELIO.Object;
 using IXVELIO.XML;

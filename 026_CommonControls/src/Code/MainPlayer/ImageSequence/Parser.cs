@@ -1,4 +1,4 @@
-using CommonControls.Code.MainPlayer.Data.AssetPackage;
+using static CommonControls.Code.MainPlayer.Data.AssetPackage;
 using IXVELIO.DataTypeHandle;
 using IXVELIO.Util;
 using System;

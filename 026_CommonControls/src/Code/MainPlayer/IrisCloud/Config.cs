@@ -1,5 +1,5 @@
-using CommonControls.Code.MainPlayer.ApplicationSettings.AppSettings.Performance;
-using CommonControls.Code.MainPlayer.ApplicationSettings.AppSettings.StreamsPlayback;
+using static CommonControls.Code.MainPlayer.ApplicationSettings.AppSettings.Performance;
+using static CommonControls.Code.MainPlayer.ApplicationSettings.AppSettings.StreamsPlayback;
 using CommonControls.Code.MainPlayer.Data;
 using Newtonsoft.Json;
 using IXVELIO.Object;

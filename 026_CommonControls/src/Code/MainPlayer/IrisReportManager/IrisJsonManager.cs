@@ -1,4 +1,4 @@
-using CommonControls.Code.MainPlayer.AnnotationProject.Import3rdPartyReportHelper;
+using static CommonControls.Code.MainPlayer.AnnotationProject.Import3rdPartyReportHelper;
 using CommonControls.Code.MainPlayer.Data;
 using CommonControls.Code.MainPlayer.ReportManager;
 using IXVELIO.ProgramPattern;

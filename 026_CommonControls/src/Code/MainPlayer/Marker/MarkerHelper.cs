@@ -1,4 +1,4 @@
-using CommonControls.Controls.MainPlayer.Markers.Markers;
+using static CommonControls.Controls.MainPlayer.Markers.Markers;
 using System;
 using System.ComponentModel;
 

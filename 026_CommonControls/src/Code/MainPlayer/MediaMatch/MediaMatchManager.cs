@@ -22,7 +22,7 @@ namespace CommonControls.Code.MainPlayer.MediaMatch
     using CommonControls.Code.MainPlayer.TimelineManager;
     using CommonControls.Code.MainPlayer.DataTypeHandle;
     using CommonControls.Controls.MainPlayer.Timeline.Data;
-    using CommonControls.Controls.MainPlayer.Timeline.Util;
+    using static CommonControls.Controls.MainPlayer.Timeline.Util;
     using System.Windows.Data;
 
     /// <summary>

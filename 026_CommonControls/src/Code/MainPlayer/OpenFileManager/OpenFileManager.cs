@@ -8,7 +8,7 @@ using System.Linq;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using CommonControls.Code.MainPlayer.OpenFileManager.Handlers;
-using IrisDB.cPostGresDatabase;
+using static IrisDB.cPostGresDatabase;
 using static IXVELIO.Util.Logger;
 using CommonControls.resources;
 using System.IO;

@@ -2,11 +2,10 @@ using System.Collections.Generic;
 using System.Reflection;
 using System.Collections.ObjectModel;
 using CommonControls.Code.MainPlayer.ApplicationSettings;
-using CommonControls.Code.MainPlayer.ApplicationSettings.Config;
+using static CommonControls.Code.MainPlayer.ApplicationSettings.Config;
 using CommonControls.Code.MainPlayer.Data;
 using CommonControls.Code.MainPlayer.DataTypeHandle;
 using CommonControls.resources;
-using CommonControls.Ultilites;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using IXVELIO.DataTypeHandle;
@@ -18,14 +17,12 @@ using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
-using CommonClass.Data.AssetPackage;
+using static CommonClass.Data.AssetPackage;
 using Newtonsoft.Json.Serialization;
 using CommonControls.Code.Playback.Playlist.M3U;
 using CommonControls.Code.Playback.Playlist.M3U.Datas;
 using IXVELIO.Object;
 using System.Security.Cryptography.X509Certificates;
-using CommonControls.Code.MainPlayer.Data.PlatformClient;
-using CommonControls.Code.MainPlayer.DataTypeHandle.JsonSerializeSettings;
 
 namespace CommonControls.Code.MainPlayer.Playlist
 {

@@ -1,4 +1,4 @@
-using CommonControls.Code.MainPlayer.Data.Annotations;
+using static CommonControls.Code.MainPlayer.Data.Annotations;
 using IrisServer.Data;
 using System;
 

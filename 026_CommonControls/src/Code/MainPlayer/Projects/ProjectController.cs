@@ -3,13 +3,11 @@ using System.Windows;
 using System.Collections.Generic;
 using CommonControls.Code.MainPlayer.Diagnostics;
 using CommonControls.Code.MainPlayer.ApplicationSettings;
-using CommonControls.Code.MainPlayer.Controls;
 using CommonControls.Code.MainPlayer.Database;
 using System.ServiceModel;
 using IXVELIO.ProgramPattern;
 using CommonControls.Code.MainPlayer.Data;
 using CommonControls.Code.MainPlayer.AnnotationProject;
-using CommonControls.Code.MainPlayer.Shortcuts;
 using CommonControls.Code.MainPlayer.Applications;
 using IrisLicenseGenerator;
 

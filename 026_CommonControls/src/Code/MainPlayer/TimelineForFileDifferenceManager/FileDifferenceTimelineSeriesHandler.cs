@@ -1,5 +1,4 @@
 using CommonControls.Controls.MainPlayer.Timeline.Data;
-using CommonControls.Controls.MainPlayer.Timeline.TimelineRuler;
 using CommonControls.Code.MainPlayer.TimelineManager;
 using WPF = System.Windows;
 using IXVELIO.WPF.Bindings.Converters;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using CommonClass.Data.AssetPackage;
+using static CommonClass.Data.AssetPackage;
 using CommonControls.Controls.MainPlayer.Timeline.Data;
 using static CommonClass.Data.AssetPackage.Asset;
 using IXVELIO.DataTypeHandle;

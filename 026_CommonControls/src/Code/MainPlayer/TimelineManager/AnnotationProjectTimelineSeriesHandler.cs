@@ -1,4 +1,4 @@
-using CommonControls.Code.MainPlayer.Data.Annotations;
+using static CommonControls.Code.MainPlayer.Data.Annotations;
 using CommonControls.Controls.MainPlayer.Timeline.Data;
 using CommonControls.Controls.MainPlayer.Timeline;
 using IXVELIO.DataTypeHandle;

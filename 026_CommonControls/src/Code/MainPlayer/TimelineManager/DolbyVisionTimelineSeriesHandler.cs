@@ -9,7 +9,7 @@ using System.ComponentModel;
 using IXVELIO.DataTypeHandle;
 using System.Windows;
 using System.Windows.Data;
-using CommonClass.Data.AssetPackage;
+using static CommonClass.Data.AssetPackage;
 
 namespace CommonControls.Code.MainPlayer.TimelineManager
 {

@@ -1,9 +1,6 @@
 using CommonControls.Code.MainPlayer.Data;
 using CommonControls.Controls.MainPlayer.Timeline.Data;
-using CommonControls.Pages.MainPlayerTab.ND960Control.ND960Page;
 using CommonClass.DockObjects;
-using CommonControls.Extensions;
-using CommonControls.Pages.MainPlayerTab.SubPanels.Playlist;
 using CommonClass.DockObjects.ApplicationPanelTabs.CommonControlTabItem.Shared;
 using Newtonsoft.Json;
 using IXVELIO.WPF.Bindings.Converters;

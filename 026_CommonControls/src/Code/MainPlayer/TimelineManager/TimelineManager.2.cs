@@ -1,11 +1,6 @@
 using CommonControls.Code.MainPlayer.Data;
 using CommonControls.Controls.MainPlayer.Timeline.Data;
-using CommonControls.Extensions;
-using CommonControls.Pages.MainPlayerTab.ND960Control.ND960Page;
-using CommonControls.Pages.MainPlayerTab.PlayerPageController;
-using CommonControls.Pages.MainPlayerTab.SubPanels.Playlist;
 using CommonClass.Applications;
-using CommonControls.Pages.MainPlayerTab.SubPanels.CurioWorkOrderOperations;
 using IXVELIO.DataTypeHandle;
 using IXVELIO.ProgramPattern;
 using IXVELIO.WPF.Bindings.Converters;

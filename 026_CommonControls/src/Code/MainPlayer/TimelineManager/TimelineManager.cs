@@ -12,14 +12,12 @@ using CommonClass;
 using CommonClass.MetadataRating;
 using CommonControls.Code;
 using CommonControls.Code.MainPlayer;
-using CommonControls.Code.MainPlayer.CustomStyledConverter;
 using CommonControls.Code.MainPlayer.Data;
 using CommonControls.Code.MainPlayer.Encompass;
 using CommonControls.Code.MainPlayer.ISRReport;
 using CommonControls.Code.MainPlayer.ReportManager;
 using CommonControls.Controls.MainPlayer.Timeline;
 using CommonControls.Controls.MainPlayer.Timeline.Data;
-using CommonControls.Controls.MainPlayer.Timeline.ReportView;
 using CommonControls.Controls.MainPlayer.Timeline.UnsavedTimelinePrompt;
 using IXVELIO;
 using IXVELIO.WPF.Bindings.Converters;
@@ -570,12 +568,12 @@ namespace CommonControls.Code.MainPlayer.TimelineManager
         /// series whose ExtData is metadata has had its prompt shown. PartiallyHandled is returned
         /// when nothing changed or there is no timeline data.
         /// </summary>
-        public ProgramPattern.HandledState HandleUnsavedTimeline()
+        public IXVELIO.ProgramPattern.HandledState HandleUnsavedTimeline()
         {
             if (timelineManager == null)
-                return ProgramPattern.HandledState.PartiallyHandled;
+                return IXVELIO.ProgramPattern.HandledState.PartiallyHandled;
             if (timelineManager.Data == null)
-                return ProgramPattern.HandledState.PartiallyHandled;
+                return IXVELIO.ProgramPattern.HandledState.PartiallyHandled;
             // Only series with MarkerHasChanged set are prompted, one dialog per series, in series
             // order.
             var seriesOfChange = timelineManager.Data.Series.OfType<EncompassTimelineMarkerSeries>().Where(s => s.MarkerHasChanged);
@@ -613,10 +611,10 @@ namespace CommonControls.Code.MainPlayer.TimelineManager
 
 
                 if (isCancel)
-                    return ProgramPattern.HandledState.Cancel;
+                    return IXVELIO.ProgramPattern.HandledState.Cancel;
             }
 
-            return ProgramPattern.HandledState.PartiallyHandled;
+            return IXVELIO.ProgramPattern.HandledState.PartiallyHandled;
         }
 
         /// <summary>

@@ -1,4 +1,4 @@
-using CommonClass.Applications.Products;
+using static CommonClass.Applications.Products;
 using CommonControls.Code.MainPlayer.Data;
 using IXVELIO.Object;
 using System;

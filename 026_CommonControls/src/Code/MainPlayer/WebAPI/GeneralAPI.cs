@@ -1,4 +1,4 @@
-using IrisQCManagerWebAPI.IrisQCWebAPIClient;
+using static IrisQCManagerWebAPI.IrisQCWebAPIClient;
 using System.Net;
 
 namespace CommonControls.Code.MainPlayer.WebAPI

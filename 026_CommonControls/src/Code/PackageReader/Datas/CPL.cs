@@ -1,5 +1,5 @@
 using System.Linq;
-using AData = CommonControls.Code.PackageReader.Datas.AssetsDataBase;
+using AData = CommonControls.Code.PackageReader.Datas.AData;
 namespace CommonControls.Code.PackageReader.Datas
 {
     /// <summary>

@@ -226,6 +226,7 @@ namespace CommonControls.Code.PackageReader.Datas
         {
             FRAME,
             EDIT_RATE,
+            NONE,
         }
 
         public abstract string GetOpenFilePath();

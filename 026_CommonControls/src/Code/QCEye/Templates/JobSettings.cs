@@ -1,5 +1,5 @@
 using CommonControls.Code.MainPlayer.ApplicationSettings;
-using Captions_Decoder.ScenaristClosedCaption;
+using static Captions_Decoder.ScenaristClosedCaption;
 using System.Collections.Generic;
 using Xceed.Wpf.AvalonDock;
 

@@ -2,7 +2,7 @@ namespace CommonControls.Controls.MainPlayer.AudioLoudnessMeter
 {
 	using CommonControls.Code.MainPlayer.AudioLoudnessManager;
 	using CommonControls.Code.MainPlayer.ApplicationSettings;
-	using CommonControls.Code.MainPlayer.Data.AXPlayerWrapper;
+	using static CommonControls.Code.MainPlayer.Data.AXPlayerWrapper;
 	using Newtonsoft.Json;
 	using OxyPlot;
 	using OxyPlot.Axes;
@@ -121,14 +121,14 @@ namespace CommonControls.Controls.MainPlayer.AudioLoudnessMeter
 		public Color Color { get; set; }
 		public int RenderOrder { get; set; }
 
-		public LoudnessPlotConfigAttribute(string inTitleResourceKey, Type inTitleResourceType, string inColorString, int inRenderOrder)
+		public LoudnessPlotConfigAttribute(string descriptionParam, Type resourceType, string colorHex, int order)
 		{
-			titleResourceType = new System.Resources.ResourceManager(inTitleResourceType);
-			titleResourceKey = inTitleResourceKey;
+			titleResourceType = new System.Resources.ResourceManager(resourceType);
+			titleResourceKey = descriptionParam;
 			// Accepts any string the WPF color converter parses, such as "Red" or "#FF00FF00"; an
 			// invalid string throws when the attribute is constructed.
-			Color = (Color)ColorConverter.ConvertFromString(inColorString);
-			RenderOrder = inRenderOrder;
+			Color = (Color)ColorConverter.ConvertFromString(colorHex);
+			RenderOrder = order;
 		}
 	}
 

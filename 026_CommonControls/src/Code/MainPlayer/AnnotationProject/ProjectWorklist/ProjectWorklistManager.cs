@@ -5,7 +5,6 @@ using System.Collections.ObjectModel;
 using System.Windows;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
-using IrisDBData;
 using System.Threading;
 using IXVELIO.Object;
 using Newtonsoft.Json;

@@ -8,10 +8,10 @@ using CommonControls.Code.MainPlayer.Data;
 using CommonControls.Code.MainPlayer.Database;
 using IXVELIO;
 using Newtonsoft.Json;
-using CommonControls.Controls.MainPlayer.Timeline.Util;
+using static CommonControls.Controls.MainPlayer.Timeline.Util;
 using CommonControls.Code.MainPlayer.AssetMetadataValidations;
 using CommonControls.Code.MainPlayer.AnnotationProject.QCReport.Data;
-using CommonControls.Code.MainPlayer.Data.AXPlayerWrapper;
+using static CommonControls.Code.MainPlayer.Data.AXPlayerWrapper;
 using IXVELIO.DataTypeHandle;
 using IXVELIO.Video;
 using IXVELIO.Util;
@@ -44,9 +44,9 @@ namespace CommonControls.Code.MainPlayer.AnnotationProject.QCReport
             {
                 return null;
             }
-            // FRAME_NUMBER: the frame is stored directly. Seconds and timecode are derived from
+            // FRAME: the frame is stored directly. Seconds and timecode are derived from
             // it, with the timecode offset by startTimecode.
-            if (positionReferenceType == PlayerData.Annotations.AnnotationTimeReference.FRAME_NUMBER)
+            if (positionReferenceType == PlayerData.Annotations.AnnotationTimeReference.FRAME)
             {
                 long? frameNo = annotation.frameNumber;
                 // The end position reads the *_end fields. Everything else is the same as for the

@@ -34,7 +34,6 @@ using System.Text.RegularExpressions;
 using CommonControls.Code.MainPlayer.Database;
 using IXVELIO.WPF.Windows.RWindow;
 using Ionic.Zip;
-using CommonControls.Controls.MainPlayer.Dialog.Common;
 using CommonControls.Controls.MainPlayer.Dialog.QcReport;
 using System.Reflection;
 
@@ -322,7 +321,7 @@ namespace CommonControls.Code.MainPlayer.AnnotationProject.QCReport
                 return;
             }
             var result = await AXPlayerController.Instance().api?.QcReportConfigs?.GetActiveQcReportConfig(null, true);
-            if (result != null && result.APIResponse != null && result.APIResponse.Status == IXVELIO.Net.IP.API.Interface.APIResultStatus.Success)
+            if (result != null && result.APIResponse != null && result.APIResponse.Status == CommonControls.Code.API.Data.APIResponse.eStatus.SUCCESS)
             {
                 SchemaSupported = true;
                 return;
@@ -556,7 +555,7 @@ namespace CommonControls.Code.MainPlayer.AnnotationProject.QCReport
             {
                 return frs;
             }
-            if (result.APIResponse == null || result.APIResponse.Status != IXVELIO.Net.IP.API.Interface.APIResultStatus.Success)
+            if (result.APIResponse == null || result.APIResponse.Status != CommonControls.Code.API.Data.APIResponse.eStatus.SUCCESS)
             {
                 return frs;
             }
@@ -1236,7 +1235,7 @@ namespace CommonControls.Code.MainPlayer.AnnotationProject.QCReport
                 bool langDetectReady = false;
                 if(fm.IsEnable(CommonClass.Applications.FeaturesMgr.Feature.Language_Detection) && xPlayerControl.EnableLanguageDetect)
                 {
-                    if (xPlayerControl.languageDetectionState == AXPlayerWrapper.LanguageDetectionState.Pending ||
+                    if (xPlayerControl.languageDetectionState == AXPlayerWrapper.LanguageDetectionState.IDLE ||
                          xPlayerControl.languageDetectionState == AXPlayerWrapper.LanguageDetectionState.COMPLETED ||
                          xPlayerControl.languageDetectionAPIInstalledState?.State != LanguageDetectionManager.LanguageDetectionAPIInstalledState.StateCode.Installed)
                     {

@@ -229,7 +229,7 @@ namespace CommonControls.Code.MainPlayer.AnnotationProject.QCResultManager
       var res = await Code.MainPlayer.Data.AXPlayerController.Instance(null, false, null).api?.QcResultForm?.GetActiveQcResultForm(null, true);
       // A successful reply from the service is enough to mark the schema as supported. The
       // database is asked only when the service does not answer successfully.
-      if (res?.APIResponse != null && res.APIResponse.Status == API.APIController.ResponseStatus.Success)
+      if (res?.APIResponse != null && res.APIResponse.Status == Code.API.Data.APIResponse.eStatus.SUCCESS)
       {
         SchemaSupported = true;
         return;
@@ -482,7 +482,7 @@ namespace CommonControls.Code.MainPlayer.AnnotationProject.QCResultManager
       }
 
       var res = await Code.MainPlayer.Data.AXPlayerController.Instance(null, false, null).api?.QcResultStatusList?.GetQcResultStatusList();
-      if (res?.APIResponse != null && res.APIResponse.Status == API.APIController.ResponseStatus.Success)
+      if (res?.APIResponse != null && res.APIResponse.Status == Code.API.Data.APIResponse.eStatus.SUCCESS)
       {
         QCResult_Settings _settings = new QCResult_Settings();
 
@@ -690,7 +690,7 @@ namespace CommonControls.Code.MainPlayer.AnnotationProject.QCResultManager
         return frs;
       }
 
-      if (res.APIResponse == null || res.APIResponse.Status != Code.API.APIController.ResponseStatus.Success)
+      if (res.APIResponse == null || res.APIResponse.Status != Code.API.Data.APIResponse.eStatus.SUCCESS)
       {
         return frs;
       }

@@ -220,7 +220,7 @@ namespace CommonControls.Code.MainPlayer.AnnotationProject.Users
                             return true;
                         };
                     }
-                    EnvironmentManager.EnvironmentManager.Instance.ApplyEnvironmentData(settingsWaitedToRestore.Environment, applyEnvironmentWeGot_ApplicationSettings: false, showErrors: false, handlerFilteringFuncs: handlerFilteringFunc);
+                    EnvironmentManager.EnvironmentManager.Instance.ApplyEnvironmentData(settingsWaitedToRestore.Environment, settingHandlerSkipPredicate: handlerFilteringFunc == null ? null : (Predicate<EnvironmentManager.SettingHandlers.ISettingHandler>)(h => !handlerFilteringFunc(h)));
                 }
 
                 var stateSettignssWaitedToRestore = settingsWaitedToRestore.StateSettings;

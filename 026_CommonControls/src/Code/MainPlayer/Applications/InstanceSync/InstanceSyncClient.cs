@@ -13,7 +13,6 @@ using System.Windows;
 using System.ComponentModel;
 using System.Threading;
 using System.ServiceModel.Channels;
-using CommonControls.Code.MainPlayer.Utility;
 
 namespace CommonControls.Code.MainPlayer.Applications.InstanceSync
 {

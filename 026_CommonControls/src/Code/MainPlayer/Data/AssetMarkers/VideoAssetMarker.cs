@@ -1,5 +1,5 @@
-using CommonClass.Data.AssetPackage;
-using CommonControls.Controls.MainPlayer.Markers.Markers.Marker;
+using static CommonClass.Data.AssetPackage;
+using static CommonControls.Controls.MainPlayer.Markers.Markers.Marker;
 using System;
 
 namespace CommonControls.Code.MainPlayer.Data.AssetMarkers

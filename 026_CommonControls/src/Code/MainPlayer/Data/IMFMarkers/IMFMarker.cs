@@ -1,6 +1,6 @@
 using CommonControls.Code.IMF.Datas;
 using CommonControls.Code.MainPlayer.DataTypeHandle;
-using CommonControls.Controls.MainPlayer.Markers.Markers.Marker;
+using static CommonControls.Controls.MainPlayer.Markers.Markers.Marker;
 using System;
 using System.Windows;
 

@@ -1,4 +1,3 @@
-using CommonControls.Code.MainPlayer.DolbyVision.DVXMLs.v6;
 using IXVELIO.DataTypeHandle;
 using System.ComponentModel;
 using static CommonControls.Code.MainPlayer.DolbyVision.DVXMLs.v4.PQ;

@@ -1,5 +1,4 @@
 using CommonControls.Code.MainPlayer.EnvironmentManager.Data;
-using CommonControls.Code.MainPlayer.Settings;
 using IXVELIO.DataTypeHandle;
 using System;
 using System.Collections.Generic;

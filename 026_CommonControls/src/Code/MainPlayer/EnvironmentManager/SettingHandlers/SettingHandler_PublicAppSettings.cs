@@ -1,5 +1,4 @@
 using CommonControls.Code.MainPlayer.EnvironmentManager.Data;
-using CommonControls.Code.MainPlayer.Settings;
 using Newtonsoft.Json;
 using IXVELIO.DataTypeHandle;
 

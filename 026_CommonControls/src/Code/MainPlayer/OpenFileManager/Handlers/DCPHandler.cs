@@ -1,17 +1,7 @@
 using CommonControls.Code.MainPlayer.ApplicationSettings;
-using CommonControls.Code.MainPlayer.AssetsSeries;
-using CommonControls.Code.MainPlayer.DCDM;
-using CommonControls.Code.MainPlayer.Dialog;
 using CommonControls.Code.MainPlayer.Encompass;
-using CommonControls.Code.MainPlayer.FFmpegHelper;
-using CommonControls.Code.MainPlayer.IMF;
 using CommonControls.Code.MainPlayer.ISRReport;
-using CommonControls.Code.MainPlayer.Media;
-using CommonControls.Code.MainPlayer.Playback.IrisPlayerWrappers;
-using CommonControls.Code.MainPlayer.Playback.Playlist.M3U;
 using CommonControls.Code.MainPlayer.Playlist;
-using CommonControls.Code.MainPlayer.Thumbnails;
-using CommonControls.Code.MainPlayer.Watermark;
 using SubtitleDecoder.Code.SubtitlePlayer;
 using System;
 using System.Collections.Generic;
@@ -25,7 +15,6 @@ using System.ComponentModel;
 using System.Windows;
 using CommonControls.Code.MainPlayer.DolbyVision;
 using CommonControls.Code.MainPlayer.Data;
-using CommonControls.Code.MainPlayer.ArbitraryDecoder;
 using CommonControls.Code.MainPlayer.WebSocket.Services;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Xml.Serialization;
@@ -36,7 +25,6 @@ using Xceed.Wpf.AvalonDock.Layout;
 using Xceed.Wpf.AvalonDock;
 using System.Windows.Forms;
 using IXVELIO.DataTypeHandle;
-using CommonControls.Code.MainPlayer.Detector;
 using CommonControls.Code.PackageReader.Datas;
 
 namespace CommonControls.Code.MainPlayer.OpenFileManager.Handlers

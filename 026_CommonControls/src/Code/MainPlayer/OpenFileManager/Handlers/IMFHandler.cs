@@ -1,7 +1,6 @@
-using CommonClass.Data.AssetPackage;
+using static CommonClass.Data.AssetPackage;
 using CommonControls.Code.IMF;
 using CommonControls.Code.IMF.Datas;
-using CommonControls.Code.Interfaces;
 using CommonControls.Code.MainPlayer.Applications;
 using CommonControls.Code.MainPlayer.Data;
 using CommonControls.resources;

@@ -1,5 +1,5 @@
 using System;
-using CommonControls.Code.MainPlayer.Data.AssetMetadata;
+using static CommonControls.Code.MainPlayer.Data.AssetMetadata;
 using IXVELIO.Object;
 
 namespace CommonControls.Code.MainPlayer.AnnotationProject.QCReport.Data {

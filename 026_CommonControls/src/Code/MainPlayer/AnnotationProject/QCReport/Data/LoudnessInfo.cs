@@ -1,5 +1,5 @@
 using CommonControls.Code.MainPlayer.AudioLoudnessManager;
-using CommonControls.Code.MainPlayer.Data.AXPlayerWrapper;
+using static CommonControls.Code.MainPlayer.Data.AXPlayerWrapper;
 using IXVELIO.Object;
 using System.Collections.Generic;
 

@@ -1,5 +1,5 @@
 using CommonControls.Code.MainPlayer.Data;
-using QCReportManager;
+using static CommonControls.Code.MainPlayer.AnnotationProject.QCReport.QCReportManager;
 using IXVELIO.Object;
 using System.Xml.Serialization;
 

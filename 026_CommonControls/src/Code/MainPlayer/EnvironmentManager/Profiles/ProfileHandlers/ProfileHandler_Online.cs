@@ -10,7 +10,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Threading;
 using IrisDB;
-using CommonControls.Code.MainPlayer.Data.IrisUser;
+using static CommonControls.Code.MainPlayer.Data.IrisUser;
 using IXVELIO.DataTypeHandle;
 using System.Windows;
 using IXVELIO.ProgramPattern.Tasks;

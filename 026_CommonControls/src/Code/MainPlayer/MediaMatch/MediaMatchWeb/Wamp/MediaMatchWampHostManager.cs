@@ -2,7 +2,6 @@ using CommonClass.Applications;
 using CommonControls.Code.MainPlayer.ApplicationSettings;
 using CommonControls.Code.MainPlayer.Data;
 using CommonControls.Code.MainPlayer.Diagnostics;
-using CommonControls.Code.MainPlayer.MediaMatch.MediaMatchWeb.Wamp.Publish;
 using CommonControls.Code.MainPlayer.MediaMatch.MediaMatchWeb.Wamp.Services;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;

@@ -1,0 +1,12 @@
+namespace CommonControls.Code.MainPlayer.Data
+{
+    /// <summary>
+    /// How several search names combine in WorkspaceTree.FindFolderNodesByName (missing in the
+    /// first commit): all must match, or any.
+    /// </summary>
+    public enum SearchOperator
+    {
+        SO_AND = 0,
+        SO_OR = 1
+    }
+}
