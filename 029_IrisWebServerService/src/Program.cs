@@ -35,8 +35,12 @@ namespace IrisWebServerService
         static void Main(string[] args)
         {
             // Registered before Topshelf runs, so closing the console window also stops the child
-            // processes instead of leaving them running.
-            SetConsoleCtrlHandler(new HandlerRoutine(ConsoleCtrlCheck), true);
+            // processes instead of leaving them running. Kernel32 is Windows only; elsewhere the
+            // host's Ctrl-C/SIGTERM handling stops the service.
+            if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+            {
+                SetConsoleCtrlHandler(new HandlerRoutine(ConsoleCtrlCheck), true);
+            }
             HostFactory.Run(x =>
             {
                 x.Service<WebServerService.Service>(svcConf =>

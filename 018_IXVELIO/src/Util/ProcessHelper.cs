@@ -220,7 +220,18 @@ namespace IXVELIO.Util
 
             foreach (Process p in theProcesses)
             {
-                if (string.Equals(p.ProcessName, targetProcessName, StringComparison.OrdinalIgnoreCase))
+                string processName;
+                try
+                {
+                    processName = p.ProcessName;
+                }
+                catch (InvalidOperationException)
+                {
+                    // Exited since the list was taken (Mono reads the name only when asked).
+                    continue;
+                }
+
+                if (string.Equals(processName, targetProcessName, StringComparison.OrdinalIgnoreCase))
                 {
                     // Need to handle case where the 'Process' that has the same process name is NOT 'Process' that we want,
                     // so this loop needs to keep looking.

@@ -183,7 +183,8 @@ namespace IrisWebServerService.WebServerService
             psinfo.UseShellExecute = false;
             psinfo.FileName = sNginxPath;
             psinfo.WorkingDirectory = Path.GetDirectoryName(sNginxPath);
-            psinfo.Arguments = "-s stop";
+            // Prefix and conf named as for the start, so the signal reaches the nginx started there.
+            psinfo.Arguments = string.Format(@"-p ""{0}"" -c conf/nginx.conf -s stop", psinfo.WorkingDirectory);
             p.StartInfo = psinfo;
 
             p.Start();
@@ -409,6 +410,10 @@ namespace IrisWebServerService.WebServerService
                 var npsInfo = new ProcessStartInfo();
                 npsInfo.FileName = nginxPath;
                 npsInfo.WorkingDirectory = nginxWorkingDir;
+                // nginx.exe on Windows takes its own folder as prefix and reads conf/nginx.conf
+                // there (the file ApplyToNginxConf keeps); a packaged nginx has other paths built
+                // in, so both are named.
+                npsInfo.Arguments = string.Format(@"-p ""{0}"" -c conf/nginx.conf", nginxWorkingDir);
                 npsInfo.UseShellExecute = false;
                 npsInfo.RedirectStandardError = true;
 
