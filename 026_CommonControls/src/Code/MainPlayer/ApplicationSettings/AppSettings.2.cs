@@ -10,8 +10,7 @@ using System.Windows.Media;
 
 namespace CommonControls.Code.MainPlayer.ApplicationSettings
 {
-    [Code.MainPlayer.WebSocket.Options.OptionInIrisAnywhereParentClass]
-    [SettingsProvider(typeof(ARPSettingsProvider))]
+    // The class attributes (OptionInIrisAnywhereParentClass, SettingsProvider) stand on the part in AppSettings.cs.
     public partial class AppSettings : ApplicationSettingsBase
     {
 

@@ -6,7 +6,6 @@ using System.ServiceModel;
 using CommonControls.Code.MainPlayer.WebSocket.Options;
 using CommonControls.Code.MainPlayer.Data;
 using System.Windows;
-using IrisIrisRestApiNET.Data;
 
 /// <summary>
 /// Notes

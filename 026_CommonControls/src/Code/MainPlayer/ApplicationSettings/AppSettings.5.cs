@@ -19,8 +19,7 @@ using CommonControls.Code.MainPlayer.WebSocket.Options;
 
 namespace CommonControls.Code.MainPlayer.ApplicationSettings
 {
-    [SettingsProvider(typeof(ARPSettingsProvider))]
-    [OptionInIrisAnywhereParentClass]
+    // The class attributes (SettingsProvider, OptionInIrisAnywhereParentClass) stand on the part in AppSettings.cs.
     public partial class AppSettings : ApplicationSettingsBase
     {
         public partial class DVI_HDMI_fullscreen : ObjectWithApplyDefaultValue

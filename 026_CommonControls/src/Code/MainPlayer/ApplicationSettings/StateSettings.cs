@@ -12,7 +12,7 @@ using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using System.DirectoryServices.AccountManagement;
 using System.Windows.Controls;
-using MainDockingManager;
+using static CommonControls.Code.MainPlayer.ApplicationSettings.MainDockingManager;
 using System.Linq;
 using Controls.MainPlayer.AudioMixer;
 

@@ -1,6 +1,5 @@
 using CommonControls.Code.MainPlayer.AudioLoudnessManager;
 using CommonControls.Code.MainPlayer.AudioMixerManager.Data;
-using CommonControls.Code.MainPlayer.HotKey;
 using IXVELIO.Video;
 using IXVELIO.Audio;
 using System.Windows;
@@ -12,7 +11,6 @@ using System.Text.RegularExpressions;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using CommonClass.Applications;
-using CommonControls.Code.MainPlayer.ProxyMXF;
 using CommonControls.Code.MainPlayer.AudioMixerManager;
 using IXVELIO.ProgramPattern;
 using IXVELIO;
@@ -24,8 +22,6 @@ using CommonClass;
 using CommonControls.Code.MainPlayer.ApplicationSettings;
 using CommonControls.Code.PackageReader;
 using System.IO;
-using CommonControls.Code.DataHandle.Audio;
-using CommonControls.Code.AvalonDock.Layouts;
 using IXVELIO.Diagnostics;
 using CommonControls.Code.MainPlayer.LanguageDetection;
 
@@ -435,7 +431,7 @@ namespace CommonControls.Code.MainPlayer.Data
                     // id. For example, with configs [A off, B on, C on], B gets 0 and C gets 1.
                     for (int i = 0, count = enabled.Count; i < count; i++)
                     {
-                        var audioTrackLoudnessParams = GetAudioTrackLoudnessParams((ulong)i, isInput: false, isFORInput: true);
+                        var audioTrackLoudnessParams = GetAudioTrackLoudnessParams((ulong)i, false, true);
                         if (audioTrackLoudnessParams != null)
                         {
                             audioTrackLoudnessParams.description = enabled[i].Name;
@@ -458,8 +454,8 @@ namespace CommonControls.Code.MainPlayer.Data
                             // Input tracks are addressed by an id derived from the track number,
                             // not by their position in the list, so inactive tracks leave no gap
                             // in id assignment.
-                            ulong unique_id = GetAudioTrackIDFromIndex(track.trackNo, isInput: true);
-                            var audioTrackLoudnessParams = GetAudioTrackLoudnessParams(unique_id, isInput: false, isFORInput: true);
+                            ulong unique_id = GetAudioTrackIDFromIndex(track.trackNo, true);
+                            var audioTrackLoudnessParams = GetAudioTrackLoudnessParams(unique_id, false, true);
                             if (audioTrackLoudnessParams != null)
                             {
                                 audioTrackLoudnessParams.description = track.description;
@@ -485,7 +481,7 @@ namespace CommonControls.Code.MainPlayer.Data
                                 // Mixing tracks not yet given an id by the player are skipped.
                                 if (trackIDFromOCX != null && mixingTrack.IsActive)
                                 {
-                                    var audioTrackLoudnessParams = GetAudioTrackLoudnessParams(trackIDFromOCX.Value, isInput: false, isFORInput: true);
+                                    var audioTrackLoudnessParams = GetAudioTrackLoudnessParams(trackIDFromOCX.Value, false, true);
                                     if (audioTrackLoudnessParams != null)
                                     {
                                         audioTrackLoudnessParams.description = mixingTrack.Name;
@@ -606,7 +602,7 @@ namespace CommonControls.Code.MainPlayer.Data
                 {
                     // The install state is always read from the main instance, so a second player
                     // follows the main player's detection availability.
-                    if (!enableTextLanguageDetect || Instance(notForMainInstance: false).textLanguageDetectionAPIInstalledState?.State != LanguageDetectionManager.LanguageDetectionAPIInstalledState.StateCode.Installed)
+                    if (!enableTextLanguageDetect || Instance().textLanguageDetectionAPIInstalledState?.State != LanguageDetectionManager.LanguageDetectionAPIInstalledState.StateCode.Installed)
                     {
                         //If both detection features have been disabled, this property will always give true.
                         result = true;

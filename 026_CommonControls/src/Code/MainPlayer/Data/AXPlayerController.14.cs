@@ -1,19 +1,7 @@
 using CaptionsDecoderLibrary;
 using CommonClass;
-using CommonClass.Algorithm;
 using CommonClass.Applications;
-using CommonClass.Collections.Generic;
-using CommonClass.CommonObject;
 using static CommonClass.Data.AssetPackage;
-using CommonClass.Delegates;
-using CommonClass.Extensions;
-using CommonClass.Handles;
-using CommonClass.MachineInformation;
-using CommonClass.Metadata.VideoAsset.VideoProperty;
-using CommonClass.Object;
-using CommonClass.ProgramPattern;
-using CommonClass.Utilities;
-using CommonClass.VideoAsset;
 using IXVELIO.DataTypeHandle;
 using IXVELIO.Object;
 using IXVELIO.Util;
@@ -29,24 +17,15 @@ using System.Windows.Controls;
 using CommonControls.Code.DCP.Encryption;
 using CommonControls.Code.MainPlayer.ApplicationSettings;
 using CommonControls.Code.MainPlayer.Applications;
-using CommonControls.Code.MainPlayer.Data.SubtitleDecoder;
 using CommonControls.Code.MainPlayer.Diagnostics;
 using CommonControls.Controls.CustomMessageBox;
 using CommonControls.Controls.MainPlayer.Dialog.LoadingAsset;
 using CommonControls.resources;
 using Ionic.Zip;
 using IrisDB;
-using IrisDB.Controller.PostGres;
-using IrisDB.Model.PostGres.DataTables.QC;
-using IrisDB.Model.PostGres.DataTables.Task;
-using IrisDB.PostGres;
-using IrisServer.Commands.QC;
-using IrisServer.Commands.TaskManager;
 using Microsoft.Win32;
 using Dorvorio.SubtitleEdit.Logic;
-using Dorvorio.SubtitleEdit.Logic.Enums;
 using Dorvorio.SubtitleEdit.Logic.SubtitleFormats;
-using Dorvorio.SubtitleEdit.Logic.TransportStreamSubtitles.Blu_ray;
 using WampSharp.V2;
 using Xceed.Wpf.AvalonDock.Layout;
 using Point = System.Windows.Point;
@@ -340,15 +319,15 @@ namespace CommonControls.Code.MainPlayer.Data {
 											cachedASTFilePath,
 											subTrackLst,
 											assetPackage.enableSubtitlePreProcessingForVideoSourceFile,
-											appDirectory: Config.Paths.AppTempDirectory,
-											enableDeepScan: assetPackage.enableSubtitlesDeepScan
-											, showHiddenSubtitle: appSet.subtitle.showHiddenSubtitle, showSubtitleWithoutPositioningInformation: appSet.subtitle.ignorePositioning, useCTCtimecode: appSet.subtitle.useCTCtimecode, useTCRtimecode: appSet.subtitle.useTCRtimecode,
-											controlTimeCodeStart: appSet.playback.controlTimeCodeStart,
-											isImgSeq: assetPackage.isImageSequence,
-											enableSubtitlePreProcessingForSubtitleSourceFile: assetPackage.enableSubtitlePreProcessing,
-											frameRate: FrameRate,
-											isDropFrame: isDropFrame,
-											timecodeStartFrame: timecodeStartFrame);
+											Config.Paths.AppTempDirectory,
+											assetPackage.enableSubtitlesDeepScan
+											, appSet.subtitle.showHiddenSubtitle, appSet.subtitle.ignorePositioning, appSet.subtitle.useCTCtimecode, appSet.subtitle.useTCRtimecode,
+											appSet.playback.controlTimeCodeStart,
+											assetPackage.isImageSequence,
+											assetPackage.enableSubtitlePreProcessing,
+											FrameRate,
+											isDropFrame,
+											timecodeStartFrame);
 
 										subtitles.PropertyChanged -= Subtitles_PropertyChanged;
 										subtitles.PropertyChanged += Subtitles_PropertyChanged;
@@ -368,15 +347,15 @@ namespace CommonControls.Code.MainPlayer.Data {
 										subtitles.SetData(FileUtil.CleanFilename(InstanceManager.Instance.pipeID),
 												  cachedASTFilePath,
 												  subTrackLst, assetPackage.enableSubtitlePreProcessingForVideoSourceFile,
-												  appDirectory: Config.Paths.AppTempDirectory,
-												  enableDeepScan: assetPackage.enableSubtitlesDeepScan,
-												  showHiddenSubtitle: appSet.subtitle.showHiddenSubtitle, showSubtitleWithoutPositioningInformation: appSet.subtitle.ignorePositioning, useCTCtimecode: appSet.subtitle.useCTCtimecode, useTCRtimecode: appSet.subtitle.useTCRtimecode,
-												  controlTimeCodeStart: appSet.playback.controlTimeCodeStart,
-												  isImgSeq: assetPackage.isImageSequence,
-												  enableSubtitlePreProcessingForSubtitleSourceFile: assetPackage.enableSubtitlePreProcessing,
-												  frameRate: FrameRate,
-												  isDropFrame: isDropFrame,
-												  timecodeStartFrame: timecodeStartFrame
+												  Config.Paths.AppTempDirectory,
+												  assetPackage.enableSubtitlesDeepScan,
+												  appSet.subtitle.showHiddenSubtitle, appSet.subtitle.ignorePositioning, appSet.subtitle.useCTCtimecode, appSet.subtitle.useTCRtimecode,
+												  appSet.playback.controlTimeCodeStart,
+												  assetPackage.isImageSequence,
+												  assetPackage.enableSubtitlePreProcessing,
+												  FrameRate,
+												  isDropFrame,
+												  timecodeStartFrame
 											  );
 									}
 

@@ -1,24 +1,13 @@
 using CommonControls.Code.MainPlayer.ApplicationSettings;
 using CommonControls.Code.MainPlayer.Applications;
 using static CommonControls.Code.MainPlayer.Data.Subtitles;
-using CommonControls.Code.MainPlayer.Data.WavefrormOutput;
-using CommonControls.Code.Utils;
 using CommonControls.Controls;
 using CommonControls.Controls.CustomMessageBox;
-using CommonControls.Controls.SubtitleCaption;
-using IrisDB.DataType;
 using Newtonsoft.Json;
 using IXVELIO.DataTypeHandle;
 using IXVELIO.ProgramPattern;
 using IXVELIO.Util;
 using static IXVELIO.Util.Logger;
-using SubtitleEdit.Subtitle.Enums;
-using SubtitleEdit.Subtitle.Helpers;
-using SubtitleEdit.Subtitle.Objects;
-using SubtitleEdit.Subtitle.TimedText;
-using SubtitleEdit.Subtitle.Utils;
-using SubtitleEdit.Subtitle.ValueObjects;
-using SubtitleEdit.Subtitle.Whisper;
 using System;
 using System.IO;
 using System.Runtime.InteropServices;
@@ -59,9 +48,17 @@ namespace CommonControls.Code.MainPlayer.Data
             PREPARING_SUBTITLES,
             LOADING_FILE,
             LOADING_AUDIO_WAVEFORM,
-            LOADING_DOLBY_VISION_METADATA
+            LOADING_DOLBY_VISION_METADATA,
+            INITIALIZING_SUBTITLES,
+            PROCESSING_VIDEO_DISPLAY,
+            CLOSED
         }
 
+        // bxa and bxb are decompiler closure classes of the load-file lambdas that
+        // AXPlayerController.14.cs holds in readable form (the 32-bit notice, mark in/out and
+        // start position seeks, auto-play); nothing creates them and their outer closures
+        // (okr.oko.okm) exist nowhere, so they are not compiled.
+#if DECOMPILED_CLOSURES
         private sealed partial class bxa
         {
             internal void oks()
@@ -264,5 +261,6 @@ namespace CommonControls.Code.MainPlayer.Data
                 oku.okr.oko.okm.oka.logHandler?.LogData(msg, LogState.Error, null, false);
             }
         }
+#endif
     }
 }

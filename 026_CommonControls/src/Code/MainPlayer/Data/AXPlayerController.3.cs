@@ -195,7 +195,7 @@ namespace CommonControls.Code.MainPlayer.Data
                 {
                     if(positionDisplayMode == PositionDisplayMode.FRAME)
                         positionInfo.highlightType = PositionInfo.HighlightType.FRAME;
-                    else if(positionDisplayMode == PositionDisplayMode.VITC1)
+                    else if(positionDisplayMode == PositionDisplayMode.TCR)
                         positionInfo.highlightType = PositionInfo.HighlightType.TCR;
                     else if(positionDisplayMode == PositionDisplayMode.CTC)
                         positionInfo.highlightType = PositionInfo.HighlightType.CTC;

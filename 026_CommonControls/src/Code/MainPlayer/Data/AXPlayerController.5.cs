@@ -17,18 +17,10 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using static CommonControls.Code.DCP.Encryption.KDMs;
 using static CommonControls.Code.MainPlayer.ApplicationSettings.AppSettings.LayoutSettings;
-using static CommonControls.Code.MainPlayer.Data.FileInfo;
-using static CommonControls.Code.MainPlayer.FileSystem.MediaFileTypeHandler;
-using static CommonControls.Code.MainPlayer.Utilities.CommandLineParser;
-using static CommonControls.Code.MainPlayer.Utilities.StringFormatter;
-using static CommonControls.Controls.MainPlayer.AudioWaveformViewerControl;
-using static CommonControls.Controls.MainPlayer.SubtitleControlControl;
 using static CommonControls.resources.Strings;
-using static CommonControls.Utilities.WebUtility;
 using static CommonControls.Code.MainPlayer.ApplicationSettings.AppSettings.MXFSettings;
 using static CommonControls.Code.MainPlayer.ApplicationSettings.AppSettings.PlaybackSettings;
 using static CommonClass.Data.AssetPackage.Asset.CompositionData;
-using static CommonControls.Code.MainPlayer.Subtitles.ToolMenu;
 using CommonControls.Code.MainPlayer.Diagnostics;
 using CommonControls.Code.MainPlayer.ApplicationSettings;
 using CommonControls.Code.MainPlayer.Applications;
@@ -394,7 +386,7 @@ namespace CommonControls.Code.MainPlayer.Data
             var encryptedKey = default(string);
             // The key is written onto the asset only when found. Other results leave the asset's
             // existing key as it was.
-            var getEncryptedKeyResult = kdms.GetEncryptedKey(ref encryptedKey, asset.dcpData.cplID, asset.dcpData.keyID, requireSaveToDisk: true);
+            var getEncryptedKeyResult = kdms.GetEncryptedKey(ref encryptedKey, asset.dcpData.cplID, asset.dcpData.keyID);
             if (getEncryptedKeyResult == GetEncryptedKeyResult.FOUND)
             {
                 asset.encryptedKey = encryptedKey;
@@ -689,7 +681,7 @@ namespace CommonControls.Code.MainPlayer.Data
                 LoadingAsset.DoWorkWithModal(
                     this.mainWindow,
                     this.axHostElement,
-                    doWork: (loadingDialog) =>
+                    work: (loadingDialog) =>
                     {
                         this.mainLoadingAsset = null;
                         try
@@ -1184,14 +1176,14 @@ namespace CommonControls.Code.MainPlayer.Data
                         }
                         this.loadingDialogState = LoadingDialogState.CLOSED;
                     },
-                doFinally: loadingAsset =>
+                workFinish: loadingAsset =>
                 {
                     this.mainLoadingAsset = null;
                 },
-                fixedDisplayText: assetPackage.isNetworkStream
+                sMessage: assetPackage.isNetworkStream
                     ? "Loading network stream from URL ... Press ESCAPE to cancel."
                     : null,
-                doCancel: loadingAsset => CancelOpeningFile(loadingAsset)
+                cancelMethod: loadingAsset => CancelOpeningFile(loadingAsset)
                 );
 
 

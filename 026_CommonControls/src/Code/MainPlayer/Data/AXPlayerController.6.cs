@@ -5,7 +5,6 @@ using CommonControls.Code.MainPlayer.Applications;
 using CommonControls.Code.MainPlayer.AssetMetadataValidations;
 using CommonControls.Code.MainPlayer.AudioLoudnessManager;
 using CommonControls.Code.MainPlayer.WebSocket;
-using IrisDB.Models.UserManager;
 using IXVELIO.DataTypeHandle;
 using IXVELIO.Object;
 using IXVELIO.ProgramPattern;
@@ -17,9 +16,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using CommonClass.Applications;
-using CommonControls.Controls.MainPlayer.Layout;
 using CommonControls.Controls.MainPlayer.Dialog.Annotations;
-using IrisDB.Models.DRMManager;
 using System.ComponentModel;
 using CommonClass.Data;
 

@@ -8,16 +8,12 @@ using System.Windows.Controls;
 using System.Windows.Interop;
 
 using static CommonClass.Data.AssetPackage;
-using CommonControls.Code.JSON;
 using CommonControls.Code.MainPlayer.Applications;
 using CommonControls.Code.MainPlayer.ApplicationSettings;
 using CommonControls.Code.MainPlayer.DataTypeHandle;
 using CommonControls.Code.MainPlayer.Database;
-using CommonControls.Code.MainPlayer.INIH;
-using CommonControls.Code.MainPlayer.OhApi;
 using CommonControls.Code.MainPlayer.Playlist;
 using CommonControls.Code.MainPlayer.Projects;
-using CommonControls.Code.OcAPI;
 using CommonControls.Code.PackageReader;
 using CommonControls.Controls.MainPlayer.Dialog.AccountManagement;
 using CommonControls.Controls.MainPlayer.Dialog.Annotations;

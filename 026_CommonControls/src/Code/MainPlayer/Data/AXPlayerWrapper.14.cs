@@ -681,7 +681,8 @@ namespace CommonControls.Code.MainPlayer.Data
 		{
 			Main,
 			CompareSource,
-			CompareResult
+			CompareResult,
+			DoesNotMatter
 		}
 
 		/// <summary>
@@ -911,7 +912,9 @@ namespace CommonControls.Code.MainPlayer.Data
 			Medium,
 
 			[Description("Large")]
-			Large
+			Large,
+
+			Size200x200
 		};
 
 

@@ -304,6 +304,8 @@ namespace CommonControls.Code.MainPlayer.Data{
             LoadedError = 1,
             LoadedSuccess = 2,
             LoadedCancel = 3,
+            Unloaded = 4,
+            Unknown = 5,
         }
         /// <summary>
         /// LOOP is -1, not 1, so any other positive value is not a member.
@@ -454,7 +456,9 @@ namespace CommonControls.Code.MainPlayer.Data{
             Pause,
             PlayNormal,
             Rewind,
-            Forward
+            Forward,
+            Cued,
+            UNINITIALISED
         }
         public enum PlaylistMode{
             REPEAT_OFF  = 0,
@@ -730,6 +734,7 @@ namespace CommonControls.Code.MainPlayer.Data{
             Medium = 2,
             [Description("Large")]
             Large = 3,
+            Size200x200 = 4,
         }
         public enum WaveformColorRange
         {
@@ -819,6 +824,7 @@ namespace CommonControls.Code.MainPlayer.Data{
             Medium = 2,
             [Description("Large")]
             Large = 3,
+            Size200x200 = 4,
         }
     }
 }

@@ -7,15 +7,12 @@ using System.IO;
 using IXVELIO.Object;
 using IXVELIO.Util;
 using AxIrisVideoPlayerLib;
-using CommonControls.Code.IrisServer;
 using System.ComponentModel;
 using CommonClass.Applications;
 using CommonControls.Code.MainPlayer;
 using CommonControls.Code.MainPlayer.ApplicationSettings;
-using CommonControls.Code.MainPlayer.Plugin;
 using CommonControls.Code.MainPlayer.Diagnostics;
 
-using Label = CommonClass.Products.Product.Label;
 using IXVELIO.DataTypeHandle;
 using Newtonsoft.Json;
 using static CommonControls.Code.MainPlayer.Data.AXPlayerWrapper;
@@ -973,7 +970,7 @@ namespace CommonControls.Code.MainPlayer.Data
                 }
 
                 string _finalFilePath = null;
-                if (overlay.FileSourceType == CustomImageOverlay.ImageFileSourceType.ExistingFile)
+                if (overlay.FileSourceType == CustomImageOverlay.ImageFileSourceType.FilePath)
                 {
                     _finalFilePath = overlay.FilePath;
                 }

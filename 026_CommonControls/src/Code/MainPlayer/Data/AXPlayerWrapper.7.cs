@@ -336,7 +336,7 @@ namespace CommonControls.Code.MainPlayer.Data
 
         private void UpdateAssetMetadataWhenDurationChanged(string propertyListXML)
         {
-            AssetMetadata parsedAssetMetadata = AssetMetadataManager.Instance.ParseAssetMetadata(propertyListXML, this, saveMediaInfoPropertyList: true);
+            AssetMetadata parsedAssetMetadata = AssetMetadataManager.Instance.ParseAssetMetadata(propertyListXML, this, getUpdatesOnlyFromFileDurationChanged: true);
             // Only the frame counts, times, bitrates and timecode ends of existing entries are
             // updated; entries are paired by index, and extra entries in either list are ignored.
             // Nothing changes if either metadata object is null.

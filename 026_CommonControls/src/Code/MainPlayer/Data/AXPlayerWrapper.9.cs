@@ -2,15 +2,10 @@ using AxIrisVideoPlayerLib;
 using static CommonClass.Data.AssetPackage;
 using CommonControls.Code.MainPlayer.ApplicationSettings;
 using CommonControls.Code.MainPlayer.Applications;
-using DatabaseCOM.SubtitleConverter;
-using DatabaseCOM.SubtitleConverter.Language_Detection;
-using IrisServer.Code.Data.Job;
-using IrisServer.Code.Moel;
 using IXVELIO;
 using IXVELIO.DataTypeHandle;
 using IXVELIO.Object;
 using IXVELIO.Video;
-using SELib;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -24,7 +19,6 @@ using System.Windows;
 using System.Windows.Interop;
 using System.Windows.Media;
 using WCFService;
-using WCFService.Response;
 using static CommonControls.Code.MainPlayer.ApplicationSettings.AppSettings.StreamsPlayback;
 using static CommonControls.Code.MainPlayer.Data.AXPlayerWrapper;
 using Color = System.Windows.Media.Color;
@@ -303,7 +297,7 @@ namespace CommonControls.Code.MainPlayer.Data
                     SetAudioChannelsInfoFromPackage(inAssetPackage);
                     RefreshAudioChannelsRouting();
                     RefreshTimecodeTracksInfo();
-                    RefreshAudioTracksInfo(refreshAudioRouting: true, assetPackage: inAssetPackage);
+                    RefreshAudioTracksInfo(forFileLoaded: true, assetPackage: inAssetPackage);
                     RefreshAudioChannelsActiveState();
                     // currentAssetPackage is set on the UI dispatcher because bindings observe it.
                     System.Windows.Application.Current.Dispatcher.Invoke(new Action(() => {

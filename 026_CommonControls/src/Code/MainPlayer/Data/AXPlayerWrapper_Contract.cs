@@ -4,8 +4,6 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
 using CommonControls.Code.MainPlayer.ApplicationSettings;
-using CommonControls.Code.MainPlayer.LanguageDetection.AudioLanguageDetection.Data;
-using CommonControls.Code.MainPlayer.LanguageDetection.AudioLanguageDetection;
 using CommonControls.Code.MainPlayer.LanguageDetection;
 using CommonControls.Code.MainPlayer.Diagnostics;
 using IXVELIO.Object;

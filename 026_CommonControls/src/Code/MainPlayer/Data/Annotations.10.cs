@@ -1,5 +1,4 @@
 using CommonControls.Code.MainPlayer.ApplicationSettings;
-using CommonControls.Code.MainPlayer.Controls.Common;
 using CommonControls.Code.MainPlayer.Database;
 using IrisLicenseGenerator;
 using IXVELIO.DataTypeHandle;

@@ -1,6 +1,4 @@
-using CommonClass.Resources;
 using CommonControls.Code.API.Controllers;
-using CommonControls.Code.API.Models;
 using CommonControls.Code.MainPlayer.AnnotationProject;
 using CommonControls.Code.MainPlayer.ApplicationSettings;
 using CommonControls.Code.MainPlayer.Applications;

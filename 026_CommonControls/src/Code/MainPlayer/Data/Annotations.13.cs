@@ -1,9 +1,7 @@
 using CommonControls.Code.MainPlayer.Applications;
 using CommonControls.Code.MainPlayer.ApplicationSettings;
-using CommonControls.Code.MainPlayer.Attributes;
 using CommonControls.Code.MainPlayer.Database;
 using CommonControls.Code.MainPlayer.Playlist;
-using MainPlayer.Service;
 using NpgsqlTypes;
 using IXVELIO;
 using IXVELIO.DataTypeHandle;
@@ -17,15 +15,12 @@ using System.Windows;
 using System.Windows.Threading;
 using static CommonControls.Code.MainPlayer.Playlist.Playlist;
 using static CommonControls.Controls.MainPlayer.MainPlayer;
-using static CommonControls.Code.MainPlayer.Controller;
 using Npgsql;
 using static CommonControls.Code.MainPlayer.Database.cPostGresDatabase;
 using CaptionsDecoderLibrary;
 using CommonControls.Controls.MainPlayer.Dialog.Annotations;
 using OxyPlot;
-using Homer.DSE;
 using WCFService;
-using CommonControls.Controls.MainPlayer.Dialog.Batch;
 
 namespace CommonControls.Code.MainPlayer.Data
 {
@@ -814,7 +809,7 @@ namespace CommonControls.Code.MainPlayer.Data
                             // Otherwise nothing further happens.
                             if (InitialiseWorkOnline(loggedInUser, false).success)
                                 ctrler.annotations.OpenProject(args.annotationParams.workspaceID, args.annotationParams.projectID,
-                                                                args.annotationParams.frameNo ,preserveAnnotationSelection: false,fromProjInvite: true);
+                                                                args.annotationParams.frameNo ,false,true);
                         }));
 
                         return;

@@ -2,10 +2,7 @@ using CommonClass;
 using CommonControls.Controls.MainPlayer;
 using CommonControls.Controls.MainPlayer.Dialog.Annotations;
 using CommonControls.Controls.MainPlayer.Dialog.Chat;
-using CommonControls.Controls.MainPlayer.Dialog.Project;
-using CommonControls.Controls.Preferences;
 using IrisDB;
-using LicenseGenerator;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using IXVELIO;
@@ -25,17 +22,12 @@ using System.Windows.Controls;
 using System.Xml.XPath;
 using Xceed.Wpf.AvalonDock.Layout;
 using CommonControls.Code.MainPlayer.AnnotationProject;
-using CommonControls.Controls.MainPlayer.Project;
-using CommonControls.Controls.MainPlayer.Dialog.Player.AnnotationsMetadata;
 using static CommonControls.Controls.MainPlayer.Dialog.Chat.ChatMessage.Attachments;
-using static CommonControls.Code.MainPlayer.MainPlayerAPI;
 using Microsoft.Win32;
-using CommonControls.Controls.Misc;
 using DatabaseCOM;
 using CaptionsDecoderLibrary;
 using CommonControls.Code.MainPlayer.WebSocket.Services;
 using WampSharp.V2.Rpc;
-using static CommonControls.Controls.MainPlayer.Dialog.Annotations.AnnotationFrame;
 
 namespace CommonControls.Code.MainPlayer.Data
 {

@@ -2,7 +2,6 @@ using CommonControls.Code.MainPlayer.AnnotationProject;
 using CommonControls.Code.MainPlayer.ApplicationSettings;
 using CommonControls.Code.MainPlayer.Database;
 using DatabaseCOM;
-using IrisDB.Utils.Data;
 using Microsoft.WindowsAPICodePack.Shell.PropertySystem;
 using Newtonsoft.Json;
 using Npgsql;

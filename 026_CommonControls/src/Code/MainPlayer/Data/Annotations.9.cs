@@ -7,24 +7,10 @@ using System.Windows.Controls;
 using Xceed.Wpf.AvalonDock.Layout;
 using CommonControls.Controls.MainPlayer;
 using CommonControls.Controls.MainPlayer.Dialog;
-using CommonControls.Controls.MainPlayer.Dialog.GroupUser;
 using CommonControls.Controls.MainPlayer.Dialog.Annotations;
-using CommonControls.Controls.AnnotationToolbar;
-using CommonControls.Controls.AnnotationSidebar;
-using CommonControls.Controls.AnnotationSidebar.AnnotationChat;
-using CommonControls.Controls.AnnotationSidebar.AnnotationSketch;
-using CommonControls.Controls.AnnotationSidebar.AnnotationList;
-using CommonControls.Controls.AnnotationSidebar.AnnotationDetail;
-using IrisXMLFiles;
 using static CommonControls.Code.MainPlayer.Data.AnnotationsXML;
-using CommonControls.Code.MainPlayer.PlayerWebClient;
-using CommonControls.Code.General;
-using CommonControls.Code.MainPlayer.AltevexManagement;
 using IrisDB;
-using IrisDB.Code.Model;
 using IrisDB;
-using IrisDB.Code.Reports.Segment;
-using IrisDB.Code.MetadataExport;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Windows.Shapes;
@@ -35,8 +21,6 @@ using System.Data;
 using System.Windows;
 using Npgsql;
 using DatabaseCOM;
-using CommonControls.Controls.AnnotationToolbar.DataDetection;
-using static CommonControls.Code.MainPlayer.Data.Workspaces.WorkspaceController;
 
 namespace CommonControls.Code.MainPlayer.Data
 {

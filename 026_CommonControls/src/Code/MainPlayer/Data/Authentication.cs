@@ -362,7 +362,7 @@ namespace CommonControls.Code.MainPlayer.Data
                 // the forced password reset.
                 if (sLoginUsername.ToLower().Trim() != "superuser")
                 {
-                    if (Convert.ToInt16(row["loginResult"]) == (int)Annotations.ELOGINRESULT.USER_SHOULD_UPDATE_PASSWORD)
+                    if (Convert.ToInt16(row["loginResult"]) == 2) // the user SQL gives 2 when the reset password matched
                     {
                         db.Users_UpdateMainPasswordToResetPassword(iUserID);
                     }

@@ -8,33 +8,21 @@ using System.Text;
 using System.Windows.Input;
 using static CommonControls.Code.MainPlayer.Data.AssetPackage.FileSequencesProperties;
 using CommonClass;
-using CommonControls.Code.External.SubtitleModels;
 using CommonControls.Code.MainPlayer;
 using CommonControls.Code.MainPlayer.ApplicationSettings;
 using CommonControls.Code.MainPlayer.Data;
-using CommonControls.Code.MainPlayer.File;
-using CommonControls.Code.MainPlayer.Metadata;
-using CommonControls.Code.MainPlayer.Utility;
 using static CommonControls.Controls.MainPlayer.Dialog.Subtitles.SubtitlesViewer;
-using CommonControls.Utilities;
 using IXVELIO.Object;
 using IXVELIO.ProgramPattern;
 using CommonControls.Code.MainPlayer.Diagnostics;
 using Microsoft.WindowsAPICodePack.Dialogs;
 using Microsoft.WindowsAPICodePack.Shell;
-using CommonControls.Controls.External.SubtitleSettings;
 using IXVELIO.Util;
-using CommonClass.Code;
 using Dorvorio.SubtitleEdit.Logic;
-using CommonControls.Code.External.LAMP;
 using Paragraph = Dorvorio.SubtitleEdit.Logic.Paragraph;
 using System.Diagnostics;
 using System.Windows.Controls;
-using static AssetPackage.FileSequencesProperties.FileSequenceProperties;
 using System.Windows;
-using CommonClass.Code.ServerCommunication;
-using CommonClass.Code.ServerFileSystem;
-using CaptionsDecoder;
 
 namespace CommonControls.Code.MainPlayer.Data
 {

@@ -17,8 +17,7 @@ using System.Windows;
 using System.Windows.Interop;
 using SubtitleConverter;
 using static CommonControls.Code.MainPlayer.Data.AssetPackage.FileSequencesProperties.FileSequenceProperties;
-using FileSequenceProperties = AssetPackage.FileSequencesProperties.FileSequenceProperties.FileSequenceProperties;
-using GetSubtitleTrackParam = AssetPackage.FileSequencesProperties.FileSequenceProperties.GetSubtitleTrackParam;
+using GetSubtitleTrackParam = CommonControls.Code.MainPlayer.Data.AssetPackage.FileSequencesProperties.FileSequenceProperties.GetSubtitleTrackParam;
 
 namespace CommonControls.Code.MainPlayer.Data
 {

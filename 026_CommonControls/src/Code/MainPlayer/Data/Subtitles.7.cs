@@ -8,17 +8,13 @@ using System.Threading;
 using System.Windows.Input;
 
 using CommonControls.Code.MainPlayer.Diagnostics;
-using CommonControls.Code.MainPlayer.Workspace.Workers;
-using CommonControls.Code.MainPlayer.UI;
 using AxIrisVideoPlayerLib;
 using CommonClass.Applications;
-using CommonControls.Code.MainPlayer.Workspace;
 using CommonControls.Code.MainPlayer.ApplicationSettings;
 using static CommonControls.Code.MainPlayer.ApplicationSettings.MainDockingManager;
 using CommonControls.Controls.MainPlayer.Dialog.Subtitles;
 using Captions_Decoder;
 using static Captions_Decoder.ScenaristClosedCaption;
-using CommonControls.Code.Subtitles;
 using IXVELIO.DataTypeHandle;
 using IXVELIO.ProgramPattern;
 

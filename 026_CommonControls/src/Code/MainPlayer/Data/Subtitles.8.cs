@@ -2,7 +2,6 @@ namespace CommonControls.Code.MainPlayer.Data
 {
 	using static Captions_Decoder.ScenaristClosedCaption;
 
-	using CaptionsDecoder;
 
 	using CaptionsDecoderLibrary;
 
@@ -10,10 +9,8 @@ namespace CommonControls.Code.MainPlayer.Data
 
 	using CommonControls.Code.MainPlayer.ApplicationSettings;
 	using CommonControls.Code.MainPlayer.Commands;
-	using CommonControls.Code.MainPlayer.Controllers;
 	using CommonControls.Code.MainPlayer.DataTypeHandle;
 	using CommonControls.Code.MainPlayer.Diagnostics;
-	using CommonControls.Properties;
 	using CommonControls.resources;
 	using Microsoft.Win32;
 

@@ -11,7 +11,7 @@ namespace CommonControls.Code.MainPlayer.DataTypeHandle
     {
         public static bool? ShowDialogWithoutException(this Microsoft.Win32.OpenFileDialog dlg, Window owner = null)
         {
-            return dlg.ShowDialogSafe(owner, dialogShowExceptionCallback: (c_dlg, ex) =>
+            return dlg.ShowDialogSafe(owner, exceptionCallback: (c_dlg, ex) =>
             {
                 #region Record access to file
                 try
@@ -28,7 +28,7 @@ namespace CommonControls.Code.MainPlayer.DataTypeHandle
 
         public static bool? ShowDialogWithoutException(this Microsoft.Win32.SaveFileDialog dlg, Window owner = null)
         {
-            return dlg.ShowDialogSafe(owner, dialogShowExceptionCallback: (c_dlg, ex) =>
+            return dlg.ShowDialogSafe(owner, exceptionCallback: (c_dlg, ex) =>
             {
                 #region Record access to file
                 try

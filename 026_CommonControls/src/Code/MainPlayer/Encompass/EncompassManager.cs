@@ -16,6 +16,7 @@ using System.ComponentModel;
 
 namespace CommonControls.Code.MainPlayer.Encompass
 {
+    using Marker = CommonControls.Controls.MainPlayer.Markers.Markers.Marker;
     public class EncompassManager : ObjectWithApplyDefaultValue
     {
         private const string SUPPORTED_METADATA_XML_EXTENSION = ".xml";

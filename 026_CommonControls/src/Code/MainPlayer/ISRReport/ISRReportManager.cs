@@ -16,6 +16,7 @@ using System.Xml.XPath;
 using System.Windows.Documents;
 
 namespace CommonControls.Code.MainPlayer.ISRReport {
+    using Marker = CommonControls.Controls.MainPlayer.Markers.Markers.Marker;
   /// <summary>
   /// Imports fault entries from an ingest report XML and turns them into player and timeline
   /// markers for the loaded video.

@@ -22,6 +22,7 @@ using Log = CommonControls.Code.MainPlayer.Diagnostics.Log;
 
 namespace CommonControls.Code.MainPlayer.Projects
 {
+    using Annotations = CommonControls.Code.MainPlayer.Data.Annotations;
     public class AccountManager
     {
         public class ClientADGroupsAndUser

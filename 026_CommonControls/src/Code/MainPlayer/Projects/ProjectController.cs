@@ -13,6 +13,7 @@ using IrisLicenseGenerator;
 
 namespace CommonControls.Code.MainPlayer.Projects
 {
+    using Annotations = CommonControls.Code.MainPlayer.Data.Annotations;
 	public class ProjectController
 	{
 		public event EventHandler<SignInSuccessEventArgs> SignInSuccessEvent;

@@ -70,7 +70,7 @@ namespace CommonControls.Code.MainPlayer.WebSocket
         public AXPlayerController axPlayerController;
 
         private FeaturesMgr featureMgr;
-        private Commands commands;
+        private MainPlayer.Data.Commands commands;
 
         private IWampHost wampHost;
         public IrisCloudConfig irisCloudConfig;
@@ -96,16 +96,16 @@ namespace CommonControls.Code.MainPlayer.WebSocket
         public WaveformsManager waveformsManager;
         public VectorscopeManager vectorscopeManager;
         public SpectrascopeManager spectrascopeManager;
-        public AudioMeterManager audioMeterManager;
-        public AudioWaveformsManager audioWaveformsManager;
-        public TimelineManager timelineManager;
+        public AudioMeter.AudioMeterManager audioMeterManager;
+        public AudioWaveforms.AudioWaveformsManager audioWaveformsManager;
+        public TimelineSettings.TimelineManager timelineManager;
         public AudioRouting.AudioRoutingManager audioRoutingManager;
         #endregion
 
         public WampHostManager(
             AXPlayerController inAXPlayerController,
             FeaturesMgr inFeatureMgr,
-            Commands inCommands,
+            MainPlayer.Data.Commands inCommands,
             IrisCloudConfig inIrisCloudConfig,
             EnvironmentManager.EnvironmentManager inEnvironmentManager,
             AnnotationProjectManager inAnnotationProjectManager,
@@ -154,10 +154,10 @@ namespace CommonControls.Code.MainPlayer.WebSocket
             waveformsManager = new WaveformsManager(this);
             vectorscopeManager = new VectorscopeManager(this);
             spectrascopeManager = new SpectrascopeManager(this);
-            audioMeterManager = new AudioMeterManager(this);
-            audioWaveformsManager = new AudioWaveformsManager(this);
+            audioMeterManager = new AudioMeter.AudioMeterManager(this);
+            audioWaveformsManager = new AudioWaveforms.AudioWaveformsManager(this);
 
-            timelineManager = new TimelineManager(this);
+            timelineManager = new TimelineSettings.TimelineManager(this);
 
             audioRoutingManager = new AudioRouting.AudioRoutingManager(this, inAudioRoutingManager);
 

@@ -1,4 +1,3 @@
-using CommonControls.Code.MainPlayer.Extensions.IO;
 using IrisWebServerLibrary.Curio;
 using IXVELIO.ProgramPattern.Tasks;
 using System;
@@ -18,20 +17,11 @@ using System.ComponentModel;
 using IrisDB;
 using CommonControls.Code.MainPlayer.ApplicationSettings;
 using CommonControls.Code.MainPlayer.Database;
-using CurioAPI.Data.Content;
 using CurioAPI.Data.People;
-using CurioAPI.Data.Timeline;
-using CurioAPI.Data.Timeline.Insights;
 using CommonControls.Controls.MainPlayer.Dialog.Curio;
-using CurioAPI.Data.Timeline.Location;
-using CurioAPI.Data.Timeline.Audio;
-using CurioAPI.Data.Timeline.MatureContent;
-using CurioAPI.Data.Timeline.TechnicalCues;
 using IXVELIO.DataTypeHandle;
 using CommonControls.Code.MainPlayer.AnnotationProject;
 using CommonControls.Code.MainPlayer.Projects;
-using CommonControls.Code.MainPlayer.Dialog.Curio;
-using CurioAPI.Data.Timeline.Sport;
 
 namespace CommonControls.Code.MainPlayer.Data.Curio
 {
@@ -337,9 +327,9 @@ namespace CommonControls.Code.MainPlayer.Data.Curio
 
                 #region api instance
                 CurioAPI.CurioAPI apiInstance = new CurioAPI.CurioAPI(
-                    url: url,
-                    authType: ApiTokenType,
-                    accessToken: token);
+                    sUri: url,
+                    sTokenType: ApiTokenType,
+                    sToken: token);
 
                 apiInstance.webRequests.ResponseReceivedEvent -= WebRequests_ResponseReceivedEvent;
                 apiInstance.webRequests.ResponseReceivedEvent += WebRequests_ResponseReceivedEvent;
@@ -459,7 +449,7 @@ namespace CommonControls.Code.MainPlayer.Data.Curio
                 catch (Exception)
                 { }
 
-                if (location_1.IsNullOrEmpty(detectEmptyString: true))
+                if (location_1.IsNullOrEmpty(trim: true))
                 {
                     return null;
                 }
@@ -519,7 +509,7 @@ namespace CommonControls.Code.MainPlayer.Data.Curio
                 catch (Exception)
                 { }
 
-                if (location_2.IsNullOrEmpty(detectEmptyString:true))
+                if (location_2.IsNullOrEmpty(trim: true))
                 {
                     return null;
                 }
@@ -593,7 +583,7 @@ namespace CommonControls.Code.MainPlayer.Data.Curio
         private APISettings GetAPISettingsFromDatabase()
         {
             return APISettings.GetAPISettingsFromDatabase(
-                database: (IrisDB.cPostGresDatabase)CommonControls.Code.MainPlayer.Database.cPostGresDatabase.Instance());
+                db: (IrisDB.cPostGresDatabase)CommonControls.Code.MainPlayer.Database.cPostGresDatabase.Instance());
         }
         #endregion
 

@@ -1,5 +1,4 @@
 using CommonControls.Code.MainPlayer.Data;
-using CommonControls.Code.MainPlayer.Managers;
 using CommonControls.Code.MainPlayer.WebSocket.Paging;
 using CommonControls.resources;
 using System;

@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Media.Media3D;
 using CommonControls.Code.DCP.Encryption;
 using CommonControls.Code.MainPlayer.WebSocket.DCPManager.Data;
-using IrisDB.cPostGresDatabase.PostGresCluster;
 using IXVELIO;
 using IXVELIO.DataTypeHandle;
 using IXVELIO.Object;

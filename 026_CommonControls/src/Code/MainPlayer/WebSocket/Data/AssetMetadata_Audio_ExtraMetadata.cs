@@ -1,4 +1,4 @@
-using static AssetMetadataForIrisCloudHelper;
+using static CommonControls.Code.MainPlayer.WebSocket.AssetMetadataForIrisCloudHelper;
 
 using CommonControls.Code.MainPlayer.Data;
 using static CommonControls.Code.MainPlayer.Data.AssetMetadata;

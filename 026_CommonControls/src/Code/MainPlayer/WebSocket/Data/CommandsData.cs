@@ -1,6 +1,6 @@
 using CommonClass.Applications;
 
-using CommonControls.Code.MainPlayer.Commands.CommandBase;
+using static CommonControls.Code.MainPlayer.Commands.CommandBase;
 using CommonControls.Code.MainPlayer.Data;
 
 using IXVELIO.ProgramPattern;

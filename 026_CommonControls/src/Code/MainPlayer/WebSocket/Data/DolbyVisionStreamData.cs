@@ -1,5 +1,5 @@
 using CommonControls.Code.MainPlayer.Data;
-using CommonControls.Code.MainPlayer.Data.AXPlayerWrapper;
+using static CommonControls.Code.MainPlayer.Data.AXPlayerWrapper;
 using CommonControls.Code.MainPlayer.DolbyVisionStream;
 
 using IXVELIO.DataTypeHandle;

@@ -49,8 +49,8 @@ namespace CommonControls.Code.MainPlayer.WebSocket.Data
                 return null;
             }
 
-            Commands cmds = Commands.Instance;
-            Dictionary<string, IEnumerable<System.Windows.Input.RoutedUICommand>> cmdsDict = Commands.Instance.cmdsDict;
+            MainPlayer.Data.Commands cmds = MainPlayer.Data.Commands.Instance;
+            Dictionary<string, IEnumerable<System.Windows.Input.RoutedUICommand>> cmdsDict = MainPlayer.Data.Commands.Instance.cmdsDict;
             bool isFeatureTimelineEnabled = Singleton<CommonClass.Applications.FeaturesMgr>.Instance.IsEnable(CommonClass.Applications.FeaturesMgr.Feature.Timeline);
 
             ShortcutKeyMappingsData smd = new ShortcutKeyMappingsData()
@@ -115,7 +115,7 @@ namespace CommonControls.Code.MainPlayer.WebSocket.Data
                             // The NameDropper command is sent only when the Timeline feature is
                             // enabled, so the client never lists a shortcut for a panel it cannot
                             // open.
-                            if (cmdFI != Commands.Instance.viewPanel.NameDropper || isFeatureTimelineEnabled)
+                            if (cmdFI != MainPlayer.Data.Commands.Instance.viewPanel.NameDropper || isFeatureTimelineEnabled)
                             {
                                 Mapping m = new Mapping()
                                 {

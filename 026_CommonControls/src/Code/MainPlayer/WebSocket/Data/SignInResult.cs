@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using CommonControls.Code.MainPlayer.AnnotationProject;
 using CommonControls.Code.MainPlayer.Data;
-using CommonControls.Code.MainPlayer.Data.Annotations;
+using static CommonControls.Code.MainPlayer.Data.Annotations;
 
 namespace CommonControls.Code.MainPlayer.WebSocket.Data
 {

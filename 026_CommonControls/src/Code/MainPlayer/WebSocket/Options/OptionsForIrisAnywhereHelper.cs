@@ -296,7 +296,7 @@ namespace CommonControls.Code.MainPlayer.WebSocket.Options
                     {
                         List<ShortcutKeyMappingsData.Mapping> mappings = null;
                         bool saveCurrDataToSettings = false;
-                        var cmds = Commands.Instance;
+                        var cmds = MainPlayer.Data.Commands.Instance;
                         // For a predefined profile, its own mappings are applied and anything the
                         // client sent is ignored. An unknown profile ID applies nothing.
                         if (shortcutKeysMappings.profileType == ShortcutKeyMappingSettingsData.SType.PREDEFINED)// predefined profile

@@ -7,7 +7,6 @@ using System.Windows.Controls;
 using System.ComponentModel;
 using Xceed.Wpf.Toolkit;
 using static CommonControls.Code.MainPlayer.AudioLoudnessManager.LoudnessMeasurementConfig;
-using static CommonControls.Secondary.AudioLoudness_MonitorControl;
 namespace CommonControls.Code.MainPlayer.WebSocket.Publish
 {
     /// <summary>

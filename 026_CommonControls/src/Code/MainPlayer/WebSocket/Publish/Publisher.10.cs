@@ -4,11 +4,11 @@ using IXVELIO.Object;
 using System.Collections.ObjectModel;
 using CommonControls.Code.MainPlayer.ApplicationSettings;
 using CommonControls.Code.MainPlayer.Data;
-using CommonControls.Code.MainPlayer.Data.AXPlayerWrapper;
+using static CommonControls.Code.MainPlayer.Data.AXPlayerWrapper;
 using CommonControls.Code.MainPlayer.DolbyVision.Data;
 using System.Windows;
 using CommonControls.Code.MainPlayer.AudioMixerManager.Data;
-using CommonControls.Code.MainPlayer.Data.AXPlayerController;
+using static CommonControls.Code.MainPlayer.Data.AXPlayerController;
 using System.Windows.Controls;
 
 namespace CommonControls.Code.MainPlayer.WebSocket.Publish

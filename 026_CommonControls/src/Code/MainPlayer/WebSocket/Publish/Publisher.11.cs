@@ -12,20 +12,8 @@ using System.Xaml;
 using System.Windows.Interactivity;
 
 using IrisVideoPlayerLib;
-using CommonControls.MediaInfoNameSpace;
-using CommonControls.TCSetting;
-using CommonControls.UserChanel;
-using CommonControls.DataGridTable;
-using CommonControls.Captions;
-using CommonControls.AVInfo;
-using CommonControls.RemoteDesktop;
-using CommonControls.LogSystem;
-using CommonControls.Code.MainPlayer.AnnotationProject.QCResultManager.QCResultManager;
-using CommonControls.Code.MainPlayer.AutoQC.FFPlay;
-using CommonControls.MessageBoxWithCheckBox;
-using CommonControls.Code.FolderNameDescriptions;
+using static CommonControls.Code.MainPlayer.AnnotationProject.QCResultManager.QCResultManager;
 using System.Windows.Automation;
-using CommonControls.Code.QCManager.QCView;
 using WampSharp.Binding;
 using WampSharp.V2;
 

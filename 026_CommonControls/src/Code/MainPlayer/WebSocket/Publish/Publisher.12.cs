@@ -1,6 +1,4 @@
 using CommonControls.Code.MainPlayer.Data;
-using CommonControls.Code.MainPlayer.PlaylistManager.Data;
-using CommonControls.Code.MainPlayer.WebSocket.Messages;
 using IXVELIO;
 using IXVELIO.Object;
 using Newtonsoft.Json.Linq;
@@ -10,18 +8,10 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
-using CommonControls.Code.MainPlayer.AnnotationProject.ClipData;
 using CommonControls.Code.MainPlayer.ApplicationSettings;
-using CommonControls.Code.MainPlayer.ApplicationSettings.AppSettings;
-using CommonControls.Code.MainPlayer.AnnotationProject.Cache;
-using CommonControls.Code.MainPlayer.AnnotationProject.DataDetection;
+using static CommonControls.Code.MainPlayer.ApplicationSettings.AppSettings;
 using CommonControls.Code.MainPlayer.AudioMixerManager.Data;
-using CommonControls.Code.MainPlayer.DataANC;
-using CommonControls.Code.MainPlayer.DCPFile.UI.Common_DCPManager;
 using CommonControls.Code.MainPlayer.DolbyVision.Data;
-using CommonControls.Code.MainPlayer.LogManager;
-using CommonControls.Code.MainPlayer.Templates.Data;
-using CommonControls.Code.MainPlayer.WebSocket.Publish.Data;
 
 namespace CommonControls.Code.MainPlayer.WebSocket.Publish
 {

@@ -1,8 +1,6 @@
 using CommonControls.Code.MainPlayer.ApplicationSettings;
-using CommonControls.Code.MainPlayer.Camera;
 using CommonControls.Code.MainPlayer.Commands;
 using CommonControls.Code.MainPlayer.Data;
-using CommonControls.Code.MainPlayer.Subtitles;
 using CommonControls.Code.MainPlayer.WebSocket.Data;
 using System;
 using System.Collections.Generic;
@@ -10,8 +8,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Controls;
 using static CommonControls.Code.MainPlayer.ApplicationSettings.AppSettings;
-using static CommonControls.Code.MainPlayer.Data.AppSettingsGeneral;
-using static CommonControls.Code.MainPlayer.WebSocket.Publish.Publisher.AudioTracks;
 
 namespace CommonControls.Code.MainPlayer.WebSocket.Publish
 {
@@ -338,7 +334,7 @@ namespace CommonControls.Code.MainPlayer.WebSocket.Publish
             {
                 // The int is cast directly to GraticulePercentType with no range check. Any value,
                 // including one that matches no enum member, is passed on to subscribers.
-                if (vectorscopeGraticulePercentChanged != null) vectorscopeGraticulePercentChanged.OnNext((Vectorscope.GraticulePercentType)inGraticulePercent);
+                if (vectorscopeGraticulePercentChanged != null) vectorscopeGraticulePercentChanged.OnNext((AppSettings.Vectorscope.GraticulePercentType)inGraticulePercent);
             }
             catch (Exception e)
             {
@@ -1031,7 +1027,7 @@ namespace CommonControls.Code.MainPlayer.WebSocket.Publish
                     foreach (var mixingTrack in mixingTracks)
                     {
                         // 如果 Mix Track 被設定成 LR 打開，而 它底下有 InputChannel，檢查 Output 是否是 L R channel，如果否，就配置 0.5-0.5 的增益
-                        if (mixingTrack.InputChannels.Count > 0 && mixingTrack.OutputLayout == AudioMixerManager.Data.MixingTrack.EnumOutputLayout.LR)
+                        if (mixingTrack.InputChannels.Count > 0 && mixingTrack.OutputLayout == AudioMixerManager.Data.MixingTrack.MixingOutputLayout.MIX_2_0)
                         {
                             // This edits each input channel's TargetChannels list in place, so the
                             // caller's collection keeps the added L/R entries after the publish. A

@@ -3,38 +3,21 @@ namespace CommonControls.Code.MainPlayer.WebSocket.Publish
     using System;
     using System.Collections.Generic;
     using System.Reactive.Subjects;
-    using CommonControls.Code.MainPlayer.WebSocket.Data.Publish;
     using IXVELIO.WPF.PropertyValueChangedMonitor;
     using System.Windows;
     using CommonControls.Code.MainPlayer.Data;
     using IXVELIO.Object;
     using System.Windows.Media;
-    using CommonControls.RenvoniaVideoPlayer2Lib;
-    using CommonControls.Code.MainPlayer.Data.AXPlayerController;
-    using CommonControls.Code.MainPlayer.Data.AXPlayerController.ModuleSpecifics.Video_Capturing;
-    using CommonControls.Code.MainPlayer.Data.AXPlayerWrapper;
-    using CommonControls.Code.MainPlayer.Video.Manager;
-    using CommonControls.Code.MainPlayer.WebSocket.Data.Publish.MonitorDependencyObjectScript;
+    using static CommonControls.Code.MainPlayer.Data.AXPlayerController;
+    using static CommonControls.Code.MainPlayer.Data.AXPlayerWrapper;
     using CommonControls.Code.MainPlayer.AnnotationProject.QCResultManager;
     using CommonControls.Code.MainPlayer.AudioLoudnessManager;
     using CommonControls.Code.MainPlayer.WebSocket.Data;
-    using CommonControls.Code.MainPlayer.WebSocket.Data.Publish.MonitorDependencyObjectScript.AudioLoudness;
-    using CommonControls.Code.MainPlayer.WebSocket.Data.SendData.UIControlChange;
-    using CommonControls.Code.MainPlayer.WebSocket.Data.Publish.MonitorDependencyObjectScript.LanguageDetection;
     using StateCode = CommonControls.Code.MainPlayer.LanguageDetection.LanguageDetectionManager.LanguageDetectionAPIInstalledState.StateCode;
-    using CommonControls.Code.MainPlayer.StoreDataSettings.LanguageDetectionSettings;
-    using CommonControls.Code.MainPlayer.StoreDataSettings.LanguageDetectionSettings.AudioLanguageDetection;
-    using CommonControls.Code.MainPlayer.StoreDataSettings.LanguageDetectionSettings.TextLanguageDetection;
-    using CommonControls.Code.MainPlayer.IrisCloud.ScalingForStreaming;
-    using CommonControls.Code.MainPlayer.IrisCloud.IrisCloudService.Entity.AssetPath;
-    using CommonControls.Code.MainPlayer.IrisCloud.IrisCloudService.Entity.Project;
-    using CommonControls.Code.MainPlayer.IrisCloud.IrisServer;
+    using static CommonControls.Code.MainPlayer.IrisCloud.ScalingForStreaming;
     using CommonControls.Code.MainPlayer.WebSocket.Data.Markers;
-    using CommonControls.Code.MainPlayer.StoreDataSettings.DataGridColumnVisibilitySettings.SubObjects.Timeline;
     using CommonControls.Code.MainPlayer.WebSocket.Data.Timeline;
     using CommonControls.Code.MainPlayer.Playlist;
-    using CommonControls.Code.MainPlayer.StoreDataSettings.NotificationSettings;
-    using CommonControls.Code.RenvoniaVideoPlayer2Wrapper.Data.ModuleSpecifics.Others.SubtitlePreProcessing;
 
     public partial class Publisher
     {
@@ -690,7 +673,7 @@ namespace CommonControls.Code.MainPlayer.WebSocket.Publish
         /// <summary>
         /// The marker list reference is published, not a copy.
         /// </summary>
-        public void MarkersChanged(List<Marker> value)
+        public void MarkersChanged(List<Data.Markers.Marker> value)
         {
             try
             {

@@ -1,22 +1,19 @@
 using CommonControls.Code.MainPlayer.ApplicationSettings;
 using CommonControls.Code.MainPlayer.AssetMetadataValidations;
 using CommonControls.Code.MainPlayer.Data;
-using CommonControls.Code.MainPlayer.Data.Annotations;
+using static CommonControls.Code.MainPlayer.Data.Annotations;
 using CommonControls.Code.MainPlayer.Playlist;
 using CommonControls.Code.MainPlayer.WebSocket.DCPManager.Data;
 using CommonControls.Code.MainPlayer.WebSocket.Data;
 using CommonControls.Code.MainPlayer.WebSocket.Services;
-using CommonControls.Code.Systems;
 using System;
 using System.Collections.Generic;
 using System.Windows;
 using WampSharp.V2.Realm;
 using static CommonControls.Code.MainPlayer.Data.AXPlayerWrapper;
 using static CommonControls.Code.MainPlayer.Data.AXPlayerController;
-using CommonControls.Controls.Resume;
+using static CommonControls.Code.MainPlayer.WebSocket.AssetMetadataForIrisCloudHelper;
 using CommonControls.Controls.MainPlayer.Dialog.Chat;
-using CommonControls.Code.MainPlayer.AssetMetadataValidations.Data;
-using AssetMetadataForIrisCloudHelper;
 using CommonControls.Code.MainPlayer.AssetMetadataValidations;
 using IXVELIO.Video;
 using IXVELIO.ProgramPattern;
@@ -26,7 +23,6 @@ using CommonControls.Code.MainPlayer.WebSocket.Project.QCReport;
 using CommonControls.Code.MainPlayer.WebSocket.Project;
 using System.Windows.Data;
 using System.Collections.ObjectModel;
-using CommonControls.Code.MainPlayer.DataMigration;
 using System.Windows.Controls;
 using AssetsErrors = CommonControls.Code.MainPlayer.AssetsErrors;
 using IXVELIO.WPF.PropertyValueChangedMonitor;
@@ -35,7 +31,6 @@ using CommonControls.Controls;
 using PackageReaderData = CommonControls.Code.PackageReader.Datas.BaseFileAsset;
 using WpfApplication = System.Windows.Application;
 using CommonControls.Code.MainPlayer.LanguageDetection;
-using CommonControls.Code.MainPlayer.RecentFiles;
 using CommonControls.Code.MainPlayer.AudioLoudnessManager;
 using CommonControls.Code.IMF.Datas;
 using CommonControls.Code.DCP.Encryption;
@@ -58,7 +53,7 @@ namespace CommonControls.Code.MainPlayer.WebSocket.Publish
         /// its subject field is set.
         /// </summary>
         public Publisher(IWampHostedRealm realm, AXPlayerController inAXPlayerController,
-                                 Commands inCommands, CommonClass.Applications.FeaturesMgr inFeaturesMgr,
+                                 MainPlayer.Data.Commands inCommands, CommonClass.Applications.FeaturesMgr inFeaturesMgr,
                                  AXPlayerControllerService inAXPlayerControllerService,
                                  WampHostManager inWampHostManager)
         {

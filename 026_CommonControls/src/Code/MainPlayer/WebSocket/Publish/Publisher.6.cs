@@ -7,14 +7,8 @@ using CommonControls.Code.MainPlayer.AudioLoudnessManager;
 using CommonControls.Code.MainPlayer.AudioMixerManager;
 using CommonControls.Code.MainPlayer.AudioMixerManager.Data;
 using CommonControls.Code.MainPlayer.Data;
-using CommonControls.Code.MainPlayer.Data.SessionActivity.Data;
-using CommonControls.Code.MainPlayer.IAServices;
-using CommonControls.Code.MainPlayer.Loudness;
 using CommonControls.Code.MainPlayer.Playlist;
-using CommonControls.Code.MainPlayer.Utilities;
 using CommonControls.Code.MainPlayer.WebSocket.Data;
-using CommonControls.Code.MainPlayer.WebSocket.ErrorCodes;
-using CommonControls.Code.MainPlayer.WebSocket.Subscribe;
 using System;
 using System.Collections.Specialized;
 using System.ComponentModel;
@@ -23,12 +17,6 @@ using System.Net.NetworkInformation;
 using System.Windows;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using CommonControls.Code.MainPlayer.IAServices.Storyboard.Data;
-using CommonControls.Code.MainPlayer.Data.AIAserviceProcess;
-using IAEnums = CommonControls.Code.MainPlayer.IAServices.Enums;
-using CommonControls.Code.MainPlayer.WebSocket.Data.AnalysisRulesManager;
-using CommonControls.Code.MainPlayer.IAServices.Data;
-using CommonControls.Code.MainPlayer.WebSocket.Data.FramesWork;
 
 namespace CommonControls.Code.MainPlayer.WebSocket.Publish
 {

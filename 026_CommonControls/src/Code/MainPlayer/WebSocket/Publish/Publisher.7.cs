@@ -1,6 +1,6 @@
 using CommonControls.Code.MainPlayer.ApplicationSettings;
 using CommonControls.Code.MainPlayer.Data;
-using CommonControls.Code.MainPlayer.Data.Subtitles;
+using static CommonControls.Code.MainPlayer.Data.Subtitles;
 using CommonControls.Code.MainPlayer.WebSocket.Data;
 using CommonControls.Controls.MainPlayer.AudioMixer.Editor;
 using System.ComponentModel;
@@ -390,7 +390,7 @@ namespace CommonControls.Code.MainPlayer.WebSocket.Publish
             {
                 // Markers are converted before publishing, and the conversion is given
                 // wampHostManager along with the markers.
-                MarkersChanged(Markers.MarkersHelper.ConvertFromMarkers(axPlayerController.markers, wampHostManager));
+                MarkersChanged(Data.Markers.MarkersHelper.ConvertFromMarkers(axPlayerController.markers, wampHostManager));
             }
             else if (e.PropertyName == "displaySize")
             {

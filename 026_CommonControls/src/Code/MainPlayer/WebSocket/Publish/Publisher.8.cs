@@ -1,6 +1,6 @@
 using CommonControls.Code.MainPlayer.ApplicationSettings;
 using CommonControls.Code.MainPlayer.AssetMetadataValidations;
-using CommonControls.Code.MainPlayer.Data.AXPlayerWrapper;
+using static CommonControls.Code.MainPlayer.Data.AXPlayerWrapper;
 using CommonControls.Code.MainPlayer.WebSocket.Data;
 using CommonControls.Controls.MainPlayer.WaveformMonitor;
 using IXVELIO.ProgramPattern;

@@ -1,42 +1,14 @@
 using CommonClass;
-using CommonControls.Code.Common;
-using CommonControls.Code.GlobalData.GlobalAppData;
 using CommonControls.Code.MainPlayer.ApplicationSettings;
 using CommonControls.Code.MainPlayer.Data;
-using CommonControls.Code.MainPlayer.Data.AXPlayerController;
-using CommonControls.Code.MainPlayer.Data.AXPlayerWrapper;
-using CommonControls.Code.MainPlayer.Data.Common;
-using CommonControls.Code.MainPlayer.Data.RemoteControl;
-using CommonControls.Code.MainPlayer.Data.Subtitles;
-using CommonControls.Code.MainPlayer.WebSocket.Common;
+using static CommonControls.Code.MainPlayer.Data.AXPlayerController;
+using static CommonControls.Code.MainPlayer.Data.AXPlayerWrapper;
+using static CommonControls.Code.MainPlayer.Data.Subtitles;
 using CommonControls.Code.MainPlayer.WebSocket.Data;
-using CommonControls.Code.MainPlayer.WebSocket.Data.AudioEqualizer;
-using CommonControls.Code.MainPlayer.WebSocket.Data.Breakpoints;
-using CommonControls.Code.MainPlayer.WebSocket.Data.Event;
-using CommonControls.Code.MainPlayer.WebSocket.Data.InputVideoSettings;
-using CommonControls.Code.MainPlayer.WebSocket.Data.Input_Setup;
-using CommonControls.Code.MainPlayer.WebSocket.Data.Player;
-using CommonControls.Code.MainPlayer.WebSocket.Data.Proxy;
-using CommonControls.Code.MainPlayer.WebSocket.Data.Session;
-using CommonControls.Code.MainPlayer.WebSocket.Data.Shortcuts;
 using CommonControls.Code.MainPlayer.WebSocket.Data.Timeline;
-using CommonControls.Code.MainPlayer.WebSocket.Data.ToolPanel;
-using CommonControls.Code.MainPlayer.WebSocket.Data.WFM;
-using CommonControls.Code.MainPlayer.WebSocket.InputVideoSettings;
-using CommonControls.Code.MainPlayer.WebSocket.Utils;
-using CommonControls.Code.SubtitleHandling;
-using CommonControls.Code.Subtitling;
-using CommonControls.Code.Subtitling.subtitleTransmission;
-using CommonControls.Controls.Dialogs.DialogRegion;
-using CommonControls.Controls.MainPlayer.LiveSubtitleViewerPanel.liveSubtitleViewer;
-using CommonControls.Https;
 using CurioAPI;
-using IrisClasses.enums;
 using IrisDB;
 using Newtonsoft.Json;
-using RemoteSessionConnectionServiceLib;
-using SubtitleEdit;
-using SubtitleEdit.Db_Interface;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -49,12 +21,6 @@ namespace CommonControls.Code.MainPlayer.WebSocket.Publish
 {
     public partial class Publisher
     {
-        private class AllToolPanelState
-        {
-            public IEnumerable<ToolPanelState> toolPanelStates;
-            public string fromSessionID;
-        }
-        
         #region VectorScope
         /// <summary>
         /// Routes a change notice from the vectorscope settings object to the matching publish

@@ -6,22 +6,19 @@
  * 説明：           GUI用のPublisher
  */
 #endregion import using
+using static CommonControls.Code.MainPlayer.WebSocket.AssetMetadataForIrisCloudHelper;
 
-using AssetMetadataForIrisCloudHelper;
 using CommonClass.Applications;
-using CommonControls.Code.IMF.Datas.Data;
+using static CommonControls.Code.IMF.Datas.Data;
 using CommonControls.Code.MainPlayer.AnnotationProject.QCResultManager;
 using CommonControls.Code.MainPlayer.AssetsErrors;
 using CommonControls.Code.MainPlayer.AudioLoudnessManager;
 using CommonControls.Code.MainPlayer.AudioMixerManager.Data;
 using CommonControls.Code.MainPlayer.AudioMixerManager.MixingHandlers;
 using CommonControls.Code.MainPlayer.Data;
-using CommonControls.Code.MainPlayer.Data.Annotations;
-using CommonControls.Code.MainPlayer.IrisCloud.Data;
-using CommonControls.Code.MainPlayer.LanguageDetection.LanguageDetectionManager;
+using static CommonControls.Code.MainPlayer.Data.Annotations;
+using static CommonControls.Code.MainPlayer.LanguageDetection.LanguageDetectionManager;
 using CommonControls.Code.MainPlayer.Playlist;
-using CommonControls.Code.MainPlayer.Tools.AetpwrStatus;
-using CommonControls.Code.MainPlayer.Tools.Common;
 using CommonControls.Code.MainPlayer.WebSocket.Data;
 using System.Collections.ObjectModel;
 using System.Reactive.Subjects;
@@ -35,14 +32,10 @@ using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
 using CommonControls.Code.MainPlayer.WebSocket.Data.Timeline;
-using CommonControls.Code.MainPlayer.FileListManager;
-using CommonControls.Code.MainPlayer.FileListManager.Data;
-using CommonControls.Code.MainPlayer.Tools.Timeline.TooltipsPublic;
 using CommonControls.Code.MainPlayer.WebSocket.Project.QCReport.Data;
-using CommonControls.Code.MainPlayer.Data.Subtitles;
+using static CommonControls.Code.MainPlayer.Data.Subtitles;
 using CommonControls.Code.MainPlayer.WebSocket.DCPManager.Data;
 
-using CommonControls.Code.MainPlayer.IrisCloudAPI.Responses.Models;
 
 using CommonControls.Code.MainPlayer.WebSocket.Services;
 using CommonControls.Controls.MainPlayer.Dialog.Chat;
@@ -53,10 +46,8 @@ using WampSharp.V2;
 using WampSharp.V2.Realm;
 using WampSharp.V2.Rpc;
 using CommonControls.Code.MainPlayer.ApplicationSettings;
-using CommonControls.Code.MainPlayer.Data.WatchFolder;
-using CommonControls.Code.MainPlayer.Tools.ShortcutManager;
-using CommonControls.Code.PackageReader.Datas.BaseFileAsset;
-using CommonControls.Code.MainPlayer.IrisCloud.ScalingForStreaming;
+using static CommonControls.Code.PackageReader.Datas.BaseFileAsset;
+using static CommonControls.Code.MainPlayer.IrisCloud.ScalingForStreaming;
 using CommonControls.Code.MainPlayer.WebSocket.Data.Markers;
 using Xceed.Wpf.AvalonDock.Layout;
 using Xceed.Wpf.AvalonDock.Layout.Serialization;
@@ -1179,7 +1170,7 @@ namespace CommonControls.Code.MainPlayer.WebSocket.Publish
         /// <summary>
         /// マーカー一覧
         /// </summary>
-        private ISubject<List<Marker>> markersChanged;
+        private ISubject<List<Data.Markers.Marker>> markersChanged;
 
         /// <summary>
         /// ファイルのロードの完了
@@ -1224,7 +1215,7 @@ namespace CommonControls.Code.MainPlayer.WebSocket.Publish
         /// <summary>
         /// コマンド
         /// </summary>
-        private Commands commands;
+        private MainPlayer.Data.Commands commands;
 
         /// <summary>
         /// 機能管理

@@ -1,34 +1,19 @@
 using CommonClass;
 using CommonClass.Applications;
-using CommonClass.Errors;
-using CommonControls.Code.API.Controllers.AuthenticationController;
-using CommonControls.Code.MainPlayer.Annotations.AnnotationView;
+using static CommonControls.Code.API.Controllers.AuthenticationController;
 using CommonControls.Code.MainPlayer.AnnotationProject;
-using CommonControls.Code.MainPlayer.AnnotationView.WorkTracksViews;
 using CommonControls.Code.MainPlayer.ApplicationSettings;
-using CommonControls.Code.MainPlayer.Caption.Burn;
 using CommonControls.Code.MainPlayer.Data;
-using CommonControls.Code.MainPlayer.Data.Annotations;
+using static CommonControls.Code.MainPlayer.Data.Annotations;
 using CommonControls.Code.MainPlayer.Database;
 using CommonControls.Code.MainPlayer.Diagnostics;
 using CommonControls.Code.MainPlayer.EnvironmentManager;
 using CommonControls.Code.MainPlayer.EnvironmentManager.Profiles.Data;
 using CommonControls.Code.MainPlayer.FileCache;
-using CommonControls.Code.MainPlayer.Job.Data;
-using CommonControls.Code.MainPlayer.MCMA;
 using CommonControls.Code.MainPlayer.Playlist;
 using CommonControls.Code.MainPlayer.Projects;
-using CommonControls.Code.MainPlayer.IXVELIOServer;
-using CommonControls.Code.MainPlayer.Recipe;
-using CommonControls.Code.MainPlayer.TabFiles;
-using CommonControls.Code.MainPlayer.UserRole;
-using CommonControls.Code.MainPlayer.VideoLoading;
-using CommonControls.Code.MainPlayer.WebSocket.APIHost;
 using CommonControls.Code.MainPlayer.WebSocket.Data;
 using CommonControls.Code.MainPlayer.WebSocket.IrisAppSettings.Data;
-using CommonControls.Code.MainPlayer.WAMPHost.Hosts;
-using CommonControls.Player.WebSocket;
-using CurioAPI.Controllers.Ancillary.XMLParser.XMLParserModel;
 using DatabaseCOM;
 using Ionic.Zip;
 using IrisServer;
@@ -45,7 +30,6 @@ using IXVELIO.ProgramPattern;
 using IXVELIO.Security;
 using IXVELIO.WPF;
 using SubtitleConverter;
-using SubtitleConverter.IConvertModule.IrisCaptionSettings;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -70,18 +54,9 @@ using WampSharp.V2.Fluent;
 using WampSharp.V2.Realm;
 using WampSharp.V2.Rpc;
 using WampSharp.V2.Wamp;
-using static CommonControls.Code.MainPlayer.ApplicationSettings.IrisSettingsStoreToDB_IrisServer;
-using static CommonControls.Code.MainPlayer.AVRenderer.WaveFormView.LiveWaveformRenderer;
-using static CommonControls.Code.MainPlayer.Checklists.Data.BurnedCaptionChecklistErrorData;
-using static CommonControls.Code.MainPlayer.Data.Annotations.cManageAnnotationPlayerAttributesEvent;
-using static CommonControls.Code.MainPlayer.Data.IrisGroupFolderItem;
-using static CommonControls.Code.MainPlayer.EpisodePlaylist.EpisodePlaylistItem;
-using static CommonControls.Code.MainPlayer.Projects.SkipTrimListenerView;
 using static CommonControls.Code.MainPlayer.WebSocket.IrisAppSettings.Data.Settings;
-using static CommonControls.Code.MainPlayer.WebSocket.IrisAppSettings.WebClientSettingsV1;
-using static CommonControls.Code.MainPlayer.WebSocket.IrisAppSettings.WebHooks;
-using static CommonControls.Code.TaskController.Data.TaskData;
-using static CommonControls.Player.WebSocket.IrisPlayerWebSocketService;
+using Log = CommonControls.Code.MainPlayer.Diagnostics.Log;
+using Config = CommonControls.Code.MainPlayer.ApplicationSettings.Config;
 
 
 namespace CommonControls.Code.MainPlayer.WebSocket.Services
@@ -128,7 +103,7 @@ namespace CommonControls.Code.MainPlayer.WebSocket.Services
         }
         
         public SignInResult signIn(string username, string password, bool usernameIsAuthenticated, DBCredentials irisServerCredentials, string authenticateAPIResultInJson, 
-            string productID, string versionForLogging, string fileCacheSettingsInJson)
+            string productID, string versionForLogging, string fileCacheSettingsInJson, string customerID = null, int? groupID = null)
         {
             Singleton<Log>.Instance.AddAccessToFile("WAMP call - Received WAMP call to sign in user + " + username);
 

@@ -1,18 +1,16 @@
 using CommonControls.Code;
 using CommonControls.Code.IMF.Datas;
 using CommonControls.Code.IMF.Datas.Descriptors.Audio;
-using CommonControls.Code.IMF.Extension;
 using CommonControls.Code.MainPlayer;
 using CommonControls.Code.MainPlayer.AnnotationProject;
 using CommonControls.Code.MainPlayer.ApplicationSettings;
 using CommonControls.Code.MainPlayer.AudioRoutingManager;
 using CommonControls.Code.MainPlayer.Data;
-using CommonControls.Code.MainPlayer.Data.AXPlayerWrapper;
+using static CommonControls.Code.MainPlayer.Data.AXPlayerWrapper;
 using CommonControls.Code.MainPlayer.ImageSequence;
 using CommonControls.Code.MainPlayer.OpenFileManager;
 using CommonControls.Code.MainPlayer.OpenFileManager.Handlers;
 using CommonControls.Code.MainPlayer.WebSocket.Data;
-using CommonControls.Code.MainPlayer.WebSocket.Hosts;
 using Newtonsoft.Json;
 using Npgsql;
 using IXVELIO.DataTypeHandle;
@@ -30,7 +28,6 @@ using static CommonControls.Code.MainPlayer.Data.AXPlayerController;
 using static CommonControls.Code.MainPlayer.Data.AXPlayerWrapper;
 using static CommonControls.Code.MainPlayer.Data.AXPlayerWrapper.LoadFileResult;
 using static CommonControls.Code.MainPlayer.OpenFileManager.OpenFileManager;
-using static IrisServer_v3.Data.IMFQCDatas;
 
 namespace CommonControls.Code.MainPlayer.WebSocket.Services
 {

@@ -6,9 +6,7 @@ using CommonControls.Code.MainPlayer.AudioMixerManager.Profiles;
 using CommonControls.Code.MainPlayer.AudioMixerManager.Profiles.Data;
 using CommonControls.Code.MainPlayer.Commands;
 using CommonControls.Code.MainPlayer.Data;
-using CommonControls.Code.MainPlayer.Data.Subtitles;
-using CommonControls.Code.MainPlayer.LoudnessMonitor;
-using CommonControls.Code.MainPlayer.Monitors.LegacySocket;
+using static CommonControls.Code.MainPlayer.Data.Subtitles;
 using CommonControls.Code.MainPlayer.WebSocket.Services;
 using Dorvorio.SubtitleEdit.Logic;
 using IXVELIO;
@@ -23,11 +21,10 @@ using System.Windows;
 using WampSharp.V2;
 using WampSharp.V2.Rpc;
 using static CommonControls.Code.MainPlayer.ApplicationSettings.AppSettings;
+using Subtitle = Dorvorio.SubtitleEdit.Logic.Subtitle;
 using static CommonControls.Code.MainPlayer.AudioMixerManager.Data.MixingTrack;
 using static CommonControls.Code.MainPlayer.Data.AXPlayerController;
 using static CommonControls.Code.MainPlayer.Data.AXPlayerWrapper;
-using static CommonControls.Code.MainPlayer.Data.Subtitles.LiveSubtitlesHandler;
-using static CommonControls.Code.MainPlayer.Monitors.LegacySocket.MonitorsSocket;
 using static CommonControls.Code.MainPlayer.WebSocket.Services.IAXPlayerControllerService;
 using static WampSharp.V2.Core.Contracts.WampRpcOperationCalleeRegistrationInterceptor;
 using static WampSharp.V2.Rpc.RemoteProcedure;
@@ -110,7 +107,7 @@ namespace CommonControls.Code.MainPlayer.WebSocket.Services
                 axPlayerController.SetVectorscopeColorRange(in_color_range);
             }, returnToUIThread: false);
         }
-        public async Task SetVectorscopeGraticulePercent(GraticulePercentType in_graticule_percent)
+        public async Task SetVectorscopeGraticulePercent(AppSettings.Vectorscope.GraticulePercentType in_graticule_percent)
         {
             await TaskRun(() =>
             {

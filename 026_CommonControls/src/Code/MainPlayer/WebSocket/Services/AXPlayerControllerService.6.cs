@@ -777,7 +777,7 @@ namespace CommonControls.Code.MainPlayer.WebSocket.Services
         /// The annotation type is written on the UI thread because the annotations object belongs
         /// to the player UI.
         /// </summary>
-        public async Task SetAnnotationsType(Data.Annotation.ANNOTATION_TYPE type)
+        public async Task SetAnnotationsType(MainPlayer.Data.Annotation.ANNOTATION_TYPE type)
         {
             await TaskRunInMainUIThread(
                 () =>
@@ -786,10 +786,10 @@ namespace CommonControls.Code.MainPlayer.WebSocket.Services
                 });
         }
 
-        public async Task<Data.Annotation.ANNOTATION_TYPE?> GetAnnotationsType()
+        public async Task<MainPlayer.Data.Annotation.ANNOTATION_TYPE?> GetAnnotationsType()
         {
             // The null is what the caller gets in place of the annotation type.
-            return await TaskRunInMainUIThread<Data.Annotation.ANNOTATION_TYPE?>(null,
+            return await TaskRunInMainUIThread<MainPlayer.Data.Annotation.ANNOTATION_TYPE?>(null,
                 () =>
                 {
                     return this.axPlayerController.annotations.annotationType;

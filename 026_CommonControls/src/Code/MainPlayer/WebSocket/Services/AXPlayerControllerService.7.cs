@@ -2,7 +2,7 @@ using CaptionsDecoderLibrary;
 using CommonControls.Code.DCP.Encryption;
 using CommonControls.Code.MainPlayer.ApplicationSettings;
 using CommonControls.Code.MainPlayer.Data;
-using CommonControls.Code.MainPlayer.Data.AnnotationsXML;
+using static CommonControls.Code.MainPlayer.Data.AnnotationsXML;
 using CommonControls.Code.MainPlayer.WebSocket;
 using CommonControls.Code.MainPlayer.WebSocket.Account;
 using CommonControls.Code.MainPlayer.WebSocket.AssetsErrors;
@@ -21,6 +21,7 @@ using System.Windows;
 
 namespace CommonControls.Code.MainPlayer.WebSocket.Services
 {
+using Annotations = CommonControls.Code.MainPlayer.Data.Annotations;
     public partial class AXPlayerControllerService : IAXPlayerControllerService
     {
         public async Task<IAProjectResult> GetProject(int iProjectID)

@@ -1,9 +1,6 @@
 using CommonControls.Code.MainPlayer.ApplicationSettings;
-using CommonControls.Code.MainPlayer.AppLogging.ApplicationLog;
-using CommonControls.Code.MainPlayer.AppLogging.UILog;
 using CommonControls.Code.MainPlayer.Data;
 using CommonControls.Code.MainPlayer.DolbyVision.Data;
-using CommonControls.Code.MainPlayer.WebSocket.Interfaces;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -15,10 +12,7 @@ using static CommonControls.Code.MainPlayer.Data.AXPlayerWrapper;
 using static CommonControls.Code.MainPlayer.IrisCloud.ScalingForStreaming;
 using static CommonControls.Code.MainPlayer.OpenFileManager.OpenFileManager;
 using static CommonControls.Code.MainPlayer.WebSocket.AudioRouting.AudioRoutingManager;
-using static CommonControls.Code.MainPlayer.WebSocket.IAProjectManager.IAProjectManager;
 using static CommonControls.Code.MainPlayer.WebSocket.TimelineSettings.TimelineManager;
-using static CommonControls.Code.MainPlayer.WebSocket.VectorscopeSettings.VectorscopeManager;
-using static CommonControls.Code.MainPlayer.WebSocket.WaveformsSettings.WaveformsManager;
 
 namespace CommonControls.Code.MainPlayer.WebSocket.Services
 {

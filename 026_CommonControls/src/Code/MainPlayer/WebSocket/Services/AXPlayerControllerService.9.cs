@@ -212,6 +212,7 @@ namespace CommonControls.Code.MainPlayer.WebSocket.Services {
             public bool is2997 { get; set; }
             public bool isDropFrame { get; set; }
             public bool error { get; set; }
+            public bool isValidSCC { get; set; } = true;
         }
 
         public class EnvironmentProfiles_LoadPresetProfile_Result {

@@ -8,6 +8,7 @@ using IXVELIO.DataTypeHandle;
 
 namespace CommonControls.Code.MainPlayer.WebSocket.Services
 {
+using Data = CommonControls.Code.MainPlayer.Data;
 public partial class AXPlayerControllerService : IAXPlayerControllerService
 {
     /// <summary>
@@ -643,7 +644,7 @@ public partial class AXPlayerControllerService : IAXPlayerControllerService
           // Workspaces are filtered by the user's ID and group IDs; the search names and operator
           // are passed straight through and may be null.
           Data.WorkspaceDetails.IAWorkspacesResults results =
-            axPlayerController.annotations.GetIAWorkspaces(user.ID, user.GroupIDs, iPageNumber, iNumItemsPerPage, bSortCreationdate, sSearchWorkspaceNames, iSearchOperator);
+            axPlayerController.annotations.GetIAWorkspaces(Database.cPostGresDatabase.Instance(), user.ID, user.GroupIDs, iPageNumber, iNumItemsPerPage, bSortCreationdate, sSearchWorkspaceNames, iSearchOperator);
 
           // For messaging and IA workspace badge updating - sync the workspaces
           if (results != null && results.success)

@@ -1,17 +1,16 @@
 using CommonClass;
 using CommonControls.Code.MainPlayer.ApplicationSettings;
-using CommonControls.Code.MainPlayer.ApplicationSettings.AppSettings.Annotations;
+using static CommonControls.Code.MainPlayer.ApplicationSettings.AppSettings.Annotations;
 using CommonControls.Code.MainPlayer.AudioMixerManager;
 using CommonControls.Code.MainPlayer.AudioMixerManager.Data;
 using CommonControls.Code.MainPlayer.AudioMixerManager.MixingHandlers;
 using CommonControls.Code.MainPlayer.Data;
-using CommonControls.Code.MainPlayer.Data.AnnotationsXML;
-using CommonControls.Code.MainPlayer.Data.AXPlayerController;
+using static CommonControls.Code.MainPlayer.Data.AnnotationsXML;
+using static CommonControls.Code.MainPlayer.Data.AXPlayerController;
 using CommonControls.Code.MainPlayer.EnvironmentManager;
 using CommonControls.Code.MainPlayer.EnvironmentManager.Profiles;
 using CommonControls.Code.MainPlayer.EnvironmentManager.Profiles.ProfileHandlers;
 using CommonControls.Code.MainPlayer.IrisCloud;
-using CommonControls.Code.MainPlayer.IrisCloud.AccessToken;
 using CommonControls.Code.MainPlayer.OpenFileManager;
 using CommonControls.Code.MainPlayer.WebSocket;
 using CommonControls.Code.MainPlayer.WebSocket.Account;
@@ -25,7 +24,7 @@ using CommonControls.Code.MainPlayer.WebSocket.Project;
 using CommonControls.Code.MainPlayer.WebSocket.Project.Notification;
 using CommonControls.Code.MainPlayer.WebSocket.Project.QCReport;
 using CommonControls.Code.MainPlayer.WebSocket.TimelineSettings;
-using CommonControls.Code.MainPlayer.WebSocket.TimelineSettings.TimelineManager;
+using static CommonControls.Code.MainPlayer.WebSocket.TimelineSettings.TimelineManager;
 using IrisDB;
 using Microsoft.Web.WebView2.Wpf;
 using Newtonsoft.Json;
@@ -40,14 +39,12 @@ using System.Windows.Threading;
 using WampSharp.V2.Rpc;
 using static CommonControls.Controls.MainPlayer.Dialog.Chat.IAProjectUser;
 using static CommonControls.Code.MainPlayer.AnnotationProject.QCResultManager.QCResultManager;
-using DataDetectionTypesCache = CommonControls.Code.MainPlayer.Data.Annotation.DataDetectionTypesCache;
 using CaptionsDecoderLibrary;
-using CommonControls.Code.MainPlayer.IrisCloud.Artwork;
 using CommonControls.Code.MainPlayer.WebSocket.Options;
 using CommonControls.Code.MainPlayer.WebSocket.IrisAppSettings;
-using CommonControls.Code.MainPlayer.ApplicationSettings.AppSettings;
+using static CommonControls.Code.MainPlayer.ApplicationSettings.AppSettings;
 using CommonControls.Code.DCP.Encryption;
-using CommonControls.Code.DCP.Encryption.KDMs;
+using static CommonControls.Code.DCP.Encryption.KDMs;
 using System.IO;
 
 namespace CommonControls.Code.MainPlayer.WebSocket.Services {
@@ -1220,7 +1217,7 @@ namespace CommonControls.Code.MainPlayer.WebSocket.Services {
 
         #region IDcpManager
         [WampProcedure("com.iris.dcp_manager.get_data")]
-        Task<DCPManagerData> DCPManager_GetData();
+        Task<DCPManager.Data.DCPManagerData> DCPManager_GetData();
 
         [WampProcedure("com.iris.dcp_manager.use_universal_certificate")]
         Task DCPManager_UseUniversalCertificate();
@@ -1564,10 +1561,10 @@ namespace CommonControls.Code.MainPlayer.WebSocket.Services {
         );
 
         [WampProcedure("com.iris.timeline.export_errors_waveforms")]
-        Task<TimelineManager.ExportErrorsResult> Timeline_ExportErrors_Waveforms();
+        Task<TimelineSettings.TimelineManager.ExportErrorsResult> Timeline_ExportErrors_Waveforms();
 
         [WampProcedure("com.iris.timeline.export_errors_vectorscope")]
-        Task<TimelineManager.ExportErrorsResult> Timeline_ExportErrors_Vectorscope();
+        Task<TimelineSettings.TimelineManager.ExportErrorsResult> Timeline_ExportErrors_Vectorscope();
         #endregion
 
 
@@ -1589,10 +1586,10 @@ namespace CommonControls.Code.MainPlayer.WebSocket.Services {
         Task VideoReRender();
 
         [WampProcedure("com.iris.audio_routing.get_profiles")]
-        Task<AudioRoutingManager.GetProfiles_Result> AudioRouting_GetProfiles();
+        Task<AudioRouting.AudioRoutingManager.GetProfiles_Result> AudioRouting_GetProfiles();
 
         [WampProcedure("com.iris.audio_routing.load_profile")]
-        Task<AudioRoutingManager.LoadProfile_Result> AudioRouting_LoadProfile(
+        Task<AudioRouting.AudioRoutingManager.LoadProfile_Result> AudioRouting_LoadProfile(
             int id
         );
 
@@ -1600,13 +1597,13 @@ namespace CommonControls.Code.MainPlayer.WebSocket.Services {
         /// A null id saves a new profile. A given id identifies an existing profile.
         /// </summary>
         [WampProcedure("com.iris.audio_routing.save_current_routing_as_profile")]
-        Task<AudioRoutingManager.SaveCurrentRoutingAsProfile_Result> AudioRouting_SaveCurrentRoutingAsProfile(
+        Task<AudioRouting.AudioRoutingManager.SaveCurrentRoutingAsProfile_Result> AudioRouting_SaveCurrentRoutingAsProfile(
             int? id,
             string description
         );
 
         [WampProcedure("com.iris.audio_routing.delete_profile")]
-        Task<AudioRoutingManager.DeleteProfile_Result> AudioRouting_DeleteProfile(
+        Task<AudioRouting.AudioRoutingManager.DeleteProfile_Result> AudioRouting_DeleteProfile(
             int id
         );
 

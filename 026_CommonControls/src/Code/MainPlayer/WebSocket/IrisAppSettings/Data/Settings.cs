@@ -1,4 +1,4 @@
-using IrisDB.cPostGresDatabase;
+using static IrisDB.cPostGresDatabase;
 
 namespace CommonControls.Code.MainPlayer.WebSocket.IrisAppSettings.Data
 {

@@ -19,6 +19,8 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 
+using TimecodeData = IXVELIO.Video.TimecodeData;
+
 namespace CommonControls.Code.MainPlayer.MediaMatch.MediaMatchWeb.Wamp.Services
 {
     public class Service : IService

@@ -1,4 +1,4 @@
-using CommonControls.Controls.MainPlayer.Markers.Markers;
+using static CommonControls.Controls.MainPlayer.Markers.Markers;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 
@@ -10,7 +10,7 @@ namespace CommonControls.Code.MainPlayer.WebSocket.Data.Markers.ExtData
     public class ExtData
     {
         [JsonConverter(typeof(StringEnumConverter))]
-        public Marker.MarkerDataType type;
+        public global::CommonControls.Controls.MainPlayer.Markers.Markers.Marker.MarkerDataType type;
         public object data;
     }
 }
