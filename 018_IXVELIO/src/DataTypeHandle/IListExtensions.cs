@@ -30,6 +30,18 @@ namespace IXVELIO.DataTypeHandle
 		}
 
 		/// <summary>
+		/// Removes each of the given items from the collection (an ObservableCollection raises one
+		/// change per removed item).
+		/// </summary>
+		public static void RemoveRange<T>(this ICollection<T> self, IEnumerable<T> items)
+		{
+			foreach (var item in items.ToList())
+			{
+				self.Remove(item);
+			}
+		}
+
+		/// <summary>
 		/// Default way to get the index of an item in the observable collection.
 		/// </summary>
 		/// <typeparam name="T">The type of item</typeparam>

@@ -100,7 +100,13 @@ namespace IXVELIO.Util
                 CANNOT_FIND_USER,
                 REQUEST_FAIL,
                 NOT_AD_USER,
-                COULD_NOT_GET_AD_CREDENTIALS_FOR_USERNAME_IS_AUTHENTICATED
+                COULD_NOT_GET_AD_CREDENTIALS_FOR_USERNAME_IS_AUTHENTICATED,
+                // The spellings the player's callers use.
+                noError = SUCCESS,
+                UserNotADUser = NOT_AD_USER,
+                CannotDetectCurrentUser = CANNOT_FIND_USER,
+                DetailsError = REQUEST_FAIL,
+                Exception = REQUEST_FAIL,
             }
 
             public GetGroupsByUserResult()

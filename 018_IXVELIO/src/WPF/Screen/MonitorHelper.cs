@@ -1,9 +1,9 @@
 using System.Windows;
 
 namespace IXVELIO.WPF.Screen {
-    public class MonitorHelper {
+    public static class MonitorHelper {
 
-        public static bool IsOutOfAllScreens(Window win) {
+        public static bool IsOutOfAllScreens(this Window win) {
             var width = win.ActualWidth;
             var height = win.ActualHeight;
             return IsOutOfAllScreens(win.Left, win.Top, width, height);
