@@ -78,6 +78,7 @@ $$ language sql immutable;
 -- Columns the code reads or leaves to the server that no other step adds.
 alter table users add column if not exists excluded_from_mfa int not null default 0;
 alter table users add column if not exists rights_id int;
+alter table users add column if not exists email text;
 alter table projectmembers add column if not exists rights_id int;
 alter table groups add column if not exists type int not null default 0;
 alter table groups add column if not exists permissions int not null default 0;

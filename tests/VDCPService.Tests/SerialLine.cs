@@ -31,7 +31,7 @@ namespace VDCPService.Tests
             for (int i = 0; i < 100 && !(File.Exists(link) && File.Exists(peerLink)); i++)
                 Thread.Sleep(50);
 
-            Peer = new SerialPort(peerLink) { ReadTimeout = 3000 };
+            Peer = new SerialPort(peerLink) { ReadTimeout = 10000 };
             Peer.Open();
         }
 

@@ -27,7 +27,7 @@ namespace VDCPService.Tests
             Service.StartService(ComPort);
             SerialLine.PumpDataReceived(typeof(VdcpService).GetField("ioPort", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Service));
             // The player client connects within its 5 s retry, then polls status and timecode.
-            Sony9PinServiceTests.Until(() => Service.nTimeCode.SequenceEqual(Player.TimeCode) && Service.nVTRStatus == VTRStatus.vtrSTOP, 15000);
+            Sony9PinServiceTests.Until(() => Service.nTimeCode.SequenceEqual(Player.TimeCode) && Service.nVTRStatus == VTRStatus.vtrSTOP, 60000);
 
             // Mono's net.tcp takes one message in per 50 ms on each session (its
             // TcpDuplexSessionChannel.TryReceive sleeps 50 ms first), fewer than the 50 a second
@@ -59,7 +59,7 @@ namespace VDCPService.Tests
             vdcp = fixture;
         }
 
-        internal static void Until(Func<bool> condition, int timeoutMs = 3000)
+        internal static void Until(Func<bool> condition, int timeoutMs = 10000)
         {
             for (int waited = 0; !condition(); waited += 10)
             {

@@ -9,7 +9,7 @@ using CommonControls.WebUtils;
 using Newtonsoft.Json;
 using IXVELIO.DataTypeHandle;
 using IXVELIO.ProgramPattern;
-using IXVELIO.Util.ActiveDirectory;
+using static IXVELIO.Util.ActiveDirectory;
 
 namespace IrisWebServerFromDotNetUtil.Code.ActiveDirectory
 {

@@ -1,18 +1,26 @@
 using CommandLine;
+#if WITH_026 // needs 026 (CommonControls player code): see the .csproj
 using CommonControls.Code.MainPlayer.Data;
-using IrisServer.ServerSettingsHelper;
+#endif
+using static IrisServer.ServerSettingsHelper;
 using IrisWebServerFromDotNetUtil.Code.ActiveDirectory;
+#if WITH_026 // needs 026 (CommonControls player code): see the .csproj
 using IrisWebServerFromDotNetUtil.Code.Annotations;
+#endif
 using IrisWebServerFromDotNetUtil.Code.FTP;
+#if WITH_026 // needs 026 (CommonControls player code): see the .csproj
 using IrisWebServerFromDotNetUtil.Code.Iris;
 using static IrisWebServerFromDotNetUtil.Code.Iris.AuthenticationManger;
+#endif
 using IrisWebServerFromDotNetUtil.Code.License;
+#if WITH_026 // needs 026 (CommonControls player code): see the .csproj
 using IrisWebServerFromDotNetUtil.Code.QCReport;
 using IrisWebServerFromDotNetUtil.Code.SegmentData;
+#endif
 using IrisWebServerFromDotNetUtil.Code.Server;
 using IrisWebServerLibrary.Backup;
 using IrisWebServerLibrary.ClientApplication;
-using IrisWebServerLibrary.Config;
+using static IrisWebServerLibrary.Config;
 using IrisWebServerLibrary.UsersManagement;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -132,6 +140,7 @@ namespace IrisWebServerFromDotNetUtil
 				}
 				catch (System.Exception) { }
 			}
+#if WITH_026 // needs 026 (CommonControls player code): see the .csproj
 			else if (!String.IsNullOrEmpty(opt.ActiveDirectory_GetGroupList))
 			{
 				try
@@ -225,6 +234,7 @@ namespace IrisWebServerFromDotNetUtil
 				}
 				catch (Exception) { }
 			}
+#endif
 			else if (!opt.PasswordResetForUserEmail.IsNullOrEmpty(true))
 			{
 				try
@@ -251,6 +261,11 @@ namespace IrisWebServerFromDotNetUtil
 			}
 			else if (!opt.GenerateTrialLicenseKey.IsNullOrEmpty(true))
 			{
+				try
+				{
+					Console.WriteLine(JsonConvert.SerializeObject(LicenseGenerateManager.GenerateTrialLicenseKeyFromCommandLineArgs(Base64Helper.GetBase64DecodeStringIfAvailable(opt.GenerateTrialLicenseKey))));
+				}
+				catch (Exception) { }
 			}
 			else if (opt.GetServerID)
 			{
@@ -268,6 +283,7 @@ namespace IrisWebServerFromDotNetUtil
 				}
 				catch (Exception) { }
 			}
+#if WITH_026 // needs 026 (CommonControls player code): see the .csproj
 			else if (!opt.ParseQCReports.IsNullOrEmpty(true))
 			{
 				try
@@ -294,6 +310,7 @@ namespace IrisWebServerFromDotNetUtil
 				}
 				catch (Exception) { }
 			}
+#endif
 			else if (!opt.CurioAPISettingsUpdateToNginx.IsNullOrEmpty(true))
 			{
 				try
@@ -350,6 +367,7 @@ namespace IrisWebServerFromDotNetUtil
 				}
 				catch (Exception) { }
 			}
+#if WITH_026 // needs 026 (CommonControls player code): see the .csproj
 			else if (!String.IsNullOrEmpty(opt.GenerateQCReport))
 			{
 				try
@@ -374,6 +392,7 @@ namespace IrisWebServerFromDotNetUtil
 				}
 				catch (Exception) { }
 			}
+#endif
 			else if (!String.IsNullOrEmpty(opt.UpdateNginxPortNo))
 			{
 				try
@@ -407,6 +426,7 @@ namespace IrisWebServerFromDotNetUtil
 
 			// Temp directory cleanup runs on a background task that Main does not wait for, so it
 			// may not finish before the process exits.
+#if WITH_026 // needs 026 (CommonControls player code): see the .csproj
 			Task.Run(() =>
 			{
 				try
@@ -415,6 +435,7 @@ namespace IrisWebServerFromDotNetUtil
 				}
 				catch (Exception) { }
 			});
+#endif
 		}
 
 		/// <summary>
@@ -574,6 +595,7 @@ namespace IrisWebServerFromDotNetUtil
 		/// Limits IrisUser serialisation to writable properties; other types use the default
 		/// contract.
 		/// </summary>
+#if WITH_026 // needs 026 (CommonControls player code): see the .csproj
 		class IrisUserJsonResolver : DefaultContractResolver
 		{
 			protected override IList<JsonProperty> CreateProperties(Type type, MemberSerialization memberSerialization)
@@ -585,5 +607,6 @@ namespace IrisWebServerFromDotNetUtil
 				else return base.CreateProperties(type, memberSerialization);
 			}
 		}
+#endif
 	}
 }

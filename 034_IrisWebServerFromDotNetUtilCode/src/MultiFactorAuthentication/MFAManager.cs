@@ -88,7 +88,7 @@ namespace IrisWebServerFromDotNetUtil.Code.MultiFactorAuthentication
                 }
 
                 // check if the user account excluded from MFA
-                if (user.Field<bool>("excluded_from_mfa") == true) {
+                if (Convert.ToInt16(user["excluded_from_mfa"]) == 1) {
                     result.errorCode = GenerateTwoFactorAuthResult.ErrorCode.MFA_IS_NOT_ENABLED;
                     result.errorMsgs.Add("Two factor authentication is not enabled for this user account");
                     return result;

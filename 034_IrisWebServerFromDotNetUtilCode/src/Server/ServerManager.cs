@@ -140,12 +140,12 @@ namespace IrisWebServerFromDotNetUtil.Code.Server
             ServiceManager.ServiceActionResult result = new ServiceManager().Restart();
             if (result != null)
             {
-                if (result.result == ServiceManager.ServiceActionResult.Result.OK)
+                if (result.result == ServiceManager.ServiceActionResult.Result.SUCCESS)
                 {
                     ret.Success = true;
                     return ret;
                 }
-                else if (result.result == ServiceManager.ServiceActionResult.Result.Err_ServiceNotRegistered)
+                else if (result.result == ServiceManager.ServiceActionResult.Result.NOT_REGISTERED)
                 {
                     ret.ErrMsg = "Service not registered.";
                 }
