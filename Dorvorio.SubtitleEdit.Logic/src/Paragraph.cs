@@ -112,6 +112,22 @@ namespace Dorvorio.SubtitleEdit.Logic
             }
         }
 
+        /// <summary>The time in seconds.</summary>
+        public double ConvertTimeToSeconds(TimeCode timeCode)
+        {
+            return timeCode.TotalMilliseconds / 1000.0;
+        }
+
+        /// <summary>
+        /// An "hh:mm:ss:ff" (or "hh:mm:ss;ff") timecode in seconds, its frames counted at
+        /// dblFrameRate.
+        /// </summary>
+        public double ConvertTCToDouble(string sTimeCode, double dblFrameRate)
+        {
+            string[] parts = sTimeCode.Split(':', ';', '.', ',');
+            return int.Parse(parts[0]) * 3600 + int.Parse(parts[1]) * 60 + int.Parse(parts[2]) + int.Parse(parts[3]) / dblFrameRate;
+        }
+
         private static TimeCode Copy(TimeCode timeCode)
         {
             return timeCode == null ? null : new TimeCode(timeCode.TotalMilliseconds);

@@ -58,6 +58,15 @@ namespace Dorvorio.SubtitleEdit.Logic
         public bool EncryptedDCP { get; set; }
         public string EncryptedKey { get; set; }
 
+        /// <summary>The track's short language code (from its m3u8 or container entry).</summary>
+        public string shortLang { get; set; }
+        public bool forced { get; set; }
+        public bool isDefault { get; set; }
+        /// <summary>The track's index among the asset's subtitle tracks.</summary>
+        public int trackIndex { get; set; }
+        /// <summary>The track's user defined metadata, as JSON.</summary>
+        public string userDefinedMetaData { get; set; }
+
         /// <summary>Problems met while reading; reading goes on after each.</summary>
         public List<string> Errors { get; set; }
 

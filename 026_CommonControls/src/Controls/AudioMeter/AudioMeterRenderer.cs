@@ -1,4 +1,4 @@
-using AudioMeter;
+using static CommonControls.Controls.AudioMeter.AudioMeter;
 using IXVELIO.Object;
 using System;
 using System.Collections.Generic;

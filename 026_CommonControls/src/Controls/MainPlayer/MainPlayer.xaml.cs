@@ -7,14 +7,12 @@ using System.ComponentModel;
 using CommonControls.Annotations;
 using System.Windows.Forms.Integration;
 using System.Windows.Controls.Primitives;
-using CommonControls.Controls.MainPlayer.JogShuttleControl;
 using CommonControls.Code.MainPlayer.Data;
 using CommonControls.Code.MainPlayer.Commands;
 using IXVELIO.WPF.Commands;
 using CommonControls.Code.MainPlayer.Applications;
 using CommonControls.Code.MainPlayer.ApplicationSettings;
 using IXVELIO.WPF.AttachedProperty;
-using CommonControls.Code.Utility;
 
 namespace CommonControls.Controls.MainPlayer
 {

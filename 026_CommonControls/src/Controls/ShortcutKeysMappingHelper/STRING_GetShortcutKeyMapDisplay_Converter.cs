@@ -25,7 +25,7 @@ namespace CommonControls.Controls.ShortcutKeysMappingHelper
                 return keymap_string;
             }
 
-            return ApplicationSettings.ShortcutKeyMappingSettingsManager.Instance.GetDisplayKeyMapString(keymap_string);
+            return Code.MainPlayer.ApplicationSettings.ShortcutKeyMappingSettingsManager.Instance.GetDisplayKeyMapString(keymap_string);
         }
 
         /// <summary>

@@ -56,7 +56,7 @@ namespace CommonControls.Controls.TouchSlider
             base.OnApplyTemplate();
 
             // Without a "PART_Track" Track holding a Thumb, no drag events are ever raised.
-            Track slider = GetTemplateChild("PART_Track") as Track;
+            System.Windows.Controls.Primitives.Track slider = GetTemplateChild("PART_Track") as System.Windows.Controls.Primitives.Track;
 
             if (slider != null)
             {

@@ -36,6 +36,16 @@ namespace IXVELIO.WPF.Windows.RWindow
         public static readonly DependencyProperty CanMaximizeProperty =
             DependencyProperty.Register("CanMaximize", typeof(bool), typeof(RWindow), new UIPropertyMetadata(true));
 
+        /// <summary>Width and height of the window's icon in the title bar.</summary>
+        public double WindowIconSize
+        {
+            get { return (double)GetValue(WindowIconSizeProperty); }
+            set { SetValue(WindowIconSizeProperty, value); }
+        }
+
+        public static readonly DependencyProperty WindowIconSizeProperty =
+            DependencyProperty.Register("WindowIconSize", typeof(double), typeof(RWindow), new UIPropertyMetadata(16.0));
+
         #endregion
 
 

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Collections.Specialized;
+using CommonControls.Code.MainPlayer.AnnotationProject.DocumentViewer.Data;
 
 namespace CommonControls.Code.MainPlayer.ApplicationSettings
 {
@@ -14,6 +15,7 @@ namespace CommonControls.Code.MainPlayer.ApplicationSettings
         {
             public partial class SyncFrom : ObjectWithApplyDefaultValue
             {
+                private long _positionFrameOffset;
                 /// <summary>
                 /// Frame offset for instance sync. Assigning the same value raises no change
                 /// notification.
@@ -21,13 +23,13 @@ namespace CommonControls.Code.MainPlayer.ApplicationSettings
                 [System.ComponentModel.DefaultValue(0)]
                 public long positionFrameOffset
                 {
-                    get => qww;
+                    get => _positionFrameOffset;
                     set
                     {
-                        if (qww == value)
+                        if (_positionFrameOffset == value)
                             return;
 
-                        qww = value;
+                        _positionFrameOffset = value;
 
                         OnPropertyChanged();
                     }

@@ -28,11 +28,28 @@ namespace CommonControls.Code.MainPlayer.ApplicationSettings
         #region - Subclasses -
 
         #region - Playback Region -
+        /// <summary>
+        /// Names read by the player's package loading (AXPlayerController.5): the track a package
+        /// is worked on, its main content or its preview.
+        /// </summary>
+        public class PlaybackSettings
+        {
+            public enum WorkingTrackType { Main, Preview }
+        }
+        public class LayoutSettings
+        {
+        }
         public partial class Playback : ObjectWithApplyDefaultValue
         {
+            private PlaybackSettings.WorkingTrackType _currentWorkingTrackType;
+            [DefaultValue(PlaybackSettings.WorkingTrackType.Main)]
+            public PlaybackSettings.WorkingTrackType currentWorkingTrackType { get => _currentWorkingTrackType; set { if (_currentWorkingTrackType == value) { return; } _currentWorkingTrackType = value; OnPropertyChanged(); } }
+            private bool _setAsDefaultIMSC1Rendering;
+            public bool setAsDefaultIMSC1Rendering { get => _setAsDefaultIMSC1Rendering; set { if (_setAsDefaultIMSC1Rendering == value) { return; } _setAsDefaultIMSC1Rendering = value; OnPropertyChanged(); } }
             #region - Subclasses -
             public partial class CustomScalingOption : ObjectWithApplyDefaultValue
             {
+                private int qjy, qjz;
                 /// <summary>
                 /// Width and height each allow 10 to 8192. The defaults, 1280 by 720, are a 16:9
                 /// frame.

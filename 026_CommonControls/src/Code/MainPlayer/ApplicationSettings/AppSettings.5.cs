@@ -31,6 +31,7 @@ namespace CommonControls.Code.MainPlayer.ApplicationSettings
                 /// settings object passes all compressed codecs through.
                 /// </summary>
                 private static CompressedAudioCodec passThroughAudioCodecsDefaultValue = Bitwise.getAllEnable<CompressedAudioCodec>(true);
+                private int _passThroughAudioCodecsSerialized = passThroughAudioCodecsSerializedDefaultValue;
 
                 /// <summary>
                 /// Not written to XML directly; the int mirror below carries the value, so a stored
@@ -72,15 +73,15 @@ namespace CommonControls.Code.MainPlayer.ApplicationSettings
                 {
                     get
                     {
-                        return qnj;
+                        return _passThroughAudioCodecsSerialized;
                     }
                     set
                     {
                         // When the value is unchanged the setter returns early and raises no
                         // notice.
-                        if (qnj == value)
+                        if (_passThroughAudioCodecsSerialized == value)
                             return;
-                        qnj = value;
+                        _passThroughAudioCodecsSerialized = value;
                         // Both names are raised because the typed property is computed from this
                         // field, and bindings on either one must refresh.
                         OnPropertyChanged("passThroughAudioCodecs");

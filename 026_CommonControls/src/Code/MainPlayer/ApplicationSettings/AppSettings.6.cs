@@ -782,11 +782,11 @@ namespace CommonControls.Code.MainPlayer.ApplicationSettings
 				[DefaultValue(false)]
 				public bool AdjustTCToMatchVideo
 				{
-					get { return qpd; }
+					get { return _windowsSTLEditorUseSTLStartAtBeforeRender; }
 					set
 					{
-						if (qpd == value) return;
-						qpd = value;
+						if (_windowsSTLEditorUseSTLStartAtBeforeRender == value) return;
+						_windowsSTLEditorUseSTLStartAtBeforeRender = value;
 						OnPropertyChanged("AdjustTCToMatchVideo");
 					}
 				}

@@ -16,6 +16,7 @@ namespace CommonControls.Code.MainPlayer.ApplicationSettings
     {
         public partial class AudioMeter : ObjectWithApplyDefaultValue
         {
+            private int _rangeMax, _rangeMin, _rangeStep;
             /// <summary>
             /// None of the setters in this class enforce their Range attribute; any int is stored
             /// and announced. The attribute is metadata for whatever runs DataAnnotations
@@ -26,25 +27,25 @@ namespace CommonControls.Code.MainPlayer.ApplicationSettings
             [DefaultValue(0)]
             public int visibleChannelStartNo
             {
-                // The backing fields declared in the other part of this partial class are not
-                // visible here. Their starting value is whatever that part gives them, not the
+                // Most backing fields are declared in the other part of this partial class. Their
+                // starting value is whatever that part gives them, not the
                 // DefaultValue shown.
-                get { return qqp; }
+                get { return _trackStartIndex; }
                 set
                 {
-                    if (qqp == value) { return; }
-                    qqp = value;
+                    if (_trackStartIndex == value) { return; }
+                    _trackStartIndex = value;
                     OnPropertyChanged();
                 }
             }
             [DefaultValue(AudioMeterDBValueMode.RMS)]
             public AudioMeterDBValueMode dbValueMode
             {
-                get { return qqq; }
+                get { return _dbMode; }
                 set
                 {
-                    if (qqq == value) { return; }
-                    qqq = value;
+                    if (_dbMode == value) { return; }
+                    _dbMode = value;
                     OnPropertyChanged();
                 }
             }
@@ -55,11 +56,11 @@ namespace CommonControls.Code.MainPlayer.ApplicationSettings
             /// </summary>
             public Threshold threshold
             {
-                get { return qqr; }
+                get { return _rangeThreshold; }
                 set
                 {
-                    if (object.Equals(qqr, value)) { return; }
-                    qqr = value;
+                    if (object.Equals(_rangeThreshold, value)) { return; }
+                    _rangeThreshold = value;
                     OnPropertyChanged();
                 }
             }
@@ -100,11 +101,11 @@ namespace CommonControls.Code.MainPlayer.ApplicationSettings
             [DefaultValue(Orientation.Horizontal)]
             public Orientation orientation
             {
-                get { return this.qqs; }
+                get { return this._orientation; }
                 set
                 {
-                    if (this.qqs == value) { return; }
-                    this.qqs = value;
+                    if (this._orientation == value) { return; }
+                    this._orientation = value;
                     OnPropertyChanged();
                 }
             }
@@ -115,11 +116,11 @@ namespace CommonControls.Code.MainPlayer.ApplicationSettings
             [DefaultValue(AudioSource.Default)]
             public AudioSource audioSource
             {
-                get { return this.qqt; }
+                get { return this._trackFormat; }
                 set
                 {
-                    if (this.qqt == value) { return; }
-                    this.qqt = value;
+                    if (this._trackFormat == value) { return; }
+                    this._trackFormat = value;
                     OnPropertyChanged();
                 }
             }
@@ -133,11 +134,11 @@ namespace CommonControls.Code.MainPlayer.ApplicationSettings
             [DefaultValue(0)]
             public int rangeMax
             {
-                get { return this.qqu; }
+                get { return this._rangeMax; }
                 set
                 {
-                    if (this.qqu == value) { return; }
-                    this.qqu = value;
+                    if (this._rangeMax == value) { return; }
+                    this._rangeMax = value;
                     OnPropertyChanged();
                 }
             }
@@ -146,11 +147,11 @@ namespace CommonControls.Code.MainPlayer.ApplicationSettings
             [Range(-90, -48, ErrorMessage = "Value for {0} must be between {1} and {2}.")]
             public int rangeMin
             {
-                get { return this.qqv; }
+                get { return this._rangeMin; }
                 set
                 {
-                    if (this.qqv == value) { return; }
-                    this.qqv = value;
+                    if (this._rangeMin == value) { return; }
+                    this._rangeMin = value;
                     OnPropertyChanged();
                 }
             }
@@ -163,11 +164,11 @@ namespace CommonControls.Code.MainPlayer.ApplicationSettings
             [DefaultValue(1)]
             public int rangeStep
             {
-                get { return this.qqw; }
+                get { return this._rangeStep; }
                 set
                 {
-                    if (this.qqw == value) { return; }
-                    this.qqw = value;
+                    if (this._rangeStep == value) { return; }
+                    this._rangeStep = value;
                     OnPropertyChanged();
                 }
             }

@@ -7,12 +7,9 @@ namespace CommonControls.Code.MainPlayer.ApplicationSettings {
     using System.Runtime.CompilerServices;
     using System.Windows;
     using static CommonControls.Code.MainPlayer.Data.AXPlayerWrapper;
-    using SubtitlesParser.Classes;
-    using SubtitlesParser.Classes.Parsers;
     using CommonControls.Code.MainPlayer.AudioLoudnessManager;
     using System.Windows.Threading;
     using System.Windows.Controls;
-    using VideoFrameAPI;
     using CommonControls.Code.MainPlayer.WebSocket.Options;
 
     /// <summary>

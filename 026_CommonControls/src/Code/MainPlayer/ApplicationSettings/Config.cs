@@ -281,7 +281,7 @@ namespace CommonControls.Code.MainPlayer.ApplicationSettings
                 private const string FOLDER_NAME = "Shortcut Keys Profiles";
 
                 /// <summary>
-                /// Only SType.system resolves to the install folder. Every other value falls to the
+                /// Only SType.APPLICATION resolves to the install folder. Every other value falls to the
                 /// settings base directory. The result ends in a backslash so a file name can be
                 /// appended directly.
                 /// </summary>
@@ -290,10 +290,10 @@ namespace CommonControls.Code.MainPlayer.ApplicationSettings
                     string path = null;
                     switch (type)
                     {
-                        case ShortcutKeyMappingSettingsData.SType.system:
+                        case ShortcutKeyMappingSettingsData.SType.APPLICATION:
                             path = Config.Paths.ApplicationDirectory;
                             break;
-                        case ShortcutKeyMappingSettingsData.SType.user:
+                        case ShortcutKeyMappingSettingsData.SType.USER:
                         default:
                             path = Config.Paths.ApplicationSettingsBaseDirectory;
                             break;

@@ -5,7 +5,6 @@ using System.Windows;
 using System.Xml.Serialization;
 using CommonClass.Applications;
 using static CommonClass.Applications.FeaturesMgr;
-using CommonClass.DataObject.Schedule;
 using CommonControls.Code.MainPlayer.Data;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

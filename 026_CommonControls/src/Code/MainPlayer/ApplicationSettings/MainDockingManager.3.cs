@@ -31,7 +31,6 @@ using System.ComponentModel.Design.Serialization;
 using System.Xml.Schema;
 using IXVELIO.WPF.Commands;
 using System.Xml.XPath;
-using CommonClass.Code.MainPlayer.Data;
 
 namespace CommonControls.Code.MainPlayer.ApplicationSettings
 {

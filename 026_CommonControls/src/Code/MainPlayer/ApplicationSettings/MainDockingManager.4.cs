@@ -5,6 +5,7 @@ using Newtonsoft.Json;
 using IXVELIO.DataTypeHandle;
 using IXVELIO.ProgramPattern;
 using IXVELIO.WPF.Behaviors;
+using IXVELIO.WPF.Transversing;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

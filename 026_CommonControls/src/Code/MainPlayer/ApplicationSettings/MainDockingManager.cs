@@ -8,6 +8,7 @@ using CommonControls.Code.MainPlayer.Data;
 using static CommonControls.Code.MainPlayer.Data.Subtitles;
 using CommonControls.Controls.MainPlayer.Dialog.Subtitles;
 using IXVELIO.WPF.Controls;
+using FrameworkElementHelper = IXVELIO.WPF.Controls.FrameworkElementHelper;
 using Xceed.Wpf.AvalonDock;
 
 namespace CommonControls.Code.MainPlayer.ApplicationSettings

@@ -251,11 +251,11 @@ namespace CommonControls.Code.MainPlayer.ApplicationSettings
                         }
                     }
 
-                    // For DEFAULT-type presets other than "default", any key a command claims in
+                    // For APPLICATION-type presets other than "default", any key a command claims in
                     // the file is removed from every other command's default keys. For example, if
                     // the file gives Play ["Space"] and the defaults give Pause ["Space","P"],
                     // Pause ends up with ["P"].
-                    if (d.type == ShortcutKeyMappingSettingsData.SType.DEFAULT && d.fileName != "default")
+                    if (d.type == ShortcutKeyMappingSettingsData.SType.APPLICATION && d.fileName != "default")
                     {
                         List<ShortcutKeyMapping_Group_CmdName_CollisionCheckEntry> fixScDefaultList = new List<ShortcutKeyMapping_Group_CmdName_CollisionCheckEntry>();
                         foreach (var group in initMapping)
@@ -471,7 +471,7 @@ namespace CommonControls.Code.MainPlayer.ApplicationSettings
 
             if (currData != null)
             {
-                if (currData.type == ShortcutKeyMappingSettingsData.SType.DEFAULT)
+                if (currData.type == ShortcutKeyMappingSettingsData.SType.APPLICATION)
                 {
                     var loaded = Load(currData.fileName, currData.type);
                     if (loaded != null)
@@ -577,9 +577,9 @@ namespace CommonControls.Code.MainPlayer.ApplicationSettings
         {
             if (data != null)
             {
-                // A DEFAULT preset is reread from disk, so any edits in the passed copy are
+                // An APPLICATION preset is reread from disk, so any edits in the passed copy are
                 // discarded. If that read fails, data becomes null.
-                if (data.type == ShortcutKeyMappingSettingsData.SType.DEFAULT)
+                if (data.type == ShortcutKeyMappingSettingsData.SType.APPLICATION)
                 {
                     //重讀default
                     data = Load(data.fileName, data.type);

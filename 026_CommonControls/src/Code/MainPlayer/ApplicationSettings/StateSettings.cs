@@ -14,7 +14,7 @@ using System.DirectoryServices.AccountManagement;
 using System.Windows.Controls;
 using static CommonControls.Code.MainPlayer.ApplicationSettings.MainDockingManager;
 using System.Linq;
-using Controls.MainPlayer.AudioMixer;
+using CommonControls.Controls.MainPlayer.AudioMixer;
 
 namespace CommonControls.Code.MainPlayer.ApplicationSettings
 {

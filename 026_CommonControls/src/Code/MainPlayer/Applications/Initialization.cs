@@ -267,6 +267,7 @@ namespace CommonControls.Code.MainPlayer.Applications
                     AnnotationProjectManager annotationProjectManager = AnnotationProjectManager.Instance;
                     axPlayerController.curioManager = new CurioManager(axPlayerController, annotationProjectManager);
                     axPlayerController.timelineManager = new TimelineManager.TimelineManager(axPlayerController);
+                    axPlayerController.timelineForFileDifferenceManager = new TimelineForFileDifferenceManager.TimelineForFileDifferenceManager(axPlayerController);
                     axPlayerController.mxfDumpManager = new MXFDumpManager.MXFDumpManager(axPlayerController);
                     axPlayerController.qcReportManager = new QCReportManager(axPlayerController);
                     axPlayerController.transcodeVideoExportManager = new TranscodeVideoExportManager(axPlayerController);

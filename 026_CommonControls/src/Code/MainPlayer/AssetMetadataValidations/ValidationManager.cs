@@ -32,6 +32,9 @@ using CommonClass.Applications;
 
 namespace CommonControls.Code.MainPlayer.AssetMetadataValidations
 {
+    // Inside the namespace so that Annotations names the player's class, not the CommonControls.Annotations namespace.
+    using Annotations = CommonControls.Code.MainPlayer.Data.Annotations;
+
     public class ValidationManager : Singleton<ValidationManager>, INotifyPropertyChanged
     {
         public static readonly List<IXVELIO.DataTypeHandle.FileDialogExtensions.FD_Filter> TEMPLATE_FILE_FD_FILTER = new List<IXVELIO.DataTypeHandle.FileDialogExtensions.FD_Filter>()

@@ -24,6 +24,7 @@ using System.Windows.Data;
 using System.Windows.Threading;
 using LoudnessChannelLayouts = CommonControls.Code.MainPlayer.ApplicationSettings.AppSettings.LoudnessMonitor.LoudnessChannelLayouts;
 using LoudnessChannelMapping = CommonControls.Code.MainPlayer.ApplicationSettings.AppSettings.LoudnessMonitor.LoudnessChannelMapping;
+using LoudnessChannelLayoutSupportTypesAttributes = CommonControls.Code.MainPlayer.ApplicationSettings.AppSettings.LoudnessMonitor.LoudnessChannelLayoutSupportTypesAttributes;
 #endregion
 
 namespace CommonControls.Code.MainPlayer.AudioLoudnessManager {
@@ -748,8 +749,8 @@ namespace CommonControls.Code.MainPlayer.AudioLoudnessManager {
         #region _AXPlayer_StatusChangedEvent
 
         private void _AXPlayer_StatusChangedEvent(object sender, _DVideoPlayerEvents_StatusChangedEventEvent e) {
-            AXPlayerWrapper.PlayState loadedPlayStatus = (AXPlayerWrapper.PlayState) e.status;
-            if (loadedPlayStatus == AXPlayerWrapper.PlayState.playStatus_Loading) {
+            AXPlayerWrapper.StatusChanged loadedPlayStatus = (AXPlayerWrapper.StatusChanged) e.status;
+            if (loadedPlayStatus == AXPlayerWrapper.StatusChanged.LOADSTARTED) {
                 InvalidateReadingProcess();
             }
         }

@@ -322,7 +322,7 @@ namespace CommonControls.Code.MainPlayer.AudioMixerManager
             if (!trackID.HasValue)
             {
                 ulong _trackID = 0;
-                if (axPlayerController.AddAudioTrack(mixing.Name, noOfOutCh, out _trackID))
+                if (axPlayerController.AddAudioTrack(mixing.Name, noOfOutCh, ref _trackID))
                 {
                     mixing.TrackIDFromOCX = _trackID;
                 }
@@ -665,7 +665,7 @@ namespace CommonControls.Code.MainPlayer.AudioMixerManager
             var mixingHandler = GetMixingHandler(mixing);
             // Per-channel mixing and master gain apply only to these layouts. Normalisation is
             // applied for every layout.
-            if (mixing.OutputLayout == MixingTrack.MixingOutputLayout.MIX_0 || mixing.OutputLayout == MixingTrack.MixingOutputLayout.MIX_1)
+            if (mixing.OutputLayout == MixingTrack.MixingOutputLayout.MIX_2_0 || mixing.OutputLayout == MixingTrack.MixingOutputLayout.MIX_1)
             {
                 var hasAnyInputChannelSolo = inputChannels.Any(ic => ic.IsSolo);
                 foreach (var inputChannel in inputChannels)

@@ -18,6 +18,9 @@ using CommonControls.Code.MainPlayer.Data;
 
 namespace CommonControls.Code.MainPlayer.AudioRoutingManager
 {
+    // Inside the namespace so that Annotations names the player's class, not the CommonControls.Annotations namespace.
+    using Annotations = CommonControls.Code.MainPlayer.Data.Annotations;
+
 
     #region ProfilesManager_Online
 

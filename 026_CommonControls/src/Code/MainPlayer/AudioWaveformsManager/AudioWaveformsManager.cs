@@ -203,7 +203,7 @@ namespace CommonControls.Code.MainPlayer.AudioWaveformsManager
             var axPlayerController = Data.AXPlayerController.Instance( null );
             // Replaces any earlier handler, so repeated ready events do not stack handlers on the
             // player.
-            IXVELIO.Events.ExWeakEventManagerHelper.RemoveAndAddHandler( axPlayerController, "PropertyChanged", axPlayerController_PropertyChanged );
+            IXVELIO.Events.ExWeakEventManagerHelper.RemoveAndAddHandler<Data.AXPlayerController, PropertyChangedEventArgs>( axPlayerController, "PropertyChanged", axPlayerController_PropertyChanged );
             UpdateToolWindowTitle();
 
             var mdm = ApplicationSettings.MainDockingManager.Instance( null );

@@ -76,6 +76,27 @@ namespace CommonControls.Code.MainPlayer.Commands
         }
 
         /// <summary>
+        /// The executed handler for a binding made with the two-argument CommandBinding
+        /// constructor: when a can-execute handler is given, the command runs only if that
+        /// handler allows it for the same command and parameter.
+        /// </summary>
+        public static ExecutedRoutedEventHandler HandlerOf(ExecutedRoutedEventHandler executed, CanExecuteRoutedEventHandler canExecute = null)
+        {
+            if (canExecute == null)
+                return executed;
+
+            return (sender, e) =>
+            {
+                // CanExecuteRoutedEventArgs has no public constructor.
+                var args = (CanExecuteRoutedEventArgs)Activator.CreateInstance(typeof(CanExecuteRoutedEventArgs), BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { e.Command, e.Parameter }, null);
+                args.RoutedEvent = CommandManager.CanExecuteEvent;
+                canExecute(sender, args);
+                if (args.CanExecute)
+                    executed(sender, e);
+            };
+        }
+
+        /// <summary>
         /// Names the resource that holds a command's full (descriptive) name.
         /// </summary>
         [AttributeUsage(AttributeTargets.Property)]

@@ -1213,14 +1213,14 @@ namespace CommonControls.Code.MainPlayer.Commands
 
         internal void Previous_CanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
-            // Playlist navigation requires the Playlist license flag and a ready player, but no
+            // Playlist navigation requires the PLAYLIST license flag and a ready player, but no
             // loaded media.
-            e.CanExecute = LicenseMgr.Instance().HasFlag(CommonClass.Applications.LicenseFlag.Playlist) && axPlayerController.isReady;
+            e.CanExecute = LicenseMgr.Instance().HasFlag(CommonClass.Applications.LicenseFlag.PLAYLIST) && axPlayerController.isReady;
         }
 
         internal void Next_CanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
-            e.CanExecute = LicenseMgr.Instance().HasFlag(CommonClass.Applications.LicenseFlag.Playlist) && axPlayerController.isReady;
+            e.CanExecute = LicenseMgr.Instance().HasFlag(CommonClass.Applications.LicenseFlag.PLAYLIST) && axPlayerController.isReady;
         }
 
         internal void SetMarkIn_CanExecute(object sender, CanExecuteRoutedEventArgs e)
@@ -1323,7 +1323,7 @@ namespace CommonControls.Code.MainPlayer.Commands
         internal void VideoScaling_CanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
             // Scaling requires the VideoScaling license flag as well as loaded media.
-            e.CanExecute = CommonControls.Code.MainPlayer.Applications.LicenseMgr.Instance().HasFlag(CommonClass.Applications.LicenseFlag.VideoScaling)
+            e.CanExecute = CommonControls.Code.MainPlayer.Applications.LicenseMgr.Instance().HasFlag(CommonClass.Applications.LicenseFlag.SCALING)
                  && axPlayerController.isLoaded;
         }
 

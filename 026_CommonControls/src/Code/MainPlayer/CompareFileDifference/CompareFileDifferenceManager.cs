@@ -1219,7 +1219,7 @@ namespace CommonControls.Code.MainPlayer.CompareFileDifference
                 {
                     SequenceIndex = 0,
                     SegmentIndex = segmentIndex++,
-                    valueType = Asset.CompositionData.ValueType.FRAMES,
+                    valueType = Asset.CompositionData.ValueType.FRAME,
                     entryPoint = 0,
                     duration = 0,
                     editRate = frameRate
@@ -1283,7 +1283,7 @@ namespace CommonControls.Code.MainPlayer.CompareFileDifference
                             {
                                 SequenceIndex = 0,
                                 SegmentIndex = segmentIndex++,
-                                valueType = Asset.CompositionData.ValueType.FRAMES,
+                                valueType = Asset.CompositionData.ValueType.FRAME,
                                 entryPoint = newMarkIn + timelinePositionIndex,
                                 duration = (long)duration_for_v_ready,
                                 editRate = frameRate
@@ -1298,7 +1298,7 @@ namespace CommonControls.Code.MainPlayer.CompareFileDifference
                             {
                                 SequenceIndex = 0,
                                 SegmentIndex = segmentIndex++,
-                                valueType = Asset.CompositionData.ValueType.FRAMES,
+                                valueType = Asset.CompositionData.ValueType.FRAME,
                                 entryPoint = 0,
                                 duration = (long)durationForBlankVideo,
                                 editRate = frameRate
@@ -1323,7 +1323,7 @@ namespace CommonControls.Code.MainPlayer.CompareFileDifference
                         {
                             SequenceIndex = 0,
                             SegmentIndex = segmentIndex++,
-                            valueType = Asset.CompositionData.ValueType.FRAMES,
+                            valueType = Asset.CompositionData.ValueType.FRAME,
                             entryPoint = newMarkIn + timelinePositionIndex,
                             duration = totalNoOfFrames - timelinePositionIndex,
                             editRate = frameRate
@@ -1339,7 +1339,7 @@ namespace CommonControls.Code.MainPlayer.CompareFileDifference
                     {
                         SegmentIndex = 0,
                         SequenceIndex = 0,
-                        valueType = Asset.CompositionData.ValueType.FRAMES,
+                        valueType = Asset.CompositionData.ValueType.FRAME,
                         entryPoint = newMarkIn,
                         duration = totalNoOfFrames,
                         editRate = frameRate
@@ -1448,7 +1448,7 @@ namespace CommonControls.Code.MainPlayer.CompareFileDifference
                     {
                         SequenceIndex = 0,
                         SegmentIndex = 0,
-                        valueType = Asset.CompositionData.ValueType.FRAMES,
+                        valueType = Asset.CompositionData.ValueType.FRAME,
                         entryPoint = 0,
                         duration = totalNoOfFrames,
                         editRate = frameRate
@@ -1458,7 +1458,7 @@ namespace CommonControls.Code.MainPlayer.CompareFileDifference
                 {
                     var valueInFrame = asset.compositionData.GetValueInFrames(frameRate);
 
-                    asset.compositionData.valueType = Asset.CompositionData.ValueType.FRAMES;
+                    asset.compositionData.valueType = Asset.CompositionData.ValueType.FRAME;
                     asset.compositionData.entryPoint = (long)valueInFrame.start;
                     asset.compositionData.duration = (long)valueInFrame.duration;
 
@@ -1514,7 +1514,7 @@ namespace CommonControls.Code.MainPlayer.CompareFileDifference
                         {
                             SequenceIndex = group.Item2.Last().compositionData.SequenceIndex,
                             SegmentIndex = group.Item2.Last().compositionData.SegmentIndex + 1,
-                            valueType = Asset.CompositionData.ValueType.FRAMES,
+                            valueType = Asset.CompositionData.ValueType.FRAME,
                             entryPoint = 0,
                             duration = durationForBlankVideo,
                             editRate = newFrameRate
@@ -1542,7 +1542,7 @@ namespace CommonControls.Code.MainPlayer.CompareFileDifference
                                     {
                                         SequenceIndex = item.compositionData.SequenceIndex,
                                         SegmentIndex = item.compositionData.SegmentIndex,
-                                        valueType = Asset.CompositionData.ValueType.FRAMES,
+                                        valueType = Asset.CompositionData.ValueType.FRAME,
                                         entryPoint = 0,
                                         duration = durationForBlankVideo,
                                         editRate = newFrameRate
@@ -1559,7 +1559,7 @@ namespace CommonControls.Code.MainPlayer.CompareFileDifference
                                     {
                                         SequenceIndex = item.compositionData.SequenceIndex,
                                         SegmentIndex = item.compositionData.SegmentIndex + 1,
-                                        valueType = Asset.CompositionData.ValueType.FRAMES,
+                                        valueType = Asset.CompositionData.ValueType.FRAME,
                                         entryPoint = 0,
                                         duration = durationForBlankVideo,
                                         editRate = newFrameRate
@@ -1583,7 +1583,7 @@ namespace CommonControls.Code.MainPlayer.CompareFileDifference
                                     {
                                         SequenceIndex = item.compositionData.SequenceIndex,
                                         SegmentIndex = item.compositionData.SegmentIndex + 1,
-                                        valueType = Asset.CompositionData.ValueType.FRAMES,
+                                        valueType = Asset.CompositionData.ValueType.FRAME,
                                         entryPoint = 0,
                                         duration = durationForBlankVideo,
                                         editRate = newFrameRate

@@ -81,8 +81,8 @@ namespace CommonControls.Code.MainPlayer.Data
             enableXYZtoRGB = dcp.useXYZcolorSpace;
             enableFrameSequenceXYZtoRGB = dcp.useXYZcolorSpaceForFrameSequence;
 
-            xyzGamma = dcp.XYZGamma;
-            rgbGamma = dcp.RGBGamma;
+            xyzGamma = (double)dcp.XYZGamma;
+            rgbGamma = (double)dcp.RGBGamma;
 
             stereoscopicDisplayMode = dcp.stereoscopicDisplayMode;
 
@@ -552,7 +552,7 @@ namespace CommonControls.Code.MainPlayer.Data
                 var duration = cd.duration;
 
                 if (valueInFrames != null) {
-                    duration = valueInFrames.duration;
+                    duration = (long)valueInFrames.duration;
                 }
 
                 var marker = new CommonControls.Controls.MainPlayer.Markers.Markers.Marker();
@@ -636,7 +636,7 @@ namespace CommonControls.Code.MainPlayer.Data
             {
                 var cd = new Asset.CompositionData()
                 {
-                    valueType = Asset.CompositionData.ValueType.Time,
+                    valueType = Asset.CompositionData.ValueType.IN_TIME_SECONDS,
                     entryPoint = markerResource.EntryPoint,
                     duration = markerResource.Duration,
                     editRate = markerResource.EditRate,
@@ -683,7 +683,7 @@ namespace CommonControls.Code.MainPlayer.Data
 
                 if (valueInFrames != null)
                 {
-                    duration = valueInFrames.duration;
+                    duration = (long)valueInFrames.duration;
                 }
 
                 if (!sequencePosition.ContainsKey(cd.SequenceIndex))

@@ -236,7 +236,7 @@ namespace CommonControls.Code.MainPlayer.Data
 
                 switch (license.licenseNoticeType)
                 {
-                    case AnnotationProjectManager.LicenseStatus.LicenseNoticeType.NoNotice:
+                    case AnnotationProjectManager.LicenseStatus.LicenseNoticeType.None:
                         // Once the server licence is back to no notice, the flag is turned on
                         // again, so a later expiry or warning is shown even if the user turned it
                         // off before.

@@ -813,7 +813,7 @@ namespace CommonControls.Code.MainPlayer.Data
             oneSecondTimer.Tick += oneSecondTimer_Tick;
             // The timer is created for every instance, so its handler is attached, but it only
             // ticks for the main player.
-            if (instanceType == AXPlayerWrapper.PlayerType.MainPlayer)// For second instance, don't need to start.
+            if (instanceType == AXPlayerWrapper.AXPlayerInstanceType.Main)// For second instance, don't need to start.
             {
                 oneSecondTimer.Start();
             }

@@ -1,15 +1,8 @@
 using CommonClass.Applications;
 using static CommonClass.Applications.Products;
 using CommonControls.Code.IMF.Datas;
-using CommonControls.Code.MainPlayer.Applications.CommandLineArgs;
-using CommonControls.Code.MainPlayer.Applications.CommandLineArgs.AnalyticsLogSyncViaCommandLine;
-using CommonControls.Code.MainPlayer.Applications.CommandLineArgs.AudioRoutingMappings;
-using CommonControls.Code.MainPlayer.Applications.CommandLineArgs.SockControllerMappings;
-using CommonControls.Code.MainPlayer.Applications.CommandLineArgs.SockControllerMappings.Codes;
-using CommonControls.Code.MainPlayer.Applications.CommandLineArgs.SockControllerMappings.Codes.EventHandlers;
 using CommonControls.Code.MainPlayer.Applications.InstanceSync;
 using CommonControls.Code.MainPlayer.Applications.InstanceSync.Service;
-using CommonControls.Code.MainPlayer.Applications.CommandLineArgs.SockControllerMappings.Codes.EventHandlers.Events;
 using CommonControls.Code.MainPlayer.ApplicationSettings;
 using static CommonControls.Code.MainPlayer.ApplicationSettings.MainDockingManager;
 using CommonControls.Code.MainPlayer.AudioMixerManager.Data;
@@ -586,6 +579,27 @@ namespace CommonControls.Code.MainPlayer.Data
             public AssetPackage AssetPackage { get; set; }
             public DateTime StartTime { get; set; }
             public DateTime EndTime { get; set; }
+            // Steps of the load timed one by one (start, done and the time between).
+            public TimeSpan TotalTime { get; set; }
+            public TimeSpan AppFileSourceResolutionTime { get; set; }
+            public TimeSpan RealAppFileSourceResolutionTime { get; set; }
+            public TimeSpan HlsAppFileSourceResolutionTime { get; set; }
+            public TimeSpan HlsSetFileNameTime { get; set; }
+            public TimeSpan HlsPrepareSubtitleTrackListTime { get; set; }
+            public TimeSpan HlsInitializeSubtitleTracksTime { get; set; }
+            public TimeSpan HlsPrepareSubtitlesTime { get; set; }
+            public DateTime AppFileSourceStartResolve { get; set; }
+            public DateTime AppFileSourceDoneResolve { get; set; }
+            public DateTime HlsAppFileSourceStartResolve { get; set; }
+            public DateTime HlsAppFileSourceDoneResolve { get; set; }
+            public DateTime HlsSetFileNameStartTime { get; set; }
+            public DateTime HlsSetFileNameDoneTime { get; set; }
+            public DateTime HlsPrepareSubtitleTrackListStartTime { get; set; }
+            public DateTime HlsPrepareSubtitleTrackListDoneTime { get; set; }
+            public DateTime HlsInitializeSubtitleTracksStartTime { get; set; }
+            public DateTime HlsInitializeSubtitleTracksDoneTime { get; set; }
+            public DateTime HlsPrepareSubtitlesStartTime { get; set; }
+            public DateTime HlsPrepareSubtitlesDoneTime { get; set; }
 
             public double DurationInSeconds
             {

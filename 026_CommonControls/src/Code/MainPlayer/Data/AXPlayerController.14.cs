@@ -202,7 +202,7 @@ namespace CommonControls.Code.MainPlayer.Data {
 							PropertyChanged -= ocxStatusChangedHandler;
 							PropertyChanged += ocxStatusChangedHandler;
 
-							LoadFileResult loadResult = odx(assetPackage, ap);
+							AXPlayerWrapper.LoadFileResult loadResult = base.LoadFile(assetPackage, ap);
 							load_rs.ErrCode = loadResult.ErrCode;
 							// A return code of 0 means success. Any other value with an empty
 							// ErrMsg ends the load without an exception and without an entry in

@@ -615,7 +615,7 @@ namespace CommonControls.Code.MainPlayer.Data
 
                 openFileManager.GetRefreshAssetPackage(assetPackage);
 
-                if (!licMgr.HasFlag(CommonClass.Applications.LicenseFlag.FRAME_SEQUENCES) && assetPackage.isImageSequence)
+                if (!licMgr.HasFlag(CommonClass.Applications.LicenseFlag.FRAMESEQUENCES) && assetPackage.isImageSequence)
                 {
                     if (this.isGUIMode())
                     {
@@ -771,7 +771,7 @@ namespace CommonControls.Code.MainPlayer.Data
                                 // Source resolution runs on a deep copy on the UI thread. The copy
                                 // then replaces both the local package and currentAssetPackage, so
                                 // later steps use the resolved sources.
-                                var assetPackageCopy = assetPackage.DeepCopy();
+                                var assetPackageCopy = assetPackage.Clone();
                                 loadFileProcessingStatistics.AppFileSourceStartResolve = DateTime.Now;
                                 if (this.invokeRequired)
                                 {

@@ -566,7 +566,7 @@ namespace CommonControls.Code.MainPlayer.Data
         public double GetOffsetFromTC(Subtitle subtitles)
         {
             var appSet = AppSettingsManager.Instance.data;
-            if (appSet.subtitle.startOffsetType == OffsetType.milliseconds)
+            if (appSet.subtitle.startOffsetType == AppSettings.Subtitle.StartOffsetType.Time)
             {
                 return appSet.subtitle.startOffset;
             }
@@ -657,7 +657,7 @@ namespace CommonControls.Code.MainPlayer.Data
                 this.subtitles.UpdateTimedSubtitlesWithOffset(subtitles, dblOffset, FrameRate, subtitles.FriendlyName2.ToLower() != "timed text 1.0", !subtitles.isEBUSTL);
             }
 
-            if (AppSettingsManager.Instance.data.subtitle.startOffsetType == OffsetType.milliseconds)
+            if (AppSettingsManager.Instance.data.subtitle.startOffsetType == AppSettings.Subtitle.StartOffsetType.Time)
             {
                 UpdateTimeCodedSubtitlesWithTimeOffset(subtitles, dblOffset);
             }

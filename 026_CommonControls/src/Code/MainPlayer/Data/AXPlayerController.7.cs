@@ -364,7 +364,7 @@ namespace CommonControls.Code.MainPlayer.Data
             };
             var openAssetControl = openAssetDialog.getOpenAssetControl();
 
-            bool? diagResult = openAssetControl.OpenDialogFromAssetPackage(assetPackage, saveState: true, openDirectlyIfIsNotPackage: openDirectlyIfIsNotPackage);
+            bool? diagResult = openAssetControl.OpenDialogFromAssetPackage(assetPackage, saveState: true, quitDialogIfNotPackage: openDirectlyIfIsNotPackage);
             if (diagResult == true) {
                 AssetPackage newAssetPackage = openAssetDialog.openAsset.GetAssetPackage();
                 // Returns false if the dialog confirms but yields no package, so nothing is
@@ -712,7 +712,7 @@ namespace CommonControls.Code.MainPlayer.Data
                 var filepath = diag.FileName;
                 // The test pattern is loaded through the image-sequence path even though it is a
                 // single MXF file.
-                this.Load(this.CreateAssetPackageForSingleFile(filepath, isImageSequence: true));
+                this.Load(this.CreateAssetPackageForSingleFile(filepath, isTestPattern: true));
                 // The chosen folder is saved after the load call. The dialog's start folder,
                 // though, comes from Config.Paths.TestPatternDefault, and is used only when that
                 // folder exists.

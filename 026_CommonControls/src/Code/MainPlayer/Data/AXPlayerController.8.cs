@@ -334,7 +334,7 @@ namespace CommonControls.Code.MainPlayer.Data
 
         public void OpenDockingLayoutManageDialog()
         {
-            IXVELIO.WPF.Windows.RWindow.RWindow dlg = IXVELIO.WPF.Windows.RWindow.RWindow.WindowWrapperForDialog(content: new CommonControls.Controls.MainPlayer.DockingLayoutManage.DockingLayoutManage(), owner: mainWindowAsOwner);
+            IXVELIO.WPF.Windows.RWindow.RWindow dlg = IXVELIO.WPF.Windows.RWindow.RWindow.WindowWrapperForDialog(c: new CommonControls.Controls.MainPlayer.DockingLayoutManage.DockingLayoutManage(), owner: mainWindowAsOwner);
             dlg.Width = 600;
             dlg.MinWidth = 500;
             dlg.Height = 320;
@@ -347,7 +347,7 @@ namespace CommonControls.Code.MainPlayer.Data
 
         public void OpenInstanceSyncManageDialog()
         {
-            IXVELIO.WPF.Windows.RWindow.RWindow dlg = IXVELIO.WPF.Windows.RWindow.RWindow.WindowWrapperForDialog(content: new CommonControls.Controls.MainPlayer.InstanceSyncManage.InstanceSyncManage(), owner: mainWindowAsOwner);
+            IXVELIO.WPF.Windows.RWindow.RWindow dlg = IXVELIO.WPF.Windows.RWindow.RWindow.WindowWrapperForDialog(c: new CommonControls.Controls.MainPlayer.InstanceSyncManage.InstanceSyncManage(), owner: mainWindowAsOwner);
             dlg.Width = 600;
             dlg.MinWidth = 500;
             dlg.Height = 320;
@@ -653,11 +653,12 @@ namespace CommonControls.Code.MainPlayer.Data
                 Annotations.ELOGINRESULT eLoginResult = annotations.projectController.OpenProjectWithLogin(
                     cPostGresDatabase.Instance(),
                     args.userLoginEmail, enc,
-                    targetProjectID: args.projectID,
-                    targetGroupID: args.groupID,
-                    targetGroupName: args.groupName,
-                    rewriteProjectID: true,
-                    active_directory_get_group_factory: this.annotations.GetActiveDirectoryGroup);
+                    iWorkspaceID: null,
+                    iProjectID: args.projectID,
+                    iGroupID: args.groupID,
+                    sGroupName: args.groupName,
+                    iFrameNumber: null,
+                    GetActiveDirectory: this.annotations.GetActiveDirectoryGroup);
                 // Success, a license issue and a missing group need nothing more here. Any other
                 // result shows the errors and then, on a later dispatcher turn, tries auto-login
                 // and opens the login dialog with the command-line email filled in.
@@ -730,7 +731,7 @@ namespace CommonControls.Code.MainPlayer.Data
                             if (annotations.loggedInUser != null)
                             {
 
-                                WARNING_CONFIRMATION confirm = annotations.InitialiseWorkOnline(annotations.loggedInUser, AllowFileViaipAccess: false);
+                                WorkOnlineResult confirm = annotations.InitialiseWorkOnline(annotations.loggedInUser, AllowFileViaipAccess: false);
                                 if (confirm.success)
                                 {
                                     annotations.ImportQuameRo();

@@ -152,7 +152,7 @@ namespace CommonControls.Code.MainPlayer.Data
 
             // オーディオソースによって API 設定を切り換え。
             // 入力オーディオを使うならInput(入力オーディオ)、そうでないならOutput(Mixオーディオ)で各機能を設定。
-            if (audioSource == AudioSource.AudioSource)
+            if (audioSource == AudioSource.Default)
             {
                 // アプリケーション設定から設定
                 return appSet.general.useAudioSourceFromInput;
@@ -189,7 +189,7 @@ namespace CommonControls.Code.MainPlayer.Data
             else
             {
                 // 入力オーディオ
-                return this.AUDIO_INPUT_CHANNEL_MAX;
+                return AUDIO_INPUT_CHANNEL_MAX;
             }
         }
         #endregion

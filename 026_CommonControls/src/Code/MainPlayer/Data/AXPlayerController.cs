@@ -606,8 +606,8 @@ namespace CommonControls.Code.MainPlayer.Data {
         #endregion api
 
         #region QCReportManager
-        private QCReportManager _qcReportManager;
-        public QCReportManager qcReportManager
+        private CommonControls.Code.MainPlayer.AnnotationProject.QCReport.QCReportManager _qcReportManager;
+        public CommonControls.Code.MainPlayer.AnnotationProject.QCReport.QCReportManager qcReportManager
         {
             get { return _qcReportManager; }
             set { SetValue(ref _qcReportManager, value, "qcReportManager"); }

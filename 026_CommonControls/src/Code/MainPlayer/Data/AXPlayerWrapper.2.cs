@@ -17,6 +17,7 @@ namespace CommonControls.Code.MainPlayer.Data
         /// notifications for both this private name and the public read-only mirror, so bindings to
         /// either refresh together.
         /// </summary>
+        int nla;
         int _audioInputChannelsCountFromData
         {
             get { return nla; }
@@ -898,7 +899,7 @@ namespace CommonControls.Code.MainPlayer.Data
             return _AXPlayer.SetAudioLoudnessOutputSpeakerConfig(0, (int)(speakerConfig ?? (CommonControls.Code.MainPlayer.ApplicationSettings.AppSettings.LoudnessMonitor.LoudnessChannelLayouts)(-1)), 0);
         }
 
-        public void SetAudioLoudnessOutputSpeakerConfigs(ExObservableCollection<CommonControls.Code.MainPlayer.ApplicationSettings.AppSettings.LoudnessMonitor.OutputLoudnessMeasurementConfig> configs, int channelNoOffset)
+        public void SetAudioLoudnessOutputSpeakerConfigs(ExObservableCollection<CommonControls.Code.MainPlayer.ApplicationSettings.AppSettings.LoudnessMonitor.OutputLoudnessMeasurementConfig> configs, int channelNoOffset = 0)
         {
             // Index -1 clears all earlier output configs first, so configs that are disabled or
             // removed do not stay active.

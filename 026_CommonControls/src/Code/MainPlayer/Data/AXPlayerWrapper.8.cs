@@ -882,7 +882,7 @@ namespace CommonControls.Code.MainPlayer.Data
 
             var asset = assets.First();
             var parseResult = M3UReader.LoadM3Ufile(asset.path);
-            if (parseResult.status != M3UReader.ParseResult.Status.Success)
+            if (parseResult.status != M3UReader.ParseResult.ParseStatus.SUCCESS)
             {
                 return null;
             }

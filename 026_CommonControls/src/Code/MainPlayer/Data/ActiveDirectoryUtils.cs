@@ -484,7 +484,7 @@ namespace CommonControls.Code.MainPlayer.Data
                                 productVersion, licenseAppVersion, bAuthenticationOnly, ref iUserID,
                                 ref row, ref sLicense, ref bBlackListed, ref bWhiteListed,
                                 ref bMaxConcurrentUsersReached,
-                                ref sFTPSettings, ref lFTPMaxFileSize, ref sDomainCode, ref bCurio, ref bExcludedFromMFA);
+                                ref sFTPSettings, ref lFTPMaxFileSize, ref sDomainCode, ref bCurio, ref bExcludedFromMFA, false);
                             LogData(logger, "LDAP Sign in - Successfully processed license", Logger.LogState.LOG);
                         }
                     }

@@ -928,7 +928,7 @@ namespace CommonControls.Code.MainPlayer.Data
         {
             try
             {
-                CommonControls.Code.MainPlayer.Controls.Common.AXPlayerController axPlayerController = AXPlayerController.Instance(null, false, null);
+                AXPlayerController axPlayerController = AXPlayerController.Instance(null, false, null);
 
                 // Get the current license if one exists and check that the license is valid
                 if (MainPlayer.Applications.LicenseMgr.Instance().HasValidLicense)
@@ -970,7 +970,7 @@ namespace CommonControls.Code.MainPlayer.Data
 
                             // Generate an encrypted license from the user's email and license dates - will be used to login successfully on network license server next restart
 
-                            string sAutoLoginLicenseString = LicenseGenerator.GenerateLicense(sEmail, dtLicStartDate.ToUniversalTime(), dtLicExpDate.ToUniversalTime(), sAccessKey, Config.LicenseConfig.AppVersion);
+                            string sAutoLoginLicenseString = LicenseGenerator.GenerateLicense(sEmail, dtLicStartDate.ToUniversalTime(), dtLicExpDate.ToUniversalTime(), sLICGENKEY, Config.LicenseConfig.AppVersion);
 
                             return sAutoLoginLicenseString;
                         }
@@ -1044,7 +1044,7 @@ namespace CommonControls.Code.MainPlayer.Data
                 }
                 // Generate a new encrypted license based on updated available features from server and the license dates from the auto login license
 
-                string sServerRespondLicense = LicenseGenerator.GenerateLicense(sEmail, dtUTCLicStartDate, dtUTCLicEndDate, sAccessKey, Config.LicenseConfig.AppVersion); // default to  license app type
+                string sServerRespondLicense = LicenseGenerator.GenerateLicense(sEmail, dtUTCLicStartDate, dtUTCLicEndDate, sLICGENKEY, Config.LicenseConfig.AppVersion); // default to  license app type
 
                 return sServerRespondLicense;
             }

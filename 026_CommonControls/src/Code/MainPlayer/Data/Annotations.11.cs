@@ -245,7 +245,7 @@ namespace CommonControls.Code.MainPlayer.Data
                 // starts.
                 user.license = LicenseGenerator.PrioritiseServerLicenses(user.license, CreateServerLicenseFromHardwareLicense(user.userName),
                     user.userName, Config.appVersion,
-                    Config.ProductInfo.LicAppTypeInString, sAccessKey);
+                    Config.ProductInfo.LicAppTypeInString, sLICGENKEY);
 
                 AutoLoggedInEnabled = true;
                 CurrentConnectionOpen = true;
@@ -288,12 +288,12 @@ namespace CommonControls.Code.MainPlayer.Data
         public int CreateUser(string sEmail, string sPassword, int iRights, IrisUser.UserStatus iStatus = IrisUser.UserStatus.ACTIVE, bool bReturnUserIDIfExists = false)
         {
             // Create test license
-            LicenseDetails licenseDetails = LicenseGenerator.GenerateTrialLicense(sEmail, sAccessKey);
+            LicenseDetails licenseDetails = LicenseGenerator.GenerateTrialLicense(sEmail, sLICGENKEY);
             if (licenseDetails == null)
             {
                 return -1;
             }
-            string sLicense = LicenseGenerator.GenerateLicense(licenseDetails.Email, licenseDetails.dtUTCStartDate, licenseDetails.dtUTCEndDate, sAccessKey, Config.LicenseConfig.AppVersion);
+            string sLicense = LicenseGenerator.GenerateLicense(licenseDetails.Email, licenseDetails.dtUTCStartDate, licenseDetails.dtUTCEndDate, sLICGENKEY, Config.LicenseConfig.AppVersion);
             if (sLicense == null)
             {
                 return -1;
@@ -338,12 +338,12 @@ namespace CommonControls.Code.MainPlayer.Data
         {
             DataRow dr = db.Users_GetUserByEmail(sEmail);
             // Create test license
-            LicenseDetails licenseDetails = LicenseGenerator.GenerateTrialLicense(sEmail, sAccessKey);
+            LicenseDetails licenseDetails = LicenseGenerator.GenerateTrialLicense(sEmail, sLICGENKEY);
             if (licenseDetails == null)
             {
                 return -1;
             }
-            string sLicense = LicenseGenerator.GenerateLicense(licenseDetails.Email, licenseDetails.dtUTCStartDate, licenseDetails.dtUTCEndDate, sAccessKey, Config.LicenseConfig.AppVersion);
+            string sLicense = LicenseGenerator.GenerateLicense(licenseDetails.Email, licenseDetails.dtUTCStartDate, licenseDetails.dtUTCEndDate, sLICGENKEY, Config.LicenseConfig.AppVersion);
             if (sLicense == null)
             {
                 return -1;
@@ -605,7 +605,7 @@ namespace CommonControls.Code.MainPlayer.Data
 
                     // The timecode frame is taken relative to the player's current first timecode.
                     // For example, annotation frame 1100 with a first frame of 1000 returns 100.
-                    long lFirstFrame = IXVELIO.Util.SMPTE12M.ConvertTimeStringToFrame((axCtrl.GetCurrentTimecodeString().Split(new char[] { ';', ':' })), axCtrl.FrameRate, axCtrl.isDropFrame);
+                    long lFirstFrame = IXVELIO.Util.SMPTE12M.ConvertTimeStringToFrame((axCtrl.GetCurrentTimecodeString(0).Split(new char[] { ';', ':' })), axCtrl.FrameRate, axCtrl.isDropFrame);
                     long lAnnotationFrame = IXVELIO.Util.SMPTE12M.ConvertTimeStringToFrame(tcComponents, axCtrl.FrameRate, axCtrl.isDropFrame);
 
                     return (int)(lAnnotationFrame - lFirstFrame);
@@ -629,7 +629,7 @@ namespace CommonControls.Code.MainPlayer.Data
                     // The frame rectangle, the DPI and the current timecode all come from the live
                     // player. Shape positions and annotation frames are therefore tied to the
                     // asset that is loaded now.
-                    var ret = GetAnnotationsFromDatabase(iProjectID, iLoggedInUserID, db, iLeft, iTop, iWidth, iHeight, dpiX, dpiY, axPlayerController.GetCurrentTimecodeString(), axPlayerController.FrameRate, axPlayerController.isDropFrame, axPlayerController.currentAssetPackage, axPlayerController.currentAssetPackage.isNetworkStream);
+                    var ret = GetAnnotationsFromDatabase(iProjectID, iLoggedInUserID, db, iLeft, iTop, iWidth, iHeight, dpiX, dpiY, axPlayerController.GetCurrentTimecodeString(0), axPlayerController.FrameRate, axPlayerController.isDropFrame, axPlayerController.currentAssetPackage, axPlayerController.currentAssetPackage.isNetworkStream);
                     CountDataDetections(ret, axPlayerController);
                     return ret;
                 }                

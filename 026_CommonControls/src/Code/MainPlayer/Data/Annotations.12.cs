@@ -59,7 +59,7 @@ namespace CommonControls.Code.MainPlayer.Data
 
             ProcessCounts(
                 projectAnnotations,
-                p => p.DataDetection,
+                p => p.dataDetections?.DataDetectionList?.FirstOrDefault(),
                 (p, count) => 
                 {
                     p.CountDataDetections = count;

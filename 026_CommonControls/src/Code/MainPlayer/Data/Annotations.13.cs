@@ -51,7 +51,7 @@ namespace CommonControls.Code.MainPlayer.Data
                     {
                         annotation = annotations[i];
 
-                        if (annotation.type == ANNOTATION_TYPE.STANDARD)
+                        if (annotation.type == Annotation.ANNOTATION_TYPE.STANDARD)
                         {
                             bStandardAnnotationsAtSamePosition = true;
                         }
@@ -65,7 +65,7 @@ namespace CommonControls.Code.MainPlayer.Data
                         {
                             if (annotations[j].frameNumber == iFrame)
                             {
-                                if (annotations[j].type == ANNOTATION_TYPE.STANDARD)
+                                if (annotations[j].type == Annotation.ANNOTATION_TYPE.STANDARD)
                                 {
                                     bStandardAnnotationsAtSamePosition = true;
                                 }

@@ -31,6 +31,11 @@ namespace CommonControls.Code.MainPlayer.Data
         public ObservableCollection<int> SelectedShapeIDs { get; set; } = new ObservableCollection<int>();
         public bool AutoLoggedInEnabled { get; set; }
         public ActiveDirectorySettings activeDirectorySettings { get; set; }
+        // True once GetActiveDirectorySettings found Active Directory enabled in the database.
+        public bool ActiveDirectoryDetected => activeDirectorySettings != null && activeDirectorySettings.ActiveDirectoryEnabled;
+        // The file the annotated frame was last saved to, so a plain Save reuses it; null when
+        // none (and after leaving annotation mode).
+        public SavedBitmapFileDetails SavedBitmapFile { get; set; }
         public ProjectController projectController { get; set; }
         public AccountManager accountManager { get; set; }
         // Set when a start (command line, hyperlink, auto-login) asks for a project (a QuameRo
@@ -43,6 +48,15 @@ namespace CommonControls.Code.MainPlayer.Data
         private AnnotationsDBHelper m_dbHelper;
         private CommonControls.Controls.MainPlayer.MainPlayer m_mainPlayer;
         private Annotation.ANNOTATION_TYPE annotationType;
+        // Whether shapes on the clipboard were cut or copied; NONE when nothing is on it.
+        public eClipBoardMode clipboardMode { get; set; }
+        // The workspaces that hold projects, as read for the logged-in user; dropped at logout.
+        public System.Collections.Generic.List<int> workspacesListContainingProjects { get; set; }
+        private bool bCheckedWorkspaceIDsUpdated;
+        // The tree nodes (project IDs) to select once the workspace view changes; null when none.
+        public string sSelectNodesOnWorkspaceChange { get; set; }
+        // Width of an annotation's stored thumbnail, as the annotation panel stores them.
+        private const int m_iThumbnailWidth = 640;
 
         // The workers behind the blocking import, export and XML-export calls, their database
         // helpers and the results they hand back ("1" for a workspace import or export that worked).

@@ -693,7 +693,7 @@ namespace CommonControls.Code.MainPlayer.Data
                     int iProjectPostionRef = db.getProjectPositionReference(currentProject.ProjectID);
 
                     // the database stuff uses timecode rather than frames because it's not equipped to deal with postion references
-                    long iFrame = ConvertTimeCodeToFrame(owner.GetCurrentTimecodeString(0), owner.FrameRate);
+                    long iFrame = VideoMaths.ConvertTimeCodeToFrame(owner.GetCurrentTimecodeString(0), owner.FrameRate);
                     
                     db.annotations_UpdateEditedAnnotation(ealist, iProjectPostionRef, (int)owner.positionDisplayMode, owner.FrameRate, owner.isDropFrame, iFrame);
 

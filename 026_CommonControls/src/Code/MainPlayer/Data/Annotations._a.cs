@@ -65,7 +65,7 @@ namespace CommonControls.Code.MainPlayer.Data
                     foreach (WorkspaceDetails.Settings.PreDefinedAddedAnnotationMessages preDefinedMessage in enabledMessages)
                     {
                         long? frameNumber = null;
-                        if (preDefinedMessage.mode == WorkspaceDetails.Settings.PreDefinedAddedAnnotationMessages.Mode.PERCENT)
+                        if (preDefinedMessage.mode == WorkspaceDetails.Settings.PreDefinedAddedAnnotationMessages.Mode.POSITION_IN_PERCENT)
                         {
                             // PERCENT maps 0..100 onto frames 0..totalFrames-1. With 1001 frames,
                             // 25% gives (long)(0.25 * 1000) = 250, and the cast truncates rather

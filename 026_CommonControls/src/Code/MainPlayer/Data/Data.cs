@@ -818,7 +818,8 @@ namespace CommonControls.Code.MainPlayer.Data
             Rectangle,
             Ellipse,
             Arrow,
-            None
+            None,
+            Image
         }
 
         public enum eLineType

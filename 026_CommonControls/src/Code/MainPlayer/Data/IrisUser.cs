@@ -319,7 +319,8 @@ namespace CommonControls.Code.MainPlayer.Data
         {
             ACTIVE = 1,
             DELETED = 2,
-            PENDING = 3
+            PENDING = 3,
+            EXPIRED = 4
         }
 
         private string _license;

@@ -11,6 +11,7 @@ using CommonClass;
 using CommonControls.Code.MainPlayer;
 using CommonControls.Code.MainPlayer.ApplicationSettings;
 using CommonControls.Code.MainPlayer.Data;
+using CommonControls.Controls.MainPlayer.Dialog.Subtitles;
 using static CommonControls.Controls.MainPlayer.Dialog.Subtitles.SubtitlesViewer;
 using IXVELIO.Object;
 using IXVELIO.ProgramPattern;
@@ -86,8 +87,8 @@ namespace CommonControls.Code.MainPlayer.Data
                     }
                     else
                     {
-                        dblInTime = Math.Round(paragraph.ConvertTCToDouble(sTCIn), 3);
-                        dblOutTime = Math.Round(paragraph.ConvertTCToDouble(sTCOut), 3);
+                        dblInTime = Math.Round(paragraph.ConvertTCToDouble(sTCIn, axPlayerController.FrameRate), 3);
+                        dblOutTime = Math.Round(paragraph.ConvertTCToDouble(sTCOut, axPlayerController.FrameRate), 3);
                     }
 
                     dsr = new SubtitlesViewer.SubtitleRow(iIndex, sTCIn, sTCOut, paragraph.Text, dblInTime, dblOutTime, paragraph.ForcedSubtitle, "Pop On", -1, -1, -1, -1, -1, 0, 0, subtitles.SubtitleType, paragraph.displayTimeTooShort);

@@ -56,15 +56,15 @@ namespace CommonControls.Code.MainPlayer.Data
                         }
                         if(getSubtitleTrackParam != null)
                         {
-                            SubtitleStartOffset subtitleStartOffset = new SubtitleStartOffset();
+                            AssetPackage.SubtitleStartOffset subtitleStartOffset = new AssetPackage.SubtitleStartOffset();
 
                             if (subtitle.offsetSettings.startOffsetType == Subtitle.OffsetSettings.StartOffsetType.OffsetMilliseconds)
                             {
-                                subtitleStartOffset.offsetType = StartOffsetType.OffsetMilliseconds;
+                                subtitleStartOffset.offsetType = StartOffsetType.Time;
                             }
                             else
                             {
-                                subtitleStartOffset.offsetType = StartOffsetType.OffsetTimeCode;
+                                subtitleStartOffset.offsetType = StartOffsetType.Timecode;
                             }
                             if (subtitle.offsetSettings.negativeOffset)
                             {
@@ -84,10 +84,10 @@ namespace CommonControls.Code.MainPlayer.Data
                                     subtitleStartOffset.offsetInTimecode = new StartOffsetTimeCode();
                                 }
                                 subtitleStartOffset.offsetInTimecode.isNegative = subtitle.offsetSettings.startOffsetTimecode.isNegative;
-                                subtitleStartOffset.offsetInTimecode.hour = subtitle.offsetSettings.startOffsetTimecode.hour;
-                                subtitleStartOffset.offsetInTimecode.min = subtitle.offsetSettings.startOffsetTimecode.min;
-                                subtitleStartOffset.offsetInTimecode.sec = subtitle.offsetSettings.startOffsetTimecode.sec;
-                                subtitleStartOffset.offsetInTimecode.frame = subtitle.offsetSettings.startOffsetTimecode.frame;
+                                subtitleStartOffset.offsetInTimecode.hour = (short)subtitle.offsetSettings.startOffsetTimecode.hour;
+                                subtitleStartOffset.offsetInTimecode.min = (short)subtitle.offsetSettings.startOffsetTimecode.min;
+                                subtitleStartOffset.offsetInTimecode.sec = (short)subtitle.offsetSettings.startOffsetTimecode.sec;
+                                subtitleStartOffset.offsetInTimecode.frame = (short)subtitle.offsetSettings.startOffsetTimecode.frame;
                             }
                             // The offset is saved to the asset package and to the database, so it
                             // persists with the project rather than only in the player.
@@ -178,7 +178,7 @@ namespace CommonControls.Code.MainPlayer.Data
             {
                 bOffsetChanged = true;
             }
-            else if (appsettings.subtitle.startOffsetType == StartOffsetType.OffsetMilliseconds)
+            else if (appsettings.subtitle.startOffsetType == StartOffsetType.Time)
             {
                 if (subtitleSettings.SubtitleOffset != appsettings.subtitle.startOffset)
                 {

@@ -183,7 +183,7 @@ namespace CommonControls.Code.MainPlayer.Data
                 {
                     bool bTestForOldBadFormat301 = false;
                     bool bTestForDropFrameTimeCode = false;
-                    Boolean validSCCFrameRateResult = Captions_Decoder.ScenaristClosedCaption.CheckFor2997TimeCode(s, out bTestForOldBadFormat301, out bTestForDropFrameTimeCode);
+                    Boolean validSCCFrameRateResult = Captions_Decoder.ScenaristClosedCaption.CheckFor2997TimeCode(s, ref bTestForOldBadFormat301, ref bTestForDropFrameTimeCode);
                     // The rate is truncated to hundredths, so 29.97002997 becomes 2997. A 30.0 fps
                     // video gives 3000 and does not match.
                     bool bVideoIs30fps = (Int32)(m_dblVideoFrameRate * 100) == 2997;

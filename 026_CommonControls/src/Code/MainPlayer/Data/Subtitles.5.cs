@@ -74,10 +74,10 @@ namespace CommonControls.Code.MainPlayer.Data
 			startOffsetRef.offsetType           = startOffset.startOffsetType == Subtitle.OffsetSettings.StartOffsetType.Time ? AppSettings.Subtitle.StartOffsetType.Time : AppSettings.Subtitle.StartOffsetType.Timecode;
 			startOffsetRef.offsetInMilliseconds = startOffset.startOffset;
 			startOffsetRef.offsetInTimecode.isNegative = startOffset.startOffsetTimecode.isNegative;
-			startOffsetRef.offsetInTimecode.hour       = startOffset.startOffsetTimecode.hour;
-			startOffsetRef.offsetInTimecode.min        = startOffset.startOffsetTimecode.min;
-			startOffsetRef.offsetInTimecode.sec        = startOffset.startOffsetTimecode.sec;
-			startOffsetRef.offsetInTimecode.frame      = startOffset.startOffsetTimecode.frame;
+			startOffsetRef.offsetInTimecode.hour       = (short)startOffset.startOffsetTimecode.hour;
+			startOffsetRef.offsetInTimecode.min        = (short)startOffset.startOffsetTimecode.min;
+			startOffsetRef.offsetInTimecode.sec        = (short)startOffset.startOffsetTimecode.sec;
+			startOffsetRef.offsetInTimecode.frame      = (short)startOffset.startOffsetTimecode.frame;
 
 		}
 

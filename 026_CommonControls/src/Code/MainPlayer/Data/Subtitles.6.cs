@@ -696,11 +696,11 @@ namespace CommonControls.Code.MainPlayer.Data
             return null;
         }
 
-        public List<ExternalSubtitle> GetSubtitleMetadata()
+        public List<AssetMetadata.ExternalSubtitle> GetSubtitleMetadata()
         {
             if (subtitleTrackDetailsList != null)
             {
-                List<ExternalSubtitle> metadata = new List<ExternalSubtitle>();
+                List<AssetMetadata.ExternalSubtitle> metadata = new List<AssetMetadata.ExternalSubtitle>();
                 //Iterate over the non-live subtitle tracks
                 for (int i= NumLiveEmbeddedTracks; i < subtitleTrackDetailsList.Count; i++)
                 {
@@ -709,7 +709,7 @@ namespace CommonControls.Code.MainPlayer.Data
                     //extract the track name, filename (Location), language and track name
                     GetTrackInfo(track, out string subFileName, out string subTrackName, out string subLanguage);
 
-                    ExternalSubtitle subtitleMetadata = new ExternalSubtitle();
+                    AssetMetadata.ExternalSubtitle subtitleMetadata = new AssetMetadata.ExternalSubtitle();
 
                     subtitleMetadata.type = subTrackName;
                     if (!string.IsNullOrEmpty(track.containsSubtype))

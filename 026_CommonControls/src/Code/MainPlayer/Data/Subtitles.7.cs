@@ -871,7 +871,7 @@ namespace CommonControls.Code.MainPlayer.Data
 
             void captionsDecoderProcess(CaptionsDecoderLibrary.CaptionsDecoderLibrary decoder)
             {
-                decoder.Process();
+                decoder.ProcessSubtitles(AXPlayerController.Instance().isGUIMode());
             }
             // The decoder runs on its own thread while this thread polls every millisecond until
             // it ends, so the call still returns only after decoding completes; results are read

@@ -545,7 +545,7 @@ namespace CommonControls.Code.MainPlayer.Data
 				
 				if(appSettings.subtitle.useCTCtimecode)
 				{
-					long frames = VideoMaths.ConvertTimeToFramesWithRounding(searchParam, bRoundUpFrameNumber, axPlayerController.FrameRate);
+					long frames = VideoMaths.ConvertTimeToFramesWithRounding(reference, bRoundUpFrameNumber, axPlayerController.FrameRate);
 					axPlayerController.Pause();
 
 					//Go there playing/stopped dont check pause as this would mean also having to play when

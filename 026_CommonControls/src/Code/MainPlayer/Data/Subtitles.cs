@@ -667,12 +667,12 @@ namespace CommonControls.Code.MainPlayer.Data
                             if (sInPoint.StartsWith("-"))
                             {
                                 bInTimeInvalid = true;
-                                dbInInSeconds = -Math.Round(paragraph.ConvertTCToDouble(sInPoint.Substring(1)), 3);
+                                dbInInSeconds = -Math.Round(paragraph.ConvertTCToDouble(sInPoint.Substring(1), axPlayerController.FrameRate), 3);
                                 sInTimeMsg = Strings.TCOutOfRange;
                             }
                             else
                             {
-                                dbInInSeconds = Math.Round(paragraph.ConvertTCToDouble(sInPoint), 3);
+                                dbInInSeconds = Math.Round(paragraph.ConvertTCToDouble(sInPoint, axPlayerController.FrameRate), 3);
                                 long lTempFrame = IXVELIO.Util.VideoMaths.ConvertTimeCodeToFrame(sInPoint, axPlayerController.FrameRate) - iControlTimeCode;
                                 // When the control time code is in use it has already been
                                 // subtracted as the origin, so the start offset and rollover step
@@ -710,12 +710,12 @@ namespace CommonControls.Code.MainPlayer.Data
                             if (sOutPoint.StartsWith("-"))
                             {
                                 bOutTimeInvalid = true;
-                                dbOutInSeconds = -Math.Round(paragraph.ConvertTCToDouble(sOutPoint.Substring(1)), 3);
+                                dbOutInSeconds = -Math.Round(paragraph.ConvertTCToDouble(sOutPoint.Substring(1), axPlayerController.FrameRate), 3);
                                 sOutTimeMsg = Strings.TCOutOfRange;
                             }
                             else
                             {
-                                dbOutInSeconds = Math.Round(paragraph.ConvertTCToDouble(sOutPoint), 3);
+                                dbOutInSeconds = Math.Round(paragraph.ConvertTCToDouble(sOutPoint, axPlayerController.FrameRate), 3);
                                 long lTempFrame = IXVELIO.Util.VideoMaths.ConvertTimeCodeToFrame(sOutPoint, axPlayerController.FrameRate) - iControlTimeCode;
                                 if (appSettings.subtitle.useCTCtimecode == false)
                                 {                                    

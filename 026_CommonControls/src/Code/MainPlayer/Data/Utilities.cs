@@ -24,6 +24,17 @@ namespace CommonControls.Code.MainPlayer.Data
             return AssetPackage.Deserialize(self.Serialize());
         }
     }
+    public static class ObservableCollectionExtensions
+    {
+        /// <summary>
+        /// Adds the items one by one, so each raises its own collection change.
+        /// </summary>
+        public static void AddRange<T>(this System.Collections.ObjectModel.ObservableCollection<T> self, IEnumerable<T> items)
+        {
+            foreach (T item in items)
+                self.Add(item);
+        }
+    }
     /// <summary>
     /// Holds the data of a received subtitle event
     /// </summary>

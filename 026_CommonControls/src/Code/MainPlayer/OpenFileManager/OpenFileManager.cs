@@ -10,6 +10,8 @@ using System.ComponentModel;
 using CommonControls.Code.MainPlayer.OpenFileManager.Handlers;
 using static IrisDB.cPostGresDatabase;
 using static IXVELIO.Util.Logger;
+using Logger = IXVELIO.Util.Logger;
+using cPostGresDatabase = IrisDB.cPostGresDatabase;
 using CommonControls.resources;
 using System.IO;
 using CommonControls.Code.MainPlayer.WebSocket;
@@ -275,7 +277,7 @@ namespace CommonControls.Code.MainPlayer.OpenFileManager
             {
                 var err = string.Format(Strings.FileCannotOpen, filePath);
                 AXPlayerController.Instance().AddLog(err, Logger.LogState.Error);
-                AXPlayerController.Instance().api.Log.Log(cPostGresDatabase.LogLevel.Error, err);
+                AXPlayerController.Instance().api.Log.Log(cPostGresDatabase.LogLevel.ERROR, err);
                 result.ErrorCode = OpenFileResult.eErrorCode.FileNotExists;
                 return result;
             }
@@ -427,7 +429,7 @@ namespace CommonControls.Code.MainPlayer.OpenFileManager
                 }
             }
             
-            if (assetPackage.type == AssetPackage.Type.UNKNOWN || assetPackage.type == AssetPackage.Type.DCP_CUSTOM || assetPackage.type == AssetPackage.Type.IMF || assetPackage.type == AssetPackage.Type.IMF_CUSTOM)
+            if (assetPackage.type == AssetPackage.Type.DCP_CUSTOM || assetPackage.type == AssetPackage.Type.IMF || assetPackage.type == AssetPackage.Type.IMF_CUSTOM)
             {
                 //這幾種格式目前都先關著
                 assetPackage.enableSubtitlePreProcessingForVideoSourceFile = false;

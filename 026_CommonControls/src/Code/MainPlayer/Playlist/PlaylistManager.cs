@@ -572,7 +572,7 @@ namespace CommonControls.Code.MainPlayer.Playlist
             bool toAppendItemToCurrent = false;
             switch (playlistActionWhenOpenFile)
             {
-                case AppSettings.Playlist.PlaylistActionWhenOpenFile.End:
+                case AppSettings.Playlist.PlaylistActionWhenOpenFile.Default:
                     toAppendItemToCurrent = false;
                     break;
                 case AppSettings.Playlist.PlaylistActionWhenOpenFile.AppendFile:
@@ -991,7 +991,7 @@ namespace CommonControls.Code.MainPlayer.Playlist
 
             //load & parse file            
             M3UReader.ParseResult rs = M3UReader.LoadM3Ufile(filepath);
-            if (rs.status == ParseStatus.SUCCESS)
+            if (rs.status == M3UReader.ParseResult.ParseStatus.SUCCESS)
             {
                 //convert
                 List<Playlist.PlaylistItem> items = ConvertM3UToPlayistItems(rs.m3u);

@@ -1,5 +1,4 @@
 using static CommonControls.Code.MainPlayer.Data.Annotations;
-using IrisServer.Data;
 using System;
 
 namespace CommonControls.Code.MainPlayer.Projects

@@ -6,8 +6,6 @@ using System.Windows;
 using CommonControls.Code.MainPlayer.Data;
 using CommonControls.Controls.MainPlayer.QcJob;
 using IrisQCManagerWebAPI.Data;
-using IrisQCManagerWebAPI.Manager;
-using SelvaTec.CommonClass;
 using IXVELIO.Diagnostics;
 using IXVELIO.ProgramPattern;
 using IXVELIO.WPF.Windows;

@@ -1,5 +1,7 @@
-using QCReportManager;
+using static CommonControls.Code.MainPlayer.AnnotationProject.QCReport.QCReportManager;
 using IXVELIO;
+using IXVELIO.Video;
+using IXVELIO.DataTypeHandle;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -17,27 +19,24 @@ using CommonControls.Code.MainPlayer.ApplicationSettings;
 using CommonControls.Code.MainPlayer.Data;
 using CommonControls.Code.MainPlayer.Database;
 using CommonControls.resources;
-using QCCommon.Data.Database.Common;
-using QcEvaluator;
-using ScalableTextBox;
 using System.ComponentModel;
 
-using VideoPlayerLib;
 using static CommonControls.Code.MainPlayer.ApplicationSettings.MainDockingManager;
 using static CommonControls.Controls.MainPlayer.OpenAsset.EditableAssetTracks.EditableAssetTracks;
 
 using static CommonControls.Code.MainPlayer.Data.AXPlayerController;
-using static CommonControls.Controls.MainPlayer.AnnotationProject.AnnotationProjectManagerControl;
 using static CommonControls.Code.MainPlayer.Data.QCReportAnnotation;
 using static CommonControls.Code.MainPlayer.Database.cPostGresDatabase;
 using Newtonsoft.Json;
 using static CommonControls.Code.MainPlayer.AnnotationProject.Import3rdPartyReportHelper;
 using CommonClass.Applications;
 using static CommonControls.Code.MainPlayer.Data.Annotations;
-using VideoControlManager = CommonControls.Controls.MainPlayer.OpenAsset.VideoControlManager.VideoControlManager;
 
 namespace CommonControls.Code.MainPlayer.ReportManager
 {
+    // Inside the namespace so that Annotations names the player's class, not the CommonControls.Annotations namespace.
+    using Annotations = CommonControls.Code.MainPlayer.Data.Annotations;
+
     public class ReportManager : System.ComponentModel.INotifyPropertyChanged
     {
         [field: NonSerialized]
@@ -579,7 +578,7 @@ namespace CommonControls.Code.MainPlayer.ReportManager
             {
                 try
                 {
-                    db.annotations_InsertAnnotationFromQCReport(parsedReport.Data.listQCAnnotations, parsedReport.Data.generalMessages, projectID, userID, 1, fromInterrupt: false);
+                    db.annotations_InsertAnnotationFromQCReport(parsedReport.Data.listQCAnnotations, parsedReport.Data.generalMessages, projectID, userID, 1, false);
                     ret.Success = true;
                 }
                 catch (Exception) { ret.ErrorMsgs.Add("Failed to import qc report file to database."); }

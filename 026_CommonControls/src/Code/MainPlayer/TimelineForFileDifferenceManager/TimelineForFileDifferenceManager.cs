@@ -72,6 +72,23 @@ namespace CommonControls.Code.MainPlayer.TimelineForFileDifferenceManager
             FireSeriesChanged();
         }
 
+        /// <summary>
+        /// Takes every category and series of the given types off the timeline, as
+        /// TimelineManager.ClearTimelinesByType does.
+        /// </summary>
+        public void ClearTimelinesByType(System.Type categoryType, System.Type seriesTypes)
+        {
+            if (Data is null) return;
+
+            if (!Data.Categories.IsNullOrEmpty() && categoryType != null)
+                Data.Categories.RemoveAll(c => categoryType.IsAssignableFrom(c.GetType()));
+
+            if (!Data.Series.IsNullOrEmpty() && seriesTypes != null)
+                Data.Series.RemoveAll(s => seriesTypes.IsAssignableFrom(s.GetType()));
+
+            FireSeriesChanged();
+        }
+
         private void FireSeriesChanged()
         {
             if (Data is null) return;

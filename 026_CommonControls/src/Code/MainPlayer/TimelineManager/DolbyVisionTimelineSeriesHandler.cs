@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using CommonClass.Data.Extras_and_Events;
 using System.ComponentModel;
 using IXVELIO.DataTypeHandle;
 using System.Windows;

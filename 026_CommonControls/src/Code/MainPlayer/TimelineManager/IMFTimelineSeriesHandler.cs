@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
-using CommonClass.Data.Extras_and_Events;
 using IXVELIO.Object;
 
 namespace CommonControls.Code.MainPlayer.TimelineManager
@@ -119,7 +118,7 @@ namespace CommonControls.Code.MainPlayer.TimelineManager
             {
                 CommonClass.Data.AssetPackage.Asset.CompositionData compositionData = new CommonClass.Data.AssetPackage.Asset.CompositionData
                 {
-                    valueType = CommonClass.Data.AssetPackage.Asset.CompositionData.ValueType.ValueInEditRate,
+                    valueType = CommonClass.Data.AssetPackage.Asset.CompositionData.ValueType.FRAME,
                     entryPoint = markerResource.EntryPoint,
                     duration = markerResource.Duration,
                     editRate = markerResource.EditRate,

@@ -1,7 +1,5 @@
 using CommonControls.Code.MainPlayer.Data;
 using CommonControls.Controls.MainPlayer.Timeline.Data;
-using CommonClass.DockObjects;
-using CommonClass.DockObjects.ApplicationPanelTabs.CommonControlTabItem.Shared;
 using Newtonsoft.Json;
 using IXVELIO.WPF.Bindings.Converters;
 using System;

@@ -9,13 +9,13 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using CommonClass;
-using CommonClass.MetadataRating;
 using CommonControls.Code;
 using CommonControls.Code.MainPlayer;
 using CommonControls.Code.MainPlayer.Data;
 using CommonControls.Code.MainPlayer.Encompass;
 using CommonControls.Code.MainPlayer.ISRReport;
 using CommonControls.Code.MainPlayer.ReportManager;
+using CommonControls.Code.MainPlayer.AnnotationProject.QCReport;
 using CommonControls.Controls.MainPlayer.Timeline;
 using CommonControls.Controls.MainPlayer.Timeline.Data;
 using CommonControls.Controls.MainPlayer.Timeline.UnsavedTimelinePrompt;
@@ -161,7 +161,7 @@ namespace CommonControls.Code.MainPlayer.TimelineManager
 
             };
             // The category is only handed over when it has at least one series.
-            timelineManager.SetTimelineSeriesWithCategory(timelineSeriesWithCategory, isBypassTreeGet: false);
+            timelineManager.SetTimelineSeriesWithCategory(timelineSeriesWithCategory, false);
             timelineManager.FireDataChanged();
         }
         QCReportCategory PrepareSeries(List<QCReportManager.ReportData> datas)
@@ -347,7 +347,7 @@ namespace CommonControls.Code.MainPlayer.TimelineManager
 
 
             };
-            timelineManager.SetTimelineSeriesWithCategory(timelineSeriesWithCategory, isBypassTreeGet: false);
+            timelineManager.SetTimelineSeriesWithCategory(timelineSeriesWithCategory, false);
             timelineManager.FireDataChanged();
         }
         ISRReportCategory PrepareSeries(ISRReportManager.ISRReportData data)
@@ -515,7 +515,7 @@ namespace CommonControls.Code.MainPlayer.TimelineManager
 
 
             };
-            timelineManager.SetTimelineSeriesWithCategory(timelineSeriesWithCategory, isBypassTreeGet: false);
+            timelineManager.SetTimelineSeriesWithCategory(timelineSeriesWithCategory, false);
             timelineManager.FireDataChanged();
         }
         EncompassCategory PrepareEncompassSeries(EncompassManager.EncompassMetadata data)

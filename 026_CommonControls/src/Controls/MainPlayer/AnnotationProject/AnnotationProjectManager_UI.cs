@@ -1,11 +1,6 @@
 using CommonControls.Code.MainPlayer;
 using CommonControls.Code.MainPlayer.AnnotationProject;
-using CommonControls.Code.MainPlayer.AnnotationProject.MarkerManager;
-using CommonControls.Code.MainPlayer.AnnotationProject.ReportManager;
-using CommonControls.Code.MainPlayer.Annotations;
 using CommonControls.Code.MainPlayer.Data;
-using CommonControls.Code.MainPlayer.Dialog;
-using CommonControls.Code.MainPlayer.Window;
 using CommonControls.Controls.MainPlayer.Dialog.Annotations;
 using IXVELIO.DataTypeHandle;
 using IXVELIO.Object;
@@ -17,15 +12,9 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
-using CommonControls.Controls.MainPlayer.ReportManager;
-using CommonControls.Code.MainPlayer.AnnotationProject.ProjectExport;
-using CommonControls.Code.MainPlayer.AnnotationProject.FindReplaceManager;
 using CommonControls.Code.MainPlayer.AnnotationProject.QCResultManager;
 using Newtonsoft.Json;
 using System.ServiceModel;
-using WcfServiceLibrary;
-using IrisServer.Code.Manager;
-using IrisServer.Code.Foundation;
 
 namespace CommonControls.Controls.MainPlayer.AnnotationProject
 {

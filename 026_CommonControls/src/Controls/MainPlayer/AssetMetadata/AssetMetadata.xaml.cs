@@ -18,7 +18,6 @@ using System.Runtime;
 using System.ServiceModel;
 using System.ServiceModel.Description;
 
-using Class.XMLSerialization;
 
 using IXVELIO.DataTypeHandle;
 using IXVELIO.WPF.Transversing;
@@ -29,18 +28,9 @@ using IXVELIO.WPF;
 
 using CommonControls.Controls.MainPlayer.Util.UI;
 using CommonControls.Code.MainPlayer.Data;
-using CommonControls.Code.MainPlayer.Data.AssetMetadata;
-using PREXCTRL_INTERFACE;
-using CommonControls.Controls.SharedUtil.ButtonProcessingInfo;
+using static CommonControls.Code.MainPlayer.Data.AssetMetadata;
 using CommonControls.Code.MainPlayer.AssetMetadataValidations;
-using CommonControls.Communication.VQWebApi.Retrieval.Assets;
-using CommonControls.Communication.VQWebApi.Retrieval.AssetsMetadata;
-using CommonControls.Communication.VQWebApi.DataTypes.Project;
-using CommonControls.Communication.VQWebApi.DataTypes.AssetProperties;
-using CommonControls.Communication.VQWebApi.DataTypes.AssetPropertyField;
-using CommonControls.Communication.VQWebApi.Others.GetObjects;
 
-using VidCtrl_PLAYERCONTROL_Lib;
 using System.Web;
 using System.Windows.Interop;
 using CommonControls.Code.MainPlayer;

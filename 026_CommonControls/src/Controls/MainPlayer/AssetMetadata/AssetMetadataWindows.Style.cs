@@ -16,7 +16,6 @@ using IXVELIO.WPF.Bindings.Converters;
 using IXVELIO.WPF.AttachedProperty;
 using IXVELIO.WPF.Transversing;
 
-using CommonControls.Controls.CurioControls.AssetDbQueryWindow;
 using CommonControls.Code.MainPlayer;
 
 using IrisWebServerLibrary;

@@ -1,6 +1,6 @@
 using CommonControls.Code.MainPlayer.AssetMetadataValidations;
 using CommonControls.Code.MainPlayer.AudioLoudnessManager;
-using CommonControls.Code.MainPlayer.Data.AssetMetadata;
+using static CommonControls.Code.MainPlayer.Data.AssetMetadata;
 using IXVELIO.Object;
 using IXVELIO.WPF.Bindings.Converters;
 using System;

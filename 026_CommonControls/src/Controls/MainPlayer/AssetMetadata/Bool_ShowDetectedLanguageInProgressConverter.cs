@@ -3,7 +3,6 @@ using System.Linq;
 using System.Reactive.Linq;
 using System.Security.AccessControl;
 using System.Windows.Data;
-using CommonControls.Code.DebugAssistant;
 using CommonControls.Code.MainPlayer;
 using CommonControls.Code.MainPlayer.Data;
 using IXVELIO.WPF.Bindings.Converters;

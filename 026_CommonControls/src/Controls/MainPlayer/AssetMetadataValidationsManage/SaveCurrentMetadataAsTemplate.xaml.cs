@@ -53,7 +53,7 @@ namespace CommonControls.Controls.MainPlayer.AssetMetadataValidationsManage
         /// </summary>
         public SaveCurrentMetadataAsTemplate()
         {
-            AssetMetadata assetMetadata = AXPlayerController.Instance().assetMetadata;
+            Code.MainPlayer.Data.AssetMetadata assetMetadata = AXPlayerController.Instance().assetMetadata;
             // For example "C:\clips\intro.mov" becomes "intro".
             TemplateDescription = System.IO.Path.GetFileNameWithoutExtension(assetMetadata.videos.First().filename);
 

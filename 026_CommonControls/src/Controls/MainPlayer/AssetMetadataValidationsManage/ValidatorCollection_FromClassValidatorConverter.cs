@@ -1,6 +1,6 @@
 using CommonControls.Code.MainPlayer.AssetMetadataValidations;
-using CommonControls.Code.MainPlayer.Data.AssetMetadata;
-using CommonControls.Code.MainPlayer.Data.AssetMetadata.AS_11;
+using static CommonControls.Code.MainPlayer.Data.AssetMetadata;
+using static CommonControls.Code.MainPlayer.Data.AssetMetadata.AS_11;
 using IXVELIO.Validations;
 using IXVELIO.WPF.Controls;
 using System;

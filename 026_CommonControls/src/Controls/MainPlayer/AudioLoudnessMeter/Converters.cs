@@ -1,10 +1,6 @@
-using CommonControls.Code.Exceptions;
 using CommonControls.Code.MainPlayer.ApplicationSettings;
 using CommonControls.Code.MainPlayer.AudioLoudnessManager;
-using CommonControls.Code.MainPlayer.Data.AXPlayerWrapper;
-using CommonControls.Controls.MainWindow.ControlPanelContainer.ControlPanelBot;
-using CommonControls.Controls.MainWindow.RightSideWidgetWrapper.ContentImportSerializerControls;
-using CommonControls.UIClasses;
+using static CommonControls.Code.MainPlayer.Data.AXPlayerWrapper;
 using IXVELIO.DataTypeHandle;
 using IXVELIO.ProgramPattern;
 using System;

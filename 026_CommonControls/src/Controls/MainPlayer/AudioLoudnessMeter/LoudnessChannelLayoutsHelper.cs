@@ -1,7 +1,6 @@
 using CommonControls.Code.MainPlayer.AudioLoudnessManager;
 using CommonControls.Code.MainPlayer.ApplicationSettings;
-using CommonControls.Code.MainPlayer.Data.AXPlayerWrapper;
-using CommonControls.Code.MainPlayer.Data.Configuration;
+using static CommonControls.Code.MainPlayer.Data.AXPlayerWrapper;
 using CommonControls.Controls.MainPlayer.AssetMetadata;
 using CommonControls.Controls.MainPlayer.Options.Pages;
 using IXVELIO;

@@ -4,10 +4,8 @@ using System.Windows.Controls;
 using System.Windows.Data;
 
 using CommonControls.Code.MainPlayer.ApplicationSettings;
-using CommonControls.Code.MainPlayer.ExtensionMethods;
-using CommonControls.Code.MainPlayer.Methods;
 using CommonControls.Controls.AudioMeter;
-using CommonControls.Code.MainPlayer.Data.AXPlayerWrapper;
+using static CommonControls.Code.MainPlayer.Data.AXPlayerWrapper;
 using CommonControls.Code.MainPlayer.Data;
 using System.ComponentModel;
 

@@ -1,6 +1,4 @@
 using CommonControls.Code.MainPlayer.ApplicationSettings;
-using CommonControls.Code.MainPlayer.ExtensionMethods;
-using CommonControls.Code.MainPlayer.Methods;
 using CommonControls.Controls.AudioMeter;
 using System;
 using System.Collections.ObjectModel;

@@ -11,12 +11,8 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using CommonControls.Code.MainPlayer.ApplicationSettings;
 using CommonControls.Code.MainPlayer.AudioRoutingManager;
-using CommonControls.Code.MainPlayer.AudioRoutingManager.LineAttenuationAndPhaseShiftCore;
 using CommonControls.Code.MainPlayer.Data;
 using CommonControls.resources;
-using IrisDB.models;
-using IrisQCManagerWebAPI.Structs;
-using IrisWebServerLibrary.Objects;
 using Ionic.Zip;
 using Microsoft.Win32;
 using IXVELIO.DataTypeHandle;
@@ -25,7 +21,6 @@ using IXVELIO.ProgramPattern;
 using IXVELIO.ProgramPattern.Tasks;
 using IXVELIO.WPF.Commands;
 using System.Windows.Threading;
-using CommonControls.Controls.MainPlayer.Common.CRUD;
 
 namespace CommonControls.Controls.MainPlayer.AudioRouting
 {

@@ -7,7 +7,6 @@ using System.Windows;
 using System.Windows.Data;
 using System.Windows.Media.Media3D;
 using CommonControls.Code.MainPlayer.AudioRoutingManager;
-using CommonControls.Code.MainPlayer.AudioRoutingManager.LineAttenuationAndPhaseShiftCore;
 using CommonControls.Code.MainPlayer.Data;
 using IXVELIO.DataTypeHandle;
 using IXVELIO.Object;

@@ -19,7 +19,7 @@ namespace CommonControls.Controls.MainPlayer.AudioRouting
     /// <summary>
     /// Interaction logic for Load.xaml
     /// </summary>
-    public partial class Load : System.Windows.Controls.UserControl, System.Windows.Markup.IComponentConnector, INotifyPropertyChanged
+    public partial class Load : System.Windows.Controls.UserControl, INotifyPropertyChanged
     {
         private CommonControls.Code.MainPlayer.AudioRoutingManager.AudioRoutingManager.SourceType _sourceType;
 
@@ -283,41 +283,6 @@ namespace CommonControls.Controls.MainPlayer.AudioRouting
             }
         }
 
-        /// <summary>
-        /// InitializeComponent
-        /// </summary>
-        [System.CodeDom.Compiler.GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        [System.Diagnostics.DebuggerNonUserCode]
-        public void InitializeComponent()
-        {
-            if (this._contentLoaded)
-            {
-                return;
-            }
-            this._contentLoaded = true;
-            System.Uri resourceLocator = new System.Uri("/CommonControls;component/controls/mainplayer/audiorouting/load.xaml", System.UriKind.Relative);
-            System.Windows.Application.LoadComponent(this, resourceLocator);
-        }
-
-        [System.CodeDom.Compiler.GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        [System.Diagnostics.DebuggerNonUserCode]
-        [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
-        void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target)
-        {
-            switch (connectionId)
-            {
-                case 1:
-                    this.audioRouting_Load = ((CommonControls.Controls.MainPlayer.AudioRouting.Load)(target));
-                    return;
-                case 2:
-                    this.PART_TabControl = ((System.Windows.Controls.TabControl)(target));
-                    return;
-                default:
-                    this._contentLoaded = true;
-                    return;
-            }
-        }
-
         public class Options : ObjectWithApplyDefaultValue
         {
         }
@@ -365,8 +330,5 @@ namespace CommonControls.Controls.MainPlayer.AudioRouting
                 }
             }
         }
-        internal CommonControls.Controls.MainPlayer.AudioRouting.Load audioRouting_Load;
-        internal System.Windows.Controls.TabControl PART_TabControl;
-        private bool _contentLoaded;
     }
 }

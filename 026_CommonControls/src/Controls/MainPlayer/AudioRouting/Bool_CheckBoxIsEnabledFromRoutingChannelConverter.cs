@@ -1,6 +1,6 @@
 using CommonControls.Code.MainPlayer.AudioMixerManager;
 using CommonControls.Code.MainPlayer.Data;
-using CommonControls.Controls.AudioRouting.AudioRouting;
+using static CommonControls.Controls.AudioRouting.AudioRouting;
 using IXVELIO;
 using IXVELIO.DataTypeHandle;
 using System;
@@ -23,7 +23,7 @@ namespace CommonControls.Controls.MainPlayer.AudioRouting
             var channel = values[0] as RoutingChannel;
             if (channel == null) { return false; }
 
-            var audioMixerManager = ProgramPattern.Singleton<AudioMixerManager>.Instance;
+            var audioMixerManager = IXVELIO.ProgramPattern.Singleton<AudioMixerManager>.Instance;
             if (audioMixerManager.ListenMixingsOnly) { return false; }
 
             var mapping = values[1] as RoutingChannel.Mapping;

@@ -1,7 +1,6 @@
 using CommonControls.Code.MainPlayer.ApplicationSettings;
 using CommonControls.Code.MainPlayer.AudioLoudnessManager;
 using CommonControls.Code.MainPlayer.Data;
-using CommonControls.Code.MainPlayer.Methods;
 using CommonControls.Controls.MainPlayer.AssetMetadata;
 using IXVELIO;
 using IXVELIO.DataTypeHandle;

@@ -9,7 +9,6 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Util = CommonControls.Code.MainPlayer.Data.Util;
 using CommonClass.Applications;
 using IXVELIO;
 using Microsoft.WindowsAPICodePack.Dialogs;
@@ -129,7 +128,7 @@ namespace CommonControls.Controls.MainPlayer.CompareSource
             CommandBindings.Add(new CommandBinding(Commands.ScreenGrabExactSize, ScreenGrabExactSize_Executed, ScreenGrabExactSize_CanExecute));
             CommandBindings.Add(new CommandBinding(Commands.ScreenGrabFullSize, ScreenGrabFullSize_Executed, ScreenGrabFullSize_CanExecute));
 
-            CommandBindings.Add(new CommandBinding(Data.Commands.Instance.hdr.SetHDRSimulationMode, SetHDRSimulationMode_Executed));
+            CommandBindings.Add(new CommandBinding(Code.MainPlayer.Data.Commands.Instance.hdr.SetHDRSimulationMode, SetHDRSimulationMode_Executed));
 
 
 

@@ -1,4 +1,3 @@
-using CommonControls.Code.MainPlayer.Applications.Rules;
 using CommonControls.Code.MainPlayer.Data;
 using IXVELIO;
 using System;

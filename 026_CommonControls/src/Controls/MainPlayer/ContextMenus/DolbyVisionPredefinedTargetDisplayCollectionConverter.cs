@@ -27,7 +27,7 @@ namespace CommonControls.Controls.MainPlayer.ContextMenus
             var validtargetDisplays = values[1] as List<DolbyVisionEachData.TargetDisplay>;
             if (validtargetDisplays == null)
                 return null;
-            AssetMetadata assetMetadataObj = axPlayerController.assetMetadata;
+            Code.MainPlayer.Data.AssetMetadata assetMetadataObj = axPlayerController.assetMetadata;
             if (assetMetadataObj == null)
                 return null;
             DolbyVisionData DVData = assetMetadataObj?.dolby?.dolbyVision;

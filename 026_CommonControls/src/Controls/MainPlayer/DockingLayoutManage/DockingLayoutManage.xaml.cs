@@ -8,7 +8,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
-using CommonControls.Code.MainPlayer.AnnotationProject.DockingLayoutManager;
+using static CommonControls.Code.MainPlayer.AnnotationProject.DockingLayoutManager;
 
 namespace CommonControls.Controls.MainPlayer.DockingLayoutManage
 {

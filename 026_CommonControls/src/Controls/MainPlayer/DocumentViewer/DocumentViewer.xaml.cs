@@ -18,7 +18,6 @@ using System.Runtime.InteropServices;
 using IXVELIO.DataTypeHandle;
 using System.Windows.Threading;
 using IXVELIO.ProgramPattern;
-using ChannelAccess;
 using System.Text.RegularExpressions;
 using IXVELIO.Text.Formats;
 using IXVELIO.WPF.Transversing;

@@ -14,7 +14,6 @@ using CommonControls.Code.MainPlayer.Data;
 using IXVELIO.Browser.ExWebBrowser;
 using System.Net;
 using System.Windows.Forms.Integration;
-using CommonControls.Code.MainPlayer.DorsaDex;
 using CommonControls.Code.MainPlayer.ApplicationSettings;
 using CommonControls.Code.MainPlayer.DataTypeHandle;
 using System.IO;
@@ -865,7 +864,7 @@ namespace CommonControls.Controls.MainPlayer.DorsaDexFarm
 
 		public void OpenProjectByProjectMemberAssetPackageID(string metaFarmFileID)
 		{
-			Annotations annotations = AXPlayerController.Instance().annotations;
+			Code.MainPlayer.Data.Annotations annotations = AXPlayerController.Instance().annotations;
 
 			try
 			{
@@ -883,7 +882,7 @@ namespace CommonControls.Controls.MainPlayer.DorsaDexFarm
 
 		public void OpenProject(int projectID)
 		{
-			Annotations annotations = AXPlayerController.Instance().annotations;
+			Code.MainPlayer.Data.Annotations annotations = AXPlayerController.Instance().annotations;
 
 			try
 			{
@@ -896,7 +895,7 @@ namespace CommonControls.Controls.MainPlayer.DorsaDexFarm
 
 		public void OpenProjectAnnotation(long annotationID)
 		{
-			Annotations annotations = AXPlayerController.Instance().annotations;
+			Code.MainPlayer.Data.Annotations annotations = AXPlayerController.Instance().annotations;
 
 			try
 			{

@@ -26,7 +26,7 @@ namespace CommonControls.Controls.MainPlayer.EnvironmentManage
             owner.Closed -= RenameProfiles_WindowOwner_Closed;
             owner.Closed += RenameProfiles_WindowOwner_Closed;
 
-            var result = await ProgramPattern.Singleton<EnvironmentManager>.Instance.profilesManager.RenameProfile(profile, newName);
+            var result = await IXVELIO.ProgramPattern.Singleton<EnvironmentManager>.Instance.profilesManager.RenameProfile(profile, newName);
             var binding = tbe.GetBindingExpression(TextBlockExtended.TextProperty);
             if (!result.Success)
             {
@@ -57,7 +57,7 @@ namespace CommonControls.Controls.MainPlayer.EnvironmentManage
                 {
                     // Restores the displayed name from the unchanged source.
                     binding.UpdateTarget();
-                    if ((bool)owner.GetValue(AttachedProperty.AP_Window.IsClosedProperty)) { return; }
+                    if ((bool)owner.GetValue(IXVELIO.WPF.AttachedProperty.AP_Window.IsClosedProperty)) { return; }
                     // Message boxes are shown only in GUI mode.
                     if (AXPlayerController.Instance().isGUIMode())
                     {
@@ -75,7 +75,7 @@ namespace CommonControls.Controls.MainPlayer.EnvironmentManage
         {
             var window = sender as Window;
             if (window == null) { return; }
-            window.SetValue(AttachedProperty.AP_Window.IsClosedProperty, true);
+            window.SetValue(IXVELIO.WPF.AttachedProperty.AP_Window.IsClosedProperty, true);
         }
 
         /// <summary>

@@ -1,6 +1,6 @@
 using CommonControls.Code.MainPlayer.ApplicationSettings;
 using CommonControls.Code.MainPlayer.Applications.InstanceSync;
-using CommonControls.Code.MainPlayer.Applications.InstanceSync.Service.SyncServiceBuilder;
+using static CommonControls.Code.MainPlayer.Applications.InstanceSync.Service.SyncServiceBuilder;
 using CommonControls.Code.MainPlayer.Data;
 using IXVELIO.ProgramPattern.Tasks;
 using System;
@@ -16,13 +16,13 @@ namespace CommonControls.Controls.MainPlayer.InstanceSyncManage
     /// <summary>
     /// Interaction logic for InstanceSyncManage.xaml
     /// </summary>
-    public partial class InstanceSyncManage : System.Windows.Controls.UserControl, System.Windows.Markup.IComponentConnector, INotifyPropertyChanged
+    public partial class InstanceSyncManage : System.Windows.Controls.UserControl, INotifyPropertyChanged
     {
         private CommonControls.Code.MainPlayer.Applications.InstanceSync.Service.SyncServiceBuilder.Config _config;
 
         public event PropertyChangedEventHandler PropertyChanged;
 
-        public Config config
+        public CommonControls.Code.MainPlayer.Applications.InstanceSync.Service.SyncServiceBuilder.Config config
         {
             get
             {
@@ -212,43 +212,11 @@ namespace CommonControls.Controls.MainPlayer.InstanceSyncManage
             }
         }
 
-        /// <summary>
-        /// InitializeComponent
-        /// </summary>
-        [System.CodeDom.Compiler.GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        [System.Diagnostics.DebuggerNonUserCode]
-        public void InitializeComponent()
-        {
-            if (this._contentLoaded)
-            {
-                return;
-            }
-            this._contentLoaded = true;
-            System.Uri resourceLocator = new System.Uri("/CommonControls;component/controls/mainplayer/instancesyncmanage/instancesyncmanage.x" +
-                    "aml", System.UriKind.Relative);
-            System.Windows.Application.LoadComponent(this, resourceLocator);
-        }
-
-        [System.CodeDom.Compiler.GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        [System.Diagnostics.DebuggerNonUserCode]
-        [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
-        void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target)
-        {
-            if (connectionId == 1)
-            {
-                this.instanceSyncManage = ((InstanceSyncManage)(target));
-                return;
-            }
-            this._contentLoaded = true;
-        }
-
         public class Commands
         {
             public static readonly System.Windows.Input.RoutedUICommand ToggleClientConnect = new System.Windows.Input.RoutedUICommand("ToggleClientConnect", "ToggleClientConnect", typeof(InstanceSyncManage.Commands));
             public static readonly System.Windows.Input.RoutedUICommand ToggleHostStart = new System.Windows.Input.RoutedUICommand("ToggleHostStart", "ToggleHostStart", typeof(InstanceSyncManage.Commands));
         }
-        internal InstanceSyncManage instanceSyncManage;
-        private bool _contentLoaded;
 
     }
 }

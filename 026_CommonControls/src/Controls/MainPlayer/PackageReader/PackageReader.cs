@@ -1,8 +1,6 @@
-using CommonControls.Code.cpl;
 using CommonControls.Code.IMF;
 using CommonControls.Code.PackageReader;
 using CommonControls.Code.PackageReader.Datas;
-using libMXF.RP2052.TimedTextXML.Structs;
 using IXVELIO;
 using IXVELIO.DataTypeHandle;
 using IXVELIO.Object;

@@ -13,7 +13,7 @@ namespace CommonControls.Controls.MainPlayer.PackageReader
     /// Tree for package nodes in which only a composition (CPL) holding an existing video can be
     /// auto-selected.
     /// </summary>
-    public class PackageReaderTreeView : TreeViewExtend
+    public class PackageReaderTreeView : TreeViewExtend.TreeViewExtend
     {
         public static readonly DependencyProperty PackageDataProperty = DependencyProperty.Register("PackageData", typeof(AData), typeof(PackageReaderTreeView), null);
         [System.ComponentModel.Bindable(true)]
@@ -27,7 +27,7 @@ namespace CommonControls.Controls.MainPlayer.PackageReader
         {
             // Uses the base TreeViewExtend default style; the real style comes from the
             // RK_container resource reference.
-            DefaultStyleKeyProperty.OverrideMetadata(typeof(PackageReaderTreeView), new FrameworkPropertyMetadata(typeof(TreeViewExtend)));
+            DefaultStyleKeyProperty.OverrideMetadata(typeof(PackageReaderTreeView), new FrameworkPropertyMetadata(typeof(TreeViewExtend.TreeViewExtend)));
         }
 
         public PackageReaderTreeView()

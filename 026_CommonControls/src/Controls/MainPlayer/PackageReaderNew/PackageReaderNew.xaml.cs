@@ -1,9 +1,7 @@
-using CommonControls.Code.MainPlayer.DCP.Reel;
 using CommonControls.Code.PackageReader.Datas;
 using CommonControls.Controls.MainPlayer.Dialog.AssetsSearchPaths;
 using CommonControls.Controls.MainPlayer.PackageReader;
 using CommonControls.Controls.MainPlayer.PackageReader.PackageReaderGrid;
-using CommonControls.Controls.MainPlayer.PackageReaderNew.AImpl;
 using CommonControls.resources;
 using IXVELIO.DataTypeHandle;
 using IXVELIO.Object;

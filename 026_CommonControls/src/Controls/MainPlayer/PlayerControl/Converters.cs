@@ -4,7 +4,7 @@ using System.Linq;
 using System.Windows.Data;
 using System.Windows.Media;
 using IXVELIO.DataTypeHandle;
-using CommonControls.Code.MainPlayer.DolbyVision.Data.Shot;
+using static CommonControls.Code.MainPlayer.DolbyVision.Data.Shot;
 using CommonControls.Controls.MainPlayer.PlayerControl;
 using CommonControls.Code.MainPlayer.Data;
 using CommonControls.Code.MainPlayer.Encompass;

@@ -2,8 +2,8 @@ namespace CommonControls.Controls.MainPlayer.PlayerControlForCompar
 {
     using CommonControls.Code.MainPlayer.Data;
     using CommonControls.Code.MainPlayer.DolbyVision;
-    using CommonControls.Code.MainPlayer.DolbyVision.Data.Shot;
-    using CommonControls.Code.MainPlayer.Encompass.EncompassManager;
+    using static CommonControls.Code.MainPlayer.DolbyVision.Data.Shot;
+    using static CommonControls.Code.MainPlayer.Encompass.EncompassManager;
     using static CommonControls.Controls.MainPlayer.Markers.Markers;
     using IXVELIO.DataTypeHandle;
     using IXVELIO.Video;

@@ -201,13 +201,13 @@ namespace CommonControls.Controls.MainPlayer.Playlist
             var ownerItem = (e.OriginalSource as DependencyObject).FindParentAndSelf<FrameworkElement>(
                                     (el) =>
                               {
-                                  var tag = el.GetValue(AttachedProperty.AP_FrameworkElement.ReferenceDataProperty) as string;
+                                  var tag = el.GetValue(IXVELIO.WPF.AttachedProperty.AP_FrameworkElement.ReferenceDataProperty) as string;
                                   return tag == ControlsName.CONTAINER_PlaylistItem;
                               }
                 );
 
             var gridTopLevelItems = ContextMenu.GetAllControlItems(
-                    (mi) => mi.GetValue(AttachedProperty.AP_FrameworkElement.GroupNameProperty) as string
+                    (mi) => mi.GetValue(IXVELIO.WPF.AttachedProperty.AP_FrameworkElement.GroupNameProperty) as string
                             == ControlsName.GROUP_PlaylistItem_ContextMenuItem
                 );
 
@@ -233,7 +233,7 @@ namespace CommonControls.Controls.MainPlayer.Playlist
 
                 if (mi is MenuItem)
                 {
-                    ((MenuItem)mi).SetValue(AttachedProperty.AP_FrameworkElement.ReferenceDataProperty, value);
+                    ((MenuItem)mi).SetValue(IXVELIO.WPF.AttachedProperty.AP_FrameworkElement.ReferenceDataProperty, value);
                 }
             });
         }
@@ -280,7 +280,7 @@ namespace CommonControls.Controls.MainPlayer.Playlist
                 element.FindParentAndSelf<FrameworkElement>(
                 (c) =>
                 {
-                    return c.GetValue(AttachedProperty.AP_FrameworkElement.CancelParentMouseEventProperty) as bool? == true;
+                    return c.GetValue(IXVELIO.WPF.AttachedProperty.AP_FrameworkElement.CancelParentMouseEventProperty) as bool? == true;
                 }) != null
                 )
                 return;

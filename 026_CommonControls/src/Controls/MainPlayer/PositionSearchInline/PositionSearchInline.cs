@@ -14,7 +14,6 @@ using System.Windows.Media;
 using System.ComponentModel;
 using IXVELIO.Object;
 using IXVELIO.Video;
-using CommonControls.Code.MainPlayer.AnnotationProject.UI;
 using static CommonControls.Code.MainPlayer.Data.AXPlayerWrapper;
 
 namespace CommonControls.Controls.MainPlayer.PositionSearchInline

@@ -7,7 +7,6 @@ using System.Windows.Shapes;
 using System.ComponentModel;
 using CommonControls.Code.MainPlayer.AnnotationProject;
 using CommonControls.Code.MainPlayer.AnnotationProject.ProjectWorklist;
-using CommonControls.Code.MainPlayer.AnnotationProject.UI;
 using CommonControls.Code.MainPlayer.AnnotationProject.ProjectWorklist.Data;
 
 namespace CommonControls.Controls.MainPlayer.ProjectWorklist

@@ -308,7 +308,7 @@ namespace CommonControls.Controls.MainPlayer.QCResult
             {
                 public string qcResultJSON;
                 public QCResultManager.QCResult_Settings settings;
-                public AssetMetadata assetMetadata;
+                public Code.MainPlayer.Data.AssetMetadata assetMetadata;
 
                 public string Serialize()
                 {

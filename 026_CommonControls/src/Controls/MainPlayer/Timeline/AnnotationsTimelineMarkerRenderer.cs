@@ -1,5 +1,5 @@
 using CommonControls.Code.MainPlayer.Data;
-using CommonControls.Controls.MainPlayer.Timeline.Data.TimelineMarker.UIData;
+using static CommonControls.Controls.MainPlayer.Timeline.Data.TimelineMarker.UIData;
 using IXVELIO.DataTypeHandle;
 using IXVELIO.Object;
 using System;
@@ -8,7 +8,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Media;
-using Util;
+using static CommonControls.Controls.MainPlayer.Timeline.Util;
 using static CommonControls.Controls.MainPlayer.Timeline.TimelineMarkerRenderer;
 using Brush = System.Drawing.Brush;
 
@@ -552,7 +552,7 @@ namespace CommonControls.Controls.MainPlayer.Timeline
                     var borderBrush = markersBrush.Default.Border;
                     using (var g = Graphics.FromImage(bmp))
                     {
-                        g.ApplyDefaultSettingsForGraphics();
+                        GraphicsHelper.ApplyDefaultSettingsForGraphics(g);
                         drawCircleAction(g, brush, borderBrush);
                     }
                     marker.Default = bmp;
@@ -566,7 +566,7 @@ namespace CommonControls.Controls.MainPlayer.Timeline
 
                     using (var g = Graphics.FromImage(bmp))
                     {
-                        g.ApplyDefaultSettingsForGraphics();
+                        GraphicsHelper.ApplyDefaultSettingsForGraphics(g);
                         drawCircleAction(g, brush, borderBrush);
                     }
                     marker.Hover = bmp;
@@ -578,7 +578,7 @@ namespace CommonControls.Controls.MainPlayer.Timeline
 
                     using (var g = Graphics.FromImage(bmp))
                     {
-                        g.ApplyDefaultSettingsForGraphics();
+                        GraphicsHelper.ApplyDefaultSettingsForGraphics(g);
                         drawCircleAction(g, brush, borderBrush);
                     }
                     marker.Selected = bmp;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing.Drawing2D;
 using System.Drawing;
-using CommonControls.Controls.MainPlayer.Timeline.Data.TimelineMarker.UIData;
+using static CommonControls.Controls.MainPlayer.Timeline.Data.TimelineMarker.UIData;
 
 namespace CommonControls.Controls.MainPlayer.Timeline
 {

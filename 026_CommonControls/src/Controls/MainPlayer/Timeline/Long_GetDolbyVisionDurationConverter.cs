@@ -1,5 +1,5 @@
 using CommonControls.Code.MainPlayer.DolbyVision;
-using CommonControls.Code.MainPlayer.DolbyVision.DolbyVisionManager;
+using static CommonControls.Code.MainPlayer.DolbyVision.DolbyVisionManager;
 using IXVELIO.DataTypeHandle;
 using System;
 using System.Globalization;

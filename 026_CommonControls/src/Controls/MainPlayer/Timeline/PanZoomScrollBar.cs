@@ -77,7 +77,7 @@ namespace CommonControls.Controls.MainPlayer.Timeline
             }
         }
 
-        private Track track;
+        private System.Windows.Controls.Primitives.Track track;
         private Thumb thumb;
         private void PanZoomScrollBar_Loaded(object sender, RoutedEventArgs e)
         {

@@ -23,7 +23,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using System.Windows.Threading;
-using static Util;
+using static CommonControls.Controls.MainPlayer.Timeline.Util;
 
 namespace CommonControls.Controls.MainPlayer.Timeline
 {
@@ -933,7 +933,7 @@ namespace CommonControls.Controls.MainPlayer.Timeline
                     Point positionAtTTB_TickBar = e.GetPosition(TTB_TickBar);
                     // The position is read relative to the tick bar, because the container also
                     // holds the header column and the tick bar's x origin is offset from it.
-                    long position = TTB_TickBar.GetValueByPointXRelativeToElement(positionAtTTB_TickBar.X).GetPlayPosition();
+                    long position = GetPlayPosition(TTB_TickBar.GetValueByPointXRelativeToElement(positionAtTTB_TickBar.X));
                     axPlayerController.PauseAndGoToPosition(position);
 
                     // The event is marked handled and the method returns, so a double click that
@@ -997,7 +997,7 @@ namespace CommonControls.Controls.MainPlayer.Timeline
 
             // Nothing happens until the pointer moves past the helper's minimum drag distance, so
             // a plain click never zooms or pans.
-            if (dragZoom.state == DragZoomHelper.DraggingZoomObject.State.Possible)
+            if (dragZoom.state == DragZoomHelper.DraggingZoomObject.State.AboutToStart)
             {
                 dragZoom.StartDraggingWhenExceedMinimumDragDistance(mousePos);
                 return;
@@ -1044,7 +1044,7 @@ namespace CommonControls.Controls.MainPlayer.Timeline
                 return;
             }
 
-            if (dragView.state == DragViewHelper.DraggingViewObject.State.Possible)
+            if (dragView.state == DragViewHelper.DraggingViewObject.State.AboutToStart)
             {
                 dragView.StartDraggingWhenExceedMinimumDragDistance(mousePos);
                 return;

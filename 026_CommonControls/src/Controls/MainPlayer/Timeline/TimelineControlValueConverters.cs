@@ -1,10 +1,6 @@
 using CommonControls.Code.MainPlayer.AnnotationProject;
 using CommonControls.Code.MainPlayer.Data;
 using CommonControls.Controls.MainPlayer.Timeline.Data;
-using CommonControls.Controls.MainPlayer.Timeline.MarkerRenderers;
-using CommonControls.Controls.MainPlayer.Timeline.MarkerRenderers.VMD;
-using CommonControls.HelperClasses.Timeline.MarkerRenderers;
-using CommonControls.HelperClasses.Timeline.MarkerRenderers.VMD;
 using CommonControls.resources;
 using CurioAPI.Data.Items;
 using Npgsql;

@@ -3342,16 +3342,16 @@ namespace CommonControls.Controls.MainPlayer.Timeline
                                         isSelected = ds != null && ds.Contains(d);
                                     }
 
-                                    render_func(d, isDataItemOnMouseOver, isSelected, checkHashSet: true);
+                                    render_func(d, isDataItemOnMouseOver, isSelected, true);
                                 }
                             });
 
                             // When the collection carries its own lock object, the whole pass runs
                             // under that lock. Copy, paste and delete on the UI thread then cannot
                             // change the list mid-iteration.
-                            if (data is TimelineManager.ObservableCollection_WithLockObj<TimelineMarker>)
+                            if (data is Code.MainPlayer.TimelineManager.ObservableCollection_WithLockObj<TimelineMarker>)
                             {
-                                lock ((data as TimelineManager.ObservableCollection_WithLockObj<TimelineMarker>).lockObj)
+                                lock ((data as Code.MainPlayer.TimelineManager.ObservableCollection_WithLockObj<TimelineMarker>).lockObj)
                                 {
                                     so();
                                 }
@@ -3407,7 +3407,7 @@ namespace CommonControls.Controls.MainPlayer.Timeline
 
         private void DoActionWithLockIfAvailable(ObservableCollection<TimelineMarker> data, Action<ObservableCollection<TimelineMarker>> action)
         {
-            var lockData = data as TimelineManager.ObservableCollection_WithLockObj<TimelineMarker>;
+            var lockData = data as Code.MainPlayer.TimelineManager.ObservableCollection_WithLockObj<TimelineMarker>;
             if (lockData != null)
             {
                 lock (lockData.lockObj)

@@ -1,6 +1,5 @@
 using CommonControls.Code.MainPlayer.Data;
-using CommonControls.CommonData;
-using CommonControls.Controls.MainPlayer.Dialog.Curio.CurioInfo.CurioTimelineData;
+using static CommonControls.Controls.MainPlayer.Dialog.Curio.CurioInfo.CurioTimelineData;
 using IXVELIO.DataTypeHandle;
 using IXVELIO.Util;
 using System;

@@ -4,7 +4,7 @@ using System;
 using System.Globalization;
 using System.Windows;
 using System.Windows.Data;
-using Util;
+using static CommonControls.Controls.MainPlayer.Timeline.Util;
 
 namespace CommonControls.Controls.MainPlayer.Timeline
 {

@@ -467,7 +467,7 @@ namespace CommonControls.Controls.MainPlayer.Timeline
             {
                 return;
             }
-            if (this.DraggingView.state == Util.DragViewHelper.DraggingViewState.NotYet)
+            if (this.DraggingView.state == Util.DragViewHelper.DraggingViewObject.State.AboutToStart)
             {
                 this.DraggingView.StartDraggingWhenExceedMinimumDragDistance(mousePos);
             }

@@ -90,7 +90,7 @@ namespace CommonControls.Controls.MainPlayer.Timeline
                 {
                     result = axPlayerController.GetDisplayFrameNo(GetPlayPosition(value)).ToString();
                 }
-                else if (displayType == AXPlayerController.PositionInfo.HighlightType.SECOND)
+                else if (displayType == AXPlayerController.PositionInfo.HighlightType.TIME)
                 {
                     double frameRate = GetCurrentFrameRate(axPlayerController);
                     result = VideoHelper.GetTimeDataFromFrame(value, frameRate).getDisplayString;

@@ -11,6 +11,7 @@ using static CommonControls.Controls.MainPlayer.Timeline.Util;
 using CommonControls.Code.MainPlayer.Data;
 using static CommonControls.Code.MainPlayer.Data.AXPlayerController.PositionInfo;
 using CommonControls.Code.MainPlayer.CompareFileDifference;
+using FileDiff = CommonControls.Code.MainPlayer.CompareFileDifference.FileDiff;
 
 namespace CommonControls.Controls.MainPlayer.TimelineForDiffDisplay
 {
@@ -450,8 +451,8 @@ namespace CommonControls.Controls.MainPlayer.TimelineForDiffDisplay
 
             // This cast throws if values[1] is not a HighlightType.
             HighlightType highlightType = (HighlightType)values[1];
-            long diffPositionStart = Util.GetPlayPosition(timelineMarker.Start);
-            long inMarkerPointerPositionOffset = Util.GetPlayPosition(playerPositionAtTimelinePosition);
+            long diffPositionStart = Timeline.Util.GetPlayPosition(timelineMarker.Start);
+            long inMarkerPointerPositionOffset = Timeline.Util.GetPlayPosition(playerPositionAtTimelinePosition);
 
             long pointerPosition = inMarkerPointerPositionOffset;
 

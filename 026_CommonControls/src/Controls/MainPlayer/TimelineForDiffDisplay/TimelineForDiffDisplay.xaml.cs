@@ -608,7 +608,7 @@ namespace CommonControls.Controls.MainPlayer.TimelineForDiffDisplay
                         return "--";
                     }
                 }
-                else if (positionDisplayType == AXPlayerController.PositionInfo.HighlightType.TIMECODE)
+                else if (positionDisplayType == AXPlayerController.PositionInfo.HighlightType.TCR)
                 {
                     return "--:--:--.---";
                 }
@@ -940,7 +940,7 @@ namespace CommonControls.Controls.MainPlayer.TimelineForDiffDisplay
             InitializeComponent();
 
             // Set ImageHolder width
-            this.timelineImageHolderWidth = (double)FindResource(ResourceKeys.TimelineImageHolderWidth);
+            this.timelineImageHolderWidth = (double)FindResource(Timeline.ResourceKeys.TimelineImageHolderWidth);
 
             // After loading the xaml resources -- assign events
             this.PropertyChanged -= this.Timeline_PropertyChanged;
@@ -1508,7 +1508,7 @@ namespace CommonControls.Controls.MainPlayer.TimelineForDiffDisplay
 
             // Zoom does not start until the pointer passes the minimum drag distance, so a plain
             // click does not change the zoom.
-            if (draggingZoom.state == DragZoomHelper.DraggingZoomObject.State.WaitingForExceedMinimumDragDistance)
+            if (draggingZoom.state == DragZoomHelper.DraggingZoomObject.State.AboutToStart)
             {
                 draggingZoom.StartDraggingWhenExceedMinimumDragDistance(mousePos);
                 return;
@@ -1548,7 +1548,7 @@ namespace CommonControls.Controls.MainPlayer.TimelineForDiffDisplay
                 return;
             }
 
-            if (draggingView.state == DragViewHelper.DraggingViewObject.State.WaitingForExceedMinimumDragDistance)
+            if (draggingView.state == DragViewHelper.DraggingViewObject.State.AboutToStart)
             {
                 draggingView.StartDraggingWhenExceedMinimumDragDistance(mousePos);
                 return;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using CommonControls.Controls.MainPlayer.Timeline.Data;
-using CommonControls.Controls.MainPlayer.Timeline.Util;
+using static CommonControls.Controls.MainPlayer.Timeline.Util;
 using static CommonControls.Controls.MainPlayer.Timeline.Data.TimelineMarker.UIData;
 using static CommonControls.Controls.MainPlayer.Timeline.TimelineMarkerRenderer;
 using static CommonControls.Controls.MainPlayer.TimelineForDiffDisplay.TimelineForDiffDisplayMarkerRenderer.MarkerSetting;

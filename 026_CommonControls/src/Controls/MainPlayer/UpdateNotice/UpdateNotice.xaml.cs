@@ -9,7 +9,7 @@ using System.Windows.Input;
 
 using IXVELIO.DataTypeHandle;
 
-using CommonControls.Code.MainPlayer.Applications.InstanceManager;
+using static CommonControls.Code.MainPlayer.Applications.InstanceManager;
 using CommonControls.Code.MainPlayer.Data;
 
 namespace CommonControls.Controls.MainPlayer.UpdateNotice

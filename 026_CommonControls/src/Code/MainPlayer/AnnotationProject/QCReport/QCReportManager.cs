@@ -39,7 +39,7 @@ using System.Reflection;
 
 namespace CommonControls.Code.MainPlayer.AnnotationProject.QCReport
 {
-    public class QCReportManager : ObjectWithApplyDefaultValue
+    public partial class QCReportManager : ObjectWithApplyDefaultValue
     {
         static string _BaseTempDir = null;
         static string BaseTempDir

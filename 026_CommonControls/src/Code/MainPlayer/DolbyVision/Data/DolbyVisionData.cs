@@ -10,7 +10,6 @@ using System.Text.RegularExpressions;
 
 namespace CommonControls.Code.MainPlayer.DolbyVision.Data
 {
-    using Common;
     using CommonControls.Code.MainPlayer.Data;
     using CommonControls.Controls.CustomMessageBox;
     using CommonControls.Controls.MainPlayer;

@@ -1,6 +1,5 @@
 using IXVELIO.DataTypeHandle;
 using System.ComponentModel;
-using static CommonControls.Code.MainPlayer.DolbyVision.DVXMLs.v4.PQ;
 
 namespace CommonControls.Code.MainPlayer.DolbyVision.Data
 {

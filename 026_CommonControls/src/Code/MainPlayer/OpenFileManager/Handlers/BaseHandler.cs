@@ -2,7 +2,6 @@ using CommonControls.Code.MainPlayer.ApplicationSettings;
 using CommonControls.Code.MainPlayer.Encompass;
 using CommonControls.Code.MainPlayer.ISRReport;
 using CommonControls.Code.MainPlayer.Playlist;
-using SubtitleDecoder.Code.SubtitlePlayer;
 using System;
 using System.Collections.Generic;
 using Ionic.Zip;

@@ -2,7 +2,6 @@ using CommonControls.Code.MainPlayer.ApplicationSettings;
 using CommonControls.Code.MainPlayer.Encompass;
 using CommonControls.Code.MainPlayer.ISRReport;
 using CommonControls.Code.MainPlayer.Playlist;
-using SubtitleDecoder.Code.SubtitlePlayer;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -288,7 +287,7 @@ namespace CommonControls.Code.MainPlayer.OpenFileManager.Handlers
                             dcpData = dcpData,
                             compositionData = new CommonClass.Data.AssetPackage.Asset.CompositionData
                             {
-                                valueType = CommonClass.Data.AssetPackage.Asset.CompositionData.ValueType.Video,
+                                valueType = CommonClass.Data.AssetPackage.Asset.CompositionData.ValueType.FRAME,
                                 entryPoint = ma.EntryPoint,
                                 duration = ma.Duration,
                                 editRate = ma.EditRate,
@@ -305,7 +304,7 @@ namespace CommonControls.Code.MainPlayer.OpenFileManager.Handlers
                             dcpData = dcpData,
                             compositionData = new CommonClass.Data.AssetPackage.Asset.CompositionData
                             {
-                                valueType = CommonClass.Data.AssetPackage.Asset.CompositionData.ValueType.Audio,
+                                valueType = CommonClass.Data.AssetPackage.Asset.CompositionData.ValueType.NO_OF_SAMPLES,
                                 entryPoint = ma.EntryPoint,
                                 duration = ma.Duration,
                                 editRate = ma.EditRate,
@@ -324,7 +323,7 @@ namespace CommonControls.Code.MainPlayer.OpenFileManager.Handlers
                             dcpData = dcpData,
                             compositionData = new CommonClass.Data.AssetPackage.Asset.CompositionData
                             {
-                                valueType = CommonClass.Data.AssetPackage.Asset.CompositionData.ValueType.Video,
+                                valueType = CommonClass.Data.AssetPackage.Asset.CompositionData.ValueType.FRAME,
                                 entryPoint = ma.EntryPoint,
                                 duration = ma.Duration,
                                 editRate = ma.EditRate,

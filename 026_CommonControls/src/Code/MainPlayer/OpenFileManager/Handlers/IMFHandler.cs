@@ -125,7 +125,7 @@ namespace CommonControls.Code.MainPlayer.OpenFileManager.Handlers
 
             // The licence is checked only after Load, so the earlier reader and its data have
             // already been replaced or cancelled even when this returns an error.
-            if (!LicenseMgr.Instance(null).HasFlag(CommonClass.Applications.LicenseFlag.RCS_IMF))
+            if (!LicenseMgr.Instance(null).HasFlag(CommonClass.Applications.LicenseFlag.IMF))
             {
                 result.ErrMsgs.Add(Strings.LicenseRequired_IMF_MessageBoxContent);
                 result.Status = HandlerResult.ReturnState.HANDLED_WITH_ERROR;
@@ -221,7 +221,7 @@ namespace CommonControls.Code.MainPlayer.OpenFileManager.Handlers
                             path = assetPath,
                             compositionData = new CommonClass.Data.AssetPackage.Asset.CompositionData()
                             {
-                                valueType = CommonClass.Data.AssetPackage.Asset.CompositionData.ValueType.VIDEO,
+                                valueType = CommonClass.Data.AssetPackage.Asset.CompositionData.ValueType.FRAME,
                                 entryPoint = asset.EntryPoint,
                                 duration = asset.Duration,
                                 editRate = asset.EditRate,
@@ -237,7 +237,7 @@ namespace CommonControls.Code.MainPlayer.OpenFileManager.Handlers
                             path = assetPath,
                             compositionData = new CommonClass.Data.AssetPackage.Asset.CompositionData()
                             {
-                                valueType = CommonClass.Data.AssetPackage.Asset.CompositionData.ValueType.SOUND,
+                                valueType = CommonClass.Data.AssetPackage.Asset.CompositionData.ValueType.NO_OF_SAMPLES,
                                 entryPoint = asset.EntryPoint,
                                 duration = asset.Duration,
                                 editRate = asset.EditRate,
@@ -253,7 +253,7 @@ namespace CommonControls.Code.MainPlayer.OpenFileManager.Handlers
                             path = assetPath,
                             compositionData = new CommonClass.Data.AssetPackage.Asset.CompositionData()
                             {
-                                valueType = CommonClass.Data.AssetPackage.Asset.CompositionData.ValueType.VIDEO,
+                                valueType = CommonClass.Data.AssetPackage.Asset.CompositionData.ValueType.FRAME,
                                 entryPoint = asset.EntryPoint,
                                 duration = asset.Duration,
                                 editRate = asset.EditRate,

@@ -3,7 +3,6 @@ using CommonControls.Code.MainPlayer.Encompass;
 using CommonControls.Code.MainPlayer.ISRReport;
 using CommonControls.Code.Playback.Playlist.M3U;
 using CommonControls.Code.MainPlayer.Playlist;
-using SubtitleDecoder.Code.SubtitlePlayer;
 using System;
 using Ionic.Zip;
 using Newtonsoft.Json;

@@ -122,7 +122,7 @@ namespace CommonControls.Code.MainPlayer.WebSocket.AudioRouting
                     case TaskResult.Status.Fail:
                         // A duplicate description gets a localized message. Other failures pass
                         // the exception message, which can be null when no exception was recorded.
-                        if (result.result?.state == IrisDB.cPostGresDatabase.AudioRoutingProfiles_SaveProfileResult.State.SameDescriptionExist)
+                        if (result.result?.state == IrisDB.cPostGresDatabase.AudioRoutingProfiles_SaveProfileResult.State.SAME_DESCRIPTION_EXIST)
                         {
                             rs.ErrMsg = CommonControls.resources.Strings.AudioRouting_Save_Online_Error_SameDescriptionExist;
                         }

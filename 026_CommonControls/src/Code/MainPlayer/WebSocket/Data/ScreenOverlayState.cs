@@ -44,7 +44,7 @@ namespace CommonControls.Code.MainPlayer.WebSocket.Data
 			state.customText = new ScreenOverlayItemState() { isChecked = axPlayerController.IsImageOrTextOverlayDisabledByPermission || axPlayerController.OverlayIsEnable(AXPlayerWrapper.OverlayFlag.CustomText), isEnabled = commandsScreenOverlay.ToggleCustomText_CanExecute() };
 			// Only this item sets isHidden, and it is true when the license lacks the name dropper
 			// flag.
-			state.nameDropper = new ScreenOverlayItemState() { isChecked = axPlayerController.OverlayIsEnable(AXPlayerWrapper.OverlayFlag.NameDropper), isEnabled = commandsScreenOverlay.ToggleNameDropper_CanExecute(), isHidden = !LicenseMgr.instance.HasFlag(CommonClass.Applications.LicenseFlag.EnableNameDropper) };
+			state.nameDropper = new ScreenOverlayItemState() { isChecked = axPlayerController.OverlayIsEnable(AXPlayerWrapper.OverlayFlag.NameDropper), isEnabled = commandsScreenOverlay.ToggleNameDropper_CanExecute(), isHidden = !LicenseMgr.instance.HasFlag(CommonClass.Applications.LicenseFlag.NAMEDROPPER) };
 			state.hdrLineRange = new ScreenOverlayItemState() { isChecked = axPlayerController.OverlayIsEnable(AXPlayerWrapper.OverlayFlag.HDRLineRange), isEnabled = commandsScreenOverlay.ToggleHDRLineRange_CanExecute() };
 			state.hdrHistogram = new ScreenOverlayItemState() { isChecked = axPlayerController.OverlayIsEnable(AXPlayerWrapper.OverlayFlag.HDRHistogram), isEnabled = commandsScreenOverlay.ToggleHDRHistogram_CanExecute() };
 			return state;

@@ -13,6 +13,7 @@ using IrisDB;
 using CommonControls.Code.MainPlayer.WebSocket.IrisAppSettings.Data;
 using CommonControls.Code.MainPlayer.EnvironmentManager;
 using IXVELIO.ProgramPattern;
+using IXVELIO.DataTypeHandle;
 using System.ServiceModel;
 using CommonControls.Code.MainPlayer.EnvironmentManager.Data;
 using System.Reflection;
@@ -58,7 +59,7 @@ namespace CommonControls.Code.MainPlayer.WebSocket.IrisAppSettings
             settingsData.Environment = EnvironmentManager.EnvironmentManager.Instance.getCurrentEnvironmentData();
             settingsData.StateSettings = stateSettings;
             var win_appView = MainDockingManager.Instance();
-            settingsData.ToolPanels = ToolPanelState.GetAllToolPanelStateFromMainDockingManager(win_appView);
+            settingsData.ToolPanels = WebSocket.Data.ToolPanelState.GetAllToolPanelStateFromMainDockingManager(win_appView);
             settingsData.PackageReaderSettings = wampHostManager.packageReaderManager.settings;
             settingsData.SettingsForWebClient = this.settingsForWebClient;
             settingsData.IrisSettingsStoreToDB = wampHostManager.annotationProjectManager.usersSettingsManager.CurrentIrisSettingsStoreToDB;
@@ -71,7 +72,7 @@ namespace CommonControls.Code.MainPlayer.WebSocket.IrisAppSettings
         Settings _LoadSettings()
         {
 
-            var apm = AnnotationProjectManager.Instance();
+            var apm = AnnotationProjectManager.Instance;
             IrisUser loggedInUser = apm.loggedInUser;
             if (loggedInUser == null)
             {
@@ -278,7 +279,7 @@ namespace CommonControls.Code.MainPlayer.WebSocket.IrisAppSettings
         /// </summary>
         public void _SaveIrisSettings()
         {
-            var apm = AnnotationProjectManager.Instance();
+            var apm = AnnotationProjectManager.Instance;
 
             IrisUser loggedInUser = apm.loggedInUser;
             if (loggedInUser == null)

@@ -299,7 +299,7 @@ namespace CommonControls.Code.MainPlayer.WebSocket.Options
                         var cmds = MainPlayer.Data.Commands.Instance;
                         // For a predefined profile, its own mappings are applied and anything the
                         // client sent is ignored. An unknown profile ID applies nothing.
-                        if (shortcutKeysMappings.profileType == ShortcutKeyMappingSettingsData.SType.PREDEFINED)// predefined profile
+                        if (shortcutKeysMappings.profileType == ShortcutKeyMappingSettingsData.SType.APPLICATION)// predefined profile
                         {
                             var profile = mgr.allProfiles.FirstOrDefault((ShortcutKeyMappingSettingsData p) => { return p.ID == shortcutKeysMappings.profileID; });
                             if (profile != null)

@@ -202,8 +202,8 @@ namespace CommonControls.Code.MainPlayer.WebSocket.Publish
             this.assetMetadataAudioExtraMetadataChanged = realm.Services.GetSubject<List<AssetMetadata_Audio_ExtraMetadata.ExtraMetadataForEachAudioTrack>>("com.iris.asset_metadata_audio_extra_metadata_changed");
             this.playerDefaultBkgColorChanged = realm.Services.GetSubject<Color>("com.iris.player_default_bkg_color_changed");
             this.timelineDataChanged = realm.Services.GetSubject<Data.Timeline.Timeline>("com.iris.timeline_data_changed");
-            this.assetsErrors_VideoErrors_Waveforms_ErrorsChanged = realm.Services.GetSubject<AssetsErrors.AssetsErrorsManager.VideoError_Waveforms_ErrorsChanged_EventArgs>("com.iris.assets_errors.video_errors.waveforms.errors_changed");
-            this.assetsErrors_VideoErrors_Vectorscope_ErrorsChanged = realm.Services.GetSubject<AssetsErrors.AssetsErrorsManager.VideoError_Vectorscope_ErrorsChanged_EventArgs>("com.iris.assets_errors.video_errors.vectorscope.errors_changed");
+            this.assetsErrors_VideoErrors_Waveforms_ErrorsChanged = realm.Services.GetSubject<MainPlayer.AssetsErrors.AssetsErrorsManager.VideoError_Waveforms_ErrorsChanged_EventArgs>("com.iris.assets_errors.video_errors.waveforms.errors_changed");
+            this.assetsErrors_VideoErrors_Vectorscope_ErrorsChanged = realm.Services.GetSubject<MainPlayer.AssetsErrors.AssetsErrorsManager.VideoError_Vectorscope_ErrorsChanged_EventArgs>("com.iris.assets_errors.video_errors.vectorscope.errors_changed");
             // These two sign-out topics are bool signals. Clients react to the message arriving
             // rather than to a stored state.
             this.signedOutFromAnotherPlace = realm.Services.GetSubject<bool>("com.iris.signed_out_from_another_place");

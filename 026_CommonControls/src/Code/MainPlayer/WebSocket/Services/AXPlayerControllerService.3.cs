@@ -90,7 +90,7 @@ namespace CommonControls.Code.MainPlayer.WebSocket.Services
                         }
                     }
                 });
-            }, returnToUIThread: false);
+            }, actionInMainUIThread: false);
         }
 
         public async Task SetVectorscopeColorMatrix(VectorscopeColorMatrix inColorMatrix)
@@ -98,21 +98,21 @@ namespace CommonControls.Code.MainPlayer.WebSocket.Services
             await TaskRun(() =>
             {
                 axPlayerController.SetVectorscopeColorMatrix(inColorMatrix);
-            }, returnToUIThread: false);
+            }, actionInMainUIThread: false);
         }
         public async Task SetVectorscopeColorRange(VectorscopeColorRange in_color_range)
         {
             await TaskRun(() =>
             {
                 axPlayerController.SetVectorscopeColorRange(in_color_range);
-            }, returnToUIThread: false);
+            }, actionInMainUIThread: false);
         }
         public async Task SetVectorscopeGraticulePercent(AppSettings.Vectorscope.GraticulePercentType in_graticule_percent)
         {
             await TaskRun(() =>
             {
                 axPlayerController.SetVectorscopeGraticulePercent(in_graticule_percent);
-            }, returnToUIThread: false);
+            }, actionInMainUIThread: false);
         }
 
         public async Task SetSpectrascopeColorRange(SpectrascopeColorRange in_color_range)
@@ -120,63 +120,63 @@ namespace CommonControls.Code.MainPlayer.WebSocket.Services
             await TaskRun(() =>
             {
                 axPlayerController.SetSpectrascopeColorRange(in_color_range);
-            }, returnToUIThread: false);
+            }, actionInMainUIThread: false);
         }
         public async Task SetSpectrascopeMode(SpectrascopeMode in_value)
         {
             await TaskRun(() =>
             {
                 axPlayerController.SetSpectrascopeMode(in_value);
-            }, returnToUIThread: false);
+            }, actionInMainUIThread: false);
         }
         public async Task SetSpectrascopeRGBMatrix(SpectrascopeRGBMatrix in_value)
         {
             await TaskRun(() =>
             {
                 axPlayerController.SetSpectrascopeRGBMatrix(in_value);
-            }, returnToUIThread: false);
+            }, actionInMainUIThread: false);
         }
         public async Task SetSpectrascopeGraticule(SpectrascopeGraticule in_value)
         {
             await TaskRun(() =>
             {
                 axPlayerController.SetSpectrascopeGraticule(in_value);
-            }, returnToUIThread: false);
+            }, actionInMainUIThread: false);
         }
         public async Task SetWaveformColorRange(WaveformColorRange in_color_range)
         {
             await TaskRun(() =>
             {
                 axPlayerController.SetWaveformColorRange(in_color_range);
-            }, returnToUIThread: false);
+            }, actionInMainUIThread: false);
         }
         public async Task SetWaveformMode(WaveformMode in_mode)
         {
             await TaskRun(() =>
             {
                 axPlayerController.SetWaveformMode(in_mode);
-            }, returnToUIThread: false);
+            }, actionInMainUIThread: false);
         }
         public async Task ToggleWaveformShowGraticules()
         {
             await TaskRun(() =>
             {
                 axPlayerController.ToggleWaveformShowGraticules();
-            }, returnToUIThread: false);
+            }, actionInMainUIThread: false);
         }
         public async Task ToggleWaveformEOTFModeGraphCombined()
         {
             await TaskRun(() =>
            {
                axPlayerController.ToggleWaveformEOTFModeGraphCombined();
-           }, returnToUIThread: false);
+           }, actionInMainUIThread: false);
         }
         public async Task SetWaveformEOTFModeGraphType(WaveformEOTFModeGraphType in_type)
         {
             await TaskRun(() =>
            {
                axPlayerController.SetWaveformEOTFModeGraphType(in_type);
-           }, returnToUIThread: false);
+           }, actionInMainUIThread: false);
         }
 
         public async Task setAudioPhaseMeterAudioSource(AXPlayerController.AudioSource audioSource)
@@ -188,7 +188,7 @@ namespace CommonControls.Code.MainPlayer.WebSocket.Services
                 {
                     AppSettings.audioPhaseMeter.audioSource = audioSource;
                 }
-            }, returnToUIThread: false);
+            }, actionInMainUIThread: false);
         }
         public async Task setAudioLoudnessMonitorAudioSource(AXPlayerController.AudioSource audioSource)
         {
@@ -199,7 +199,7 @@ namespace CommonControls.Code.MainPlayer.WebSocket.Services
                 {
                     AppSettings.loudnessMonitor.audioSource = audioSource;
                 }
-            }, returnToUIThread: false);
+            }, actionInMainUIThread: false);
         }
 
         public async Task SetSocketAudioLevelMeterWindowSize(int width,int height)
@@ -207,42 +207,42 @@ namespace CommonControls.Code.MainPlayer.WebSocket.Services
             await TaskRun(() =>
             {
                 axPlayerController.SetSocketAudioMeterWindowSize(width, height,0,0);
-            }, returnToUIThread: false);
+            }, actionInMainUIThread: false);
         }
         public async Task SetSocketAudioWaveformsWindowSize(int width, int height)
         {
             await TaskRun(() =>
             {
                 axPlayerController.SetSocketAudioWaveformWindowSize(width, height,0,0);
-            }, returnToUIThread: false);
+            }, actionInMainUIThread: false);
         }
         public async Task SetSocketAudioPhaseMeterWindowSize(int width, int height)
         {
             await TaskRun(() =>
             {
                 axPlayerController.SetSocketAudioPhaseWindowSize(width, height,0,0);
-            }, returnToUIThread: false);
+            }, actionInMainUIThread: false);
         }
         public async Task SetSocketVectorscopeWindowSize(int width, int height)
         {
             await TaskRun(() =>
             {
                 axPlayerController.SetSocketVectorscopeWindowSize(width, height, 0, 0);
-            }, returnToUIThread: false);
+            }, actionInMainUIThread: false);
         }
         public async Task SetSocketWaveformWindowSize(int width, int height)
         {
             await TaskRun(() =>
             {
                 axPlayerController.SetSocketWaveformWindowSize(width, height, 0, 0);
-            }, returnToUIThread: false);
+            }, actionInMainUIThread: false);
         }
         public async Task SetSocketSpectrascopeWindowSize(int width, int height)
         {
             await TaskRun(() =>
             {
                 axPlayerController.SetSocketSpectrascopeWindowSize(width, height, 0, 0);
-            }, returnToUIThread: false);
+            }, actionInMainUIThread: false);
         }
 
         public async Task ScreenOverlayToggle(OverlayFlag overlayFlag)
@@ -331,7 +331,7 @@ namespace CommonControls.Code.MainPlayer.WebSocket.Services
                         so.DoToggleHDRHistogram();
                     }
                 }
-            }, returnToUIThread: false);
+            }, actionInMainUIThread: false);
         }
 
         public async Task SDIOverlayToggle()
@@ -342,7 +342,7 @@ namespace CommonControls.Code.MainPlayer.WebSocket.Services
                 {
                     axPlayerController.SDIOverlayEnabled = !(axPlayerController.SDIOverlayEnabled);
                 }
-            } , returnToUIThread: false);
+            } , actionInMainUIThread: false);
         }
 
         public async Task screenGrabExactSize()
@@ -350,7 +350,7 @@ namespace CommonControls.Code.MainPlayer.WebSocket.Services
             await TaskRun(() =>
             {
                 axPlayerController.screenGrabExactSize();
-            }, returnToUIThread: false);
+            }, actionInMainUIThread: false);
         }
 
         public async Task screenGrabFullSize()
@@ -358,7 +358,7 @@ namespace CommonControls.Code.MainPlayer.WebSocket.Services
             await TaskRun(() =>
             {
                 axPlayerController.screenGrabFullSize();
-            }, returnToUIThread: false);
+            }, actionInMainUIThread: false);
         }
 
         public async Task<byte[]> screenGrab(int iMode)
@@ -400,7 +400,7 @@ namespace CommonControls.Code.MainPlayer.WebSocket.Services
                 {
                 }
                 return image;
-            }, returnToUIThread: false);
+            }, actionInMainUIThread: false);
         }
 
         public async Task SelectSubtitleIndexForSubtitleViewer(int iIndex, int iViewerNumber)
@@ -411,14 +411,14 @@ namespace CommonControls.Code.MainPlayer.WebSocket.Services
                 {
                     axPlayerController.subtitles.IASelectSubtitleIndexForSubtitleViewer(iIndex, iViewerNumber);
                 }
-            }, returnToUIThread: false);
+            }, actionInMainUIThread: false);
         }
         public async Task<int> GetSubtitleIndexForSubtitleViewer(int iViewerNumber)
         {
             return await TaskRun(0, () =>
             {
                 return axPlayerController.subtitles != null ? axPlayerController.subtitles.IAGetSubtitleIndexForSubtitleViewer(iViewerNumber) : 0;
-            }, returnToUIThread: false);
+            }, actionInMainUIThread: false);
         }
 
         public async Task SelectLiveSubtitleFormat(int format)
@@ -429,7 +429,7 @@ namespace CommonControls.Code.MainPlayer.WebSocket.Services
                 {
                     axPlayerController.subtitles.SelectLiveSubtitleFormatByUser(format);
                 }
-            }, returnToUIThread: false);
+            }, actionInMainUIThread: false);
         }
         public async Task SelectLiveTerminalCaptionsFormat(int format)
         {
@@ -439,7 +439,7 @@ namespace CommonControls.Code.MainPlayer.WebSocket.Services
                 {
                     axPlayerController.liveSubtitlesHandler.currentIALiveTerminalCaptionsType = (E_CCTYPES)format;
                 }
-            }, returnToUIThread: false);
+            }, actionInMainUIThread: false);
         }
         public async Task SelectTeletextPage(int page)
         {
@@ -449,7 +449,7 @@ namespace CommonControls.Code.MainPlayer.WebSocket.Services
                 {
                     axPlayerController.subtitles.SelectTeletextPage(page);
                 }
-            }, returnToUIThread: false);
+            }, actionInMainUIThread: false);
         }
 
 
@@ -467,7 +467,7 @@ namespace CommonControls.Code.MainPlayer.WebSocket.Services
                             subtitle.offsetSettings = offsetSettings;
                             axPlayerController.subtitles.ApplyOffsetToAssetPackage(subtitle);
                             double offsetMS = subtitle.GetOffsetMSFromSettings(axPlayerController.FrameRate, axPlayerController.isDropFrame);
-                            axPlayerController.subtitles.UpdateSubtitleOffsets(subtitle, offsetMS, includeCPL: false);
+                            axPlayerController.subtitles.UpdateSubtitleOffsets(subtitle, offsetMS);
                             axPlayerController.UpdateSubtitlesWithOffset(subtitle, offsetMS);
                             axPlayerController.subtitles.ReloadASTFiles();
                             if (axPlayerController.subtitles != null)
@@ -480,7 +480,7 @@ namespace CommonControls.Code.MainPlayer.WebSocket.Services
                     {
                     }
                 });
-            }, returnToUIThread: false);
+            }, actionInMainUIThread: false);
         }
         public async Task SelectPreprocessedSubtitles(int iIndex)
         {
@@ -490,7 +490,7 @@ namespace CommonControls.Code.MainPlayer.WebSocket.Services
                 {
                     axPlayerController.subtitles.SelectPreProcessedSubtitles(iIndex);
                 }
-            }, returnToUIThread: false);
+            }, actionInMainUIThread: false);
         }
 
         public async Task SelectLiveTrack(int iIndex)
@@ -501,7 +501,7 @@ namespace CommonControls.Code.MainPlayer.WebSocket.Services
                 {
                     axPlayerController.subtitles.SelectLiveTrack(iIndex);
                 }
-            }, returnToUIThread: false);
+            }, actionInMainUIThread: false);
         }
 
         public async Task ToggleListenToMixingOnly(bool value)
@@ -510,7 +510,7 @@ namespace CommonControls.Code.MainPlayer.WebSocket.Services
             {
                 AudioMixerManager.AudioMixerManager ameditor = Singleton<AudioMixerManager.AudioMixerManager>.Instance;
                 ameditor.ListenMixingsOnly = value;
-            }, returnToUIThread: false);
+            }, actionInMainUIThread: false);
         }
 
         private MixingTrack GetMixingTrack(int index)
@@ -551,7 +551,7 @@ namespace CommonControls.Code.MainPlayer.WebSocket.Services
                 catch (Exception e)
                 {
                 }
-            }, returnToUIThread: false);
+            }, actionInMainUIThread: false);
         }
         public async Task ToggleAudioMixerTargetChannelInvertLevel(int mixingTrackIdx, int inputChannelIdx, TargetOutputChannel targetChannel)
         {
@@ -568,7 +568,7 @@ namespace CommonControls.Code.MainPlayer.WebSocket.Services
                 {
                     return;
                 }
-                TargetOutputChannel outputChannel = inputChannel.TargetOutputChannels.FirstOrDefault(targetOutputchannel => targetOutputchannel.Name == targetChannel.Name);
+                TargetOutputChannel outputChannel = inputChannel.TargetChannels.FirstOrDefault(targetOutputchannel => targetOutputchannel.Label == targetChannel.Label);
                 if (outputChannel == null)
                 {
                     return;
@@ -583,7 +583,7 @@ namespace CommonControls.Code.MainPlayer.WebSocket.Services
                 catch (Exception e)
                 {
                 }
-            }, returnToUIThread: false);
+            }, actionInMainUIThread: false);
         }
         public async Task ToggleAudioMixerNormalize(int mixingTrackIdx)
         {
@@ -603,7 +603,7 @@ namespace CommonControls.Code.MainPlayer.WebSocket.Services
                     {
                     }
                 }
-            }, returnToUIThread: false);
+            }, actionInMainUIThread: false);
         }
         public async Task SetAudioMixerMixingOutputLayout(int mixingTrackIdx, MixingOutputLayout MixingOutputLayout)
         {
@@ -624,7 +624,7 @@ namespace CommonControls.Code.MainPlayer.WebSocket.Services
                     {
                     }
                 }
-            }, returnToUIThread: false);
+            }, actionInMainUIThread: false);
         }
 
         public async Task AddAudioMixerMixing()
@@ -642,7 +642,7 @@ namespace CommonControls.Code.MainPlayer.WebSocket.Services
                 {
                 }
 
-            }, returnToUIThread: false);
+            }, actionInMainUIThread: false);
         }
 
         public async Task RemoveAudioMixerMixing(List<int> mixingTrackIdxs)
@@ -684,7 +684,7 @@ namespace CommonControls.Code.MainPlayer.WebSocket.Services
                 {
                 }
 
-            }, returnToUIThread: false);
+            }, actionInMainUIThread: false);
         }
 
         public async Task SetAudioMixerNoOfInputChannels(int mixingTrackIdx, int value)
@@ -699,7 +699,7 @@ namespace CommonControls.Code.MainPlayer.WebSocket.Services
                         mixingTrack.NoOfInputChannels = value;
                     });
                 }
-            }, returnToUIThread: false);
+            }, actionInMainUIThread: false);
         }
         public async Task ToggleAudioMixerMixingActive(int mixingTrackIdx)
         {
@@ -719,7 +719,7 @@ namespace CommonControls.Code.MainPlayer.WebSocket.Services
                     {
                     }
                 }
-            }, returnToUIThread: false);
+            }, actionInMainUIThread: false);
         }
 
         public async Task ToggleAudioMixerAllInputChannelsMute(int mixingTrackIdx)
@@ -734,7 +734,7 @@ namespace CommonControls.Code.MainPlayer.WebSocket.Services
                         axPlayerController.ToggleAudioMixerAllInputChannelsMute(mixingTrack);
                     });
                 }
-            }, returnToUIThread: false);
+            }, actionInMainUIThread: false);
         }
 
         public async Task ToggleAudioMixerInputChannelIsMute(int mixingTrackIdx, int inputChannelIdx, bool value)
@@ -760,7 +760,7 @@ namespace CommonControls.Code.MainPlayer.WebSocket.Services
                     {
                     }
                 }
-            }, returnToUIThread: false);
+            }, actionInMainUIThread: false);
         }
 
 
@@ -786,7 +786,7 @@ namespace CommonControls.Code.MainPlayer.WebSocket.Services
                 {
                 }
 
-            }, returnToUIThread: false);
+            }, actionInMainUIThread: false);
         }
 
         public async Task ResetAudioMixerAllInputChannels(int mixingTrackIdx)
@@ -808,7 +808,7 @@ namespace CommonControls.Code.MainPlayer.WebSocket.Services
                     {
                     }
                 }
-            }, returnToUIThread: false);
+            }, actionInMainUIThread: false);
         }
         public async Task ResetAudioMixerMasterLevel(int mixingTrackIdx)
         {
@@ -828,7 +828,7 @@ namespace CommonControls.Code.MainPlayer.WebSocket.Services
                     {
                     }
                 }
-            }, returnToUIThread: false);
+            }, actionInMainUIThread: false);
         }
         public async Task ResetAudioMixerInputChannelLevel(int mixingTrackIdx, int inputChannelIdx)
         {
@@ -853,7 +853,7 @@ namespace CommonControls.Code.MainPlayer.WebSocket.Services
                     {
                     }
                 }
-            }, returnToUIThread: false);
+            }, actionInMainUIThread: false);
         }
     }
 }

@@ -739,47 +739,18 @@ namespace CommonControls.Code.MainPlayer.WebSocket.Services
         {
             return await TaskRun<SignInResult>(null, () =>
             {
+                // signIn checks the arguments, signs the user in to the Iris server and fills
+                // the result, errMsg and returnCode telling why when it fails.
+                SignInResult result = signIn(username, password, usernameIsAuthenticated, irisServerCredentials,
+                    authenticateAPIResultInJson, productID, versionForLogging, fileCacheSettingsInJson, customerID, groupID);
 
-                return this.axPlayerController.wpfWindow.Dispatcher.Invoke<SignInResult>(() =>
-                {
-                    // A product ID configured on this service overrides the one the client sends.
-                    // It is trimmed before use.
-                    if (!this.productID.IsEmpty())
-                        productID = this.productID.Trim();
+                // This subscribes to application property changes so that a later sign-out
+                // shuts the application down. The subscription happens after every sign-in
+                // attempt, whether or not it succeeded.
+                AnnotationProjectManager.Instance.PropertyChanged -= Apm_PropertyChanged;
+                AnnotationProjectManager.Instance.PropertyChanged += Apm_PropertyChanged;
 
-                    bool signInRes = this.axPlayerController.SignIn(versionForLogging, username, password,
-                        irisServerCredentials, customerID, groupID, productID, false, usernameIsAuthenticated, authenticateAPIResultInJson, fileCacheSettingsInJson);
-
-
-                    // This subscribes to application property changes so that a later sign-out
-                    // shuts the application down. The subscription happens after every sign-in
-                    // attempt, whether or not it succeeded.
-                    this.axPlayerController.AddApplicationPropertyChangedHandler(Apm_PropertyChanged);
-
-                    SignInResult result = new SignInResult();
-                    result.success = signInRes;
-
-                    if (result.success)
-                    {
-                        result.createGuid = Log.GUID;
-                        result.createDate = Log.APP_LOAD_DATETIME.Value;
-                        result.user = AnnotationProjectManager.Instance.user;
-                    }
-                    else
-                    {
-                        // For reason code e3005 the override error message is left out of the
-                        // result. The reason code and lockout level are always passed on when
-                        // sign-in fails.
-                        if (this.axPlayerController.signInResult.reasonCode != WebSocket.ApiResultParser.ApiResultParser.ErrorCode.e3005)
-                        {
-                            result.message = this.axPlayerController.signInResult.overrideErrorMessage;
-                        }
-                        result.reasonCode = this.axPlayerController.signInResult.reasonCode;
-                        result.lockoutLevel = this.axPlayerController.signInResult.lockoutLevel;
-                    }
-
-                    return result;
-                });
+                return result;
             });
         }
 

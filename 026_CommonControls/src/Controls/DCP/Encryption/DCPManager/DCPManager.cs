@@ -12,8 +12,8 @@ namespace CommonControls.Controls.DCP.Encryption.DCPManager
     using IXVELIO.WPF.Windows.RWindow;
 
     using CommonControls.Code.DCP.Encryption;
-    using CommonControls.Code.DCP.Encryption.CertificateManager;
-    using CommonControls.Code.DCP.Encryption.KDMs;
+    using static CommonControls.Code.DCP.Encryption.CertificateManager;
+    using static CommonControls.Code.DCP.Encryption.KDMs;
     using CommonControls.Code.MainPlayer;
     using CommonControls.Code.MainPlayer.Data;
     using CommonControls.Code.MainPlayer.DataTypeHandle;

@@ -11,6 +11,7 @@ using System.Runtime.Serialization.Json;
 using System.Windows.Data;
 using CommonControls.resources;
 using System.Collections.ObjectModel;
+using CommonControls.Code.MainPlayer.Data;
 
 namespace CommonControls.Controls.MainPlayer.AudioMixer.Editor
 {

@@ -24,7 +24,6 @@ using static CommonControls.Controls.MainPlayer.AnnotationProject.SelectFromLogi
 using CommonControls.Controls.MainPlayer.AnnotationProject;
 using CommonControls.Code.MainPlayer.AnnotationProject;
 using CommonControls.resources;
-using CommonControls.Code.MainPlayer.UI;
 
 namespace CommonControls.Controls.MainPlayer.AudioMixer.Profiles
 {

@@ -1,9 +1,8 @@
 using CommonControls.Code.API;
 using CommonControls.Code.API.Data;
 using CommonControls.Code.MainPlayer.ApplicationSettings;
-using CommonControls.Code.MainPlayer.ApplicationSettings.Config;
+using static CommonControls.Code.MainPlayer.ApplicationSettings.Config;
 using CommonControls.Code.MainPlayer.Applications;
-using CommonControls.Code.MainPlayer.Applications.Rules;
 using CommonControls.Code.MainPlayer.Data;
 using CommonControls.Code.MainPlayer.Database;
 using CommonControls.Code.MainPlayer.Diagnostics;

@@ -3,27 +3,20 @@ using System.Linq;
 using System.Data;
 using CommonControls.Code.MainPlayer.Data;
 using CommonControls.Code.MainPlayer.Diagnostics;
-using CommonControls.Code.Converters;
-using CommonControls.Code.MainPlayer.Dialog;
 using System.ComponentModel;
 using System.IO;
 using IXVELIO;
 using System.Runtime.InteropServices;
 using System.Windows;
-using CommonControls.Code.MainPlayer.Constants;
 using IXVELIO.WPF.Visuals;
 using CommonControls.resources;
 using System.Windows.Controls;
 using System.Web;
 using System.Net.Http;
 using System.Xml.Serialization;
-using CommonControls.Code.Render;
 using IrisDB;
-using CommonControls.Communications.Apis;
-using CommonControls.Code.MainPlayer.Data.AnnotationsXML;
-using CommonControls.Code.MainPlayer.Communications.Apis;
+using static CommonControls.Code.MainPlayer.Data.AnnotationsXML;
 using CommonControls.Code.MainPlayer.Database;
-using CommonControls.Code.MainPlayer.Dialog.Annotations.Files;
 using CommonControls.Code.MainPlayer.Applications;
 using System.Windows.Automation.Peers;
 using System.Net.WebSockets;
@@ -31,9 +24,6 @@ using System.Runtime.InteropServices.ComTypes;
 using Npgsql;
 using System.Xml.Schema;
 using System.Net.Http.Headers;
-using IrisServer.Chat.Helper;
-using IrisServer.Chat;
-using CommonControls.Code.MainPlayer.Data.WorkspaceTemplate;
 
 namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
 {

@@ -9,18 +9,13 @@ using System.Windows.Documents;
 using System.ComponentModel;
 using System.Data;
 using System.Windows.Controls.Primitives;
-using CommonControls.Controls.MainPlayer.General.Dialog;
-using CommonControls.Windows;
-using SubtitleConverter.iTunesTimedText;
 using CommonControls.Code.MainPlayer.Data;
-using CommonControls.Controls.MainPlayer.Dialog.Annotations.AnnotationControlSubControls;
 using System.Buffers;
 using Microsoft.WindowsAPICodePack.Dialogs;
 using Xceed.Wpf.Toolkit;
 using static CommonControls.Code.MainPlayer.Data.Annotation;
 using static CommonControls.Code.MainPlayer.Data.Annotations;
 using ImportedAnnotation = CommonControls.Code.MainPlayer.Data.AnnotationsXML.ImportedAnnotation;
-using CommonControls.Controls.MainPlayer.Dialog.General;
 
 namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
 {

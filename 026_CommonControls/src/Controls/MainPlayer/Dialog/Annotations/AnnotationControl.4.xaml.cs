@@ -1,6 +1,6 @@
 using CommonControls.Code.MainPlayer.Applications;
 using CommonControls.Code.MainPlayer.Data;
-using CommonControls.Code.MainPlayer.Data.WorkspaceDetails;
+using static CommonControls.Code.MainPlayer.Data.WorkspaceDetails;
 using CommonControls.Code.MainPlayer.Database;
 using DatabaseCOM;
 using Newtonsoft.Json;

@@ -12,11 +12,10 @@ using System.ComponentModel;
 using System.Collections.ObjectModel;
 using System.Threading;
 using CommonControls.Code;
-using CommonControls.Code.MainPlayer.Data.AnnotationsXML;
+using static CommonControls.Code.MainPlayer.Data.AnnotationsXML;
 using System.Windows.Threading;
 using CommonControls.Code.MainPlayer.Database;
 using CommonControls.Code.MainPlayer.AnnotationProject;
-using CommonControls.Code.MainPlayer.Data.Lucene;
 using Npgsql;
 using System.Data;
 using System.Diagnostics;
@@ -25,15 +24,12 @@ using System.Windows.Markup;
 using System.ComponentModel.DataAnnotations;
 using DatabaseCOM;
 using CaptionsDecoderLibrary;
-using CommonClass.Models;
-using CommonClass.Data.AssetPackage;
+using static CommonClass.Data.AssetPackage;
 using Codec = CommonControls.Code.MainPlayer.Data.Annotation.Codec;
 using MessageInfo = CommonControls.Code.MainPlayer.Data.Annotations.MessageInfo;
-using CommonControls.Code.MainPlayer.Data.Loading;
 using WebView2 = Microsoft.Web.WebView2.Wpf.WebView2;
 using CoreWebView2WebMessageReceivedEventArgs = Microsoft.Web.WebView2.Core.CoreWebView2WebMessageReceivedEventArgs;
 using CoreWebView2WebMessageReceivedEventHandler = Microsoft.Web.WebView2.Core.CoreWebView2WebMessageReceivedEventHandler;
-using CommonControls.Code.MainPlayer.Data.Activity;
 
 namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
 {

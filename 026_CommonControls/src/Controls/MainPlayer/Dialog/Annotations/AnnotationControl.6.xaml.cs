@@ -1,5 +1,4 @@
 using CommonControls.Code.MainPlayer.Data;
-using IrisServer.JWT;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -8,8 +7,6 @@ using System.Linq;
 using System.Windows.Controls;
 using System.ComponentModel;
 using System.Windows;
-using CommonControls.Code.MainPlayer.Videos;
-using CommonControls.Code.Util;
 using CommonControls.Code.MainPlayer.ApplicationSettings;
 using CommonControls.Code.MainPlayer;
 using CommonControls.Code.MainPlayer.Database;
@@ -20,26 +17,15 @@ using System.Threading;
 using System.Text;
 using Npgsql;
 using DateTime = System.DateTime;
-using CommonControls.Code.MainPlayer.Data.WorkspaceDetails;
-using CommonControls.Code.MainPlayer.Data.FileAccelerator;
-using CommonControls.Code.MainPlayer.Insight;
-using PathHelper = CommonControls.Code.Util.PathHelper;
-using CommonControls.Code.MainPlayer.Data.PralineAPI;
-using CommonClass.Data.AssetPackage;
-using BitmapConverter = CommonControls.Code.Image.BitmapConverter;
-using HttpRequestForUrls = CommonControls.Code.Util.HttpRequestForUrls;
+using static CommonControls.Code.MainPlayer.Data.WorkspaceDetails;
+using static CommonClass.Data.AssetPackage;
 
 namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
 {
     public partial class AnnotationControl : UserControl
     {
-        AnnotationsDBHelper threadDBHelperGenerateProjectThumbnails = null;
-
-        const double m_dblThumbnailGenerationprocessTimeOut = 120;
-
-        object m_projectThumbnailProcessesLock = new object();
-        List<ThumbnailProcess> m_runningProjectThumbnailProcesses = new List<ThumbnailProcess>();
-
+        // threadDBHelperGenerateProjectThumbnails, m_dblThumbnailGenerationprocessTimeOut and the
+        // project thumbnail process list and lock are declared in AnnotationControl.xaml.cs.
         static int m_iSleepCountRepetition = 50;
 
         public AXPlayerController axPlayerController { get; set; }

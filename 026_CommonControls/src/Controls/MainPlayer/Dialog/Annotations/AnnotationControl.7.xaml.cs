@@ -13,13 +13,10 @@ using System.Windows.Forms.Integration;
 using IXVELIO.Util;
 using System.IO;
 using Npgsql;
-using CommonClasses;
 using CommonControls.Code;
-using CommonControls.Controls.MainPlayer.Dialog.VideoEffects;
 using Newtonsoft.Json;
 using static CommonControls.Controls.MainPlayer.Dialog.Annotations.AnnotationToolBox;
 using static CommonControls.Code.MainPlayer.Data.AnnotationDrawingShape;
-using CommonControls.Code.Annotations;
 using Path = System.Windows.Shapes.Path;
 
 namespace CommonControls.Controls.MainPlayer.Dialog.Annotations

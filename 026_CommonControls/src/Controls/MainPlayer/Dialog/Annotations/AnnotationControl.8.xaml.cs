@@ -7,12 +7,10 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 
-using CommonControls.Code.MainPlayer.Controls;
 using CommonControls.Code.MainPlayer.Data;
-using CommonControls.Code.MainPlayer.Data.AnnotationsXML;
+using static CommonControls.Code.MainPlayer.Data.AnnotationsXML;
 using CommonControls.Code.MainPlayer.Database;
 using IXVELIO;
-using CommonControls.Code.Misc;
 using System.Windows.Media.TextFormatting;
 using IXVELIO.Util;
 using System.Runtime.CompilerServices;

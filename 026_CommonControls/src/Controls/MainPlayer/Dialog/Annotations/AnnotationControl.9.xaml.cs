@@ -1,8 +1,8 @@
 using CommonControls.Code.MainPlayer.ApplicationSettings;
 using CommonControls.Code.MainPlayer.Data;
-using CommonControls.Code.MainPlayer.Data.Annotations;
-using CommonControls.Code.MainPlayer.Data.WorkspaceDetails;
-using CommonControls.Code.MainPlayer.Data.WorkspaceTree;
+using static CommonControls.Code.MainPlayer.Data.Annotations;
+using static CommonControls.Code.MainPlayer.Data.WorkspaceDetails;
+using static CommonControls.Code.MainPlayer.Data.WorkspaceTree;
 using CommonControls.Controls.MainPlayer.Dialog.Chat;
 using CommonControls.resources;
 using Ionic.Zip;
@@ -195,7 +195,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
 
         private enum ThumbnailGenerationStatus { NOT_STARTED, MISSING, IN_PROGRESS, COMPLETED };
 
-        private static int m_iSleepCountRepetition = 30;
+        // m_iSleepCountRepetition (50 steps of 100 ms) is declared in AnnotationControl.6.xaml.cs.
         private static int m_iMaxShapeID = 0;
 
         // Using a DependencyProperty as the backing store for PlayerState.  This enables animation, styling, binding, etc...

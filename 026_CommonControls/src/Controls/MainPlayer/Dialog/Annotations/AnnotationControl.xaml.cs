@@ -12,21 +12,15 @@ using System.Windows.Resources;
 using System.Windows.Threading;
 using System.Xml.Serialization;
 using CommonControls.Code.MainPlayer.Data;
-using CommonControls.Code.MainPlayer.Data.AnnotationsXML;
-using CommonControls.Code.MainPlayer.Data.BindingStructure;
-using CommonControls.Code.MainPlayer.Data.IrisServices;
-using CommonControls.Code.MainPlayer.Data.IrisServices.RestApi;
-using IrisServiceData.Classes;
+using static CommonControls.Code.MainPlayer.Data.AnnotationsXML;
 using Thread = System.Threading.Thread;
 using IXVELIO.DataTypeHandle;
 using System.ComponentModel;
 using CommonControls.Code.MainPlayer.Applications;
 using CommonClass;
 using System.IO;
-using CommonControls.Code.MainPlayer.ApplicationSettings.Config;
+using static CommonControls.Code.MainPlayer.ApplicationSettings.Config;
 using SubtitleConverter;
-using IrisDB.Communication;
-using IrisServiceData.Interfaces;
 
 namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
 {

@@ -1,7 +1,7 @@
 namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
 {
     using CommonControls.Code.MainPlayer;
-    using CommonControls.Code.MainPlayer.Data.Annotations;
+    using static CommonControls.Code.MainPlayer.Data.Annotations;
     using CommonControls.Code.MainPlayer.Data;
     using IXVELIO.Object;
     using IXVELIO.WPF.Transversing;
@@ -262,7 +262,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
                                         {
                                             MessageBox.Show(this.FindParentWindow(),
                                                            string.Format(CommonControls.resources.Strings.CurrentAnnotationMoved, (foundAnnotation.frameNumber + 1)),
-                                                           ApplicationSettings.Config.ProductName, MessageBoxButton.OK);
+                                                           Code.MainPlayer.ApplicationSettings.Config.ProductName, MessageBoxButton.OK);
                                         }
 
                                         //if moved we need to exit the current annotation
@@ -445,7 +445,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
                             {
                                 MessageBox.Show(this.FindParentWindow(),
                                                     CommonControls.resources.Strings.CurrentAnnotationDeleted,
-                                                    ApplicationSettings.Config.ProductName, MessageBoxButton.OK);
+                                                    Code.MainPlayer.ApplicationSettings.Config.ProductName, MessageBoxButton.OK);
                             }
                         }
                         // Annotation mode is exited for any deleted marker, not only for the one

@@ -1,5 +1,5 @@
 using CommonControls.Code.MainPlayer.AnnotationProject;
-using CommonControls.Code.MainPlayer.AnnotationProject.Import3rdPartyReportHelper;
+using static CommonControls.Code.MainPlayer.AnnotationProject.Import3rdPartyReportHelper;
 using CommonControls.Code.MainPlayer.Data;
 using CommonControls.Code.MainPlayer.Database;
 using System;
@@ -167,7 +167,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
 
             // Inserts into the controller's annotation list, not onto the canvas. The flags appear
             // only when Refresh redraws the strip.
-            Annotations.InsertAnnotation(annotation, axPlayerController.annotations.annotations);
+            Code.MainPlayer.Data.Annotations.InsertAnnotation(annotation, axPlayerController.annotations.annotations);
         }
 
         public void Refresh()
@@ -238,7 +238,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
             if (sender.GetType() == typeof(AnnotationMarkerFlag))
             {
                 int frameNumber = ((AnnotationMarkerFlag)sender).FrameNumber;
-                axPlayerController.annotations.OnMarkersClickEvent(new Annotations.SelectFrameEventArgs() { FrameNumber = frameNumber });
+                axPlayerController.annotations.OnMarkersClickEvent(new Code.MainPlayer.Data.Annotations.SelectFrameEventArgs() { FrameNumber = frameNumber });
             }
         }
 
@@ -296,7 +296,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
                 if (marker != null)
                 {
                     int frameNumber = marker.FrameNumber;
-                    axPlayerController.annotations.OnMarkersClickEvent(new Annotations.SelectFrameEventArgs() { FrameNumber = frameNumber });
+                    axPlayerController.annotations.OnMarkersClickEvent(new Code.MainPlayer.Data.Annotations.SelectFrameEventArgs() { FrameNumber = frameNumber });
                 }
             }
         }

@@ -1,7 +1,6 @@
 using System;
 using CommonControls.Code.MainPlayer.ApplicationSettings;
 using CommonControls.Code.MainPlayer.Data;
-using CommonControls.Code.Utils;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;

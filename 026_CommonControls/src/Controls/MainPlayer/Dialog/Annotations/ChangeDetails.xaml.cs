@@ -9,9 +9,8 @@ using DatabaseCOM;
 
 using CommonControls.Code.MainPlayer.DataTypeHandle;
 using CommonControls.Code.MainPlayer.Database;
-using CommonControls.Code.MainPlayer.Helper;
 using CommonControls.Code.MainPlayer.Data;
-using CommonControls.Code.MainPlayer.Projects.AccountManager;
+using static CommonControls.Code.MainPlayer.Projects.AccountManager;
 using CommonControls.Code.MainPlayer.ApplicationSettings;
 
 using IrisLicenseGenerator;

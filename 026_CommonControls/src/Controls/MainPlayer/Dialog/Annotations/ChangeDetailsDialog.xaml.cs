@@ -6,7 +6,7 @@ using CommonControls.resources;
 using CommonControls.Code.MainPlayer.ApplicationSettings;
 using CommonControls.Code.MainPlayer.Data;
 using CommonControls.Code.MainPlayer.Projects;
-using CommonControls.Code.MainPlayer.Projects.AccountManager;
+using static CommonControls.Code.MainPlayer.Projects.AccountManager;
 
 using IXVELIO.WPF.Windows.RWindow;
 

@@ -5,7 +5,7 @@ using System.Linq;
 using System.Windows.Data;
 using System.Windows.Media.Imaging;
 using CommonControls.Code.MainPlayer.Data;
-using ManageProjects;
+using static CommonControls.Controls.MainPlayer.Dialog.Annotations.ManageProjects;
 
 namespace CommonControls.Controls.MainPlayer.Dialog.Annotations {
     /// <summary>

@@ -210,7 +210,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
                 {
                     controller.annotations.LogMessage = $"Created user {textBoxEmailAddress.Text}";
                     string sMsg = string.Format(Strings.LogCreatedUser, textBoxEmailAddress.Text);
-                    controller.api.Log.Log(IrisDB.cPostGresDatabase.LogLevel.MESSAGE, sMsg, null, personID);
+                    controller.api.Log.Log(IrisDB.cPostGresDatabase.LogLevel.INFO, sMsg, null, personID);
 
                     if (AXPlayerController.Instance().isGUIMode()) MessageBox.Show("User successfully created. You will now be taken back to sign in", "", MessageBoxButton.OK, MessageBoxImage.Information);
                     OnExit(new CreateUserExitEventArgs { Cancelled = false });

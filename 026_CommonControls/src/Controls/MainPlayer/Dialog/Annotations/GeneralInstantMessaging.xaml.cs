@@ -19,7 +19,7 @@ using Npgsql;
 using CommonControls.Code.MainPlayer.ApplicationSettings;
 using CommonControls.Code.MainPlayer.Data;
 using Database = CommonControls.Code.MainPlayer.Database;
-using CommonControls.Code.MainPlayer.Data.Annotations;
+using static CommonControls.Code.MainPlayer.Data.Annotations;
 using CommonControls.Controls.MainPlayer.Dialog.Chat;
 using Drawing = System.Drawing;
 using DatabaseCOM;

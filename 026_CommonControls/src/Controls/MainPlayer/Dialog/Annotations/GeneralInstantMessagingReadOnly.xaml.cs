@@ -1,5 +1,5 @@
 using CommonControls.Code.MainPlayer.AnnotationProject;
-using CommonControls.Code.MainPlayer.AnnotationProject.Import3rdPartyReportHelper;
+using static CommonControls.Code.MainPlayer.AnnotationProject.Import3rdPartyReportHelper;
 using CommonControls.Code.MainPlayer.Data;
 using CommonControls.Code.MainPlayer.Database;
 using CommonControls.Controls.MainPlayer.Dialog.Chat;

@@ -5,7 +5,7 @@ using System.Windows.Input;
 using System.Windows.Controls;
 
 using CommonClass;
-using CommonClass.Data.AssetPackage;
+using static CommonClass.Data.AssetPackage;
 
 using IrisDB;
 
@@ -18,6 +18,7 @@ using IXVELIO.WPF.Windows.RWindow;
 
 using CommonControls.Code.MainPlayer.ApplicationSettings;
 using CommonControls.Code.MainPlayer.Database;
+using cPostGresDatabase = CommonControls.Code.MainPlayer.Database.cPostGresDatabase;
 using CommonControls.Code.MainPlayer.Data;
 using CommonControls.resources;
 

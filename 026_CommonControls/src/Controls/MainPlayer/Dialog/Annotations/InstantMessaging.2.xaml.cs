@@ -1,6 +1,6 @@
 using CommonControls.Code.MainPlayer.ApplicationSettings;
 using CommonControls.Code.MainPlayer.Data;
-using CommonControls.Code.MainPlayer.Data.Annotations;
+using static CommonControls.Code.MainPlayer.Data.Annotations;
 using CommonControls.Controls.MainPlayer.Dialog.Chat;
 using IXVELIO.DataTypeHandle;
 using System;
@@ -337,6 +337,9 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
             }
 
         }
+
+        private bool flo;
+        private bool flp;
 
         public bool selectedFirstAnnotation
         {

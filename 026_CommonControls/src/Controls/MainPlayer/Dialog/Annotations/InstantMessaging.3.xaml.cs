@@ -16,7 +16,7 @@ using System.Data;
 using IXVELIO.Util;
 using CommonControls.Code.MainPlayer.Database;
 using CommonControls.Code.MainPlayer.ApplicationSettings;
-using CommonControls.Code.MainPlayer.Data.Annotations;
+using static CommonControls.Code.MainPlayer.Data.Annotations;
 
 namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
 {

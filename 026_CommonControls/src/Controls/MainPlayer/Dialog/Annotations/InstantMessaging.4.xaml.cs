@@ -1,9 +1,8 @@
 using CommonControls.Code.MainPlayer.ApplicationSettings;
 using CommonControls.Code.MainPlayer.Data;
-using CommonControls.Code.MainPlayer.Data.Annotations;
+using static CommonControls.Code.MainPlayer.Data.Annotations;
 using CommonControls.Code.MainPlayer.Database;
 using CommonControls.Controls.MainPlayer.Dialog.Chat;
-using CommonControls.Controls.MainPlayer.Popups.AnnotationsExport;
 using IXVELIO.Util;
 using IXVELIO.WPF.Transversing;
 using System;
@@ -16,8 +15,7 @@ using System.Linq;
 using System.Text;
 using System.Windows;
 using static CommonControls.Controls.MainPlayer.Dialog.Chat.ChatMessage;
-using CommonControls.Code.MainPlayer.AnnotationProject.ExternalInterface;
-using CommonControls.Code.MainPlayer.Controls;
+using static CommonControls.Code.MainPlayer.AnnotationProject.ExternalInterface;
 using DatabaseCOM;
 using Npgsql;
 using System.Web;
@@ -517,7 +515,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
                 else
                 {
                     MessageBox.Show(axPlayerController.mainWindowAsOwner, CommonControls.resources.Strings.CannotAccessAnnotationPosition, 
-                        ApplicationSettings.Config.ProductName, MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                        Code.MainPlayer.ApplicationSettings.Config.ProductName, MessageBoxButton.OK, MessageBoxImage.Exclamation);
                 }
             }
             else
@@ -531,7 +529,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
                 else
                 {
                     MessageBox.Show(axPlayerController.mainWindowAsOwner, CommonControls.resources.Strings.CannotAccessAnnotationPosition,
-                        ApplicationSettings.Config.ProductName, MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                        Code.MainPlayer.ApplicationSettings.Config.ProductName, MessageBoxButton.OK, MessageBoxImage.Exclamation);
                 }
             }
             // Runs even when the position was rejected, so the annotation becomes current without

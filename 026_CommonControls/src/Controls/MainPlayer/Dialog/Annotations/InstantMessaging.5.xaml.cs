@@ -19,14 +19,10 @@ using CommonControls.Controls.MainPlayer.Dialog.Chat;
 
 using CommonControls.Code.MainPlayer;
 using CommonControls.Code.MainPlayer.Data;
-using CommonControls.Code.PersonalProjects;
 using CommonControls.Code.MainPlayer.Database;
 using IXVELIO.Util;
 
-using IrisDB.Iris;
 
-using FTPController;
-using Admin;
 using System.Windows.Threading;
 using Xceed.Wpf.AvalonDock;
 using Xceed.Wpf.AvalonDock.Controls;
@@ -108,7 +104,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
                 // Errors are reported only in GUI mode. Otherwise a failed update has no visible
                 // effect.
                 if(AXPlayerController.Instance().isGUIMode())
-                    MessageBox.Show(string.Format(resources.Strings.CouldNotUpdateMessage, result.errorMsg), ApplicationSettings.Config.ProductName, MessageBoxButton.OK, MessageBoxImage.Error);
+                    MessageBox.Show(string.Format(resources.Strings.CouldNotUpdateMessage, result.errorMsg), Code.MainPlayer.ApplicationSettings.Config.ProductName, MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
         private void CurrentEditTextBox_KeyUp(object sender, KeyEventArgs e)

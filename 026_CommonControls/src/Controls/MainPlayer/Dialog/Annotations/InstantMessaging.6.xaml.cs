@@ -718,9 +718,9 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
 
                 // Update cached and DB timings
                 currentData.Edited = false;
-                // Edited is reset first and only set again when UpdateTiming reports Saved, so
+                // Edited is reset first and only set again when UpdateTiming reports SUCCESS, so
                 // SaveEdits and the rollback below run only for a timing that really changed.
-                if (UpdateTiming(iCellColIndex, currentData, sTime) == BaseEvent.Type.Saved)   // Saves the record to the DB as well...
+                if (UpdateTiming(iCellColIndex, currentData, sTime) == EDIT_TIMING_RESULT.SUCCESS)   // Saves the record to the DB as well...
                     currentData.Edited = true;
 
                 // Should we update the cached values

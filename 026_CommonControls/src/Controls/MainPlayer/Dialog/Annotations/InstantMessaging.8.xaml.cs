@@ -25,7 +25,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
         /// value really changes, so the grid is not refreshed again when the same value is
         /// assigned.
         /// </summary>
-        public class ProjectAnnotation : INotifyPropertyChanged
+        public partial class ProjectAnnotation : INotifyPropertyChanged
         {
             public long frameNumber_end
             {
@@ -268,7 +268,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
         }
         #endregion
         #region Checked
-        public class Checked
+        public partial class Checked
         {
             public int ID { get; set; }
             public Boolean select { get; set; }
@@ -283,22 +283,12 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
         }
         #endregion
         #region Enumerations
-        private enum EDIT_TIMING_RESULT
-        {
-            SUCCESS,
-            INVALID_TIMECODE,
-            INVALID_RANGE,
-            UNKNOWN
-        }
+        // EDIT_TIMING_RESULT is declared in InstantMessaging.cs.
         #endregion
 
 
         #region Edit annotation
-        enum eRecalculateMode
-        {
-            FRAME_TO_TC,
-            TC_TO_FRAME
-        }
+        // eRecalculateMode is declared in InstantMessaging.6.xaml.cs.
         /// <summary>
         /// The numbers are grid column positions, and they start at 1. Reordering the columns in
         /// XAML must be matched here.

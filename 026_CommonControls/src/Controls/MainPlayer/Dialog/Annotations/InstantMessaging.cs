@@ -10,17 +10,12 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
 
-using IrisWeb.Models;
 using CommonControls.Code.MainPlayer.Data;
 using CommonControls.Code.MainPlayer.ApplicationSettings;
 using IXVELIO.WPF.Transversing;
 using IXVELIO.Util;
 using IXVELIO.DataTypeHandle;
-using CommonControls.Code.MainPlayer.Plugins.YTS;
-using CommonControls.Code.MainPlayer.Plugins.YTS.Data;
 using IrisDB;
-using CommonControls.Controls.MainPlayer.Data.Data;
-using ROOT.Video;
 using System.Windows.Threading;
 
 namespace CommonControls.Controls.MainPlayer.Dialog.Annotations

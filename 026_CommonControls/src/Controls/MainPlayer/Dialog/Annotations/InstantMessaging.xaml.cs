@@ -21,7 +21,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
     /// </summary>
     public partial class InstantMessaging : UserControl, INotifyPropertyChanged
     {
-        public class Checked : INotifyPropertyChanged
+        public partial class Checked : INotifyPropertyChanged
         {
             public long AnnotationID { get; set; }
             public bool Check { get; set; }

@@ -6,7 +6,7 @@ using CommonControls.Code.MainPlayer.DataTypeHandle;
 using CommonControls.Controls.LoadingAdornedControl;
 using CommonControls.Controls.MainPlayer.AnnotationProject.ManageWorkspaceMarkers;
 using CommonControls.Controls.MainPlayer.AnnotationProject.ManageWorkspaceSettings;
-using CommonControls.Controls.MainPlayer.Dialog.Chat.ChatMessage.Attachments;
+using static CommonControls.Controls.MainPlayer.Dialog.Chat.ChatMessage.Attachments;
 using CommonControls.Controls.MainPlayer.Util.UI;
 using CommonControls.resources;
 using Microsoft.Win32;

@@ -1,6 +1,5 @@
 namespace CommonControls.Controls.MainPlayer.Dialog.Annotations {
 using IXVELIO.WPF.Windows.RWindow;
-using ManageProjects;
 using System;
 
 /// <summary>

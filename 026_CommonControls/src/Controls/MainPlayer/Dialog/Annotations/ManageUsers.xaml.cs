@@ -1,4 +1,4 @@
-using CommonControls.Code.MainPlayer.AnnotationProject.ExternalInterface;
+using static CommonControls.Code.MainPlayer.AnnotationProject.ExternalInterface;
 using CommonControls.Code.MainPlayer.Applications;
 using CommonControls.Code.MainPlayer.Data;
 using CommonControls.Code.MainPlayer.Database;
@@ -197,7 +197,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
                             // An address with no account creates a pending account with all
                             // privileges. A negative id means creation failed. The user is then
                             // not added, but m_bRequireSave is already set.
-                            int num = AXPlayerController.Instance((IAXPlayerListener)null, false, (string)null).annotations.CreateUser(str, "", CommonControls.Code.MainPlayer.Data.Annotations.AllPrivileges, IrisUser.UserStatus.PENDING, false);
+                            int num = AXPlayerController.Instance(null, false, null).annotations.CreateUser(str, "", CommonControls.Code.MainPlayer.Data.Annotations.AllPrivileges, IrisUser.UserStatus.PENDING, false);
                             if (num > -1)
                                 irisUser = new IrisUser()
                                 {
@@ -287,7 +287,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
         private void GetProjects()
         {
             this.projectDetails = new ObservableCollection<ManageUsers.ProjectDetails>();
-            AXPlayerController instance = AXPlayerController.Instance((IAXPlayerListener)null, false, (string)null);
+            AXPlayerController instance = AXPlayerController.Instance(null, false, null);
             // Only projects where the logged-in user has the rights bit at position 0, a mask of
             // 1, are listed.
             DataTable usedByUserRights = cPostGresDatabase.Instance().Project_GetProjectUsedByUserRights(instance.annotations.loggedInUser.ID, (int)Math.Pow(2.0, 0.0));
@@ -326,7 +326,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
         {
             ObservableCollection<IrisUser> observableCollection = new ObservableCollection<IrisUser>();
             AssetPackage assetPackage = new AssetPackage();
-            AXPlayerController instance = AXPlayerController.Instance((IAXPlayerListener)null, false, (string)null);
+            AXPlayerController instance = AXPlayerController.Instance(null, false, null);
             try
             {
                 DataTable projectPersonalProjectDetails = cPostGresDatabase.Instance().Project_GetProjectPersonalProjectDetails(localProjectDetails.ProjectID);
@@ -573,7 +573,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
                     observableCollection.Add(irisUser2);
                 }
                 cPostGresDatabase instance = cPostGresDatabase.Instance();
-                AXPlayerController instance1 = AXPlayerController.Instance((IAXPlayerListener)null, false, (string)null);
+                AXPlayerController instance1 = AXPlayerController.Instance(null, false, null);
                 // isBusy is always reset in the finally block, even when a catch returns early.
                 instance1.isBusy = true;
                 try

@@ -4,11 +4,8 @@ using System.ComponentModel;
 using System.ServiceModel;
 
 using CommonClass;
-using CommonClass.ManageUsers;
 using IrisServer;
 
-using IrisQCManagerWebAPI.Models;
-using CommonClass.Annotation;
 
 /// <summary>
 /// Bindable holder for one project's details. Every setter returns early when the value is

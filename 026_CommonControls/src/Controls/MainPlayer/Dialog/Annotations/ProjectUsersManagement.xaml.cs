@@ -14,7 +14,7 @@ using IXVELIO.WPF.Commands;
 using CommonControls.Code.MainPlayer.Data;
 using Xceed.Wpf.Toolkit;
 using CommonControls.Code.MainPlayer.Database;
-using CommonControls.Code.MainPlayer.AnnotationProject.ExternalInterface;
+using static CommonControls.Code.MainPlayer.AnnotationProject.ExternalInterface;
 
 namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
 {

@@ -1,4 +1,3 @@
-using CommonControls.Code.MainPlayer.Database.CuriosityManagement;
 using System;
 using System.Collections.Generic;
 using System.Windows.Data;

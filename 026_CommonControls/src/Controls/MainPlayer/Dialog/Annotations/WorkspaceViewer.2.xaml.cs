@@ -1,15 +1,11 @@
-using CommonClass.extensions;
 using CommonControls.Code.MainPlayer;
 using CommonControls.Code.MainPlayer.Data;
-using CommonControls.Code.MainPlayer.Data.Annotations;
+using static CommonControls.Code.MainPlayer.Data.Annotations;
 using CommonControls.Code.MainPlayer.Database;
-using CommonControls.Code.MainPlayer.QCGenerators;
 using CommonControls.Controls.MainPlayer.Dialog.Chat;
-using CommonControls.Controls.MainPlayer.Dialog.Chat.ChatMessage;
-using CommonControls.Extensions;
+using static CommonControls.Controls.MainPlayer.Dialog.Chat.ChatMessage;
 using CommonControls.resources;
 using DatabaseCOM;
-using IrisDB.PostgreSQL;
 using Newtonsoft.Json;
 using Npgsql;
 using IXVELIO.WPF.Controls;
@@ -182,6 +178,19 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
 
         #region Item clicked menus
 
+        // The project node with the given ID among the current folder's items, or null.
+        ProjectNode findNode(int iProjectID)
+        {
+            if (CurrentNode == null) return null;
+            return CurrentNode.nodes.OfType<ProjectNode>().FirstOrDefault(n => n.ID == iProjectID);
+        }
+
+        // Opens the project with the given ID when it is among the current folder's items.
+        void OpenProjectAndPlay(int iProjectID)
+        {
+            OpenProjectAndPlay(findNode(iProjectID));
+        }
+
         // Opens the given project node in the player, prompting to download any missing assets first when applicable.
         void OpenProjectAndPlay(ProjectNode node, bool bAskDownload = true)
         {
@@ -215,7 +224,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
                                         // No is the default: the project plays with missing
                                         // assets. Cancel aborts, and Yes downloads instead of
                                         // playing.
-                                        MessageBoxResult mb = MessageBox.Show(Strings.MustDownloadBeforePlaying, ApplicationSettings.Config.ProductName, MessageBoxButton.YesNoCancel, MessageBoxImage.Question, MessageBoxResult.No);
+                                        MessageBoxResult mb = MessageBox.Show(Strings.MustDownloadBeforePlaying, Code.MainPlayer.ApplicationSettings.Config.ProductName, MessageBoxButton.YesNoCancel, MessageBoxImage.Question, MessageBoxResult.No);
                                         if (mb == MessageBoxResult.Cancel)
                                             return;
                                         if (mb == MessageBoxResult.Yes)
@@ -288,9 +297,9 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
                 bool bHasProjectOpen = axPlayerController.annotations.currentProject != null && deletionNodes.FirstOrDefault(x => x.ID == axPlayerController.annotations.currentProject.ProjectID) != null ;
                 MessageBoxResult mb;
                 if (!bHasProjectOpen)
-                    mb = MessageBox.Show(Strings.AskDeleteProject, ApplicationSettings.Config.ProductName, MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.No);
+                    mb = MessageBox.Show(Strings.AskDeleteProject, Code.MainPlayer.ApplicationSettings.Config.ProductName, MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.No);
                 else
-                    mb = MessageBox.Show(Strings.AskDeleteOpenedPackage, ApplicationSettings.Config.ProductName, MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.No);
+                    mb = MessageBox.Show(Strings.AskDeleteOpenedPackage, Code.MainPlayer.ApplicationSettings.Config.ProductName, MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.No);
                 if (mb == MessageBoxResult.Yes)
                 {
                     try

@@ -1,9 +1,8 @@
 using CommonClass.Data;
 using CommonControls.Code.MainPlayer;
 using CommonControls.Code.MainPlayer.Data;
-using CommonControls.Code.MainPlayer.Data.Annotations;
+using static CommonControls.Code.MainPlayer.Data.Annotations;
 using CommonControls.Code.MainPlayer.Database;
-using CommonControls.Controls.MainPlayer.Dialog.ShareSegment.NewShareSegment;
 using DatabaseCOM;
 using IXVELIO.DataTypeHandle;
 using IXVELIO.WPF.Controls;
@@ -706,7 +705,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
         /// </summary>
         private void menuSendAttachment_Click(object sender, RoutedEventArgs e)
         {
-            int nTabID = axPlayerController.annotations.CurrentAnnotationTabID;
+            long nTabID = axPlayerController.annotations.CurrentAnnotationTabID;
             ProjectNode selectedProjectNode = GetSelectedItem();
             if(selectedProjectNode != null)
             {
@@ -893,7 +892,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
                 {
                     if (!axPlayerController.annotations.EnsureAttachmentNotUploadingBeforeDoingDownload(attachments[0].attachment))
                     {
-                        if (MessageBox.Show(string.Format(resources.Strings.DownloadBeforeAddProject, attachments[0].attachment.Filename), ApplicationSettings.Config.ProductName, MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.No) == MessageBoxResult.No)
+                        if (MessageBox.Show(string.Format(resources.Strings.DownloadBeforeAddProject, attachments[0].attachment.Filename), Code.MainPlayer.ApplicationSettings.Config.ProductName, MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.No) == MessageBoxResult.No)
                         {
                             return;
                         }

@@ -1,8 +1,9 @@
 using CommonControls.Code.MainPlayer.ApplicationSettings;
-using CommonControls.Code.MainPlayer.Data.Annotations;
+using static CommonControls.Code.MainPlayer.Data.Annotations;
 using CommonControls.Code.MainPlayer.Database;
 using CommonControls.Controls.CustomMessageBox;
-using CommonControls.Controls.MainPlayer.Dialog.Chat.ChatMessage.Attachments;
+using static CommonControls.Controls.MainPlayer.Dialog.Chat.ChatMessage;
+using static CommonControls.Controls.MainPlayer.Dialog.Chat.ChatMessage.Attachments;
 using Newtonsoft.Json;
 using IXVELIO.WPF.Transversing;
 using System;
@@ -36,7 +37,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
                 // with the files that exist, or cancel the whole upload.
                 if ((lstNonExistentFilesInDisk != null) && (lstNonExistentFilesInDisk.Count > 0))
                 {
-                    CustomMessageBox msgBox = new CustomMessageBox();
+                    CustomMessageBox.CustomMessageBox msgBox = new CustomMessageBox.CustomMessageBox();
                     ListBox listBox = new ListBox();
                     listBox.ItemsSource = lstNonExistentFilesInDisk;
                     ScrollViewer.SetVerticalScrollBarVisibility(listBox, ScrollBarVisibility.Auto);

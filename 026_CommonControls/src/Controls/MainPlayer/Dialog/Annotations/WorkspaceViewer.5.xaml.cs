@@ -13,11 +13,9 @@ using System.Windows.Data;
 using System.Windows.Documents;
 using System.Windows.Input;
 using CommonClass;
-using CommonClass.Manager.Messages;
 using CommonControls.Code.MainPlayer;
 using CommonControls.Code.MainPlayer.AnnotationProject;
 using CommonControls.Code.MainPlayer.Data;
-using CommonControls.Code.MainPlayer.Data.UploadQueue;
 using CommonControls.resources;
 using Xceed.Wpf.AvalonDock.Layout;
 
@@ -46,7 +44,7 @@ public partial class WorkspaceViewer : UserControl, INotifyPropertyChanged
         public int Position { get; set; }
     }
 
-    public enum WorkspaceMode { GRID_VIEW, LIST_VIEW };
+    // WorkspaceMode (ICON_VIEW, LIST_VIEW) is declared in WorkspaceViewer.xaml.cs.
 
     public class ThumbnailProcess
     {
@@ -84,7 +82,7 @@ public partial class WorkspaceViewer : UserControl, INotifyPropertyChanged
             this.ThumbnailFileName = null;
             this.ProjNode = projNode;
 
-            string outputFolder = System.IO.Path.Combine(ApplicationSettings.Config.Paths.AppTempDirectory, "axUtilities");
+            string outputFolder = System.IO.Path.Combine(Code.MainPlayer.ApplicationSettings.Config.Paths.AppTempDirectory, "axUtilities");
             // The same unique file carries the serialized asset to the helper and is expected to
             // hold its JSON result when it exits.
             this.DataExchangeFilename = IXVELIO.Util.FileUtil.GenerateUniqueTempFilenameWithFileExistCheck(outputFolder);
@@ -109,7 +107,7 @@ public partial class WorkspaceViewer : UserControl, INotifyPropertyChanged
                 " /offset=" + iPercentOffset.ToString() +
                 " /ParentProcessID=" + Process.GetCurrentProcess().Id.ToString() +
                 " /ProductInfo=\"" + productArgs.ToString() + "\"";
-            this.process.StartInfo.FileName = ApplicationSettings.Config.Paths.ApplicationDirectory + @"\AXUtilities.exe";
+            this.process.StartInfo.FileName = Code.MainPlayer.ApplicationSettings.Config.Paths.ApplicationDirectory + @"\AXUtilities.exe";
 
             this.process.StartInfo.CreateNoWindow = true;
             this.process.StartInfo.UseShellExecute = false;

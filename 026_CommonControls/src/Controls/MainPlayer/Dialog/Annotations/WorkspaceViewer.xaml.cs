@@ -39,6 +39,18 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
 
     public List<CustomMetaDataColumns> metadataColumnsList; // to store the details of the columns to display
 
+    // Backing fields and state used by the other WorkspaceViewer parts.
+    private AXPlayerController axPlayerController = AXPlayerController.Instance();
+    private SortCriteria fab;
+    private bool fac;
+    private readonly object thisLock = new object();
+    private DateTime m_lastLeftClick = DateTime.MinValue;
+    private ObservableCollection<ProjectNode> m_thumbnailsToRefresh = new ObservableCollection<ProjectNode>();
+    private readonly object m_thumbnailProcessesLock = new object();
+    private readonly List<ThumbnailProcess> m_runningThumbnailProcesses = new List<ThumbnailProcess>();
+    private readonly object m_forceThumbnailRefreshLock = new object();
+    private readonly HashSet<int> m_forceThumbnailRefreshProjectIDs = new HashSet<int>();
+
     private WorkspaceMode m_workspaceMode = WorkspaceMode.ICON_VIEW;
 
 
@@ -58,8 +70,8 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
         // session.
         SettingsManagerBase<AppSettingsManager, AppSettings>.Instance.data.annotations.assetPackageViewMode =
           value == WorkspaceMode.LIST_VIEW
-            ? AppSettings.Annotations.AssetPackageViewMode.LIST_VIEW
-            : AppSettings.Annotations.AssetPackageViewMode.ICON_VIEW;
+            ? AppSettings.Annotations.AssetPackageViewMode.List
+            : AppSettings.Annotations.AssetPackageViewMode.Grid;
       }
     }
 

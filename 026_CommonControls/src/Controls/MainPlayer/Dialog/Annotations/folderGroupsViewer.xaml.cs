@@ -3,7 +3,6 @@ using CommonControls.Code.MainPlayer.Data;
 using CommonControls.Code.MainPlayer.Database;
 using CommonControls.Controls.MainPlayer.Dialog;
 using DatabaseCOM;
-using folderGroupsSelector;
 using Npgsql;
 using IXVELIO.DataTypeHandle;
 using IXVELIO.ProgramPattern;
@@ -14,10 +13,10 @@ using System.Data;
 using System.Windows;
 using System.Windows.Controls;
 using System.ComponentModel;
-using CommonControls.Code.MainPlayer.Annotations;
 using System.Collections.ObjectModel;
 using System.Runtime.CompilerServices;
 using System.Threading;
+using static CommonControls.Controls.MainPlayer.Dialog.Annotations.folderGroupsSelector;
 
 namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
 {
@@ -254,7 +253,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
             // Pausing the poller stops it overwriting IncludeGroup or Shared while the selector
             // edits the same groups and folder.
             SuspendGetFolderGroupsThread();
-            folderGroupsSelector.folderGroupsSelector selectorWindow = new folderGroupsSelector.folderGroupsSelector();
+            folderGroupsSelector selectorWindow = new folderGroupsSelector();
             selectorWindow.Owner = this.FindParentWindow();
             selectorWindow.Initialise(CurrentFolder, groups);
 

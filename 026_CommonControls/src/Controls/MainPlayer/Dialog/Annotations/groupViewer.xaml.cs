@@ -9,14 +9,7 @@ using System.Windows.Controls;
 using CommonControls.Code.MainPlayer;
 using CommonControls.Code.MainPlayer.Applications;
 using CommonControls.Code.MainPlayer.Database;
-using CommonControls.Code.MainPlayer.Dialog.Roam.RoamSettings;
-using CommonControls.Code.MainPlayer.Dialog.Roam;
-using CommonControls.Code.MainPlayer.Dialog.UploadFreeMediaSettings;
-using CommonControls.Code.MainPlayer.Export;
-using CommonControls.Code.MainPlayer.Management;
 using CommonControls.Code.MainPlayer.Data;
-using CommonControls.Code.MainPlayer.Dialog;
-using CommonControls.Code.MainPlayer.Rotating;
 using DatabaseCOM;
 using IXVELIO.DataTypeHandle;
 using IXVELIO.WPF.Controls.DataGrids;
@@ -27,8 +20,6 @@ using System.Collections.ObjectModel;
 using IXVELIO.WPF.Transversing;
 using Npgsql;
 using System.IO;
-using CommonControls.Code.MainPlayer.ViewModels.Dialog.Annotations.GroupViewerViewModels;
-using CommonControls.Code.MainPlayer.RPC;
 
 namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
 {

@@ -1,4 +1,4 @@
-using CommonControls.Code.MainPlayer.Data.Annotations;
+using static CommonControls.Code.MainPlayer.Data.Annotations;
 using CommonControls.Code.MainPlayer.Data;
 using CommonControls.Code.MainPlayer.Database;
 using System;

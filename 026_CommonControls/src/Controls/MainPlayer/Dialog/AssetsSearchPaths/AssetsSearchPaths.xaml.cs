@@ -5,7 +5,6 @@ using System.Windows.Input;
 using CommonControls.Code.MainPlayer.Applications;
 using CommonControls.Code.MainPlayer.ApplicationSettings;
 using CommonControls.Code.MainPlayer.Data;
-using CommonControls.Converters;
 using CommonControls.resources;
 using IXVELIO.IO;
 using IXVELIO.WPF.Windows.RWindow;

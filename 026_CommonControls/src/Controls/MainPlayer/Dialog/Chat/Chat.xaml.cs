@@ -1,7 +1,5 @@
 using CommonClass;
-using CommonControls.Controls.MainPlayer.Dialog.CreateNewChatGroup;
 using IrisDB;
-using ListWindowItemVM;
 using Microsoft.WindowsAPICodePack.Dialogs;
 using Newtonsoft.Json;
 using System;
@@ -18,7 +16,6 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using Xceed.Wpf.AvalonDock;
 using IXVELIO;
-using CommonControls.Controls.MiniLoadingAdorner;
 using System.Runtime.CompilerServices;
 using IXVELIO.DataTypeHandle;
 using IXVELIO.ProgramPattern;

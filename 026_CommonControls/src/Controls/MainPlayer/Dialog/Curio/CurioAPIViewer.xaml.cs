@@ -6,6 +6,7 @@ using System.Text;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using System.Windows.Documents;
 using System.Collections.ObjectModel;
 using CommonControls.Code.MainPlayer.ApplicationSettings;
 using CommonControls.Code.MainPlayer.Data;
@@ -13,7 +14,6 @@ using CommonControls.Code.MainPlayer.TimelineManager;
 using CommonControls.Controls.MainPlayer.Dialog.Curio;
 using CommonControls.Code.MainPlayer.ApplicationSettings;
 using CommonControls.Code.MainPlayer.Data;
-using CommonControls.Code.MainPlayer.UIControls;
 using IXVELIO.Util;
 using IXVELIO.WPF.Transversing;
 
@@ -512,7 +512,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Curio
                             // Only utterance timelines apply to the speech-to-text window, and
                             // only OCR timelines apply to the OCR window. Other windows receive an
                             // empty list, which clears their insight highlighting.
-                            if ((tt == CurioTimelineSeriesHandler.InsigitsSeriesVisibleChangedEventArgs.VisibleInsightItem.TimelineType.UTTERANCE && ID == APIWindowID.SPEECH_TO_TEXT)
+                            if ((tt == CurioTimelineSeriesHandler.InsigitsSeriesVisibleChangedEventArgs.VisibleInsightItem.TimelineType.SpeechToText && ID == APIWindowID.SPEECH_TO_TEXT)
                             || (tt == CurioTimelineSeriesHandler.InsigitsSeriesVisibleChangedEventArgs.VisibleInsightItem.TimelineType.OCR && ID == APIWindowID.OCR))
                             {
                                 CurioAPI.Data.Items.InsightItem copy = visibleItem.item;
@@ -995,7 +995,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Curio
             }
             catch (Exception )
             {
-                MessageBox.Show(this.FindParentWindow(), resources.Strings.CannotAccessCurio, ApplicationSettings.Config.ProductName, MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                MessageBox.Show(this.FindParentWindow(), resources.Strings.CannotAccessCurio, Code.MainPlayer.ApplicationSettings.Config.ProductName, MessageBoxButton.OK, MessageBoxImage.Exclamation);
             }
         }
 
@@ -1011,7 +1011,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Curio
             }
             catch (Exception )
             {
-                MessageBox.Show(this.FindParentWindow(), resources.Strings.CannotAccessCurio, ApplicationSettings.Config.ProductName, MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                MessageBox.Show(this.FindParentWindow(), resources.Strings.CannotAccessCurio, Code.MainPlayer.ApplicationSettings.Config.ProductName, MessageBoxButton.OK, MessageBoxImage.Exclamation);
             }
         }
 
@@ -1027,7 +1027,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Curio
             }
             catch (Exception )
             {
-                MessageBox.Show(this.FindParentWindow(), resources.Strings.CannotAccessCurio, ApplicationSettings.Config.ProductName, MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                MessageBox.Show(this.FindParentWindow(), resources.Strings.CannotAccessCurio, Code.MainPlayer.ApplicationSettings.Config.ProductName, MessageBoxButton.OK, MessageBoxImage.Exclamation);
             }
         }
 
@@ -1106,7 +1106,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Curio
                     }
                     catch (Exception )
                     {
-                        MessageBox.Show(this.FindParentWindow(), resources.Strings.CannotAccessCurio, ApplicationSettings.Config.ProductName, MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                        MessageBox.Show(this.FindParentWindow(), resources.Strings.CannotAccessCurio, Code.MainPlayer.ApplicationSettings.Config.ProductName, MessageBoxButton.OK, MessageBoxImage.Exclamation);
                     }
                 }
             }
@@ -1208,7 +1208,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Curio
                     }
                     catch (Exception )
                     {
-                        MessageBox.Show(this.FindParentWindow(), resources.Strings.CannotAccessCurio, ApplicationSettings.Config.ProductName, MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                        MessageBox.Show(this.FindParentWindow(), resources.Strings.CannotAccessCurio, Code.MainPlayer.ApplicationSettings.Config.ProductName, MessageBoxButton.OK, MessageBoxImage.Exclamation);
                     }
                 }
             }
@@ -1237,7 +1237,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Curio
                 }
                 catch (Exception )
                 {
-                    MessageBox.Show(this.FindParentWindow(), resources.Strings.CannotAccessCurio, ApplicationSettings.Config.ProductName, MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                    MessageBox.Show(this.FindParentWindow(), resources.Strings.CannotAccessCurio, Code.MainPlayer.ApplicationSettings.Config.ProductName, MessageBoxButton.OK, MessageBoxImage.Exclamation);
                 }
             }
             return false;
@@ -1412,7 +1412,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Curio
             {
                 // A search that finds nothing shows a message. The search box text is kept so the
                 // user can edit it.
-                MessageBox.Show("Cannot find " + sMatchValue, ApplicationSettings.Config.ProductName, MessageBoxButton.OK, MessageBoxImage.Hand);
+                MessageBox.Show("Cannot find " + sMatchValue, Code.MainPlayer.ApplicationSettings.Config.ProductName, MessageBoxButton.OK, MessageBoxImage.Hand);
             }
         }
 

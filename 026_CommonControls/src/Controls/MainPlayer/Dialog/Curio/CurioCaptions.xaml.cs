@@ -1,4 +1,3 @@
-using CommonClass.Manager.ImageService.AccessProvider.Settings;
 using CommonControls.Code.MainPlayer;
 using CommonControls.Code.MainPlayer.Data;
 using Newtonsoft.Json;

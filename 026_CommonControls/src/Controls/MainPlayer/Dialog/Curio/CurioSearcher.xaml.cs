@@ -10,7 +10,7 @@ using System.Windows.Input;
 using CommonControls.resources;
 using Microsoft.Win32;
 using CommonControls.Code.MainPlayer.Data;
-using CommonControls.Code.MainPlayer.Data.Annotations;
+using static CommonControls.Code.MainPlayer.Data.Annotations;
 using CurioAPI.Data.Search;
 using System.ComponentModel;
 using CommonControls.Code.MainPlayer.DataTypeHandle;

@@ -8,18 +8,9 @@ using System.Collections.ObjectModel;
 
 namespace CommonControls.Controls.MainPlayer.Dialog.Curio
 {
-    using AccessProvider;
-    using AccessProvider.Control;
     using Code.MainPlayer;
     using Code.MainPlayer.Data;
     using CommonClass;
-    using CommonClass.Manager.ImageService.AccessProvider.Settings;
-    using CurioAPI.Http;
-    using CurioAPI.Http.WebSocket;
-    using CurioAPI.Http.WebSocket.MessageState;
-    using IrisDB.Common.SearchWords;
-    using IrisDB.Common.SearchWords.Data.Media;
-    using IrisDB.Security.Payload.LicenseInfo;
     using resources;
     using System;
     using System.Collections.Generic;

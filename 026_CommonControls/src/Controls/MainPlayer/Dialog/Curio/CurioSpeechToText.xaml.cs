@@ -1,20 +1,11 @@
 using CommonClass;
 using CommonControls.Code.MainPlayer;
 using CommonControls.Controls.MainPlayer.Dialog.Curio;
-using CommonControls.Controls.MainPlayer.LeftWindow;
-using CommonControls.Controls.MainPlayer.RightWindow;
 using CommonControls.Code.MainPlayer.Data;
-using CommonControls.DB;
 using IrisDB;
-using IrisDB.Code.User;
 using IXVELIO.Object;
-using CommonControls.Controls.MainPlayer.Dialog.Edit;
-using CommonControls.Controls.MainPlayer.HelpWindow;
-using CommonControls.Controls.MainPlayer.SettingDialog;
 using System;
 using System.ComponentModel;
-using LeftWindow = CommonControls.Controls.MainPlayer.LeftWindow;
-using CommonControls.Controls.MainPlayer.Dialog.DB;
 using Xceed.Wpf.Toolkit;
 using Xceed.Wpf.AvalonDock.Layout;
 using Xceed.Wpf.AvalonDock;
@@ -74,7 +65,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Curio
             {
                 if (!apiHandler.DeleteSpeechToText(e.data))
                 {
-                    System.Windows.MessageBox.Show(System.Windows.Window.GetWindow(this), resources.Strings.CannotAccessCurio, ApplicationSettings.Config.ProductName, MessageBoxButton.OK, MessageBoxImage.Warning);
+                    System.Windows.MessageBox.Show(System.Windows.Window.GetWindow(this), resources.Strings.CannotAccessCurio, Code.MainPlayer.ApplicationSettings.Config.ProductName, MessageBoxButton.OK, MessageBoxImage.Warning);
                 }
             }
         }
@@ -85,7 +76,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Curio
             {
                 if (!apiHandler.UpdateSpeechToText(e.data))
                 {
-                    System.Windows.MessageBox.Show(System.Windows.Window.GetWindow(this), resources.Strings.CannotAccessCurio, ApplicationSettings.Config.ProductName, MessageBoxButton.OK, MessageBoxImage.Warning);
+                    System.Windows.MessageBox.Show(System.Windows.Window.GetWindow(this), resources.Strings.CannotAccessCurio, Code.MainPlayer.ApplicationSettings.Config.ProductName, MessageBoxButton.OK, MessageBoxImage.Warning);
                 }
             }
         }

@@ -1,4 +1,3 @@
-using CommonClass.Manager.ImageService.AccessProvider.Settings;
 using CommonControls.Code.MainPlayer;
 using CommonControls.Code.MainPlayer.Data;
 using Newtonsoft.Json;
@@ -95,7 +94,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Curio
                 // keeps whatever state it already has.
                 if (e != null && !apiHandler.DeleteDescriptions(e.data))
                 {
-                    MessageBox.Show(Window.GetWindow(this), resources.Strings.CannotAccessCurio, ApplicationSettings.Config.ProductName, MessageBoxButton.OK, MessageBoxImage.Warning);
+                    MessageBox.Show(Window.GetWindow(this), resources.Strings.CannotAccessCurio, Code.MainPlayer.ApplicationSettings.Config.ProductName, MessageBoxButton.OK, MessageBoxImage.Warning);
                 }
             }
         }
@@ -113,7 +112,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Curio
                         e.success = false;
                         // A refused tag is reported as a possible duplicate, whatever the real
                         // cause was.
-                        MessageBox.Show(Window.GetWindow(this), resources.Strings.TagMayAlreadyExist, ApplicationSettings.Config.ProductName, MessageBoxButton.OK, MessageBoxImage.Warning);
+                        MessageBox.Show(Window.GetWindow(this), resources.Strings.TagMayAlreadyExist, Code.MainPlayer.ApplicationSettings.Config.ProductName, MessageBoxButton.OK, MessageBoxImage.Warning);
                     }
                     else
                     {
@@ -129,7 +128,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Curio
             {
                 if (e != null && !apiHandler.DeleteTag(e.data))
                 {
-                    MessageBox.Show(Window.GetWindow(this), resources.Strings.CannotAccessCurio, ApplicationSettings.Config.ProductName, MessageBoxButton.OK, MessageBoxImage.Warning);
+                    MessageBox.Show(Window.GetWindow(this), resources.Strings.CannotAccessCurio, Code.MainPlayer.ApplicationSettings.Config.ProductName, MessageBoxButton.OK, MessageBoxImage.Warning);
                 }
             }
         }
@@ -140,7 +139,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Curio
             {
                 if (e != null && !apiHandler.UpdateDescriptions(e.data))
                 {
-                    MessageBox.Show(Window.GetWindow(this), resources.Strings.CannotAccessCurio, ApplicationSettings.Config.ProductName, MessageBoxButton.OK, MessageBoxImage.Warning);
+                    MessageBox.Show(Window.GetWindow(this), resources.Strings.CannotAccessCurio, Code.MainPlayer.ApplicationSettings.Config.ProductName, MessageBoxButton.OK, MessageBoxImage.Warning);
                 }
             }
         }

@@ -11,7 +11,7 @@ using Newtonsoft.Json;
 using CurioAPI.Data;
 using CurioAPI.Data.TagnDescription;
 using System.Windows.Threading;
-using Tag = CommonControls.Code.MainPlayer.Data.Curio.Tag;
+using Tag = CommonControls.Controls.MainPlayer.Dialog.Curio.Tag;
 using CommonControls.Code.MainPlayer.Data.Curio;
 using IXVELIO;
 
@@ -235,9 +235,9 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Curio
             bool bSucceed = true;
             if (axPlayerController.curioManager.api != null && data != null)
             {
-                // The item type is always VIDEO_FRAME, so segment_index is record.index and
+                // The item type is always video, so segment_index is record.index and
                 // image_index is always -1.
-                DescriptionForUpdate.ItemType type = DescriptionForUpdate.ItemType.VIDEO_FRAME;
+                DescriptionForUpdate.ItemType type = DescriptionForUpdate.ItemType.video;
                 foreach (var record in data)
                 {
                     record.Edited = false;
@@ -246,7 +246,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Curio
                         CurioAPI.Data.TagnDescription.DescriptionForAdd descriptionForAdd = new CurioAPI.Data.TagnDescription.DescriptionForAdd()
                         {
                             segment_index = (float)(type == DescriptionForUpdate.ItemType.AUDIO_SEGMENT ? -1 : record.index),
-                            image_index = (type == DescriptionForUpdate.ItemType.IMAGE_FRAME ? record.index : -1),
+                            image_index = (type == DescriptionForUpdate.ItemType.image ? record.index : -1),
                             text = record.text,
                             item_type = type.ToString()
                         };
@@ -273,7 +273,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Curio
                             {
                                 text = record.text,
                                 segment_index = (double)(type == DescriptionForUpdate.ItemType.AUDIO_SEGMENT ? -1 : record.index),
-                                image_index = (type == DescriptionForUpdate.ItemType.IMAGE_FRAME ? record.index : -1),
+                                image_index = (type == DescriptionForUpdate.ItemType.image ? record.index : -1),
                                 item_type = type.ToString()
                             }
                         };

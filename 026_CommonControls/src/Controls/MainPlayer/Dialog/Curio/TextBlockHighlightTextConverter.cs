@@ -1,5 +1,4 @@
 using CommonControls.Code.MainPlayer;
-using CommonControls.Code.MainPlayer.Logs;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -16,7 +16,7 @@ using IXVELIO.WPF.Windows.RWindow;
 using IXVELIO.WPF.Transversing;
 using IXVELIO.WPF.Commands;
 using Xceed.Wpf.Toolkit;
-using IrisDB.WorkspacesExporter;
+using static IrisDB.WorkspacesExporter;
 using CommonControls.Code.MainPlayer.DataTypeHandle;
 
 namespace CommonControls.Controls.MainPlayer.Dialog.ImportExport

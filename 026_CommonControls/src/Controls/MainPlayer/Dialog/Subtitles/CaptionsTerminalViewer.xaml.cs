@@ -1,6 +1,6 @@
 using CommonControls.Code.MainPlayer.ApplicationSettings;
 using CommonControls.Code.MainPlayer.Data;
-using CommonControls.Code.MainPlayer.Data.Subtitles;
+using static CommonControls.Code.MainPlayer.Data.Subtitles;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -1,5 +1,5 @@
 using CommonControls.Code.MainPlayer.Data;
-using CommonControls.Code.MainPlayer.Data.Subtitles;
+using static CommonControls.Code.MainPlayer.Data.Subtitles;
 using CommonControls.resources;
 using System;
 using System.Collections.ObjectModel;

@@ -1,4 +1,4 @@
-using CommonControls.Code.MainPlayer.ApplicationSettings.AppSettings.Subtitle;
+using static CommonControls.Code.MainPlayer.ApplicationSettings.AppSettings.Subtitle;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;

@@ -1,4 +1,4 @@
-using Captions_Decoder.ScenaristClosedCaption;
+using static Captions_Decoder.ScenaristClosedCaption;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows.Input;

@@ -2244,7 +2244,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Subtitles
             bool bDropFrame = axPlayerController.isDropFrame;
             // get the time code offset in milliseconds
             long lOffsetMS = 0;
-            if (appSettings.subtitle.startOffsetType == ApplicationSettings.AppSettings.Subtitle.StartOffsetType.TIME)
+            if (appSettings.subtitle.startOffsetType == ApplicationSettings.AppSettings.Subtitle.StartOffsetType.Time)
             {
                 lOffsetMS = appSettings.subtitle.startOffset;
             }
@@ -2288,7 +2288,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Subtitles
             axPlayerController.GetTimeCodeString(iCTCTrack, 0, ref sStartTC, false);
             long lStartFrame = IXVELIO.Util.VideoMaths.ConvertTimeCodeToFrame(sStartTC, dblFrameRate, bDropFrame);
 
-            if (appSettings.subtitle.startOffsetType == ApplicationSettings.AppSettings.Subtitle.StartOffsetType.TIME)
+            if (appSettings.subtitle.startOffsetType == ApplicationSettings.AppSettings.Subtitle.StartOffsetType.Time)
             {
                 lOffset = appSettings.subtitle.startOffset;
                 // Above the SMPTE 12M frame-rate limit, the timecode is counted at half rate and
@@ -2826,7 +2826,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Subtitles
 
                     bool bUpdatedOk = false;
                     AppSettings appSettings = SettingsManagerBase<AppSettingsManager, AppSettings>.Instance.data;
-                    if (appSettings.subtitle.startOffsetType == ApplicationSettings.AppSettings.Subtitle.StartOffsetType.TIME)
+                    if (appSettings.subtitle.startOffsetType == ApplicationSettings.AppSettings.Subtitle.StartOffsetType.Time)
                     {
                         bUpdatedOk = UpdateSubtitlesWithTimeOffset(ebuFile, subtitles, appSettings.subtitle.startOffset, axPlayerController.FrameRate);
                     }

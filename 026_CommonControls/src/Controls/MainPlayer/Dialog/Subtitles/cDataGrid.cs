@@ -56,8 +56,8 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Subtitles
                     
                 // Otherwise an Unknown SubtitleType hides the element, and Not flips that.
                 if (Not == false)
-                    return (sub.SubtitleType == Dorvorio.SubtitleEdit.Core.SubtitleFormats.SubtitleType.Unknown) ? Visibility.Collapsed : Visibility.Visible;
-                return (sub.SubtitleType == Dorvorio.SubtitleEdit.Core.SubtitleFormats.SubtitleType.Unknown) ? Visibility.Visible : Visibility.Collapsed;
+                    return (sub.SubtitleType == (int)Dorvorio.SubtitleEdit.Core.SubtitleFormats.SubtitleType.Unknown) ? Visibility.Collapsed : Visibility.Visible;
+                return (sub.SubtitleType == (int)Dorvorio.SubtitleEdit.Core.SubtitleFormats.SubtitleType.Unknown) ? Visibility.Visible : Visibility.Collapsed;
             }
             return Visibility.Visible;
         }

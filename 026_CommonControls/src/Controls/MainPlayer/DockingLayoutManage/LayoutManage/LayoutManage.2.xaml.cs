@@ -13,9 +13,9 @@ using CommonControls.Code.MainPlayer.Data;
 using IXVELIO.ProgramPattern;
 using IXVELIO.WPF.Windows.RWindow;
 using CommonControls.Code.MainPlayer.AnnotationProject;
-using CommonControls.Code.MainPlayer.AnnotationProject.DockingLayoutManager;
+using static CommonControls.Code.MainPlayer.AnnotationProject.DockingLayoutManager;
 using IXVELIO.DataTypeHandle;
-using CommonControls.Code.MainPlayer.Database.cPostGresDatabase;
+using static CommonControls.Code.MainPlayer.Database.cPostGresDatabase;
 
 
 namespace CommonControls.Controls.MainPlayer.DockingLayoutManage.LayoutManage

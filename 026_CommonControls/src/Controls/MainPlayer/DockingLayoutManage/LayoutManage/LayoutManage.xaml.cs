@@ -2,7 +2,7 @@ using CommonControls.Code.MainPlayer.Data;
 using IXVELIO.ProgramPattern;
 using ChannelAccess;
 using CommonControls.Code.MainPlayer.AnnotationProject;
-using CommonControls.Code.MainPlayer.AnnotationProject.DockingLayoutManager;
+using static CommonControls.Code.MainPlayer.AnnotationProject.DockingLayoutManager;
 using IXVELIO.DataTypeHandle;
 using IXVELIO.WPF;
 using System;

@@ -9,7 +9,6 @@ using CommonControls.Code.MainPlayer.Data;
 using CommonControls.Code.MainPlayer.EnvironmentManager;
 using CommonControls.Code.MainPlayer.EnvironmentManager.Profiles;
 using CommonControls.Code.MainPlayer.EnvironmentManager.Profiles.Data;
-using CommonControls.Code.Utilities.WPF.Commands;
 using IXVELIO.DataTypeHandle;
 using IXVELIO.ProgramPattern;
 using IXVELIO.WPF.Commands;

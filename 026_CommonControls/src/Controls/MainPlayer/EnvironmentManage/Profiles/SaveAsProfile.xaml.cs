@@ -1,6 +1,6 @@
 using CommonControls.Code.MainPlayer.AnnotationProject;
 using CommonControls.Code.MainPlayer.Data;
-using CommonControls.Code.MainPlayer.Data.IrisUser;
+using static CommonControls.Code.MainPlayer.Data.IrisUser;
 using CommonControls.Code.MainPlayer.EnvironmentManager;
 using CommonControls.Code.MainPlayer.EnvironmentManager.Data;
 using CommonControls.Code.MainPlayer.EnvironmentManager.Profiles;

@@ -1,6 +1,6 @@
-using CommonClass.Data.AssetPackage;
+using static CommonClass.Data.AssetPackage;
 using CommonControls.Code.MainPlayer.Data;
-using CommonControls.Code.MainPlayer.Data.AssetPackage;
+using static CommonControls.Code.MainPlayer.Data.AssetPackage;
 using CommonControls.Code.MainPlayer.DataTypeHandle;
 using CommonControls.Code.MainPlayer.ImageSequence;
 using CommonControls.Code.MainPlayer.ApplicationSettings;

@@ -63,13 +63,13 @@ namespace CommonControls.Controls.MainPlayer.Options.Pages
                 this.CustomScaling.description = this.CustomScaling.description.Trim();
             if (IXVELIO.DataTypeHandle.StringExtensions.IsNullOrEmpty(this.CustomScaling.description))
             {
-                if (AXPlayerController.Instance((object) null).isGUIMode())
+                if (AXPlayerController.Instance().isGUIMode())
                     MessageBox.Show(window, "Please enter the description", Strings.AddCustomVideoScaling_WindowTitle, MessageBoxButton.OK, MessageBoxImage.Exclamation);
             }
             else if (((IEnumerable<AppSettings.Playback.CustomScalingOption>) this.CustomScalingOptions).Any<AppSettings.Playback.CustomScalingOption>((Func<AppSettings.Playback.CustomScalingOption, bool>) (c => string.Equals(c.description, this.CustomScaling.description, StringComparison.OrdinalIgnoreCase))))
             {
                 // Outside GUI mode the duplicate is rejected with no message.
-                if (AXPlayerController.Instance((object) null).isGUIMode())
+                if (AXPlayerController.Instance().isGUIMode())
                     MessageBox.Show(window, "Scaling with same description exists", Strings.AddCustomVideoScaling_WindowTitle, MessageBoxButton.OK, MessageBoxImage.Exclamation);
             }
             else

@@ -3,7 +3,6 @@ using System.Security.Principal;
 using System.Windows;
 using System.Windows.Controls;
 using System.ComponentModel;
-using CommonControls.Code.MainPlayer.ApplicationCommands;
 using CommonControls.Code.MainPlayer.ApplicationSettings;
 using CommonControls.Code.MainPlayer.Data;
 using CommonControls.Code.MainPlayer;

@@ -1,7 +1,7 @@
 using CommonControls.Code.MainPlayer.ApplicationSettings;
 using CommonControls.Code.MainPlayer.AudioLoudnessManager;
 using CommonControls.Code.MainPlayer.Data;
-using CommonControls.Code.MainPlayer.Data.AXPlayerWrapper;
+using static CommonControls.Code.MainPlayer.Data.AXPlayerWrapper;
 using CommonControls.resources;
 using IXVELIO.WPF.Commands;
 using System;
@@ -220,7 +220,7 @@ namespace CommonControls.Controls.MainPlayer.Options.Pages
                 LoudnessProfile.Parameters loudnessProfileParams = algorithm.customLoudnessProfileParams;
                 if (loudnessProfileParams == null)
                     return;
-                LoudnessProfile loudnessProfile = ((IEnumerable<LoudnessProfile>) AXPlayerController.Instance((object) null).loudnessProfiles).FirstOrDefault<LoudnessProfile>((Func<LoudnessProfile, bool>) (lp => string.Equals(lp.type, this.CustomLoudnessMeasurementConfig.Algorithm?.customLoudnessProfileParams?.referenceLoudnessMeasurementType)));
+                LoudnessProfile loudnessProfile = ((IEnumerable<LoudnessProfile>) AXPlayerController.Instance().loudnessProfiles).FirstOrDefault<LoudnessProfile>((Func<LoudnessProfile, bool>) (lp => string.Equals(lp.type, this.CustomLoudnessMeasurementConfig.Algorithm?.customLoudnessProfileParams?.referenceLoudnessMeasurementType)));
                 if (loudnessProfile != null)
                     this.CustomLoudnessMeasurementConfig.Algorithm.customLoudnessProfileParams.CopyValues(loudnessProfile.parameters);
             }
@@ -237,7 +237,7 @@ namespace CommonControls.Controls.MainPlayer.Options.Pages
                 if (dialogueIntelligenceSetting == null)
                     return;
                 DolbyDialogueIntelligenceLoudnessMode mode = dialogueIntelligenceSetting.mode;
-                AppSettings.LoudnessMonitor.DolbyDialogueIntelligenceSetting defaultIntelligenceSetting = AXPlayerController.Instance((object) null).GetDefaultDolbyDialogueIntelligenceSetting(mode);
+                AppSettings.LoudnessMonitor.DolbyDialogueIntelligenceSetting defaultIntelligenceSetting = AXPlayerController.Instance().GetDefaultDolbyDialogueIntelligenceSetting(mode);
                 if (defaultIntelligenceSetting == null)
                     return;
                 dialogueIntelligenceSetting.CopyValues(defaultIntelligenceSetting);
@@ -333,12 +333,12 @@ namespace CommonControls.Controls.MainPlayer.Options.Pages
             if (IXVELIO.DataTypeHandle.StringExtensions.IsNullOrEmpty(this.CustomLoudnessMeasurementConfig.Description))
             {
                 // Outside GUI mode the check fails silently and the dialog stays open.
-                if (AXPlayerController.Instance((object) null).isGUIMode())
+                if (AXPlayerController.Instance().isGUIMode())
                     MessageBox.Show(window, Strings.AudioLoudnessMeter_CustomLoudnessMeasurementStandard_PleaseEnterDescription, Strings.AudioLoudnessMeter_CustomLoudnessMeasurementStandard_WindowTitle, MessageBoxButton.OK, MessageBoxImage.Exclamation);
             }
             else if (((IEnumerable<LoudnessMeasurementConfig>) this.CustomLoudnessMeasurementConfigs).Any<LoudnessMeasurementConfig>((Func<LoudnessMeasurementConfig, bool>) (c => c != this.CustomLoudnessMeasurementConfig_OriginSource && string.Equals(c.Description, this.CustomLoudnessMeasurementConfig.Description, StringComparison.OrdinalIgnoreCase))))
             {
-                if (AXPlayerController.Instance((object) null).isGUIMode())
+                if (AXPlayerController.Instance().isGUIMode())
                     MessageBox.Show(window, Strings.AudioLoudnessMeter_CustomLoudnessMeasurementStandard_SameDescriptionExists, Strings.AudioLoudnessMeter_CustomLoudnessMeasurementStandard_WindowTitle, MessageBoxButton.OK, MessageBoxImage.Exclamation);
             }
             else

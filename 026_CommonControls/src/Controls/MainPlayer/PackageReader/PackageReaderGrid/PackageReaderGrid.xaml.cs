@@ -169,7 +169,7 @@ namespace CommonControls.Controls.MainPlayer.PackageReader.PackageReaderGrid
                         // Only the toggle named Btn_expand inside the item template is affected.
                         var toggle = item.FindVisualChild<ToggleButton>(element => element.Name == ControlsName.Btn_expand);
                         if (toggle != null)
-                            toggle.SetValue(AttachedProperty.AP_FrameworkElement.IsExpandedProperty, true);
+                            toggle.SetValue(IXVELIO.WPF.AttachedProperty.AP_FrameworkElement.IsExpandedProperty, true);
                     }
                 };
             }
@@ -190,7 +190,7 @@ namespace CommonControls.Controls.MainPlayer.PackageReader.PackageReaderGrid
 
             foreach (var chechBox in LB_CPL.FindVisualChildren<ToggleButton>(false, element => element.Name == ControlsName.Btn_expand))
             {
-                chechBox.SetValue(AttachedProperty.AP_FrameworkElement.IsExpandedProperty, isExpand);
+                chechBox.SetValue(IXVELIO.WPF.AttachedProperty.AP_FrameworkElement.IsExpandedProperty, isExpand);
             }
         }
 

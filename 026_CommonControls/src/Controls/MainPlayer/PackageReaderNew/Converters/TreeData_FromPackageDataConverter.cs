@@ -1,5 +1,3 @@
-using CommonControls.Code.PackageReader.Datas.ASMData;
-using IrisServerCommon.Video;
 using System;
 using System.Globalization;
 using System.Windows.Data;

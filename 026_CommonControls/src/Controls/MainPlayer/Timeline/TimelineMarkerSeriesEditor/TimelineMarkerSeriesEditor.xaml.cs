@@ -16,10 +16,9 @@ using IXVELIO.WPF.Commands;
 using IXVELIO.WPF.Transversing;
 using Xceed.Wpf.Toolkit;
 using Xceed.Wpf.Toolkit.Primitives;
-using CommonControls.Code.MainPlayer.Util;
 using System;
 using IXVELIO.DataTypeHandle;
-using Util;
+using static CommonControls.Controls.MainPlayer.Timeline.Util;
 
 namespace CommonControls.Controls.MainPlayer.Timeline.TimelineMarkerSeriesEditor
 {
@@ -781,7 +780,7 @@ namespace CommonControls.Controls.MainPlayer.Timeline.TimelineMarkerSeriesEditor
             }
             // True means the collection was reordered. The grid's selection is cleared, then
             // restored and tm scrolled into view after the grid has rebuilt its rows.
-            if(Code.Util.TimelineMarkersSort(this.Data.Markers, tm)) {
+            if(Util.TimelineMarkersSort(this.Data.Markers, tm)) {
                 this.DG_Markers.SelectedItem = null;
                 this.Dispatcher.BeginInvoke(
                     new Action(

@@ -223,7 +223,7 @@ namespace CommonControls.Controls.MainPlayer.Util.UI
             this.axHost.MouseMove -= this.AxHost_MouseMove;
             this.axHost.MouseMove += this.AxHost_MouseMove;
 
-            mainWindow.SetValue(AttachedProperty.AP_Window.IsEntireFullScreenMaximizeProperty, true);
+            mainWindow.SetValue(IXVELIO.WPF.AttachedProperty.AP_Window.IsEntireFullScreenMaximizeProperty, true);
             localDockingMgr.dockingMgr.DisableDrop = true;
 
             // Materialized with ToList so the same panels are hidden now and shown later, even if
@@ -274,7 +274,7 @@ namespace CommonControls.Controls.MainPlayer.Util.UI
             // Unsubscribed before the state is set to Normal below, otherwise that change would
             // re-enter QuitFullscreen.
             mainWindow.StateChanged -= this.MainWindow_StateChanged;
-            mainWindow.SetValue(AttachedProperty.AP_Window.IsEntireFullScreenMaximizeProperty, false);
+            mainWindow.SetValue(IXVELIO.WPF.AttachedProperty.AP_Window.IsEntireFullScreenMaximizeProperty, false);
 
             localDockingMgr.dockingMgr.DisableDrop = false;
 

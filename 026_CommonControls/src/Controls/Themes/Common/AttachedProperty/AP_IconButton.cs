@@ -2,7 +2,6 @@ using System;
 
 using System.Windows;
 using System.Windows.Controls;
-using CommonControls.Controls.ChannelButton;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using CommonControls.Code.MainPlayer;

@@ -500,7 +500,7 @@ namespace CommonControls.Code.MainPlayer.AudioMixerManager.Profiles.ProfileHandl
 					{
 						dbRes = db.AudioMixingsProfiles_SaveNew(aProjM.loggedInUser.ID, param, overwrite);
 					}
-					if (dbRes.state == cPostGresDatabase.AudioMixingsProfiles_SaveProfileResult.State.success)
+					if (dbRes.state == cPostGresDatabase.AudioMixingsProfiles_SaveProfileResult.State.SUCCESS)
 					{
 						if (profile is MixingProfileOnlineGroup profileData)
 						{
@@ -549,15 +549,15 @@ namespace CommonControls.Code.MainPlayer.AudioMixerManager.Profiles.ProfileHandl
 
 						ret.Success = true;
 					}
-					else if (dbRes.state == cPostGresDatabase.AudioMixingsProfiles_SaveProfileResult.State.sameNameExists)
+					else if (dbRes.state == cPostGresDatabase.AudioMixingsProfiles_SaveProfileResult.State.SAME_DESCRIPTION_EXIST)
 					{
 						ret.Error = ProfilesManager.SaveProfileResult.ErrorType.SameNameExists;
 					}
-					else if (dbRes.state == cPostGresDatabase.AudioMixingsProfiles_SaveProfileResult.State.fail)
+					else if (dbRes.state == cPostGresDatabase.AudioMixingsProfiles_SaveProfileResult.State.FAIL)
 					{
 						ret.Error = ProfilesManager.SaveProfileResult.ErrorType.NetworkError;
 					}
-					else if (dbRes.state == cPostGresDatabase.AudioMixingsProfiles_SaveProfileResult.State.notExist)
+					else if (dbRes.state == cPostGresDatabase.AudioMixingsProfiles_SaveProfileResult.State.PROFILE_ID_NOT_EXIST)
 					{
 						ret.Error = ProfilesManager.SaveProfileResult.ErrorType.ProfileNotExist;
 					}
@@ -630,7 +630,7 @@ namespace CommonControls.Code.MainPlayer.AudioMixerManager.Profiles.ProfileHandl
 					// The stored name is the profile's current name. Only the mixing data comes
 					// from the new argument.
 					var dbRes = db.AudioMixingsProfiles_SaveTo(aProjM.loggedInUser.ID, param, profileId.Value, true);
-					if (dbRes.state == cPostGresDatabase.AudioMixingsProfiles_SaveProfileResult.State.success)
+					if (dbRes.state == cPostGresDatabase.AudioMixingsProfiles_SaveProfileResult.State.SUCCESS)
 					{
 						// A clone is stored, so later edits to the caller's mixing do not change
 						// the saved profile.
@@ -638,15 +638,15 @@ namespace CommonControls.Code.MainPlayer.AudioMixerManager.Profiles.ProfileHandl
 
 						ret.Success = true;
 					}
-					else if (dbRes.state == cPostGresDatabase.AudioMixingsProfiles_SaveProfileResult.State.sameNameExists)
+					else if (dbRes.state == cPostGresDatabase.AudioMixingsProfiles_SaveProfileResult.State.SAME_DESCRIPTION_EXIST)
 					{
 						ret.Error = ProfilesManager.SaveProfileResult.ErrorType.SameNameExists;
 					}
-					else if (dbRes.state == cPostGresDatabase.AudioMixingsProfiles_SaveProfileResult.State.fail)
+					else if (dbRes.state == cPostGresDatabase.AudioMixingsProfiles_SaveProfileResult.State.FAIL)
 					{
 						ret.Error = ProfilesManager.SaveProfileResult.ErrorType.NetworkError;
 					}
-					else if (dbRes.state == cPostGresDatabase.AudioMixingsProfiles_SaveProfileResult.State.notExist)
+					else if (dbRes.state == cPostGresDatabase.AudioMixingsProfiles_SaveProfileResult.State.PROFILE_ID_NOT_EXIST)
 					{
 						// The row is gone on the database, so the stale local entry is dropped as
 						// well.
@@ -726,7 +726,7 @@ namespace CommonControls.Code.MainPlayer.AudioMixerManager.Profiles.ProfileHandl
 					// All IDs are deleted in one call inside one transaction, so either all of
 					// them are removed or none are.
 					var dbRes = db.AudioMixingsProfiles_Delete(aProjM.loggedInUser.ID, profileIds);
-					if (dbRes.state == cPostGresDatabase.AudioMixingsProfiles_RemoveProfileResult.State.success)
+					if (dbRes.state == cPostGresDatabase.AudioMixingsProfiles_RemoveProfileResult.State.SUCCESS)
 					{
 						foreach (var profile in profiles)
 						{
@@ -817,7 +817,7 @@ namespace CommonControls.Code.MainPlayer.AudioMixerManager.Profiles.ProfileHandl
 					db.BeginTransaction();
 
 					var dbRes = db.AudioMixingsProfiles_Rename(aProjM.loggedInUser.ID, profileId.Value, description, userGroupIds);
-					if (dbRes.state == cPostGresDatabase.AudioMixingsProfiles_RenameProfileResult.State.success)
+					if (dbRes.state == cPostGresDatabase.AudioMixingsProfiles_RenameProfileResult.State.SUCCESS)
 					{
 						// The local name changes only after the database accepts the rename. It
 						// stores the trimmed value.
@@ -825,15 +825,15 @@ namespace CommonControls.Code.MainPlayer.AudioMixerManager.Profiles.ProfileHandl
 
 						ret.Success = true;
 					}
-					else if (dbRes.state == cPostGresDatabase.AudioMixingsProfiles_RenameProfileResult.State.sameNameExists)
+					else if (dbRes.state == cPostGresDatabase.AudioMixingsProfiles_RenameProfileResult.State.SAME_DESCRIPTION_EXIST)
 					{
 						ret.Error = ProfilesManager.RenameProfileResult.ErrorType.SameNameExists;
 					}
-					else if (dbRes.state == cPostGresDatabase.AudioMixingsProfiles_RenameProfileResult.State.fail)
+					else if (dbRes.state == cPostGresDatabase.AudioMixingsProfiles_RenameProfileResult.State.FAIL)
 					{
 						ret.Error = ProfilesManager.RenameProfileResult.ErrorType.NetworkError;
 					}
-					else if (dbRes.state == cPostGresDatabase.AudioMixingsProfiles_RenameProfileResult.State.notExist)
+					else if (dbRes.state == cPostGresDatabase.AudioMixingsProfiles_RenameProfileResult.State.PROFILE_ID_NOT_EXIST)
 					{
 						ret.Error = ProfilesManager.RenameProfileResult.ErrorType.ProfileNotExist;
 						if (profile is MixingProfileOnlineGroup)

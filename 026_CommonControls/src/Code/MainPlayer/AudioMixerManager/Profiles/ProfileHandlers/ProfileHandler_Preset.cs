@@ -57,7 +57,8 @@ namespace CommonControls.Code.MainPlayer.AudioMixerManager.Profiles.ProfileHandl
 
         /// <summary>
         /// LtRt preset: surround-encoded downmix. Both surrounds are panned centre in Dolby
-        /// Surround mode and use the doubled -3 dB level instead of being sent hard to one side.
+        /// Surround mode (inverted on Lt, in phase on Rt) and use the doubled -3 dB level instead
+        /// of being sent hard to one side.
         /// </summary>
         private MixingProfilePreset GetPresetProfile_Downmix_5_1_to_Stereo_LtRt()
         {
@@ -70,8 +71,8 @@ namespace CommonControls.Code.MainPlayer.AudioMixerManager.Profiles.ProfileHandl
                     new MixingInputChannel { ChannelNo = 1, TargetChannels = MixingHandler_MIX_2_0.GetTargetChannelsFromPanning(1f) },
                     new MixingInputChannel { ChannelNo = 2, Level = AudioHelper.ConvertDBToLinear(-3) * 2.0 },
                     new MixingInputChannel { ChannelNo = 3, IsMute = true },
-                    new MixingInputChannel { ChannelNo = 4, Level = AudioHelper.ConvertDBToLinear(-3) * 2.0, TargetChannels = MixingHandler_MIX_2_0.GetTargetChannelsFromPanning(0, isDolbySurround:true) },
-                    new MixingInputChannel { ChannelNo = 5, Level = AudioHelper.ConvertDBToLinear(-3) * 2.0, TargetChannels = MixingHandler_MIX_2_0.GetTargetChannelsFromPanning(0, isDolbySurround: true) }
+                    new MixingInputChannel { ChannelNo = 4, Level = AudioHelper.ConvertDBToLinear(-3) * 2.0, TargetChannels = MixingHandler_MIX_2_0.GetTargetChannelsFromPanning(0, invertLeft: true) },
+                    new MixingInputChannel { ChannelNo = 5, Level = AudioHelper.ConvertDBToLinear(-3) * 2.0, TargetChannels = MixingHandler_MIX_2_0.GetTargetChannelsFromPanning(0, invertLeft: true) }
                 }
             };
             mixing.NoOfInputChannels = mixing.InputChannels.Count;

@@ -290,7 +290,7 @@ namespace CommonControls.Code.MainPlayer.EnvironmentManager.Profiles.ProfileHand
 							overwrite);
 					}
 
-					if (saveResult.state == IrisDB.cPostGresDatabase.EnvironmentProfile_SaveProfileResult.State.Success)
+					if (saveResult.state == IrisDB.cPostGresDatabase.EnvironmentProfile_SaveProfileResult.State.SUCCESS)
 					{
 						if (profile is EnvironmentProfileOnlineGroup)
 						{
@@ -347,17 +347,17 @@ namespace CommonControls.Code.MainPlayer.EnvironmentManager.Profiles.ProfileHand
 
 						result.Success = true;
 					}
-					else if (saveResult.state == IrisDB.cPostGresDatabase.EnvironmentProfile_SaveProfileResult.State.DuplicateNameFound)
+					else if (saveResult.state == IrisDB.cPostGresDatabase.EnvironmentProfile_SaveProfileResult.State.SAME_DESCRIPTION_EXIST)
 					{
 						// Without overwrite, an existing profile with the same name is reported
 						// instead of being replaced.
 						result.Error = ProfilesManager.SaveProfileResult.ErrorType.SameNameExists;
 					}
-					else if (saveResult.state == IrisDB.cPostGresDatabase.EnvironmentProfile_SaveProfileResult.State.Error)
+					else if (saveResult.state == IrisDB.cPostGresDatabase.EnvironmentProfile_SaveProfileResult.State.FAIL)
 					{
 						result.Error = ProfilesManager.SaveProfileResult.ErrorType.NetworkError;
 					}
-					else if (saveResult.state == IrisDB.cPostGresDatabase.EnvironmentProfile_SaveProfileResult.State.ProfileNotExist)
+					else if (saveResult.state == IrisDB.cPostGresDatabase.EnvironmentProfile_SaveProfileResult.State.PROFILE_ID_NOT_EXIST)
 					{
 						result.Error = ProfilesManager.SaveProfileResult.ErrorType.ProfileNotExist;
 					}
@@ -479,7 +479,7 @@ namespace CommonControls.Code.MainPlayer.EnvironmentManager.Profiles.ProfileHand
 						saveProfileData,
 						profileID.Value,
 						true);
-					if (saveResult.state == IrisDB.cPostGresDatabase.EnvironmentProfile_SaveProfileResult.State.Success)
+					if (saveResult.state == IrisDB.cPostGresDatabase.EnvironmentProfile_SaveProfileResult.State.SUCCESS)
 					{
 						// The profile keeps a clone so later edits to the caller's data do not
 						// alter the saved state.
@@ -487,15 +487,15 @@ namespace CommonControls.Code.MainPlayer.EnvironmentManager.Profiles.ProfileHand
 
 						result.Success = true;
 					}
-					else if (saveResult.state == IrisDB.cPostGresDatabase.EnvironmentProfile_SaveProfileResult.State.DuplicateNameFound)
+					else if (saveResult.state == IrisDB.cPostGresDatabase.EnvironmentProfile_SaveProfileResult.State.SAME_DESCRIPTION_EXIST)
 					{
 						result.Error = ProfilesManager.SaveProfileResult.ErrorType.SameNameExists;
 					}
-					else if (saveResult.state == IrisDB.cPostGresDatabase.EnvironmentProfile_SaveProfileResult.State.Error)
+					else if (saveResult.state == IrisDB.cPostGresDatabase.EnvironmentProfile_SaveProfileResult.State.FAIL)
 					{
 						result.Error = ProfilesManager.SaveProfileResult.ErrorType.NetworkError;
 					}
-					else if (saveResult.state == IrisDB.cPostGresDatabase.EnvironmentProfile_SaveProfileResult.State.ProfileNotExist)
+					else if (saveResult.state == IrisDB.cPostGresDatabase.EnvironmentProfile_SaveProfileResult.State.PROFILE_ID_NOT_EXIST)
 					{
 						result.Error = ProfilesManager.SaveProfileResult.ErrorType.ProfileNotExist;
 
@@ -581,7 +581,7 @@ namespace CommonControls.Code.MainPlayer.EnvironmentManager.Profiles.ProfileHand
 					var deleteResult = db.EnvironmentProfile_Delete(manager.loggedInUser.ID, profileIDs);
 					// Local lists change only after the database delete succeeds, keeping them in
 					// step with the committed state.
-					if (deleteResult.state == IrisDB.cPostGresDatabase.EnvironmentProfile_RemoveProfileResult.State.Success)
+					if (deleteResult.state == IrisDB.cPostGresDatabase.EnvironmentProfile_RemoveProfileResult.State.SUCCESS)
 					{
 						foreach (var profile in profiles)
 						{
@@ -689,7 +689,7 @@ namespace CommonControls.Code.MainPlayer.EnvironmentManager.Profiles.ProfileHand
 						profileID.Value,
 						description,
 						groupIDs);
-					if (renameResult.state == IrisDB.cPostGresDatabase.EnvironmentProfile_RenameProfileResult.State.Success)
+					if (renameResult.state == IrisDB.cPostGresDatabase.EnvironmentProfile_RenameProfileResult.State.SUCCESS)
 					{
 						// The local name changes only on success, so a failed rename leaves the
 						// displayed name as it was.
@@ -697,15 +697,15 @@ namespace CommonControls.Code.MainPlayer.EnvironmentManager.Profiles.ProfileHand
 
 						result.Success = true;
 					}
-					else if (renameResult.state == IrisDB.cPostGresDatabase.EnvironmentProfile_RenameProfileResult.State.DuplicateNameFound)
+					else if (renameResult.state == IrisDB.cPostGresDatabase.EnvironmentProfile_RenameProfileResult.State.SAME_DESCRIPTION_EXIST)
 					{
 						result.Error = ProfilesManager.RenameProfileResult.ErrorType.SameNameExists;
 					}
-					else if (renameResult.state == IrisDB.cPostGresDatabase.EnvironmentProfile_RenameProfileResult.State.Error)
+					else if (renameResult.state == IrisDB.cPostGresDatabase.EnvironmentProfile_RenameProfileResult.State.FAIL)
 					{
 						result.Error = ProfilesManager.RenameProfileResult.ErrorType.NetworkError;
 					}
-					else if (renameResult.state == IrisDB.cPostGresDatabase.EnvironmentProfile_RenameProfileResult.State.ProfileNotExist)
+					else if (renameResult.state == IrisDB.cPostGresDatabase.EnvironmentProfile_RenameProfileResult.State.PROFILE_ID_NOT_EXIST)
 					{
 						result.Error = ProfilesManager.RenameProfileResult.ErrorType.ProfileNotExist;
 

@@ -11,7 +11,7 @@ namespace CommonControls.Controls.DCP.Encryption.DCPManager.ImportCertificate
     using IXVELIO.DataTypeHandle;
 
     using CommonControls.Code.DCP.Encryption;
-    using CommonControls.Code.DCP.Encryption.CertificateManager;
+    using static CommonControls.Code.DCP.Encryption.CertificateManager;
     using CommonControls.Code.MainPlayer;
     using CommonControls.Code.MainPlayer.Data;
     using CommonControls.Code.MainPlayer.DataTypeHandle;

@@ -1,6 +1,4 @@
 using CommonControls.Code.MainPlayer.Data;
-using CommonControls.Controls.MainPlayer.Dialog.Annotations.InstantMessages;
-using CommonControls.Services.IM.Utils;
 using System;
 using System.Linq;
 using System.Windows.Controls;
