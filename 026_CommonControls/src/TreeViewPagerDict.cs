@@ -1,5 +1,5 @@
 using CommonControls.Code.MainPlayer.Data;
-using CommonControls.Code.MainPlayer.Data.WorkspaceDetails;
+using static CommonControls.Code.MainPlayer.Data.WorkspaceDetails;
 using System;
 using System.Collections.Generic;
 using System.Linq;

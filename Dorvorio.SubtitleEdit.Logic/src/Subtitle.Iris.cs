@@ -83,6 +83,22 @@ namespace Dorvorio.SubtitleEdit.Logic
             get { return OriginalFormat is SubtitleFormats.Ebu; }
         }
 
+        /// <summary>True when the track was read from a Spruce STL file (the name its reader gives).</summary>
+        public bool isSpruce
+        {
+            get { return FriendlyName2 == "Spruce STL"; }
+        }
+
+        /// <summary>The file the track was read from: the same value as FileName2.</summary>
+        public string FileName
+        {
+            get { return FileName2; }
+            set { FileName2 = value; }
+        }
+
+        /// <summary>Set once invalid times were found and reported, so they are reported once.</summary>
+        public bool containsInvalidTimes { get; set; }
+
         /// <summary>
         /// Removes each paragraph that repeats an earlier one: the same start time and the same
         /// text (rows of one caption share a start time but not their text, so all stay).

@@ -293,4 +293,17 @@ namespace CommonControls.Annotations {
     /// </summary>
     [AttributeUsage(AttributeTargets.Parameter)]
     public sealed class InvokerParameterNameAttribute : Attribute { }
+
+    /// <summary>
+    /// Marks a parameter or member that holds a path to a file or folder; the ASP.NET MVC view
+    /// attributes above build on it.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Parameter | AttributeTargets.Method)]
+    public class PathReferenceAttribute : Attribute { }
+
+    /// <summary>
+    /// Marks an element that can never be null, for analysis tools.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Method | AttributeTargets.Parameter | AttributeTargets.Property | AttributeTargets.Delegate | AttributeTargets.Field | AttributeTargets.Event)]
+    public sealed class NotNullAttribute : Attribute { }
 }

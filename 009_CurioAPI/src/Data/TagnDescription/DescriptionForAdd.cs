@@ -1,7 +1,7 @@
 namespace CurioAPI.Data.TagnDescription
 {
     /// <summary>
-    /// item_type is free text. DescriptionForUpdate.ItemType lists image, video and document.
+    /// item_type is free text. DescriptionForUpdate.ItemType lists image, video, document and audio.
     /// </summary>
     public class DescriptionForAdd
     {

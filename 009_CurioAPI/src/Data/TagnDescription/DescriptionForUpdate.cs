@@ -32,6 +32,7 @@ namespace CurioAPI.Data.TagnDescription
             image,
             video,
             document,
+            audio,
         }
 
         #endregion Public Enums

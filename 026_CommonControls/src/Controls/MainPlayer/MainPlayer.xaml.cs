@@ -402,7 +402,7 @@ namespace CommonControls.Controls.MainPlayer
             if (axPlayerController.annotations.loggedInUser != null)
             {
                 string sMsg = String.Format(CommonControls.resources.Strings.ForcedLogoutDueToShutdown, axPlayerController.annotations.loggedInUser.userName);
-                axPlayerController.api.Log.Log(IrisDB.cPostGresDatabase.LogLevel.Info, sMsg);
+                axPlayerController.api.Log.Log(IrisDB.cPostGresDatabase.LogLevel.INFO, sMsg);
                 CommonControls.Code.MainPlayer.Diagnostics.Log log = CommonControls.Code.MainPlayer.Diagnostics.Log.Instance;
                 log.AddAccessToFile(sMsg);
             }

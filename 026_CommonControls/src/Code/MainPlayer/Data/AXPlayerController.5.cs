@@ -309,7 +309,7 @@ namespace CommonControls.Code.MainPlayer.Data
             }
             var timecodeDescription = string.Empty;
             // Check if Video Source File Timecode is set, or Material Package Timecode is set
-            if (settings.defaultMXFTimecodeTrack == MXFTimecodeTrack.VideoSourceFile)
+            if (settings.defaultMXFTimecodeTrack == MXFTimecodeTrack.SourcePackage)
             {
                 timecodeDescription = "MXF SourcePackage";
             }
@@ -563,10 +563,10 @@ namespace CommonControls.Code.MainPlayer.Data
             var ocxStatusChangedHandler = new PropertyChangedEventHandler((sender, eventArgs) =>
             {
                 var ocx = sender as AXPlayerController;
-                var m_playlist_in = ocx.CurrentPlaylistIn;
-                var m_playlist_out = ocx.CurrentPlaylistOut;
-                var m_preroll_mode = ocx.CurrentPrerollMode;
-                var currentPlayingState = ocx.CurrentPlayingState;
+                var m_playlist_in = ocx.playStartFrame;
+                var m_playlist_out = ocx.playEndFrame;
+                var m_preroll_mode = AppSettingsManager.Instance.data.subtitle.applyPreRoll;
+                var currentPlayingState = ocx.playState;
             });
 
             var errorExceptionByUsers = false;
@@ -715,7 +715,7 @@ namespace CommonControls.Code.MainPlayer.Data
                                         this.mainLoadingAsset.displayText = s;
                                         var ret = MessageBox.Show(
                                             s + Environment.NewLine + Environment.NewLine + "Press Cancel to abort opening file.",
-                                            Title,
+                                            CommonControls.Code.MainPlayer.ApplicationSettings.Config.ProductName,
                                             MessageBoxButton.OKCancel,
                                             MessageBoxImage.Warning
                                         );
@@ -742,12 +742,12 @@ namespace CommonControls.Code.MainPlayer.Data
                             }
 
 
-                            this.settings.AddMediaListItems(assetPackage, isClean: true);
+                            this.RecentFiles_Add(assetPackage);
 
                             this.readyToQuitExplicitly = false;
-                            var inDevMode = ConfigManager.Instance.GetAppSetting("envMode", "").Trim().ToLower() == "dev";
+                            var inDevMode = (System.Configuration.ConfigurationManager.AppSettings["envMode"] ?? "").Trim().ToLower() == "dev";
 
-                            periodicTimer.Interval = TimeSpan.FromMilliseconds(FileLoadingClockInterval);
+                            oneSecondTimer.Interval = TimeSpan.FromMilliseconds(FileLoadingClockInterval);
 
                             if (!assetPackage.isNetworkStream)
                             {
@@ -825,7 +825,7 @@ namespace CommonControls.Code.MainPlayer.Data
                                 this.mediaFileBundle = MediaFileBundle.Empty;
                                 Action action = () =>
                                 {
-                                    this.mainLoadingAsset.displayText = OpeningMediaFiles_Preview;
+                                    this.mainLoadingAsset.displayText = LoadFile_LoadingFiles;
                                 };
                                 if (this.invokeRequired)
                                 {
@@ -842,7 +842,7 @@ namespace CommonControls.Code.MainPlayer.Data
                                 // in non-dev mode
                                 Action action = () =>
                                 {
-                                    this.mainLoadingAsset.displayText = OpeningMediaFiles_Stop;
+                                    this.mainLoadingAsset.displayText = LoadFile_LoadingFiles_SubtitleLoading;
                                 };
                                 if (this.invokeRequired)
                                 {
@@ -859,7 +859,7 @@ namespace CommonControls.Code.MainPlayer.Data
                                 {
                                     Action action = () =>
                                     {
-                                        this.mainLoadingAsset.displayText = OpeningMediaFiles_Stop;
+                                        this.mainLoadingAsset.displayText = LoadFile_LoadingFiles;
                                     };
                                     if (this.invokeRequired)
                                     {
@@ -872,7 +872,7 @@ namespace CommonControls.Code.MainPlayer.Data
                                 }
                                 else
                                 {
-                                    if (assetPackage.originalMainPlaylist.VideoList.IsNotEmpty())
+                                    if (!assetPackage.originalMainPlaylist.VideoList.IsNullOrEmpty())
                                     {
                                         this.videoDisplayControls.ShowVideoDisplaySource();
                                         this.videoDisplayControls.HideAudioWaveform();
@@ -952,7 +952,7 @@ namespace CommonControls.Code.MainPlayer.Data
                                             this.CancelSetFileNameAsync(false);
                                             this.CancelLoadStreamAsync();
 
-                                            this.function_CancelLoad();
+                                            this.UnloadFiles();
                                             break;
                                         }
                                     }
@@ -987,11 +987,11 @@ namespace CommonControls.Code.MainPlayer.Data
                                         // are used as given.
                                         if (effectiveDuration < TimeSpan.FromSeconds(4.005))
                                         {
-                                            this.function_StepFastForward(timeOffsetFromTimelineTrackOrigin.TotalSeconds - trackBarMainFile.XtoSec(0));
+                                            this.Search(0, 0, 0, 0, SearchTC_Mode.FRAME, (long)((timeOffsetFromTimelineTrackOrigin.TotalSeconds - trackBarMainFile.XtoSec(0)) * FrameRate));
                                         }
                                         else
                                         {
-                                            this.function_StepFastForward(timeOffsetFromTimelineTrackOrigin.TotalSeconds);
+                                            this.Search(0, 0, 0, 0, SearchTC_Mode.FRAME, (long)(timeOffsetFromTimelineTrackOrigin.TotalSeconds * FrameRate));
                                         }
                                     };
                                     this.trackBarList.AddMainTimelineControlListener(this.mainTimelineControl);
@@ -1009,12 +1009,12 @@ namespace CommonControls.Code.MainPlayer.Data
                             // (re)load subtitles
                             loadFileProcessingStatistics.HlsPrepareSubtitleTrackListStartTime = DateTime.Now;
                             List<Subtitles.Track> subtitleTrackList = null;
-                            if (IsFileOpen && subtitles != null && assetPackage.IsNotEmpty())
+                            if (isLoaded && subtitles != null && assetPackage.IsNotEmpty())
                             {
                                 var list = PrepareSubtitleTrackListFromAssetPackage(assetPackage);
                                 // An empty list is stored as null, so prepareSubtitles clears the
                                 // tracks.
-                                subtitleTrackList = list.IsNotEmpty() ? list : null;
+                                subtitleTrackList = !list.IsNullOrEmpty() ? list : null;
                             }
                             loadFileProcessingStatistics.HlsPrepareSubtitleTrackListDoneTime = DateTime.Now;
                             loadFileProcessingStatistics.HlsPrepareSubtitleTrackListTime = loadFileProcessingStatistics.HlsPrepareSubtitleTrackListDoneTime - loadFileProcessingStatistics.HlsPrepareSubtitleTrackListStartTime;
@@ -1044,7 +1044,7 @@ namespace CommonControls.Code.MainPlayer.Data
 
                                 Action action = () =>
                                 {
-                                    this.mainLoadingAsset.displayText = Loading_PreparingContents;
+                                    this.mainLoadingAsset.displayText = LoadFile_LoadingFiles_SubtitleLoading;
                                 };
                                 if (this.invokeRequired)
                                 {
@@ -1058,7 +1058,7 @@ namespace CommonControls.Code.MainPlayer.Data
                                 this.loadingDialogState = LoadingDialogState.INITIALIZING_SUBTITLES;
                                 action = () =>
                                 {
-                                    this.mainLoadingAsset.displayText = InitializingSubtitles;
+                                    this.mainLoadingAsset.displayText = LoadFile_LoadingFiles_SubtitleLoading;
                                 };
                                 if (this.invokeRequired)
                                 {
@@ -1072,7 +1072,7 @@ namespace CommonControls.Code.MainPlayer.Data
                                 // Falls back to 29.97 fps when the frame rate is unknown. The seek
                                 // frame is seconds times fps. For example, 2 s at 25 fps gives
                                 // frame 50.
-                                var subtitleClockFps = nFrameRate > 0.0f ? nFrameRate : 29.97f;
+                                var subtitleClockFps = FrameRate > 0.0 ? FrameRate : 29.97;
                                 var subtitleDropFrames = 0;
 
                                 subtitles.ClearSubtitleTracks();
@@ -1080,7 +1080,7 @@ namespace CommonControls.Code.MainPlayer.Data
                                 loadFileProcessingStatistics.HlsInitializeSubtitleTracksStartTime = DateTime.Now;
                                 subtitles.InitializeSubtitleTracks(new Subtitles.SubtitleClock()
                                 {
-                                    SeekTo = (seconds) => ResizePanel3(seconds * subtitleClockFps + subtitleDropFrames),
+                                    SeekTo = (seconds) => Search(0, 0, 0, 0, SearchTC_Mode.FRAME, (long)(seconds * subtitleClockFps + subtitleDropFrames)),
                                     FPS = subtitleClockFps,
                                 }, subtitleTrackList);
                                 loadFileProcessingStatistics.HlsInitializeSubtitleTracksDoneTime = DateTime.Now;
@@ -1126,7 +1126,7 @@ namespace CommonControls.Code.MainPlayer.Data
                                 });
                             }
 
-                            Debug.WriteLine("Loaded");
+                            System.Diagnostics.Debug.WriteLine("Loaded");
 
                             // Hides waveform rows 1 to 7. Row 0 is left as it was.
                             for (var i = 1; i < 8; i++)

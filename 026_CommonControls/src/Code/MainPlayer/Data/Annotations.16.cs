@@ -1,9 +1,14 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Data;
+using System.Globalization;
 using System.ComponentModel;
 using System.Linq;
 using CommonControls.Code.MainPlayer.Projects;
 using CommonControls.Controls.MainPlayer.Dialog.Chat;
+using cPostGresDatabase = CommonControls.Code.MainPlayer.Database.cPostGresDatabase;
+using WorkspaceGroups = CommonControls.Controls.MainPlayer.Dialog.Annotations.groupsSelector.Groups;
 using eUserRights = CommonControls.Controls.MainPlayer.Dialog.Annotations.CreateUser.eUserRights;
 
 namespace CommonControls.Code.MainPlayer.Data
@@ -47,7 +52,9 @@ namespace CommonControls.Code.MainPlayer.Data
         private string m_sDayTimeUploadSubfolder;
         private AnnotationsDBHelper m_dbHelper;
         private CommonControls.Controls.MainPlayer.MainPlayer m_mainPlayer;
-        private Annotation.ANNOTATION_TYPE annotationType;
+        // The type a new annotation gets (standard or data detection); the web-socket service and
+        // the New Annotation command read and set it.
+        public Annotation.ANNOTATION_TYPE annotationType;
         // Whether shapes on the clipboard were cut or copied; NONE when nothing is on it.
         public eClipBoardMode clipboardMode { get; set; }
         // The workspaces that hold projects, as read for the logged-in user; dropped at logout.
@@ -111,6 +118,508 @@ namespace CommonControls.Code.MainPlayer.Data
         {
             if (ExportedWorkspaceEvent != null)
                 ExportedWorkspaceEvent(this, args);
+        }
+
+        // The project members (and the System account) shown as contacts in the chat; null when no
+        // project is open.
+        public ObservableCollection<IndividualContact> usersInChat { get; set; }
+        // The ID of the System account, found by GetUsersInChat; its messages are not the user's.
+        public int m_iSystemID;
+        // True while a shape is dragged on the annotation layer.
+        public bool MoveShape { get; set; }
+        // True while the workspace view generates project thumbnails, so a second run waits.
+        public bool bIsBusyGeneratingThumbnails { get; set; }
+        // Inactivity before a user is signed out, in seconds; 0 turns the sign-out off.
+        public int InactiveSecsToSignOut { get; set; } = iDefaultInactiveMinsToSignOut * 60;
+        // The unzipped package folder being deleted now (one of directoriesToDelete); null when none.
+        public string CurrentDirectoryDeleting { get; set; }
+
+        private int m_projectIDOfMissingThumbnail = -1;
+        /// <summary>
+        /// The project whose thumbnail the workspace view found missing (-1 for none); the web
+        /// socket publisher watches it to ask the web page for one.
+        /// </summary>
+        public int projectIDOfMissingThumbnail
+        {
+            get { return m_projectIDOfMissingThumbnail; }
+            set
+            {
+                if (m_projectIDOfMissingThumbnail == value)
+                    return;
+                m_projectIDOfMissingThumbnail = value;
+                OnPropertyChanged("projectIDOfMissingThumbnail");
+            }
+        }
+
+        public event EventHandler<SyncedDataDetectionsListEventArgs> SyncedDataDetectionsListEvent;
+        public void OnSyncedDataDetectionsList(SyncedDataDetectionsListEventArgs args)
+        {
+            if (SyncedDataDetectionsListEvent != null)
+                SyncedDataDetectionsListEvent(this, args);
+        }
+        public event EventHandler<SyncedIAProjectsEventArgs> SyncedIAProjectsEvent;
+        public void OnSyncedIAProjects(SyncedIAProjectsEventArgs args)
+        {
+            if (SyncedIAProjectsEvent != null)
+                SyncedIAProjectsEvent(this, args);
+        }
+        public event EventHandler<SyncedIAWorkspaceSettingsEventArgs> SyncedIAWorkspaceSettingsEvent;
+        public void OnSyncedWorkspaceSettings(SyncedIAWorkspaceSettingsEventArgs args)
+        {
+            if (SyncedIAWorkspaceSettingsEvent != null)
+                SyncedIAWorkspaceSettingsEvent(this, args);
+        }
+        public event EventHandler<SyncedIAWorkspacesEventArgs> SyncedIATreeEvent;
+        public void OnSyncedIATree(SyncedIAWorkspacesEventArgs args)
+        {
+            if (SyncedIATreeEvent != null)
+                SyncedIATreeEvent(this, args);
+        }
+        public event EventHandler<SyncedDataDetectionEventArgs> SyncedDataDetectionEvent;
+        public void OnSyncedDataDetection(SyncedDataDetectionEventArgs args)
+        {
+            if (SyncedDataDetectionEvent != null)
+                SyncedDataDetectionEvent(this, args);
+        }
+        public event EventHandler<ChangedProjectUsersArgs> ChangedProjectUsersEvent;
+        public void OnChangedProjectUsers(ChangedProjectUsersArgs args)
+        {
+            if (ChangedProjectUsersEvent != null)
+                ChangedProjectUsersEvent(this, args);
+        }
+        public event EventHandler<ReceivedAnnotationMessageEventArgs> ReceivedGeneralMessageEvent;
+        public void OnReceivedGeneralMessage(ReceivedAnnotationMessageEventArgs args)
+        {
+            if (ReceivedGeneralMessageEvent != null)
+                ReceivedGeneralMessageEvent(this, args);
+        }
+        public event EventHandler<ReceivedAnnotationMessageEventArgs> ReceivedAnnotationMessageEvent;
+        public void OnReceivedAnnotationMessage(ReceivedAnnotationMessageEventArgs args)
+        {
+            if (ReceivedAnnotationMessageEvent != null)
+                ReceivedAnnotationMessageEvent(this, args);
+        }
+        public event EventHandler<ReceivedAnnotationMessageEventArgs> ReceivedDataDetectionMessageEvent;
+        public void OnReceivedDataDetectionMessage(ReceivedAnnotationMessageEventArgs args)
+        {
+            if (ReceivedDataDetectionMessageEvent != null)
+                ReceivedDataDetectionMessageEvent(this, args);
+        }
+        public event EventHandler<StartSyncProjectsEventArgs> StartSyncProjectsEvent;
+        public void OnStartSyncProjects(StartSyncProjectsEventArgs args)
+        {
+            if (StartSyncProjectsEvent != null)
+                StartSyncProjectsEvent(this, args);
+        }
+        public event EventHandler<EventArgs> StopSyncProjectsEvent;
+        public void OnStopSyncProjects(EventArgs args)
+        {
+            if (StopSyncProjectsEvent != null)
+                StopSyncProjectsEvent(this, args);
+        }
+        public event EventHandler<StartSyncWorkspacesEventArgs> StartSyncWorkspacesEvent;
+        public void OnStartSyncWorkspaces(StartSyncWorkspacesEventArgs args)
+        {
+            if (StartSyncWorkspacesEvent != null)
+                StartSyncWorkspacesEvent(this, args);
+        }
+        public event EventHandler<GenerateIAProjectThumbnailsEventArgs> GenerateIAProjectThumbnailsEvent;
+        public void OnGenerateIAProjectThumbnails(GenerateIAProjectThumbnailsEventArgs args)
+        {
+            if (GenerateIAProjectThumbnailsEvent != null)
+                GenerateIAProjectThumbnailsEvent(this, args);
+        }
+        public event EventHandler<WriteAssetPackageBackToProjectEventArgs> WriteAssetPackageBackToProjectEvent;
+        public void OnWriteAssetPackageBackToProject(WriteAssetPackageBackToProjectEventArgs args)
+        {
+            if (WriteAssetPackageBackToProjectEvent != null)
+                WriteAssetPackageBackToProjectEvent(this, args);
+        }
+        public event EventHandler<SaveWorkspaceDetailsEventArgs> SaveWorkspaceUserDetailsEvent;
+        public void OnSaveWorkspaceUserDetails(SaveWorkspaceDetailsEventArgs args)
+        {
+            if (SaveWorkspaceUserDetailsEvent != null)
+                SaveWorkspaceUserDetailsEvent(this, args);
+        }
+        public event EventHandler<ChangedUserGroupEventArgs> ChangedUserGroupEvent;
+        public void OnChangedUserGroup(ChangedUserGroupEventArgs args)
+        {
+            if (ChangedUserGroupEvent != null)
+                ChangedUserGroupEvent(this, args);
+        }
+        public event EventHandler<AddedAnnotationMessageEventArgs> AddedAnnotationMessageEvent;
+        public void OnAddedAnnotationMessage(AddedAnnotationMessageEventArgs args)
+        {
+            if (AddedAnnotationMessageEvent != null)
+                AddedAnnotationMessageEvent(this, args);
+        }
+        public event EventHandler<EventArgs> ImportedSegmentDataEvent;
+        public void OnImportedSegmentData(EventArgs args)
+        {
+            if (ImportedSegmentDataEvent != null)
+                ImportedSegmentDataEvent(this, args);
+        }
+        public event EventHandler<EventArgs> UpdateAnnotationTimesEvent;
+        public void OnUpdateAnnotationTimes(EventArgs args)
+        {
+            if (UpdateAnnotationTimesEvent != null)
+                UpdateAnnotationTimesEvent(this, args);
+        }
+        public event EventHandler<WorkspaceIDsUpdatedEventArgs> WorkspaceIDsUpdatedEvent;
+        public void OnWorkspaceIDsUpdated(WorkspaceIDsUpdatedEventArgs args)
+        {
+            if (WorkspaceIDsUpdatedEvent != null)
+                WorkspaceIDsUpdatedEvent(this, args);
+        }
+        public event EventHandler<UpdatedProjectEventArgs> UpdatedProjectEvent;
+        public void OnUpdatedProject(UpdatedProjectEventArgs args)
+        {
+            if (UpdatedProjectEvent != null)
+                UpdatedProjectEvent(this, args);
+        }
+
+        /// <summary>
+        /// One page of the IA projects the user is a member of (in IA and temporary workspaces),
+        /// with the total count over all pages.
+        /// </summary>
+        public IAProjectsResults GetIAProjectsForUser(cPostGresDatabase db, int iUserID, int iPageNumber, int iNumItemsPerPage, string sSearchProjectName = null)
+        {
+            IAProjectsResults result = new IAProjectsResults();
+            try
+            {
+                List<int> iStatuses = new List<int>() { (int)PersonalProjectDetails.PROJECT_STATUS.IA, (int)PersonalProjectDetails.PROJECT_STATUS.TEMPORARY };
+                DataTable dt = db.GetIAProjectsForUser(iUserID, iPageNumber, iNumItemsPerPage, iStatuses, sSearchProjectName);
+                result.projects = GetIAProjectsFromDataTable(db, dt);
+                result.success = true;
+            }
+            catch (Exception ex)
+            {
+                result.success = false;
+                result.errorMessage = ex.Message;
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// One page of the projects of a workspace the user may see, with the workspace settings
+        /// and, per project, the user's unread project messages. With bReconnectOnDBException a
+        /// database failure goes through ReconnectOnDBException; without it (the sync thread, which
+        /// has its own handling) it is thrown to the caller.
+        /// </summary>
+        public IAProjectsResultsWithUnreadMessages GetIAProjectsForWorkspace(cPostGresDatabase db, int iUserID, int iWorkspaceID, int iPageNumber, int iNumItemsPerPage, bool bSortCreationdate, bool bReconnectOnDBException, string sSearchProjectName = null, List<int> projectIDsFilter = null)
+        {
+            IAProjectsResultsWithUnreadMessages result = new IAProjectsResultsWithUnreadMessages();
+            try
+            {
+                DataTable dt = db.GetIAProjectsForWorkspace(iUserID, iWorkspaceID, iPageNumber, iNumItemsPerPage, bSortCreationdate, sSearchProjectName, projectIDsFilter);
+                result.projects = GetIAProjectsFromDataTable(db, dt);
+                foreach (IAProjectDetails project in result.projects.projects)
+                {
+                    DataTable unread = db.GeneralReceivedMessages_GetNewGeneralReceivedMessages(iUserID, project.ProjectID);
+                    int iUnread = unread == null ? 0 : unread.Rows.Count;
+                    result.projectIDToUnreadMessages[project.ProjectID] = iUnread;
+                    project.numUnreadMessages = iUnread;
+                }
+                WorkspaceDetails workspace = WorkspaceTree.GetWorkspaceDetails(iWorkspaceID, db);
+                if (workspace != null)
+                {
+                    result.settings = workspace.WorkspaceSettings;
+                }
+                result.success = true;
+            }
+            catch (Exception ex)
+            {
+                if (!bReconnectOnDBException)
+                    throw;
+                result.success = false;
+                result.errorMessage = ex.Message;
+                cPostGresDatabase.ReconnectOnDBException(ex, false);
+            }
+            return result;
+        }
+
+        // The rows of GetIAProjectsForUser/GetIAProjectsForWorkspace as projects; full_count is
+        // the count over all pages.
+        private IAProjects GetIAProjectsFromDataTable(cPostGresDatabase db, DataTable dt)
+        {
+            IAProjects projects = new IAProjects() { projects = new ObservableCollection<IAProjectDetails>() };
+            if (dt != null)
+            {
+                foreach (DataRow row in dt.Rows)
+                {
+                    projects.totalItems = Convert.ToInt32(row["full_count"]);
+                    IAProjectDetails details = GetProjectDetailsFromDataRow(row, Convert.ToInt32(row["project_id"]));
+                    if (details != null)
+                    {
+                        projects.projects.Add(details);
+                    }
+                }
+            }
+            UpdateAssetSettingsToUseMasterIfNull(db, projects.projects);
+            return projects;
+        }
+
+        /// <summary>
+        /// The data detection list (JSON) stored with a project; "" when it has none, null when
+        /// there is no such project.
+        /// </summary>
+        public string Project_GetProjectDataDetectionsList(int iProjectID)
+        {
+            return cPostGresDatabase.Instance().Project_GetProjectDataDetectionsList(iProjectID);
+        }
+
+        /// <summary>
+        /// The user's asset packages of the project's workspace (get_asset_packages also makes the
+        /// user a member of the workspace's projects he may see).
+        /// </summary>
+        public DataTable GetAssetPackagesForUser(int iUserID, int iProjectID)
+        {
+            return cPostGresDatabase.Instance().Project_GetAssetPackageForUser(iUserID, iProjectID);
+        }
+
+        /// <summary>
+        /// Clears the user's stored thumbnails of one page of a workspace's projects (only those in
+        /// projectIDsFilter when given) and has them generated again.
+        /// </summary>
+        public void RefreshIAThumbnails(int iWorkspaceID, int iPageNumber, int iNumItemsPerPage, List<int> projectIDsFilter)
+        {
+            if (loggedInUser == null)
+                return;
+            cPostGresDatabase db = cPostGresDatabase.Instance();
+            IAProjectsResultsWithUnreadMessages results = GetIAProjectsForWorkspace(db, loggedInUser.ID, iWorkspaceID, iPageNumber, iNumItemsPerPage, false, true, null, projectIDsFilter);
+            if (results.success && results.projects.projects.Count > 0)
+            {
+                db.ResetThumbnails(loggedInUser.ID, results.projects.projects.Select(p => p.ProjectID).ToList());
+                foreach (IAProjectDetails project in results.projects.projects)
+                {
+                    project.Thumbnail = null;
+                }
+                OnGenerateIAProjectThumbnails(new GenerateIAProjectThumbnailsEventArgs()
+                {
+                    WorkspaceID = iWorkspaceID,
+                    projects = results.projects.projects.ToList()
+                });
+            }
+        }
+
+        /// <summary>
+        /// Shares a folder with the given groups (-1 is Everyone); an empty list unshares it.
+        /// Both steps are committed together.
+        /// </summary>
+        public bool UpdateFolderMemberGroups(int iFolderID, List<int> groupIDs)
+        {
+            cPostGresDatabase db = cPostGresDatabase.Instance();
+            db.BeginTransaction();
+            try
+            {
+                bool bShared = groupIDs != null && groupIDs.Count > 0;
+                db.Folders_UpdateSharedFolder(iFolderID, bShared);
+                if (bShared)
+                {
+                    if (groupIDs.Contains(-1))
+                    {
+                        db.Folders_ShareEveryone(iFolderID);
+                    }
+                    db.Folders_AddSharedFolders(iFolderID, groupIDs.Where(id => id != -1).Distinct().Select(id => new FolderGroup() { ID = id }).ToList());
+                }
+                db.Commit();
+                return true;
+            }
+            catch (Exception ex)
+            {
+                db.Rollback();
+                cPostGresDatabase.ReconnectOnDBException(ex, false);
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Makes the given groups the workspace's member groups; a group that stays keeps its start
+        /// and end dates, a new one has none.
+        /// </summary>
+        public bool UpdateWorkspaceMemberGroups(int iWorkspaceID, List<int> groupIDs)
+        {
+            cPostGresDatabase db = cPostGresDatabase.Instance();
+            Dictionary<int, WorkspaceGroup> current = GetGroupDetailsFromDataTable(db.Workspaces_GetWorkspaceMemberGroups(iWorkspaceID), iWorkspaceID)
+                .Where(g => g.IncludeGroup).ToDictionary(g => g.groupDetails.ID, g => g.groupDetails);
+            List<WorkspaceGroup> groups = new List<WorkspaceGroup>();
+            if (groupIDs != null)
+            {
+                foreach (int id in groupIDs.Distinct())
+                {
+                    WorkspaceGroup group;
+                    if (!current.TryGetValue(id, out group))
+                    {
+                        group = new WorkspaceGroup() { ID = id, currentProjectStartDate = DateTime.MinValue, currentProjectEndDate = DateTime.MinValue };
+                    }
+                    groups.Add(group);
+                }
+            }
+            db.BeginTransaction();
+            try
+            {
+                db.Workspaces_RemoveWorkspaceMemberGroups(iWorkspaceID);
+                db.Workspaces_AddWorkspaceMembersGroup(iWorkspaceID, groups);
+                db.Commit();
+                return true;
+            }
+            catch (Exception ex)
+            {
+                db.Rollback();
+                cPostGresDatabase.ReconnectOnDBException(ex, false);
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Sets when a member group may use a workspace. The dates come as text (ISO 8601, taken
+        /// as UTC); an empty one means no limit.
+        /// </summary>
+        public bool UpdateWorkspaceGroupDates(int iWorkspaceID, int iGroupID, string sStartDate, string sEndDate)
+        {
+            DateTime dtStartDate = ParseGroupDate(sStartDate);
+            DateTime dtEndDate = ParseGroupDate(sEndDate);
+            cPostGresDatabase.Instance().Workspaces_UpdateWorkspaceGroupDates(iWorkspaceID, iGroupID, dtStartDate, dtEndDate);
+            return true;
+        }
+
+        private static DateTime ParseGroupDate(string sDate)
+        {
+            if (string.IsNullOrWhiteSpace(sDate))
+                return DateTime.MinValue;
+            return DateTime.Parse(sDate, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal);
+        }
+
+        /// <summary>
+        /// The rows of Workspaces_GetWorkspaceMemberGroups as groups: every group, included when it
+        /// is linked to the workspace, with its rights and dates.
+        /// </summary>
+        public ObservableCollection<WorkspaceGroups> GetGroupDetailsFromDataTable(DataTable dt, int iWorkspaceID)
+        {
+            ObservableCollection<WorkspaceGroups> groups = new ObservableCollection<WorkspaceGroups>();
+            if (dt != null)
+            {
+                foreach (DataRow row in dt.Rows)
+                {
+                    bool bIncluded = row["workspace_id"] != DBNull.Value && Convert.ToInt32(row["workspace_id"]) == iWorkspaceID;
+                    int rights = row["group_rights"] == DBNull.Value ? 0 : Convert.ToInt32(row["group_rights"]);
+                    groups.Add(new WorkspaceGroups()
+                    {
+                        IncludeGroup = bIncluded,
+                        groupDetails = new WorkspaceGroup()
+                        {
+                            ID = Convert.ToInt32(row["group_id"]),
+                            GroupName = row["name"].ToString(),
+                            rights = rights,
+                            listOfRights = GetRightsInfo(rights),
+                            currentProjectStartDate = IrisDB.cPostGresDatabase.GetStartDate(row["start_date"]),
+                            currentProjectEndDate = IrisDB.cPostGresDatabase.GetStartDate(row["end_date"])
+                        }
+                    });
+                }
+            }
+            return groups;
+        }
+
+        /// <summary>
+        /// The rows of Workspaces_GetWorkspaceMemberRights as members: each user with the group he
+        /// reaches the workspace through (none for a direct member), its rights and his override
+        /// rights (null when none).
+        /// </summary>
+        public ObservableCollection<IAProjectsResults.WorkspaceGroupMemberRights> GetWorkspaceMemberDetailsFromDataTable(DataTable dt, int iWorkspaceID)
+        {
+            ObservableCollection<IAProjectsResults.WorkspaceGroupMemberRights> members = new ObservableCollection<IAProjectsResults.WorkspaceGroupMemberRights>();
+            if (dt != null)
+            {
+                foreach (DataRow row in dt.Rows)
+                {
+                    int rights = row["group_rights"] == DBNull.Value ? 0 : Convert.ToInt32(row["group_rights"]);
+                    WorkspaceGroups group = null;
+                    if (row["group_id"] != DBNull.Value)
+                    {
+                        group = new WorkspaceGroups()
+                        {
+                            IncludeGroup = true,
+                            groupDetails = new WorkspaceGroup()
+                            {
+                                ID = Convert.ToInt32(row["group_id"]),
+                                GroupName = row["name"].ToString(),
+                                rights = rights,
+                                listOfRights = GetRightsInfo(rights),
+                                currentProjectStartDate = IrisDB.cPostGresDatabase.GetStartDate(row["start_date"]),
+                                currentProjectEndDate = IrisDB.cPostGresDatabase.GetStartDate(row["end_date"])
+                            }
+                        };
+                    }
+                    members.Add(new IAProjectsResults.WorkspaceGroupMemberRights()
+                    {
+                        userID = Convert.ToInt32(row["user_id"]),
+                        login = row["login"].ToString(),
+                        group = group,
+                        rights = GetRightsInfo(rights),
+                        overrideRights = row["override_rights"] == DBNull.Value ? null : GetRightsInfo(Convert.ToInt32(row["override_rights"]))
+                    });
+                }
+            }
+            return members;
+        }
+
+        /// <summary>
+        /// The chat contacts as the web page takes them: the colour as text.
+        /// </summary>
+        public ObservableCollection<IAProjectUser> convertProjectUsersToIAUsers(ObservableCollection<IndividualContact> contacts)
+        {
+            if (contacts == null)
+                return null;
+            return new ObservableCollection<IAProjectUser>(contacts.Select(c => new IAProjectUser()
+            {
+                ID = c.ID,
+                name = c.name,
+                MessagesWaiting = c.MessagesWaiting,
+                userColour = c.userColour == null ? null : c.userColour.ToString()
+            }));
+        }
+
+        /// <summary>
+        /// The contacts of the open project's chat: the System account first (its ID kept in
+        /// m_iSystemID), then the project members as "First Last &lt;login&gt;" or the login alone.
+        /// Empty with no open project or connection; a database failure closes the connection.
+        /// </summary>
+        public ObservableCollection<IndividualContact> GetUsersInChat()
+        {
+            ObservableCollection<IndividualContact> newUsersInChat = new ObservableCollection<IndividualContact>();
+            if (CurrentConnectionOpen && currentProject != null && loggedInUser != null)
+            {
+                try
+                {
+                    cPostGresDatabase database = cPostGresDatabase.Instance();
+                    DataRow systemRow = database.Users_GetUserByEmail("System");
+                    if (systemRow != null)
+                    {
+                        m_iSystemID = Convert.ToInt32(systemRow["user_id"]);
+                        newUsersInChat.Add(new IndividualContact() { ID = m_iSystemID, name = systemRow["login"].ToString(), MessagesWaiting = 0 });
+                    }
+                    DataTable projectMembers = database.ProjectMembers_GetMembersByProjectID(currentProject.ProjectID, loggedInUser.ID);
+                    if (projectMembers != null)
+                    {
+                        foreach (DataRow member in projectMembers.Rows)
+                        {
+                            string FirstName = member["first_name"] == DBNull.Value ? "" : member["first_name"].ToString();
+                            string LastName = member["last_name"] == DBNull.Value ? "" : member["last_name"].ToString();
+                            string name = (FirstName.Length == 0 && LastName.Length == 0)
+                                ? member["login"].ToString()
+                                : FirstName + " " + LastName + " <" + member["login"].ToString() + ">";
+                            newUsersInChat.Add(new IndividualContact() { ID = Convert.ToInt32(member["user_id"]), name = name, MessagesWaiting = 0 });
+                        }
+                    }
+                }
+                catch (Exception ex)
+                {
+                    cPostGresDatabase.LogError(ex);
+                    CurrentConnectionOpen = false;
+                }
+            }
+            return newUsersInChat;
         }
     }
 }

@@ -39,6 +39,14 @@ namespace CommonControls.Code.MainPlayer.Data
                     types.Add(sType);
             }
 
+            // How many types there are over all groups; callers store the list only when it is
+            // above 0. Not part of the stored JSON.
+            [Newtonsoft.Json.JsonIgnore]
+            public int Count
+            {
+                get { return groupToDataDetectionType == null ? 0 : groupToDataDetectionType.Values.Sum(types => types == null ? 0 : types.Count); }
+            }
+
             public bool DataDetectionTypeExists(string sType)
             {
                 return groupToDataDetectionType != null &&

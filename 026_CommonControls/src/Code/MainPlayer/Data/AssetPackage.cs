@@ -10,7 +10,7 @@ using IXVELIO.DataTypeHandle;
 using IXVELIO.Object;
 
 namespace CommonControls.Code.MainPlayer.Data {
-	public class AssetPackage : CommonClass.Data.AssetPackage {
+	public partial class AssetPackage : CommonClass.Data.AssetPackage {
 		private static JsonSerializerSettings JsonSerializerSettings = new JsonSerializerSettings {
 			TypeNameHandling = TypeNameHandling.Auto,
 		};

@@ -35,7 +35,7 @@ namespace CommonControls.Controls.MainPlayer.AssetMetadata
         public override Style SelectStyle(object item, DependencyObject container)
         {
             
-                return (container as FrameworkElement).FindResource(ResourceKeys.DefaultTreeViewItemStyle) as Style;
+                return (container as FrameworkElement).FindResource(AssetMetadata.ResourceKeys.DefaultTreeViewItemStyle) as Style;
         }
     }
 

@@ -334,7 +334,7 @@ namespace CommonControls.Controls.MainPlayer.DorsaDexFarm
 			}
 		}
 
-		private void Annotations_WorkspaceIDsUpdatedEvent(object sender, Annotations.WorkspaceIDsUpdatedEventArgs e)
+		private void Annotations_WorkspaceIDsUpdatedEvent(object sender, Code.MainPlayer.Data.Annotations.WorkspaceIDsUpdatedEventArgs e)
 		{
 			workspaceIDsContainProject = e.workspaceIds;
 

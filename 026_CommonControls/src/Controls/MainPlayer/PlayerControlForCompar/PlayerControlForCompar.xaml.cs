@@ -243,7 +243,7 @@ namespace CommonControls.Controls.MainPlayer.PlayerControlForCompar
             // and key input moves focus back to C_ForFocus.
             InSearchMode = false;
 
-            LayoutAnchorable la = ApplicationSettings.MainDockingManager.Instance().GetLayoutAnchorableByContentId("LA_PlayerControls");
+            LayoutAnchorable la = Code.MainPlayer.ApplicationSettings.MainDockingManager.Instance().GetLayoutAnchorableByContentId("LA_PlayerControls");
             if (la != null)
             {
                 la.Title = "Player Controls";

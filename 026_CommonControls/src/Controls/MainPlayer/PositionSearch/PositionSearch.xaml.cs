@@ -260,7 +260,7 @@ namespace CommonControls.Controls.MainPlayer.PositionSearch
                     e.CancelCommand();
                 }
             }
-            else if(searchMode == AXPlayerWrapper.PositionDisplayMode.TIMECODE || searchMode == AXPlayerWrapper.PositionDisplayMode.CTC)
+            else if(searchMode == AXPlayerWrapper.PositionDisplayMode.TCR || searchMode == AXPlayerWrapper.PositionDisplayMode.CTC)
             {
                 var tc = TimecodeData.ParseFromString(strPastedText);
                 if (tc != null)
@@ -440,7 +440,7 @@ namespace CommonControls.Controls.MainPlayer.PositionSearch
                     mode = AXPlayerWrapper.SearchTC_Mode.CTC_NON_BLOCKING;
                     break;
 
-                case AXPlayerWrapper.PositionDisplayMode.TIMECODE:
+                case AXPlayerWrapper.PositionDisplayMode.TCR:
                     mode = AXPlayerWrapper.SearchTC_Mode.TCR_NON_BLOCKING;
                     break;
 

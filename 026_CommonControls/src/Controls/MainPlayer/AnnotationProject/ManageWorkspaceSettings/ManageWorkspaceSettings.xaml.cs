@@ -91,7 +91,7 @@ namespace CommonControls.Controls.MainPlayer.AnnotationProject.ManageWorkspaceSe
             // its rights change.
             var mb = new MultiBinding();
             {
-                mb.Converter = new CommonControls.Controls.MainPlayer.AnnotationProject.ManageWorkspaceSettings.Converters.BOOL_IsWorkspaceEditableConverter();
+                mb.Converter = new CommonControls.Controls.MainPlayer.AnnotationProject.BOOL_IsWorkspaceEditableConverter();
                 mb.Bindings.Add(new Binding("Workspace") { Source = this });
                 mb.Bindings.Add(new Binding("annotations.loggedInUser") { Source = axPlayerController });
                 mb.Bindings.Add(new Binding("annotations.loggedInUser.license") { Source = axPlayerController });

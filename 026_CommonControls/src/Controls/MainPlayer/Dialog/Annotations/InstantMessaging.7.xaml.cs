@@ -256,6 +256,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
                         if (data != null && data.Value != null)
                         {
                             Annotation.ANNOTATION_TYPE type = (Annotation.ANNOTATION_TYPE)data.Value;
+                            this.axPlayerController.annotations.annotationType = type;
                             // With no project annotations loaded, a type change does not refilter
                             // or move the selection.
                             if (projectAnnotations != null)

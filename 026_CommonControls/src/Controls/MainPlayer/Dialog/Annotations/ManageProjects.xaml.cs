@@ -860,9 +860,9 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
         {
             projectDetails = new ObservableCollection<ProjectDetails>();
 
-            // The rights argument is a bit mask with only the ProjectsAccess bit set. For example,
-            // a rank value of 3 gives 2^3 = 8.
-            DataTable dt1 = cPostGresDatabase.Instance().Project_GetProjectUsedByUserRights(axPlayerController.annotations.loggedInUser.ID, (int)Math.Pow(2, (int)CreateUser.UserRank.ProjectsAccess));
+            // The rights argument is a bit mask with only the projects right set (CREATE_PROJECTS,
+            // bit 1, which ModifyUser calls MANAGE_PROJECTS): 2^1 = 2.
+            DataTable dt1 = cPostGresDatabase.Instance().Project_GetProjectUsedByUserRights(axPlayerController.annotations.loggedInUser.ID, (int)Math.Pow(2, (int)CreateUser.eUserRights.CREATE_PROJECTS));
             if (dt1 != null && dt1.Rows != null)
             {
                 for (int ii = 0; ii < dt1.Rows.Count; ii++)

@@ -245,7 +245,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Curio
                     {
                         CurioAPI.Data.TagnDescription.DescriptionForAdd descriptionForAdd = new CurioAPI.Data.TagnDescription.DescriptionForAdd()
                         {
-                            segment_index = (float)(type == DescriptionForUpdate.ItemType.AUDIO_SEGMENT ? -1 : record.index),
+                            segment_index = (float)(type == DescriptionForUpdate.ItemType.audio ? -1 : record.index),
                             image_index = (type == DescriptionForUpdate.ItemType.image ? record.index : -1),
                             text = record.text,
                             item_type = type.ToString()
@@ -272,7 +272,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Curio
                             dataToUpdate = new DescriptionForUpdate.UpdateData()
                             {
                                 text = record.text,
-                                segment_index = (double)(type == DescriptionForUpdate.ItemType.AUDIO_SEGMENT ? -1 : record.index),
+                                segment_index = (double)(type == DescriptionForUpdate.ItemType.audio ? -1 : record.index),
                                 image_index = (type == DescriptionForUpdate.ItemType.image ? record.index : -1),
                                 item_type = type.ToString()
                             }

@@ -27,7 +27,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Subtitles
         {
             // Converts the value to a 16-bit integer first, so a value out of that range or not
             // numeric throws here rather than giving Collapsed.
-            if (System.Convert.ToInt16(value) == (int)Code.MainPlayer.Data.Subtitles.E_CCTYPES.TELETEXT)
+            if (System.Convert.ToInt16(value) == (int)Code.MainPlayer.Data.Subtitles.E_CCTYPES.WST)
             {
                 if (Not)
                 {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Input;
+using CommonControls.Code.MainPlayer;
 using CommonControls.Code.MainPlayer.Applications;
 using CommonControls.Code.MainPlayer.Data;
 using CommonControls.resources;

@@ -39,7 +39,7 @@ namespace CommonControls.Controls.MainPlayer.Options.Pages
             // choices on first load; Auto is filtered out here.
             deinterlaceModeChoices = IXVELIO.DataTypeHandle.EnumHelper.GetItemsSourceFromEnumType(typeof(Code.MainPlayer.Data.AXPlayerWrapper.DeinterlaceMode),
                                                                                               // AUTO mode is only available at the time of playback.
-                                                                                              (obj) => (Code.MainPlayer.Data.AXPlayerWrapper.DeinterlaceMode)obj != Code.MainPlayer.Data.AXPlayerWrapper.DeinterlaceMode.Auto);
+                                                                                              (obj) => (Code.MainPlayer.Data.AXPlayerWrapper.DeinterlaceMode)obj != Code.MainPlayer.Data.AXPlayerWrapper.DeinterlaceMode.AUTO);
 
             InitializeComponent();
         }

@@ -1,0 +1,83 @@
+using System;
+using System.ComponentModel;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using CommonControls.Code.MainPlayer.AnnotationProject;
+using CommonControls.Code.MainPlayer.ApplicationSettings;
+using CommonControls.resources;
+using IXVELIO.DataTypeHandle;
+using IXVELIO.WPF.Commands;
+
+namespace CommonControls.Controls.MainPlayer.DockingLayoutManage.LayoutManage
+{
+    /// <summary>
+    /// Dialog opened by LayoutManage in its own window: OK does the change and closes the window; a
+    /// failure is shown in a message box and the dialog stays open. Cancel only closes.
+    /// </summary>
+    public partial class SaveCurrentLayoutAsNew_Workspace : UserControl, INotifyPropertyChanged
+    {
+        public event PropertyChangedEventHandler PropertyChanged;
+        public virtual void OnPropertyChanged(string propertyName)
+        {
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        }
+
+        private string _description;
+        public string description
+        {
+            get { return _description; }
+            set { if (_description == value) return; _description = value; OnPropertyChanged(nameof(description)); }
+        }
+
+        private DockingLayoutManager.SaveType _saveType = DockingLayoutManager.SaveType.USER;
+        /// <summary>
+        /// Set by LayoutManage: USER saves to the user's own layouts; GROUP shows the group list and
+        /// saves for the ticked groups.
+        /// </summary>
+        public DockingLayoutManager.SaveType saveType
+        {
+            get { return _saveType; }
+            set { _saveType = value; SGG.Visibility = value == DockingLayoutManager.SaveType.USER ? Visibility.Collapsed : Visibility.Visible; }
+        }
+
+        public SaveCurrentLayoutAsNew_Workspace()
+        {
+            CommandBindings.Add(new CommandBinding(GeneralRoutedUICommands.OK, OK_Executed, OK_CanExecute));
+            CommandBindings.Add(new CommandBinding(GeneralRoutedUICommands.Cancel, Cancel_Executed));
+            InitializeComponent();
+        }
+
+        private void OK_CanExecute(object sender, CanExecuteRoutedEventArgs e)
+        {
+            e.CanExecute = !description.IsNullOrEmpty(true);
+        }
+
+        private void OK_Executed(object sender, ExecutedRoutedEventArgs e)
+        {
+            try
+            {
+                var layout = new MainDockingManager.OnlineDockingLayoutData()
+                {
+                    description = description.Trim(),
+                    data = new MainDockingManager.DockingLayoutData.JsonData() { xml = MainDockingManager.Instance().GetSerializeXML() },
+                };
+                // A group layout is stored for the groups ticked in the list below the name.
+                if (saveType != DockingLayoutManager.SaveType.USER)
+                    layout.groups = SGG.selectedGroups?.Select(g => g.group).ToList();
+                AnnotationProjectManager.Instance.dockingLayoutManager.AddNewLayout(layout, saveType);
+                Window.GetWindow(this)?.Close();
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(Window.GetWindow(this), ex.Message, Strings.DockingLayoutManage_SaveCurrentLayoutAsNew_Workspace_SaveError_MessageBoxTitle, MessageBoxButton.OK, MessageBoxImage.Error);
+            }
+        }
+
+        private void Cancel_Executed(object sender, ExecutedRoutedEventArgs e)
+        {
+            Window.GetWindow(this)?.Close();
+        }
+    }
+}
