@@ -728,13 +728,13 @@ namespace CommonControls.Code.MainPlayer.Data {
 						}
 					}
 
-					// KDMs are loaded from the database before the key check in LoadFileTask, so
-					// GetEncryptedKey runs against the current key set.
+					// KDMs are reloaded from the KDM folder before the key check in LoadFileTask,
+					// so GetEncryptedKey runs against the current key set.
 					if(!assetPackage.isImageSequence && licMgr.HasFlag(LicenseFlag.CPL_KDM_CHK))
 					{ 	
 						//DCP
 						DCPManager dcpMgr = DCPManager.Instance();
-						dcpMgr.data.LoadKDMsFromDatabase();
+						dcpMgr.data.kdms.Load();
 
 						//Handle KDM Decryption
 						KDMs kdms = dcpMgr.data.kdms;
@@ -807,7 +807,7 @@ namespace CommonControls.Code.MainPlayer.Data {
 						loadStart = false;
 					};
 
-					CommonControls.Debug.DebugMenu.autotest_onLoadFile();
+					autotest_onLoadFile();
 					LoadFileTask(loadingDialog);
 				}).Start();
 			}

@@ -39,7 +39,11 @@ namespace CommonControls.Code.MainPlayer.Data
         // Which of the video and audio sources of the asset package are being played.
         public MediaFileBundle mediaFileBundle { get; set; } = MediaFileBundle.Empty;
 
-        public VideoDisplayControls videoDisplayControls { get; private set; }
+        public VideoDisplayControls videoDisplayControls
+        {
+            get { return _videoDisplayControls ??= new VideoDisplayControls(this); }
+        }
+        VideoDisplayControls _videoDisplayControls;
         public AudioWaveformViewer audioWaveformViewer { get; } = new AudioWaveformViewer();
         public MainTimelineControl mainTimelineControl { get; } = new MainTimelineControl();
         public TrackBarList trackBarList { get; } = new TrackBarList();
@@ -114,10 +118,6 @@ namespace CommonControls.Code.MainPlayer.Data
         /// </summary>
         void function_LoadDoneTasks()
         {
-            if (videoDisplayControls == null)
-            {
-                videoDisplayControls = new VideoDisplayControls(this);
-            }
             inClearTrackBarState = false;
             OnPropertyChanged("isLoaded");
         }
@@ -144,6 +144,74 @@ namespace CommonControls.Code.MainPlayer.Data
             StartAudioTrackLoudnessMeasurement();
         }
 
+        /// <summary>
+        /// Where AddLogMessage writes: the log file and the main log viewer.
+        /// </summary>
+        public enum SPECIFY_AXPLAYERLOGDISPLAY
+        {
+            FILE_AND_MAIN
+        }
+
+        SPECIFY_AXPLAYERLOGDISPLAY logMessageDisplay = SPECIFY_AXPLAYERLOGDISPLAY.FILE_AND_MAIN;
+
+        // Selects where the following log messages go.
+        void AddLogMessage(SPECIFY_AXPLAYERLOGDISPLAY display)
+        {
+            logMessageDisplay = display;
+        }
+
+        // Logs an information message to the places selected last.
+        void AddLogMessage(string message)
+        {
+            AddLog(message, IXVELIO.Util.Logger.LogState.Info, null, logToLogViewerOnly: logMessageDisplay != SPECIFY_AXPLAYERLOGDISPLAY.FILE_AND_MAIN);
+        }
+
+        /// <summary>
+        /// Automation-test hook: raised when OpenFile starts loading a package.
+        /// </summary>
+        public static event Action AutotestLoadFileStarted;
+        static void autotest_onLoadFile()
+        {
+            AutotestLoadFileStarted?.Invoke();
+        }
+
+        /// <summary>
+        /// Tells the user no project (group) is open any more, as when the package open in the
+        /// player is removed from its workspace.
+        /// </summary>
+        public bool isNoProjectMessageShown { get; private set; }
+        public void ShowNoProjectMessage(bool show)
+        {
+            isNoProjectMessageShown = show;
+            OnPropertyChanged(nameof(isNoProjectMessageShown));
+            if (show && isGUIMode())
+            {
+                MessageBox.Show(mainWindowAsOwner, CommonControls.resources.Strings.NoProjectSpecified, CommonControls.Code.MainPlayer.ApplicationSettings.Config.ProductName, MessageBoxButton.OK, MessageBoxImage.Information);
+            }
+        }
+
+        /// <summary>
+        /// The settings the captions decoder reads PAC subtitles with: the two code pages of the
+        /// subtitle settings.
+        /// </summary>
+        public CaptionsDecoderSettings captionsDecoder { get; } = new CaptionsDecoderSettings();
+
+        public class CaptionsDecoderSettings
+        {
+            public CaptionsDecoderLibrary.CaptionsDecoderLibrary.cPACCodePages CodePages
+            {
+                get
+                {
+                    var subtitle = AppSettingsManager.Instance.data.subtitle;
+                    return new CaptionsDecoderLibrary.CaptionsDecoderLibrary.cPACCodePages()
+                    {
+                        CodePage1 = (int)subtitle.pacSubtitleCodePage,
+                        CodePage2 = (int)subtitle.pacSubtitleCodePage2
+                    };
+                }
+            }
+        }
+
         public class MediaCache
         {
             readonly Dictionary<string, object> items = new Dictionary<string, object>();
@@ -164,7 +232,7 @@ namespace CommonControls.Code.MainPlayer.Data
         }
 
         /// <summary>
-        /// The video files and audio files of a package that the player opens.
+        /// The picture sources and audio files of a package that the player opens.
         /// </summary>
         public class MediaFileBundle
         {
@@ -175,8 +243,12 @@ namespace CommonControls.Code.MainPlayer.Data
             public static MediaFileBundle Parse(AssetPackage assetPackage)
             {
                 var bundle = new MediaFileBundle();
-                bundle.VideoFiles.AddRange(assetPackage.videos.Select(v => v.path));
-                bundle.AudioFiles.AddRange(assetPackage.audioChannels.SelectMany(c => c.audios).Select(a => a.path));
+                var playlist = assetPackage.originalMainPlaylist;
+                if (playlist != null)
+                {
+                    bundle.VideoFiles.AddRange(playlist.VideoList);
+                    bundle.AudioFiles.AddRange(playlist.AudioList);
+                }
                 return bundle;
             }
         }

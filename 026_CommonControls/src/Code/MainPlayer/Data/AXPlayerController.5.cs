@@ -1126,7 +1126,7 @@ namespace CommonControls.Code.MainPlayer.Data
                                 });
                             }
 
-                            System.Diagnostics.Debug.WriteLine("Loaded");
+                            Debug.WriteLine("Loaded");
 
                             // Hides waveform rows 1 to 7. Row 0 is left as it was.
                             for (var i = 1; i < 8; i++)

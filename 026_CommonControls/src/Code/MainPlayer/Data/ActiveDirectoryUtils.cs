@@ -309,7 +309,7 @@ namespace CommonControls.Code.MainPlayer.Data
                     else
                     {
                         CommonControls.Code.API.Controllers.AuthenticationController.ActiveDirectoryAuthenticate_APIResult authenticationResult = api.Authentication.ActiveDirectoryAuthenticate(sUser, sPassword, bUsernameAuthenticated);
-                        if (authenticationResult.Success && authenticationResult.APIResponse != null && authenticationResult.APIResponse.Status == IrisAPIHelper.API.API.APIResult.APISuccess)
+                        if (authenticationResult.Success && authenticationResult.APIResponse != null && authenticationResult.APIResponse.Status == CommonControls.Code.API.Data.APIResponse.eStatus.SUCCESS)
                         {
                             LogData(logger, "LDAP Sign in - Authenticating " + sUser + " with LDAP server succeeded", Logger.LogState.LOG);
                             LogData(logger, "LDAP Sign in - Found " + authenticationResult.APIResponse.result.authenticateResult.groupDetails.Count + " groups", Logger.LogState.LOG);

@@ -133,10 +133,11 @@ namespace CommonControls.Code.MainPlayer.Data
 
         /// <summary>
         /// Groups and the cloud instance ID are optional and may be null. Nothing is written when
-        /// bUpdateLoggedInStatus is false.
+        /// bUpdateLoggedInStatus is false. bUsingGroupLicense (the licence came through a user
+        /// group) is passed by the sign-in; the session row has no place for it.
         /// </summary>
         public static void ActionsAfterAuthentication(cPostGresDatabase db, int iUserID, List<int> groupIDs, string sMachineName, DateTime userLoggedInTimeUTC, string sLicAppTypeInString, Version appVersion,
-                                                      bool bUpdateLoggedInStatus = true, string loggedInAWSInstanceID = null)
+                                                      bool bUsingGroupLicense = false, bool bUpdateLoggedInStatus = true, string loggedInAWSInstanceID = null)
         {
             if (bUpdateLoggedInStatus)
             {

@@ -5,6 +5,7 @@ using System.Data;
 using System.Globalization;
 using System.ComponentModel;
 using System.Linq;
+using CommonControls.resources;
 using CommonControls.Code.MainPlayer.Projects;
 using CommonControls.Controls.MainPlayer.Dialog.Chat;
 using cPostGresDatabase = CommonControls.Code.MainPlayer.Database.cPostGresDatabase;
@@ -620,6 +621,227 @@ namespace CommonControls.Code.MainPlayer.Data
                 }
             }
             return newUsersInChat;
+        }
+
+        /// <summary>
+        /// Starts the online session of a signed-in user: he becomes the logged-in user and the
+        /// connection counts as open. success says whether a licence lets him work: his server
+        /// licence (with the days till it expires) or else the hardware licence. Nothing here makes
+        /// a licence pass: both are checked as they stand. AllowFileViaipAccess is taken as the
+        /// callers give it; nothing in the code base reads it further.
+        /// </summary>
+        public WorkOnlineResult InitialiseWorkOnline(IrisUser user, bool AllowFileViaipAccess)
+        {
+            WorkOnlineResult result = new WorkOnlineResult();
+            loggedInUser = user;
+            CurrentConnectionOpen = user != null;
+            if (user == null)
+                return result;
+
+            ResetLastActivityTimeStamp();
+            if (user.HasServerValidLicense)
+            {
+                IrisLicenseGenerator.LicenseDetails lic = IrisLicenseGenerator.LicenseGenerator.ParseLicense(
+                    IrisLicenseGenerator.LicenseGenerator.DecryptTrialLicense(user.license), user.userName,
+                    ApplicationSettings.Config.LicenseConfig.AppVersion, ApplicationSettings.Config.ProductInfo.LicAppTypeInString);
+                result.dblDaysTillExpiry = IrisLicenseGenerator.LicenseGenerator.DaysTillLicenseExpiry(lic);
+                result.success = true;
+            }
+            else if (Applications.LicenseMgr.Instance().HasValidLicense)
+            {
+                result.success = true;
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// The status of a customer ID in the database and the licence it gives this server: INVALID
+        /// when the database holds no licence for it; otherwise its licences are processed as at
+        /// sign-in (LicenseGenerator.ProcessLicenses, behind the access key). When that gives no
+        /// licence, bLicenseNotReceivedFromServer is set and the status cannot be got; an expired
+        /// one is EXPIRED.
+        /// </summary>
+        public static CUSTOMERID_STATUS GetLicenseFromCustomerID(string sServerID, string sLoginUsername, string sCustomerID, cPostGresDatabase db, string sLicAppTypeInString,
+                                                                  Version licenseAppVersion, ref bool bLicenseNotReceivedFromServer, out string sLicense)
+        {
+            sLicense = null;
+            try
+            {
+                DataTable dt = db.Domain_GetDomainLicenseDetails(sCustomerID);
+                if (dt == null || dt.Rows.Count == 0)
+                    return CUSTOMERID_STATUS.INVALID;
+
+                List<IrisLicenseGenerator.DomainLicense> domainlicenses = new List<IrisLicenseGenerator.DomainLicense>();
+                foreach (DataRow dr in dt.Rows)
+                {
+                    domainlicenses.Add(new IrisLicenseGenerator.DomainLicense() { domainCode = dr["domain_code"].ToString(), domainLicenseDetails = dr["license"].ToString() });
+                }
+                int iMaxNumberOfUsers = 0;
+                string sDomainCode = null;
+                bool bCurio = false;
+                sLicense = IrisLicenseGenerator.LicenseGenerator.ProcessLicenses(db.MultiServer_GetServerIDs_CouldAccessLicense(), sServerID, sLoginUsername, null, domainlicenses,
+                                                                                  ref iMaxNumberOfUsers, sLICGENKEY, licenseAppVersion, sLicAppTypeInString, ref sDomainCode, ref bCurio, false);
+                if (string.IsNullOrEmpty(sLicense))
+                {
+                    sLicense = null;
+                    bLicenseNotReceivedFromServer = true;
+                    return CUSTOMERID_STATUS.CANNOT_GET_STATUS;
+                }
+                bLicenseNotReceivedFromServer = false;
+                IrisLicenseGenerator.LicenseDetails licDetails = IrisLicenseGenerator.LicenseGenerator.ParseLicense(
+                    IrisLicenseGenerator.LicenseGenerator.DecryptTrialLicense(sLicense), sLoginUsername, licenseAppVersion, sLicAppTypeInString);
+                if (licDetails != null && IrisLicenseGenerator.LicenseGenerator.LicenseExpired(licDetails))
+                    return CUSTOMERID_STATUS.EXPIRED;
+                return CUSTOMERID_STATUS.OK;
+            }
+            catch (Exception ex)
+            {
+                cPostGresDatabase.ReconnectOnDBException(ex, false);
+                bLicenseNotReceivedFromServer = true;
+                return CUSTOMERID_STATUS.CANNOT_GET_STATUS;
+            }
+        }
+
+        /// <summary>
+        /// Saves the current frame with its annotations drawn on it (actual size) to a file in the
+        /// given format; false when nothing could be grabbed or written.
+        /// </summary>
+        public bool SaveScreenGrab(string sFilename, SaveScreenGrabFormat format)
+        {
+            try
+            {
+                using (System.Drawing.Bitmap bitmap = CaptureAnnotationScreen(AXPlayerController.eScreenGrabMode.ACTUAL_SIZE))
+                {
+                    if (bitmap == null)
+                        return false;
+                    System.Drawing.Imaging.ImageFormat imageFormat = System.Drawing.Imaging.ImageFormat.Bmp;
+                    if (format == SaveScreenGrabFormat.JPG)
+                        imageFormat = System.Drawing.Imaging.ImageFormat.Jpeg;
+                    else if (format == SaveScreenGrabFormat.PNG)
+                        imageFormat = System.Drawing.Imaging.ImageFormat.Png;
+                    bitmap.Save(sFilename, imageFormat);
+                }
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Opens a project by its ID: reads it (with its annotations when asked; for any user with
+        /// bOverrideUserCheck), then opens and plays it as OpenProjectAndPlayFile does.
+        /// </summary>
+        public OpenProjectResult OpenProjectByID(int? iProjectID, int? iFrameNumber, bool bPlayVideo, bool bShowModifyProjectDialog, bool bGetAnnotations, bool bOverrideUserCheck, bool bIgnoreStartEndDates = false)
+        {
+            OpenProjectResult result = new OpenProjectResult();
+            if (iProjectID == null || loggedInUser == null)
+            {
+                result.errorMessage = Strings.ProjectNotAvailable;
+                return result;
+            }
+            PersonalProjectDetails projDetails = GetProjectByID((int)iProjectID, bGetAnnotations, bOverrideUserCheck);
+            if (projDetails == null)
+            {
+                result.errorMessage = Strings.ProjectNotAvailable;
+                return result;
+            }
+            return OpenProjectAndPlay(projDetails, iFrameNumber, bPlayVideo, bShowModifyProjectDialog, true, bIgnoreStartEndDates);
+        }
+
+        /// <summary>
+        /// The form with the auto-play switch first: plays from the start unless disableAutoPlay.
+        /// </summary>
+        public OpenProjectResult OpenProjectByID(int iProjectID, bool disableAutoPlay, bool bGetAnnotations = false, bool bOverrideUserCheck = false, bool bIgnoreStartEndDates = false)
+        {
+            return OpenProjectByID(iProjectID, null, !disableAutoPlay, false, bGetAnnotations, bOverrideUserCheck, bIgnoreStartEndDates);
+        }
+
+        /// <summary>
+        /// Opens an already read project and loads its assets into the player; true when it opened.
+        /// </summary>
+        public bool OpenProjectAndPlayFile(PersonalProjectDetails projDetails, bool bPlayVideo, bool bCanEditProject)
+        {
+            return OpenProjectAndPlay(projDetails, null, bPlayVideo, false, bCanEditProject, false).success;
+        }
+
+        /// <summary>
+        /// Checks the user may open the project now (licence, membership, dates), lets him review
+        /// its files first when asked, opens it (workspace, dates) and makes it the current project,
+        /// then loads its asset package, going to iFrameNumber before playing when given.
+        /// </summary>
+        private OpenProjectResult OpenProjectAndPlay(PersonalProjectDetails projDetails, int? iFrameNumber, bool bPlayVideo, bool bShowModifyProjectDialog, bool bCanEditProject, bool bIgnoreStartEndDates)
+        {
+            OpenProjectResult result = new OpenProjectResult();
+            if (projDetails == null || !CanOpenProject(projDetails, bIgnoreStartEndDates))
+            {
+                result.errorMessage = Strings.ProjectNotAvailable;
+                return result;
+            }
+            if (bShowModifyProjectDialog)
+            {
+                projDetails = ModifyProject(projDetails, bCanEditProject);
+                if (projDetails == null)
+                    return result;
+            }
+            result = OpenProject(projDetails);
+            if (!result.success)
+                return result;
+
+            currentProject = projDetails;
+            if (projDetails.assets != null)
+            {
+                AXPlayerController player = AXPlayerController.Instance();
+                Action goToFrame = null;
+                if (iFrameNumber != null)
+                {
+                    goToFrame = () => player.GoToPosition((long)iFrameNumber);
+                }
+                var loadFileResult = player.Load(projDetails.assets, "", false, goToFrame, !bPlayVideo);
+                if (loadFileResult == null || !loadFileResult.Success)
+                {
+                    result.success = false;
+                    if (loadFileResult != null && loadFileResult.ErrMsgs != null)
+                        result.errorMessage = string.Join(Environment.NewLine, loadFileResult.ErrMsgs);
+                }
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Opens a project by its ID (the DorsaDex farm view's open).
+        /// </summary>
+        public void OpenProject(int iProjectID)
+        {
+            OpenProject(null, iProjectID, null, true, false);
+        }
+
+        /// <summary>
+        /// Opens the project a project member's asset package (its projectmembers row ID, as the
+        /// DorsaDex farm names it) belongs to; nothing happens for an unknown ID.
+        /// </summary>
+        public void OpenProjectByProjectMemberAssetPackageID(long lProjectMemberAssetPackageID)
+        {
+            int? iProjectID = cPostGresDatabase.Instance().ProjectMembers_GetProjectMember_ProjectID(lProjectMemberAssetPackageID);
+            if (iProjectID != null)
+            {
+                OpenProject(null, iProjectID, null, true, false);
+            }
+        }
+
+        /// <summary>
+        /// Opens the project of an annotation at the annotation's frame; nothing happens for an
+        /// unknown annotation.
+        /// </summary>
+        public void OpenProjectAndGotoPosition(long lAnnotationID)
+        {
+            DataRow row = cPostGresDatabase.Instance().annotations_GetAnnotation_ProjectIDAndFrameNumber(lAnnotationID);
+            if (row != null)
+            {
+                int? iFrameNumber = row["frame_number"] == DBNull.Value ? (int?)null : Convert.ToInt32(row["frame_number"]);
+                OpenProject(null, Convert.ToInt32(row["project_id"]), iFrameNumber, false, false);
+            }
         }
     }
 }

@@ -260,7 +260,7 @@ namespace CommonControls.Code.MainPlayer.Data
         
 
         /// <summary>
-        /// Runs only with command-line videos and QC report files and the IMP_VC licence flag.
+        /// Runs only with command-line videos and QC report files and the QuameRo import licence flag.
         /// Every report is parsed before anything is loaded, so a single failed report stops the
         /// whole load.
         /// </summary>
@@ -270,7 +270,7 @@ namespace CommonControls.Code.MainPlayer.Data
             CommandLineArgs args = InstanceManager.Instance.currentReceivedArgs;
             if (args!=null && args.assetPackage != null && args.assetPackage.videos != null && args.QCReportFiles != null)
             {
-                if (LicenseMgr.instance.HasFlag(CommonClass.Applications.LicenseFlag.IMP_VC))
+                if (LicenseMgr.instance.HasFlag(CommonClass.Applications.LicenseFlag.ANNOTATION_IMPORT_QUAMERO))
                 {
                     bool bContainsNotExistVideoFiles = false;
                     if (args.assetPackage.videos.Count > 0)

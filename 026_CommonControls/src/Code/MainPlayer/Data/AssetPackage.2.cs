@@ -28,30 +28,36 @@ namespace CommonControls.Code.MainPlayer.Data {
 		}
 
 		/// <summary>
-		/// The main content the player opens: the videos (or image sequences), the audio or a
-		/// network stream. Null when the package has none of them (for example subtitles only).
+		/// The main content the player opens: the picture sources (video files, image-sequence
+		/// folders or a network stream) and the audio files. Null when the package has neither
+		/// (for example subtitles only).
 		/// </summary>
 		[JsonIgnore]
 		public MainPlaylist originalMainPlaylist {
 			get {
-				var videoList = this.videos?.ToList() ?? new List<CommonClass.Data.AssetPackage.VideoAsset>();
-				var firstAudio = this.audioChannels?.SelectMany(ac => ac.audios).FirstOrDefault();
-				string path;
-				if(videoList.Count > 0) {
-					path = videoList[0].path;
-				} else if(!this.imageSequences.IsNullOrEmpty()) {
-					path = this.imageSequences[0].dirPath;
-				} else if(firstAudio != null) {
-					path = firstAudio.path;
-				} else if(!(this.networkStream?.Url).IsNullOrEmpty()) {
-					path = this.networkStream.Url;
-				} else {
+				var videoList = new List<string>();
+				if(this.videos != null) {
+					videoList.AddRange(this.videos.Select(v => v.path));
+				}
+				if(this.imageSequences != null) {
+					videoList.AddRange(this.imageSequences.Select(s => s.dirPath));
+				}
+				if(this.isNetworkStream) {
+					videoList.Add(this.networkStream.Url);
+				}
+				var audioList = this.audioChannels == null
+					? new List<string>()
+					: this.audioChannels.SelectMany(ac => ac.audios).Select(a => a.path).ToList();
+				if(videoList.Count == 0 && audioList.Count == 0) {
 					return null;
 				}
+				var path = videoList.Count > 0 ? videoList[0] : audioList[0];
+				var openPath = this.availableOpenFilePath;
 				return new MainPlaylist {
-					Id = this.openFilePath.IsNullOrEmpty() ? path : this.openFilePath,
+					Id = openPath.IsNullOrEmpty() ? path : openPath,
 					Path = path,
 					VideoList = videoList,
+					AudioList = audioList,
 				};
 			}
 		}
@@ -63,7 +69,8 @@ namespace CommonControls.Code.MainPlayer.Data {
 		public class MainPlaylist {
 			public string Id { get; set; }
 			public string Path { get; set; }
-			public List<CommonClass.Data.AssetPackage.VideoAsset> VideoList { get; set; }
+			public List<string> VideoList { get; set; }
+			public List<string> AudioList { get; set; }
 		}
 
 		/// <summary>

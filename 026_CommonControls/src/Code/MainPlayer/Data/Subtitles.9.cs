@@ -63,7 +63,7 @@ namespace CommonControls.Code.MainPlayer.Data
             m_dblVideoFrameRate = clock.FPS;
 
             var assetPackage = axPlayerController.currentAssetPackage;
-            var videoFile = assetPackage != null && !assetPackage.isImageSequence ? assetPackage.videos.FirstOrDefault()?.path : "";
+            var videoFile = assetPackage != null && !assetPackage.isImageSequence ? assetPackage.videos.FirstOrDefault()?.path ?? "" : "";
             axPlayerController.unresolvedSubtitleFiles = new AXPlayerController.UnresolvedSubtitleFiles();
             ProcessSubtitles(videoFile,
                 s => RunOnUIThread(() =>

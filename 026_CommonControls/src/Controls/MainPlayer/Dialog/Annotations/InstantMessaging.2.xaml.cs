@@ -120,7 +120,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
             if (e.frameNumber == null)
                 NewAnnotation();
             else
-                NewAnnotation(e.frameNumber.Value);
+                NewAnnotation(e.frameNumber.Value, 0);
         }
 
         private void currentProject_PropertyChanged(object sender, PropertyChangedEventArgs e)

@@ -318,6 +318,14 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
             }
         }
 
+        /// <summary>
+        /// A new annotation at the current position with no duration, as the New button makes.
+        /// </summary>
+        void NewAnnotation()
+        {
+            NewAnnotation(0);
+        }
+
         void NewAnnotation(int iNumFramesDuration)
         {
             axPlayerController.annotations.NewAnnotation(iNumFramesDuration, axPlayerController.annotations.annotationType, true);

@@ -834,7 +834,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
                 {
                     // Only normal forward playback is resumed, at 1x; any other prior state leaves
                     // the player paused.
-                    axPlayerController.Play((int)AXPlayerController.ePlayDirection.FORWARD, (int)AXPlayerController.ePlayRate.X1, false);
+                    axPlayerController.Play(1, 1, false);
                 }
 
                 // Now save the thumbnail to the db

@@ -80,7 +80,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
                 // not one the player has already moved past.
                 axPlayerController.Pause();
 
-                AnnotationForInsertUpdate annotation = axPlayerController.annotations.GetAnnotationByIndex(axPlayerController.annotations.AnnotationIndexAtCurrentPos);
+                Annotation annotation = axPlayerController.annotations.GetAnnotationByIndex(axPlayerController.annotations.AnnotationIndexAtCurrentPos);
                 // Recompute the annotation index from the player's current position before
                 // choosing how to grab the frame. A stale index from before the pause could pick
                 // the wrong path.
