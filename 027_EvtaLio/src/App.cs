@@ -40,7 +40,7 @@ namespace EvtaLio
 			// come ahead of Initialization.Start.
 			CommonClass.Config.COMPANY_FOLDER_NAME = CommonClass.Config.NEW_COMPANY_FOLDER_NAME;
 			CommonClass.Config.PRODUCT_FOLDER_NAME = "Compar Pro";
-			Config.ProductInfo = Applications.Products.IRIS_MEDIA_MATCH;
+			Config.ProductInfo = CommonClass.Applications.Products.IRIS_MEDIA_MATCH;
 			Config.SalesContactEmail = Config_DorsaDex.SalesContactEmail;
 			Config.ConsumerProductWebsite = Config_DorsaDex.ConsumerProductWebsite;
 			Config.ProductName = "Compar Pro";

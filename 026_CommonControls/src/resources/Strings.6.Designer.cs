@@ -477,6 +477,15 @@ namespace CommonControls.resources {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Retrying loading files..
+        /// </summary>
+        public static string Loading_RetryingLoadingFiles {
+            get {
+                return ResourceManager.GetString("Loading_RetryingLoadingFiles", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Loading....
         /// </summary>
         public static string Loading_with_3_dots {

@@ -99,6 +99,28 @@ namespace CommonControls.Code.MainPlayer.Applications
             }
         }
 
+        /// <summary>
+        /// True once a time-limited licence has passed its expiry date, as the player reports it
+        /// ("ddd MMM dd HH:mm:ss yyyy"). A valid licence that is not permanent and reports no
+        /// readable expiry date counts as out of time.
+        /// </summary>
+        public bool											TimeOut
+        {
+            get
+            {
+                if (_AXPlayer == null || !HasValidLicense || _AXPlayer.LicenseIsPermanent != 0)
+                {
+                    return false;
+                }
+                DateTime dtExpiry;
+                if (!DateTime.TryParseExact(_AXPlayer.LicenseExpiryDate, "ddd MMM dd HH:mm:ss yyyy", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out dtExpiry))
+                {
+                    return true;
+                }
+                return DateTime.Now > dtExpiry;
+            }
+        }
+
         private string										_hostID;
         public string										hostID
         {

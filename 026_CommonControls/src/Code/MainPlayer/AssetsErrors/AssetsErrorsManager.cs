@@ -16,8 +16,6 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Media;
 using static CommonControls.Code.MainPlayer.DataTypeHandle.CommonDialogExtensions;
-using selectedAssetPackageCase = CommonControls.Code.MainPlayer.Data.AXPlayerController.SelectedAssetPackageCase;
-using MCBCData = CommonControls.Controls.MainPlayer.MonitorCanvasesHost.Data;
 
 namespace CommonControls.Code.MainPlayer.AssetsErrors
 {

@@ -9,6 +9,7 @@ using static CommonClass.Data.AssetPackage;
 using CommonControls.Code.IMF.Datas;
 using CommonControls.Code.MainPlayer.Applications;
 using CommonControls.Code.MainPlayer.ApplicationSettings;
+using CommonControls.Code.MainPlayer.LanguageDetection;
 using CommonControls.Code.MainPlayer.Data.AssetMarkers;
 using CommonControls.Code.MainPlayer.Data.IMFMarkers;
 using static CommonControls.Controls.MainPlayer.Markers.Markers;

@@ -1,5 +1,3 @@
-using IrisDB.Enum;
-using IrisDB.Model;
 using IXVELIO.Object;
 using static IXVELIO.Util.Logger;
 using System.Windows;

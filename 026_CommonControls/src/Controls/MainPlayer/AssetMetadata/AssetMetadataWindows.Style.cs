@@ -370,7 +370,7 @@ namespace CommonControls.Controls.MainPlayer.AssetMetadata
                     ?.GetType()
                     ?.GetProperty(od.path);
                 if (prop == null || prop.GetCustomAttributes(typeof(Asset.ExcludedInAssetMetadataWindowAttribute), true).IsNullOrEmpty()) {
-                    if (od.path == nameof(Asset.Subtitle.detectedLanguage))
+                    if (od.path == nameof(Asset.ExternalSubtitle.detectedLanguage))
                     {
                         // With the feature off, the detected language row is dropped entirely.
                         if (!featureMgr.IsEnable(CommonClass.Applications.FeaturesMgr.Feature.share_maint_5551_subtitle_language_detection))

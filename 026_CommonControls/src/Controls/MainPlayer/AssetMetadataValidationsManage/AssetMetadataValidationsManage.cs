@@ -294,7 +294,7 @@ namespace CommonControls.Controls.MainPlayer.AssetMetadataValidationsManage
 
             templateList.SyncTo(
                 vm.templateList,
-                selfIsNotInTargetCallback:
+                checkSelfIsNotInTargetCallback:
                 (selfElement, self, filterdTarget, target) =>
                 {
                     Template t = selfElement;
@@ -314,12 +314,12 @@ namespace CommonControls.Controls.MainPlayer.AssetMetadataValidationsManage
 
                     return false;
                 },
-                selfIsNotInTargetAction:
+                actionSelfIsNotInTarget:
                 (selfElement, self, filterdTarget, target) =>
                 {
                     removeItems.Add(selfElement);
                 },
-                targetIsNotInSelfCallback:
+                checkTargetIsNotInSelfCallback:
                  (targetElement, self, target) =>
                  {
                      Template t = targetElement;
@@ -337,7 +337,7 @@ namespace CommonControls.Controls.MainPlayer.AssetMetadataValidationsManage
                      }
                      return false;
                  },
-                 targetIsNotInSelfAction:
+                 actionTargetIsNotInSelf:
                  (targetElement, self, target) =>
                  {
                      if (targetElement is OnlineTemplate ot)

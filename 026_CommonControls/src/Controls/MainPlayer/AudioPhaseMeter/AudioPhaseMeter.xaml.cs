@@ -110,12 +110,12 @@ namespace CommonControls.Controls.MainPlayer.AudioPhaseMeter
 
             // 메인 창 오른쪽 클릭 메뉴에 Handle Visibility 제어 메뉴 추가
             handleHost.AttachContextMenu(
-                owner: this
-                , openAction: (c) => {
+                element: this
+                , handleCreatedCallback: (c) => {
                     axPlayerController.SetAudioPhaseWindowHandle(c.Handle);
                     axPlayerController.ApplyAppSettings_AudioPhaseMeter();// Overlay의 파형을 지워야 하므로, SetAudioPhaseWindowHandle을 설정한 다음에 호출한다.
                 }
-                , resizeEndAction: (c) => {
+                , sizeChangedCallback: (c) => {
                     axPlayerController.SetAudioPhaseWindowSize(c.Width, c.Height);
                 }
             );

@@ -43,7 +43,7 @@ namespace CommonControls.Controls.MainPlayer.AudioWaveform
             // The first callback passes the host window handle to the player and then applies the
             // waveform settings, so the handle must be set first; the second forwards size changes
             // with a zero offset.
-            this.handleHost.AttachContextMenu<AudioWaveform>(this, (c) =>
+            this.handleHost.AttachContextMenu(this, (c) =>
             {
                 axPlayerController.SetAudioWaveformWindowHandle(c.Handle);
                 axPlayerController.ApplyAppSettings_AudioWaveforms();
@@ -98,9 +98,8 @@ namespace CommonControls.Controls.MainPlayer.AudioWaveform
 
         private void AnalyzedLoudness_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            // force: false lets the loudness manager decide whether a new calculation is needed,
-            // rather than always recomputing.
-            Singleton<AudioLoudnessManager>.Instance.StartEntireLoudnessCalculation(force: false);
+            // Started by the user, not by the player.
+            Singleton<AudioLoudnessManager>.Instance.StartEntireLoudnessCalculation(startedByOCX: false);
         }
 
         private void Settings_Executed(object sender, ExecutedRoutedEventArgs e)

@@ -205,7 +205,7 @@ namespace CommonControls.Controls.MainPlayer.DocumentViewer
                 {
                     if (textContentDataFormat == "json") 
                     {
-                        content = Json.Prettify(content);
+                        content = Newtonsoft.Json.Linq.JToken.Parse(content).ToString(Newtonsoft.Json.Formatting.Indented);
                     }
 
                     // Encoding happens before the link regexes run, so the document's own text can

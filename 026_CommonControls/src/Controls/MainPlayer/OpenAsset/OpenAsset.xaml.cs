@@ -26,10 +26,6 @@ using IXVELIO.WPF.Transversing;
 using CommonControls.Controls.MainPlayer.OpenAsset.EditableAssetTracks;
 using System.Security.Cryptography;
 using System.IO.Packaging;
-using DCPTimedTextXMLModifier = CommonControls.Code.DCP.PackageModifier.Modifier<CommonControls.Code.DCP.Datas.Data>;
-using DCPTimedTextXMLModifier_ModifyParam = CommonControls.Code.DCP.PackageModifier.Modifier<CommonControls.Code.DCP.Datas.Data>.ModifyParam;
-using IMFTimedTextXMLModifier = CommonControls.Code.IMF.PackageModifier.Modifier<CommonControls.Code.IMF.Datas.Data>;
-using IMFTimedTextXMLModifier_ModifyParam = CommonControls.Code.IMF.PackageModifier.Modifier<CommonControls.Code.IMF.Datas.Data>.ModifyParam;
 using AddFileHandleInterceptResult = CommonControls.Controls.MainPlayer.OpenAsset.EditableAssetTracks.EditableAssetTracks.AddFileHandleInterceptResult;
 using CommonControls.Code.MainPlayer.AnnotationProject;
 using CommonControls.Code.MainPlayer.Applications;
@@ -258,7 +254,7 @@ namespace CommonControls.Controls.MainPlayer.OpenAsset
             #region getSelectedData
             List<MediaAsset> mediaList = new List<MediaAsset>();
             string cplID = null;
-            if (pr.viewType == PackageReader.PackageReader.ViewType.TREE)
+            if (pr.viewType == PackageReader.PackageReader.ViewType.TREEVIEW)
             {
                 var selected = pr.GetSelectedData();
                 assetPackage.videos.Clear();
@@ -367,7 +363,7 @@ namespace CommonControls.Controls.MainPlayer.OpenAsset
                         dcpData = dcpData,
                         compositionData = new CommonClass.Data.AssetPackage.Asset.CompositionData
                         {
-                            valueType = CommonClass.Data.AssetPackage.Asset.CompositionData.ValueType.VIDEO,
+                            valueType = CommonClass.Data.AssetPackage.Asset.CompositionData.ValueType.FRAME,
                             entryPoint = media.EntryPoint,
                             duration = media.Duration,
                             editRate = media.EditRate,
@@ -386,7 +382,7 @@ namespace CommonControls.Controls.MainPlayer.OpenAsset
                         dcpData = dcpData,
                         compositionData = new CommonClass.Data.AssetPackage.Asset.CompositionData
                         {
-                            valueType = CommonClass.Data.AssetPackage.Asset.CompositionData.ValueType.AUDIO,
+                            valueType = CommonClass.Data.AssetPackage.Asset.CompositionData.ValueType.NO_OF_SAMPLES,
                             entryPoint = media.EntryPoint,
                             duration = media.Duration,
                             editRate = media.EditRate,
@@ -406,7 +402,7 @@ namespace CommonControls.Controls.MainPlayer.OpenAsset
                         dcpData = dcpData,
                         compositionData = new CommonClass.Data.AssetPackage.Asset.CompositionData
                         {
-                            valueType = CommonClass.Data.AssetPackage.Asset.CompositionData.ValueType.VIDEO,
+                            valueType = CommonClass.Data.AssetPackage.Asset.CompositionData.ValueType.FRAME,
                             entryPoint = media.EntryPoint,
                             duration = media.Duration,
                             editRate = media.EditRate,

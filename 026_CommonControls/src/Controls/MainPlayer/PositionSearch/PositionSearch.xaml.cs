@@ -105,7 +105,7 @@ namespace CommonControls.Controls.MainPlayer.PositionSearch
         {
             axPlayerController = inAxPlayerController;
             timePosition = new TimePositionData();
-            frame = axPlayerController.GetDisplayFrameNo();
+            frame = axPlayerController.GetDisplayFrameNo(0);
             this.CommandBindings.Add(new CommandBinding(GeneralRoutedUICommands.Search, Search_Executed));
             this.CommandBindings.Add(new CommandBinding(GeneralRoutedUICommands.Cancel, Cancel_Executed));
             this.PropertyChanged += PositionSearch_PropertyChanged;
@@ -136,7 +136,7 @@ namespace CommonControls.Controls.MainPlayer.PositionSearch
                     break;
 
                 case nameof(AXPlayerController.displayFrameNoRefresh):
-                    long tempFrame = axPlayerController.GetDisplayFrameNo();
+                    long tempFrame = axPlayerController.GetDisplayFrameNo(0);
                     if (frame < tempFrame)
                         frame = tempFrame;
                     break;

@@ -7,7 +7,6 @@ using CommonControls.Code.MainPlayer.QcJobManager;
 using System.Windows.Controls.Primitives;
 using System.ComponentModel;
 using ActionControl = CommonControls.Code.MainPlayer.QcJobManager.QcJobManager.ActionControls.ActionControl;
-using StatusType = CommonControls.Code.MainPlayer.QcJobManager.QcJobManager.StatusType;
 
 
 namespace CommonControls.Controls.MainPlayer.QcJob

@@ -247,7 +247,7 @@ namespace CommonControls.Controls.MainPlayer.TranscodeVideoExport
 
             string errorMessage = null;
 
-            if (SelectedProfile.Type == TranscodeVideoExportManager.TranscodeVideoConfig.Profile.ProfileType.Transcode)
+            if (SelectedProfile.Type == TranscodeVideoExportManager.TranscodeVideoConfig.Profile.ProfileType.Default)
             {
                 if (StringExtensions.IsNullOrEmpty(SaveLocation, true))
                 {

@@ -120,8 +120,8 @@ namespace CommonControls.Controls.MainPlayer.WaveformMonitor
         }
 
         /// <summary>
-        /// The combined view is disabled for the SDR scales and PQ input volts; every other graph
-        /// type, including any added later, allows it.
+        /// The combined view is disabled for the SDR scales (the graph types hold no PQ input
+        /// volts scale); every other graph type, including any added later, allows it.
         /// </summary>
         public static bool CheckEOTFModeCombinedEnabled(AXPlayerWrapper.WaveformEOTFModeGraphType type)
         {
@@ -130,7 +130,6 @@ namespace CommonControls.Controls.MainPlayer.WaveformMonitor
                 case AXPlayerWrapper.WaveformEOTFModeGraphType.SDR_Percent:
                 case AXPlayerWrapper.WaveformEOTFModeGraphType.SDR_MilliVolts:
                 case AXPlayerWrapper.WaveformEOTFModeGraphType.SDR_IRE:
-                case AXPlayerWrapper.WaveformEOTFModeGraphType.PQ_InputVolts:
                     return false;
             }
 

@@ -488,8 +488,8 @@ namespace CommonControls.Code.MainPlayer.WebSocket.Services
                     //annotation project
                     assetPackageViewMode = (Controls.MainPlayer.Dialog.Annotations.WorkspaceViewer.WorkspaceMode)
                         ((appSettings.annotations.assetPackageViewMode == ApplicationSettings.AppSettings.Annotations.AssetPackageViewMode.List)
-                        ? Controls.MainPlayer.Dialog.Annotations.WorkspaceViewer.WorkspaceMode.AssetList
-                        : Controls.MainPlayer.Dialog.Annotations.WorkspaceViewer.WorkspaceMode.List),
+                        ? Controls.MainPlayer.Dialog.Annotations.WorkspaceViewer.WorkspaceMode.LIST_VIEW
+                        : Controls.MainPlayer.Dialog.Annotations.WorkspaceViewer.WorkspaceMode.ICON_VIEW),
                 };
                 // dolbyVision is always non-null in the result; SelectedTargetDisplayID keeps its
                 // default when no target display is selected.

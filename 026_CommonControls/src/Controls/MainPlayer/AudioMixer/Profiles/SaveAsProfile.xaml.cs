@@ -486,7 +486,7 @@ namespace CommonControls.Controls.MainPlayer.AudioMixer.Profiles
                 if (profileToSave.Mixing == null) profileToSave.Mixing = Mixing.Clone();
 
                 bool bOverride = false;
-                SaveProfileResult rs = null;
+                SaveProfileResult rs = default;
 
                 // Repeats the save at most once more per prompt: only a Yes to the overwrite
                 // question loops back, with bOverride now true.

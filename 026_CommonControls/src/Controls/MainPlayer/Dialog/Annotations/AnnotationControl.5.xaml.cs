@@ -25,11 +25,8 @@ using System.ComponentModel.DataAnnotations;
 using DatabaseCOM;
 using CaptionsDecoderLibrary;
 using static CommonClass.Data.AssetPackage;
-using Codec = CommonControls.Code.MainPlayer.Data.Annotation.Codec;
-using MessageInfo = CommonControls.Code.MainPlayer.Data.Annotations.MessageInfo;
 using WebView2 = Microsoft.Web.WebView2.Wpf.WebView2;
 using CoreWebView2WebMessageReceivedEventArgs = Microsoft.Web.WebView2.Core.CoreWebView2WebMessageReceivedEventArgs;
-using CoreWebView2WebMessageReceivedEventHandler = Microsoft.Web.WebView2.Core.CoreWebView2WebMessageReceivedEventHandler;
 
 namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
 {

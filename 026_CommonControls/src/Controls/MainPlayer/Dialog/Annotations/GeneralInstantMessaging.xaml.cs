@@ -1048,7 +1048,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
                     attachment.Properties,
                     attachment.thumbnailBytes,
                     currentUserID,
-                    projectID: iProjectID);
+                    null, iProjectID);
 
                 if (dr != null)
                 {
@@ -1141,7 +1141,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
                         attchmnt.Properties,
                         ImageHelper.ConvertImageSourceToBytes(new PngBitmapEncoder(), attchmnt.thumbnail),
                         currentUserID,
-                        projectID: iProjectID);
+                        null, iProjectID);
 
                     if (dr != null)
                     {

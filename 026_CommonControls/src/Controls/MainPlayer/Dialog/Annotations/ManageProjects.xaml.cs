@@ -777,7 +777,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
                 }
 
                 // Wait for ui to complete
-                DispatcherHelper.WaitForPriority();
+                Application.Current.DoEvents();
 
                 #region visibility behaviour
                 DateTime startTime = DateTime.Now;
@@ -806,7 +806,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
                         break;
 
                     sv.ScrollToVerticalOffset(offset);
-                    DispatcherHelper.WaitForPriority();
+                    Application.Current.DoEvents();
                     // Each step advances by one viewport height, so rows are not skipped between
                     // attempts to find the container.
                     offset += (int)Math.Truncate(sv.ActualHeight);

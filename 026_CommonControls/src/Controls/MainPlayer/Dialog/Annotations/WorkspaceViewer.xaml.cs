@@ -25,15 +25,25 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
       LIST_VIEW,
     }
 
-#region Controls
+    // workspaceViewerControl, waitControl, WorkspaceItemsListView, ColumnAssetName and
+    // WorkspaceItemsGridView are declared by WorkspaceViewer.xaml.
 
-    internal WorkspaceViewer workspaceViewerControl;
-    internal CommonControls.Controls.LoadingAdornedControl.LoadingAdornedControl waitControl;
-    internal DataGridExtended WorkspaceItemsListView;
-    internal DataGridTemplateColumn ColumnAssetName;
-    internal ListBox WorkspaceItemsGridView;
+    public WorkspaceViewer()
+    {
+      // The saved view mode is shown from the start (set on the field: the property would write
+      // it back to the settings).
+      m_workspaceMode = SettingsManagerBase<AppSettingsManager, AppSettings>.Instance.data.annotations.assetPackageViewMode ==
+                        AppSettings.Annotations.AssetPackageViewMode.List
+        ? WorkspaceMode.LIST_VIEW
+        : WorkspaceMode.ICON_VIEW;
 
-#endregion
+      InitializeComponent();
+
+      axPlayerController.annotations.AddAssetToProjectEvent += Annotations_AddAssetToProjectEvent;
+      axPlayerController.annotations.PackageDownloaded += Annotations_PackageDownloaded;
+      axPlayerController.annotations.FinishedPackageDownload += Annotations_FinishedPackageDownload;
+      axPlayerController.annotations.PackageUpload += Annotations_PackageUpload;
+    }
 
 #region Properties
 
@@ -107,6 +117,15 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
       }
     }
     
+    /// <summary>
+    /// The ManageProjects dialog that holds this viewer; its project explorer and clipboard are
+    /// used for the viewer's commands.
+    /// </summary>
+    public void SetProjectManagerControl(ManageProjects projectManager)
+    {
+      m_projectManager = projectManager;
+    }
+
     public event EventHandler<EventArgs> UpdateSearchIndexEvent;
 
     protected void OnUpdateSearchIndex(EventArgs args)
@@ -300,6 +319,81 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
         backgroundWorkerGetNodes.WorkerSupportsCancellation = true;
         backgroundWorkerGetNodes.DoWork += backgroundWorkerGetNodes_DoWork;
         backgroundWorkerGetNodes.RunWorkerAsync(wsNode);
+      }
+    }
+
+    // How often the shown workspace is compared with the server.
+    private const int m_iGetNodesIntervalMs = 5000;
+
+    /// <summary>
+    /// Loads the workspace's projects on its own database connection and shows them, then keeps
+    /// comparing the shown projects with the server's until cancelled: deleted, inserted and
+    /// modified projects are applied to the view (the Check functions hand their changes to the
+    /// user interface thread). While suspended it only waits.
+    /// </summary>
+    private void backgroundWorkerGetNodes_DoWork(object sender, DoWorkEventArgs e)
+    {
+      var worker = sender as BackgroundWorker;
+      var wsNode = e.Argument as WorkspaceNode;
+      if (worker == null || wsNode == null || axPlayerController.annotations.loggedInUser == null)
+        return;
+
+      var dbHelper = SetThreadsDBConnections();
+      try
+      {
+        var bLoaded = false;
+        while (!worker.CancellationPending)
+        {
+          if (bSuspendGetNodesThread)
+          {
+            bGetNodesThreadSuspended = true;
+            System.Threading.Thread.Sleep(100);
+            continue;
+          }
+          bGetNodesThreadSuspended = false;
+
+          var serverNodes = new ObservableCollection<BaseNode>();
+          List<CustomMetaDataColumns> customColumns = null;
+          var wsDetails = WorkspaceTree.GetWorkspaceDetailsWithProjects(wsNode.ID, serverNodes, ref customColumns,
+            axPlayerController.annotations.loggedInUser.ID, dbHelper.GetDB(), DateTime.MinValue);
+
+          if (worker.CancellationPending)
+            break;
+
+          // A workspace that could not be read is tried again at the next interval.
+          if (!bLoaded && wsDetails != null)
+          {
+            bLoaded = true;
+            Application.Current.Dispatcher.Invoke(() =>
+            {
+              metadataColumnsList = customColumns;
+              CurrentWorkspace = wsDetails;
+              wsNode.nodes = serverNodes;
+              CurrentNode = wsNode;
+              SortProjects(wsNode);
+              waitControl.IsAdornerVisible = false;
+              OnUpdateSearchIndex(EventArgs.Empty);
+              if (!ThumbnailThreadRunning())
+                CreateGenerateThumbnailsThread();
+            });
+          }
+          else if (bLoaded && wsDetails != null && CurrentNode == wsNode)
+          {
+            var bChanged = CheckDeletedProjectNodes(wsNode.nodes, serverNodes);
+            bChanged |= CheckInsertedProjectNodes(wsNode.nodes, serverNodes);
+            bChanged |= CheckModifiedProjectNodes(wsNode.nodes, serverNodes);
+            if (bChanged)
+              Application.Current.Dispatcher.Invoke(() => OnUpdateSearchIndex(EventArgs.Empty));
+          }
+
+          for (var waited = 0; waited < m_iGetNodesIntervalMs && !worker.CancellationPending; waited += 100)
+            System.Threading.Thread.Sleep(100);
+        }
+        e.Cancel = worker.CancellationPending;
+      }
+      finally
+      {
+        dbHelper.CloseConnectionAndDestroyInstance();
       }
     }
 

@@ -354,7 +354,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
         /// </summary>
         private void UpdateControls()
         {
-            var grids = IncludedMembers.GetDataGridRows();
+            var grids = DataGridRows.GetDataGridRows(IncludedMembers);
             if (grids != null && grids.Count() > 0)
             {
                 var startTimeColumn = IncludedMembers.Columns[1];

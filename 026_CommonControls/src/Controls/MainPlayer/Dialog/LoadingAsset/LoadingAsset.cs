@@ -41,6 +41,16 @@ namespace CommonControls.Controls.MainPlayer.Dialog.LoadingAsset {
 		public LoadingAsset()
 		{
 			InitializeComponent();
+			// A dialog created for one load reports Escape through canceled and its closing
+			// through finished.
+			KeyDown += (sender, keyEvent) =>
+			{
+				if (keyEvent.Key == Key.Escape)
+				{
+					canceled?.Invoke(this);
+				}
+			};
+			Closed += (sender, args) => finished?.Invoke(this);
 		}
 
 		public void DisplayText(string sText)

@@ -1939,7 +1939,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Subtitles
                                 case SubtitleOffsetDialog.OffSetType.ABSOLUTE_TC:
                                     {
                                         long lAbsoluteTCInFrames = IXVELIO.Util.VideoMaths.ConvertTimeToFrame(updateTimecodeDialog.absoluteTimecode.hour, updateTimecodeDialog.absoluteTimecode.min, updateTimecodeDialog.absoluteTimecode.sec, updateTimecodeDialog.absoluteTimecode.frame, axPlayerController.isDropFrame, axPlayerController.FrameRate);
-                                        long lAbsoluteStartTCInFrames = IXVELIO.Util.VideoMaths.ConvertTimeCodeToFrame(sTimeInHMSF, axPlayerController.FrameRate, axPlayerController.isDropFrame);
+                                        long lAbsoluteStartTCInFrames = IXVELIO.Util.VideoMaths.ConvertTimeCodeToFrame(m_subtitleRows[iRowIndex].TimeIn, axPlayerController.FrameRate, axPlayerController.isDropFrame);
                                         // The absolute timecode is turned into a delta from the
                                         // row's current in time. The video start frame is removed
                                         // because GetTimeCodeString adds it back.

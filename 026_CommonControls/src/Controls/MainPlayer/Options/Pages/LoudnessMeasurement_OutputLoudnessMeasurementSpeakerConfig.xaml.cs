@@ -131,7 +131,7 @@ namespace CommonControls.Controls.MainPlayer.Options.Pages
                 ForAudioInput = ForAudioInput,
                 OutputLoudnessMeasurementConfigs = configs,
                 OutputLoudnessMeasurementConfig_OriginSource = config,
-                OutputLoudnessMeasurementConfig = config.CloneByJsonSerialization(jsonSerializerSettings: jsonSerializerSettings => jsonSerializerSettings.ObjectCreationHandling = ObjectCreationHandling.Replace),
+                OutputLoudnessMeasurementConfig = config.CloneByJsonSerialization(overrideJsonSerializerSettingsCallback: jsonSerializerSettings => jsonSerializerSettings.ObjectCreationHandling = ObjectCreationHandling.Replace),
             };
 
             var window = PrepareWindowForAddOrEditOutputLoudnessMeasurementConfig(control);

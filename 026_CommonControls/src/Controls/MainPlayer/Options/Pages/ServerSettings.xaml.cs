@@ -208,8 +208,8 @@ namespace CommonControls.Controls.MainPlayer.Options.Pages
                 string checkCustomerID = annotations.AutoLoginCustomerID;
                 // CheckCustomerID also fills the validity date boxes as a side effect when the
                 // status is neither INVALID nor EXPIRED.
-                Annotations.CUSTOMERID_STATUS r = CheckCustomerID(checkCustomerID, out projectLicense);
-                if (r == Annotations.CUSTOMERID_STATUS.INVALID)
+                Code.MainPlayer.Data.Annotations.CUSTOMERID_STATUS r = CheckCustomerID(checkCustomerID, out projectLicense);
+                if (r == Code.MainPlayer.Data.Annotations.CUSTOMERID_STATUS.INVALID)
                 {
                     if (AXPlayerController.Instance().isGUIMode())
                         System.Windows.MessageBox.Show(Strings.InvalidCustomerID, Config.ProductName,
@@ -217,7 +217,7 @@ namespace CommonControls.Controls.MainPlayer.Options.Pages
 
                     return;
                 }
-                else if (r == Annotations.CUSTOMERID_STATUS.EXPIRED)
+                else if (r == Code.MainPlayer.Data.Annotations.CUSTOMERID_STATUS.EXPIRED)
                 {
                     if (AXPlayerController.Instance().isGUIMode())
                         System.Windows.MessageBox.Show(Strings.CustomerIDNoLongerValid, Config.ProductName,
@@ -225,7 +225,7 @@ namespace CommonControls.Controls.MainPlayer.Options.Pages
 
                     return;
                 }
-                else if (r == Annotations.CUSTOMERID_STATUS.VALID)
+                else if (r == Code.MainPlayer.Data.Annotations.CUSTOMERID_STATUS.OK)
                 {
                     if (AXPlayerController.Instance().isGUIMode())
                         System.Windows.MessageBox.Show(Strings.AutoLoginCustomerIDIsValid, Config.ProductName,
@@ -234,7 +234,7 @@ namespace CommonControls.Controls.MainPlayer.Options.Pages
 
                 // CANNOT_GET_STATUS is tested separately after the else-if chain. Any status
                 // outside these four shows no message.
-                if (r == Annotations.CUSTOMERID_STATUS.CANNOT_GET_STATUS)
+                if (r == Code.MainPlayer.Data.Annotations.CUSTOMERID_STATUS.CANNOT_GET_STATUS)
                 {
                     if (AXPlayerController.Instance().isGUIMode())
                         System.Windows.MessageBox.Show(Strings.CannotGetCustomerIDDetailsFromServer, Config.ProductName,
@@ -268,7 +268,7 @@ namespace CommonControls.Controls.MainPlayer.Options.Pages
         }
 
         // check the status of the given CustomerID in the database
-        private Annotations.CUSTOMERID_STATUS CheckCustomerID(string sCustomerID, out string sProjectLicense)
+        private Code.MainPlayer.Data.Annotations.CUSTOMERID_STATUS CheckCustomerID(string sCustomerID, out string sProjectLicense)
         {
             // Cloud login takes its connection settings from cPostGresDatabase. Otherwise it uses
             // the stored annotation settings, and the password is decrypted just before use.
@@ -292,14 +292,14 @@ namespace CommonControls.Controls.MainPlayer.Options.Pages
                                                                 false, false);
             bool bLicenseNotReceivedFromServer = false;
             //1st check, check for trial license
-            Annotations.CUSTOMERID_STATUS status =
-                Annotations.GetLicenseFromCustomerID(null, "", sCustomerID, database,
+            Code.MainPlayer.Data.Annotations.CUSTOMERID_STATUS status =
+                Code.MainPlayer.Data.Annotations.GetLicenseFromCustomerID(null, "", sCustomerID, database,
                                                         CommonControls.Code.MainPlayer.ApplicationSettings.Config.ProductInfo.LicAppTypeInString,
                                                         CommonControls.Code.MainPlayer.ApplicationSettings.Config.LicenseConfig.AppVersion,
                                                         ref bLicenseNotReceivedFromServer, out sProjectLicense);
             // On INVALID or EXPIRED it returns early, before the licence text is parsed, so the
             // date boxes keep their previous values.
-            if (status == Annotations.CUSTOMERID_STATUS.INVALID || status == Annotations.CUSTOMERID_STATUS.EXPIRED)
+            if (status == Code.MainPlayer.Data.Annotations.CUSTOMERID_STATUS.INVALID || status == Code.MainPlayer.Data.Annotations.CUSTOMERID_STATUS.EXPIRED)
                 return status;
 
             // The licence text from the server is decrypted as a trial licence and parsed against
@@ -401,7 +401,7 @@ namespace CommonControls.Controls.MainPlayer.Options.Pages
 
             return IXVELIO.ProgramPattern.Tasks.TaskHelper
                         .WrapperForTaskResult<TestConnectionResult>(action: m,
-                                                                    initialValue: null);
+                                                                    result: null);
         }
 
         /// <summary>

@@ -30,7 +30,7 @@ namespace CommonControls.Controls.MainPlayer.PackageReader.Converters
                         return;
                     }
                     this._filePath = value;
-                    this.OnPropertyChanged();
+                    this.OnPropertyChanged(nameof(filePath));
                 }
             }
         }

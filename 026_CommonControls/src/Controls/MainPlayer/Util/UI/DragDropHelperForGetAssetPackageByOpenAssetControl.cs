@@ -79,19 +79,11 @@ namespace CommonControls.Controls.MainPlayer.Util.UI
 
                         if (File.Exists(path))
                         {
-                            localAssetPackage = localAXPlayerController.GetAssetPackageByOpenAssetControl(isDirectory: false,
-                                                                                                          path: path,
-                                                                                                          useCustomSubtitleFile: false,
-                                                                                                          useInactiveIVTable: true,
-                                                                                                          subtitleFilterTable: null);
+                            localAssetPackage = localAXPlayerController.GetAssetPackageByOpenAssetControl(filepath: path);
                         }
                         else if (Directory.Exists(path))
                         {
-                            localAssetPackage = localAXPlayerController.GetAssetPackageByOpenAssetControl(isDirectory: true,
-                                                                                                          path: path,
-                                                                                                          useCustomSubtitleFile: false,
-                                                                                                          useInactiveIVTable: true,
-                                                                                                          subtitleFilterTable: null);
+                            localAssetPackage = localAXPlayerController.GetAssetPackageByOpenAssetControl(filepath: path);
                         }
 
                         callback(localAssetPackage, e);

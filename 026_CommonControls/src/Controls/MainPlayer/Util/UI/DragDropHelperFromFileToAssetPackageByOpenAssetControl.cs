@@ -80,21 +80,11 @@ namespace CommonControls.Controls.MainPlayer.Util.UI
 
                     if (File.Exists(droppedFile))
                     {
-                        localAssetPackage = localAXPlayerController.GetAssetPackageByOpenAssetControl(isDirectory: false,
-                                                                                                      path: droppedFile,
-                                                                                                      useCustomSubtitleFile: false,
-                                                                                                      useInactiveIVTable: true,
-                                                                                                      subtitleFilterTable: null,
-                                                                                                      isForAlwaysTopChildAssetPackage: true);
+                        localAssetPackage = localAXPlayerController.GetAssetPackageByOpenAssetControl(filepath: droppedFile);
                     }
                     else if (Directory.Exists(droppedFile))
                     {
-                        localAssetPackage = localAXPlayerController.GetAssetPackageByOpenAssetControl(isDirectory: true,
-                                                                                                      path: droppedFile,
-                                                                                                      useCustomSubtitleFile: false,
-                                                                                                      useInactiveIVTable: true,
-                                                                                                      subtitleFilterTable: null,
-                                                                                                      isForAlwaysTopChildAssetPackage: true);
+                        localAssetPackage = localAXPlayerController.GetAssetPackageByOpenAssetControl(filepath: droppedFile);
                     }
 
                     if (localAssetPackage != null)
