@@ -269,7 +269,7 @@ namespace CommonControls.Code.MainPlayer.Applications
                     axPlayerController.timelineManager = new TimelineManager.TimelineManager(axPlayerController);
                     axPlayerController.timelineForFileDifferenceManager = new TimelineForFileDifferenceManager.TimelineForFileDifferenceManager(axPlayerController);
                     axPlayerController.mxfDumpManager = new MXFDumpManager.MXFDumpManager(axPlayerController);
-                    axPlayerController.qcReportManager = new QCReportManager(axPlayerController);
+                    axPlayerController.qcReportManager = annotationProjectManager.qcReportManager;
                     axPlayerController.transcodeVideoExportManager = new TranscodeVideoExportManager(axPlayerController);
                     var validationManager = ValidationManager.Instance;
                     AudioRoutingManager.AudioRoutingManager audioRoutingManager = AudioRoutingManager.AudioRoutingManager.Instance;

@@ -410,7 +410,7 @@ namespace CommonControls.Code.MainPlayer.Projects
 					else
 					{
 						var result = AXPlayerController.Instance(null, false, null).api.Authentication.Authenticate(sLoginUsername, sLoginPassword, Config.ProductInfo.LicAppTypeInString, Config.appVersion, group.ID, sCustomerID, rs.prms.usernameAuthenticated, null, null);
-						if (result.Success && result.APIResponse != null && result.APIResponse.Status == API.Controllers.AuthenticationController.Authenticate_APIResult.Authenticate_APIResponse.AccountStatus.SUCCESS)
+						if (result.Success && result.APIResponse != null && result.APIResponse.Status == API.Controllers.AuthenticationController.Authenticate_APIResult.Authenticate_APIResponse.eStatus.SUCCESS)
 						{
 							rs = result.APIResponse.data.raw_authenticate_result;
 						}

@@ -846,10 +846,10 @@ namespace CommonControls.Controls.MainPlayer.DorsaDexFarm
 
 		private void PlayFile(string path)
 		{
-			AssetPackage specificAssetPackage = axPlayerController.CreateAssetPackageForSingleFile(path, isAllocateIDs: false);
+			AssetPackage specificAssetPackage = axPlayerController.CreateAssetPackageForSingleFile(path);
 			if (axPlayerController.annotations.loggedInUser != null)
 			{
-				int workspaceID = axPlayerController.annotations.CreateWorkspace("New Project", assetPackageContainer: specificAssetPackage, state: PersonalProjectDetails.PROJECT_STATUS.TEMPORARY).IDs.workspaceID;
+				int workspaceID = axPlayerController.annotations.CreateWorkspace("New Project", null, specificAssetPackage, PersonalProjectDetails.PROJECT_STATUS.TEMPORARY).IDs.workspaceID;
 				if (workspaceID != -1)
 					axPlayerController.Load(specificAssetPackage);
 			}

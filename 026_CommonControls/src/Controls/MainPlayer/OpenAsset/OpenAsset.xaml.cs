@@ -34,6 +34,8 @@ using CommonControls.Code.MainPlayer.QuameRoManager;
 using CommonControls.Code.MainPlayer.IrisReportManager;
 using CommonControls.Code.MainPlayer.AuroraManager;
 using CommonControls.Code.MainPlayer.QScanManager;
+using CommonControls.Code.MainPlayer.BatonManager;
+using CommonControls.Code.MainPlayer.TelestreamCloudManager;
 using CommonControls.Code.MainPlayer.DolbyVision;
 using CommonControls.Code.MainPlayer.Encompass;
 using CommonControls.Code.MainPlayer.ISRReport;

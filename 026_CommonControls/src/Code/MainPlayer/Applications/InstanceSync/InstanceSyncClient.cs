@@ -481,7 +481,7 @@ namespace CommonControls.Code.MainPlayer.Applications.InstanceSync
             public void Play(double positionInSec, int inSpeed, int inSlowMode)
             {
                 if(axPlayerController.isLoaded == false) return;
-                axPlayerController.Play(inSpeed, inSlowMode, silently:false);
+                axPlayerController.Play(inSpeed, inSlowMode, stopFireInstanceSync: false);
             }
 
             public void Stop()

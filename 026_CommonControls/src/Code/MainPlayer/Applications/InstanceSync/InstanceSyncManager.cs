@@ -57,7 +57,7 @@ namespace CommonControls.Code.MainPlayer.Applications.InstanceSync
 			host = new InstanceSyncHost(inServiceInstanceUniqueID: serviceInstanceUniqueID, inAXPlayerController: axPlayerController);
 
 			// The client is created after the host and is given that host instance.
-			client = new InstanceSyncClient(inServiceInstanceUniqueID: serviceInstanceUniqueID, inSyncHost: host, inAXPlayerController: axPlayerController);
+			client = new InstanceSyncClient(inServiceInstanceUniqueID: serviceInstanceUniqueID, inHost: host, inAXPlayerController: axPlayerController);
 		}
 
 		

@@ -211,7 +211,7 @@ namespace CommonControls.Code.MainPlayer.OpenFileManager.Handlers.QCReportHandle
             var rt = Code.MainPlayer.ReportManager.ReportManager.OpenReportFile(type, reportImportParams);
             switch (rt.HandleInterceptResult)
             {
-                // Any intercept result other than QUIT or FOCUS_ON_TAB becomes SKIP.
+                // Any intercept result other than QUIT or HANDLED becomes SKIP.
                 default:
                     result.Status = HandlerResult.ReturnState.SKIP;
                     break;
@@ -231,8 +231,8 @@ namespace CommonControls.Code.MainPlayer.OpenFileManager.Handlers.QCReportHandle
                     }
                         
                     break;
-                // The report is already shown in a tab, so there is nothing more to open.
-                case EditableAssetTracks.AddFileHandleInterceptResult.FOCUS_ON_TAB:
+                // The report manager has opened the report itself, so there is nothing more to open.
+                case EditableAssetTracks.AddFileHandleInterceptResult.HANDLED:
                     result.Status = HandlerResult.ReturnState.HANDLED_ALREADY;
                     break;
             }
