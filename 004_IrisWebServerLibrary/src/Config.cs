@@ -916,8 +916,9 @@ namespace IrisWebServerLibrary
 			}
 
 			// Replaced, not filled: reading into the list in place would append the saved ports
-			// to the defaults (the shared DEFAULT_CGI_PORTS itself).
-			[JsonProperty(ObjectCreationHandling = ObjectCreationHandling.Replace)]
+			// to the defaults (the shared DEFAULT_CGI_PORTS itself). Left out of the JSON when it
+			// holds the defaults (ShouldSerializecgiPorts), so loading keeps the constructor's list.
+			[JsonProperty(ObjectCreationHandling = ObjectCreationHandling.Replace, DefaultValueHandling = DefaultValueHandling.Ignore)]
 			public List<int> cgiPorts
 			{
 				get

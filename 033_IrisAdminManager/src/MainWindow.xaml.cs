@@ -1378,7 +1378,7 @@ namespace IrisAdminManager
 			}
 			else
 			{
-				MessageBox.Show(this, "Cannot access logs due to error " + result.ErrMsgs?.ToString(), "Generate Log File", MessageBoxButton.OK, MessageBoxImage.Error);
+				MessageBox.Show(this, "Cannot access logs due to error " + result.ErrMsgs?.sJoin(Environment.NewLine), "Generate Log File", MessageBoxButton.OK, MessageBoxImage.Error);
 			}
 		}
 		#endregion

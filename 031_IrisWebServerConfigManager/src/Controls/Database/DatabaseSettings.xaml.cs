@@ -73,7 +73,7 @@ namespace IrisWebServerConfigManager.Controls.Database
             if (win != null) { 
                 // Loaded can fire more than once; removing before adding keeps a single Closing
                 // handler on the window.
-                win.RemoveAndAddHandler<Window, CancelEventArgs>("Closing", Win_Closing);
+                ExWeakEventManagerHelper.RemoveAndAddHandler<Window, CancelEventArgs>(win, "Closing", Win_Closing);
             }
         }
         #endregion
@@ -192,7 +192,8 @@ namespace IrisWebServerConfigManager.Controls.Database
             return TaskHelper.WrapperForTaskResult<TestConnectionTaskResult>((rs) => {
                 // The cancel token is checked only after the blocking test returns, so a cancel
                 // takes effect once the test call itself completes.
-                ConnectionManager.TestConnection(credentials.data);
+                // TestConnection reports a failed connection as false, not by throwing.
+                if (!ConnectionManager.TestConnection(credentials.data)) { throw new Exception("Could not connect to the database"); }
                 cancelToken.ThrowIfCancellationRequested();
                 // Success is set only when the test and the cancel check both pass; a thrown
                 // exception leaves the status to the wrapper.

@@ -45,14 +45,14 @@ namespace IrisWebServerConfigManager.Controls.Service
         private void Start_Executed(object sender, ExecutedRoutedEventArgs e)
         {
             var service = Singleton<IrisWebServerLibrary.Service.ServiceManager>.Instance;
-            // Only Failed and Not_Registered are reported; any other result ends without a
+            // Only ERROR and NOT_REGISTERED are reported; any other result ends without a
             // message.
             var result = service.Start();
-            if (result.result == IrisWebServerLibrary.Service.ServiceManager.ServiceActionResult.Result.Failed)
+            if (result.result == IrisWebServerLibrary.Service.ServiceManager.ServiceActionResult.Result.ERROR)
             {
                 MessageBox.Show("Service could not be started", "", MessageBoxButton.OK, MessageBoxImage.Error);
             }
-            else if (result.result == IrisWebServerLibrary.Service.ServiceManager.ServiceActionResult.Result.Not_Registered)
+            else if (result.result == IrisWebServerLibrary.Service.ServiceManager.ServiceActionResult.Result.NOT_REGISTERED)
             {
                 System.Windows.MessageBox.Show("Service not registered", "", MessageBoxButton.OK, MessageBoxImage.Error);
             }
@@ -68,13 +68,13 @@ namespace IrisWebServerConfigManager.Controls.Service
         private void Stop_Executed(object sender, ExecutedRoutedEventArgs e)
         {
             var service = Singleton<IrisWebServerLibrary.Service.ServiceManager>.Instance;
-            // As with Start, only Failed and Not_Registered produce a message.
+            // As with Start, only ERROR and NOT_REGISTERED produce a message.
             var result = service.Stop();
-            if (result.result == IrisWebServerLibrary.Service.ServiceManager.ServiceActionResult.Result.Failed)
+            if (result.result == IrisWebServerLibrary.Service.ServiceManager.ServiceActionResult.Result.ERROR)
             {
                 MessageBox.Show("Service could not be stopped", "", MessageBoxButton.OK, MessageBoxImage.Error);
             }
-            else if (result.result == IrisWebServerLibrary.Service.ServiceManager.ServiceActionResult.Result.Not_Registered)
+            else if (result.result == IrisWebServerLibrary.Service.ServiceManager.ServiceActionResult.Result.NOT_REGISTERED)
             {
                 System.Windows.MessageBox.Show("Service not registered", "", MessageBoxButton.OK, MessageBoxImage.Error);
             }
