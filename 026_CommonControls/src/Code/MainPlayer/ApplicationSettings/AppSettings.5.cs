@@ -816,6 +816,19 @@ namespace CommonControls.Code.MainPlayer.ApplicationSettings
                 }
             }
 
+            /// <summary>
+            /// An external subtitle file carries its own timecode track. When no timecode (neither
+            /// CTC nor TCR) is enabled, an external subtitle segment switches on its TCR timecode.
+            /// </summary>
+            public void UseExtSubTimecodeTrackIfAbsentIfNotEnabled(Segment segment)
+            {
+                if (segment == null || segment.fileType != Segment.FileType.EXTERNAL_SUBTITLE)
+                    return;
+                if (useCTCtimecode || useTCRtimecode)
+                    return;
+                useTCRtimecode = true;
+            }
+
             [OptionInIrisAnywhere]
             [DefaultValue(true)]
             public bool selectTrackOnLoad

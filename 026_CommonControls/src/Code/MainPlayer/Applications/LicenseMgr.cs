@@ -476,6 +476,16 @@ namespace CommonControls.Code.MainPlayer.Applications
             return Bitwise.isBitEnable( (UInt64)licOptions, licFlag );
         }
 
+        /// <summary>
+        /// A part is set only when the current licensed options hold the licence flag of the same
+        /// name. A part with no such flag is never set.
+        /// </summary>
+        public bool IsSet( AppParts part )
+        {
+            LicenseFlag flag;
+            return Enum.TryParse( part.ToString(), out flag ) && HasFlag( flag );
+        }
+
 
         public void PromptImportLicenseDialogIfNoLicense()
         {

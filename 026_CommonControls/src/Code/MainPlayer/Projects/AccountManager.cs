@@ -234,7 +234,7 @@ namespace CommonControls.Code.MainPlayer.Projects
             int userRights = AllPrivileges;
             cPostGresDatabase.MultiFactorAuthenticationSettings mfaSettings = null;
             bool bMFASettingsExist = false;
-            var twoFactorAuthV2 = CommonControls.Code.MainPlayer.Applications.LicenseMgr.Instance(logger).IsSet(AppParts.TwoFactorAuthenticationV2);
+            var twoFactorAuthV2 = CommonControls.Code.MainPlayer.Applications.LicenseMgr.instance?.IsSet(CommonControls.Code.MainPlayer.Applications.AppParts.TwoFactorAuthenticationV2) == true;
             TwoFactorAuthNet.TwoFactorAuth twoFactorAuth = null;
             List<Code.MainPlayer.Data.Group> Groups = null;
 
@@ -537,7 +537,7 @@ namespace CommonControls.Code.MainPlayer.Projects
                             rights = userRights,
                             Groups = Groups,
                             groupName = Groups != null && Groups.Count > 0 ? Groups[0].Name : null,
-                            license = prms.sLicAppTypeInString == AppTypes.APP_TYPE_PLAYER ? null /*the player doesn't store the license*/ : sUserFTP,
+                            license = prms.sLicAppTypeInString == CommonControls.Code.MainPlayer.Applications.AppTypes.APP_TYPE_PLAYER ? null /*the player doesn't store the license*/ : sUserFTP,
                             firstName = dr["first_name"].ToString(),
                             lastName = dr["last_name"].ToString(),
                             company = dr["company"].ToString(),

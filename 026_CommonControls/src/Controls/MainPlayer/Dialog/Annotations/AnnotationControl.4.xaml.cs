@@ -899,7 +899,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
                                                             AssetPackage destAsset = CommonControls.Code.MainPlayer.Data.AssetPackage.Deserialize(PersonalProjectDetails.GetPersonalProjectDetails(PersonalProjectDetails.GetProjectDetails(iAssetsProjectID, db), db).OriginalAssets);
                                                             SetPaths(destAsset, axPlayerController.annotations.CurrentAttachmentDownloading);
                                                             string sSerialisedJSON = JsonConvert.SerializeObject(destAsset);
-                                                            threadDBHelper.DownloadedAssets(sSerialisedJSON, iAssetsProjectID, axPlayerController.annotations.loggedInUser.ID);
+                                                            threadDBHelper.DownloadedAssets(sSerialisedJSON, iAssetsProjectID, axPlayerController.annotations.loggedInUser.ID, false);
                                                         }
                                                     }
                                                 }

@@ -68,7 +68,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
                             {
                                 //                          { Get Thumbnail Generation Method  - START }
                                 //*--------------------------------------------------------*
-                                Dictionary<string, object> workspace = db.Workspaces_GetWorkspaceByWorkspaceID(iSelectedWorkspaceID, userTypes);
+                                System.Data.DataRow workspace = db.Workspaces_GetWorkspaceByWorkspaceID(iSelectedWorkspaceID, userTypes);
                                 // This assumes the workspace row exists and has a settings value;
                                 // if either is missing, the exception ends the worker.
                                 string strWorkspaceSettings = workspace["settings"].ToString();
@@ -451,7 +451,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
                             try
                             {
                                 IrisUser loggedInUser = null;
-                                IAProject originalProject = this.axPlayerController.annotations.currentProject;
+                                PersonalProjectDetails originalProject = this.axPlayerController.annotations.currentProject;
                                 loggedInUser = this.axPlayerController.annotations.loggedInUser;
 
                                 // A new connection is opened on each pass and closed in the

@@ -97,7 +97,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
                         }
                         else if (fe.Name == "Paste")
                         {
-                            if (axPlayerController.annotations.clipboardMode == AXPlayerController.AnnotationClipboardMode.None)
+                            if (axPlayerController.annotations.clipboardMode == CommonControls.Code.MainPlayer.Data.Annotations.eClipBoardMode.NONE)
                             {
                                 fe.IsEnabled = false;
                             }

@@ -53,6 +53,10 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
             public System.Diagnostics.Process process { get; set; }
             public DateTime creationTime { get; set; }
             public string DataExchangeFilename { get; set; }
+            public int projectID { get; set; }
+            public string projectName { get; set; }
+            public string tempDirectory { get; set; }
+            public object thumbnailHolder { get; set; }
 
             /// <summary>
             /// Checks HasExited first, because Kill on an exited process throws.
@@ -138,6 +142,40 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
             }
 
             /// <summary>
+            /// Starts the helper for a project's thumbnail: the project's asset package goes out
+            /// through the temp file, as in CreateThumbnailprocess.
+            /// </summary>
+            public void IACreateThumbnailprocess(int iProjectID, string sProjectName, AssetPackage assets, int iResolution, int iPercentOffset)
+            {
+                projectID = iProjectID;
+                projectName = sProjectName;
+                creationTime = DateTime.Now;
+                this.ThumbnailFileName = null;
+                assetPackage = assets;
+                DataExchangeFilename = System.IO.Path.GetTempFileName();
+
+                using (System.IO.StreamWriter file = new System.IO.StreamWriter(DataExchangeFilename))
+                {
+                    file.WriteLine(assetPackage?.Serialize());
+                }
+
+                process = new System.Diagnostics.Process();
+                process.StartInfo.Arguments = "/outputfilename=\"" + DataExchangeFilename
+                        + "\" /resolution=" + iResolution.ToString()
+                        + " /offset=" + iPercentOffset.ToString()
+                        + " /ParentProcessID=" + Process.GetCurrentProcess().Id.ToString()
+                        + " /ProductInfo=\"" + AXPlayerController.Instance().GenerateProductString().Replace("\"", "\"\"") + "\"";
+                process.StartInfo.FileName = Config.Paths.ApplicationDirectory + "\\AXUtilities.exe";
+                process.StartInfo.CreateNoWindow = true;
+                process.StartInfo.UseShellExecute = false;
+                process.StartInfo.RedirectStandardOutput = true;
+                process.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
+                process.Start();
+                process.PriorityClass = System.Diagnostics.ProcessPriorityClass.BelowNormal;
+                process.BeginOutputReadLine();
+            }
+
+            /// <summary>
             /// Returns true when no process was ever started, so callers polling for completion do
             /// not wait forever.
             /// </summary>
@@ -160,6 +198,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
 
                     this.ThumbnailFileName = jsonObj.GetValue("Filename").ToString();
                     this.FileProperties = jsonObj.GetValue("FileProperties").ToString();
+                    this.tempDirectory = jsonObj["thumbnailLocation"]?.ToString();
                 }
 
                 System.IO.File.Delete(DataExchangeFilename);
@@ -372,19 +411,19 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
             itemCopyImage.Click += CopyImage_Click;
             anContextMenu.Items.Add(itemCopyImage);
 
-            MenuItem itemDelete = new MenuItem { Header = "Delete" };
+            MenuItem itemDelete = new MenuItem { Name = "Delete", Header = "Delete" };
             itemDelete.Click += Delete_Click;
             anContextMenu.Items.Add(itemDelete);
 
-            MenuItem itemCut = new MenuItem { Header = "Cut" };
+            MenuItem itemCut = new MenuItem { Name = "Cut", Header = "Cut" };
             itemCut.Click += Cut_Click;
             anContextMenu.Items.Add(itemCut);
 
-            MenuItem itemCopy = new MenuItem { Header = "Copy" };
+            MenuItem itemCopy = new MenuItem { Name = "Copy", Header = "Copy" };
             itemCopy.Click += Copy_Click;
             anContextMenu.Items.Add(itemCopy);
 
-            MenuItem itemPaste = new MenuItem { Header = "Paste" };
+            MenuItem itemPaste = new MenuItem { Name = "Paste", Header = "Paste" };
             itemPaste.Click += Paste_Click;
             anContextMenu.Items.Add(itemPaste);
 

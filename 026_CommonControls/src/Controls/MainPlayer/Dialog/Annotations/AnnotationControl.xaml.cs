@@ -118,7 +118,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
             axPlayerController.AfterLoadFileEvent += AxPlayerController_AfterLoadFileEvent;
             PreviewMouseDown += Annotation_PreviewMouseDown;
             axPlayerController.annotations.annotationDrawing = this;
-            SizeChanged += AnnotationDrawing_SizeChanged;
+            SizeChanged += UserControl_SizeChanged;
             Loaded += AnnotationControl_Loaded;
             axPlayerController.ShowPlayerEvent += AxPlayerController_ShowPlayerEvent;
             
