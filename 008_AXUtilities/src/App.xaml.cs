@@ -423,7 +423,7 @@ namespace AXUtilities
                 if (prodInfo != null)
                     tempPlayer = CommonControls.Code.MainPlayer.Data.AXPlayerController.Instance(OCX, true, null);
                 else
-                    tempPlayer = new CommonControls.Code.MainPlayer.Data.AXPlayerWrapper(OCX, true, false, CommonControls.Code.MainPlayer.Data.AXPlayerWrapper.AXPlayerInstanceType.PLAYER_PRIMARY);
+                    tempPlayer = new CommonControls.Code.MainPlayer.Data.AXPlayerWrapper(OCX, true, false, CommonControls.Code.MainPlayer.Data.AXPlayerWrapper.AXPlayerInstanceType.Main);
 
                 licMgr.SetLicensedOptionsForAXUtilties();
 
@@ -574,7 +574,7 @@ namespace AXUtilities
 
             InitPlayer();
             tempPlayer.LoadFile(asset);
-            tempPlayer.OverlaySetDisable(CommonControls.Code.MainPlayer.Data.AXPlayerWrapper.OverlayFlag.kOverlayAll);
+            tempPlayer.OverlaySetDisable(CommonControls.Code.MainPlayer.Data.AXPlayerWrapper.OverlayFlag.Enable);
             ParseTimeCodeToFrameFile(sListOfTimecodesFilename, sOutputFilename);
         }
 
@@ -582,7 +582,7 @@ namespace AXUtilities
         {
             InitPlayer();
             tempPlayer.LoadFile(asset);
-            tempPlayer.OverlaySetDisable(CommonControls.Code.MainPlayer.Data.AXPlayerWrapper.OverlayFlag.kOverlayAll);
+            tempPlayer.OverlaySetDisable(CommonControls.Code.MainPlayer.Data.AXPlayerWrapper.OverlayFlag.Enable);
             return tempPlayer.assetMetadata;
         }
 
@@ -615,7 +615,7 @@ namespace AXUtilities
                                         // Each field goes through Int16. The nearest frame is
                                         // searched. One bad line throws and abandons the rest of
                                         // the file, keeping the lines already written.
-                                        long iFrameNumber = tempPlayer.SearchTC(Convert.ToInt16(tcBits[0]), Convert.ToInt16(tcBits[1]), Convert.ToInt16(tcBits[2]), Convert.ToInt16(tcBits[3]), CommonControls.Code.MainPlayer.Data.AXPlayerWrapper.SearchTC_Mode.kSearchMode_nearest, false);
+                                        long iFrameNumber = tempPlayer.SearchTC(Convert.ToInt16(tcBits[0]), Convert.ToInt16(tcBits[1]), Convert.ToInt16(tcBits[2]), Convert.ToInt16(tcBits[3]), CommonControls.Code.MainPlayer.Data.AXPlayerWrapper.SearchTC_Mode.TCR_BLOCKING, false);
 
                                         // The output line is "id,frame", for example "7,1500".
                                         w.WriteLine(bits[0].Trim() + "," + iFrameNumber.ToString());
@@ -647,7 +647,7 @@ namespace AXUtilities
             // Further progress comes from the subtitle progress event.
             Console.WriteLine("Decoding=-100%");
             tempPlayer.LoadFile(asset);
-            tempPlayer.OverlaySetDisable(CommonControls.Code.MainPlayer.Data.AXPlayerWrapper.OverlayFlag.kOverlayAll);
+            tempPlayer.OverlaySetDisable(CommonControls.Code.MainPlayer.Data.AXPlayerWrapper.OverlayFlag.Enable);
             Console.WriteLine("Decoding=0%");
             tempPlayer.PreProcessSubtitles(sFilename, sOutDir, sCacheDir);
         }
@@ -667,8 +667,8 @@ namespace AXUtilities
                 asset.enableEmbeddedSubtitle = false;
 
                 tempPlayer.LoadFile(asset);
-                tempPlayer.OverlaySetDisable(CommonControls.Code.MainPlayer.Data.AXPlayerWrapper.OverlayFlag.kOverlayAll);
-                tempPlayer.OverlaySetDisable(CommonControls.Code.MainPlayer.Data.AXPlayerWrapper.OverlayFlag.kOverlayAnnotation);
+                tempPlayer.OverlaySetDisable(CommonControls.Code.MainPlayer.Data.AXPlayerWrapper.OverlayFlag.Enable);
+                tempPlayer.OverlaySetDisable(CommonControls.Code.MainPlayer.Data.AXPlayerWrapper.OverlayFlag.Annotation);
 
                 // Play followed by Pause makes the player render a frame and stay paused for
                 // seeking.
@@ -696,8 +696,8 @@ namespace AXUtilities
             // check ReturnCode before generating thumbnails.
             if (loadResult.ReturnCode == 0)
             {
-                tempPlayer.OverlaySetDisable(CommonControls.Code.MainPlayer.Data.AXPlayerWrapper.OverlayFlag.kOverlayAll);
-                tempPlayer.OverlaySetDisable(CommonControls.Code.MainPlayer.Data.AXPlayerWrapper.OverlayFlag.kOverlayAnnotation);
+                tempPlayer.OverlaySetDisable(CommonControls.Code.MainPlayer.Data.AXPlayerWrapper.OverlayFlag.Enable);
+                tempPlayer.OverlaySetDisable(CommonControls.Code.MainPlayer.Data.AXPlayerWrapper.OverlayFlag.Annotation);
 
                 tempPlayer.Play();
                 tempPlayer.Pause();
@@ -759,7 +759,7 @@ namespace AXUtilities
                 if (iOffset < tempPlayer.totalFrames)
                 {
                     // capture bitmap
-                    string sJpgFilename = tempPlayer.GetScreenBitmap(CommonControls.Code.MainPlayer.Data.AXPlayerController.eScreenGrabMode.eScreenGrabMode_VIDEO);
+                    string sJpgFilename = tempPlayer.GetScreenBitmap(CommonControls.Code.MainPlayer.Data.AXPlayerController.eScreenGrabMode.ACTUAL_SIZE);
 
                     System.Drawing.Bitmap resImg = null;
 

@@ -5,7 +5,6 @@ using System.Net.Security;
 using System.Security.Cryptography.X509Certificates;
 using CommonControls.Code.API.Controllers;
 using CommonControls.Code.MainPlayer.Data;
-using CommonControls.WebUtils;
 using Newtonsoft.Json;
 using IXVELIO.DataTypeHandle;
 using IXVELIO.ProgramPattern;
@@ -158,7 +157,7 @@ namespace IrisWebServerFromDotNetUtil.Code.ActiveDirectory
 
             result.CredentialsForLogging = GetGroupsResult.Credentials_ForLogging.Create(credentials);
 
-            IXVELIO.Util.ActiveDirectory.GetGroupsResult activeDirectoryResult = ActiveDirectoryUtils.GetAllIrisGroupsByUser(credentials.host, credentials.port_no, credentials.use_ssl, credentials.username, credentials.password, param.search, param.objectGUIDs, maxNoOfGroups: param.maxNoOfGroups.HasValue ? param.maxNoOfGroups.Value : 0);
+            IXVELIO.Util.ActiveDirectory.GetGroupsResult activeDirectoryResult = ActiveDirectoryUtils.GetAllIrisGroupsByUser(credentials.host, credentials.port_no, credentials.use_ssl, credentials.username, credentials.password, param.search, param.objectGUIDs, param.maxNoOfGroups.HasValue ? param.maxNoOfGroups.Value : 0);
 
 
             if (activeDirectoryResult == null || !activeDirectoryResult.success)
@@ -200,11 +199,11 @@ namespace IrisWebServerFromDotNetUtil.Code.ActiveDirectory
 
             IXVELIO.Util.ActiveDirectory.GetGroupsByUserResult activeDirectoryResult = ActiveDirectoryUtils.GetIrisGroupsByUser(logger, credentials.host, credentials.port_no, credentials.use_ssl, credentials.username, credentials.password, false);
 
-            if (activeDirectoryResult == null || activeDirectoryResult.result != IXVELIO.Util.ActiveDirectory.GetGroupsByUserResult.Result.OK)
+            if (activeDirectoryResult == null || activeDirectoryResult.result != IXVELIO.Util.ActiveDirectory.GetGroupsByUserResult.Result.SUCCESS)
             {
                 result.ErrorCode = GetGroupsByUserResult.eErrorCode.ACTIVE_DIRECTORY_REQUEST_FAIL;
 
-                if (activeDirectoryResult != null && activeDirectoryResult.result == IXVELIO.Util.ActiveDirectory.GetGroupsByUserResult.Result.USER_NOT_FOUND)
+                if (activeDirectoryResult != null && activeDirectoryResult.result == IXVELIO.Util.ActiveDirectory.GetGroupsByUserResult.Result.CANNOT_FIND_USER)
                 {
                     result.ErrorCode = GetGroupsByUserResult.eErrorCode.CANNOT_FIND_USER;
                 }
@@ -294,7 +293,7 @@ namespace IrisWebServerFromDotNetUtil.Code.ActiveDirectory
 
                     if (activeDirectoryCredentials == null || StringExtensions.IsNullOrEmpty(activeDirectoryCredentials.username, true) || StringExtensions.IsNullOrEmpty(activeDirectoryCredentials.password, true))
                     {
-                        result.authenticateResult = new IXVELIO.Util.ActiveDirectory.GetGroupsByUserResult { result = IXVELIO.Util.ActiveDirectory.GetGroupsByUserResult.Result.NO_QUERY_CREDENTIALS };
+                        result.authenticateResult = new IXVELIO.Util.ActiveDirectory.GetGroupsByUserResult { result = IXVELIO.Util.ActiveDirectory.GetGroupsByUserResult.Result.COULD_NOT_GET_AD_CREDENTIALS_FOR_USERNAME_IS_AUTHENTICATED };
                         result.Success = true;
                         return result;
                     }

@@ -1,6 +1,6 @@
 using CommonControls.Code.MainPlayer.AnnotationProject.QCReport.Data;
 using CommonControls.Code.MainPlayer.Data;
-using CommonControls.Code.MainPlayer.Data.AssetMetadata;
+using static CommonControls.Code.MainPlayer.Data.AssetMetadata;
 using IWLib = IrisWebServerLibrary;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -30,7 +30,7 @@ namespace IrisWebServerFromDotNetUtil.Code.Annotations
             public string timecode_end { get; set; }
             public DateTime? creation_date { get; set; }
             public int priority { get; set; }
-            public Annotation.ANNOTATION_TYPE type { get; set; }
+            public CommonControls.Code.MainPlayer.Data.Annotation.ANNOTATION_TYPE type { get; set; }
             public string segment_data { get; set; }
 
             public AnnotationTimeReference position_reference_type { get; set; }
@@ -105,7 +105,7 @@ namespace IrisWebServerFromDotNetUtil.Code.Annotations
                     var video = projData.VideoInfo.Videos.First();
                     double fps_perFile = VideoMaths.GetExactFrameRate(video.frame_rate);
 
-                    string dropframe = projData.GeneralInfo.drop_frame == Timecode.DropFrameMode.YES ? "true" : "false";
+                    string dropframe = projData.GeneralInfo.drop_frame == Timecode.DropFrameMode.DropFrame ? "true" : "false";
 
                     string start_timecode_track2 = null;
                     var timecodes = projData.TimecodeInfo?.TimecodeTracks;
@@ -121,25 +121,25 @@ namespace IrisWebServerFromDotNetUtil.Code.Annotations
                     {
                         var result2
                         = GetAnnotationTimings(
-                            rawFrameNumber      : ann.frame_number,
-                            rawFrameNumberEnd   : ann.frame_number_end,
-                            rawTimecode         : ann.timecode,
-                            rawTimecodeEnd      : ann.timecode_end,
-                            rawTime             : ann.time,
-                            rawTimeEnd          : ann.time_end,
-                            recordedTime        : recorded_time_track2_in_fps,
-                            fps                 : fps_perFile,
-                            dropFrame           : dropframe == "true"
+                            ann.frame_number?.ToString(),
+                            ann.frame_number_end?.ToString(),
+                            ann.timecode,
+                            ann.timecode_end,
+                            ann.time,
+                            ann.time_end,
+                            recorded_time_track2_in_fps,
+                            fps_perFile,
+                            dropframe == "true"
                         );
 
-                        ann.frame_number     = result2.frame_number;
-                        ann.frame_number_end = result2.frame_number_end;
-                        ann.timecode         = result2.timecode;
-                        ann.timecode_end     = result2.timecode_end;
-                        ann.time             = result2.time;
-                        ann.time_end         = result2.time_end;
+                        ann.frame_number     = result2.lFrameNumberStart;
+                        ann.frame_number_end = result2.lFrameNumberEnd;
+                        ann.timecode         = result2.sTimecodeStart;
+                        ann.timecode_end     = result2.sTimecodeEnd;
+                        ann.time             = result2.sTimeStart;
+                        ann.time_end         = result2.sTimeEnd;
 
-                        ann.position_reference_type = result2.reference;
+                        ann.position_reference_type = result2.annotationReference;
                     }
                 }
                 catch(Exception e)

@@ -221,9 +221,9 @@ namespace IrisWebServerFromDotNetUtil.Code.Iris
 
                 logger.Log("Login result code: " + authRes.loginResult.ToString(), Logger.LogState.Info, true, null, "Authentication");
 
-               if (resultCode != ELOGINRESULT.OK)
+               if (resultCode != ELOGINRESULT.SUCCESS)
                 {
-                    if (resultCode == ELOGINRESULT.USER_BELONGS_TO_MULTIPLE_GROUPS_TRY_LOGINPREFERENCE && !authRes.Groups.IsNullOrEmpty())
+                    if (resultCode == ELOGINRESULT.NO_GROUP_SELECTED && !authRes.Groups.IsNullOrEmpty())
                     {
                         aResult.Groups = authRes.Groups.Select(g => new AuthenticationResult.GroupData()
                         { id = g.ID, name = g.Name }).ToList();
@@ -417,7 +417,7 @@ namespace IrisWebServerFromDotNetUtil.Code.Iris
                 result.RawAuthenticateResult = resObj;
                 result.LoginResult = resultCode;
 
-                if (resultCode != ELOGINRESULT.OK)
+                if (resultCode != ELOGINRESULT.SUCCESS)
                 {
                     logger.Log("Iris_Authenticate__for_getting_hardware_license_from_server - Failed to authenticate", Logger.LogState.Error, true, null, "Authentication");
                     throw new Exception("Failed to authenticate");

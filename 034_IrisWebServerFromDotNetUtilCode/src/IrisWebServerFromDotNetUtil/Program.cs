@@ -1,22 +1,14 @@
 using CommandLine;
-#if WITH_026 // needs 026 (CommonControls player code): see the .csproj
 using CommonControls.Code.MainPlayer.Data;
-#endif
 using static IrisServer.ServerSettingsHelper;
 using IrisWebServerFromDotNetUtil.Code.ActiveDirectory;
-#if WITH_026 // needs 026 (CommonControls player code): see the .csproj
 using IrisWebServerFromDotNetUtil.Code.Annotations;
-#endif
 using IrisWebServerFromDotNetUtil.Code.FTP;
-#if WITH_026 // needs 026 (CommonControls player code): see the .csproj
 using IrisWebServerFromDotNetUtil.Code.Iris;
 using static IrisWebServerFromDotNetUtil.Code.Iris.AuthenticationManger;
-#endif
 using IrisWebServerFromDotNetUtil.Code.License;
-#if WITH_026 // needs 026 (CommonControls player code): see the .csproj
 using IrisWebServerFromDotNetUtil.Code.QCReport;
 using IrisWebServerFromDotNetUtil.Code.SegmentData;
-#endif
 using IrisWebServerFromDotNetUtil.Code.Server;
 using IrisWebServerLibrary.Backup;
 using IrisWebServerLibrary.ClientApplication;
@@ -83,7 +75,7 @@ namespace IrisWebServerFromDotNetUtil
 			{
 				try
 				{
-					Console.WriteLine(JsonConvert.SerializeObject(ActiveDirectorySettings.Decode(JsonConvert.DeserializeObject<ActiveDirectory_DecodeData>(Base64Helper.GetBase64DecodeStringIfAvailable(opt.ActiveDirectorySettings_Decode)).strValue)));
+					Console.WriteLine(JsonConvert.SerializeObject(IrisWebServerFromDotNetUtil.Code.ActiveDirectory.ActiveDirectorySettings.Decode(JsonConvert.DeserializeObject<ActiveDirectory_DecodeData>(Base64Helper.GetBase64DecodeStringIfAvailable(opt.ActiveDirectorySettings_Decode)).strValue)));
 				}
 				catch (Exception) { }
 			}
@@ -91,7 +83,7 @@ namespace IrisWebServerFromDotNetUtil
 			{
 				try
 				{
-					Console.WriteLine(ActiveDirectorySettings.Encode(JsonConvert.DeserializeObject<ActiveDirectorySettings.Data>(Base64Helper.GetBase64DecodeStringIfAvailable(opt.ActiveDirectorySettings_Encode))));
+					Console.WriteLine(IrisWebServerFromDotNetUtil.Code.ActiveDirectory.ActiveDirectorySettings.Encode(JsonConvert.DeserializeObject<IrisWebServerFromDotNetUtil.Code.ActiveDirectory.ActiveDirectorySettings.Data>(Base64Helper.GetBase64DecodeStringIfAvailable(opt.ActiveDirectorySettings_Encode))));
 				}
 				catch (Exception) { }
 			}
@@ -140,7 +132,6 @@ namespace IrisWebServerFromDotNetUtil
 				}
 				catch (System.Exception) { }
 			}
-#if WITH_026 // needs 026 (CommonControls player code): see the .csproj
 			else if (!String.IsNullOrEmpty(opt.ActiveDirectory_GetGroupList))
 			{
 				try
@@ -234,7 +225,6 @@ namespace IrisWebServerFromDotNetUtil
 				}
 				catch (Exception) { }
 			}
-#endif
 			else if (!opt.PasswordResetForUserEmail.IsNullOrEmpty(true))
 			{
 				try
@@ -283,7 +273,6 @@ namespace IrisWebServerFromDotNetUtil
 				}
 				catch (Exception) { }
 			}
-#if WITH_026 // needs 026 (CommonControls player code): see the .csproj
 			else if (!opt.ParseQCReports.IsNullOrEmpty(true))
 			{
 				try
@@ -310,7 +299,6 @@ namespace IrisWebServerFromDotNetUtil
 				}
 				catch (Exception) { }
 			}
-#endif
 			else if (!opt.CurioAPISettingsUpdateToNginx.IsNullOrEmpty(true))
 			{
 				try
@@ -367,7 +355,6 @@ namespace IrisWebServerFromDotNetUtil
 				}
 				catch (Exception) { }
 			}
-#if WITH_026 // needs 026 (CommonControls player code): see the .csproj
 			else if (!String.IsNullOrEmpty(opt.GenerateQCReport))
 			{
 				try
@@ -392,7 +379,6 @@ namespace IrisWebServerFromDotNetUtil
 				}
 				catch (Exception) { }
 			}
-#endif
 			else if (!String.IsNullOrEmpty(opt.UpdateNginxPortNo))
 			{
 				try
@@ -426,7 +412,6 @@ namespace IrisWebServerFromDotNetUtil
 
 			// Temp directory cleanup runs on a background task that Main does not wait for, so it
 			// may not finish before the process exits.
-#if WITH_026 // needs 026 (CommonControls player code): see the .csproj
 			Task.Run(() =>
 			{
 				try
@@ -435,7 +420,6 @@ namespace IrisWebServerFromDotNetUtil
 				}
 				catch (Exception) { }
 			});
-#endif
 		}
 
 		/// <summary>
@@ -595,7 +579,6 @@ namespace IrisWebServerFromDotNetUtil
 		/// Limits IrisUser serialisation to writable properties; other types use the default
 		/// contract.
 		/// </summary>
-#if WITH_026 // needs 026 (CommonControls player code): see the .csproj
 		class IrisUserJsonResolver : DefaultContractResolver
 		{
 			protected override IList<JsonProperty> CreateProperties(Type type, MemberSerialization memberSerialization)
@@ -607,6 +590,5 @@ namespace IrisWebServerFromDotNetUtil
 				else return base.CreateProperties(type, memberSerialization);
 			}
 		}
-#endif
 	}
 }

@@ -1,4 +1,4 @@
-using CommonControls.Code.MainPlayer.Data.Authentication;
+using static CommonControls.Code.MainPlayer.Data.Authentication;
 using CommonControls.Code.MainPlayer.Database;
 using IrisWebServerLibrary.Database;
 using Newtonsoft.Json;
@@ -78,7 +78,7 @@ namespace IrisWebServerFromDotNetUtil.Code.License
                 // The database connection is built from the shared ConnectionManager credentials
                 // on every call; any failure to connect or query lands in the catch below as
                 // FAIL_TO_GET_STATS.
-                var statsData = Authentication.GetLoggedInUsersForEachProduct(new cPostGresDatabase(creds.Host, creds.Port.ToString(),
+                var statsData = CommonControls.Code.MainPlayer.Data.Authentication.GetLoggedInUsersForEachProduct(new cPostGresDatabase(creds.Host, creds.Port.ToString(),
                     creds.UserName, creds.Password, false, false), param.server_id);
                 
                 // When the lookup returns null or no licences, Stats is set as returned and

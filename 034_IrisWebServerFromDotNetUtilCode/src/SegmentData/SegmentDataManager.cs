@@ -112,7 +112,7 @@ namespace IrisWebServerFromDotNetUtil.Code.SegmentData
                     }).ToList();
                 }
 
-                var dataDetectionTypes = param.segmentDataTypesJson;
+                var dataDetectionTypes = param.segmentDataTypesJson.IsNullOrEmpty(false) ? null : JsonConvert.DeserializeObject<AnnotationsXML.DataDetectionTypes>(param.segmentDataTypesJson);
 
                 AnnotationMergeOptions importOptions = param.filePathWithOptions.importOptions;
 

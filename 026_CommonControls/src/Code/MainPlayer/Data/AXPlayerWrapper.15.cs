@@ -445,6 +445,8 @@ namespace CommonControls.Code.MainPlayer.Data{
             LineRangeMarkers = 131072,
             MediaMatchResults = 262144,
             ForceWatermark = 524288,
+            // AXUtilities turns this off with the others before grabbing frames; the player has no annotation bit of its own.
+            Annotation = 1048576,
         }
         /// <summary>
         /// Members have no explicit values, so Ready = 0 is the default value.
