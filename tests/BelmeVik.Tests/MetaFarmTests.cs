@@ -5,6 +5,7 @@ using BelmeVik.RestAPI.Admin;
 using BelmeVik.RestAPI.Harvester;
 using Newtonsoft.Json.Linq;
 using Xunit;
+using CurioAPI.Tests;
 
 namespace BelmeVik.Tests
 {

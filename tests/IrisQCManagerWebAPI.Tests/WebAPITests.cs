@@ -3,6 +3,7 @@ using System.Text.RegularExpressions;
 using IrisQCManagerWebAPI.Data;
 using Xunit;
 using ReturnCode = IrisQCManagerWebAPI.IrisQCWebAPIClient.APIResponse.APIResult.APIReturnCode;
+using CurioAPI.Tests;
 
 namespace IrisQCManagerWebAPI.Tests
 {

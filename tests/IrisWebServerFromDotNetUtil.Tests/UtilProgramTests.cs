@@ -189,27 +189,6 @@ namespace IrisWebServerFromDotNetUtil.Tests
             }
         }
 
-        [Fact(Skip = "026's Data.Annotations holds a field of the WPF MainPlayer type, which Mono cannot load: Authenticate ends with that load error")]
-        public void IrisAuthenticateAcceptsTheRightPasswordOnly()
-        {
-            // Every JSON object reads as a file reference, so the parameters go in a file, as the web server sends them.
-            string login = NewUser("right-pw");
-            JObject Authenticate(string password)
-            {
-                string file = Path.Combine(fixture.WorkDir, Unique("auth") + ".json");
-                File.WriteAllText(file, B64(new { username = login, password = new CredentialsEncryptor().Encrypt(password) }));
-                return JObject.Parse(Run("--Iris_Authenticate", B64(new { paramsFilePath = file })).output);
-            }
-            JObject good = Authenticate("right-pw");
-            Assert.True((bool)good["Success"], good.ToString());
-            Assert.Equal(login, (string)good["User"]["login"]);
-
-            JObject wrong = Authenticate("wrong-pw");
-            Assert.False((bool)wrong["Success"]);
-            Assert.Equal(2, (int)wrong["ErrorCode"]); // LOGIN_FAIL
-            Assert.NotEqual(0, (int)wrong["LoginResult"]); // not SUCCESS
-        }
-
         [Fact]
         public void ClientAppServerSettingsAreEncryptedForTheClient()
         {
