@@ -20,9 +20,7 @@ namespace CommonControls.Tests
         {
             File.WriteAllText(Path.Combine(dir, "mi.xml"), "<MediaInfo xmlns=\"https://mediaarea.net/mediainfo\"><media>" + tracks + "</media></MediaInfo>\n");
             var script = Path.Combine(dir, "mediainfo.sh");
-            // It ends its lines and stays a moment after printing: RunProcess takes the lines it has read
-            // when the process ends.
-            File.WriteAllText(script, "#!/bin/sh\ncat '" + Path.Combine(dir, "mi.xml") + "'\nsleep 0.3\n");
+            File.WriteAllText(script, "#!/bin/sh\ncat '" + Path.Combine(dir, "mi.xml") + "'\n");
             Process.Start("chmod", "+x " + script).WaitForExit();
             Config.Paths.MediaInfo = script;
         }

@@ -133,10 +133,13 @@ namespace IXVELIO.Util
 
                     if (waitForExit)
                     {
-                        // With asynchronous reading, output captured after this wait may still be
-                        // arriving; the strings are taken as they stand now.
                         if (process.WaitForExit(timeout.Value))
                         {
+                            // The wait with no timeout also waits for the asynchronous readers to
+                            // reach the end of the output.
+                            if (readASync)
+                                process.WaitForExit();
+
                             result.output = output.ToString();
                             result.error = error.ToString();
 
