@@ -18,17 +18,27 @@ namespace CommonControls.Code.MainPlayer.ApplicationSettings
         /// Shared mutable static list: any caller can add, remove or reorder entries, and the
         /// change is seen by every user of the list for the rest of the process.
         /// </summary>
-        public static List<Color> AUDIOPHASE_PREDEFINED_COLORS = new List<Color>()
+        public static List<Color> AUDIOPHASE_PREDEFINED_COLORS
         {
-            Color.FromRgb(255, 255, 0),
-            Color.FromRgb(0, 255, 255),
-            Color.FromRgb(0, 255, 0),
-            Color.FromRgb(255, 0, 255),
-            Color.FromRgb(255, 0, 0),
-            Color.FromRgb(0, 0, 255),
-            Color.FromRgb(128, 255, 128),
-            Color.FromRgb(128, 128, 255),
-        };
+            get { return AudioPhasePredefinedColors.list; }
+            set { AudioPhasePredefinedColors.list = value; }
+        }
+
+        // A class of its own, so that AppSettings loads without WPF's Color (made on first use).
+        private static class AudioPhasePredefinedColors
+        {
+            internal static List<Color> list = new List<Color>()
+            {
+                Color.FromRgb(255, 255, 0),
+                Color.FromRgb(0, 255, 255),
+                Color.FromRgb(0, 255, 0),
+                Color.FromRgb(255, 0, 255),
+                Color.FromRgb(255, 0, 0),
+                Color.FromRgb(0, 0, 255),
+                Color.FromRgb(128, 255, 128),
+                Color.FromRgb(128, 128, 255),
+            };
+        }
 
 
         /// <summary>
