@@ -6,12 +6,15 @@ rows = []
 for proj in sorted(glob.glob("[0-9][0-9][0-9]_*/*.csproj")):
     part = proj.split("/")[0]
     why = ""
-    for line in open(proj, encoding="utf-8"):
+    text = open(proj, encoding="utf-8").read()
+    # A file removed from one item type and included as another (App.xaml) is in the build.
+    included = set(re.findall(r'<(?:Compile|Page|ApplicationDefinition) Include="([^"]+)"', text))
+    for line in text.splitlines():
         m = re.search(r"<!--\s*(.*?)\s*-->", line)
         if m:
             why = m.group(1)
         m = re.search(r'<(Compile|Page|ApplicationDefinition) Remove="([^"]+)"', line)
-        if m and not (m.group(1) == "Compile" and m.group(2).endswith(".xaml.cs")):
+        if m and m.group(2) not in included and not (m.group(1) == "Compile" and m.group(2).endswith(".xaml.cs")):
             rows.append(f"| {part} | `{m.group(2)}` | {why.replace('|', '/')} |")
 readme = open("README.md", encoding="utf-8").read()
 head, sep, _ = readme.partition("## Left out of the build\n")
