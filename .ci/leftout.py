@@ -14,7 +14,9 @@ for proj in sorted(glob.glob("[0-9][0-9][0-9]_*/*.csproj")):
         if m:
             why = m.group(1)
         m = re.search(r'<(Compile|Page|ApplicationDefinition) Remove="([^"]+)"', line)
-        if m and m.group(2) not in included and not (m.group(1) == "Compile" and m.group(2).endswith(".xaml.cs")):
+        # A code-behind is listed apart only when its page stays in the build.
+        if m and m.group(2) not in included and not (m.group(1) == "Compile" and m.group(2).endswith(".xaml.cs")
+                                                      and f'Page Remove="{m.group(2)[:-3]}"' in text):
             rows.append(f"| {part} | `{m.group(2)}` | {why.replace('|', '/')} |")
 readme = open("README.md", encoding="utf-8").read()
 head, sep, _ = readme.partition("## Left out of the build\n")

@@ -39,6 +39,11 @@ create table if not exists users_whitelist (id serial primary key, email text no
 
 create table if not exists proxy_frames (frame_id bigserial primary key, frame bytea);
 
+create table if not exists dockinglayout (id serial primary key, description text, layout_json text, user_id int);
+
+create table if not exists dockinglayout_group_share (id serial primary key, dockinglayout_id int not null references
+  dockinglayout(id) on update cascade on delete cascade, group_id int not null);
+
 -- Runs a program on the database host and returns its exit code.
 create or replace function CallImportPLIC(path text, executable text) returns int as $$
 declare
@@ -83,9 +88,11 @@ alter table projectmembers add column if not exists rights_id int;
 alter table groups add column if not exists type int not null default 0;
 alter table groups add column if not exists permissions int not null default 0;
 alter table groups add column if not exists environment_profile text;
+alter table groups add column if not exists docking_layout text;
 alter table projects add column if not exists environmentprofile_preset_id int references environmentprofiles_presets(id)
   on delete set null;
 alter table projects add column if not exists qc_result json;
+alter table projects add column if not exists project_data json;
 alter table workspaces add column if not exists audio_routing json;
 alter table workspacemembers add column if not exists settings text;
 alter table messages add column if not exists messaging_group_id int references messaginggroups(messaging_group_id)

@@ -392,7 +392,7 @@ namespace IrisDB
         /// </summary>
         public void PrepareIrisDB()
         {
-            Assembly assembly = GetType().Assembly;
+            Assembly assembly = typeof(cPostGresDatabase).Assembly;
             String resourceName = assembly.GetName().Name + ".resources.irisdb.sql";
             string sSQL = "";
             using (System.IO.Stream stream = assembly.GetManifestResourceStream(resourceName))

@@ -15,6 +15,8 @@ namespace CommonControls.Tests
         public AnnotationProjectTests()
         {
             Directory.CreateDirectory(dir);
+            // As 008's AXUtilities does: the temp folder is given, not read from the app settings.
+            CommonControls.Code.MainPlayer.ApplicationSettings.Config.Paths.OverriddenAppTempParentDirectory = Path.GetTempPath();
         }
 
         public void Dispose()

@@ -1,8 +1,12 @@
 using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Data;
 using System.Linq;
 using CommonControls.Code.MainPlayer.ApplicationSettings;
+using CommonControls.Code.MainPlayer.Data;
 using CommonControls.Code.MainPlayer.Database;
+using CommonControls.Code.MainPlayer.EnvironmentManager.Data;
 using Xunit;
 
 namespace CommonControls.Tests
@@ -16,17 +20,21 @@ namespace CommonControls.Tests
     {
         public cPostGresDatabase Db { get; private set; }
         public int UserID { get; private set; }
+        public int GroupID { get; private set; }
 
         public PlayerDatabase()
         {
             IrisDB.cPostGresDatabase.Reset();
-            Db = new cPostGresDatabase(Get("PGHOST"), Get("PGPORT"), Get("PGUSER"), Get("PGPASSWORD"), true, true);
+            // Mono's WCF (the instance-sync test) can leave an ambient transaction on a pool thread
+            // that Npgsql would enlist in; the database is built outside of any.
+            using (new System.Transactions.TransactionScope(System.Transactions.TransactionScopeOption.Suppress))
+                Db = new cPostGresDatabase(Get("PGHOST"), Get("PGPORT"), Get("PGUSER"), Get("PGPASSWORD"), true, true);
             Db.BeginTransaction();
             Db.Setup();
             Db.PrepareIrisDB();
             Db.Commit();
-            int groupID = Convert.ToInt32(Db.Groups_GetGroups().Rows[0]["group_id"]);
-            UserID = Db.Users_InsertUser(1, groupID, "reviewer@example.com", "reviewer@example.com", "secret", IrisDB.cPostGresDatabase.AllPrivileges);
+            GroupID = Convert.ToInt32(Db.Groups_GetGroups().Rows[0]["group_id"]);
+            UserID = Db.Users_InsertUser(1, GroupID, "reviewer@example.com", "reviewer@example.com", "secret", IrisDB.cPostGresDatabase.AllPrivileges);
         }
 
         static string Get(string name)
@@ -44,7 +52,12 @@ namespace CommonControls.Tests
         }
     }
 
-    public class PlayerDatabaseTests : IClassFixture<PlayerDatabase>
+    // One database for the classes that use it, built once.
+    [CollectionDefinition("PlayerDatabase")]
+    public class PlayerDatabaseCollection : ICollectionFixture<PlayerDatabase> { }
+
+    [Collection("PlayerDatabase")]
+    public class PlayerDatabaseTests
     {
         readonly PlayerDatabase fixture;
         cPostGresDatabase db => fixture.Db;
@@ -52,6 +65,55 @@ namespace CommonControls.Tests
         public PlayerDatabaseTests(PlayerDatabase fixture)
         {
             this.fixture = fixture;
+        }
+
+        // A workspace of the reviewer's with one project in it, as the player creates them.
+        int NewProject(string name, out int workspaceID)
+        {
+            workspaceID = Convert.ToInt32(db.Workspace_CreateWorkspace(name + " " + Guid.NewGuid().ToString("N"), IrisDB.cPostGresDatabase.AllPrivileges, -1, fixture.UserID, null, 1)["ws_id"]);
+            return Convert.ToInt32(db.InsertProjectBasedOnAssetsIntoWorkspace("[]", name, 1, fixture.UserID, workspaceID, false, 0)["proj_id"]);
+        }
+
+        [Fact]
+        public void ProjectIsCreatedWithMembersAndReopened()
+        {
+            int projectID = NewProject("Feature", out _);
+            int memberID = db.Users_InsertUser(1, fixture.GroupID, "member", "member." + Guid.NewGuid().ToString("N") + "@example.com", "secret", IrisDB.cPostGresDatabase.AllPrivileges);
+            db.ProjectMembers_AddAndRemoveProjectMembers(projectID, new List<IrisUser> { new IrisUser() { ID = memberID, rights = 3 } }, null);
+
+            var members = db.ProjectMembers_GetMembersByProjectID(projectID).Rows.Cast<DataRow>().ToDictionary(r => Convert.ToInt32(r["member_id"]), r => Convert.ToInt32(r["user_rights"]));
+            Assert.Equal(3, members[memberID]);
+            Assert.Contains(fixture.UserID, members.Keys);
+            // The member opens the project: its details come back for that member.
+            Assert.Equal(projectID, Convert.ToInt32(db.Project_GetProjectDetailsAndPersonalProjectDetails(projectID, memberID, false).Rows.Cast<DataRow>().Single()["project_id"]));
+
+            // Removing the member leaves the owner alone.
+            db.ProjectMembers_AddAndRemoveProjectMembers(projectID, null, new[] { memberID });
+            Assert.Equal(new[] { fixture.UserID }, db.ProjectMembers_GetMembersByProjectID(projectID).Rows.Cast<DataRow>().Select(r => Convert.ToInt32(r["member_id"])));
+        }
+
+        [Fact]
+        public void ProjectIsMovedToAnotherWorkspace()
+        {
+            int projectID = NewProject("Trailer", out int fromID);
+            NewProject("Other", out int toID);
+
+            db.Workspace_ReparentProjects(new ObservableCollection<BaseNode> { new BaseNode() { ID = projectID } }, new WorkspaceNode() { ID = toID }, fixture.UserID);
+
+            Assert.Equal(toID, db.GetWorkspaceIDFromProjectID(projectID));
+            Assert.Empty(db.GetProjectsFromWorkspace(fromID).Rows);
+        }
+
+        [Fact]
+        public void EnvironmentProfileIsSavedAndReadBack()
+        {
+            var data = new EnvironmentData() { DockingLayout = new EnvironmentData.DockingLayoutSetting() { layoutXML = "<LayoutRoot />" } };
+            var saved = db.EnvironmentProfile_SaveNew(fixture.UserID, new IrisDB.cPostGresDatabase.EnvironmentProfile_Data() { description = "Grading ", data_json = data.Serialize() });
+            Assert.Equal(IrisDB.cPostGresDatabase.EnvironmentProfile_SaveProfileResult.State.SUCCESS, saved.state);
+
+            var profile = db.EnvironmentProfile_GetProfile(fixture.UserID, null, saved.saveNewID.Value);
+            Assert.Equal("Grading", profile.description);
+            Assert.Equal("<LayoutRoot />", EnvironmentData.Deserialize(profile.data_json).DockingLayout.layoutXML);
         }
 
         [Fact]

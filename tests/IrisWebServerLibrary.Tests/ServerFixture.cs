@@ -12,8 +12,8 @@ namespace IrisWebServerLibrary.Tests
     /// One working folder and the Iris database for all tests. Under Mono the code's public
     /// folder (CommonDocuments) is "", so its files (db.json, config.json, logs) land under
     /// the current directory: the fixture moves there first. The database on the server of
-    /// .ci/postgres.sh (PGHOST, PGPORT, PGUSER, PGPASSWORD) is created if missing and set up
-    /// as 021's dbsetup does; its credentials are saved where ConnectionManager reads them.
+    /// .ci/postgres.sh (PGHOST, PGPORT, PGUSER, PGPASSWORD) is dropped and built anew (other test
+    /// projects leave their rows in it) as 021's dbsetup does; its credentials are saved where ConnectionManager reads them.
     /// </summary>
     public class ServerFixture : IDisposable
     {
@@ -36,7 +36,7 @@ namespace IrisWebServerLibrary.Tests
         [MethodImpl(MethodImplOptions.NoInlining)]
         void Prepare()
         {
-            Db = cPostGresDatabase.Instance(Get("PGHOST"), Get("PGPORT"), Get("PGUSER"), Get("PGPASSWORD"), false, true);
+            Db = cPostGresDatabase.Instance(Get("PGHOST"), Get("PGPORT"), Get("PGUSER"), Get("PGPASSWORD"), true, true);
             Db.BeginTransaction();
             Db.Setup();
             Db.PrepareIrisDB();

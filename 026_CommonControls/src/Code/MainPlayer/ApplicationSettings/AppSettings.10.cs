@@ -473,7 +473,8 @@ namespace CommonControls.Code.MainPlayer.ApplicationSettings
             /// form. The field is parsed from the same text, and both strings must be changed
             /// together. ConvertFromString returns object, hence the cast.
             /// </summary>
-            private Color _waveformColor1 = (Color)ColorConverter.ConvertFromString("#FF8030F0");
+            // held as object so that the type loads without WPF
+            private object _waveformColor1Value = (Color)ColorConverter.ConvertFromString("#FF8030F0"); private Color _waveformColor1 { get { return (Color)_waveformColor1Value; } set { _waveformColor1Value = value; } }
             /// <summary>
             /// Gets or set the gradient color. You can specify two
             /// colors. These will be combined to form a gradient color.
@@ -502,7 +503,8 @@ namespace CommonControls.Code.MainPlayer.ApplicationSettings
             /// This is the second stop of the gradient described on waveformColor1. Its field text
             /// and [DefaultValue] text must match, as for the first color.
             /// </summary>
-            private Color _waveformColor2 = (Color)ColorConverter.ConvertFromString("#FFD0588C");
+            // held as object so that the type loads without WPF
+            private object _waveformColor2Value = (Color)ColorConverter.ConvertFromString("#FFD0588C"); private Color _waveformColor2 { get { return (Color)_waveformColor2Value; } set { _waveformColor2Value = value; } }
             [DefaultValue(typeof(Color), "#FFD0588C")]
             public Color waveformColor2
             {

@@ -87,7 +87,8 @@ namespace CommonControls.Code.MainPlayer.ApplicationSettings
 			#endregion
 
 			#region -- orientation VARIABLE --
-			Orientation _orientation;
+			// held as object so that the type loads without WPF
+			object _orientationValue; Orientation _orientation { get { return _orientationValue == null ? default(Orientation) : (Orientation)_orientationValue; } set { _orientationValue = value; } }
 			#endregion
 
 			#region -- trackFormat VARIABLE --

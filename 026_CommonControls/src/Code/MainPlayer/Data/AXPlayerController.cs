@@ -367,13 +367,15 @@ namespace CommonControls.Code.MainPlayer.Data {
         #endregion curioManager
 
         #region axHostElement
-        public FrameworkElement axHostElement;
-        public FrameworkElement axHostElementWrapper;
+        // held as object so that the type loads without WPF
+        private object _axHostElement; public FrameworkElement axHostElement { get { return (FrameworkElement)_axHostElement; } set { _axHostElement = value; } }
+        private object _axHostElementWrapper; public FrameworkElement axHostElementWrapper { get { return (FrameworkElement)_axHostElementWrapper; } set { _axHostElementWrapper = value; } }
         #endregion
 
         #region mainWindow
 
-        private Window _mainWindow1;
+        // held as object so that the type loads without WPF
+        private object _mainWindow1Value; private Window _mainWindow1 { get { return (Window)_mainWindow1Value; } set { _mainWindow1Value = value; } }
         /// <summary>
         /// This is the window containing the playerElementHost. It is set from the MainPlayer code.
         /// </summary>
@@ -412,7 +414,8 @@ namespace CommonControls.Code.MainPlayer.Data {
             }
         }
 
-        private Func<Window> _mainWindowFunc1;
+        // held as object so that the type loads without WPF
+        private object _mainWindowFunc1Value; private Func<Window> _mainWindowFunc1 { get { return (Func<Window>)_mainWindowFunc1Value; } set { _mainWindowFunc1Value = value; } }
         public Func<Window> _mainWindowFunc
         {
             get { return _mainWindowFunc1; }
@@ -438,20 +441,22 @@ namespace CommonControls.Code.MainPlayer.Data {
         #endregion
 
         #region mainPlayer
-        private CommonControls.Controls.MainPlayer.MainPlayer _mainPlayer;
+        // held as object so that the type loads without WPF
+        private object _mainPlayerValue; private CommonControls.Controls.MainPlayer.MainPlayer _mainPlayer { get { return (CommonControls.Controls.MainPlayer.MainPlayer)_mainPlayerValue; } set { _mainPlayerValue = value; } }
         /// <summary>
         /// The MainPlayer control - provided by the MainPlayer code - this gives us access to public methods
         /// that are part fo the MainPlayer.xaml.cs codebase.
         /// </summary>
         public CommonControls.Controls.MainPlayer.MainPlayer mainPlayer {
             get { return _mainPlayer; }
-            set { SetValue(ref _mainPlayer, value, "mainPlayer"); }
+            set { var player = _mainPlayer; SetValue(ref player, value, "mainPlayer"); _mainPlayer = player; }
         }
         #endregion
 
         #region loading dialog - vm
 
-        private Window _loadingDiag;
+        // held as object so that the type loads without WPF
+        private object _loadingDiagValue; private Window _loadingDiag { get { return (Window)_loadingDiagValue; } set { _loadingDiagValue = value; } }
         /// <summary>
         /// This is the loadingDiag
         /// </summary>
@@ -885,7 +890,8 @@ namespace CommonControls.Code.MainPlayer.Data {
         #endregion
 
         #region Markers and QC jobs
-        private ObservableCollection<CommonControls.Controls.MainPlayer.Markers.Markers.Marker> ocl;
+        // held as object so that the type loads without WPF
+        private object oclValue; private ObservableCollection<CommonControls.Controls.MainPlayer.Markers.Markers.Marker> ocl { get { return (ObservableCollection<CommonControls.Controls.MainPlayer.Markers.Markers.Marker>)oclValue; } set { oclValue = value; } }
         private CommonControls.Code.MainPlayer.QcJobManager.QcJobManager ocm;
         private bool _qcJobActive;
         #endregion
@@ -982,7 +988,8 @@ namespace CommonControls.Code.MainPlayer.Data {
 
         #region Loading Dialog Fields
         
-        public CommonControls.Controls.MainPlayer.Dialog.LoadingAsset.LoadingAsset mainLoadingAsset;
+        // held as object so that the type loads without WPF
+        private object _mainLoadingAsset; public CommonControls.Controls.MainPlayer.Dialog.LoadingAsset.LoadingAsset mainLoadingAsset { get { return (CommonControls.Controls.MainPlayer.Dialog.LoadingAsset.LoadingAsset)_mainLoadingAsset; } set { _mainLoadingAsset = value; } }
 
         private bool _loadingDialogShown;
         private LoadingDialogState _loadingDialogState;
@@ -993,7 +1000,8 @@ namespace CommonControls.Code.MainPlayer.Data {
 
         #region Search dialog
         private string _searchText;
-        private IXVELIO.WPF.Windows.RWindow.RWindow _positionSearchDialog;
+        // held as object so that the type loads without WPF
+        private object _positionSearchDialogValue; private IXVELIO.WPF.Windows.RWindow.RWindow _positionSearchDialog { get { return (IXVELIO.WPF.Windows.RWindow.RWindow)_positionSearchDialogValue; } set { _positionSearchDialogValue = value; } }
         #endregion
 
         private bool _OCXShown;

@@ -21,9 +21,11 @@ namespace CommonControls.Code.MainPlayer.Data
     public partial class Annotations
     {
         /// <summary>
-        /// Every user right as in Rights.ToBitmask: bit (1 &lt;&lt; right) set for each right.
+        /// Every user right as in Rights.ToBitmask: bit (1 &lt;&lt; right) set for each right
+        /// (the rights run from 0 to the last one). A constant, so that the type loads without WPF
+        /// (eUserRights lies in a WPF control).
         /// </summary>
-        public static readonly int AllPrivileges = Enum.GetValues(typeof(eUserRights)).Cast<int>().Aggregate(0, (rights, right) => rights | (1 << right));
+        public static readonly int AllPrivileges = (1 << ((int)eUserRights.EDIT_IMAGE_OR_TEXT_OVERLAY + 1)) - 1;
 
         // The licence generator's access key: hidden, not in the code base, so it stays unset and
         // LicenseGenerator refuses every licence asked for with it.
@@ -52,7 +54,8 @@ namespace CommonControls.Code.MainPlayer.Data
         private string m_sCurrentUploadFolder;
         private string m_sDayTimeUploadSubfolder;
         private AnnotationsDBHelper m_dbHelper;
-        private CommonControls.Controls.MainPlayer.MainPlayer m_mainPlayer;
+        // held as object so that the type loads without WPF
+        private object _mainPlayer; private CommonControls.Controls.MainPlayer.MainPlayer m_mainPlayer { get { return (CommonControls.Controls.MainPlayer.MainPlayer)_mainPlayer; } set { _mainPlayer = value; } }
         // The type a new annotation gets (standard or data detection); the web-socket service and
         // the New Annotation command read and set it.
         public Annotation.ANNOTATION_TYPE annotationType;

@@ -809,7 +809,8 @@ namespace CommonControls.Code.MainPlayer.Data
                 }
             }
         }
-        private ListCollectionView m_groupedDataDetectionsTypes;
+        // held as object so that the type loads without WPF
+        private object _groupedDataDetectionsTypes; private ListCollectionView m_groupedDataDetectionsTypes { get { return (ListCollectionView)_groupedDataDetectionsTypes; } set { _groupedDataDetectionsTypes = value; } }
         public ListCollectionView groupedDataDetectionsTypes
         {
             get

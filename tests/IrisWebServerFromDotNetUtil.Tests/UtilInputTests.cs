@@ -1,0 +1,131 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Text;
+using IrisDB;
+using IrisLicenseGenerator;
+using IrisWebServerLibrary.Tests;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Npgsql;
+using Xunit;
+
+namespace IrisWebServerFromDotNetUtil.Tests
+{
+    /// <summary>
+    /// Options of IrisWebServerFromDotNetUtil.exe run with mono on input the test makes (a
+    /// licence in the database, a QC report configuration zip), as in UtilProgramTests.
+    /// </summary>
+    [Collection("Server")]
+    public class UtilInputTests
+    {
+        readonly ServerFixture fixture;
+
+        public UtilInputTests(ServerFixture fixture)
+        {
+            this.fixture = fixture;
+        }
+
+        static string B64(object o) => Convert.ToBase64String(Encoding.UTF8.GetBytes(o as string ?? JsonConvert.SerializeObject(o)));
+
+        static string Unique(string name) => name + "-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+
+        JObject Run(string option, string payload)
+        {
+            string exe = Path.Combine(Path.GetDirectoryName(typeof(UtilInputTests).Assembly.Location), "IrisWebServerFromDotNetUtil.exe");
+            var psi = new ProcessStartInfo("mono", "\"" + exe + "\" \"" + option + "\" \"" + payload + "\"")
+            {
+                WorkingDirectory = fixture.WorkDir,
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+            };
+            using (Process p = Process.Start(psi))
+            {
+                p.ErrorDataReceived += (s, e) => { };
+                p.BeginErrorReadLine();
+                string output = p.StandardOutput.ReadToEnd();
+                Assert.True(p.WaitForExit(120000));
+                // Mono's line about IXVELIO's WPF ThemeInfo attribute (see README) comes first.
+                return JObject.Parse(string.Join("\n", output.Split('\n').Where(l => !l.StartsWith("Can't find custom attr constructor"))));
+            }
+        }
+
+        [Fact]
+        public void LicenceUsageCountsTheSeatsInUseOfTheCustomerOnThisServer()
+        {
+            string server = Unique("SERVER"), customer = Unique("CUST"), other = Unique("CUST");
+            DateTime today = DateTime.UtcNow.Date;
+            string Licence(string code, string serverID) => LicenseGenerator.GenerateDomainLicense(today.AddDays(-1), today.AddDays(30), 5, code, "9", "IRIS", "AD", new ExtendedLicenseOptions { ServerID = serverID });
+            var licences = new List<LicenceActivationCodeRelationship>
+            {
+                new LicenceActivationCodeRelationship { ActivationCode = customer, License = Licence(customer, server) },
+                new LicenceActivationCodeRelationship { ActivationCode = other, License = Licence(other, server) },
+            };
+            fixture.Db.LicenseImporter_UpdateLicenses(licences, (l, dt, delete) => { });
+            try
+            {
+                // One user of the customer signed in to IRIS 9 (heartbeat now).
+                int groupID = Convert.ToInt32(fixture.Db.Groups_GetGroups().Rows[0]["group_id"]);
+                string login = Unique("user") + "@example.com";
+                fixture.Db.Users_InsertUser(1, groupID, login, login, "pw", cPostGresDatabase.AllPrivileges);
+                int userID = Convert.ToInt32(fixture.Db.Users_GetUserByLogin(login, "pw")["user_id"]);
+                fixture.Db.Users_UpdateLoggedInUserCustomerID(userID, customer, "IRIS");
+                fixture.Db.Users_UpdateLoggedInStatus(userID, true, DateTime.UtcNow.ToString("MM-dd-yyyy HH:mm:ss"), 9, "IRIS");
+
+                JObject stats = Run("--GetLicensesUsageStats", B64(new { server_id = server, customer_id = customer }));
+                Assert.True((bool)stats["Success"], stats.ToString());
+                JToken group = ((JArray)stats["Stats"]["licenses"]).Single();
+                Assert.Equal(customer, (string)group["customer_id"]);
+                JToken app = ((JArray)group["apps"]).Single();
+                Assert.Equal(("IRIS", server, "9", 5, 4), ((string)app["app_id"], (string)app["server_id"], (string)app["license_version"], (int)app["no_of_seats"], (int)app["seats_remaining"]));
+
+                // Another server's view holds none of these licences.
+                Assert.Empty((JArray)Run("--GetLicensesUsageStats", B64(new { server_id = Unique("SERVER"), customer_id = customer }))["Stats"]["licenses"]);
+                JObject missing = Run("--GetLicensesUsageStats", B64(new { server_id = server }));
+                Assert.Equal((1, "Please specify customer id"), ((int)missing["ErrorCode"], (string)missing["ErrorMsgs"].Single())); // NO_VALID_PARAMS
+            }
+            finally
+            {
+                var b = new NpgsqlConnectionStringBuilder { Host = ServerFixture.Get("PGHOST"), Port = int.Parse(ServerFixture.Get("PGPORT")), Username = ServerFixture.Get("PGUSER"), Password = ServerFixture.Get("PGPASSWORD"), Database = cPostGresDatabase.DBName, SslMode = SslMode.Require, Pooling = false };
+                using (var con = new NpgsqlConnection(b.ConnectionString))
+                using (var cmd = new NpgsqlCommand("delete from domainlicenses where domain_code = any(@codes)", con))
+                {
+                    con.Open();
+                    cmd.Parameters.AddWithValue("@codes", new[] { customer, other });
+                    cmd.ExecuteNonQuery();
+                }
+            }
+        }
+
+        [Fact]
+        public void QCReportConfigZipIsExtractedAndItsEntriesChecked()
+        {
+            string dir = Path.Combine(fixture.WorkDir, Unique("qcconfig"));
+            Directory.CreateDirectory(dir);
+            File.WriteAllText(Path.Combine(dir, "config.json"), JsonConvert.SerializeObject(new { ReportEntries = new[] { new { ID = "csv", ReportName = "CSV", Extension = ".csv", XSLT_FilePath = "csv.xslt", ReportDefaultFileName = "report" } } }));
+            File.WriteAllText(Path.Combine(dir, "csv.xslt"), "not a stylesheet");
+            string zip = dir + ".zip";
+            using (var z = new Ionic.Zip.ZipFile())
+            {
+                z.AddDirectory(dir);
+                z.Save(zip);
+            }
+
+            JObject invalid = Run("--ValidateQCReportConfigZipFile", B64(zip));
+            Assert.False((bool)invalid["Success"]);
+            Assert.EndsWith("Report Entry 0 : XSLT file is not valid", (string)invalid["ErrorMsg"]);
+
+            File.Delete(Path.Combine(dir, "csv.xslt"));
+            File.Delete(zip);
+            using (var z = new Ionic.Zip.ZipFile())
+            {
+                z.AddDirectory(dir);
+                z.Save(zip);
+            }
+            Assert.EndsWith("Report Entry 0 : XSLT file does not exist.", (string)Run("--ValidateQCReportConfigZipFile", B64(zip))["ErrorMsg"]);
+        }
+    }
+}
