@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Text;
 using IrisDB;
 using IrisLicenseGenerator;
 using IrisWebServerLibrary.Tests;
@@ -16,42 +14,11 @@ namespace IrisWebServerFromDotNetUtil.Tests
 {
     /// <summary>
     /// Options of IrisWebServerFromDotNetUtil.exe run with mono on input the test makes (a
-    /// licence in the database, a QC report configuration zip), as in UtilProgramTests.
+    /// licence in the database, a QC report configuration zip), the rest of UtilProgramTests.
     /// </summary>
-    [Collection("Server")]
-    public class UtilInputTests
+    public partial class UtilProgramTests
     {
-        readonly ServerFixture fixture;
-
-        public UtilInputTests(ServerFixture fixture)
-        {
-            this.fixture = fixture;
-        }
-
-        static string B64(object o) => Convert.ToBase64String(Encoding.UTF8.GetBytes(o as string ?? JsonConvert.SerializeObject(o)));
-
-        static string Unique(string name) => name + "-" + Guid.NewGuid().ToString("N").Substring(0, 8);
-
-        JObject Run(string option, string payload)
-        {
-            string exe = Path.Combine(Path.GetDirectoryName(typeof(UtilInputTests).Assembly.Location), "IrisWebServerFromDotNetUtil.exe");
-            var psi = new ProcessStartInfo("mono", "\"" + exe + "\" \"" + option + "\" \"" + payload + "\"")
-            {
-                WorkingDirectory = fixture.WorkDir,
-                UseShellExecute = false,
-                RedirectStandardOutput = true,
-                RedirectStandardError = true,
-            };
-            using (Process p = Process.Start(psi))
-            {
-                p.ErrorDataReceived += (s, e) => { };
-                p.BeginErrorReadLine();
-                string output = p.StandardOutput.ReadToEnd();
-                Assert.True(p.WaitForExit(120000));
-                // Mono's line about IXVELIO's WPF ThemeInfo attribute (see README) comes first.
-                return JObject.Parse(string.Join("\n", output.Split('\n').Where(l => !l.StartsWith("Can't find custom attr constructor"))));
-            }
-        }
+        JObject Json(string option, string payload) => JObject.Parse(Run(option, payload).output);
 
         [Fact]
         public void LicenceUsageCountsTheSeatsInUseOfTheCustomerOnThisServer()
@@ -75,7 +42,7 @@ namespace IrisWebServerFromDotNetUtil.Tests
                 fixture.Db.Users_UpdateLoggedInUserCustomerID(userID, customer, "IRIS");
                 fixture.Db.Users_UpdateLoggedInStatus(userID, true, DateTime.UtcNow.ToString("MM-dd-yyyy HH:mm:ss"), 9, "IRIS");
 
-                JObject stats = Run("--GetLicensesUsageStats", B64(new { server_id = server, customer_id = customer }));
+                JObject stats = Json("--GetLicensesUsageStats", B64(new { server_id = server, customer_id = customer }));
                 Assert.True((bool)stats["Success"], stats.ToString());
                 JToken group = ((JArray)stats["Stats"]["licenses"]).Single();
                 Assert.Equal(customer, (string)group["customer_id"]);
@@ -83,8 +50,8 @@ namespace IrisWebServerFromDotNetUtil.Tests
                 Assert.Equal(("IRIS", server, "9", 5, 4), ((string)app["app_id"], (string)app["server_id"], (string)app["license_version"], (int)app["no_of_seats"], (int)app["seats_remaining"]));
 
                 // Another server's view holds none of these licences.
-                Assert.Empty((JArray)Run("--GetLicensesUsageStats", B64(new { server_id = Unique("SERVER"), customer_id = customer }))["Stats"]["licenses"]);
-                JObject missing = Run("--GetLicensesUsageStats", B64(new { server_id = server }));
+                Assert.Empty((JArray)Json("--GetLicensesUsageStats", B64(new { server_id = Unique("SERVER"), customer_id = customer }))["Stats"]["licenses"]);
+                JObject missing = Json("--GetLicensesUsageStats", B64(new { server_id = server }));
                 Assert.Equal((1, "Please specify customer id"), ((int)missing["ErrorCode"], (string)missing["ErrorMsgs"].Single())); // NO_VALID_PARAMS
             }
             finally
@@ -114,7 +81,7 @@ namespace IrisWebServerFromDotNetUtil.Tests
                 z.Save(zip);
             }
 
-            JObject invalid = Run("--ValidateQCReportConfigZipFile", B64(zip));
+            JObject invalid = Json("--ValidateQCReportConfigZipFile", B64(zip));
             Assert.False((bool)invalid["Success"]);
             Assert.EndsWith("Report Entry 0 : XSLT file is not valid", (string)invalid["ErrorMsg"]);
 
@@ -125,7 +92,7 @@ namespace IrisWebServerFromDotNetUtil.Tests
                 z.AddDirectory(dir);
                 z.Save(zip);
             }
-            Assert.EndsWith("Report Entry 0 : XSLT file does not exist.", (string)Run("--ValidateQCReportConfigZipFile", B64(zip))["ErrorMsg"]);
+            Assert.EndsWith("Report Entry 0 : XSLT file does not exist.", (string)Json("--ValidateQCReportConfigZipFile", B64(zip))["ErrorMsg"]);
         }
     }
 }

@@ -23,7 +23,7 @@ namespace IrisWebServerFromDotNetUtil.Tests
     /// payload sent Base64 as the web server sends it.
     /// </summary>
     [Collection("Server")]
-    public class UtilProgramTests
+    public partial class UtilProgramTests
     {
         readonly ServerFixture fixture;
 
