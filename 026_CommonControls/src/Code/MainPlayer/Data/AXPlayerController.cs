@@ -449,7 +449,7 @@ namespace CommonControls.Code.MainPlayer.Data {
         /// </summary>
         public CommonControls.Controls.MainPlayer.MainPlayer mainPlayer {
             get { return _mainPlayer; }
-            set { var player = _mainPlayer; SetValue(ref player, value, "mainPlayer"); _mainPlayer = player; }
+            set { SetValue(ref _mainPlayerValue, (object)value, "mainPlayer"); }
         }
         #endregion
 
