@@ -14,7 +14,8 @@ namespace IrisWebServerFromDotNetUtil.Tests
 {
     /// <summary>
     /// Options of IrisWebServerFromDotNetUtil.exe run with mono on input the test makes (a
-    /// licence in the database, a QC report configuration zip), the rest of UtilProgramTests.
+    /// licence in the database, a QC report configuration zip, an annotations parameter file), the
+    /// rest of UtilProgramTests.
     /// </summary>
     public partial class UtilProgramTests
     {
@@ -93,6 +94,33 @@ namespace IrisWebServerFromDotNetUtil.Tests
                 z.Save(zip);
             }
             Assert.EndsWith("Report Entry 0 : XSLT file does not exist.", (string)Json("--ValidateQCReportConfigZipFile", B64(zip))["ErrorMsg"]);
+        }
+
+        [Fact]
+        public void AnnotationPositionsAreWorkedOutFromFrameTimecodeOrTime()
+        {
+            // 25 fps, non-drop frame; the second timecode track starts at 01:00:00:00.
+            var project = new { GeneralInfo = new { drop_frame = 1 }, VideoInfo = new { Videos = new[] { new { frame_rate = 25.0 } } }, TimecodeInfo = new { TimecodeTracks = new[] { new { start = "00:00:00:00" }, new { start = "01:00:00:00" } } } };
+            string output = Path.Combine(fixture.WorkDir, Unique("positions") + ".json"), input = output + ".in";
+            File.WriteAllText(input, JsonConvert.SerializeObject(new
+            {
+                annotations = new object[] { new { id = 1, timecode = "01:00:10:00", timecode_end = "01:00:20:00" }, new { id = 2, frame_number = 50 }, new { id = 3, time = "00:00:04.000", time_end = "00:00:06.000" } },
+                projectDataJson = JsonConvert.SerializeObject(project),
+                outputFilePath = output,
+            }));
+
+            JObject printed = Json("--GetAnnotationsAllPositionInfo", B64(input));
+            Assert.True((bool)printed["Success"], printed.ToString());
+            Assert.Equal(JValue.CreateNull(), printed["Annotations"]); // only the output file holds them
+            JObject written = JObject.Parse(File.ReadAllText(output));
+            // (start frame, end frame, position_reference_type: FRAME 0, TIME 1, TIMECODE 2)
+            Assert.Equal(new[] { (250L, 500L, 2), (50L, 50L, 0), (100L, 150L, 1) }, written["Annotations"].Select(a => ((long)a["frame_number"], (long)a["frame_number_end"], (int)a["position_reference_type"])));
+
+            // With one timecode track, timecodes count from 00:00:00:00.
+            var oneTrack = new { project.GeneralInfo, project.VideoInfo, TimecodeInfo = new { TimecodeTracks = new[] { new { start = "00:00:00:00" } } } };
+            File.WriteAllText(input, JsonConvert.SerializeObject(new { annotations = new object[] { new { id = 1, timecode = "00:00:10:00" } }, projectDataJson = JsonConvert.SerializeObject(oneTrack), outputFilePath = output }));
+            Assert.True((bool)Json("--GetAnnotationsAllPositionInfo", B64(input))["Success"]);
+            Assert.Equal(250L, (long)JObject.Parse(File.ReadAllText(output))["Annotations"][0]["frame_number"]);
         }
     }
 }

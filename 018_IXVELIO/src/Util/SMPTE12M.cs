@@ -23,9 +23,12 @@ namespace IXVELIO.Util
             return VideoMaths.ConvertTimeCodeToFrame(sTimeCode, dblFrameRate, bIsDropFrame);
         }
 
-        /// <summary>A ';' in the timecode marks it drop frame.</summary>
+        /// <summary>A ';' in the timecode marks it drop frame. No timecode (034 passes none when a
+        /// project has no second timecode track) is frame 0.</summary>
         public static long ConvertTimeStringToFrame(string sTimeCode, double dblFrameRate)
         {
+            if (sTimeCode == null)
+                return 0;
             return VideoMaths.ConvertTimeCodeToFrame(sTimeCode, dblFrameRate);
         }
     }
