@@ -19,10 +19,19 @@ namespace Dorvorio.SubtitleEdit.Logic.SubtitleFormats
 
         public override void LoadSubtitle(Subtitle subtitle, List<string> lines, string fileName)
         {
+            LoadCues(subtitle, lines, TimeLine);
+        }
+
+        /// <summary>
+        /// Cues of a timing line matched by timeLine (four groups each for start and end: hours,
+        /// which may be absent, minutes, seconds, fraction) and text lines up to a blank line.
+        /// </summary>
+        internal static void LoadCues(Subtitle subtitle, List<string> lines, Regex timeLine)
+        {
             Paragraph paragraph = null;
             foreach (string line in lines)
             {
-                Match match = TimeLine.Match(line);
+                Match match = timeLine.Match(line);
                 if (match.Success)
                 {
                     paragraph = new Paragraph(ReadTime(match, 1), ReadTime(match, 5), "");
@@ -39,12 +48,12 @@ namespace Dorvorio.SubtitleEdit.Logic.SubtitleFormats
             }
         }
 
-        /// <summary>Reads hours, minutes, seconds and milliseconds from four groups starting at first.</summary>
-        internal static TimeCode ReadTime(Match match, int first)
+        /// <summary>Reads hours (0 when absent), minutes, seconds and milliseconds from four groups starting at first.</summary>
+        private static TimeCode ReadTime(Match match, int first)
         {
+            int hours = match.Groups[first].Success ? int.Parse(match.Groups[first].Value) : 0;
             string milliseconds = match.Groups[first + 3].Value.PadRight(3, '0');
-            return new TimeCode(int.Parse(match.Groups[first].Value), int.Parse(match.Groups[first + 1].Value),
-                                int.Parse(match.Groups[first + 2].Value), int.Parse(milliseconds));
+            return new TimeCode(hours, int.Parse(match.Groups[first + 1].Value), int.Parse(match.Groups[first + 2].Value), int.Parse(milliseconds));
         }
     }
 }

@@ -31,31 +31,7 @@ namespace Dorvorio.SubtitleEdit.Logic.SubtitleFormats
 
         public override void LoadSubtitle(Subtitle subtitle, List<string> lines, string fileName)
         {
-            Paragraph paragraph = null;
-            foreach (string line in lines)
-            {
-                Match match = TimeLine.Match(line);
-                if (match.Success)
-                {
-                    paragraph = new Paragraph(ReadTime(match, 1), ReadTime(match, 5), "");
-                    subtitle.Paragraphs.Add(paragraph);
-                }
-                else if (line.Trim().Length == 0)
-                {
-                    paragraph = null;
-                }
-                else if (paragraph != null)
-                {
-                    paragraph.Text = paragraph.Text.Length == 0 ? line.TrimEnd() : paragraph.Text + Environment.NewLine + line.TrimEnd();
-                }
-            }
-        }
-
-        private static TimeCode ReadTime(Match match, int first)
-        {
-            int hours = match.Groups[first].Success ? int.Parse(match.Groups[first].Value) : 0;
-            string milliseconds = match.Groups[first + 3].Value.PadRight(3, '0');
-            return new TimeCode(hours, int.Parse(match.Groups[first + 1].Value), int.Parse(match.Groups[first + 2].Value), int.Parse(milliseconds));
+            SubRip.LoadCues(subtitle, lines, TimeLine);
         }
     }
 }

@@ -510,19 +510,24 @@ namespace CommonControls.Code.MainPlayer.Data
                     groups.Add(new WorkspaceGroups()
                     {
                         IncludeGroup = bIncluded,
-                        groupDetails = new WorkspaceGroup()
-                        {
-                            ID = Convert.ToInt32(row["group_id"]),
-                            GroupName = row["name"].ToString(),
-                            rights = rights,
-                            listOfRights = GetRightsInfo(rights),
-                            currentProjectStartDate = IrisDB.cPostGresDatabase.GetStartDate(row["start_date"]),
-                            currentProjectEndDate = IrisDB.cPostGresDatabase.GetStartDate(row["end_date"])
-                        }
+                        groupDetails = GroupFromRow(row, rights)
                     });
                 }
             }
             return groups;
+        }
+
+        private WorkspaceGroup GroupFromRow(DataRow row, int rights)
+        {
+            return new WorkspaceGroup()
+            {
+                ID = Convert.ToInt32(row["group_id"]),
+                GroupName = row["name"].ToString(),
+                rights = rights,
+                listOfRights = GetRightsInfo(rights),
+                currentProjectStartDate = IrisDB.cPostGresDatabase.GetStartDate(row["start_date"]),
+                currentProjectEndDate = IrisDB.cPostGresDatabase.GetStartDate(row["end_date"])
+            };
         }
 
         /// <summary>
@@ -544,15 +549,7 @@ namespace CommonControls.Code.MainPlayer.Data
                         group = new WorkspaceGroups()
                         {
                             IncludeGroup = true,
-                            groupDetails = new WorkspaceGroup()
-                            {
-                                ID = Convert.ToInt32(row["group_id"]),
-                                GroupName = row["name"].ToString(),
-                                rights = rights,
-                                listOfRights = GetRightsInfo(rights),
-                                currentProjectStartDate = IrisDB.cPostGresDatabase.GetStartDate(row["start_date"]),
-                                currentProjectEndDate = IrisDB.cPostGresDatabase.GetStartDate(row["end_date"])
-                            }
+                            groupDetails = GroupFromRow(row, rights)
                         };
                     }
                     members.Add(new IAProjectsResults.WorkspaceGroupMemberRights()
