@@ -474,7 +474,12 @@ namespace CommonControls.Code.MainPlayer.ApplicationSettings
             /// together. ConvertFromString returns object, hence the cast.
             /// </summary>
             // held as object so that the type loads without WPF
-            private object _waveformColor1Value = (Color)ColorConverter.ConvertFromString("#FF8030F0"); private Color _waveformColor1 { get { return (Color)_waveformColor1Value; } set { _waveformColor1Value = value; } }
+            private object _waveformColor1Value = (Color)ColorConverter.ConvertFromString("#FF8030F0");
+            private Color _waveformColor1
+            {
+                get { return (Color)_waveformColor1Value; }
+                set { _waveformColor1Value = value; }
+            }
             /// <summary>
             /// Gets or set the gradient color. You can specify two
             /// colors. These will be combined to form a gradient color.
@@ -504,7 +509,12 @@ namespace CommonControls.Code.MainPlayer.ApplicationSettings
             /// and [DefaultValue] text must match, as for the first color.
             /// </summary>
             // held as object so that the type loads without WPF
-            private object _waveformColor2Value = (Color)ColorConverter.ConvertFromString("#FFD0588C"); private Color _waveformColor2 { get { return (Color)_waveformColor2Value; } set { _waveformColor2Value = value; } }
+            private object _waveformColor2Value = (Color)ColorConverter.ConvertFromString("#FFD0588C");
+            private Color _waveformColor2
+            {
+                get { return (Color)_waveformColor2Value; }
+                set { _waveformColor2Value = value; }
+            }
             [DefaultValue(typeof(Color), "#FFD0588C")]
             public Color waveformColor2
             {

@@ -57,7 +57,12 @@ namespace CommonControls.Code.MainPlayer.ApplicationSettings
             private bool m_checkForUpdates;
             private bool m_allowRemoteControl;
             // held as object so that the type loads without WPF
-            private object _defaultBkgColor; private Color m_defaultBkgColor { get { return _defaultBkgColor == null ? default(Color) : (Color)_defaultBkgColor; } set { _defaultBkgColor = value; } }
+            private object _defaultBkgColor;
+            private Color m_defaultBkgColor
+            {
+                get { return _defaultBkgColor == null ? default(Color) : (Color)_defaultBkgColor; }
+                set { _defaultBkgColor = value; }
+            }
             private string m_tempFolder;
             private bool m_showPlayHigherThanHD_in_32bitPlayer_Notice;
             private bool m_showLicenseLeftWarning;

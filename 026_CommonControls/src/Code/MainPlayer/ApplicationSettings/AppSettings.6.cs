@@ -88,7 +88,12 @@ namespace CommonControls.Code.MainPlayer.ApplicationSettings
 
 			#region -- orientation VARIABLE --
 			// held as object so that the type loads without WPF
-			object _orientationValue; Orientation _orientation { get { return _orientationValue == null ? default(Orientation) : (Orientation)_orientationValue; } set { _orientationValue = value; } }
+			object _orientationValue;
+			Orientation _orientation
+			{
+				get { return _orientationValue == null ? default(Orientation) : (Orientation)_orientationValue; }
+				set { _orientationValue = value; }
+			}
 			#endregion
 
 			#region -- trackFormat VARIABLE --

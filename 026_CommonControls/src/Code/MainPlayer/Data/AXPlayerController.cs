@@ -368,14 +368,29 @@ namespace CommonControls.Code.MainPlayer.Data {
 
         #region axHostElement
         // held as object so that the type loads without WPF
-        private object _axHostElement; public FrameworkElement axHostElement { get { return (FrameworkElement)_axHostElement; } set { _axHostElement = value; } }
-        private object _axHostElementWrapper; public FrameworkElement axHostElementWrapper { get { return (FrameworkElement)_axHostElementWrapper; } set { _axHostElementWrapper = value; } }
+        private object _axHostElement;
+        public FrameworkElement axHostElement
+        {
+            get { return (FrameworkElement)_axHostElement; }
+            set { _axHostElement = value; }
+        }
+        private object _axHostElementWrapper;
+        public FrameworkElement axHostElementWrapper
+        {
+            get { return (FrameworkElement)_axHostElementWrapper; }
+            set { _axHostElementWrapper = value; }
+        }
         #endregion
 
         #region mainWindow
 
         // held as object so that the type loads without WPF
-        private object _mainWindow1Value; private Window _mainWindow1 { get { return (Window)_mainWindow1Value; } set { _mainWindow1Value = value; } }
+        private object _mainWindow1Value;
+        private Window _mainWindow1
+        {
+            get { return (Window)_mainWindow1Value; }
+            set { _mainWindow1Value = value; }
+        }
         /// <summary>
         /// This is the window containing the playerElementHost. It is set from the MainPlayer code.
         /// </summary>
@@ -415,7 +430,12 @@ namespace CommonControls.Code.MainPlayer.Data {
         }
 
         // held as object so that the type loads without WPF
-        private object _mainWindowFunc1Value; private Func<Window> _mainWindowFunc1 { get { return (Func<Window>)_mainWindowFunc1Value; } set { _mainWindowFunc1Value = value; } }
+        private object _mainWindowFunc1Value;
+        private Func<Window> _mainWindowFunc1
+        {
+            get { return (Func<Window>)_mainWindowFunc1Value; }
+            set { _mainWindowFunc1Value = value; }
+        }
         public Func<Window> _mainWindowFunc
         {
             get { return _mainWindowFunc1; }
@@ -442,7 +462,12 @@ namespace CommonControls.Code.MainPlayer.Data {
 
         #region mainPlayer
         // held as object so that the type loads without WPF
-        private object _mainPlayerValue; private CommonControls.Controls.MainPlayer.MainPlayer _mainPlayer { get { return (CommonControls.Controls.MainPlayer.MainPlayer)_mainPlayerValue; } set { _mainPlayerValue = value; } }
+        private object _mainPlayerValue;
+        private CommonControls.Controls.MainPlayer.MainPlayer _mainPlayer
+        {
+            get { return (CommonControls.Controls.MainPlayer.MainPlayer)_mainPlayerValue; }
+            set { _mainPlayerValue = value; }
+        }
         /// <summary>
         /// The MainPlayer control - provided by the MainPlayer code - this gives us access to public methods
         /// that are part fo the MainPlayer.xaml.cs codebase.
@@ -456,7 +481,12 @@ namespace CommonControls.Code.MainPlayer.Data {
         #region loading dialog - vm
 
         // held as object so that the type loads without WPF
-        private object _loadingDiagValue; private Window _loadingDiag { get { return (Window)_loadingDiagValue; } set { _loadingDiagValue = value; } }
+        private object _loadingDiagValue;
+        private Window _loadingDiag
+        {
+            get { return (Window)_loadingDiagValue; }
+            set { _loadingDiagValue = value; }
+        }
         /// <summary>
         /// This is the loadingDiag
         /// </summary>
@@ -891,7 +921,12 @@ namespace CommonControls.Code.MainPlayer.Data {
 
         #region Markers and QC jobs
         // held as object so that the type loads without WPF
-        private object oclValue; private ObservableCollection<CommonControls.Controls.MainPlayer.Markers.Markers.Marker> ocl { get { return (ObservableCollection<CommonControls.Controls.MainPlayer.Markers.Markers.Marker>)oclValue; } set { oclValue = value; } }
+        private object oclValue;
+        private ObservableCollection<CommonControls.Controls.MainPlayer.Markers.Markers.Marker> ocl
+        {
+            get { return (ObservableCollection<CommonControls.Controls.MainPlayer.Markers.Markers.Marker>)oclValue; }
+            set { oclValue = value; }
+        }
         private CommonControls.Code.MainPlayer.QcJobManager.QcJobManager ocm;
         private bool _qcJobActive;
         #endregion
@@ -989,7 +1024,12 @@ namespace CommonControls.Code.MainPlayer.Data {
         #region Loading Dialog Fields
         
         // held as object so that the type loads without WPF
-        private object _mainLoadingAsset; public CommonControls.Controls.MainPlayer.Dialog.LoadingAsset.LoadingAsset mainLoadingAsset { get { return (CommonControls.Controls.MainPlayer.Dialog.LoadingAsset.LoadingAsset)_mainLoadingAsset; } set { _mainLoadingAsset = value; } }
+        private object _mainLoadingAsset;
+        public CommonControls.Controls.MainPlayer.Dialog.LoadingAsset.LoadingAsset mainLoadingAsset
+        {
+            get { return (CommonControls.Controls.MainPlayer.Dialog.LoadingAsset.LoadingAsset)_mainLoadingAsset; }
+            set { _mainLoadingAsset = value; }
+        }
 
         private bool _loadingDialogShown;
         private LoadingDialogState _loadingDialogState;
@@ -1001,7 +1041,12 @@ namespace CommonControls.Code.MainPlayer.Data {
         #region Search dialog
         private string _searchText;
         // held as object so that the type loads without WPF
-        private object _positionSearchDialogValue; private IXVELIO.WPF.Windows.RWindow.RWindow _positionSearchDialog { get { return (IXVELIO.WPF.Windows.RWindow.RWindow)_positionSearchDialogValue; } set { _positionSearchDialogValue = value; } }
+        private object _positionSearchDialogValue;
+        private IXVELIO.WPF.Windows.RWindow.RWindow _positionSearchDialog
+        {
+            get { return (IXVELIO.WPF.Windows.RWindow.RWindow)_positionSearchDialogValue; }
+            set { _positionSearchDialogValue = value; }
+        }
         #endregion
 
         private bool _OCXShown;

@@ -55,7 +55,12 @@ namespace CommonControls.Code.MainPlayer.Data
         private string m_sDayTimeUploadSubfolder;
         private AnnotationsDBHelper m_dbHelper;
         // held as object so that the type loads without WPF
-        private object _mainPlayer; private CommonControls.Controls.MainPlayer.MainPlayer m_mainPlayer { get { return (CommonControls.Controls.MainPlayer.MainPlayer)_mainPlayer; } set { _mainPlayer = value; } }
+        private object _mainPlayer;
+        private CommonControls.Controls.MainPlayer.MainPlayer m_mainPlayer
+        {
+            get { return (CommonControls.Controls.MainPlayer.MainPlayer)_mainPlayer; }
+            set { _mainPlayer = value; }
+        }
         // The type a new annotation gets (standard or data detection); the web-socket service and
         // the New Annotation command read and set it.
         public Annotation.ANNOTATION_TYPE annotationType;

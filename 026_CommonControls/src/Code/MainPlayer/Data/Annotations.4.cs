@@ -810,7 +810,12 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
         // held as object so that the type loads without WPF
-        private object _groupedDataDetectionsTypes; private ListCollectionView m_groupedDataDetectionsTypes { get { return (ListCollectionView)_groupedDataDetectionsTypes; } set { _groupedDataDetectionsTypes = value; } }
+        private object _groupedDataDetectionsTypes;
+        private ListCollectionView m_groupedDataDetectionsTypes
+        {
+            get { return (ListCollectionView)_groupedDataDetectionsTypes; }
+            set { _groupedDataDetectionsTypes = value; }
+        }
         public ListCollectionView groupedDataDetectionsTypes
         {
             get

@@ -357,7 +357,12 @@ namespace CommonControls.Code.MainPlayer.Data
         #endregion
 
         // held as object so that the type loads without WPF
-        private object _annotationDrawing; private AnnotationControl m_annotationDrawing { get { return (AnnotationControl)_annotationDrawing; } set { _annotationDrawing = value; } }
+        private object _annotationDrawing;
+        private AnnotationControl m_annotationDrawing
+        {
+            get { return (AnnotationControl)_annotationDrawing; }
+            set { _annotationDrawing = value; }
+        }
         public AnnotationControl annotationDrawing
         {
             get { return m_annotationDrawing; }
