@@ -399,6 +399,8 @@ namespace CommonControls.Controls.MainPlayer.PositionSearchInline
             // source.
             this.timePosition = new TimePositionData();
             this.IsVisibleChanged += PositionSearch_IsVisibleChanged;
+            // Hooked here: XAML cannot name this class's PropertyChanged on its UserControl root.
+            this.PropertyChanged += PositionSearch_PropertyChanged;
             InitializeComponent();
         }
 
