@@ -19,6 +19,7 @@ namespace CommonControls.Controls.MainPlayer.ReportViewer
         #region Metadata Report
         public void LoadContent(string sUrl)
         {
+            webBrowser.Navigate(sUrl);
         }
         #endregion
 
