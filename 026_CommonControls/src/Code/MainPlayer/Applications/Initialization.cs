@@ -171,6 +171,10 @@ namespace CommonControls.Code.MainPlayer.Applications
                 });
             };
 
+            // The controls' default styles and resources. Merged here rather than found through a ThemeInfo
+            // attribute: under Mono any read of this assembly's attributes (its string resources') would fail on it.
+            Application.Current.Resources.MergedDictionaries.Add(new ResourceDictionary() { Source = new Uri(Config.componentPrefix + "Themes/Generic.xaml", UriKind.Relative) });
+
             SetFeaturesByDefinedSymbols();
 
 
