@@ -914,7 +914,8 @@ namespace CommonClass.Applications
         AURORA = 61,       /*IRIS 4K +WRITE(AURORA) */
         QSCAN = 62,        /*IRIS PLAY+TELESTREAM CLOUD*/
         TELESTREAM_CLOUD = 60,
-        // Numbered on from 63 so that none reuses 60, 61 or 62; none carries FeatureInfo.
+        // Numbered on from 63 so that none reuses 60, 61 or 62; none carries FeatureInfo. Those
+        // above 63 have no bit in the player's 64-bit options.
         AFD = 63,
         AGENT_PREMIER_COMMENTS,
         ANNOTATION_IMPORT_AURORA,
@@ -931,8 +932,9 @@ namespace CommonClass.Applications
         Audio_And_Analaysis_Tools,
         Audio_Metering_Tools,
         Audio_Streaming,
-        BasicFunction,
-        BlueFish,
+        // The bit the player reports for a valid licence is PLAY's (every product holds PLAY).
+        BasicFunction = PLAY,
+        BlueFish = 80,
         CAPTIONS,
         CAPTION_DIFFERENCE,
         CHAPTER_POINT,

@@ -304,11 +304,12 @@ namespace CommonControls.Code.MainPlayer.Applications
 
         /// <summary>
         /// The result is a double (2^flag). It is exact for any flag number below 64, and HasFlag
-        /// and Bitwise rely on that same scale.
+        /// and Bitwise rely on that same scale. A flag of 64 or more has no bit in the player's
+        /// 64-bit options and gives 0, so it is never set and never found.
         /// </summary>
         double GetFlagValue( LicenseFlag flag )
         {
-			return Math.Pow( 2, (int)flag );
+			return (int)flag < 64 ? Math.Pow( 2, (int)flag ) : 0;
         }
 
 		public void UseHardwareLicense()
@@ -452,8 +453,8 @@ namespace CommonControls.Code.MainPlayer.Applications
 
 
 		/// <summary>
-		/// This turns on every defined LicenseFlag, plus SafeGuard when the cache holds it. None of
-		/// this depends on licence files.
+		/// This turns on every defined LicenseFlag below 64 (those above, SafeGuard among them,
+		/// have no bit). None of this depends on licence files.
 		/// </summary>
 		public void SetLicensedOptionsForAXUtilties()
 		{
