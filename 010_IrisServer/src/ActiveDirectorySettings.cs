@@ -28,9 +28,9 @@ namespace IrisServer
                     try
                     {
                         IXVELIO.Security.Cryptography.StringCrypt crypter = new IXVELIO.Security.Cryptography.StringCrypt();
-                        sActiveDirectoryIPAddress = crypter.Decrypt(sSettings[0]);
+                        sActiveDirectoryIPAddress = crypter.Decrypt(sSettings[0]) ?? throw new FormatException();
 
-                        string sActiveDirectoryPort = crypter.Decrypt(sSettings[1]);
+                        string sActiveDirectoryPort = crypter.Decrypt(sSettings[1]) ?? throw new FormatException();
                         iActiveDirectoryPort = Convert.ToInt32(sActiveDirectoryPort);
 
                         // "1" is true, anything else is false

@@ -66,7 +66,7 @@ namespace IrisServer
                 // collected.
                 sr.Close();
                 IXVELIO.Security.Cryptography.StringCrypt crypt = new IXVELIO.Security.Cryptography.StringCrypt();
-                e.Password = crypt.Decrypt(e.Password);
+                e.Password = e.Password == null ? null : crypt.Decrypt(e.Password) ?? throw new FormatException();
                 return e;
             }
             catch (Exception ex)

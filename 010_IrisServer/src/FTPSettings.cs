@@ -69,12 +69,12 @@ namespace IrisServer
                     // returns false.
                     try
                     {
-                        sFTPIPAddress = crypt.Decrypt(sSettings[0]);
+                        sFTPIPAddress = crypt.Decrypt(sSettings[0]) ?? throw new FormatException();
                         // A non-numeric port or a value outside the Int32 range throws and ends up
                         // as false.
-                        iPort = Convert.ToInt32(crypt.Decrypt(sSettings[1]));
-                        sFTPUsername = crypt.Decrypt(sSettings[2]);
-                        sFTPPassword = crypt.Decrypt(sSettings[3]);
+                        iPort = Convert.ToInt32(crypt.Decrypt(sSettings[1]) ?? throw new FormatException());
+                        sFTPUsername = crypt.Decrypt(sSettings[2]) ?? throw new FormatException();
+                        sFTPPassword = crypt.Decrypt(sSettings[3]) ?? throw new FormatException();
                         bUseSSL = ((sSettings[4] == "1") ? true : false);
                         return true;
                     }

@@ -795,7 +795,7 @@ namespace IrisLicenseGenerator
                     }
                     else
                     {
-                        bValid = LicenseVersionValid(IrisVersion, license[3], sAppID);
+                        bValid = bValid && LicenseVersionValid(IrisVersion, license[3], sAppID);
                     }
 
                     // Check features
@@ -817,7 +817,7 @@ namespace IrisLicenseGenerator
                 else
                 {
                     // Check the license is supposed to be used with this version of the software
-                    bValid = LicenseVersionValid(IrisVersion, sOldLicMajorVersion, sAppID);
+                    bValid = bValid && LicenseVersionValid(IrisVersion, sOldLicMajorVersion, sAppID);
                 }
 
                 if (bValid)

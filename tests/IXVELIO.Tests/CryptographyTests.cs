@@ -13,7 +13,9 @@ namespace IXVELIO.Tests
 
             Assert.NotEqual("secret text", encrypted);
             Assert.Equal("secret text", crypt.Decrypt(encrypted));
-            Assert.ThrowsAny<System.Exception>(() => new StringCrypt("key two").Decrypt(encrypted));
+            // Text that is not its cipher text gives null, as the licence readers expect.
+            Assert.Null(new StringCrypt("key two").Decrypt(encrypted));
+            Assert.Null(crypt.Decrypt("not cipher text"));
         }
 
         [Fact]

@@ -77,6 +77,16 @@ namespace IrisLicenseGenerator.Tests
         }
 
         [Fact]
+        public void ParseLicenseRefusesABadDateOrEmail()
+        {
+            string start = Today.ToString(LicenseGenerator.sDateFormat, CultureInfo.InvariantCulture), end = Today.AddDays(30).ToString(LicenseGenerator.sDateFormat, CultureInfo.InvariantCulture);
+            Func<string, string, LicenseDetails> parse = (email, from) => LicenseGenerator.ParseLicense(email + "\\\\" + from + "\\\\" + end + "\\\\9", Iris9, App);
+            Assert.NotNull(parse(Email, start));
+            Assert.Null(parse(Email, "13-45-2024 00:00"));
+            Assert.Null(parse("no address", start));
+        }
+
+        [Fact]
         public void ValidDomainLicenseChecksVersionAppAndDates()
         {
             string licence = Domain("CODE-1", "SERVER-A");

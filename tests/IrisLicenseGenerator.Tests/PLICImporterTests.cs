@@ -98,6 +98,26 @@ namespace IrisLicenseGenerator.Tests
             db.LicenseImporter_DeleteLicensesByActivationCode(new List<string> { code });
         }
 
+        [Fact]
+        public void ImporterSetsAsideFilesThatHoldNoLicence()
+        {
+            string forImport = Path.Combine(workDir, LicenseFolderPaths.PreImportDirectory);
+            string failed = Path.Combine(workDir, LicenseFolderPaths.PostImportDirectory, "FailedImports");
+            string code = "CODE-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            Directory.CreateDirectory(forImport);
+            File.WriteAllText(Path.Combine(forImport, "malformed.plic"), "not a licence\r\n");
+            // This server's licence encrypted under another key.
+            string plain = LicenseGenerator.DecryptDomainLicense(LicenseGeneratorTests.Domain(code, ServerIDManager.GetServerID()));
+            File.WriteAllText(Path.Combine(forImport, "wrongkey.plic"), new IXVELIO.Security.Cryptography.StringCrypt("another key").Encrypt(plain) + "\r\n");
+
+            // Importing no licence is a successful run (1): the files are set aside, not read again.
+            Assert.Equal(1, RunImporter());
+            Assert.Empty(Directory.GetFiles(forImport));
+            Assert.True(File.Exists(Path.Combine(failed, "malformed.plic")));
+            Assert.True(File.Exists(Path.Combine(failed, "wrongkey.plic")));
+            Assert.Empty(db.Domain_GetDomainLicenseDetails(code).Rows);
+        }
+
         public void Dispose()
         {
             db.CloseConnection();

@@ -103,6 +103,22 @@ namespace IrisWebServerFromDotNetUtil.Tests
         }
 
         [Fact]
+        public void LicenceFilesAndStringsKeepTheGoodEntryBesideABadOne()
+        {
+            string code = Unique("CODE");
+            string licence = LicenseGenerator.GenerateDomainLicense(DateTime.UtcNow.Date, DateTime.UtcNow.Date.AddDays(30), 5, code, "9", "IRIS", "AD", new ExtendedLicenseOptions { ServerID = "SERVER-A" });
+            string file = Path.Combine(fixture.WorkDir, Unique("licences") + ".lic");
+            File.WriteAllText(file, "not a licence" + Environment.NewLine + licence + Environment.NewLine);
+
+            JArray files = JArray.Parse(Run("--LicenseFiles_GetValidEntries", B64(file)).output);
+            Assert.Equal(code, (string)files.Single()["LicenseData"]["Licenses"].Single()["ActivationCode"]);
+
+            JArray strings = JArray.Parse(Run("--LicenseStrings_Parse", B64(licence), "not a licence").output);
+            Assert.Equal(code, (string)strings.Single(s => (string)s["LicenseString"] == licence)["LicenseData"]["ActivationCode"]);
+            Assert.Equal(JTokenType.Null, strings.Single(s => (string)s["LicenseString"] == "not a licence")["LicenseData"].Type);
+        }
+
+        [Fact]
         public void ServerIDAndPublicProductDirArePrinted()
         {
             string id = Run("--GetServerID").output;
@@ -134,6 +150,19 @@ namespace IrisWebServerFromDotNetUtil.Tests
             string login = Unique("user") + "@example.com";
             fixture.Db.Users_InsertUser(1, groupID, login, login, password, cPostGresDatabase.AllPrivileges);
             return login;
+        }
+
+        [Fact]
+        public void IrisAuthenticateWithTheParamsThemselvesReachesTheSignIn()
+        {
+            string login = NewUser("right-pw");
+            // Under Mono the sign-in itself stops at 026's WPF types (UNKNOWN_AUTHENTICATION_ERROR, not
+            // USER_DOES_NOT_EXIST) and printing the result crashes, so the log tells that it was reached.
+            Run("--Iris_Authenticate", B64(new { username = login, password = new CredentialsEncryptor().Encrypt("wrong-pw") }));
+
+            string logs = Path.Combine(fixture.WorkDir, Run("--GetPublicProductDir").output, "logs", "Authentication");
+            string log = string.Join("\n", Directory.GetFiles(logs, "*.log").Select(File.ReadAllText));
+            Assert.Contains("Login result code: ", log.Substring(log.IndexOf("Trying to authenticate " + login)));
         }
 
         [Fact]

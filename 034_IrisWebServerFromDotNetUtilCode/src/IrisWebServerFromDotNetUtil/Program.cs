@@ -175,9 +175,9 @@ namespace IrisWebServerFromDotNetUtil
 					string authenticationParams = Base64Helper.GetBase64DecodeStringIfAvailable(opt.Iris_Authenticate);
 					AuthenticationParamsFromFile authenticationParamsFromFile = JsonConvert.DeserializeObject<AuthenticationParamsFromFile>(authenticationParams);
 
-					// If the payload deserialises to a file reference, the real parameters are
-					// read from that file, which may itself be Base64.
-					if (authenticationParamsFromFile != null)
+					// If the payload names a parameter file, the real parameters are read from
+					// that file, which may itself be Base64.
+					if (authenticationParamsFromFile != null && authenticationParamsFromFile.paramsFilePath != null)
 					{
 						string paramsFilePath = authenticationParamsFromFile.paramsFilePath;
 						// A missing parameter file aborts with an exception that only reaches the

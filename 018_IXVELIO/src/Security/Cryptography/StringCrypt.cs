@@ -41,7 +41,7 @@ namespace IXVELIO.Security.Cryptography
             }
         }
 
-        /// <summary>Text that was not encrypted under this phrase throws (FormatException or CryptographicException).</summary>
+        /// <summary>Text that was not encrypted under this phrase gives null.</summary>
         public string Decrypt(string sEncryptedText)
         {
             if (sEncryptedText == null)
@@ -49,8 +49,15 @@ namespace IXVELIO.Security.Cryptography
             using (var aes = Aes.Create())
             using (var decryptor = aes.CreateDecryptor(key, iv))
             {
-                byte[] input = Convert.FromBase64String(sEncryptedText);
-                return Encoding.UTF8.GetString(decryptor.TransformFinalBlock(input, 0, input.Length));
+                try
+                {
+                    byte[] input = Convert.FromBase64String(sEncryptedText);
+                    return Encoding.UTF8.GetString(decryptor.TransformFinalBlock(input, 0, input.Length));
+                }
+                catch (Exception e) when (e is FormatException || e is CryptographicException)
+                {
+                    return null;
+                }
             }
         }
     }
