@@ -156,13 +156,12 @@ namespace IrisWebServerFromDotNetUtil.Tests
         public void IrisAuthenticateWithTheParamsThemselvesReachesTheSignIn()
         {
             string login = NewUser("right-pw");
-            // Under Mono the sign-in itself stops at 026's WPF types (UNKNOWN_AUTHENTICATION_ERROR, not
-            // USER_DOES_NOT_EXIST) and printing the result crashes, so the log tells that it was reached.
+            // Under Mono printing the result crashes (IrisUser's WPF types), so the log tells the sign-in's answer.
             Run("--Iris_Authenticate", B64(new { username = login, password = new CredentialsEncryptor().Encrypt("wrong-pw") }));
 
             string logs = Path.Combine(fixture.WorkDir, Run("--GetPublicProductDir").output, "logs", "Authentication");
             string log = string.Join("\n", Directory.GetFiles(logs, "*.log").Select(File.ReadAllText));
-            Assert.Contains("Login result code: ", log.Substring(log.IndexOf("Trying to authenticate " + login)));
+            Assert.Contains("Login result code: USER_DOES_NOT_EXIST", log.Substring(log.IndexOf("Trying to authenticate " + login)));
         }
 
         [Fact]
