@@ -277,6 +277,7 @@ namespace CommonControls.Controls.FilesSelectionPanel
 
         internal void Clear_Executed(object sender, System.Windows.Input.ExecutedRoutedEventArgs e)
         {
+            this.FileDatas?.Clear();
         }
         #endregion
 
