@@ -15,7 +15,10 @@ namespace IXVELIO.Util
 
             DragEventHandler dragOver = (sender, e) =>
             {
-                bool accept = e.Data.GetDataPresent(DataFormats.FileDrop) && (canDrop == null || canDrop(e));
+                // Other data is left to the element's own DragOver handlers.
+                if (!e.Data.GetDataPresent(DataFormats.FileDrop))
+                    return;
+                bool accept = canDrop == null || canDrop(e);
                 e.Effects = accept ? DragDropEffects.Copy : DragDropEffects.None;
                 e.Handled = true;
             };

@@ -402,18 +402,21 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
 
         private void radioButtonFrames_Checked(object sender, RoutedEventArgs e)
         {
+            CurrentAnnotationTimeReference = AnnotationTimeReference.FRAME;
             Edited = true;
             EnableApplyButton(true);
         }
 
         private void radioButtonTime_Checked(object sender, RoutedEventArgs e)
         {
+            CurrentAnnotationTimeReference = AnnotationTimeReference.TIME;
             Edited = true;
             EnableApplyButton(true);
         }
 
         private void radioButtonTimeCode_Checked(object sender, RoutedEventArgs e)
         {
+            CurrentAnnotationTimeReference = AnnotationTimeReference.TIMECODE;
             Edited = true;
             EnableApplyButton(true);
         }
