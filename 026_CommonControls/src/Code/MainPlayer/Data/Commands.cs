@@ -130,6 +130,9 @@ namespace CommonControls.Code.MainPlayer.Data
             instanceSync = new InstanceSync(axPlayerController);
             instanceSync.InitCommandBinding();
 
+            mediaMatch = new CommonControls.Code.MainPlayer.Commands.MediaMatch(axPlayerController);
+            mediaMatch.InitCommandBinding();
+
             // This must run after all groups are assigned. A group that is still null at this
             // point is left out of cmdsDict.
             GetCmdsDict();
