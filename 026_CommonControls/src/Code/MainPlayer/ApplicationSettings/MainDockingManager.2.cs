@@ -580,6 +580,57 @@ namespace CommonControls.Code.MainPlayer.ApplicationSettings
                 },
                 new AppDockPanel()
                 {
+                    panelID = PanelID.Comparison_CompareSource,
+                    layoutAnchorable = new LayoutAnchorable
+                    {
+                        ContentId = "LA_" + PanelID.Comparison_CompareSource.ToString(),
+                        Title = CommonControls.resources.Strings.WindowTitle_Comparison_CompareSource,
+                        CanClose = false,
+                        CanAutoHide = false,
+                        FloatingHeight = DefaultFloatingWindowSize.Height,
+                        FloatingWidth = DefaultFloatingWindowSize.Width
+                    },
+                    componentUri = new Uri(Config.componentPrefix + "Controls/MainPlayer/CompareSource/CompareSource.xaml", UriKind.RelativeOrAbsolute),
+                    licenseFlag = LicenseFlag.File_Comparison_Tool,
+                    featureFlag = CommonClass.Applications.FeaturesMgr.Feature.comparison_Main_Player,
+                    iconStyle = Application.Current.FindResource(Controls.MainPlayer.Themes.Icon.ResourceKeys.Icon_TitleIcon_Comparison_CompareSource) as Style
+                },
+                new AppDockPanel()
+                {
+                    panelID = PanelID.Comparison_CompareResult,
+                    layoutAnchorable = new LayoutAnchorable
+                    {
+                        ContentId = "LA_" + PanelID.Comparison_CompareResult.ToString(),
+                        Title = CommonControls.resources.Strings.WindowTitle_Comparison_CompareResult,
+                        CanClose = false,
+                        CanAutoHide = false,
+                        FloatingHeight = DefaultFloatingWindowSize.Height,
+                        FloatingWidth = DefaultFloatingWindowSize.Width
+                    },
+                    componentUri = new Uri(Config.componentPrefix + "Controls/MainPlayer/CompareResult/CompareResult.xaml", UriKind.RelativeOrAbsolute),
+                    licenseFlag = LicenseFlag.File_Comparison_Tool,
+                    featureFlag = CommonClass.Applications.FeaturesMgr.Feature.comparison_Main_Player,
+                    iconStyle = Application.Current.FindResource(Controls.MainPlayer.Themes.Icon.ResourceKeys.Icon_TitleIcon_Comparison_CompareResult) as Style
+                },
+                new AppDockPanel()
+                {
+                    panelID = PanelID.TimelineForFileDifference,
+                    layoutAnchorable = new LayoutAnchorable
+                    {
+                        ContentId = "LA_" + PanelID.TimelineForFileDifference.ToString(),
+                        Title = CommonControls.resources.Strings.WindowTitle_TimelineForAnalyzedResults,
+                        CanClose = false,
+                        CanAutoHide = false,
+                        FloatingHeight = DefaultFloatingWindowSize.Height,
+                        FloatingWidth = DefaultFloatingWindowSize.Width
+                    },
+                    componentUri = new Uri(Config.componentPrefix + "Controls/MainPlayer/TimelineForDiffDisplay/TimelineForDiffDisplay.xaml", UriKind.RelativeOrAbsolute),
+                    licenseFlag = LicenseFlag.File_Comparison_Tool,
+                    featureFlag = CommonClass.Applications.FeaturesMgr.Feature.comparison_Main_Player,
+                    iconStyle = Application.Current.FindResource(Controls.MainPlayer.Themes.Icon.ResourceKeys.Icon_TitleIcon_TimelineForFileDifference) as Style
+                },
+                new AppDockPanel()
+                {
                     panelID = PanelID.ReportViewer,
                     layoutAnchorable = new LayoutAnchorable
                     {

@@ -1537,6 +1537,23 @@ namespace CommonControls.Controls.MainPlayer.Timeline
         }
 
         /// <summary>
+        /// Hooks the marker row's TimelineMarkerControl to TMC_MarkerChangedEvent: for an event of this
+        /// assembly's own controls inside a template the markup compiler writes no hookup, only the
+        /// handler's name.
+        /// </summary>
+        private void MarkersRow_Loaded(object sender, RoutedEventArgs e)
+        {
+            Panel row = sender as Panel;
+            if (null == row) return;
+
+            foreach (TimelineMarkerControl tmc in row.Children.OfType<TimelineMarkerControl>())
+            {
+                tmc.MarkerChangedEvent -= this.TMC_MarkerChangedEvent;
+                tmc.MarkerChangedEvent += this.TMC_MarkerChangedEvent;
+            }
+        }
+
+        /// <summary>
         /// Marking the event handled keeps clicks inside the popup from reaching the container's
         /// drag and seek handlers.
         /// </summary>

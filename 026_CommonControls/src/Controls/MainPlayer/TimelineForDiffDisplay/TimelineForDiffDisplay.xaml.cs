@@ -2139,6 +2139,23 @@ namespace CommonControls.Controls.MainPlayer.TimelineForDiffDisplay
             // see that a marker changed.
             series.OnPropertyChanged("MarkerHasChanged");
         }
+
+        /// <summary>
+        /// Hooks the marker row's TimelineMarkerControl to TMC_MarkerChangedEvent: for an event of this
+        /// assembly's own controls inside a template the markup compiler writes no hookup, only the
+        /// handler's name.
+        /// </summary>
+        private void MarkersRow_Loaded(object sender, RoutedEventArgs e)
+        {
+            var row = sender as Panel;
+            if (row == null)
+                return;
+            foreach (var tmc in row.Children.OfType<TimelineMarkerControl>())
+            {
+                tmc.MarkerChangedEvent -= TMC_MarkerChangedEvent;
+                tmc.MarkerChangedEvent += TMC_MarkerChangedEvent;
+            }
+        }
         #endregion
 
         private void Popup_MouseDown(object sender, MouseButtonEventArgs e)
