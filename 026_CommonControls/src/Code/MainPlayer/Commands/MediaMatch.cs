@@ -59,7 +59,7 @@ namespace CommonControls.Code.MainPlayer.Commands
 		{
 			// Comparison is only available once both the main player and the comparison source are
 			// loaded.
-			if (axPlayerController.isLoaded && axPlayerController.Comparison_CompareSource_OCX.Value.isLoaded)
+			if (axPlayerController.isLoaded && axPlayerController.Comparison_CompareSource_OCX?.Value?.isLoaded == true)
 			{
 				e.CanExecute = true;
 			}
