@@ -1177,6 +1177,10 @@ namespace CommonControls.Controls.MainPlayer.Timeline
                     }
                 }
             }
+            else if (e.PropertyName == "PlayPosition")
+            {
+                this.HandlePlayPosition();
+            }
         }
 
         private void C_MarkersContainer_MouseLeave(object sender, MouseEventArgs e)

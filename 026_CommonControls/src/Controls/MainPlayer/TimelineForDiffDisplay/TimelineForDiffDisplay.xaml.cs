@@ -1717,6 +1717,7 @@ namespace CommonControls.Controls.MainPlayer.TimelineForDiffDisplay
             else if (e.PropertyName == "PlayPosition")
             {
                 KeepPlayPositionVisibleInTimeline();
+                HandlePlayPosition();
                 return;
             }
         }       
