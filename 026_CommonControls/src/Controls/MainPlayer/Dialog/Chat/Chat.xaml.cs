@@ -585,6 +585,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Chat {
         public Chat() {
             UsersDisplay = true;
             InitializeComponent();
+            this.hyperlinkContextMenu = this.FindResource(ContextMenus.ResourceKeys.HyperlinkContextMenuKey) as ContextMenu;
             this.m_bScrollToEnd = true;
             this.isEnterSend = true;
             if (this.timerUpdateMessages == null) {
