@@ -230,12 +230,13 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Subtitles
 	    private void AxPlayerController_PropertyChanged(object sender, PropertyChangedEventArgs e)
 	    {
 		    // A new asset package means a new file; history is wiped only when the user enabled
-		    // Clear On New File.
+		    // Clear On New File. The loader may set the package on its worker thread, so the
+		    // clear runs on the viewer's dispatcher.
 		    if(e.PropertyName == "currentAssetPackage")
 			{
 				if(ClearOnNewFile)
 				{
-					Clear();
+					this.Dispatcher.BeginInvoke(new Action(Clear));
 				}
 			}
 		    else if(e.PropertyName == "LiveSubtitlesFormat")
