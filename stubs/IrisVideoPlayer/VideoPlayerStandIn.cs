@@ -645,9 +645,12 @@ namespace IrisVideoPlayer
             return 0;
         }
 
+        /// <summary>
+        /// Non-zero means no sample is waiting, as the callers read it; this decodes no audio.
+        /// </summary>
         public int GetLoudnessLevels(int Type, ref double pGlobal, ref double pMomentary, ref double pMaxMomentary, ref double pShortTerm, ref double pMaxShortTerm, ref double pRange, ref double pTruePeak, ref double pSamplePeak, ref double pIntegratedSpeechGating)
         {
-            return 0;
+            return 1;
         }
 
         public int GetLoudnessPeaks(int OutputChannelIndex, ref double pTruePeaks, ref double pSamplePeaks)
