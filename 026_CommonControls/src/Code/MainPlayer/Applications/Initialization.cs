@@ -257,6 +257,8 @@ namespace CommonControls.Code.MainPlayer.Applications
 
                     AXPlayerController axPlayerController = AXPlayerController.Instance(axPlayer);
                     axPlayerController.InitCompleteEvent += Initialization_InitCompleteEvent;
+                    axPlayerController.Comparison_CompareSource_OCX = new Lazy<AXPlayerController>(axPlayerController.Prepare_Comparison_CompareSource_OCX);
+                    axPlayerController.Comparison_CompareResult_OCX = new Lazy<AXPlayerController>(axPlayerController.Prepare_Comparison_CompareResult_OCX);
 
                     im.SetAXPlayerControllerSDI();
 
@@ -271,6 +273,7 @@ namespace CommonControls.Code.MainPlayer.Applications
                     AnnotationProjectManager annotationProjectManager = AnnotationProjectManager.Instance;
                     axPlayerController.curioManager = new CurioManager(axPlayerController, annotationProjectManager);
                     axPlayerController.timelineManager = new TimelineManager.TimelineManager(axPlayerController);
+                    axPlayerController.compareFileDifferenceManager = new CompareFileDifference.CompareFileDifferenceManager(axPlayerController);
                     axPlayerController.timelineForFileDifferenceManager = new TimelineForFileDifferenceManager.TimelineForFileDifferenceManager(axPlayerController);
                     axPlayerController.mxfDumpManager = new MXFDumpManager.MXFDumpManager(axPlayerController);
                     axPlayerController.qcReportManager = annotationProjectManager.qcReportManager;

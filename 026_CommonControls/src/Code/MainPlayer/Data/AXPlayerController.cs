@@ -303,12 +303,20 @@ namespace CommonControls.Code.MainPlayer.Data {
         #endregion
 
         /// <summary>
-        /// This currently returns null for every instance type, so both Prepare wrappers below
-        /// return null as well.
+        /// Builds a second player for the instance type, the way the start builds the main one: its
+        /// own OCXHost made on the dispatcher, initialised in the media-match mode of the instance.
         /// </summary>
         public AXPlayerController Prepare_Comparison_OCX(AXPlayerInstanceType instanceType)
         {
-            return null;
+            OCXHost host = null;
+            Application.Current.Dispatcher.Invoke(() =>
+            {
+                host = new OCXHost();
+            });
+            AxVideoPlayer player = host.GetPlayer();
+            player.InitialiseControl(0, (int)(instanceType == AXPlayerInstanceType.CompareSource ? MediaMatchMode.Source1 : MediaMatchMode.Result));
+            player.ApplicationPath = Config.Paths.ApplicationDirectory;
+            return new AXPlayerController(player, false, host, true, instanceType);
         }
         public AXPlayerController Prepare_Comparison_CompareSource_OCX()
         {
