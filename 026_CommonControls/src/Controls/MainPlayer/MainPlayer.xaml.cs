@@ -319,8 +319,15 @@ namespace CommonControls.Controls.MainPlayer
 
                 Application.Current.Dispatcher.BeginInvoke(new System.Action(() =>
                 {
-                    axPlayerController.LoginUserDialog("");
+                    axPlayerController.LoginUserDialog("", true);
                 }));
+            }
+
+            // The command line is handled once at start: here when no login is awaited, otherwise
+            // from InitCompleteEvent, which that login dialog raises once it has read the AD settings.
+            if (!axPlayerController.WaitUntilInitComplete)
+            {
+                axPlayerController.HandleCommandLineArgs(null);
             }
 
             // If there are no hyperlink parameters but a video or image sequence is to be opened,

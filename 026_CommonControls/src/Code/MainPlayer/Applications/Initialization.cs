@@ -421,7 +421,11 @@ namespace CommonControls.Code.MainPlayer.Applications
 
         private static void Initialization_InitCompleteEvent(object sender, EventArgs e)
         {
-            AXPlayerController.Instance().HandleCommandLineArgs(null);
+            // Only when MainPlayer_Loaded left the command line to wait for the login, and only once.
+            var axPlayerController = AXPlayerController.Instance();
+            if (!axPlayerController.WaitUntilInitComplete) return;
+            axPlayerController.WaitUntilInitComplete = false;
+            axPlayerController.HandleCommandLineArgs(null);
         }
 
         private static void LicMgr_PropertyChanged(object sender, PropertyChangedEventArgs e)
