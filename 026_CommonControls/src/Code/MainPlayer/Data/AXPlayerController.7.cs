@@ -612,6 +612,8 @@ namespace CommonControls.Code.MainPlayer.Data
                         // appears only in GUI mode. Without a GUI the missing entry is kept and
                         // the call simply returns.
                         StateSettingsManager.Instance.data.history.recentOpenFiles.Remove(filepath);
+                        // The recent-files menus show a copy, taken again on this notice.
+                        StateSettingsManager.Instance.data.history.OnPropertyChanged("recentOpenFiles");
                     }
                     return;
                 }
