@@ -449,7 +449,9 @@ namespace CommonControls.Code.MainPlayer.Data{
             Annotation = 1048576,
         }
         /// <summary>
-        /// Members have no explicit values, so Ready = 0 is the default value.
+        /// Ready = 0 is the default value, and Stop, Pause and PlayNormal take the player's own
+        /// values 1 to 3. Cued shares Pause's value, so "at or after Cued" is every paused or
+        /// playing state, and UNINITIALISED = -1 is neither ready nor loaded.
         /// </summary>
         public enum PlayState
         {
@@ -459,8 +461,8 @@ namespace CommonControls.Code.MainPlayer.Data{
             PlayNormal,
             Rewind,
             Forward,
-            Cued,
-            UNINITIALISED
+            Cued = Pause,
+            UNINITIALISED = -1
         }
         public enum PlaylistMode{
             REPEAT_OFF  = 0,
