@@ -771,7 +771,7 @@ namespace CommonControls.Code.MainPlayer.Data
                                 // Source resolution runs on a deep copy on the UI thread. The copy
                                 // then replaces both the local package and currentAssetPackage, so
                                 // later steps use the resolved sources.
-                                var assetPackageCopy = assetPackage.Clone();
+                                var assetPackageCopy = assetPackage.DeepCopy();
                                 loadFileProcessingStatistics.AppFileSourceStartResolve = DateTime.Now;
                                 if (this.invokeRequired)
                                 {

@@ -8,8 +8,8 @@ using IXVELIO.DataTypeHandle;
 namespace CommonControls.Code.MainPlayer.Data {
 	/// <summary>
 	/// Members Load (AXPlayerController.5.cs) uses and no part defines (missing in the first
-	/// commit), written from that caller: the package's main playlist, its preview, and the
-	/// choice of reachable file sources.
+	/// commit), written from that caller: the package's main playlist, its preview, the copy it
+	/// plays, and the choice of reachable file sources.
 	/// </summary>
 	public partial class AssetPackage {
 		/// <summary>
@@ -101,6 +101,25 @@ namespace CommonControls.Code.MainPlayer.Data {
 		// Folder of the main file of the last load, where a backup of the package is kept.
 		[JsonIgnore]
 		public string backupFileLastDirectory { get; set; }
+
+		/// <summary>
+		/// The copy Load resolves and plays: Clone's JSON round trip, with the members JSON leaves
+		/// out ([JsonIgnore]) carried over, so the copy keeps its playlist item, its IMF data
+		/// (extData), its start and mark positions and its file-compare state.
+		/// </summary>
+		public AssetPackage DeepCopy() {
+			var copy = this.Clone();
+			copy.playlistItem = this.playlistItem;
+			copy.extData = this.extData;
+			copy.startPosition = this.startPosition;
+			copy.markInPosition = this.markInPosition;
+			copy.markOutPosition = this.markOutPosition;
+			copy.mxfDumpDatas = this.mxfDumpDatas;
+			copy.forFileCompare = this.forFileCompare;
+			copy.triggerForEditMarkInOutAfterAnalyzedFileDiff = this.triggerForEditMarkInOutAfterAnalyzedFileDiff;
+			copy.backupFileLastDirectory = this.backupFileLastDirectory;
+			return copy;
+		}
 
 		/// <summary>
 		/// Picks for each file the source the player can reach: where the path cannot be found
