@@ -36,7 +36,7 @@ namespace CommonControls.Code.MainPlayer.Applications
         public event EventHandler<PipeMessageReceivedArgs> PipeMessageReceived;
 
         /// <summary>the options of this start</summary>
-        public CommandLineArgs args;
+        public CommandLineArgs args = new CommandLineArgs();
         /// <summary>the options last handed in: those of this start, then those of each later start</summary>
         public CommandLineArgs currentReceivedArgs;
         /// <summary>the culture the system had before the player set its own</summary>
