@@ -136,6 +136,10 @@ namespace CommonControls.Code.MainPlayer.Data.Curio
             apm = inApm;
 
             getTimelineDataTaskProcess = new GetTimelineDataTaskProcess(GetTimelineDataTask);
+
+            axPlayerController.annotations.projectController.SignInSuccessEvent += ProjectController_SignInSuccessEvent;
+            apm.PropertyChanged += Apm_PropertyChanged;
+            axPlayerController.PropertyChanged += AxPlayerController_PropertyChanged;
         }
         #endregion
         #endregion
