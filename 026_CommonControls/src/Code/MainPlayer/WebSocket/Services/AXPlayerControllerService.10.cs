@@ -346,7 +346,7 @@ namespace CommonControls.Code.MainPlayer.WebSocket.Services
                 aPM.PropertyChanged -= Apm_PropertyChanged;
                 aPM.PropertyChanged += Apm_PropertyChanged;
 
-                Singleton<PlaylistManager>.Instance.ClearItems();
+                System.Windows.Application.Current.Dispatcher.Invoke(new Action(Singleton<PlaylistManager>.Instance.ClearItems));
 
                 FileCacheSettings fileCacheSettings = FileCacheSettings.Deserialize(fileCacheSettingsInJson);
                 if (fileCacheSettings != null)
