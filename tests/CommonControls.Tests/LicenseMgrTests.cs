@@ -9,7 +9,7 @@ namespace CommonControls.Tests
     // The player stand-in reports no licence. WinForms needs a display: run under xvfb-run.
     public class LicenseMgrTests
     {
-        private static LicenseMgr Manager()
+        internal static LicenseMgr Manager()
         {
             var productInfo = Config.ProductInfo;
             Config.ProductInfo = Products.IRIS_QC_PRO_ANYHERE;

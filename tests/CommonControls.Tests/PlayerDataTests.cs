@@ -141,5 +141,27 @@ namespace CommonControls.Tests
             Assert.Equal(Annotations.ELOGINRESULT.USER_DOES_NOT_EXIST, Login("S3CRET!", ref userID, out serverLicense));
             Assert.Equal(-1, userID);
         }
+
+        [Fact]
+        public void SigningInOnlineSetsTheSystemUserTheQcReportWritersNeed()
+        {
+            // Annotations' constructor registers WPF class handlers, which Mono lacks; the sign-in
+            // method itself needs none of them.
+            var annotations = (Annotations)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(Annotations));
+            // The player's start makes the licence manager with the player (the stand-in has no licence).
+            LicenseMgrTests.Manager();
+            var previous = cPostGresDatabase.instance;
+            cPostGresDatabase.instance = fixture.Db;
+            try
+            {
+                annotations.InitialiseWorkOnline(new IrisUser { ID = fixture.UserID, userName = "reviewer@example.com" }, false);
+            }
+            finally
+            {
+                cPostGresDatabase.instance = previous;
+            }
+
+            Assert.Equal(Convert.ToInt32(fixture.Db.Users_GetUserByEmail("System")["user_id"]), annotations.SystemUserID);
+        }
     }
 }

@@ -629,8 +629,9 @@ namespace CommonControls.Code.MainPlayer.Data
         }
 
         /// <summary>
-        /// Starts the online session of a signed-in user: he becomes the logged-in user and the
-        /// connection counts as open. success says whether a licence lets him work: his server
+        /// Starts the online session of a signed-in user: he becomes the logged-in user, the
+        /// connection counts as open and SystemUserID is the database's System user (the QC-report
+        /// and message writers need it). success says whether a licence lets him work: his server
         /// licence (with the days till it expires) or else the hardware licence. Nothing here makes
         /// a licence pass: both are checked as they stand. AllowFileViaipAccess is taken as the
         /// callers give it; nothing in the code base reads it further.
@@ -643,6 +644,9 @@ namespace CommonControls.Code.MainPlayer.Data
             if (user == null)
                 return result;
 
+            DataRow systemRow = cPostGresDatabase.Instance().Users_GetUserByEmail("System");
+            if (systemRow != null)
+                SystemUserID = Convert.ToInt32(systemRow["user_id"]);
             ResetLastActivityTimeStamp();
             if (user.HasServerValidLicense)
             {
