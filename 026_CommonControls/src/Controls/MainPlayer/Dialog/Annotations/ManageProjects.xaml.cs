@@ -3271,8 +3271,20 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
             textBoxSearch.Text = "";
         }
 
+        /// <summary>
+        /// Starts the worker that fills and refreshes the tree (a worker still running is cancelled
+        /// first). bResetTree marks the tree as not built until the new worker's pass has inserted
+        /// the workspaces.
+        /// </summary>
         private void CreateRefreshTreeThread(bool bResetTree = true)
         {
+            CloseRefreshTreeThread();
+            if (bResetTree)
+                TreeBuilt = false;
+            backgroundWorkerRefreshTree = new BackgroundWorker();
+            backgroundWorkerRefreshTree.WorkerSupportsCancellation = true;
+            backgroundWorkerRefreshTree.DoWork += new DoWorkEventHandler(backgroundWorkerRefreshTree_DoWork);
+            backgroundWorkerRefreshTree.RunWorkerAsync();
         }
 
         /// <summary>
