@@ -372,6 +372,10 @@ namespace CommonControls.Code.MainPlayer.Commands
 
         internal void DeleteProject_Executed(object sender, ExecutedRoutedEventArgs e)
         {
+            // Deletes the open project (DeleteIAProject closes it first); with none open, nothing.
+            if (axPlayerController.annotations.currentProject != null
+                && MessageBox.Show(CommonControls.resources.Strings.AskDeleteProject, Config.ProductName, MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.No) == MessageBoxResult.Yes)
+                axPlayerController.annotations.DeleteIAProject(axPlayerController.annotations.currentProject.ProjectID);
             e.Handled = true;
         }
 
