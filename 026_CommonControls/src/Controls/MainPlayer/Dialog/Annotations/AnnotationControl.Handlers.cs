@@ -217,6 +217,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
             UIElement uie = null;
             switch (drawMode)
             {
+                case AnnotationDrawingShape.eDrawMode.Freehand:
                 case AnnotationDrawingShape.eDrawMode.PointSequence:
                     if (string.IsNullOrEmpty(sText))
                     {
@@ -280,7 +281,8 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
 
             AnnotationDrawingShape shape = new AnnotationDrawingShape();
             shape.ID = -1;
-            shape.drawMode = m_annotationTool.DrawMode;
+            // The Freehand tool's line is stored as the point sequence it is drawn as.
+            shape.drawMode = m_annotationTool.DrawMode == AnnotationDrawingShape.eDrawMode.Freehand ? AnnotationDrawingShape.eDrawMode.PointSequence : m_annotationTool.DrawMode;
             shape.colour = m_annotationTool.ColourBrush.Color.R + "," + m_annotationTool.ColourBrush.Color.G + "," + m_annotationTool.ColourBrush.Color.B;
             shape.FontName = m_annotationTool.FontName;
             shape.FontSize = m_annotationTool.FontSize;
