@@ -44,6 +44,8 @@ create table if not exists dockinglayout (id serial primary key, description tex
 create table if not exists dockinglayout_group_share (id serial primary key, dockinglayout_id int not null references
   dockinglayout(id) on update cascade on delete cascade, group_id int not null);
 
+create table if not exists group_features (id serial primary key, feature_id int not null, group_id int not null);
+
 -- Runs a program on the database host and returns its exit code.
 create or replace function CallImportPLIC(path text, executable text) returns int as $$
 declare

@@ -92,6 +92,23 @@ namespace IrisDB.Tests
         }
 
         [Fact]
+        public void GroupFeaturesAreReadForTheUsersGroups()
+        {
+            int organisationID = db.Organisations_InsertOrganisation(1, Unique("org"));
+            int groupID = db.Groups_InsertGroup(1, organisationID, Unique("group"), 0, cPostGresDatabase.AllPrivileges);
+            int otherGroupID = db.Groups_InsertGroup(1, organisationID, Unique("group"), 0, cPostGresDatabase.AllPrivileges);
+            using (var connector = new cNpgsqlConnector(Server.ConnectionString(cPostGresDatabase.DBName)))
+            {
+                connector.ExecuteNonQuery("insert into group_features (feature_id, group_id) values (3, @group), (5, @group), (5, @other)",
+                    new Dictionary<string, object> { { "@group", groupID }, { "@other", otherGroupID } });
+            }
+
+            // Sign-in reads the features of all the user's groups, each once.
+            Assert.Equal(new[] { 3, 5 }, db.Groups_GetGroupFeaturesFromGroups(new List<int> { groupID, otherGroupID }).OrderBy(f => f));
+            Assert.Equal(new[] { 5 }, db.Groups_GetActiveDirectoryGroupFeatures(otherGroupID));
+        }
+
+        [Fact]
         public void MessageIsSentAndReceived()
         {
             int senderID = NewUser(Unique("sender") + "@example.com", "pw");
