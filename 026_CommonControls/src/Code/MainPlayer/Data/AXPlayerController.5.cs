@@ -796,6 +796,21 @@ namespace CommonControls.Code.MainPlayer.Data
                                 }
                             }
 
+                            // The copy carries no DCP keys: each asset's key is looked up in the
+                            // reloaded KDMs, as OpenFile does, so the player is handed them. A key
+                            // outside its valid period refuses the load. The DCP manager's first
+                            // call only starts building it, so it is asked again.
+                            if (!assetPackage.isImageSequence && licMgr.HasFlag(CommonClass.Applications.LicenseFlag.CPL_KDM_CHK))
+                            {
+                                var dcpMgr = DCP.Encryption.DCPManager.Instance() ?? DCP.Encryption.DCPManager.Instance();
+                                dcpMgr.data.kdms.Load();
+                                if (assetPackage.allAssets.Any(asset => GetEncryptedKey(asset) == GetEncryptedKeyResult.FOUND_BUT_NOT_VALID_PERIOD))
+                                {
+                                    loadFileResult.ErrMsgs.Add(PlayEncryptedDCPOutsideTimeWindow_MessageBoxContent);
+                                    return;
+                                }
+                            }
+
 
                             // Packages with subtitles but without IMSC1 fallback turn off the
                             // IMSC1 default rendering setting before it is saved.
