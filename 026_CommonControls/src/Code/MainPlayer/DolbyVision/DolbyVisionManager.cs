@@ -306,6 +306,8 @@ namespace CommonControls.Code.MainPlayer.DolbyVision
 
             Markers = markers;
             TimelineMarkers = timelineMarkers;
+            // The player's markers take these shots in with the package's own markers.
+            axPlayerController.RefreshMarkers();
         }
 
         /// <summary>
