@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
 using System.Security.Cryptography;
 using System.Text;
 using CommonControls.Code.DCP.Encryption;
@@ -72,6 +74,26 @@ namespace CommonControls.Tests
             var foreign = new KDMs.KDM { fileData = MakeKDM(leafCert, contentKey) };
             foreign.DecryptAndValid(other);
             Assert.Equal(KDMs.KDM.Status.NOT_VALID, foreign.status);
+        }
+
+        [Fact]
+        public void KDMsLookupGivesTheContentKeyForADCPReelsIds()
+        {
+            var res = CertificateGenerator.GenerateCertificateChain(new CertificateGenerator.CertificateConfig { OutputDirectory = dir, PrivateKeyPassphrase = "secret", KeySize = 2048 });
+            Assert.True(res.Success, res.Error);
+            var leafCert = CryptoHelper.LoadPublicCertificate(File.ReadAllBytes(res.PublicCertPath));
+            var kdm = new KDMs.KDM { fileData = MakeKDM(leafCert, Enumerable.Range(1, 16).Select(i => (byte)i).ToArray()) };
+            kdm.Load();
+            var kdms = (KDMs)FormatterServices.GetUninitializedObject(typeof(KDMs)); // its constructor reads the user's KDM folder
+            kdms.cert = new CertificateManager.Certificate { publicCert = leafCert, privateKeyData = CryptoHelper.LoadPrivateKeyFromPEM(File.ReadAllBytes(res.PrivateKeyPath), new List<string> { "secret" }) };
+            kdms.kdms = new ObservableCollection<KDMs.KDM> { kdm };
+            // A reel of a DCP as Load's copy carries it: the CPL's ids, no key.
+            var reel = new CommonClass.Data.AssetPackage.VideoAsset { dcpData = new CommonClass.Data.AssetPackage.Asset.DCPData { cplID = "urn:uuid:11111111-2222-3333-4444-555555555555", keyID = "urn:uuid:aaaaaaaa-bbbb-cccc-dddd-eeeeeeeeeeee" } };
+
+            // Load's lookup (AXPlayerController.GetEncryptedKey) past DCPManager.Instance, which needs WPF.
+            string key = null;
+            Assert.Equal(KDMs.GetEncryptedKeyResult.FOUND, kdms.GetEncryptedKey(ref key, reel.dcpData.cplID, reel.dcpData.keyID));
+            Assert.Equal("0102030405060708090a0b0c0d0e0f10", key);
         }
     }
 }

@@ -798,11 +798,10 @@ namespace CommonControls.Code.MainPlayer.Data
 
                             // The copy carries no DCP keys: each asset's key is looked up in the
                             // reloaded KDMs, as OpenFile does, so the player is handed them. A key
-                            // outside its valid period refuses the load. The DCP manager's first
-                            // call only starts building it, so it is asked again.
+                            // outside its valid period refuses the load.
                             if (!assetPackage.isImageSequence && licMgr.HasFlag(CommonClass.Applications.LicenseFlag.CPL_KDM_CHK))
                             {
-                                var dcpMgr = DCP.Encryption.DCPManager.Instance() ?? DCP.Encryption.DCPManager.Instance();
+                                var dcpMgr = DCP.Encryption.DCPManager.Instance();
                                 dcpMgr.data.kdms.Load();
                                 if (assetPackage.allAssets.Any(asset => GetEncryptedKey(asset) == GetEncryptedKeyResult.FOUND_BUT_NOT_VALID_PERIOD))
                                 {
