@@ -300,7 +300,7 @@ namespace CommonControls.Controls.MainPlayer
             AppSettings appSet = SettingsManagerBase<AppSettingsManager, AppSettings>.Instance.data;
             axPlayerController.Comparison_CompareSource_OCX?.Value?.ApplyAppSettings(appSet, false);
 
-            axPlayerController.Comparison_CompareSource_OCX?.Value?.ApplyAppSettings(appSet, false);
+            axPlayerController.Comparison_CompareResult_OCX?.Value?.ApplyAppSettings(appSet, false);
 
             CommandLineArgs commandLineArgs = InstanceManager.Instance.args;
 
