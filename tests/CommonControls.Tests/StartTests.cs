@@ -1,6 +1,10 @@
 using System;
+using System.Linq;
+using System.Reflection;
 using System.Threading;
+using CommonClass.Applications;
 using CommonControls.Code.MainPlayer.Applications;
+using CommonControls.Code.MainPlayer.ApplicationSettings;
 using Xunit;
 
 namespace CommonControls.Tests
@@ -29,6 +33,41 @@ namespace CommonControls.Tests
             finally
             {
                 first.ClosePipe();
+            }
+        }
+
+        [Fact]
+        public void StartSetsTheProductsFeaturesUnderTheNamesThePlayersChecksRead()
+        {
+            var setFeatures = typeof(Initialization).GetMethod("SetFeaturesByDefinedSymbols", BindingFlags.NonPublic | BindingFlags.Static);
+            var fm = FeaturesMgr.Instance;
+            var product = Config.ProductInfo;
+            try
+            {
+                // 027's product keeps MEDIA_MATCH, ASSETMETADATA_DISPLAY and DOLBY_VISION; Curio stays off.
+                Config.ProductInfo = Products.IRIS_MEDIA_MATCH;
+                setFeatures.Invoke(null, null);
+                Assert.True(fm.IsEnable(FeaturesMgr.Feature.FilecomparableMode));
+                Assert.True(fm.IsEnable(FeaturesMgr.Feature.comparison_Main_Player));
+                Assert.True(fm.IsEnable(FeaturesMgr.Feature.ePluginComparison));
+                Assert.True(fm.IsEnable(FeaturesMgr.Feature.eMetadataView));
+                Assert.True(fm.IsEnable(FeaturesMgr.Feature.DolbyVision));
+                Assert.False(fm.IsEnable(FeaturesMgr.Feature.eVectorscope));
+                Assert.False(fm.IsEnable(FeaturesMgr.Feature.Curio));
+                Assert.False(fm.IsEnable(FeaturesMgr.Feature.eCurio));
+
+                // 013: a group without VECTORSCOPE (its features come from the database by number).
+                Config.ProductInfo = Products.IRIS_QC_PRO_ANYHERE;
+                setFeatures.Invoke(null, null);
+                fm.SetGroupFeatures(fm.featureFlagsUsedInGroup.Where(f => f != FeaturesMgr.Feature.VECTORSCOPE).Select(f => (int)f).Cast<FeaturesMgr.Feature>().ToList());
+                Assert.False(fm.IsEnable(FeaturesMgr.Feature.eVectorscope));
+                Assert.False(fm.IsEnable(FeaturesMgr.Feature.Vectorscope));
+                Assert.True(fm.IsEnable(FeaturesMgr.Feature.eLevelMetersViewer));
+                Assert.True(fm.IsEnable(FeaturesMgr.Feature.waveformMonitor));
+            }
+            finally
+            {
+                Config.ProductInfo = product;
             }
         }
     }
