@@ -675,14 +675,14 @@ namespace CommonControls.Code.MainPlayer.Data
 		
 		/// <summary>
 		/// Distinguishes the main player from the two players used for comparing a source with a
-		/// result.
+		/// result. DoesNotMatter is another version's name for the main player.
 		/// </summary>
 		public enum AXPlayerInstanceType
 		{
 			Main,
 			CompareSource,
 			CompareResult,
-			DoesNotMatter
+			DoesNotMatter = Main
 		}
 
 		/// <summary>
