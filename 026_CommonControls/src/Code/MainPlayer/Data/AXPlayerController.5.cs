@@ -504,8 +504,9 @@ namespace CommonControls.Code.MainPlayer.Data
                         }
                     case LoadingDialogState.LOADING_FILE:
                         {
-                            // A file load is cancelled only once, and only while nothing is loaded
-                            // yet. Repeated ESC presses do not restart the cancel calls.
+                            // A file load is cancelled only once, and only while the player has not
+                            // reported it yet (Unloaded is Loading's alias). Repeated ESC presses
+                            // do not restart the cancel calls.
                             if (this.loadFileStatus == LoadFileStatus.Unloaded && cancelLoad == false)
                             {
                                 loadingDialog.displayText = LoadFile_CancellingLoadingFiles;

@@ -304,8 +304,9 @@ namespace CommonControls.Code.MainPlayer.Data{
             LoadedError = 1,
             LoadedSuccess = 2,
             LoadedCancel = 3,
-            Unloaded = 4,
-            Unknown = 5,
+            // Other versions' names for the state before the player reports the load.
+            Unloaded = Loading,
+            Unknown = Loading,
         }
         /// <summary>
         /// LOOP is -1, not 1, so any other positive value is not a member.

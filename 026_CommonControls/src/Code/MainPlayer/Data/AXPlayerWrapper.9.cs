@@ -208,9 +208,9 @@ namespace CommonControls.Code.MainPlayer.Data
 
 			var rslt = new LoadFileResult();
 			try {
-                // Loading is set before the async call. The wait below runs only while the status
-                // is Unknown, so it relies on the player's events to move the status there and
-                // then on to a result.
+                // Loading is set before the async call. The wait below runs while the status is
+                // still Loading (Unknown is its alias), until the player's events move it on to a
+                // result.
                 this.loadFileStatus = LoadFileStatus.Loading;
 
                 uint returnValue = 0;
@@ -244,7 +244,7 @@ namespace CommonControls.Code.MainPlayer.Data
                     return rslt;
                 }
 
-                // Busy-waits until the player's load callback moves loadFileStatus off Unknown.
+                // Busy-waits until the player's load callback moves loadFileStatus off Loading.
                 // DoEvents keeps the dispatcher pumping so that callback can run on this thread;
                 // without it the loop would never exit.
                 while (this.loadFileStatus == LoadFileStatus.Unknown)
