@@ -49,8 +49,9 @@ namespace CommonControls.Code.MainPlayer.Data
             LOADING_FILE,
             LOADING_AUDIO_WAVEFORM,
             LOADING_DOLBY_VISION_METADATA,
-            INITIALIZING_SUBTITLES,
-            PROCESSING_VIDEO_DISPLAY,
+            // Another version's name for the subtitle step; the member after it keeps its number.
+            INITIALIZING_SUBTITLES = PREPARING_SUBTITLES,
+            PROCESSING_VIDEO_DISPLAY = 5,
             CLOSED
         }
 
