@@ -128,7 +128,9 @@ namespace CommonControls.Code.MainPlayer.OpenFileManager.Handlers
                 // messages.
                 ret.ErrMsgs.AddRange(result.ErrMsgs);
             }
-            else if (result.Status == DolbyVisionManager.OpenXMLFileResult.ReturnStatus.SKIP)
+            // XML that is not Dolby Vision metadata (NOT_HANDLED) goes on to the next handler.
+            else if (result.Status == DolbyVisionManager.OpenXMLFileResult.ReturnStatus.SKIP
+                || result.Status == DolbyVisionManager.OpenXMLFileResult.ReturnStatus.NOT_HANDLED)
             {
                 ret.Status = HandlerResult.ReturnState.SKIP;
             }
