@@ -602,8 +602,10 @@ namespace CommonControls.Code.MainPlayer.Data
         #region InstanceManager.PipeMessageReceived
         private void Instance_PipeMessageReceived(object sender, InstanceManager.PipeMessageReceivedArgs e)
         {
-            // Arguments from another launch are applied to this running instance first, and then
-            // any hyperlink action in them is run.
+            // Only the main player acts on another launch, as HandleCommandLineArgs decides: its
+            // arguments are applied first, and then any hyperlink action in them is run.
+            if (notForMainInstance)
+                return;
             HandleCommandLineArgs(e.pipeMessage.args);
             ExecuteFromHyperlink(e.pipeMessage.args);
         }
