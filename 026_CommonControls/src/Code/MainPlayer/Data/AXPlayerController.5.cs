@@ -908,6 +908,8 @@ namespace CommonControls.Code.MainPlayer.Data
                             this.Timebase = default;
 
                             this.mainFileDuration = new TimeSpan();
+                            // ESC now cancels the player's load, as in OpenFile.
+                            this.loadingDialogState = LoadingDialogState.LOADING_FILE;
                             var firstLoadTime = true;
                             var startTimeoutWatch = new Stopwatch();
                             bool timeout;
