@@ -5,6 +5,7 @@ using System.Threading;
 using CommonClass.Applications;
 using CommonControls.Code.MainPlayer.Applications;
 using CommonControls.Code.MainPlayer.ApplicationSettings;
+using CommonControls.Code.MainPlayer.Data;
 using Xunit;
 
 namespace CommonControls.Tests
@@ -34,6 +35,16 @@ namespace CommonControls.Tests
             {
                 first.ClosePipe();
             }
+        }
+
+        [Fact]
+        public void AComparisonPlayerLeavesASecondLaunchToTheMainPlayer()
+        {
+            // Each of the three players hears the instance pipe; a comparison player acts on none of it.
+            var compareSource = (AXPlayerController)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(AXPlayerController));
+            compareSource.notForMainInstance = true;
+            var received = new InstanceManager.PipeMessageReceivedArgs { pipeMessage = new InstanceManager.PipeMessage { args = new CommandLineArgs { filepath = "/media/second.mov" } } };
+            typeof(AXPlayerController).GetMethod("Instance_PipeMessageReceived", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(compareSource, new object[] { null, received });
         }
 
         [Fact]
