@@ -44,7 +44,9 @@ namespace CommonControls.Tests
             var compareSource = (AXPlayerController)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(AXPlayerController));
             compareSource.notForMainInstance = true;
             var received = new InstanceManager.PipeMessageReceivedArgs { pipeMessage = new InstanceManager.PipeMessage { args = new CommandLineArgs { filepath = "/media/second.mov" } } };
-            typeof(AXPlayerController).GetMethod("Instance_PipeMessageReceived", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(compareSource, new object[] { null, received });
+            var handle = typeof(AXPlayerController).GetMethod("Instance_PipeMessageReceived", BindingFlags.NonPublic | BindingFlags.Instance);
+            // Going on would run the command line and hyperlink handling (annotations, WPF), which this player has none of.
+            Assert.Null(Record.Exception(() => handle.Invoke(compareSource, new object[] { null, received })));
         }
 
         [Fact]

@@ -908,7 +908,7 @@ namespace CommonControls.Code.MainPlayer.Data
                             this.Timebase = default;
 
                             this.mainFileDuration = new TimeSpan();
-                            // ESC now cancels the player's load, as in OpenFile.
+                            // As in OpenFile: ESC during the player's load cancels it (CancelOpeningFile).
                             this.loadingDialogState = LoadingDialogState.LOADING_FILE;
                             var firstLoadTime = true;
                             var startTimeoutWatch = new Stopwatch();
