@@ -916,7 +916,7 @@ namespace IrisWebServerLibrary
 			}
 
 			// Replaced, not filled: reading into the list in place would append the saved ports
-			// to the defaults (the shared DEFAULT_CGI_PORTS itself). Left out of the JSON when it
+			// to the defaults. Left out of the JSON when it
 			// holds the defaults (ShouldSerializecgiPorts), so loading keeps the constructor's list.
 			[JsonProperty(ObjectCreationHandling = ObjectCreationHandling.Replace, DefaultValueHandling = DefaultValueHandling.Ignore)]
 			public List<int> cgiPorts
@@ -984,10 +984,9 @@ namespace IrisWebServerLibrary
 			public Php(Configurations inConfigurations)
 			{
 				configurations = inConfigurations;
-				// Assigns the shared static list itself, so mutating cgiPorts in place on one
-				// instance changes the defaults for every Php instance and for the
-				// ShouldSerializecgiPorts comparison.
-				cgiPorts = DEFAULT_CGI_PORTS;
+				// Assigns a copy of the shared static list, so mutating cgiPorts in place on one
+				// instance leaves the defaults and the ShouldSerializecgiPorts comparison intact.
+				cgiPorts = new List<int>(DEFAULT_CGI_PORTS);
 			}
 		}
 
