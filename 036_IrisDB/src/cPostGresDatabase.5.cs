@@ -105,11 +105,16 @@ namespace IrisDB
 		public void MigrateOldProjectsToNewProjects()
 		{
 			// Defines two PL/pgSQL functions and then runs the copy once in the same batch. The
-			// copy function must exist before the closing select runs. migrate_user_project only
-			// resolves the name at call time, so defining it first is fine. Re-running is allowed
+			// copy function must exist before the closing select runs. migrate_user_project copies
+			// only that user's projects itself. Re-running is allowed
 			// because of "create or replace". The copy only picks up projects whose workspace_id
 			// is null, 0 or -1, so projects moved on an earlier run are skipped.
 			m_DBConnector.ExecuteNonQuery(@"create or replace function migrate_user_project(email text) returns integer as $$
+
+declare
+	tt2 projects%rowtype;
+	tt3 projectmembers%rowtype;
+	new_workspace_id int;
 
 begin
 
@@ -120,10 +125,22 @@ inner join projectmembers
 on projectmembers.project_id = projects.project_id
 inner join users
 on projectmembers.member_id=users.user_id
-where users.login=email
+where users.login=migrate_user_project.email
 ) and workspace_id = -1;
 
-	return copy_non_workspaced_projects_into_new_workspace();
+	for tt2 in select * from projects
+		where (projects.workspace_id is null or projects.workspace_id=0 or projects.workspace_id=-1) and projects.project_id in
+		(select projectmembers.project_id from projectmembers inner join users on projectmembers.member_id=users.user_id where users.login=migrate_user_project.email) loop
+		insert into workspaces (name, creation_date, settings,creator,status) values (tt2.name,tt2.creation_date,tt2.settings,tt2.user_id,tt2.status_id) returning workspace_id into new_workspace_id;
+		update projects set workspace_id=new_workspace_id where projects.project_id=tt2.project_id;
+		for tt3 in select * from projectmembers where project_id = tt2.project_id loop
+			insert into workspacemembers (workspace_id,member_id,date_added,start_date,end_date,user_rights,view_message_history) 
+			values (new_workspace_id,tt3.member_id,tt3.date_added,tt3.start_date,tt3.end_date,tt3.user_rights,tt3.view_message_history); 
+			insert into workspaceParents (workspace_id, parent_folder_id, user_id) values (new_workspace_id, -1, tt3.member_id);
+		end loop;
+	end loop;
+
+	return new_workspace_id;
 end;
 
 $$ language plpgsql;");
