@@ -29,7 +29,7 @@ namespace CommonControls.Code.MainPlayer.ApplicationSettings
 
         #region - Playback Region -
         /// <summary>
-        /// Names read by the player's package loading (AXPlayerController.5): the track a package
+        /// Names read by the player's package loading (AXPlayerController.Load): the track a package
         /// is worked on, its main content or its preview.
         /// </summary>
         public class PlaybackSettings

@@ -7,7 +7,7 @@ using IXVELIO.DataTypeHandle;
 
 namespace CommonControls.Code.MainPlayer.Data {
 	/// <summary>
-	/// Members Load (AXPlayerController.5.cs) uses and no part defines (missing in the first
+	/// Members Load (AXPlayerController.Load.cs) uses and no part defines (missing in the first
 	/// commit), written from that caller: the package's main playlist, its preview, the copy it
 	/// plays, and the choice of reachable file sources.
 	/// </summary>

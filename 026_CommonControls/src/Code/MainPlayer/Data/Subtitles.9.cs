@@ -7,7 +7,7 @@ using IXVELIO.DataTypeHandle;
 namespace CommonControls.Code.MainPlayer.Data
 {
     /// <summary>
-    /// Members Load (AXPlayerController.5.cs) uses and no part defines (missing in the first
+    /// Members Load (AXPlayerController.Load.cs) uses and no part defines (missing in the first
     /// commit), written from that caller: the subtitle tracks of the loaded package, cleared
     /// or decoded, and the clock the subtitles follow.
     /// </summary>

@@ -56,7 +56,7 @@ namespace CommonControls.Code.MainPlayer.Data
         }
 
         // bxa and bxb are decompiler closure classes of the load-file lambdas that
-        // AXPlayerController.14.cs holds in readable form (the 32-bit notice, mark in/out and
+        // AXPlayerController.OpenFile.cs holds in readable form (the 32-bit notice, mark in/out and
         // start position seeks, auto-play); nothing creates them and their outer closures
         // (okr.oko.okm) exist nowhere, so they are not compiled.
 #if DECOMPILED_CLOSURES

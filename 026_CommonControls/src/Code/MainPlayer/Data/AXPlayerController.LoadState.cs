@@ -4,7 +4,7 @@ using System.Windows;
 namespace CommonControls.Code.MainPlayer.Data
 {
     /// <summary>
-    /// Members Load (AXPlayerController.5.cs) uses and no part defines (missing in the first
+    /// Members Load (AXPlayerController.Load.cs) uses and no part defines (missing in the first
     /// commit), written from that caller.
     /// </summary>
     public partial class AXPlayerController

@@ -10,7 +10,7 @@ using CommonControls.Code.MainPlayer.ApplicationSettings;
 namespace CommonControls.Code.MainPlayer.Data
 {
     /// <summary>
-    /// Members Load (AXPlayerController.5.cs) uses and no part defines (missing in the first
+    /// Members Load (AXPlayerController.Load.cs) uses and no part defines (missing in the first
     /// commit), written from that caller: the file-load task, the steps after a load, and the
     /// display, waveform and timeline pieces Load drives.
     /// </summary>
@@ -85,7 +85,7 @@ namespace CommonControls.Code.MainPlayer.Data
 
         /// <summary>
         /// The Subtitles object is created on the first load that succeeds and then reused, as
-        /// OpenFile (AXPlayerController.14.cs) does; its tracks are set by Load.
+        /// OpenFile (AXPlayerController.OpenFile.cs) does; its tracks are set by Load.
         /// </summary>
         void CreateSubtitles(AssetPackage assetPackage)
         {
