@@ -288,7 +288,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
 
 
         #region Edit annotation
-        // eRecalculateMode is declared in InstantMessaging.6.xaml.cs.
+        // eRecalculateMode is declared in InstantMessaging.AnnotationsGrid.xaml.cs.
         /// <summary>
         /// The numbers are grid column positions, and they start at 1. Reordering the columns in
         /// XAML must be matched here.
