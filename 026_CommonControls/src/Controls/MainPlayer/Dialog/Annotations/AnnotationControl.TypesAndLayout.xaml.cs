@@ -234,7 +234,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
 
         private enum ThumbnailGenerationStatus { NOT_STARTED, MISSING, IN_PROGRESS, COMPLETED };
 
-        // m_iSleepCountRepetition (50 steps of 100 ms) is declared in AnnotationControl.6.xaml.cs.
+        // m_iSleepCountRepetition (50 steps of 100 ms) is declared in AnnotationControl.ThumbnailAndProjectWorkers.xaml.cs.
         private static int m_iMaxShapeID = 0;
 
         // Using a DependencyProperty as the backing store for PlayerState.  This enables animation, styling, binding, etc...
