@@ -110,7 +110,7 @@ namespace IrisDB
             return m_DBConnector.ExecuteSQL_to_DataTable(query, (Dictionary<string, object>)null);
         }
 
-        // GeneralMessageDetails: one class with the importer's members, in cPostGresDatabase.15.cs.
+        // GeneralMessageDetails: one class with the importer's members, in cPostGresDatabase.Types.cs.
 
         /// <summary>
         /// Builds one multi-row INSERT and returns the generated message_id values, one row per
@@ -413,7 +413,7 @@ namespace IrisDB
             return null;
         }
 
-        // GeneralReceivedMessageDetails: in cPostGresDatabase.15.cs.
+        // GeneralReceivedMessageDetails: in cPostGresDatabase.Types.cs.
 
         /// <summary>
         /// Bulk insert of received entries, built the same way as the message bulk insert. Returns
