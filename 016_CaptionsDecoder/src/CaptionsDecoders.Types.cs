@@ -233,7 +233,7 @@ namespace Captions_Decoder
             POP_ON,
             PAINT_ON,
             OFF,
-            // CaptionsDecoders.6.cs names roll-up so, as ASTSubtitleProperty.CaptioningMode608 does.
+            // CaptionsDecoders.CaptionText.cs names roll-up so, as ASTSubtitleProperty.CaptioningMode608 does.
             ROLL_UP = ROLL
         }
         /// <summary>
