@@ -9,7 +9,7 @@ namespace Dorvorio.SubtitleEdit.Logic.Config;
 /// files lose that value without error, because unknown keys are skipped.
 /// </summary>
 /// <summary>
-/// The shortcut, colour, surround and custom search half of the settings root; the sections are in Settings2.2.cs,
+/// The shortcut, colour, surround and custom search half of the settings root; the sections are in Settings2.Sections.cs,
 /// which also holds General.
 /// </summary>
 public partial class Settings2
