@@ -1,711 +1,463 @@
+using CommonControls.Code.MainPlayer.Data;
+using CommonControls.Controls.MainPlayer.Timeline.Data;
+using CommonClass.Applications;
+using IXVELIO.DataTypeHandle;
+using IXVELIO.ProgramPattern;
+using IXVELIO.WPF.Bindings.Converters;
 using System;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
 using System.ComponentModel;
-using System.Globalization;
-using System.IO;
 using System.Linq;
 using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Data;
-using CommonClass;
-using CommonControls.Code;
-using CommonControls.Code.MainPlayer;
-using CommonControls.Code.MainPlayer.Data;
-using CommonControls.Code.MainPlayer.Encompass;
-using CommonControls.Code.MainPlayer.ISRReport;
-using CommonControls.Code.MainPlayer.ReportManager;
-using CommonControls.Code.MainPlayer.AnnotationProject.QCReport;
-using CommonControls.Controls.MainPlayer.Timeline;
-using CommonControls.Controls.MainPlayer.Timeline.Data;
-using CommonControls.Controls.MainPlayer.Timeline.UnsavedTimelinePrompt;
-using IXVELIO;
-using IXVELIO.WPF.Bindings.Converters;
-using IXVELIO.DataTypeHandle;
 
 namespace CommonControls.Code.MainPlayer.TimelineManager
 {
-    public class QCReportTimelineSeriesHandler : AbstractTimelineSeriesHandler
+    /// <summary>
+    /// Holds the timeline data for the current package and owns one series handler per package or
+    /// report type; handlers are created only when the Timeline feature is enabled, so they stay
+    /// null otherwise.
+    /// </summary>
+    public class TimelineManager : IXVELIO.Object.ObjectWithApplyDefaultValue
     {
-        public class QCReportCategory : Category
+        private TimelineData data;
+        public TimelineData Data
         {
-
-
+            get => data;
+            set
+            {
+                if (Equals(data, value)) return;
+                data = value;
+                OnPropertyChanged(nameof(Data));
+            }
         }
 
-        public class QCReportTimelineMarkerSeries : TimelineMarkerSeries
+        private AXPlayerController axPlayerController;
+        private CurioTimelineSeriesHandler curioSeriesHandlerField;
+        public CurioTimelineSeriesHandler curioSeriesHandler
         {
-
+            get => curioSeriesHandlerField;
+            set
+            {
+                if (Equals(curioSeriesHandlerField, value)) return;
+                curioSeriesHandlerField = value;
+                OnPropertyChanged(nameof(curioSeriesHandler));
+            }
         }
-        public class CategoryIDs
+
+        private DCPTimelineSeriesHandler dcpSeriesHandlerField;
+        private DCPTimelineSeriesHandler dcpSeriesHandler
         {
-            /// <summary>
-            /// The prefix keeps this ID apart from the other handlers' IDs, e.g.
-            /// "QCReport_QCReport".
-            /// </summary>
-            private const string Prefix = "QCReport_";
-            public const string QCReport = Prefix + nameof(QCReport);
+            get => dcpSeriesHandlerField;
+            set
+            {
+                if (Equals(dcpSeriesHandlerField, value)) return;
+                dcpSeriesHandlerField = value;
+                OnPropertyChanged(nameof(dcpSeriesHandler));
+            }
+        }
+
+        private IMFTimelineSeriesHandler imfSeriesHandlerField;
+        private IMFTimelineSeriesHandler imfSeriesHandler
+        {
+            get => imfSeriesHandlerField;
+            set
+            {
+                if (Equals(imfSeriesHandlerField, value)) return;
+                imfSeriesHandlerField = value;
+                OnPropertyChanged(nameof(imfSeriesHandler));
+            }
+        }
+
+        private DolbyVisionTimelineSeriesHandler dolbyVisionSeriesHandlerField;
+        private DolbyVisionTimelineSeriesHandler dolbyVisionSeriesHandler
+        {
+            get => dolbyVisionSeriesHandlerField;
+            set
+            {
+                if (Equals(dolbyVisionSeriesHandlerField, value)) return;
+                dolbyVisionSeriesHandlerField = value;
+                OnPropertyChanged(nameof(dolbyVisionSeriesHandler));
+            }
+        }
+
+        private EncompassTimelineSeriesHandler encompassSeriesHandlerField;
+        private EncompassTimelineSeriesHandler encompassSeriesHandler
+        {
+            get => encompassSeriesHandlerField;
+            set
+            {
+                if (Equals(encompassSeriesHandlerField, value)) return;
+                encompassSeriesHandlerField = value;
+                OnPropertyChanged(nameof(encompassSeriesHandler));
+            }
+        }
+
+        private ISRReportTimelineSeriesHandler isrReportSeriesHandlerField;
+        private ISRReportTimelineSeriesHandler isrReportSeriesHandler
+        {
+            get => isrReportSeriesHandlerField;
+            set
+            {
+                if (Equals(isrReportSeriesHandlerField, value)) return;
+                isrReportSeriesHandlerField = value;
+                OnPropertyChanged(nameof(isrReportSeriesHandler));
+            }
+        }
+
+		private AnnotationProjectTimelineSeriesHandler annotationProjectTimelineSeriesHandlerField;
+        private AnnotationProjectTimelineSeriesHandler annotationProjectTimelineSeriesHandler
+        {
+            get => annotationProjectTimelineSeriesHandlerField;
+            set
+            {
+                if (Equals(annotationProjectTimelineSeriesHandlerField, value)) return;
+                annotationProjectTimelineSeriesHandlerField = value;
+                OnPropertyChanged(nameof(annotationProjectTimelineSeriesHandler));
+            }
+        }
+
+		private QCReportTimelineSeriesHandler qcReportTimelineSeriesHandlerField;
+        private QCReportTimelineSeriesHandler qcReportTimelineSeriesHandler
+        {
+            get => qcReportTimelineSeriesHandlerField;
+            set
+            {
+                if (Equals(qcReportTimelineSeriesHandlerField, value)) return;
+                qcReportTimelineSeriesHandlerField = value;
+                OnPropertyChanged(nameof(qcReportTimelineSeriesHandler));
+            }
+        }
+
+		private VideoErrorsTimelineSeriesHandler videoErrorsTimelineSeriesHandlerField;
+        private VideoErrorsTimelineSeriesHandler videoErrorsTimelineSeriesHandler
+        {
+            get => videoErrorsTimelineSeriesHandlerField;
+            set
+            {
+                if (Equals(videoErrorsTimelineSeriesHandlerField, value)) return;
+                videoErrorsTimelineSeriesHandlerField = value;
+                OnPropertyChanged(nameof(videoErrorsTimelineSeriesHandler));
+            }
+        }
+
+        public TimelineManager(AXPlayerController inAXPlayerController)
+        {
+            axPlayerController = inAXPlayerController;
+
+			// With the feature off no player events are hooked and no handlers exist, so the
+			// unsaved-timeline check and save calls must never be reached in that case.
+			if (FeaturesMgr.Instance.IsEnable(FeaturesMgr.Feature.Timeline))
+			{
+				// Removing before adding keeps a single subscription, so a handler is never
+				// attached twice to the same controller.
+				axPlayerController.PropertyChanged -= AxPlayerController_PropertyChanged;
+				axPlayerController.PropertyChanged += AxPlayerController_PropertyChanged;
+
+				axPlayerController.BeforeLoadFileEvent -= AxPlayerController_BeforeLoadFileEvent;
+				axPlayerController.BeforeLoadFileEvent += AxPlayerController_BeforeLoadFileEvent;
+
+				axPlayerController.BeforeCloseFileEvent -= AxPlayerController_BeforeCloseFileEvent;
+				axPlayerController.BeforeCloseFileEvent += AxPlayerController_BeforeCloseFileEvent;
+
+				curioSeriesHandler = new CurioTimelineSeriesHandler(this, axPlayerController);
+				dcpSeriesHandler = new DCPTimelineSeriesHandler(this, axPlayerController);
+				imfSeriesHandler = new IMFTimelineSeriesHandler(this, axPlayerController);
+				dolbyVisionSeriesHandler = new DolbyVisionTimelineSeriesHandler(this, axPlayerController);
+				encompassSeriesHandler = new EncompassTimelineSeriesHandler(this, axPlayerController);
+				isrReportSeriesHandler = new ISRReportTimelineSeriesHandler(this, axPlayerController);
+				annotationProjectTimelineSeriesHandler = new AnnotationProjectTimelineSeriesHandler(this, axPlayerController);
+                qcReportTimelineSeriesHandler = new QCReportTimelineSeriesHandler(this, axPlayerController);
+                videoErrorsTimelineSeriesHandler = new VideoErrorsTimelineSeriesHandler(this, axPlayerController);
+            }
+        }
+
+
+        private void AxPlayerController_BeforeCloseFileEvent(object sender, AXPlayerController.BeforeCloseFileEventArgs e)
+        {
+            HandleUnsavedTimeline(e);
+        }
+
+        private void AxPlayerController_BeforeLoadFileEvent(object sender, AXPlayerController.BeforeLoadFileEventArgs e)
+        {
+            HandleUnsavedTimeline(e);
         }
 
         /// <summary>
-        /// Turns a binding update on a dependency property into a PropertyChanged event the handler
-        /// can subscribe to.
+        /// Only the encompass handler is asked about unsaved work; if the user cancels, the pending
+        /// file load or close is cancelled too.
         /// </summary>
-        public class MonitorDependencyObject : DependencyObject, INotifyPropertyChanged
+        private void HandleUnsavedTimeline(CancellableEventArgs e)
         {
-            public event PropertyChangedEventHandler PropertyChanged;
-
-            public virtual void OnPropertyChanged(string propertyName)
-            {
-                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
-            }
-
-            public static readonly DependencyProperty timelineMarkersChangedProperty =
-                DependencyProperty.Register("timelineMarkersChanged", typeof(Object), typeof(MonitorDependencyObject),
-                    new FrameworkPropertyMetadata(OnTimelineMarkersChanged));
-            public Object timelineMarkersChanged
-            {
-                get => (Object)GetValue(timelineMarkersChangedProperty);
-                set
-                {
-                    if (Object.Equals(timelineMarkersChanged, value)) return;
-                    SetValue(timelineMarkersChangedProperty, value);
-                    OnPropertyChanged(nameof(timelineMarkersChanged));
-                }
-            }
-            private static void OnTimelineMarkersChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
-            {
-                if (!(d is MonitorDependencyObject monitor)) return;
-                monitor.OnPropertyChanged(nameof(timelineMarkersChanged));
-            }
+            if (encompassSeriesHandler.HandleUnsavedTimeline() == HandledState.Cancelled) e.Cancel = true;
         }
 
-        private MonitorDependencyObject _monitorDependencyObject;
-        private MonitorDependencyObject monitorDependencyObject { get => _monitorDependencyObject; set { if (Object.Equals(_monitorDependencyObject, value)) return; _monitorDependencyObject = value; OnPropertyChanged(); } }
+        #region Public API
 
-        public QCReportTimelineSeriesHandler(TimelineManager inTimelineManager, AXPlayerController inAXPlayerController) :
-            base(inTimelineManager, inAXPlayerController)
+        public void TimelineSave(TimelineMarkerSeries series)
         {
-            // A DependencyObject belongs to the thread that creates it, so the monitor and its
-            // binding are built on the UI dispatcher even when the handler is constructed
-            // elsewhere.
-            Application.Current.Dispatcher.Invoke(() =>
-            {
-                monitorDependencyObject = new MonitorDependencyObject();
-                // A MultiBinding is used so the converter runs on every update of
-                // qcReportManager.ReportsChanged. The converter's result, not ReportsChanged
-                // itself, is what the property stores and compares, and a differing result is what
-                // fires OnTimelineMarkersChanged.
-                MultiBinding mb = new MultiBinding();
-                mb.Bindings.Add(new Binding()
-                {
-                    Source = axPlayerController,
-                    Path = new PropertyPath("qcReportManager.ReportsChanged")
-                });
-                mb.Converter = new Object_ReturnNewObject_MultiValueConverter();
-                BindingOperations.SetBinding(monitorDependencyObject, MonitorDependencyObject.timelineMarkersChangedProperty, mb);
-            });
-            // Removing before adding keeps a single subscription, so one change leads to one
-            // SetSeries call.
-            monitorDependencyObject.PropertyChanged -= monitorDependencyObject_PropertyChanged;
-            monitorDependencyObject.PropertyChanged += monitorDependencyObject_PropertyChanged;
+            // A null series is ignored rather than passed on to the save handler.
+            if (series is null) return;
 
-
-        }
-        private void monitorDependencyObject_PropertyChanged(object sender, PropertyChangedEventArgs e)
-        {
-            if (e.PropertyName == nameof(MonitorDependencyObject.timelineMarkersChanged))
-            {
-                SetSeries();
-            }
-        }
-        private QCReportCategory GetCategory()
-        {
-            return new QCReportCategory()
-            {
-                ID = QCReportTimelineSeriesHandler.CategoryIDs.QCReport,
-                Name = "QC Report"
-
-            };
-        }
-        public override void SetSeries()
-        {
-            if (timelineManager == null)
-                return;
-            if (timelineManager.Data == null)
-                return;
-            // Clearing comes before the empty check so that QC tracks are removed when the report
-            // list becomes null or empty. ClearTimelines does nothing while an asset package is
-            // loaded.
-            ClearTimelines();
-            if (axPlayerController.qcReportManager.Reports.IsNullOrEmpty())
-            {
-
-                return;
-            }
-
-
-            // This returns null when every report has null markers. The QC tracks have already
-            // been cleared by then, so none are shown.
-            QCReportCategory category = PrepareSeries(axPlayerController.qcReportManager.Reports);
-
-
-            if (category == null)
-                return;
-
-
-            var timelineSeriesWithCategory = new TimelineManager.TimelineSeriesWithCategory
-            {
-                Category = category,
-
-
-            };
-            // The category is only handed over when it has at least one series.
-            timelineManager.SetTimelineSeriesWithCategory(timelineSeriesWithCategory, false);
-            timelineManager.FireDataChanged();
-        }
-        QCReportCategory PrepareSeries(List<QCReportManager.ReportData> datas)
-        {
-            if (datas == null)
-                return null;
-
-            QCReportCategory category = GetCategory();
-
-            var timelineNodes = new List<TimelineNode>();
-
-            foreach (QCReportManager.ReportData dataItem in datas)
-            {
-                ObservableCollection<TimelineMarker> timelineMarkers = dataItem.TimelineMarkers;
-                if (timelineMarkers == null)
-                    continue;
-                // The series name is the file name plus the report type, e.g. "clip.mxf -
-                // [Loudness]".
-                string fileName = Path.GetFileName(dataItem.FilePath);
-                string description = null;
-                DescriptionAttribute descriptionAttribute = dataItem.Type.GetAttribute<DescriptionAttribute>();
-                if (descriptionAttribute != null)
-                {
-                    description = descriptionAttribute.Description;
-                }
-                // This is the fallback when the enum value has no Description. The value is
-                // lower-cased first because ToTitleCase leaves all-caps words unchanged, e.g.
-                // LOUDNESS becomes "loudness" and then "Loudness".
-                if (description == null)
-                    description = CultureInfo.InvariantCulture.TextInfo.ToTitleCase(dataItem.Type.ToString().ToLower());
-                fileName += $" - [{description}]";
-
-                var timelineMarkerSeries = new QCReportTimelineMarkerSeries()
-                {
-
-                    SeriesName = fileName,
-                    CategoryParent = category,
-                    Markers = timelineMarkers,
-                    ExtData = dataItem,
-
-                };
-                // Called while the series is built and before it is added to the tree.
-                timelineMarkerSeries.SetPreviousState();
-                timelineNodes.Add(timelineMarkerSeries);
-            }
-            if (timelineNodes.Count() <= 0)
-                return null;
-
-            category.Children = timelineNodes;
-            return category;
-        }
-        /// <summary>
-        /// While currentAssetPackage is set, tracks of this type are left in place.
-        /// </summary>
-        void ClearTimelines()
-        {
-            if (axPlayerController.currentAssetPackage != null)
-                return;
-            if (timelineManager == null)
-                return;
-
-            // Only nodes of the QC category and QC series types are removed, so the other
-            // handlers' tracks stay.
-            timelineManager.ClearTimelinesByType(typeof(QCReportCategory), typeof(QCReportTimelineMarkerSeries));
-
+            encompassSeriesHandler.HandleTimelineSave(series);
         }
 
-    }
-    public class ISRReportTimelineSeriesHandler : AbstractTimelineSeriesHandler
-    {
-        public class ISRReportCategory : Category
+        public void TimelineSaveAs(TimelineMarkerSeries series)
         {
+            if (series is null) return;
 
-
+            encompassSeriesHandler.HandleTimelineSaveAs(series);
         }
 
-        public class ISRReportTimelineMarkerSeries : TimelineMarkerSeries
-        {
+        #endregion
 
-        }
-        public class CategoryIDs
-        {
-            private const string Prefix = "ISRReport_";
-            public const string ISRReport = Prefix + nameof(ISRReport);
-        }
-
-        public class MonitorDependencyObject : DependencyObject, INotifyPropertyChanged
-        {
-            public event PropertyChangedEventHandler PropertyChanged;
-
-            public virtual void OnPropertyChanged(string propertyName)
-            {
-                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
-            }
-
-            public static readonly DependencyProperty timelineMarkersProperty =
-                DependencyProperty.Register("timelineMarkers", typeof(ObservableCollection<TimelineMarker>), typeof(MonitorDependencyObject),
-                    new FrameworkPropertyMetadata(OnTimelineMarkersChanged));
-            public ObservableCollection<TimelineMarker> timelineMarkers
-            {
-                get => (ObservableCollection<TimelineMarker>)GetValue(timelineMarkersProperty);
-                set
-                {
-                    if (Object.Equals(timelineMarkers, value)) return;
-                    SetValue(timelineMarkersProperty, value);
-                    OnPropertyChanged(nameof(timelineMarkers));
-                }
-            }
-            private static void OnTimelineMarkersChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
-            {
-                if (!(d is MonitorDependencyObject monitor)) return;
-                monitor.OnPropertyChanged(nameof(timelineMarkers));
-            }
-        }
-
-
-        private MonitorDependencyObject _monitorDependencyObject;
-        private MonitorDependencyObject monitorDependencyObject { get => _monitorDependencyObject; set { if (Object.Equals(_monitorDependencyObject, value)) return; _monitorDependencyObject = value; OnPropertyChanged(); } }
-
-        public ISRReportTimelineSeriesHandler(TimelineManager inTimelineManager, AXPlayerController inAXPlayerController) :
-            base(inTimelineManager, inAXPlayerController)
-        {
-            // The monitor is created on the UI dispatcher because of the DependencyObject's thread
-            // affinity.
-            Application.Current.Dispatcher.Invoke(() =>
-            {
-                monitorDependencyObject = new MonitorDependencyObject();
-                Binding binding = new Binding();
-                binding.Source = axPlayerController;
-                // The binding path goes through isrReportMgr and Data, so replacing either object,
-                // or the marker collection, re-evaluates the binding.
-                binding.Path = new PropertyPath("isrReportMgr.Data.TimelineMarkers");
-                BindingOperations.SetBinding(monitorDependencyObject, MonitorDependencyObject.timelineMarkersProperty, binding);
-            });
-            // Removing before adding keeps a single subscription.
-            monitorDependencyObject.PropertyChanged -= monitorDependencyObject_PropertyChanged;
-            monitorDependencyObject.PropertyChanged += monitorDependencyObject_PropertyChanged;
-
-
-        }
-        private void monitorDependencyObject_PropertyChanged(object sender, PropertyChangedEventArgs e)
-        {
-            if (e.PropertyName == nameof(MonitorDependencyObject.timelineMarkers))
-            {
-                SetSeries();
-            }
-        }
-        private ISRReportCategory GetCategory()
-        {
-            return new ISRReportCategory()
-            {
-                ID = ISRReportTimelineSeriesHandler.CategoryIDs.ISRReport,
-                Name = "ISR Report"
-
-            };
-        }
-        public override void SetSeries()
-        {
-            if (timelineManager == null)
-                return;
-            if (timelineManager.Data == null)
-                return;
-
-            ISRReportManager.ISRReportData data = axPlayerController.isrReportMgr.Data;
-            // Tracks are cleared only when there is no data or no marker collection. An empty
-            // collection still yields a series.
-            if (data?.TimelineMarkers == null)
-            {
-                ClearTimelines();
-                return;
-            }
-
-            ISRReportCategory category = PrepareSeries(data);
-
-
-            if (category == null)
-                return;
-
-
-            var timelineSeriesWithCategory = new TimelineManager.TimelineSeriesWithCategory
-            {
-                Category = category,
-
-
-            };
-            timelineManager.SetTimelineSeriesWithCategory(timelineSeriesWithCategory, false);
-            timelineManager.FireDataChanged();
-        }
-        ISRReportCategory PrepareSeries(ISRReportManager.ISRReportData data)
-        {
-            if (data == null)
-                return null;
-
-            var timelineMarkers = data.TimelineMarkers;
-            if (timelineMarkers == null)
-                return null;
-
-            ISRReportCategory category = GetCategory();
-
-            var timelineNodes = new List<TimelineNode>();
-
-            var timelineMarkerSeries = new ISRReportTimelineMarkerSeries()
-            {
-
-                SeriesName = "ISR Report",
-                CategoryParent = category,
-                Markers = timelineMarkers,
-                ExtData = data
-
-            };
-            // Called while the series is built and before it is added to the tree.
-            timelineMarkerSeries.SetPreviousState();
-            timelineNodes.Add(timelineMarkerSeries);
-
-            if (timelineNodes.Count() <= 0)
-                return null;
-
-            category.Children = timelineNodes;
-            return category;
-        }
-        void ClearTimelines()
-        {
-            if (axPlayerController.currentAssetPackage != null)
-                return;
-            if (timelineManager == null)
-                return;
-
-            // Only ISR category and series types are removed.
-            timelineManager.ClearTimelinesByType(typeof(ISRReportCategory), typeof(ISRReportTimelineMarkerSeries));
-
-        }
-
-    }
-
-    public class EncompassTimelineSeriesHandler : AbstractTimelineSeriesHandler
-    {
-        public class EncompassCategory : Category
-        {
-
-
-        }
-
-        public class EncompassTimelineMarkerSeries : TimelineMarkerSeries
-        {
-
-
-      
-        }
-        public class CategoryIDs
-        {
-            private const string Prefix = "Encompass_";
-            public const string Encompass = Prefix + nameof(Encompass);
-        }
-
-        public class MonitorDependencyObject : DependencyObject, INotifyPropertyChanged
-        {
-            public event PropertyChangedEventHandler PropertyChanged;
-
-            public virtual void OnPropertyChanged(string propertyName)
-            {
-                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
-            }
-
-            public static readonly DependencyProperty timelineMarkersProperty =
-               DependencyProperty.Register("timelineMarkers", typeof(ObservableCollection<TimelineMarker>), typeof(MonitorDependencyObject),
-                   new FrameworkPropertyMetadata(OnTimelineMarkersChanged));
-            public ObservableCollection<TimelineMarker> timelineMarkers
-            {
-                get => (ObservableCollection<TimelineMarker>)GetValue(timelineMarkersProperty);
-                set
-                {
-                    if (Object.Equals(timelineMarkers, value)) return;
-                    SetValue(timelineMarkersProperty, value);
-                    OnPropertyChanged(nameof(timelineMarkers));
-                }
-            }
-            private static void OnTimelineMarkersChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
-            {
-                if (!(d is MonitorDependencyObject monitor)) return;
-                monitor.OnPropertyChanged(nameof(timelineMarkers));
-            }
-        }
-
-
-        private MonitorDependencyObject _monitorDependencyObject;
-        private MonitorDependencyObject monitorDependencyObject { get => _monitorDependencyObject; set { if (Object.Equals(_monitorDependencyObject, value)) return; _monitorDependencyObject = value; OnPropertyChanged(); } }
-
-        public EncompassTimelineSeriesHandler(TimelineManager inTimelineManager, AXPlayerController inAXPlayerController) :
-            base(inTimelineManager, inAXPlayerController)
-        {
-            // The monitor is created on the UI dispatcher because of the DependencyObject's thread
-            // affinity.
-            Application.Current.Dispatcher.Invoke(() =>
-            {
-                monitorDependencyObject = new MonitorDependencyObject();
-                Binding binding = new Binding();
-                binding.Source = axPlayerController;
-                // Replacing encompassMgr, its Data or the marker collection re-evaluates the
-                // binding and rebuilds the series.
-                binding.Path = new PropertyPath("encompassMgr.Data.TimelineMarkers");
-                BindingOperations.SetBinding(monitorDependencyObject, MonitorDependencyObject.timelineMarkersProperty, binding);
-            });
-            // Removing before adding keeps a single subscription.
-            monitorDependencyObject.PropertyChanged -= monitorDependencyObject_PropertyChanged;
-            monitorDependencyObject.PropertyChanged += monitorDependencyObject_PropertyChanged;
-
-
-        }
-        private void monitorDependencyObject_PropertyChanged(object sender, PropertyChangedEventArgs e)
-        {
-            if (e.PropertyName == nameof(MonitorDependencyObject.timelineMarkers))
-            {
-                SetSeries();
-            }
-        }
-        private EncompassCategory GetEncompassCategory()
-        {
-            return new EncompassCategory()
-            {
-                ID = EncompassTimelineSeriesHandler.CategoryIDs.Encompass,
-                Name = "Encompass"
-
-            };
-        }
-        public override void SetSeries()
-        {
-            if (timelineManager == null)
-                return;
-            if (timelineManager.Data == null)
-                return;
-
-            EncompassManager.EncompassMetadata data = axPlayerController.encompassMgr.Data;
-            // Tracks are cleared only when there is no data or no marker collection. An empty
-            // collection still yields an editable series.
-            if (data?.TimelineMarkers == null)
-            {
-                ClearTimelines();
-                return;
-            }
-
-            EncompassCategory category = PrepareEncompassSeries(data);
-
-
-            if (category == null)
-                return;
-
-
-            var timelineSeriesWithCategory = new TimelineManager.TimelineSeriesWithCategory
-            {
-                Category = category,
-
-
-            };
-            timelineManager.SetTimelineSeriesWithCategory(timelineSeriesWithCategory, false);
-            timelineManager.FireDataChanged();
-        }
-        EncompassCategory PrepareEncompassSeries(EncompassManager.EncompassMetadata data)
-        {
-            if (data == null)
-                return null;
-
-            var timelineMarkers = data.TimelineMarkers;
-            if (timelineMarkers == null)
-                return null;
-
-            EncompassCategory category = GetEncompassCategory();
-
-            var timelineNodes = new List<TimelineNode>();
-
-            var timelineMarkerSeries = new EncompassTimelineMarkerSeries()
-            {
-
-                SeriesName = "Encompass",
-                CategoryParent = category,
-                Markers = timelineMarkers,
-                IsMarkersEditable = true,
-                ExtData = data
-
-            };
-            // Called while the series is built and before it is added to the tree.
-            timelineMarkerSeries.SetPreviousState();
-            timelineNodes.Add(timelineMarkerSeries);
-
-            if (timelineNodes.Count() <= 0)
-                return null;
-
-            category.Children = timelineNodes;
-            return category;
-        }
-        void ClearTimelines()
-        {
-            if (axPlayerController.currentAssetPackage != null)
-                return;
-            if (timelineManager == null)
-                return;
-
-            timelineManager.ClearTimelinesByType(typeof(EncompassCategory), typeof(EncompassTimelineMarkerSeries));
-
-        }
-  
+        #region Constructor
 
         /// <summary>
-        /// This is checked before closing. Cancel is returned when at least one changed Encompass
-        /// series whose ExtData is metadata has had its prompt shown. PartiallyHandled is returned
-        /// when nothing changed or there is no timeline data.
+        /// A new package replaces the whole timeline data, which drops all categories and series of
+        /// the previous package.
         /// </summary>
-        public IXVELIO.ProgramPattern.HandledState HandleUnsavedTimeline()
+        private void AxPlayerController_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (timelineManager == null)
-                return IXVELIO.ProgramPattern.HandledState.PartiallyHandled;
-            if (timelineManager.Data == null)
-                return IXVELIO.ProgramPattern.HandledState.PartiallyHandled;
-            // Only series with MarkerHasChanged set are prompted, one dialog per series, in series
-            // order.
-            var seriesOfChange = timelineManager.Data.Series.OfType<EncompassTimelineMarkerSeries>().Where(s => s.MarkerHasChanged);
-
-            if (!seriesOfChange.IsNullOrEmpty())
+            if (e.PropertyName == nameof(AXPlayerController.currentAssetPackage))
             {
-
-                EncompassManager encompassMgr = axPlayerController.encompassMgr;
-                bool isCancel = false;
-                foreach (EncompassTimelineMarkerSeries item in seriesOfChange)
+                if(axPlayerController.currentAssetPackage  == null)
                 {
-                    if (item.ExtData is EncompassManager.EncompassMetadata metadata)
+                    Data = null;
+                    
+                }
+                else
+                {
+                    // Frames are indexed from zero, so the last valid position is one less than
+                    // the count; for 1000 frames Max is 999.
+                    Data = new TimelineData()
                     {
-                        // The owner window keeps the dialog modal over the main window.
-                        UnsavedTimelinePrompt prompt = new UnsavedTimelinePrompt()
-                        {
-                            Owner = axPlayerController.mainWindowAsOwner,
-                            Series = item,
+                        Max = axPlayerController.totalFrames - 1,
+                    };
 
-                        };
-
-
-                        var result = prompt.ShowDialog();
-                        if (!result.GetValueOrDefault())
-                        {
-                            isCancel = true;
-                        }
-
-                        isCancel = true;
-
-
-                    }
-
+                    // The Dolby Vision series is rebuilt here because a fresh Data holds no series
+                    // until a handler fills it.
+                    dolbyVisionSeriesHandler.SetSeries();
                 }
-
-
-                if (isCancel)
-                    return IXVELIO.ProgramPattern.HandledState.Cancel;
             }
+            else if (e.PropertyName == nameof(AXPlayerController.totalFrames))
+            {
+                // The frame count can arrive after the package, so Max is updated on the existing
+                // data instead of recreating it.
+                if (Data != null) Data.Max = axPlayerController.totalFrames - 1;
+            }
+        }
 
-            return IXVELIO.ProgramPattern.HandledState.PartiallyHandled;
+        #endregion
+
+        #region Public Interface
+
+        private void DataSeriesAttachHandler(IEnumerable<TimelineMarkerSeries> seriesList)
+        {
+            seriesList.ForEach(s => DataSeriesAttachHandler(s));
         }
 
         /// <summary>
-        /// On success, markers are relinked to the data the save produced, and changes are
-        /// committed. On failure or a null result nothing is touched, so the series keeps its
-        /// changed state.
+        /// Unsubscribing first makes re-attaching a series that is already in the list harmless.
         /// </summary>
-        void HandleSaveResult(EncompassTimelineMarkerSeries series, EncompassManager.SaveResult saveResult)
+        private void DataSeriesAttachHandler(TimelineMarkerSeries series)
         {
-            if (saveResult != null && saveResult.Success)
-            {
-                // The map is keyed by marker instance. Markers missing from it keep their old
-                // ExtData.
-                var markerLinkToData = saveResult.Data.TimelineMarker_UpdateExtData;
-                if (!markerLinkToData.IsNullOrEmpty())
-                {
+            series.PropertyChanged -= Series_PropertyChanged;
+            series.PropertyChanged += Series_PropertyChanged;
+        }
 
-                    foreach (TimelineMarker item in series.Markers)
+        /// <summary>
+        /// A shown or hidden series can change whether any image header is visible, so that derived
+        /// property is raised again.
+        /// </summary>
+        private void Series_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == nameof(TimelineMarkerSeries.Show))
+            {
+                if (Data != null) Data.OnPropertyChanged(nameof(Data.AnySeriesShowImageHeader));
+            }
+        }
+
+        /// <summary>
+        /// Every nested category is hooked, not just the root, because expanding any level affects
+        /// the header state.
+        /// </summary>
+        private void DataCategoryAttachHandler(Category category)
+        {
+            category.FlattenCategoryChildren.ForEach(cat =>
+            {
+                cat.PropertyChanged -= Category_PropertyChanged;
+                cat.PropertyChanged += Category_PropertyChanged;
+            });
+        }
+
+        /// <summary>
+        /// Defaults to the current Data when none is passed; Data must not be null at this point.
+        /// </summary>
+        public void DataAddCategory(Category category, TimelineData data = null)
+        {
+            if (data is null) data = Data;
+
+            DataCategoryAttachHandler(category);
+            data.Categories.Add(category);
+        }
+
+        /// <summary>
+        /// Expanding or collapsing a category is treated like a visibility change and refreshes the
+        /// image header state.
+        /// </summary>
+        private void Category_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == nameof(Category.IsExpanded))
+            {
+                if (Data != null) Data.OnPropertyChanged(nameof(Data.AnySeriesShowImageHeader));
+            }
+        }
+
+        public class TimelineSeriesWithCategory
+        {
+            public Category Category { get; set; }
+            public List<TimelineMarkerSeries> Series { get; set; }
+        }
+
+        /// <summary>
+        /// Leaves the timeline untouched when this exact category object is already present.
+        /// </summary>
+        public void SetTimelineSeriesWithCategorySkipIfExist(TimelineSeriesWithCategory entry)
+        {
+            SetTimelineSeriesWithCategory(entry, true);
+        }
+
+        /// <summary>
+        /// Replaces the series of each category in the tree in place, keeping their position on the
+        /// timeline; Data must not be null.
+        /// </summary>
+        public void SetTimelineSeriesWithCategory(TimelineSeriesWithCategory entry, bool skipIfExist = false)
+        {
+            // Contains compares the category objects, not their IDs, so a different object with
+            // the same ID is still replaced.
+            if (skipIfExist && Data.Categories.Contains(entry.Category)) return;
+
+            var data = Data;
+
+            // Get all possible new categories.
+            var newCategories = entry.Category.Flatten(c => c.Children.OfType<Category>().ToList()); // IEnumerable<Category>
+
+            // Remove all Existing Series with all categories which is equal to Categories.ID.
+            foreach (var category in newCategories)
+            {
+                var categoryID = category.ID;
+
+
+                // Records where the first old series of this category sat, so the new ones go back
+                // to the same place.
+                var removeIndex = -1;
+                for (int i = 0; i < data.Series.Count; i++)
+                {
+                    var series = data.Series[i];
+                    if (series.CategoryParent is null) continue;
+                    if (series.CategoryParent.ID != categoryID) continue;
+
+                    // Only the first match sets the index; old series after it are removed without
+                    // moving the insert point.
+                    if (removeIndex == -1) removeIndex = i;
+
+                    data.Series.Remove(series);
+                    i--; // Also decrement to keep the index correct for next loop.
+                }
+
+                // Only direct series children are taken here; series of nested categories are
+                // handled when the loop reaches them.
+                var advancedNewSeries = category.Children.OfType<TimelineMarkerSeries>().ToList();
+
+                // Add all Series.
+                if (removeIndex != -1) // Already inside Data.Series; insert instead.
+                {
+                    // Inserting from last to first at the same index leaves the new series in
+                    // their original order; for A, B, C at index 4, C goes in, then B before it,
+                    // then A.
+                    for (int i = advancedNewSeries.Count - 1; i >= 0; i--) // Descending order for ordered insertion.
                     {
-                        if (markerLinkToData.ContainsKey(item))
-                        {
-                            item.ExtData = markerLinkToData[item];
-                        }
+                        var series = advancedNewSeries[i];
+                        DataSeriesAttachHandler(series);
+                        data.Series.Insert(removeIndex, series);
                     }
                 }
-
-                // Committing after relinking makes the saved markers, with their new ExtData, the
-                // unchanged state.
-                series.CommitChanges();
+                else
+                {
+                    // Category was not on the timeline yet, so its series are appended at the end.
+                    DataSeriesAttachHandler(advancedNewSeries);
+                    data.Series.AddRange(advancedNewSeries);
+                }
             }
+
+            //Add Category
+            var newCategoryExists = false;
+            // Categories are matched by ID, so a newer object with the same ID replaces the old
+            // one in its slot instead of being added twice.
+            for (int i =0; i< data.Categories.Count;i++)
+            {
+                if (data.Categories[i].ID == entry.Category.ID)
+                {
+                    DataCategoryAttachHandler(entry.Category);
+                    data.Categories[i] = entry.Category; //Replace
+                    newCategoryExists = true;
+                    break;
+                }
+            }
+            if (!newCategoryExists)
+            {
+                DataAddCategory(entry.Category, data);
+            }
+
+            // Extra series from the entry are appended without being attached to the show handler
+            // and without checking for duplicates.
+            if (!entry.Series.IsNullOrEmpty())
+            {
+                data.Series.AddRange(entry.Series);
+            }
+
+            FireSeriesChanged();
+            
         }
+
         /// <summary>
-        /// Returns true only when the manager reports success. A failed save leaves the markers
-        /// uncommitted.
+        /// A new object is always unequal to the old one, so assigning it always raises the change
+        /// notification.
         /// </summary>
-        public bool TimelineSave(EncompassTimelineMarkerSeries series, bool isSaveAs = false)
+        private void FireSeriesChanged()
         {
-            if (series == null)
-                return false;
+            if (Data is null) return;
 
-            EncompassManager encompassMgr = axPlayerController.encompassMgr;
-            // When ExtData is not EncompassMetadata, null is passed to the manager.
-            EncompassManager.EncompassMetadata data = series.ExtData as EncompassManager.EncompassMetadata;
-
-
-            EncompassManager.SaveResult result = isSaveAs ? encompassMgr.SaveAsMetadataXML(data) : encompassMgr.SaveMetadataXML(data);
-            HandleSaveResult(series, result);
-            if (result != null && result.Success)
-                return true;
-
-            return false;
+            Data.SeriesChanged = new object();
         }
-        public bool TimelineSaveAs(EncompassTimelineMarkerSeries series)
+
+        public void FireDataChanged()
         {
-            return TimelineSave(series, true);
+            if (Data is null) return;
+
+            Data.DataChanged = new object();
         }
 
         /// <summary>
-        /// The return value means the series type was handled here, not that the save succeeded.
-        /// Types other than Encompass return false so a caller can route them elsewhere.
+        /// Removes categories and series by type, including subclasses; a null type leaves that
+        /// list unchanged.
         /// </summary>
-        public bool HandleTimelineSave(CommonControls.Controls.MainPlayer.Timeline.Data.TimelineMarkerSeries series)
+        public void ClearTimelinesByType(Type categoryType, Type seriesTypes)
         {
-            if (series == null)
-                return false;
+            if (Data is null) return;
 
-            if (!(series is EncompassTimelineMarkerSeries))
-                return false;
-            var encompassSeries = series as EncompassTimelineMarkerSeries;
+            if (!Data.Categories.IsNullOrEmpty()
+                && categoryType != null)
+                Data.Categories.RemoveAll(c => categoryType.IsAssignableFrom(c.GetType()));
 
-            TimelineSave(encompassSeries);
-            return true;
-        }
-        /// <summary>
-        /// The same contract as HandleTimelineSave: true means the series was claimed, whatever the
-        /// save-as outcome.
-        /// </summary>
-        public bool HandleTimelineSaveAs(CommonControls.Controls.MainPlayer.Timeline.Data.TimelineMarkerSeries series)
-        {
-            if (series == null)
-                return false;
+            if (!Data.Series.IsNullOrEmpty()
+                && seriesTypes != null)
+                Data.Series.RemoveAll(c => seriesTypes.IsAssignableFrom(c.GetType()));
 
-            if (!(series is EncompassTimelineMarkerSeries))
-                return false;
-            var encompassSeries = series as EncompassTimelineMarkerSeries;
-
-            TimelineSaveAs(encompassSeries);
-            return true;
+            FireDataChanged();
+            FireSeriesChanged();
         }
 
-
-
+        #endregion
     }
 }
