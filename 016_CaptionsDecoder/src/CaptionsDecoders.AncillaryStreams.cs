@@ -516,7 +516,7 @@ namespace Captions_Decoder
                 {
                     // The buffer holds BUF_SIZE fresh bytes on top of any carried-over tail, so it
                     // is larger than one read.
-                    int iBufferSize = 1048832;
+                    int iBufferSize = BUF_SIZE + EXTRA_LEADING_BUFFER_BYTES;
                     byte[] buffer = new byte[iBufferSize];
                     int iBytesRead = 0;
                     long iCount = 0;
@@ -895,12 +895,12 @@ namespace Captions_Decoder
 
             // Byte 3 holds the frame rate code, which is read before anything else past the
             // header.
-            m_frameRateNumeratorDenominator = GetFrameRate(cdp_buffer[3]);
+            m_frameRateNumeratorDenominator = GetFrameRate(cdp_buffer[CDP_FRAME_RATE_INDEX]);
 
             if (!EnsureBounds(cdp_buffer, 4))
                 return 0;
 
-            byte Flags = cdp_buffer[4];
+            byte Flags = cdp_buffer[CDP_FLAGS_INDEX];
 
             // Process flags...
             // 7 = timecode
@@ -921,7 +921,7 @@ namespace Captions_Decoder
             if (!EnsureBounds(cdp_buffer, 6))
                 return 0;
             // The header sequence counter is a big-endian 16-bit value.
-            int iHeaderSequence = cdp_buffer[5] * 256 + cdp_buffer[6];
+            int iHeaderSequence = cdp_buffer[CDP_HDR_SEQUENCE_CONTR_INDEX] * 256 + cdp_buffer[6];
 
             // Once any packet breaks the +1 sequence, m_b2Sequences stays set for the rest of the
             // decode.
