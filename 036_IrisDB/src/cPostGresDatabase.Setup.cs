@@ -773,7 +773,7 @@ $$ language plpgsql;", null);
             // from group membership.
             if (!Users_UserExists("System"))
             {
-                Users_InsertUser(1, 1, "", "System", "System", AllPrivileges, true);
+                Users_InsertUser(1, DEFAULT_GROUP_ID, "", "System", "System", AllPrivileges, true);
             }
 
             // Both value columns are widened to text so that GUIDs, version strings and other
