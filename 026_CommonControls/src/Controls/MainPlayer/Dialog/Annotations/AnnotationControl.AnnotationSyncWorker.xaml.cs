@@ -540,7 +540,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
 
             // A candidate must have no thumbnail, be marked as requiring one, and not have been
             // dispatched already. It must also not be on the failed or unavailable lists.
-            // Duplicate ids keep their first occurrence. Take(4) caps a batch, so 10 pending
+            // Duplicate ids keep their first occurrence. Take(ProcessAnnotationsThumbnailBatchSize) caps a batch, so 10 pending
             // annotations are worked through in batches of 4, 4 and 2 over three dispatches.
             List<Annotation> pendingCollection = allAnnotations != null
                 ? allAnnotations
@@ -552,7 +552,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
                                 && !CommonControls.Code.MainPlayer.Data.Annotations.m_UnavailableThumbnailAnnotationID.Contains(a.AnnotationID))
                     .GroupBy(a => a.AnnotationID)
                     .Select(g => g.First())
-                    .Take(4)
+                    .Take(ProcessAnnotationsThumbnailBatchSize)
                     .ToList()
                 : null;
 

@@ -584,7 +584,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
                                                                 // At most five thumbnail processes run at once;
                                                                 // further attachments wait for a later pass once
                                                                 // running processes have ended.
-                                                                if (thumbnailProcessCount < 5)
+                                                                if (thumbnailProcessCount < m_iMaxConcurrentThumbnailGeneration)
                                                                 {
                                                                     ThumbnailProcess thumbnailProcess = new ThumbnailProcess();
 

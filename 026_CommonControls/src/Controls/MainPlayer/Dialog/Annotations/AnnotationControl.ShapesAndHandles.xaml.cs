@@ -300,7 +300,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
 			//Is pos inside top and bottom horizontal lines
 			if (pos.Y >= Math.Min(dblStartY, dblEndY) && pos.Y <= Math.Max(dblStartY, dblEndY))
 			{
-				if (Math.Abs(pos.X-Math.Min(dblStartX, dblEndX)) < 5 || Math.Abs(pos.X - Math.Max(dblStartX, dblEndX)) < 5)
+				if (Math.Abs(pos.X-Math.Min(dblStartX, dblEndX)) < m_dblMouseHoverDetectRegionSize || Math.Abs(pos.X - Math.Max(dblStartX, dblEndX)) < m_dblMouseHoverDetectRegionSize)
 				{
 					return true;
 				}
@@ -308,7 +308,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
 
 			if (pos.X >= Math.Min(dblStartX, dblEndX) && pos.X <= Math.Max(dblStartX, dblEndX))
 			{
-				if (Math.Abs(pos.Y - Math.Min(dblStartY, dblEndY)) < 5 || Math.Abs(pos.Y - Math.Max(dblStartY, dblEndY)) < 5)
+				if (Math.Abs(pos.Y - Math.Min(dblStartY, dblEndY)) < m_dblMouseHoverDetectRegionSize || Math.Abs(pos.Y - Math.Max(dblStartY, dblEndY)) < m_dblMouseHoverDetectRegionSize)
 				{
 					return true;
 				}
@@ -353,19 +353,19 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
 				AnnotationDrawingShape shape = (AnnotationDrawingShape)axPlayerController.annotations.annotationDrawingShapes[i];
 				if (shape != null)
 				{
-					if(PointInRect(pos, shape.StartX - 8, shape.StartY - 8, 16, 16))
+					if(PointInRect(pos, shape.StartX - m_iHandleSize / 2, shape.StartY - m_iHandleSize / 2, m_iHandleSize, m_iHandleSize))
                     {
 						result = new Point(shape.StartX + shape.Width, shape.StartY + shape.Length);
 					}
-					else if(PointInRect(pos, shape.StartX + shape.Width - 8 , shape.StartY - 8, 16, 16))
+					else if(PointInRect(pos, shape.StartX + shape.Width - m_iHandleSize / 2 , shape.StartY - m_iHandleSize / 2, m_iHandleSize, m_iHandleSize))
                     {
 						result = new Point(shape.StartX, shape.StartY + shape.Length);
 					}
-					else if (PointInRect(pos, shape.StartX + shape.Width - 8, shape.StartY + shape.Length - 8, 16, 16))
+					else if (PointInRect(pos, shape.StartX + shape.Width - m_iHandleSize / 2, shape.StartY + shape.Length - m_iHandleSize / 2, m_iHandleSize, m_iHandleSize))
 					{
 						result = new Point(shape.StartX, shape.StartY);
 					}
-					else if (PointInRect(pos, shape.StartX - 8, shape.StartY + shape.Length - 8, 16, 16))
+					else if (PointInRect(pos, shape.StartX - m_iHandleSize / 2, shape.StartY + shape.Length - m_iHandleSize / 2, m_iHandleSize, m_iHandleSize))
 					{
 						result = new Point(shape.StartX + shape.Width, shape.StartY);
 					}
@@ -451,30 +451,30 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
 		{
 			SolidColorBrush colourBrush = new SolidColorBrush(Color.FromRgb((byte)0, (byte)0, (byte)0));
 			Path shape=null;
-			shape = CommonControls.Code.MainPlayer.Data.Annotations.DrawRectangle(dblStartX - 8, dblStartY - 8, 16, 16, false, AnnotationDrawingShape.eLineType.Dashed, dblThickness, colourBrush);
+			shape = CommonControls.Code.MainPlayer.Data.Annotations.DrawRectangle(dblStartX - m_iHandleSize / 2, dblStartY - m_iHandleSize / 2, m_iHandleSize, m_iHandleSize, false, AnnotationDrawingShape.eLineType.Dashed, dblThickness, colourBrush);
 			shape.Tag = iShapeID.ToString();
 			canvasAnnotation.Children.Add(shape);
-			shape = CommonControls.Code.MainPlayer.Data.Annotations.DrawRectangle(dblStartX + dblWidth - 8, dblStartY - 8, 16, 16, false, AnnotationDrawingShape.eLineType.Dashed, dblThickness, colourBrush);
+			shape = CommonControls.Code.MainPlayer.Data.Annotations.DrawRectangle(dblStartX + dblWidth - m_iHandleSize / 2, dblStartY - m_iHandleSize / 2, m_iHandleSize, m_iHandleSize, false, AnnotationDrawingShape.eLineType.Dashed, dblThickness, colourBrush);
 			shape.Tag = iShapeID.ToString();
 			canvasAnnotation.Children.Add(shape);
-			shape = CommonControls.Code.MainPlayer.Data.Annotations.DrawRectangle(dblStartX + dblWidth - 8, dblStartY + dblLength - 8, 16, 16, false, AnnotationDrawingShape.eLineType.Dashed, dblThickness, colourBrush);
+			shape = CommonControls.Code.MainPlayer.Data.Annotations.DrawRectangle(dblStartX + dblWidth - m_iHandleSize / 2, dblStartY + dblLength - m_iHandleSize / 2, m_iHandleSize, m_iHandleSize, false, AnnotationDrawingShape.eLineType.Dashed, dblThickness, colourBrush);
 			shape.Tag = iShapeID.ToString();
 			canvasAnnotation.Children.Add(shape);
-			shape = CommonControls.Code.MainPlayer.Data.Annotations.DrawRectangle(dblStartX - 8, dblStartY + dblLength - 8, 16, 16, false, AnnotationDrawingShape.eLineType.Dashed, dblThickness, colourBrush);
+			shape = CommonControls.Code.MainPlayer.Data.Annotations.DrawRectangle(dblStartX - m_iHandleSize / 2, dblStartY + dblLength - m_iHandleSize / 2, m_iHandleSize, m_iHandleSize, false, AnnotationDrawingShape.eLineType.Dashed, dblThickness, colourBrush);
 			shape.Tag = iShapeID.ToString();
 			canvasAnnotation.Children.Add(shape);
 
 			colourBrush = new SolidColorBrush(Color.FromRgb((byte)255, (byte)255, (byte)255));
-			shape = CommonControls.Code.MainPlayer.Data.Annotations.DrawRectangle(dblStartX - 8, dblStartY - 8, 16, 16, true, AnnotationDrawingShape.eLineType.Dashed, dblThickness, colourBrush);
+			shape = CommonControls.Code.MainPlayer.Data.Annotations.DrawRectangle(dblStartX - m_iHandleSize / 2, dblStartY - m_iHandleSize / 2, m_iHandleSize, m_iHandleSize, true, AnnotationDrawingShape.eLineType.Dashed, dblThickness, colourBrush);
 			shape.Tag = iShapeID.ToString();
 			canvasAnnotation.Children.Add(shape);
-			shape = CommonControls.Code.MainPlayer.Data.Annotations.DrawRectangle(dblStartX + dblWidth - 8, dblStartY - 8, 16, 16, true, AnnotationDrawingShape.eLineType.Dashed, dblThickness, colourBrush);
+			shape = CommonControls.Code.MainPlayer.Data.Annotations.DrawRectangle(dblStartX + dblWidth - m_iHandleSize / 2, dblStartY - m_iHandleSize / 2, m_iHandleSize, m_iHandleSize, true, AnnotationDrawingShape.eLineType.Dashed, dblThickness, colourBrush);
 			shape.Tag = iShapeID.ToString();
 			canvasAnnotation.Children.Add(shape);
-			shape = CommonControls.Code.MainPlayer.Data.Annotations.DrawRectangle(dblStartX + dblWidth - 8, dblStartY + dblLength - 8, 16, 16, true, AnnotationDrawingShape.eLineType.Dashed, dblThickness, colourBrush);
+			shape = CommonControls.Code.MainPlayer.Data.Annotations.DrawRectangle(dblStartX + dblWidth - m_iHandleSize / 2, dblStartY + dblLength - m_iHandleSize / 2, m_iHandleSize, m_iHandleSize, true, AnnotationDrawingShape.eLineType.Dashed, dblThickness, colourBrush);
 			shape.Tag = iShapeID.ToString();
 			canvasAnnotation.Children.Add(shape);
-			shape = CommonControls.Code.MainPlayer.Data.Annotations.DrawRectangle(dblStartX - 8, dblStartY + dblLength - 8, 16, 16, true, AnnotationDrawingShape.eLineType.Dashed, dblThickness, colourBrush);
+			shape = CommonControls.Code.MainPlayer.Data.Annotations.DrawRectangle(dblStartX - m_iHandleSize / 2, dblStartY + dblLength - m_iHandleSize / 2, m_iHandleSize, m_iHandleSize, true, AnnotationDrawingShape.eLineType.Dashed, dblThickness, colourBrush);
 			shape.Tag = iShapeID.ToString();
 			canvasAnnotation.Children.Add(shape);
 			colourBrush = new SolidColorBrush(Color.FromRgb((byte)0, (byte)0, (byte)0));
@@ -678,7 +678,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
 
 		private void dispatcherTimer_Tick(object sender, EventArgs e)
 		{
-			if ((GetAsyncKeyState(0x01) >= 0) == true)
+			if ((GetAsyncKeyState(VK_LBUTTON) >= 0) == true)
 			{
 				timer.Stop();
 				timer = null;

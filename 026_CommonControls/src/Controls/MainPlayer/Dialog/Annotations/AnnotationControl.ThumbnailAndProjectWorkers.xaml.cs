@@ -153,7 +153,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
                                                     // iCurrentProcesses goes up when one starts and down
                                                     // when one exits, and it must match the length of
                                                     // processes, which the loop below indexes.
-                                                    if (pt.Thumbnail == null && iCurrentProcesses < 5)
+                                                    if (pt.Thumbnail == null && iCurrentProcesses < m_iMaxConcurrentThumbnailGeneration)
                                                     {
                                                         ThumbnailProcess process = new ThumbnailProcess();
                                                         AppSettings appSettings = AppSettingsManager.Instance.data;
