@@ -589,7 +589,7 @@ namespace CommonControls.Code.MainPlayer.Data
             {
                 // Format 11 is the teletext subtitle format. The format is switched before the
                 // page number is set.
-                axPlayerController.subtitles.SelectLiveSubtitleFormat(11); // select teletext subtitle format
+                axPlayerController.subtitles.SelectLiveSubtitleFormat((int)AXPlayerController.enumSubtitlesFormat.TELETEXT); // select teletext subtitle format
                 axPlayerController.TeletextPageNumber = iPage;
                 ((ObjectWithNotifyChanges)axPlayerController).OnPropertyChanged("TeletextPageNumber");
             }

@@ -791,7 +791,7 @@ namespace CommonControls.Code.MainPlayer.Data
                     if(sName.ToLower().Contains("tx3g") && iType == 0 && track < m_subtitlesList.Count && string.IsNullOrEmpty(m_subtitlesList[track].fileSequenceIdentifier))
                     {
                         subTrackDetails.PreprocessedFromEmbeddedTrack = true;
-                        subTrackDetails.TrackType = 20;
+                        subTrackDetails.TrackType = (int)E_TRACKTYPES.TX3G;
                         indexOfEmbeddedLiveTracksRemovedFromSubListIndicies.Add(track);
                         // NumLiveEmbeddedTracks is not reset here; it carries on from the count
                         // Initialise left. The offsets used elsewhere rely on these extra tracks
