@@ -394,19 +394,19 @@ namespace CommonControls.Code.MainPlayer.Data
         //
         // 摘要:
         //     Open Network Stream dialog request last open url
-        private string odl;
+        private string _lastOpenUrl;
         public string lastOpenUrl
         {
-            get { return this.odl; }
+            get { return this._lastOpenUrl; }
             set
             {
                 // Uses an ordinal comparison, so URLs that differ only in case count as a change
                 // and raise PropertyChanged. Setting the same value raises nothing.
-                if (string.Equals(this.odl, value,
+                if (string.Equals(this._lastOpenUrl, value,
                     StringComparison.Ordinal)) {
                     return;
                 }
-                this.odl = value;
+                this._lastOpenUrl = value;
                 OnPropertyChanged(nameof(lastOpenUrl));
             }
         }

@@ -30,92 +30,92 @@ namespace CommonControls.Code.MainPlayer.Data
     {
         public CommonControls.Code.MainPlayer.ApplicationSettings.AppSettings.Annotations annotationSettings
         {
-            get { return och; }
+            get { return _annotationSettings; }
             set
             {
-                if (Equals(och, value)) return;
-                och = value;
+                if (Equals(_annotationSettings, value)) return;
+                _annotationSettings = value;
                 OnPropertyChanged(nameof(annotationSettings));
             }
         }
         public CommonControls.Code.MainPlayer.ApplicationSettings.AppSettings.Login loginSettings
         {
-            get { return oci; }
+            get { return _loginSettings; }
             set
             {
-                if (Equals(oci, value)) return;
-                oci = value;
+                if (Equals(_loginSettings, value)) return;
+                _loginSettings = value;
                 OnPropertyChanged(nameof(loginSettings));
             }
         }
-        private bool ocj;
+        private bool _isToolWindowVisibleChanged;
         public bool isToolWindowVisibleChanged
         {
-            get { return ocj; }
+            get { return _isToolWindowVisibleChanged; }
             set
             {
-                if (ocj == value) return;
-                ocj = value;
+                if (_isToolWindowVisibleChanged == value) return;
+                _isToolWindowVisibleChanged = value;
                 OnPropertyChanged(nameof(isToolWindowVisibleChanged));
             }
         }
-        private bool ock;
+        private bool _inClearTrackBarState;
         public bool inClearTrackBarState
         {
-            get { return ock; }
+            get { return _inClearTrackBarState; }
             set
             {
-                if (ock == value) return;
-                ock = value;
+                if (_inClearTrackBarState == value) return;
+                _inClearTrackBarState = value;
                 OnPropertyChanged(nameof(inClearTrackBarState));
             }
         }
 
         public ObservableCollection<CommonControls.Controls.MainPlayer.Markers.Markers.Marker> markers
         {
-            get { return ocl; }
+            get { return _markers; }
             set
             {
-                if (Equals(ocl, value))
+                if (Equals(_markers, value))
                     return;
-                ocl = value;
+                _markers = value;
                 OnPropertyChanged(nameof(markers));
             }
         }
 
         public QcJobManager qcJobManager
         {
-            get { return ocm; }
+            get { return _qcJobManager; }
             set
             {
-                if (Equals(ocm, value))
+                if (Equals(_qcJobManager, value))
                     return;
-                ocm = value;
+                _qcJobManager = value;
                 OnPropertyChanged(nameof(qcJobManager));
             }
         }
 
-        private bool ocn;
+        private bool _optionsChangedForNextPlay;
         public bool optionsChangedForNextPlay
         {
-            get { return ocn; }
+            get { return _optionsChangedForNextPlay; }
             set
             {
-                if (ocn == value) return;
-                ocn = value;
+                if (_optionsChangedForNextPlay == value) return;
+                _optionsChangedForNextPlay = value;
                 OnPropertyChanged(nameof(optionsChangedForNextPlay));
             }
         }
 
-        private object oco;
+        private object _displayFrameNoRefresh;
         public object displayFrameNoRefresh
         {
-            get { return oco; }
+            get { return _displayFrameNoRefresh; }
             set
             {
-                if (Equals(oco, value))
+                if (Equals(_displayFrameNoRefresh, value))
 					return;
-                oco = value;
+                _displayFrameNoRefresh = value;
                 OnPropertyChanged(nameof(displayFrameNoRefresh));
             }
         }
@@ -164,98 +164,98 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
-        private bool ocp;
+        private bool _closeWithoutPrompt;
         public bool closeWithoutPrompt
         {
-            get { return ocp; }
+            get { return _closeWithoutPrompt; }
             set
             {
-                if (ocp == value) return;
-                ocp = value;
+                if (_closeWithoutPrompt == value) return;
+                _closeWithoutPrompt = value;
                 OnPropertyChanged(nameof(closeWithoutPrompt));
             }
         }
 
-        private bool ocq;
+        private bool _options_ShowLoading;
         public bool options_ShowLoading
         {
-            get { return ocq; }
+            get { return _options_ShowLoading; }
             set
             {
-                if (ocq == value) return;
-                ocq = value;
+                if (_options_ShowLoading == value) return;
+                _options_ShowLoading = value;
                 OnPropertyChanged(nameof(options_ShowLoading));
             }
         }
 
-        private string ocr;
+        private string _options_LoadingText;
         public string options_LoadingText
         {
-            get { return ocr; }
+            get { return _options_LoadingText; }
             set
             {
-                if (string.Equals(ocr, value, StringComparison.Ordinal)) return;
+                if (string.Equals(_options_LoadingText, value, StringComparison.Ordinal)) return;
 
-                ocr = value;
+                _options_LoadingText = value;
                 OnPropertyChanged(nameof(options_LoadingText));
             }
         }
 
-        private PositionInfo ocs;
+        private PositionInfo _positionInfo;
         public PositionInfo positionInfo
         {
-            get { return ocs; }
+            get { return _positionInfo; }
             set
             {
-                if (Equals(ocs, value)) return;
-                ocs = value;
+                if (Equals(_positionInfo, value)) return;
+                _positionInfo = value;
                 OnPropertyChanged(nameof(positionInfo));
             }
         }
 
-        private PositionInfo oct;
+        private PositionInfo _markInPositionInfo;
         public PositionInfo markInPositionInfo
         {
-            get { return oct; }
+            get { return _markInPositionInfo; }
             set
             {
-                if (Equals(oct, value)) return;
-                oct = value;
+                if (Equals(_markInPositionInfo, value)) return;
+                _markInPositionInfo = value;
                 OnPropertyChanged(nameof(markInPositionInfo));
             }
         }
 
-        private PositionInfo ocu;
+        private PositionInfo _markOutPositionInfo;
         public PositionInfo markOutPositionInfo
         {
-            get { return ocu; }
+            get { return _markOutPositionInfo; }
             set
             {
-                if (Equals(ocu, value)) return;
-                ocu = value;
+                if (Equals(_markOutPositionInfo, value)) return;
+                _markOutPositionInfo = value;
                 OnPropertyChanged(nameof(markOutPositionInfo));
             }
         }
 
         public ResumePlaybackState resumePlaybackState
         {
-            get { return ocv; }
+            get { return _resumePlaybackState; }
             set
             {
-                if (Equals(ocv, value)) return;
-                ocv = value;
+                if (Equals(_resumePlaybackState, value)) return;
+                _resumePlaybackState = value;
                 OnPropertyChanged(nameof(resumePlaybackState));
             }
         }
 
-        private bool ocw;
+        private bool _isMute;
         public bool isMute
         {
-            get { return ocw; }
+            get { return _isMute; }
             set
             {
-                if (ocw == value) return;
-                ocw = value;
+                if (_isMute == value) return;
+                _isMute = value;
                 OnPropertyChanged(nameof(isMute));
             }
         }
@@ -270,82 +270,82 @@ namespace CommonControls.Code.MainPlayer.Data
 
         public LiveSubtitlesHandler liveSubtitlesHandler
         {
-            get { return ocx; }
+            get { return _liveSubtitlesHandler; }
             set
             {
-                if (Equals(ocx, value)) return;
-                ocx = value;
+                if (Equals(_liveSubtitlesHandler, value)) return;
+                _liveSubtitlesHandler = value;
                 OnPropertyChanged(nameof(liveSubtitlesHandler));
             }
         }
 
-        private List<string> ocy;
+        private List<string> _subtitleNames;
         public List<string> subtitleNames
         {
-            get { return ocy; }
+            get { return _subtitleNames; }
             set
             {
-                if (Equals(ocy, value)) return;
-                ocy = value;
+                if (Equals(_subtitleNames, value)) return;
+                _subtitleNames = value;
                 OnPropertyChanged(nameof(subtitleNames));
             }
         }
 
         public Subtitles subtitles
         {
-            get { return ocz; }
+            get { return _subtitles; }
             set
             {
-                if (Equals(ocz, value))
+                if (Equals(_subtitles, value))
                     return;
-                ocz = value;
+                _subtitles = value;
                 OnPropertyChanged(nameof(subtitles));
             }
         }
 
         public SubtitleViewerManager subtitleViewerManager
         {
-            get { return oda; }
+            get { return _subtitleViewerManager; }
             set
             {
-                if (Equals(oda, value))
+                if (Equals(_subtitleViewerManager, value))
                     return;
-                oda = value;
+                _subtitleViewerManager = value;
                 OnPropertyChanged(nameof(subtitleViewerManager));
             }
         }
 
         public TerminalSubtitleViewerManager terminalSubtitleViewerManager
         {
-            get { return odb; }
+            get { return _terminalSubtitleViewerManager; }
             set
             {
-                if (Equals(odb, value))
+                if (Equals(_terminalSubtitleViewerManager, value))
                     return;
-                odb = value;
+                _terminalSubtitleViewerManager = value;
                 OnPropertyChanged(nameof(terminalSubtitleViewerManager));
             }
         }
 
         public LogHandler logHandler
         {
-            get { return odd; }
+            get { return _logHandler; }
             set
             {
-                if (Equals(odd, value)) return;
-                odd = value;
+                if (Equals(_logHandler, value)) return;
+                _logHandler = value;
                 OnPropertyChanged(nameof(logHandler));
             }
         }
 
         public Annotations annotations
         {
-            get { return ode; }
+            get { return _annotations; }
             set
             {
-                if (Equals(ode, value))
+                if (Equals(_annotations, value))
                     return;
-                ode = value;
+                _annotations = value;
                 // The permission-dependent property is raised as well, because its value is
                 // derived from the annotations object.
                 OnPropertyChanged(nameof(IsImageOrTextOverlayDisabledByPermission));
@@ -353,14 +353,14 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
-        private int odf;
+        private int _TabIndex;
         public int TabIndex
         {
-            get { return odf; }
+            get { return _TabIndex; }
             set
             {
-                if (odf == value) return;
-                odf = value;
+                if (_TabIndex == value) return;
+                _TabIndex = value;
                 OnPropertyChanged(nameof(TabIndex));
             }
         }
@@ -418,12 +418,12 @@ namespace CommonControls.Code.MainPlayer.Data
 
         public Scaling scaling
         {
-            get { return odg; }
+            get { return _scaling; }
             set
             {
-                if (Equals(odg, value))
+                if (Equals(_scaling, value))
 					return;
-                odg = value;
+                _scaling = value;
                 OnPropertyChanged(nameof(scaling));
             }
         }

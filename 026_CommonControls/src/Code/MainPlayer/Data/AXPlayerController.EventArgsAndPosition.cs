@@ -547,28 +547,28 @@ namespace CommonControls.Code.MainPlayer.Data
         /// </summary>
         public List<ExternalSubtitlesLanguageDetectionState> externalSubtitlesLanguageDetectionStates
         {
-            get { return odn; }
+            get { return _externalSubtitlesLanguageDetectionStates; }
             set
             {
-                if (Equals(odn, value))
+                if (Equals(_externalSubtitlesLanguageDetectionStates, value))
                     return;
-                odn = value;
+                _externalSubtitlesLanguageDetectionStates = value;
                 OnPropertyChanged(nameof(externalSubtitlesLanguageDetectionStates));
             }
         }
 
-        private object odo;
+        private object _externalSubtitlesLanguageDetectionStateChanged;
         /// <summary>
         /// This property will be updated whenever there is any language detection state of external subtitles changed.
         /// </summary>
         public object externalSubtitlesLanguageDetectionStateChanged
         {
-            get { return odo; }
+            get { return _externalSubtitlesLanguageDetectionStateChanged; }
             set
             {
-                if (Equals(odo, value))
+                if (Equals(_externalSubtitlesLanguageDetectionStateChanged, value))
                     return;
-                odo = value;
+                _externalSubtitlesLanguageDetectionStateChanged = value;
                 OnPropertyChanged(nameof(externalSubtitlesLanguageDetectionStateChanged));
             }
         }

@@ -372,19 +372,19 @@ namespace CommonControls.Code.MainPlayer.Data
         }
         #endregion        
         #region assetMetadataAudioExtraMetadataChanged
-        private Object odh;
+        private Object _assetMetadataAudioExtraMetadataChanged;
         public Object assetMetadataAudioExtraMetadataChanged
         {
             get
             {
-                return odh;
+                return _assetMetadataAudioExtraMetadataChanged;
             }
             set
             {
                 // The property only acts as a change signal. Its value is an object token that
                 // listeners should not read.
-                if (Object.Equals(odh, value)) return;
-                odh = value;
+                if (Object.Equals(_assetMetadataAudioExtraMetadataChanged, value)) return;
+                _assetMetadataAudioExtraMetadataChanged = value;
                 OnPropertyChanged("assetMetadataAudioExtraMetadataChanged");
             }
         }

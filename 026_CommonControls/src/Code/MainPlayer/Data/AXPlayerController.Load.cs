@@ -396,30 +396,30 @@ namespace CommonControls.Code.MainPlayer.Data
 
         #endregion
 
-        private bool odj;
+        private bool _loadStart;
         /// <summary>
         /// True if loading is currently in progress. Used to prevent duplicate calls to <see cref="Load"/> (like multiple asset package launch from command line).
         /// </summary>
-        public bool loadStart { get => odj;
+        public bool loadStart { get => _loadStart;
             set
             {
                 // Equal values raise no change events. isLoadedButNotLoadingFile is raised too,
                 // since it depends on this flag.
-                if (odj == value) return;
-                odj = value;
+                if (_loadStart == value) return;
+                _loadStart = value;
                 OnPropertyChanged(nameof(isLoadedButNotLoadingFile));
                 OnPropertyChanged(nameof(loadStart));
             }
         }
 
-        private LoadingDialogState odk;
+        private LoadingDialogState _currentLoadingDialogState;
         public LoadingDialogState loadingDialogState
         {
-            get => odk;
+            get => _currentLoadingDialogState;
             set
             {
-                if (odk == value) return;
-                odk = value;
+                if (_currentLoadingDialogState == value) return;
+                _currentLoadingDialogState = value;
                 OnPropertyChanged(nameof(loadingDialogState));
             }
         }

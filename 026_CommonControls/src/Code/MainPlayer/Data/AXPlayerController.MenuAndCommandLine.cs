@@ -104,16 +104,16 @@ namespace CommonControls.Code.MainPlayer.Data
         }
         #endregion
         #region [LoginDialog]
-        private bool odm;
+        private bool _LoginDialogOpened;
         public bool LoginDialogOpened
         {
-            get { return odm; }
+            get { return _LoginDialogOpened; }
             set
             {
-                if (odm == value)
+                if (_LoginDialogOpened == value)
                     return;
 
-                odm = value;
+                _LoginDialogOpened = value;
                 OnPropertyChanged("LoginDialogOpened");
             }
         }

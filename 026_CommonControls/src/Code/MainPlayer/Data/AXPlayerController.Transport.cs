@@ -14,13 +14,13 @@ namespace CommonControls.Code.MainPlayer.Data
 {
     public partial class AXPlayerController : AXPlayerWrapper
     {
-        private bool odi;
+        private bool _UseSearchWithErrorPrompt;
         public bool UseSearchWithErrorPrompt {
-            get { return odi; }
+            get { return _UseSearchWithErrorPrompt; }
             set {
-                if (odi == value) return;
+                if (_UseSearchWithErrorPrompt == value) return;
 
-                odi = value;
+                _UseSearchWithErrorPrompt = value;
                 OnPropertyChanged(nameof(UseSearchWithErrorPrompt));
             }
         }

@@ -340,7 +340,7 @@ namespace CommonControls.Code.MainPlayer.Data {
             }
         }
 
-        private Scaling odg;
+        private Scaling _scaling;
 
         #region appSet
 
@@ -921,21 +921,21 @@ namespace CommonControls.Code.MainPlayer.Data {
         #endregion
 
         #region Settings
-        private AppSettings.Annotations och;
-        private AppSettings.Login oci;
+        private AppSettings.Annotations _annotationSettings;
+        private AppSettings.Login _loginSettings;
         private bool _userLoggedIn;
         private bool _userLoginChecked;
         #endregion
 
         #region Markers and QC jobs
         // held as object so that the type loads without WPF
-        private object oclValue;
-        private ObservableCollection<CommonControls.Controls.MainPlayer.Markers.Markers.Marker> ocl
+        private object _markersValue;
+        private ObservableCollection<CommonControls.Controls.MainPlayer.Markers.Markers.Marker> _markers
         {
-            get { return (ObservableCollection<CommonControls.Controls.MainPlayer.Markers.Markers.Marker>)oclValue; }
-            set { oclValue = value; }
+            get { return (ObservableCollection<CommonControls.Controls.MainPlayer.Markers.Markers.Marker>)_markersValue; }
+            set { _markersValue = value; }
         }
-        private CommonControls.Code.MainPlayer.QcJobManager.QcJobManager ocm;
+        private CommonControls.Code.MainPlayer.QcJobManager.QcJobManager _qcJobManager;
         private bool _qcJobActive;
         #endregion
 
@@ -952,12 +952,12 @@ namespace CommonControls.Code.MainPlayer.Data {
         private PositionInfo _markInPosition;
         private PositionInfo _markOutPosition;
         private PositionInfo _lastPosition;
-        private ResumePlaybackState ocv;
+        private ResumePlaybackState _resumePlaybackState;
         private bool _resumePlaybackPending;
         #endregion
 
         #region Load Subtitles & Subtitle Flag
-        private LiveSubtitlesHandler ocx;
+        private LiveSubtitlesHandler _liveSubtitlesHandler;
         #endregion
 
         #region Load Burnin Subtitles & Subtitle Flag
@@ -965,17 +965,17 @@ namespace CommonControls.Code.MainPlayer.Data {
         #endregion
 
         #region Check subtitles & burnin subtitle tracks
-        private Subtitles ocz;
-        private SubtitleViewerManager oda;
-        private TerminalSubtitleViewerManager odb;
+        private Subtitles _subtitles;
+        private SubtitleViewerManager _subtitleViewerManager;
+        private TerminalSubtitleViewerManager _terminalSubtitleViewerManager;
         #endregion
 
         #region logHandler
-        private LogHandler odd;
+        private LogHandler _logHandler;
         #endregion logHandler
 
         #region Annotations
-        private Annotations ode;
+        private Annotations _annotations;
         private bool m_bAnnotationsMode;
         private int _m_iCurrentSelectedAnnotation;
         #endregion
@@ -1061,7 +1061,7 @@ namespace CommonControls.Code.MainPlayer.Data {
         private bool m_bInitialisingQuamero;
 
         #region LanguageDetection
-        private List<ExternalSubtitlesLanguageDetectionState> odn;
+        private List<ExternalSubtitlesLanguageDetectionState> _externalSubtitlesLanguageDetectionStates;
         private object _externalSubtitlesLanguageDetectionLock;
         #endregion
 
