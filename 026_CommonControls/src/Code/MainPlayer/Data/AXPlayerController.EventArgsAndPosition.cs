@@ -472,10 +472,10 @@ namespace CommonControls.Code.MainPlayer.Data
                 {
                     if (ShowMixerOutputOnAudioInput)
                     {
-                        var tracks2 = AudioMixerManager.AudioMixerManager.Instance.MixingTracks;
-                        if (!tracks2.IsNullOrEmpty())
+                        var mixingTracks = AudioMixerManager.AudioMixerManager.Instance.MixingTracks;
+                        if (!mixingTracks.IsNullOrEmpty())
                         {
-                            foreach (var mixingTrack in tracks2)
+                            foreach (var mixingTrack in mixingTracks)
                             {
                                 var trackIDFromOCX = mixingTrack.TrackIDFromOCX;
                                 // Mixing tracks not yet given an id by the player are skipped.
@@ -516,7 +516,7 @@ namespace CommonControls.Code.MainPlayer.Data
                 return results;
             }
 
-            for (int i = 0, conut = audios.Count; i < conut; i++)
+            for (int i = 0, count = audios.Count; i < count; i++)
             {
                 var audioTrackLoudnessParams = GetAssetAudioTrackLoudnessParams(i);
                 if (audioTrackLoudnessParams != null)

@@ -51,7 +51,7 @@ namespace CommonControls.Code.MainPlayer.Data {
 			{
 				LoadFileProcessingTimeStatistics stats = new LoadFileProcessingTimeStatistics();
 
-				LoadFileResult load_rs = new LoadFileResult();
+				LoadFileResult loadFileResult = new LoadFileResult();
 
 				stats.LogItems.Add(new LoadFileProcessingTimeStatisticsLogItem() {
 					Description = "Start processing modules",
@@ -89,9 +89,9 @@ namespace CommonControls.Code.MainPlayer.Data {
 
 					bool success = false;
 
-					// Local function so it can capture stats, load_rs, licMgr and the caller's
+					// Local function so it can capture stats, loadFileResult, licMgr and the caller's
 					// arguments. Every exception is caught at the bottom and only recorded in
-					// load_rs and the log file, so a failure never reaches the caller.
+					// loadFileResult and the log file, so a failure never reaches the caller.
 					void LoadFileTask(LoadingAsset loadingDialog)
 					{
 						try
@@ -203,10 +203,10 @@ namespace CommonControls.Code.MainPlayer.Data {
 							PropertyChanged += ocxStatusChangedHandler;
 
 							AXPlayerWrapper.LoadFileResult loadResult = base.LoadFile(assetPackage, ap);
-							load_rs.ErrCode = loadResult.ErrCode;
+							loadFileResult.ErrCode = loadResult.ErrCode;
 							// A return code of 0 means success. Any other value with an empty
 							// ErrMsg ends the load without an exception and without an entry in
-							// load_rs.ErrMsgs.
+							// loadFileResult.ErrMsgs.
 							uint rs = loadResult.ReturnCode;
 
 							stats.LogItems.Add(new LoadFileProcessingTimeStatisticsLogItem() {
@@ -709,20 +709,20 @@ namespace CommonControls.Code.MainPlayer.Data {
 									{
 										string s = loadResult.ErrMsg;
 										// Thrown only to reach the catch below, which records the
-										// message in load_rs.ErrMsgs.
+										// message in loadFileResult.ErrMsgs.
 										throw new Exception(s);
 									}
 								}
 							}
 							else
 							{
-								load_rs.Cancelled = true;
+								loadFileResult.Cancelled = true;
 								UnloadFiles();
 							}
 						}
 						catch (Exception ex)
 						{
-							load_rs.ErrMsgs.Add(ex.Message);
+							loadFileResult.ErrMsgs.Add(ex.Message);
 							Log.Instance.AddAccessToFile(ex.Message);
 							Log.Instance.AddAccessToFile(ex.StackTrace);
 						}
