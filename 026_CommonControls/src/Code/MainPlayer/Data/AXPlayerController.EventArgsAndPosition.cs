@@ -472,10 +472,10 @@ namespace CommonControls.Code.MainPlayer.Data
                 {
                     if (ShowMixerOutputOnAudioInput)
                     {
-                        var tracks2 = AudioMixerManager.AudioMixerManager.Instance.MixingTracks;
-                        if (!tracks2.IsNullOrEmpty())
+                        var mixingTracks = AudioMixerManager.AudioMixerManager.Instance.MixingTracks;
+                        if (!mixingTracks.IsNullOrEmpty())
                         {
-                            foreach (var mixingTrack in tracks2)
+                            foreach (var mixingTrack in mixingTracks)
                             {
                                 var trackIDFromOCX = mixingTrack.TrackIDFromOCX;
                                 // Mixing tracks not yet given an id by the player are skipped.
@@ -516,7 +516,7 @@ namespace CommonControls.Code.MainPlayer.Data
                 return results;
             }
 
-            for (int i = 0, conut = audios.Count; i < conut; i++)
+            for (int i = 0, count = audios.Count; i < count; i++)
             {
                 var audioTrackLoudnessParams = GetAssetAudioTrackLoudnessParams(i);
                 if (audioTrackLoudnessParams != null)
@@ -547,28 +547,28 @@ namespace CommonControls.Code.MainPlayer.Data
         /// </summary>
         public List<ExternalSubtitlesLanguageDetectionState> externalSubtitlesLanguageDetectionStates
         {
-            get { return odn; }
+            get { return _externalSubtitlesLanguageDetectionStates; }
             set
             {
-                if (Equals(odn, value))
+                if (Equals(_externalSubtitlesLanguageDetectionStates, value))
                     return;
-                odn = value;
+                _externalSubtitlesLanguageDetectionStates = value;
                 OnPropertyChanged(nameof(externalSubtitlesLanguageDetectionStates));
             }
         }
 
-        private object odo;
+        private object _externalSubtitlesLanguageDetectionStateChanged;
         /// <summary>
         /// This property will be updated whenever there is any language detection state of external subtitles changed.
         /// </summary>
         public object externalSubtitlesLanguageDetectionStateChanged
         {
-            get { return odo; }
+            get { return _externalSubtitlesLanguageDetectionStateChanged; }
             set
             {
-                if (Equals(odo, value))
+                if (Equals(_externalSubtitlesLanguageDetectionStateChanged, value))
                     return;
-                odo = value;
+                _externalSubtitlesLanguageDetectionStateChanged = value;
                 OnPropertyChanged(nameof(externalSubtitlesLanguageDetectionStateChanged));
             }
         }
