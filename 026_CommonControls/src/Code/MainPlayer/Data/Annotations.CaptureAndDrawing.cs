@@ -67,63 +67,63 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
-        private Dictionary<string, int> msm;
+        private Dictionary<string, int> _DataDetectionCount;
         /// <summary>
         /// Stores the number of Data Detection
         /// </summary>
         public Dictionary<string, int> DataDetectionCount
         {
-            get { return msm; }
+            get { return _DataDetectionCount; }
             set
             {
                 // Equals on a Dictionary compares references, so changing entries inside the same
                 // instance raises no PropertyChanged; assign a new instance to notify listeners.
-                if (Equals(msm, value))
+                if (Equals(_DataDetectionCount, value))
                     return;
 
-                msm = value;
+                _DataDetectionCount = value;
                 OnPropertyChanged("DataDetectionCount");
             }
         }
 
-        private ObservableCollection<AnnotationsXML.ImportedAnnotation> msn;
+        private ObservableCollection<AnnotationsXML.ImportedAnnotation> _dataDetections;
         public ObservableCollection<AnnotationsXML.ImportedAnnotation> dataDetections
         {
-            get { return msn; }
+            get { return _dataDetections; }
             set
             {
-                if (Equals(msn, value))
+                if (Equals(_dataDetections, value))
                     return;
 
-                msn = value;
+                _dataDetections = value;
                 OnPropertyChanged("dataDetections");
             }
         }
 
-        private ObservableCollection<AnnotationTimings> mso;
+        private ObservableCollection<AnnotationTimings> _annotationsTimings;
         public ObservableCollection<AnnotationTimings> annotationsTimings
         {
-            get { return mso; }
+            get { return _annotationsTimings; }
             set
             {
-                if (Equals(mso, value))
+                if (Equals(_annotationsTimings, value))
                     return;
 
-                mso = value;
+                _annotationsTimings = value;
                 OnPropertyChanged("annotationsTimings");
             }
         }
 
-        private ObservableCollection<Annotation> msp;
+        private ObservableCollection<Annotation> _annotations;
         public ObservableCollection<Annotation> annotations
         {
-            get { return msp; }
+            get { return _annotations; }
             set
             {
-                if (Equals(msp, value))
+                if (Equals(_annotations, value))
                     return;
 
-                msp = value;
+                _annotations = value;
                 // The prev and next availability flags depend on the annotation list, so they are
                 // raised along with the list itself.
                 OnPropertyChanged("prevAnnotationAvailable");
@@ -132,30 +132,30 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
-        private List<Annotation> msq;
+        private List<Annotation> _syncedAnnotations;
         public List<Annotation> syncedAnnotations
         {
-            get { return msq; }
+            get { return _syncedAnnotations; }
             set
             {
-                if (Equals(msq, value))
+                if (Equals(_syncedAnnotations, value))
                     return;
 
-                msq = value;
+                _syncedAnnotations = value;
                 OnPropertyChanged("syncedAnnotations");
             }
         }
 
-        private List<AnnotationsXML.ImportedAnnotation> msr;
+        private List<AnnotationsXML.ImportedAnnotation> _syncedDataDetections;
         public List<AnnotationsXML.ImportedAnnotation> syncedDataDetections
         {
-            get { return msr; }
+            get { return _syncedDataDetections; }
             set
             {
-                if (Equals(msr, value))
+                if (Equals(_syncedDataDetections, value))
                     return;
 
-                msr = value;
+                _syncedDataDetections = value;
                 OnPropertyChanged("syncedDataDetections");
             }
         }
@@ -243,30 +243,30 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
-        private List<Annotation> mss;
+        private List<Annotation> _annotationsAtCurrentPos;
         public List<Annotation> annotationsAtCurrentPos
         {
-            get { return mss; }
+            get { return _annotationsAtCurrentPos; }
             set
             {
-                if (Equals(mss, value))
+                if (Equals(_annotationsAtCurrentPos, value))
                     return;
 
-                mss = value;
+                _annotationsAtCurrentPos = value;
                 OnPropertyChanged("annotationsAtCurrentPos");
             }
         }
 
-        private bool mst;
+        private bool _standardAnnotationsAtSamePosition;
         public bool standardAnnotationsAtSamePosition
         {
-            get { return mst; }
+            get { return _standardAnnotationsAtSamePosition; }
             set
             {
-                if (mst == value)
+                if (_standardAnnotationsAtSamePosition == value)
                     return;
 
-                mst = value;
+                _standardAnnotationsAtSamePosition = value;
                 OnPropertyChanged("standardAnnotationsAtSamePosition");
             }
         }
@@ -289,16 +289,16 @@ namespace CommonControls.Code.MainPlayer.Data
                 }
             }
         }
-        private long msu;
+        private long _dataDetectionID;
         public long dataDetectionID
         {
-            get { return msu; }
+            get { return _dataDetectionID; }
             set
             {
-                if (msu == value)
+                if (_dataDetectionID == value)
                     return;
 
-                msu = value;
+                _dataDetectionID = value;
                 OnPropertyChanged("dataDetectionID");
             }
         }
@@ -317,20 +317,20 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
-        private int? msv;
+        private int? _SelectedAnnotationIndex;
         public int? SelectedAnnotationIndex
         {
             get
             {
-                return msv;
+                return _SelectedAnnotationIndex;
             }
             set
             {
-                if (object.Equals(msv, value))
+                if (object.Equals(_SelectedAnnotationIndex, value))
                 {
                     return;
                 }
-                msv = value;
+                _SelectedAnnotationIndex = value;
                 OnPropertyChanged("SelectedAnnotationIndex");
             }
         }

@@ -171,19 +171,19 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
-        private bool mrb;
+        private bool _SignedOutFromClosingIris;
         public bool SignedOutFromClosingIris
         {
             get
             {
-                return mrb;
+                return _SignedOutFromClosingIris;
             }
             set
             {
-                if (mrb == value)
+                if (_SignedOutFromClosingIris == value)
                     return;
 
-                mrb = value;
+                _SignedOutFromClosingIris = value;
                 OnPropertyChanged("SignedOutFromClosingIris");
             }
         }
@@ -214,19 +214,19 @@ namespace CommonControls.Code.MainPlayer.Data
                 OnPropertyChanged("SignedOutDueToInactivity");
             }
         }
-        private Nullable<Int32> mrc;
+        private Nullable<Int32> _SystemUserID;
         public Nullable<Int32> SystemUserID
         {
             get
             {
-                return mrc;
+                return _SystemUserID;
             }
             set
             {
-                if (Nullable.Equals(mrc, value))
+                if (Nullable.Equals(_SystemUserID, value))
                     return;
 
-                mrc = value;
+                _SystemUserID = value;
                 OnPropertyChanged("SystemUserID");
             }
         }
@@ -238,19 +238,19 @@ namespace CommonControls.Code.MainPlayer.Data
             set { m_dtLastActivityTimeStamp = value; }
         }
 
-        private bool mrd;
+        private bool _GeneralMessagesLoaded;
         public bool GeneralMessagesLoaded
         {
             get
             {
-                return mrd;
+                return _GeneralMessagesLoaded;
             }
             set
             {
-                if (mrd == value)
+                if (_GeneralMessagesLoaded == value)
                     return;
 
-                mrd = value;
+                _GeneralMessagesLoaded = value;
                 OnPropertyChanged("GeneralMessagesLoaded");
             }
         }
@@ -266,104 +266,104 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
-        private GeneralMessagesToLoad mre;
+        private GeneralMessagesToLoad _generalMessagesToLoad;
         public GeneralMessagesToLoad generalMessagesToLoad
         {
             get
             {
-                return mre;
+                return _generalMessagesToLoad;
             }
             set
             {
-                if (object.Equals(mre, value))
+                if (object.Equals(_generalMessagesToLoad, value))
                     return;
 
-                mre = value;
+                _generalMessagesToLoad = value;
                 OnPropertyChanged("generalMessagesToLoad");
             }
         }
 
-        private AnnotationMessagesToLoad mrf;
+        private AnnotationMessagesToLoad _messagesToLoad;
         public AnnotationMessagesToLoad messagesToLoad
         {
             get
             {
-                return mrf;
+                return _messagesToLoad;
             }
             set
             {
-                if (object.Equals(mrf, value))
+                if (object.Equals(_messagesToLoad, value))
                     return;
 
-                mrf = value;
+                _messagesToLoad = value;
                 OnPropertyChanged("messagesToLoad");
             }
         }
 
-        private AnnotationMessagesToLoad mrg;
+        private AnnotationMessagesToLoad _dataDetectionsMessagesToLoad;
         public AnnotationMessagesToLoad dataDetectionsMessagesToLoad
         {
             get
             {
-                return mrg;
+                return _dataDetectionsMessagesToLoad;
             }
             set
             {
-                if (object.Equals(mrg, value))
+                if (object.Equals(_dataDetectionsMessagesToLoad, value))
                     return;
 
-                mrg = value;
+                _dataDetectionsMessagesToLoad = value;
                 OnPropertyChanged("dataDetectionsMessagesToLoad");
             }
         }
 
-        private bool mrh;
+        private bool _bRefreshGeneralMessages;
         public bool bRefreshGeneralMessages
         {
             get
             {
-                return mrh;
+                return _bRefreshGeneralMessages;
             }
             set
             {
-                if (mrh == value)
+                if (_bRefreshGeneralMessages == value)
                     return;
 
-                mrh = value;
+                _bRefreshGeneralMessages = value;
                 OnPropertyChanged("bRefreshGeneralMessages");
             }
         }
 
-        private bool mri;
+        private bool _bRefreshAnnotationMessages;
         public bool bRefreshAnnotationMessages
         {
             get
             {
-                return mri;
+                return _bRefreshAnnotationMessages;
             }
             set
             {
-                if (mri == value)
+                if (_bRefreshAnnotationMessages == value)
                     return;
 
-                mri = value;
+                _bRefreshAnnotationMessages = value;
                 OnPropertyChanged("bRefreshAnnotationMessages");
             }
         }
 
-        private bool mrj;
+        private bool _bRefreshUsers;
         public bool bRefreshUsers
         {
             get
             {
-                return mrj;
+                return _bRefreshUsers;
             }
             set
             {
-                if (mrj == value)
+                if (_bRefreshUsers == value)
                     return;
 
-                mrj = value;
+                _bRefreshUsers = value;
                 OnPropertyChanged("bRefreshUsers");
             }
         }
@@ -383,40 +383,40 @@ namespace CommonControls.Code.MainPlayer.Data
             OnPropertyChanged("bRefreshUsers");
         }
 
-        private DateTime mrk;
+        private DateTime _ReadAnnotationMessagesTimeStamp;
         public DateTime ReadAnnotationMessagesTimeStamp
         {
             get
             {
-                return mrk;
+                return _ReadAnnotationMessagesTimeStamp;
             }
             set
             {
-                if (EqualityComparer<DateTime>.Default.Equals(mrk, value))
+                if (EqualityComparer<DateTime>.Default.Equals(_ReadAnnotationMessagesTimeStamp, value))
                     return;
 
-                mrk = value;
+                _ReadAnnotationMessagesTimeStamp = value;
                 OnPropertyChanged("ReadAnnotationMessagesTimeStamp");
             }
         }
 
-        private DateTime mrl;
+        private DateTime _ReadGeneralMessagesTimeStamp;
         public DateTime ReadGeneralMessagesTimeStamp
         {
             get
             {
-                return mrl;
+                return _ReadGeneralMessagesTimeStamp;
             }
             set
             {
-                if (EqualityComparer<DateTime>.Default.Equals(mrl, value))
+                if (EqualityComparer<DateTime>.Default.Equals(_ReadGeneralMessagesTimeStamp, value))
                     return;
 
-                mrl = value;
+                _ReadGeneralMessagesTimeStamp = value;
                 OnPropertyChanged("ReadGeneralMessagesTimeStamp");
             }
         }
-        private bool mrm;
+        private bool _CanLoadAnnotationChatHistory;
         /// <summary>
         /// Just a flag for loading a workspace from the list of workspaces in the tray
         /// </summary>
@@ -424,48 +424,48 @@ namespace CommonControls.Code.MainPlayer.Data
         {
             get
             {
-                return mrm;
+                return _CanLoadAnnotationChatHistory;
             }
             set
             {
-                if (mrm == value)
+                if (_CanLoadAnnotationChatHistory == value)
                     return;
 
-                mrm = value;
+                _CanLoadAnnotationChatHistory = value;
                 OnPropertyChanged("CanLoadAnnotationChatHistory");
             }
         }
 
-        private CommonControls.Controls.MainPlayer.Dialog.Chat.ChatHistory mrn;
+        private CommonControls.Controls.MainPlayer.Dialog.Chat.ChatHistory _AnnotationChatHistory;
         public CommonControls.Controls.MainPlayer.Dialog.Chat.ChatHistory AnnotationChatHistory
         {
             get
             {
-                return mrn;
+                return _AnnotationChatHistory;
             }
             set
             {
-                if (object.Equals(mrn, value))
+                if (object.Equals(_AnnotationChatHistory, value))
                     return;
 
-                mrn = value;
+                _AnnotationChatHistory = value;
                 OnPropertyChanged("AnnotationChatHistory");
             }
         }
 
-        private CommonControls.Controls.MainPlayer.Dialog.Chat.ChatHistory mro;
+        private CommonControls.Controls.MainPlayer.Dialog.Chat.ChatHistory _GeneralChatHistory;
         public CommonControls.Controls.MainPlayer.Dialog.Chat.ChatHistory GeneralChatHistory
         {
             get
             {
-                return mro;
+                return _GeneralChatHistory;
             }
             set
             {
-                if (object.Equals(mro, value))
+                if (object.Equals(_GeneralChatHistory, value))
                     return;
 
-                mro = value;
+                _GeneralChatHistory = value;
                 OnPropertyChanged("GeneralChatHistory");
             }
         }
@@ -651,70 +651,70 @@ namespace CommonControls.Code.MainPlayer.Data
             return null;
         }
 
-        private bool mrp;
+        private bool _UserLogout;
         public bool UserLogout
         {
             get
             {
-                return mrp;
+                return _UserLogout;
             }
             set
             {
-                if (mrp == value)
+                if (_UserLogout == value)
                     return;
 
-                mrp = value;
+                _UserLogout = value;
                 OnPropertyChanged("UserLogout");
             }
         }
 
-        private double mrq;
+        private double _dpiX;
         public double dpiX
         {
             get
             {
-                return mrq;
+                return _dpiX;
             }
             set
             {
-                if (mrq == value)
+                if (_dpiX == value)
                     return;
 
-                mrq = value;
+                _dpiX = value;
                 OnPropertyChanged("dpiX");
             }
         }
 
-        private double mrr;
+        private double _dpiY;
         public double dpiY
         {
             get
             {
-                return mrr;
+                return _dpiY;
             }
             set
             {
-                if (mrr == value)
+                if (_dpiY == value)
                     return;
 
-                mrr = value;
+                _dpiY = value;
                 OnPropertyChanged("dpiY");
             }
         }
 
-        private bool mrt;
+        private bool _AnnotationListChanged;
         public bool AnnotationListChanged
         {
             get
             {
-                return mrt;
+                return _AnnotationListChanged;
             }
             set
             {
-                if (mrt == value)
+                if (_AnnotationListChanged == value)
                     return;
 
-                mrt = value;
+                _AnnotationListChanged = value;
                 OnPropertyChanged("AnnotationListChanged");
             }
         }
@@ -742,53 +742,53 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
-        private bool mru;
+        private bool _SignOutInitiated;
         public bool SignOutInitiated
         {
             get
             {
-                return mru;
+                return _SignOutInitiated;
             }
             set
             {
-                if (mru == value)
+                if (_SignOutInitiated == value)
                     return;
 
-                mru = value;
+                _SignOutInitiated = value;
                 OnPropertyChanged("SignOutInitiated");
             }
         }
 
-        private bool mrv;
+        private bool _IgnoreUserTimeOut;
         public bool IgnoreUserTimeOut
         {
             get
             {
-                return mrv;
+                return _IgnoreUserTimeOut;
             }
             set
             {
-                if (mrv == value)
+                if (_IgnoreUserTimeOut == value)
                     return;
 
-                mrv = value;
+                _IgnoreUserTimeOut = value;
                 OnPropertyChanged("IgnoreUserTimeOut");
             }
         }
 
-        private bool mrw;
+        private bool _LoggingOut;
         public bool LoggingOut
         {
             get
             {
-                return mrw;
+                return _LoggingOut;
             }
             set
             {
-                if (mrw == value)
+                if (_LoggingOut == value)
                     return;
 
-                mrw = value;
+                _LoggingOut = value;
                 OnPropertyChanged("LoggingOut");
             }
         }

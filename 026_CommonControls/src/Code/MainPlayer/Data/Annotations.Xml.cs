@@ -526,20 +526,20 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
-        private Boolean msw;
+        private Boolean _CancelGenerateXMLFromAnnotations;
         public Boolean CancelGenerateXMLFromAnnotations
         {
             get
             {
-                return msw;
+                return _CancelGenerateXMLFromAnnotations;
             }
 
             set
             {
-                if (msw == value)
+                if (_CancelGenerateXMLFromAnnotations == value)
                     return;
 
-                msw = value;
+                _CancelGenerateXMLFromAnnotations = value;
                 OnPropertyChanged(@"CancelGenerateXMLFromAnnotations");
             }
         }

@@ -40,75 +40,75 @@ namespace CommonControls.Code.MainPlayer.Data
                 return true;
             return false;
         }
-        private long mqv;
+        private long _MaxFileAttachmentSize;
         public long MaxFileAttachmentSize
         {
-            get { return mqv; }
+            get { return _MaxFileAttachmentSize; }
             set
             {
-                if (mqv == value)
+                if (_MaxFileAttachmentSize == value)
                     return;
-                mqv = value;
+                _MaxFileAttachmentSize = value;
                 OnPropertyChanged("MaxFileAttachmentSize");
             }
         }
-        private string mqw;
+        private string _FTPIPAddress;
         public string FTPIPAddress
         {
-            get { return mqw; }
+            get { return _FTPIPAddress; }
             set
             {
-                if (string.Equals(mqw, value, StringComparison.Ordinal))
+                if (string.Equals(_FTPIPAddress, value, StringComparison.Ordinal))
                     return;
-                mqw = value;
+                _FTPIPAddress = value;
                 OnPropertyChanged("FTPIPAddress");
             }
         }
-        private string mqx;
+        private string _FTPPort;
         public string FTPPort
         {
-            get { return mqx; }
+            get { return _FTPPort; }
             set
             {
-                if (string.Equals(mqx, value, StringComparison.Ordinal))
+                if (string.Equals(_FTPPort, value, StringComparison.Ordinal))
                     return;
-                mqx = value;
+                _FTPPort = value;
                 OnPropertyChanged("FTPPort");
             }
         }
-        private string mqy;
+        private string _FTPUsername;
         public string FTPUsername
         {
-            get { return mqy; }
+            get { return _FTPUsername; }
             set
             {
-                if (string.Equals(mqy, value, StringComparison.Ordinal))
+                if (string.Equals(_FTPUsername, value, StringComparison.Ordinal))
                     return;
-                mqy = value;
+                _FTPUsername = value;
                 OnPropertyChanged("FTPUsername");
             }
         }
-        private string mqz;
+        private string _FTPPassword;
         public string FTPPassword
         {
-            get { return mqz; }
+            get { return _FTPPassword; }
             set
             {
-                if (string.Equals(mqz, value, StringComparison.Ordinal))
+                if (string.Equals(_FTPPassword, value, StringComparison.Ordinal))
                     return;
-                mqz = value;
+                _FTPPassword = value;
                 OnPropertyChanged("FTPPassword");
             }
         }
-        private bool mra;
+        private bool _FTPUseSSL;
         public bool FTPUseSSL
         {
-            get { return mra; }
+            get { return _FTPUseSSL; }
             set
             {
-                if (mra == value)
+                if (_FTPUseSSL == value)
                     return;
-                mra = value;
+                _FTPUseSSL = value;
                 OnPropertyChanged("FTPUseSSL");
             }
         }
