@@ -806,19 +806,19 @@ namespace CommonControls.Code.MainPlayer.ApplicationSettings
 		public class PackagesReader : ObjectWithApplyDefaultValue
 		{
 			#region --- VARIABLES ---
-			ObservableCollection<string> _ILLCanopySettings;
+			ObservableCollection<string> _locations;
 			#endregion
 
 			#region --- PROPERTIES ---
 			public ObservableCollection<string> locations
 			{
-				get => _ILLCanopySettings;
+				get => _locations;
 				set
 				{
 					// Same reference comparison as the lists above. Changes inside the collection
 					// are reported only by the ObservableCollection itself, not by this property.
-					if (object.Equals(_ILLCanopySettings, value)) return;
-					_ILLCanopySettings = value;
+					if (object.Equals(_locations, value)) return;
+					_locations = value;
 					OnPropertyChanged("locations");
 				}
 			}

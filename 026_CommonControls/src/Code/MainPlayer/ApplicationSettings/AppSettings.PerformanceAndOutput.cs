@@ -30,15 +30,15 @@ namespace CommonControls.Code.MainPlayer.ApplicationSettings
                 {
                     // Backed by a field declared in another part of this partial class, so the
                     // storage for green is not visible here.
-                    get => qlk;
+                    get => _green;
                     set
                     {
                         // Returns early on an equal value so OnPropertyChanged fires only on a
                         // real change, which keeps bound views and the save logic from reacting to
                         // no-op writes.
-                        if (qlk == value)
+                        if (_green == value)
                             return;
-                        qlk = value;
+                        _green = value;
                         OnPropertyChanged();
                     }
                 }
@@ -50,12 +50,12 @@ namespace CommonControls.Code.MainPlayer.ApplicationSettings
                 [System.ComponentModel.DataAnnotations.Range(-(1 << 12), (1 << 12), ErrorMessage = "Value for {0} must be between {1} and {2}.")]
                 public int blue
                 {
-                    get => qll;
+                    get => _blue;
                     set
                     {
-                        if (qll == value)
+                        if (_blue == value)
                             return;
-                        qll = value;
+                        _blue = value;
                         OnPropertyChanged();
                     }
                 }

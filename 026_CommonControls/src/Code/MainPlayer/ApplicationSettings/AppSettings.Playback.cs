@@ -49,17 +49,17 @@ namespace CommonControls.Code.MainPlayer.ApplicationSettings
             #region - Subclasses -
             public partial class CustomScalingOption : ObjectWithApplyDefaultValue
             {
-                private int qjy, qjz;
+                private int _width, _height;
                 /// <summary>
                 /// Width and height each allow 10 to 8192. The defaults, 1280 by 720, are a 16:9
                 /// frame.
                 /// </summary>
                 [Range(10, 8192)]
                 [DefaultValue(1280)]
-                public int width { get => qjy; set { if (qjy == value) { return; } qjy = value; OnPropertyChanged(); } }
+                public int width { get => _width; set { if (_width == value) { return; } _width = value; OnPropertyChanged(); } }
                 [Range(10, 8192)]
                 [DefaultValue(720)]
-                public int height { get => qjz; set { if (qjz == value) { return; } qjz = value; OnPropertyChanged(); } }
+                public int height { get => _height; set { if (_height == value) { return; } _height = value; OnPropertyChanged(); } }
             }
             public class AlphaChannel : ObjectWithApplyDefaultValue
             {
@@ -508,8 +508,8 @@ namespace CommonControls.Code.MainPlayer.ApplicationSettings
             public partial class RGBblackOffset : ObjectWithApplyDefaultValue
             {
                 private int _red;
-                private int qlk;
-                private int qll;
+                private int _green;
+                private int _blue;
                 /// <summary>
                 /// Black offset allows negative values, from -4096 to 4096, so the offset can go
                 /// either side of zero.
