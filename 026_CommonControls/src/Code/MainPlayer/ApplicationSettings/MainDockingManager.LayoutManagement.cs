@@ -919,15 +919,15 @@ namespace CommonControls.Code.MainPlayer.ApplicationSettings
 
         public event PropertyChangedEventHandler PropertyChanged
         {
-            // Subscribers are stored in the rad delegate field.
-            add { rad += value; }
-            remove { rad -= value; }
+            // Subscribers are stored in the _propertyChanged delegate field.
+            add { _propertyChanged += value; }
+            remove { _propertyChanged -= value; }
         }
         public virtual void OnPropertyChanged(String propertyName)
         {
             // The delegate is copied to a local first, so a subscriber removed between the null
             // check and the call cannot cause a null invocation.
-            PropertyChangedEventHandler handler = rad;
+            PropertyChangedEventHandler handler = _propertyChanged;
             if (handler != null) handler(this, new PropertyChangedEventArgs(propertyName));
         }
 

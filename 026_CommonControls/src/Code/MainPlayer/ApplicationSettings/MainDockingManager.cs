@@ -165,7 +165,7 @@ namespace CommonControls.Code.MainPlayer.ApplicationSettings
 
         #region event.PropertyChanged
         [field: NonSerialized]
-        private PropertyChangedEventHandler rad;
+        private PropertyChangedEventHandler _propertyChanged;
         #endregion
         #endregion
     }
