@@ -25,186 +25,186 @@ namespace CommonControls.Code.MainPlayer.AssetMetadataValidations
 			Error = (sender, args) => { args.ErrorContext.Handled = true; }
 		};
 
-		string lda;
+		string _path;
 
 		public string path
 		{
-			get => lda;
+			get => _path;
 			set
 			{
-				if (string.Equals(lda, value, StringComparison.Ordinal))
+				if (string.Equals(_path, value, StringComparison.Ordinal))
 					return;
-				lda = value;
+				_path = value;
 				OnPropertyChanged(nameof(path));
 
 			}
 		}
 
-		string ldb;
+		string _description;
 
 		public string description
 		{
-			get => ldb;
+			get => _description;
 			set
 			{
-				if (string.Equals(ldb, value, StringComparison.Ordinal))
+				if (string.Equals(_description, value, StringComparison.Ordinal))
 					return;
-				ldb = value;
+				_description = value;
 				OnPropertyChanged(nameof(description));
 			}
 		}
 
-		bool ldc;
+		bool _isLoaded;
 
 		[Newtonsoft.Json.JsonIgnore]
 		public bool isLoaded
 		{
-			get => ldc;
+			get => _isLoaded;
 			set
 			{
-				if (ldc == value)
+				if (_isLoaded == value)
 					return;
-				ldc = value;
+				_isLoaded = value;
 				OnPropertyChanged(nameof(isLoaded));
 			}
 		}
 
-		ClassValidator<General> ldd;
+		ClassValidator<General> _general;
 
 		public ClassValidator<General> general
 		{
-			get => ldd;
+			get => _general;
 			set
 			{
-				if (Equals(ldd, value))
+				if (Equals(_general, value))
 					return;
-				ldd = value;
+				_general = value;
 				OnPropertyChanged(nameof(general));
 			}
 		}
 
-		ClassValidator<Loudness> lde;
+		ClassValidator<Loudness> _loudness;
 
 		public ClassValidator<Loudness> loudness
 		{
-			get => lde;
+			get => _loudness;
 			set
 			{
-				if (Equals(lde, value))
+				if (Equals(_loudness, value))
 					return;
-				lde = value;
+				_loudness = value;
 				OnPropertyChanged(nameof(loudness));
 			}
 		}
 
-		ObservableCollection<ClassValidator<Video>> ldf;
+		ObservableCollection<ClassValidator<Video>> _videos;
 
 		public ObservableCollection<ClassValidator<Video>> videos
 		{
-			get => ldf;
+			get => _videos;
 			set
 			{
-				if (Equals(ldf, value))
+				if (Equals(_videos, value))
 					return;
-				ldf = value;
+				_videos = value;
 				OnPropertyChanged(nameof(videos));
 			}
 		}
 
-		ObservableCollection<ClassValidator<Audio>> ldg;
+		ObservableCollection<ClassValidator<Audio>> _audios;
 
 		public ObservableCollection<ClassValidator<Audio>> audios
 		{
-			get => ldg;
+			get => _audios;
 			set
 			{
-				if (Equals(ldg, value))
+				if (Equals(_audios, value))
 					return;
-				ldg = value;
+				_audios = value;
 				OnPropertyChanged(nameof(audios));
 			}
 		}
 
-		ObservableCollection<ClassValidator<Subtitle>> ldh;
+		ObservableCollection<ClassValidator<Subtitle>> _subtitles;
 
 		public ObservableCollection<ClassValidator<Subtitle>> subtitles
 		{
-			get => ldh;
+			get => _subtitles;
 			set
 			{
-				if (Equals(ldh, value))
+				if (Equals(_subtitles, value))
 					return;
-				ldh = value;
+				_subtitles = value;
 				OnPropertyChanged(nameof(subtitles));
 			}
 		}
 
-		ObservableCollection<ClassValidator<ExternalSubtitle>> ldi;
+		ObservableCollection<ClassValidator<ExternalSubtitle>> _externalSubtitles;
 
 		public ObservableCollection<ClassValidator<ExternalSubtitle>> externalSubtitles
 		{
-			get => ldi;
+			get => _externalSubtitles;
 			set
 			{
-				if (Equals(ldi, value))
+				if (Equals(_externalSubtitles, value))
 					return;
-				ldi = value;
+				_externalSubtitles = value;
 				OnPropertyChanged(nameof(externalSubtitles));
 			}
 		}
 
-		ObservableCollection<ClassValidator<Timecode>> ldj;
+		ObservableCollection<ClassValidator<Timecode>> _timecodes;
 
 		public ObservableCollection<ClassValidator<Timecode>> timecodes
 		{
-			get => ldj;
+			get => _timecodes;
 			set
 			{
-				if (Equals(ldj, value))
+				if (Equals(_timecodes, value))
 					return;
-				ldj = value;
+				_timecodes = value;
 				OnPropertyChanged(nameof(timecodes));
 			}
 		}
 
-		ClassValidator<AS_11.CoreFramework> ldk;
+		ClassValidator<AS_11.CoreFramework> _as_11_core_framework;
 
 		public ClassValidator<AS_11.CoreFramework> as_11_core_framework
 		{
-			get => ldk;
+			get => _as_11_core_framework;
 			set
 			{
-				if (Equals(ldk, value))
+				if (Equals(_as_11_core_framework, value))
 					return;
-				ldk = value;
+				_as_11_core_framework = value;
 				OnPropertyChanged(nameof(as_11_core_framework));
 			}
 		}
 
-		ClassValidator<AS_11.SegmentationFramework> ldl;
+		ClassValidator<AS_11.SegmentationFramework> _as_11_segmentation_framework;
 
 		public ClassValidator<AS_11.SegmentationFramework> as_11_segmentation_framework
 		{
-			get => ldl;
+			get => _as_11_segmentation_framework;
 			set
 			{
-				if (Equals(ldl, value))
+				if (Equals(_as_11_segmentation_framework, value))
 					return;
-				ldl = value;
+				_as_11_segmentation_framework = value;
 				OnPropertyChanged(nameof(as_11_segmentation_framework));
 			}
 		}
 
-		ClassValidator<AS_11.UKDPPFramework> ldm;
+		ClassValidator<AS_11.UKDPPFramework> _as_11_UKDPP_framework;
 
 		public ClassValidator<AS_11.UKDPPFramework> as_11_UKDPP_framework
 		{
-			get => ldm;
+			get => _as_11_UKDPP_framework;
 			set
 			{
-				if (Equals(ldm, value))
+				if (Equals(_as_11_UKDPP_framework, value))
 					return;
-				ldm = value;
+				_as_11_UKDPP_framework = value;
 				OnPropertyChanged(nameof(as_11_UKDPP_framework));
 			}
 		}
@@ -396,15 +396,15 @@ namespace CommonControls.Code.MainPlayer.AssetMetadataValidations
 
 	public class OnlineTemplate : Template
 	{
-		OnlineData lei;
+		OnlineData _onlineData;
 		public OnlineData onlineData
 		{
-			get => lei;
+			get => _onlineData;
 			set
 			{
-				if (Equals(lei, value))
+				if (Equals(_onlineData, value))
 					return;
-				lei = value;
+				_onlineData = value;
 				OnPropertyChanged(nameof(onlineData));
 			}
 		}
