@@ -134,7 +134,7 @@ namespace CommonControls.Code.MainPlayer.Data {
 											MessageBox.Show(Strings.PlayEncryptedDCPOutsideTimeWindow_MessageBoxContent, Strings.PlayEncryptedDCPOutsideTimeWindow_MessageBoxTitle, MessageBoxButton.OK, MessageBoxImage.Error);
 										}
 
-										// Leaves before odx is called, so nothing is loaded and
+										// Leaves before base.LoadFile is called, so nothing is loaded and
 										// success stays false. The dialog is shown only in GUI
 										// mode. In other modes the load just ends without a
 										// message.
@@ -214,7 +214,7 @@ namespace CommonControls.Code.MainPlayer.Data {
 								LogTime = DateTime.Now
 							});
 
-							// cancelLoad is checked again after odx, because the user can cancel
+							// cancelLoad is checked again after base.LoadFile, because the user can cancel
 							// through the loading dialog while the file is opening.
 							if (!cancelLoad)
 							{
