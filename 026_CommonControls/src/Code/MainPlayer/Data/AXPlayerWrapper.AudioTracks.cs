@@ -17,14 +17,14 @@ namespace CommonControls.Code.MainPlayer.Data
         /// notifications for both this private name and the public read-only mirror, so bindings to
         /// either refresh together.
         /// </summary>
-        int nla;
+        int __audioInputChannelsCountFromData;
         int _audioInputChannelsCountFromData
         {
-            get { return nla; }
+            get { return __audioInputChannelsCountFromData; }
             set
             {
-                if (nla == value) return;
-                nla = value;
+                if (__audioInputChannelsCountFromData == value) return;
+                __audioInputChannelsCountFromData = value;
                 OnPropertyChanged(nameof(audioInputChannelsCountFromData));
                 OnPropertyChanged(nameof(_audioInputChannelsCountFromData));
             }
@@ -642,38 +642,38 @@ namespace CommonControls.Code.MainPlayer.Data
 
         #endregion
 
-        private bool nlb;
+        private bool _loudnessEntireWaveformsCalculating;
         public bool loudnessEntireWaveformsCalculating
         {
-            get { return nlb; }
+            get { return _loudnessEntireWaveformsCalculating; }
             set
             {
-                if (nlb == value) return;
-                nlb = value;
+                if (_loudnessEntireWaveformsCalculating == value) return;
+                _loudnessEntireWaveformsCalculating = value;
                 OnPropertyChanged(nameof(loudnessEntireWaveformsCalculating));
             }
         }
 
-        private bool nlc;
+        private bool _outputLoudnessEntireWaveformsCalculating;
         public bool outputLoudnessEntireWaveformsCalculating
         {
-            get { return nlc; }
+            get { return _outputLoudnessEntireWaveformsCalculating; }
             set
             {
-                if (nlc == value) return;
-                nlc = value;
+                if (_outputLoudnessEntireWaveformsCalculating == value) return;
+                _outputLoudnessEntireWaveformsCalculating = value;
                 OnPropertyChanged(nameof(outputLoudnessEntireWaveformsCalculating));
             }
         }
 
-        private bool nld;
+        private bool _assetAudioTrackLoudnessCalculating;
         public bool assetAudioTrackLoudnessCalculating
         {
-            get { return nld; }
+            get { return _assetAudioTrackLoudnessCalculating; }
             set
             {
-                if (nld == value) return;
-                nld = value;
+                if (_assetAudioTrackLoudnessCalculating == value) return;
+                _assetAudioTrackLoudnessCalculating = value;
                 OnPropertyChanged(nameof(assetAudioTrackLoudnessCalculating));
             }
         }

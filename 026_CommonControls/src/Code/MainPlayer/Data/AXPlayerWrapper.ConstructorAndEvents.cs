@@ -210,13 +210,13 @@ namespace CommonControls.Code.MainPlayer.Data
         { 
             get
             {
-                return nlp;
+                return _contentMeta;
             }
             set
             {
-                if (Object.Equals(nlp, value))
+                if (Object.Equals(_contentMeta, value))
                     return;
-                nlp = value;
+                _contentMeta = value;
                 OnPropertyChanged("contentMeta");
             }
         }
@@ -380,26 +380,26 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
-        private LanguageDetectionState nlq;
+        private LanguageDetectionState _languageDetectionState;
         public LanguageDetectionState languageDetectionState
         {
-            get { return nlq; }
+            get { return _languageDetectionState; }
             set
             {
-                if (nlq == value) return;
-                nlq = value;
+                if (_languageDetectionState == value) return;
+                _languageDetectionState = value;
                 OnPropertyChanged("languageDetectionState");
             }
         }
 
-        private LanguageDetectionManager.LanguageDetectionAPIInstalledState nlr;
+        private LanguageDetectionManager.LanguageDetectionAPIInstalledState _languageDetectionAPIInstalledState;
         public LanguageDetectionManager.LanguageDetectionAPIInstalledState languageDetectionAPIInstalledState
         {
-            get { return nlr; }
+            get { return _languageDetectionAPIInstalledState; }
             set
             {
-                if (object.Equals(nlr, value)) return;
-                nlr = value;
+                if (object.Equals(_languageDetectionAPIInstalledState, value)) return;
+                _languageDetectionAPIInstalledState = value;
                 OnPropertyChanged("languageDetectionAPIInstalledState");
             }
         }
@@ -415,14 +415,14 @@ namespace CommonControls.Code.MainPlayer.Data
             RefreshLanguageDetectionModelNames();
         }
 
-        private LanguageDetectionManager.LanguageDetectionAPIInstalledState nls;
+        private LanguageDetectionManager.LanguageDetectionAPIInstalledState _textLanguageDetectionAPIInstalledState;
         public LanguageDetectionManager.LanguageDetectionAPIInstalledState textLanguageDetectionAPIInstalledState
         {
-            get { return nls; }
+            get { return _textLanguageDetectionAPIInstalledState; }
             set
             {
-                if (object.Equals(nls, value)) return;
-                nls = value;
+                if (object.Equals(_textLanguageDetectionAPIInstalledState, value)) return;
+                _textLanguageDetectionAPIInstalledState = value;
                 OnPropertyChanged("textLanguageDetectionAPIInstalledState");
             }
         }
@@ -643,14 +643,14 @@ namespace CommonControls.Code.MainPlayer.Data
             ocxStatus = status;
         }
 
-        private bool nlt;
+        private bool _audioWaveformLoadingData;
         public bool audioWaveformLoadingData
         {
-            get { return nlt; }
+            get { return _audioWaveformLoadingData; }
             set
             {
-                if (nlt == value) return;
-                nlt = value;
+                if (_audioWaveformLoadingData == value) return;
+                _audioWaveformLoadingData = value;
                 OnPropertyChanged("audioWaveformLoadingData");
             }
         }

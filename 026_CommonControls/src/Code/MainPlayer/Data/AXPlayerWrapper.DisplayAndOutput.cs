@@ -26,34 +26,34 @@ namespace CommonControls.Code.MainPlayer.Data
     {
         #region Timecode Tracks
 
-        private TimecodeTracksInfo nli;
+        private TimecodeTracksInfo _currentTimecodeTracksInfo;
         public TimecodeTracksInfo currentTimecodeTracksInfo
         {
-            get { return nli; }
+            get { return _currentTimecodeTracksInfo; }
             set
             {
-                if (Equals(nli, value))
+                if (Equals(_currentTimecodeTracksInfo, value))
                 {
                     return;
                 }
 
-                nli = value;
+                _currentTimecodeTracksInfo = value;
                 OnPropertyChanged();
             }
         }
 
-        private object nlj;
+        private object _currentTimecodeTracksInfoHasChanged;
         public object currentTimecodeTracksInfoHasChanged
         {
-            get { return nlj; }
+            get { return _currentTimecodeTracksInfoHasChanged; }
             set
             {
-                if (Equals(nlj, value))
+                if (Equals(_currentTimecodeTracksInfoHasChanged, value))
                 {
                     return;
                 }
 
-                nlj = value;
+                _currentTimecodeTracksInfoHasChanged = value;
                 OnPropertyChanged();
             }
         }
@@ -62,34 +62,34 @@ namespace CommonControls.Code.MainPlayer.Data
 
         #region Audio Tracks
 
-        private AudioTracksInfo nlk;
+        private AudioTracksInfo _currentAudioTracksInfo;
         public AudioTracksInfo currentAudioTracksInfo
         {
-            get { return nlk; }
+            get { return _currentAudioTracksInfo; }
             set
             {
-                if (Equals(nlk, value))
+                if (Equals(_currentAudioTracksInfo, value))
                 {
                     return;
                 }
 
-                nlk = value;
+                _currentAudioTracksInfo = value;
                 OnPropertyChanged();
             }
         }
 
-        private object nll;
+        private object _currentAudioTracksInfoHasChanged;
         public object currentAudioTracksInfoHasChanged
         {
-            get { return nll; }
+            get { return _currentAudioTracksInfoHasChanged; }
             set
             {
-                if (Equals(nll, value))
+                if (Equals(_currentAudioTracksInfoHasChanged, value))
                 {
                     return;
                 }
 
-                nll = value;
+                _currentAudioTracksInfoHasChanged = value;
                 OnPropertyChanged();
             }
         }
@@ -99,34 +99,34 @@ namespace CommonControls.Code.MainPlayer.Data
 
 
         #region Audio Channels
-        private AudioChannelsInfo nlm;
+        private AudioChannelsInfo _currentAudioChannelsInfo;
         public AudioChannelsInfo currentAudioChannelsInfo
         {
-            get { return nlm; }
+            get { return _currentAudioChannelsInfo; }
             set
             {
-                if (Equals(nlm, value))
+                if (Equals(_currentAudioChannelsInfo, value))
                 {
                     return;
                 }
 
-                nlm = value;
+                _currentAudioChannelsInfo = value;
                 OnPropertyChanged();
             }
         }
         #endregion
         #region HDR Setting
-        private AssetMetadata nln;
+        private AssetMetadata _assetMetadata;
         public AssetMetadata assetMetadata
         {
-            get { return this.nln; }
+            get { return this._assetMetadata; }
             set
             {
-                if (Equals(this.nln, value))
+                if (Equals(this._assetMetadata, value))
                 {
                     return;
                 }
-                this.nln = value;
+                this._assetMetadata = value;
                 // The "dialnorm" notification is raised alongside, so bindings that read it from
                 // the metadata refresh when the metadata object is replaced.
                 OnPropertyChanged("dialnorm");
@@ -351,15 +351,15 @@ namespace CommonControls.Code.MainPlayer.Data
 
         public ScreenAdapters screenAdapters
         {
-            get { return nlo; }
+            get { return _screenAdapters; }
             set
             {
-                if (Equals(nlo, value))
+                if (Equals(_screenAdapters, value))
                 {
                     return;
                 }
 
-                nlo = value;
+                _screenAdapters = value;
                 OnPropertyChanged();
             }
         }
@@ -876,14 +876,14 @@ namespace CommonControls.Code.MainPlayer.Data
                 OnPropertyChanged();
             }
         }
-        private double? nlh;
+        private double? _volumeMute;
         public double? volumeMute
         {
-            get { return this.nlh; }
+            get { return this._volumeMute; }
             set
             {
-                if (this.nlh == value) { return; }
-                this.nlh = value;
+                if (this._volumeMute == value) { return; }
+                this._volumeMute = value;
                 OnPropertyChanged();
             }
         }

@@ -93,16 +93,16 @@ namespace CommonControls.Code.MainPlayer.Data
         {
             get
             {
-                return nle;
+                return _loudnessProfiles;
             }
             set
             {
-                if (Object.Equals(nle, value))
+                if (Object.Equals(_loudnessProfiles, value))
                 {
                     return;
                 }
 
-                nle = value;
+                _loudnessProfiles = value;
                 OnPropertyChanged(nameof(loudnessProfiles));
             }
         }
@@ -438,35 +438,35 @@ namespace CommonControls.Code.MainPlayer.Data
         {
             get
             {
-                return nlf;
+                return _loudness;
             }
             set
             {
-                if (Object.Equals(nlf, value))
+                if (Object.Equals(_loudness, value))
                 {
                     return;
                 }
 
-                nlf = value;
+                _loudness = value;
                 OnPropertyChanged(nameof(loudness));
             }
         }
 
-        private bool nlg;
+        private bool _loudnessLiveLastFetched;
         public bool loudnessLiveLastFetched
         {
             get
             {
-                return nlg;
+                return _loudnessLiveLastFetched;
             }
             set
             {
-                if (nlg == value)
+                if (_loudnessLiveLastFetched == value)
                 {
                     return;
                 }
 
-                nlg = value;
+                _loudnessLiveLastFetched = value;
                 OnPropertyChanged(nameof(loudnessLiveLastFetched));
             }
         }

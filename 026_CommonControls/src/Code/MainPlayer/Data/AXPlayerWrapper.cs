@@ -87,9 +87,9 @@ namespace CommonControls.Code.MainPlayer.Data
         private bool _enableReduceInterlacingFlicker;
         private bool _canResetTrimFrame;
         private bool _disableDots;
-        private List<AXPlayerWrapper.LoudnessProfile> nle;
+        private List<AXPlayerWrapper.LoudnessProfile> _loudnessProfiles;
         private List<AXPlayerWrapper.LoudnessProfile> _allEBULoudnessProfiles;
-        private AXPlayerWrapper.Loudness nlf;
+        private AXPlayerWrapper.Loudness _loudness;
         private bool _doListenWhileLtu;
         private double? _manualMaxYForCaptionVU;
         private AXPlayerWrapper.TimecodeTracksInfo _timecodeTracksInfo;
@@ -98,7 +98,7 @@ namespace CommonControls.Code.MainPlayer.Data
         private object _lockerForAudioTracksInfo;
         private AXPlayerWrapper.AudioChannelsInfo _audioChannelsInfo;
         private AssetMetadata _currentAssetMetadata;
-        private AXPlayerWrapper.ContentMeta nlp;
+        private AXPlayerWrapper.ContentMeta _contentMeta;
         private AXPlayerWrapper.LanguageDetectionState _detectionState;
         private CommonControls.Code.MainPlayer.LanguageDetection.LanguageDetectionManager.LanguageDetectionAPIInstalledState _detectionAPIInstalledState;
         private CommonControls.Code.MainPlayer.LanguageDetection.LanguageDetectionManager.LanguageDetectionAPIInstalledState _translationAPIInstalledState;
@@ -1141,7 +1141,7 @@ namespace CommonControls.Code.MainPlayer.Data
 
         private int _fullScreenAdapter;
 
-        private AXPlayerWrapper.ScreenAdapters nlo;
+        private AXPlayerWrapper.ScreenAdapters _screenAdapters;
 
         private AXPlayerWrapper.PositionDisplayMode? _positionDisplayMode;
 

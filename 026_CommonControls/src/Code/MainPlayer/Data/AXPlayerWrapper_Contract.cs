@@ -363,34 +363,34 @@ namespace CommonControls.Code.MainPlayer.Data
             }
         }
 
-        private ObservableCollection<string> nlw;
+        private ObservableCollection<string> _languageDetectionModelNames;
         public ObservableCollection<string> languageDetectionModelNames
         {
-            get => this.nlw;
+            get => this._languageDetectionModelNames;
             set
             {
                 // Reference equality for a collection. Assigning a new collection with the same
                 // names still raises the notification.
-                if (object.Equals(this.nlw, value))
+                if (object.Equals(this._languageDetectionModelNames, value))
                 {
                     return;
                 }
-                this.nlw = value;
+                this._languageDetectionModelNames = value;
                 this.OnPropertyChanged(nameof(this.languageDetectionModelNames));
             }
         }
 
-        private string nlx;
+        private string _languageDetectionDefaultModelName;
         public string languageDetectionDefaultModelName
         {
-            get => this.nlx;
+            get => this._languageDetectionDefaultModelName;
             set
             {
-                if (string.Equals(this.nlx, value, StringComparison.Ordinal))
+                if (string.Equals(this._languageDetectionDefaultModelName, value, StringComparison.Ordinal))
                 {
                     return;
                 }
-                this.nlx = value;
+                this._languageDetectionDefaultModelName = value;
                 this.OnPropertyChanged(nameof(this.languageDetectionDefaultModelName));
             }
         }
@@ -424,17 +424,17 @@ namespace CommonControls.Code.MainPlayer.Data
             return _AXPlayer.SetLanguageDetectParams(startOffsetPercent, normalizedModelName, confidenceThreshold, maxNoOfInstances, maxDurationSec, cpuThreadPercent);
         }
 
-        private bool nly;
+        private bool _enableTextLanguageDetect;
         public bool enableTextLanguageDetect
         {
-            get => this.nly;
+            get => this._enableTextLanguageDetect;
             set
             {
-                if (this.nly == value)
+                if (this._enableTextLanguageDetect == value)
                 {
                     return;
                 }
-                this.nly = value;
+                this._enableTextLanguageDetect = value;
                 this.OnPropertyChanged(nameof(this.enableTextLanguageDetect));
             }
         }
