@@ -104,28 +104,28 @@ namespace CommonControls.Code.MainPlayer.Data
 				}
 			}
 
-			private int? nms;
+			private int? _DbValueField;
 			public int? DbValue
 			{
-				get => nms;
+				get => _DbValueField;
 				set
 				{
-					if (Nullable.Equals(nms, value)) return;
+					if (Nullable.Equals(_DbValueField, value)) return;
 
-					nms = value;
+					_DbValueField = value;
 					OnPropertyChanged();
 				}
 			}
 
-			private int nmt;
+			private int _ChannelNo;
 			public int ChannelNo
 			{
-				get => nmt;
+				get => _ChannelNo;
 				set
 				{
-					if (nmt == value) return;
+					if (_ChannelNo == value) return;
 
-					nmt = value;
+					_ChannelNo = value;
 					OnPropertyChanged(nameof(IsMuteOrNotInSolo));
 					OnPropertyChanged();
 				}
