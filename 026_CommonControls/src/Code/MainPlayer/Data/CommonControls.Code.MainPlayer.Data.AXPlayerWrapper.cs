@@ -28,7 +28,7 @@ namespace CommonControls.Code.MainPlayer.Data
                 ActualImageDimension
             }
 
-            private int nqc;
+            private int _HeightPercent;
             /// <summary>
             /// The DefaultValue and Range attributes are metadata only. The setter does not clamp
             /// or reject values outside 1 to 100, so validation must happen wherever the Range
@@ -40,20 +40,20 @@ namespace CommonControls.Code.MainPlayer.Data
             {
                 get
                 {
-                    return nqc;
+                    return _HeightPercent;
                 }
                 set
                 {
-                    if (nqc == value)
+                    if (_HeightPercent == value)
                     {
                         return;
                     }
-                    nqc = value;
+                    _HeightPercent = value;
                     OnPropertyChanged();
                 }
             }
 
-            private int nqd;
+            private int _OpacityPercent;
             /// <summary>
             /// OpacityPercent may be 0, unlike the size percentages, whose lower bound is 1.
             /// </summary>
@@ -63,20 +63,20 @@ namespace CommonControls.Code.MainPlayer.Data
             {
                 get
                 {
-                    return nqd;
+                    return _OpacityPercent;
                 }
                 set
                 {
-                    if (nqd == value)
+                    if (_OpacityPercent == value)
                     {
                         return;
                     }
-                    nqd = value;
+                    _OpacityPercent = value;
                     OnPropertyChanged();
                 }
             }
 
-            private DimensionMode nqe;
+            private DimensionMode _Dimension;
             /// <summary>
             /// With the default Custom mode, the percentage values apply as set. The other modes
             /// are named for deriving a dimension from the image's aspect ratio or its actual size.
@@ -86,15 +86,15 @@ namespace CommonControls.Code.MainPlayer.Data
             {
                 get
                 {
-                    return nqe;
+                    return _Dimension;
                 }
                 set
                 {
-                    if (nqe == value)
+                    if (_Dimension == value)
                     {
                         return;
                     }
-                    nqe = value;
+                    _Dimension = value;
                     OnPropertyChanged();
                 }
             }
