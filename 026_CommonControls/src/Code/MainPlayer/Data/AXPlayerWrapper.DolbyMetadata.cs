@@ -26,7 +26,7 @@ namespace CommonControls.Code.MainPlayer.Data
 			{
 				get
 				{
-					return nsa;
+					return _LoRoCenterMix;
 				}
 
 				set
@@ -34,14 +34,14 @@ namespace CommonControls.Code.MainPlayer.Data
 					// Ordinal comparison treats null and an empty string as different values, so
 					// replacing null with "" still raises a change notice. Two nulls compare equal
 					// and stay silent.
-					if (string.Equals(nsa, value, StringComparison.Ordinal))
+					if (string.Equals(_LoRoCenterMix, value, StringComparison.Ordinal))
 					{
 						return;
 					}
 
 					// The field is assigned before the notice, so handlers that read LoRoCenterMix
 					// see the new value.
-					nsa = value;
+					_LoRoCenterMix = value;
 					// nameof keeps the reported name in step with the property if it is renamed.
 					// Listeners match on this exact string.
 					OnPropertyChanged(nameof(LoRoCenterMix));
@@ -57,19 +57,19 @@ namespace CommonControls.Code.MainPlayer.Data
 			{
 				get
 				{
-					return nsb;
+					return _LoRoSurroundMix;
 				}
 
 				set
 				{
 					// Returning early on an equal value stops repeated identical reads from
 					// raising change notices.
-					if (string.Equals(nsb, value, StringComparison.Ordinal))
+					if (string.Equals(_LoRoSurroundMix, value, StringComparison.Ordinal))
 					{
 						return;
 					}
 
-					nsb = value;
+					_LoRoSurroundMix = value;
 					OnPropertyChanged(nameof(LoRoSurroundMix));
 				}
 			}
@@ -83,17 +83,17 @@ namespace CommonControls.Code.MainPlayer.Data
 			{
 				get
 				{
-					return nsc;
+					return _LtRtCenterMix;
 				}
 
 				set
 				{
-					if (string.Equals(nsc, value, StringComparison.Ordinal))
+					if (string.Equals(_LtRtCenterMix, value, StringComparison.Ordinal))
 					{
 						return;
 					}
 
-					nsc = value;
+					_LtRtCenterMix = value;
 					OnPropertyChanged(nameof(LtRtCenterMix));
 				}
 			}
@@ -107,17 +107,17 @@ namespace CommonControls.Code.MainPlayer.Data
 			{
 				get
 				{
-					return nsd;
+					return _LtRtSurroundMix;
 				}
 
 				set
 				{
-					if (string.Equals(nsd, value, StringComparison.Ordinal))
+					if (string.Equals(_LtRtSurroundMix, value, StringComparison.Ordinal))
 					{
 						return;
 					}
 
-					nsd = value;
+					_LtRtSurroundMix = value;
 					OnPropertyChanged(nameof(LtRtSurroundMix));
 				}
 			}
@@ -131,17 +131,17 @@ namespace CommonControls.Code.MainPlayer.Data
 			{
 				get
 				{
-					return nse;
+					return _DolbyDigitalSurroundEXMode;
 				}
 
 				set
 				{
-					if (string.Equals(nse, value, StringComparison.Ordinal))
+					if (string.Equals(_DolbyDigitalSurroundEXMode, value, StringComparison.Ordinal))
 					{
 						return;
 					}
 
-					nse = value;
+					_DolbyDigitalSurroundEXMode = value;
 					OnPropertyChanged(nameof(DolbyDigitalSurroundEXMode));
 				}
 			}
@@ -155,17 +155,17 @@ namespace CommonControls.Code.MainPlayer.Data
 			{
 				get
 				{
-					return nsf;
+					return _ADCType;
 				}
 
 				set
 				{
-					if (string.Equals(nsf, value, StringComparison.Ordinal))
+					if (string.Equals(_ADCType, value, StringComparison.Ordinal))
 					{
 						return;
 					}
 
-					nsf = value;
+					_ADCType = value;
 					OnPropertyChanged(nameof(ADCType));
 				}
 			}
@@ -179,17 +179,17 @@ namespace CommonControls.Code.MainPlayer.Data
 			{
 				get
 				{
-					return nsg;
+					return _AudioProductionInfo;
 				}
 
 				set
 				{
-					if (string.Equals(nsg, value, StringComparison.Ordinal))
+					if (string.Equals(_AudioProductionInfo, value, StringComparison.Ordinal))
 					{
 						return;
 					}
 
-					nsg = value;
+					_AudioProductionInfo = value;
 					OnPropertyChanged(nameof(AudioProductionInfo));
 				}
 			}
@@ -203,17 +203,17 @@ namespace CommonControls.Code.MainPlayer.Data
 			{
 				get
 				{
-					return nsh;
+					return _OriginalBitstream;
 				}
 
 				set
 				{
-					if (string.Equals(nsh, value, StringComparison.Ordinal))
+					if (string.Equals(_OriginalBitstream, value, StringComparison.Ordinal))
 					{
 						return;
 					}
 
-					nsh = value;
+					_OriginalBitstream = value;
 					OnPropertyChanged(nameof(OriginalBitstream));
 				}
 			}
@@ -227,17 +227,17 @@ namespace CommonControls.Code.MainPlayer.Data
 			{
 				get
 				{
-					return nsi;
+					return _CopyrightBit;
 				}
 
 				set
 				{
-					if (string.Equals(nsi, value, StringComparison.Ordinal))
+					if (string.Equals(_CopyrightBit, value, StringComparison.Ordinal))
 					{
 						return;
 					}
 
-					nsi = value;
+					_CopyrightBit = value;
 					OnPropertyChanged(nameof(CopyrightBit));
 				}
 			}
@@ -251,17 +251,17 @@ namespace CommonControls.Code.MainPlayer.Data
 			{
 				get
 				{
-					return nsj;
+					return _ExtraBSI1;
 				}
 
 				set
 				{
-					if (string.Equals(nsj, value, StringComparison.Ordinal))
+					if (string.Equals(_ExtraBSI1, value, StringComparison.Ordinal))
 					{
 						return;
 					}
 
-					nsj = value;
+					_ExtraBSI1 = value;
 					OnPropertyChanged(nameof(ExtraBSI1));
 				}
 			}
@@ -275,17 +275,17 @@ namespace CommonControls.Code.MainPlayer.Data
 			{
 				get
 				{
-					return nsk;
+					return _ExtraBSI2;
 				}
 
 				set
 				{
-					if (string.Equals(nsk, value, StringComparison.Ordinal))
+					if (string.Equals(_ExtraBSI2, value, StringComparison.Ordinal))
 					{
 						return;
 					}
 
-					nsk = value;
+					_ExtraBSI2 = value;
 					OnPropertyChanged(nameof(ExtraBSI2));
 				}
 			}

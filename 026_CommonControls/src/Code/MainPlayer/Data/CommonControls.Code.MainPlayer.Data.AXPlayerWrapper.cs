@@ -1121,17 +1121,17 @@ namespace CommonControls.Code.MainPlayer.Data
             /// These fields have no properties in this part of the class, so they are neither
             /// serialized nor raise change notifications here.
             /// </summary>
-            private string nsa;
-            private string nsb;
-            private string nsc;
-            private string nsd;
-            private string nse;
-            private string nsf;
-            private string nsg;
-            private string nsh;
-            private string nsi;
-            private string nsj;
-            private string nsk;
+            private string _LoRoCenterMix;
+            private string _LoRoSurroundMix;
+            private string _LtRtCenterMix;
+            private string _LtRtSurroundMix;
+            private string _DolbyDigitalSurroundEXMode;
+            private string _ADCType;
+            private string _AudioProductionInfo;
+            private string _OriginalBitstream;
+            private string _CopyrightBit;
+            private string _ExtraBSI1;
+            private string _ExtraBSI2;
         }
     }
 }
