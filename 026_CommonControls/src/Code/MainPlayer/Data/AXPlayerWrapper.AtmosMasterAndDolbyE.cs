@@ -90,7 +90,7 @@ public partial class AXPlayerWrapper : ObjectWithApplyDefaultValue, INotifyPrope
             }
         }
 
-        private string ntv;
+        private string _Bed_Widths;
         /// <summary>
         /// Every master value below is kept as raw text. Numbers such as room sizes, sample counts
         /// or dialnorm are not parsed or range-checked here, and whatever the reader supplied is
@@ -102,133 +102,133 @@ public partial class AXPlayerWrapper : ObjectWithApplyDefaultValue, INotifyPrope
         {
             get
             {
-                return ntv;
+                return _Bed_Widths;
             }
             set
             {
-                if (!string.Equals(ntv, value, StringComparison.Ordinal))
+                if (!string.Equals(_Bed_Widths, value, StringComparison.Ordinal))
                 {
-                    ntv = value;
+                    _Bed_Widths = value;
                     OnPropertyChanged("Bed_Widths");
                 }
             }
         }
 
-        private string ntw;
+        private string _Created_With_Dolby_Tools;
         [Description("Created With Dolby Tools")]
         [XmlElement("Created_With_Dolby_Tools")]
         public string Created_With_Dolby_Tools
         {
             get
             {
-                return ntw;
+                return _Created_With_Dolby_Tools;
             }
             set
             {
-                if (!string.Equals(ntw, value, StringComparison.Ordinal))
+                if (!string.Equals(_Created_With_Dolby_Tools, value, StringComparison.Ordinal))
                 {
-                    ntw = value;
+                    _Created_With_Dolby_Tools = value;
                     OnPropertyChanged("Created_With_Dolby_Tools");
                 }
             }
         }
 
-        private string ntx;
+        private string _Creation_Tool;
         [Description("Creation Tool")]
         [XmlElement("Creation_Tool")]
         public string Creation_Tool
         {
             get
             {
-                return ntx;
+                return _Creation_Tool;
             }
             set
             {
-                if (!string.Equals(ntx, value, StringComparison.Ordinal))
+                if (!string.Equals(_Creation_Tool, value, StringComparison.Ordinal))
                 {
-                    ntx = value;
+                    _Creation_Tool = value;
                     OnPropertyChanged("Creation_Tool");
                 }
             }
         }
 
-        private string nty;
+        private string _Creation_Tool_Version;
         [Description("Creation Tool Version")]
         [XmlElement("Creation_Tool_Version")]
         public string Creation_Tool_Version
         {
             get
             {
-                return nty;
+                return _Creation_Tool_Version;
             }
             set
             {
-                if (!string.Equals(nty, value, StringComparison.Ordinal))
+                if (!string.Equals(_Creation_Tool_Version, value, StringComparison.Ordinal))
                 {
-                    nty = value;
+                    _Creation_Tool_Version = value;
                     OnPropertyChanged("Creation_Tool_Version");
                 }
             }
         }
 
-        private string ntz;
+        private string _Monitor_Renderer;
         [Description("Monitor Renderer")]
         [XmlElement("Monitor_Renderer")]
         public string Monitor_Renderer
         {
             get
             {
-                return ntz;
+                return _Monitor_Renderer;
             }
             set
             {
-                if (!string.Equals(ntz, value, StringComparison.Ordinal))
+                if (!string.Equals(_Monitor_Renderer, value, StringComparison.Ordinal))
                 {
-                    ntz = value;
+                    _Monitor_Renderer = value;
                     OnPropertyChanged("Monitor_Renderer");
                 }
             }
         }
 
-        private string nua;
+        private string _Monitor_Renderer_Version;
         [Description("Monitor Renderer Version")]
         [XmlElement("Monitor_Renderer_Version")]
         public string Monitor_Renderer_Version
         {
             get
             {
-                return nua;
+                return _Monitor_Renderer_Version;
             }
             set
             {
-                if (!string.Equals(nua, value, StringComparison.Ordinal))
+                if (!string.Equals(_Monitor_Renderer_Version, value, StringComparison.Ordinal))
                 {
-                    nua = value;
+                    _Monitor_Renderer_Version = value;
                     OnPropertyChanged("Monitor_Renderer_Version");
                 }
             }
         }
 
-        private string nub;
+        private string _Content_Type;
         [Description("Content Type")]
         [XmlElement("Content_Type")]
         public string Content_Type
         {
             get
             {
-                return nub;
+                return _Content_Type;
             }
             set
             {
-                if (!string.Equals(nub, value, StringComparison.Ordinal))
+                if (!string.Equals(_Content_Type, value, StringComparison.Ordinal))
                 {
-                    nub = value;
+                    _Content_Type = value;
                     OnPropertyChanged("Content_Type");
                 }
             }
         }
 
-        private string nuc;
+        private string _Video_Frame_Rate;
         /// <summary>
         /// The XML element is "Frame_Rate" but the change notification uses the property name
         /// "Video_Frame_Rate", because property views bind by property name, not by element name.
@@ -241,19 +241,19 @@ public partial class AXPlayerWrapper : ObjectWithApplyDefaultValue, INotifyPrope
         {
             get
             {
-                return nuc;
+                return _Video_Frame_Rate;
             }
             set
             {
-                if (!string.Equals(nuc, value, StringComparison.Ordinal))
+                if (!string.Equals(_Video_Frame_Rate, value, StringComparison.Ordinal))
                 {
-                    nuc = value;
+                    _Video_Frame_Rate = value;
                     OnPropertyChanged("Video_Frame_Rate");
                 }
             }
         }
 
-        private string nud;
+        private string _Latency_Samples;
         /// <summary>
         /// Latency, sample counts and length are held as text, so any arithmetic on them has to
         /// parse first and cope with null or non-numeric content.
@@ -264,76 +264,76 @@ public partial class AXPlayerWrapper : ObjectWithApplyDefaultValue, INotifyPrope
         {
             get
             {
-                return nud;
+                return _Latency_Samples;
             }
             set
             {
-                if (!string.Equals(nud, value, StringComparison.Ordinal))
+                if (!string.Equals(_Latency_Samples, value, StringComparison.Ordinal))
                 {
-                    nud = value;
+                    _Latency_Samples = value;
                     OnPropertyChanged("Latency_Samples");
                 }
             }
         }
 
-        private string nue;
+        private string _Master_Samples;
         [Description("Master Samples")]
         [XmlElement("Master_Samples")]
         public string Master_Samples
         {
             get
             {
-                return nue;
+                return _Master_Samples;
             }
             set
             {
-                if (!string.Equals(nue, value, StringComparison.Ordinal))
+                if (!string.Equals(_Master_Samples, value, StringComparison.Ordinal))
                 {
-                    nue = value;
+                    _Master_Samples = value;
                     OnPropertyChanged("Master_Samples");
                 }
             }
         }
 
-        private string nuf;
+        private string _Master_Length;
         [Description("Master Length")]
         [XmlElement("Master_Length")]
         public string Master_Length
         {
             get
             {
-                return nuf;
+                return _Master_Length;
             }
             set
             {
-                if (!string.Equals(nuf, value, StringComparison.Ordinal))
+                if (!string.Equals(_Master_Length, value, StringComparison.Ordinal))
                 {
-                    nuf = value;
+                    _Master_Length = value;
                     OnPropertyChanged("Master_Length");
                 }
             }
         }
 
-        private string nug;
+        private string _Start_Time;
         [Description("Start Time")]
         [XmlElement("Start_Time")]
         public string Start_Time
         {
             get
             {
-                return nug;
+                return _Start_Time;
             }
             set
             {
-                if (!string.Equals(nug, value, StringComparison.Ordinal))
+                if (!string.Equals(_Start_Time, value, StringComparison.Ordinal))
                 {
-                    nug = value;
+                    _Start_Time = value;
                     OnPropertyChanged("Start_Time");
                 }
             }
         }
 
-        private string nuh;
+        private string _First_Action_Time;
         /// <summary>
         /// The XML element is "First_Frame_Of_Action" but the notification name is
         /// "First_Action_Time", which matches the property. A rename has to keep the two apart in
@@ -345,19 +345,19 @@ public partial class AXPlayerWrapper : ObjectWithApplyDefaultValue, INotifyPrope
         {
             get
             {
-                return nuh;
+                return _First_Action_Time;
             }
             set
             {
-                if (!string.Equals(nuh, value, StringComparison.Ordinal))
+                if (!string.Equals(_First_Action_Time, value, StringComparison.Ordinal))
                 {
-                    nuh = value;
+                    _First_Action_Time = value;
                     OnPropertyChanged("First_Action_Time");
                 }
             }
         }
 
-        private string nui;
+        private string _Is_Partially_Processed;
         /// <summary>
         /// Flags such as this one are text rather than bool. A missing flag therefore stays null
         /// instead of turning into false, and the XML keeps whatever wording came in.
@@ -368,57 +368,57 @@ public partial class AXPlayerWrapper : ObjectWithApplyDefaultValue, INotifyPrope
         {
             get
             {
-                return nui;
+                return _Is_Partially_Processed;
             }
             set
             {
-                if (!string.Equals(nui, value, StringComparison.Ordinal))
+                if (!string.Equals(_Is_Partially_Processed, value, StringComparison.Ordinal))
                 {
-                    nui = value;
+                    _Is_Partially_Processed = value;
                     OnPropertyChanged("Is_Partially_Processed");
                 }
             }
         }
 
-        private string nuj;
+        private string _Is_Position_Smoothed;
         [Description("Is Position Smoothed")]
         [XmlElement("Is_Position_Smoothed")]
         public string Is_Position_Smoothed
         {
             get
             {
-                return nuj;
+                return _Is_Position_Smoothed;
             }
             set
             {
-                if (!string.Equals(nuj, value, StringComparison.Ordinal))
+                if (!string.Equals(_Is_Position_Smoothed, value, StringComparison.Ordinal))
                 {
-                    nuj = value;
+                    _Is_Position_Smoothed = value;
                     OnPropertyChanged("Is_Position_Smoothed");
                 }
             }
         }
 
-        private string nuk;
+        private string _DialNorm;
         [Description("DialNorm")]
         [XmlElement("DialNorm")]
         public string DialNorm
         {
             get
             {
-                return nuk;
+                return _DialNorm;
             }
             set
             {
-                if (!string.Equals(nuk, value, StringComparison.Ordinal))
+                if (!string.Equals(_DialNorm, value, StringComparison.Ordinal))
                 {
-                    nuk = value;
+                    _DialNorm = value;
                     OnPropertyChanged("DialNorm");
                 }
             }
         }
 
-        private string nul;
+        private string _Room_Width;
         /// <summary>
         /// Room width, length and height are three separate values with no check that they are set
         /// together. Any of them may be null while the others hold text.
@@ -429,114 +429,114 @@ public partial class AXPlayerWrapper : ObjectWithApplyDefaultValue, INotifyPrope
         {
             get
             {
-                return nul;
+                return _Room_Width;
             }
             set
             {
-                if (!string.Equals(nul, value, StringComparison.Ordinal))
+                if (!string.Equals(_Room_Width, value, StringComparison.Ordinal))
                 {
-                    nul = value;
+                    _Room_Width = value;
                     OnPropertyChanged("Room_Width");
                 }
             }
         }
 
-        private string num;
+        private string _Room_Length;
         [Description("Room Length")]
         [XmlElement("Room_Length")]
         public string Room_Length
         {
             get
             {
-                return num;
+                return _Room_Length;
             }
             set
             {
-                if (!string.Equals(num, value, StringComparison.Ordinal))
+                if (!string.Equals(_Room_Length, value, StringComparison.Ordinal))
                 {
-                    num = value;
+                    _Room_Length = value;
                     OnPropertyChanged("Room_Length");
                 }
             }
         }
 
-        private string nun;
+        private string _Room_Height;
         [Description("Room Height")]
         [XmlElement("Room_Height")]
         public string Room_Height
         {
             get
             {
-                return nun;
+                return _Room_Height;
             }
             set
             {
-                if (!string.Equals(nun, value, StringComparison.Ordinal))
+                if (!string.Equals(_Room_Height, value, StringComparison.Ordinal))
                 {
-                    nun = value;
+                    _Room_Height = value;
                     OnPropertyChanged("Room_Height");
                 }
             }
         }
 
-        private string nuo;
+        private string _Monitored_Spatial_Processing_Mode;
         [Description("Monitored Spatial Processing Mode")]
         [XmlElement("Monitored_Spatial_Processing_Mode")]
         public string Monitored_Spatial_Processing_Mode
         {
             get
             {
-                return nuo;
+                return _Monitored_Spatial_Processing_Mode;
             }
             set
             {
-                if (!string.Equals(nuo, value, StringComparison.Ordinal))
+                if (!string.Equals(_Monitored_Spatial_Processing_Mode, value, StringComparison.Ordinal))
                 {
-                    nuo = value;
+                    _Monitored_Spatial_Processing_Mode = value;
                     OnPropertyChanged("Monitored_Spatial_Processing_Mode");
                 }
             }
         }
 
-        private string nup;
+        private string _Monitored_Spatial_Processing_Bed_Config;
         [Description("Monitored Spatial Processing Bed Config")]
         [XmlElement("Monitored_Spatial_Processing_Bed_Config")]
         public string Monitored_Spatial_Processing_Bed_Config
         {
             get
             {
-                return nup;
+                return _Monitored_Spatial_Processing_Bed_Config;
             }
             set
             {
-                if (!string.Equals(nup, value, StringComparison.Ordinal))
+                if (!string.Equals(_Monitored_Spatial_Processing_Bed_Config, value, StringComparison.Ordinal))
                 {
-                    nup = value;
+                    _Monitored_Spatial_Processing_Bed_Config = value;
                     OnPropertyChanged("Monitored_Spatial_Processing_Bed_Config");
                 }
             }
         }
 
-        private string nuq;
+        private string _Monitored_Spatial_Processing_Element_Count;
         [Description("Monitored Spatial Processing Element Count")]
         [XmlElement("Monitored_Spatial_Processing_Element_Count")]
         public string Monitored_Spatial_Processing_Element_Count
         {
             get
             {
-                return nuq;
+                return _Monitored_Spatial_Processing_Element_Count;
             }
             set
             {
-                if (!string.Equals(nuq, value, StringComparison.Ordinal))
+                if (!string.Equals(_Monitored_Spatial_Processing_Element_Count, value, StringComparison.Ordinal))
                 {
-                    nuq = value;
+                    _Monitored_Spatial_Processing_Element_Count = value;
                     OnPropertyChanged("Monitored_Spatial_Processing_Element_Count");
                 }
             }
         }
 
-        private string nur;
+        private string _Downmix_type_5to2;
         /// <summary>
         /// Each downmix and render setting is separate text with no link enforced between them.
         /// Setting one never changes or clears another.
@@ -547,95 +547,95 @@ public partial class AXPlayerWrapper : ObjectWithApplyDefaultValue, INotifyPrope
         {
             get
             {
-                return nur;
+                return _Downmix_type_5to2;
             }
             set
             {
-                if (!string.Equals(nur, value, StringComparison.Ordinal))
+                if (!string.Equals(_Downmix_type_5to2, value, StringComparison.Ordinal))
                 {
-                    nur = value;
+                    _Downmix_type_5to2 = value;
                     OnPropertyChanged("Downmix_type_5to2");
                 }
             }
         }
 
-        private string nus;
+        private string _Phase_Shift_90Degrees_5to2;
         [Description("Phase Shift 90 Degrees 5 to 2")]
         [XmlElement("Phase_Shift_90Degrees_5to2")]
         public string Phase_Shift_90Degrees_5to2
         {
             get
             {
-                return nus;
+                return _Phase_Shift_90Degrees_5to2;
             }
             set
             {
-                if (!string.Equals(nus, value, StringComparison.Ordinal))
+                if (!string.Equals(_Phase_Shift_90Degrees_5to2, value, StringComparison.Ordinal))
                 {
-                    nus = value;
+                    _Phase_Shift_90Degrees_5to2 = value;
                     OnPropertyChanged("Phase_Shift_90Degrees_5to2");
                 }
             }
         }
 
-        private string nut;
+        private string _Downmix_type_7to5;
         [Description("Downmix type 7 to 5")]
         [XmlElement("Downmix_type_7to5")]
         public string Downmix_type_7to5
         {
             get
             {
-                return nut;
+                return _Downmix_type_7to5;
             }
             set
             {
-                if (!string.Equals(nut, value, StringComparison.Ordinal))
+                if (!string.Equals(_Downmix_type_7to5, value, StringComparison.Ordinal))
                 {
-                    nut = value;
+                    _Downmix_type_7to5 = value;
                     OnPropertyChanged("Downmix_type_7to5");
                 }
             }
         }
 
-        private string nuu;
+        private string _Render_Bed_Distribution;
         [Description("Render Bed Distribution")]
         [XmlElement("Render_Bed_Distribution")]
         public string Render_Bed_Distribution
         {
             get
             {
-                return nuu;
+                return _Render_Bed_Distribution;
             }
             set
             {
-                if (!string.Equals(nuu, value, StringComparison.Ordinal))
+                if (!string.Equals(_Render_Bed_Distribution, value, StringComparison.Ordinal))
                 {
-                    nuu = value;
+                    _Render_Bed_Distribution = value;
                     OnPropertyChanged("Render_Bed_Distribution");
                 }
             }
         }
 
-        private string nuv;
+        private string _Render_Warp_Mode;
         [Description("Render Warp Mode")]
         [XmlElement("Render_Warp_Mode")]
         public string Render_Warp_Mode
         {
             get
             {
-                return nuv;
+                return _Render_Warp_Mode;
             }
             set
             {
-                if (!string.Equals(nuv, value, StringComparison.Ordinal))
+                if (!string.Equals(_Render_Warp_Mode, value, StringComparison.Ordinal))
                 {
-                    nuv = value;
+                    _Render_Warp_Mode = value;
                     OnPropertyChanged("Render_Warp_Mode");
                 }
             }
         }
 
-        private List<ChannelInformation> nuw;
+        private List<ChannelInformation> _Channel_Information;
         /// <summary>
         /// This has no XmlElement attribute, so XmlSerializer writes it under the property name
         /// "Channel_Information", with one child element per item named after the
@@ -647,7 +647,7 @@ public partial class AXPlayerWrapper : ObjectWithApplyDefaultValue, INotifyPrope
         {
             get
             {
-                return nuw;
+                return _Channel_Information;
             }
             set
             {
@@ -656,9 +656,9 @@ public partial class AXPlayerWrapper : ObjectWithApplyDefaultValue, INotifyPrope
                 // current list raises nothing here, and a view has to refresh itself or the whole
                 // list has to be replaced. Assigning null over a list raises the event once, and
                 // null over null raises nothing.
-                if (!object.Equals(nuw, value))
+                if (!object.Equals(_Channel_Information, value))
                 {
-                    nuw = value;
+                    _Channel_Information = value;
                     OnPropertyChanged("Channel_Information");
                 }
             }
