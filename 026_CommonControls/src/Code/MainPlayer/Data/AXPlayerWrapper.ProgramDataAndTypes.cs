@@ -11,7 +11,7 @@ namespace CommonControls.Code.MainPlayer.Data
         {
             public partial class ProgramData : ObjectWithApplyDefaultValue
             {
-                private string nvt;
+                private string _DolbySurroundMode;
 				/// <summary>
 				/// Every ProgramData property is a raw string bound to an XML element; the setters
 				/// skip notification when the new value is ordinally equal, so repeated identical
@@ -23,23 +23,23 @@ namespace CommonControls.Code.MainPlayer.Data
                 {
                     get
                     {
-                        return nvt;
+                        return _DolbySurroundMode;
                     }
                     set
                     {
                         // Ordinal comparison means a change in letter case alone counts as a
                         // change and raises PropertyChanged; a null value differs from an empty
                         // string.
-                        if (string.Equals(nvt, value, StringComparison.Ordinal))
+                        if (string.Equals(_DolbySurroundMode, value, StringComparison.Ordinal))
                         {
                             return;
                         }
-                        nvt = value;
+                        _DolbySurroundMode = value;
                         OnPropertyChanged("DolbySurroundMode");
                     }
                 }
 
-                private string nvu;
+                private string _LFEMixLevel;
 				/// <summary>
 				/// Same equality-guarded pattern as DolbySurroundMode; the XmlElement name is what
 				/// the serialized form uses, so renaming the property leaves the stored data
@@ -51,420 +51,420 @@ namespace CommonControls.Code.MainPlayer.Data
                 {
                     get
                     {
-                        return nvu;
+                        return _LFEMixLevel;
                     }
                     set
                     {
-                        if (string.Equals(nvu, value, StringComparison.Ordinal))
+                        if (string.Equals(_LFEMixLevel, value, StringComparison.Ordinal))
                         {
                             return;
                         }
-                        nvu = value;
+                        _LFEMixLevel = value;
                         OnPropertyChanged("LFEMixLevel");
                     }
                 }
 
-				private string nvv;
+				private string _CenterMixLevel;
 				[XmlElement(ElementName = "Center_Mix_Level")]
 				[Description("Center Mix Level")]
 				public string CenterMixLevel
                 {
                     get
                     {
-                        return nvv;
+                        return _CenterMixLevel;
                     }
                     set
                     {
-                        if (string.Equals(nvv, value, StringComparison.Ordinal))
+                        if (string.Equals(_CenterMixLevel, value, StringComparison.Ordinal))
                         {
                             return;
                         }
-                        nvv = value;
+                        _CenterMixLevel = value;
                         OnPropertyChanged("CenterMixLevel");
                     }
                 }
 
-				private string nvw;
+				private string _SurroundMixLevel;
 				[XmlElement(ElementName = "Surround_Mix_Level")]
 				[Description("Surround Mix Level")]
 				public string SurroundMixLevel
                 {
                     get
                     {
-                        return nvw;
+                        return _SurroundMixLevel;
                     }
                     set
                     {
-                        if (string.Equals(nvw, value, StringComparison.Ordinal))
+                        if (string.Equals(_SurroundMixLevel, value, StringComparison.Ordinal))
                         {
                             return;
                         }
-                        nvw = value;
+                        _SurroundMixLevel = value;
                         OnPropertyChanged("SurroundMixLevel");
                     }
                 }
 
-                private string nvx;
+                private string _MixLevel;
 				[XmlElement(ElementName = "Mix_Level")]
 				[Description("Mix Level")]
                 public string MixLevel
                 {
                     get
                     {
-                        return nvx;
+                        return _MixLevel;
                     }
                     set
                     {
-                        if (string.Equals(nvx, value, StringComparison.Ordinal))
+                        if (string.Equals(_MixLevel, value, StringComparison.Ordinal))
                         {
                             return;
                         }
-                        nvx = value;
+                        _MixLevel = value;
                         OnPropertyChanged("MixLevel");
                     }
                 }
 
-				private string nvy;
+				private string _DownmixPreference;
 				[XmlElement(ElementName = "Downmix_Preference")]
 				[Description("Downmix Preference")]
 				public string DownmixPreference
                 {
                     get
                     {
-                        return nvy;
+                        return _DownmixPreference;
                     }
                     set
                     {
-                        if (string.Equals(nvy, value, StringComparison.Ordinal))
+                        if (string.Equals(_DownmixPreference, value, StringComparison.Ordinal))
                         {
                             return;
                         }
-                        nvy = value;
+                        _DownmixPreference = value;
                         OnPropertyChanged("DownmixPreference");
                     }
                 }
 
-				private string nvz;
+				private string _LoRoCenterMix;
 				[XmlElement(ElementName = "LoRo_Center_Mix")]
 				[Description("Lo/Ro Center Mix")]
 				public string LoRoCenterMix
                 {
                     get
                     {
-                        return nvz;
+                        return _LoRoCenterMix;
                     }
                     set
                     {
-                        if (string.Equals(nvz, value, StringComparison.Ordinal))
+                        if (string.Equals(_LoRoCenterMix, value, StringComparison.Ordinal))
                         {
                             return;
                         }
-                        nvz = value;
+                        _LoRoCenterMix = value;
                         OnPropertyChanged("LoRoCenterMix");
                     }
                 }
 
-				private string nwa;
+				private string _LoRoSurroundMix;
 				[XmlElement(ElementName = "LoRo_Surround_Mix")]
 				[Description("Lo/Ro Surround Mix")]
 				public string LoRoSurroundMix
                 {
                     get
                     {
-                        return nwa;
+                        return _LoRoSurroundMix;
                     }
                     set
                     {
-                        if (string.Equals(nwa, value, StringComparison.Ordinal))
+                        if (string.Equals(_LoRoSurroundMix, value, StringComparison.Ordinal))
                         {
                             return;
                         }
-                        nwa = value;
+                        _LoRoSurroundMix = value;
                         OnPropertyChanged("LoRoSurroundMix");
                     }
                 }
 
-				private string nwb;
+				private string _LtRtCenterMix;
 				[XmlElement(ElementName = "LtRt_Center_Mix")]
 				[Description("Lt/Rt Center Mix")]
 				public string LtRtCenterMix
                 {
                     get
                     {
-                        return nwb;
+                        return _LtRtCenterMix;
                     }
                     set
                     {
-                        if (string.Equals(nwb, value, StringComparison.Ordinal))
+                        if (string.Equals(_LtRtCenterMix, value, StringComparison.Ordinal))
                         {
                             return;
                         }
-                        nwb = value;
+                        _LtRtCenterMix = value;
                         OnPropertyChanged("LtRtCenterMix");
                     }
                 }
 
-				private string nwc;
+				private string _LtRtSurroundMix;
 				[XmlElement(ElementName = "LtRt_Surround_Mix")]
 				[Description("Lt/Rt Surround Mix")]
 				public string LtRtSurroundMix
                 {
                     get
                     {
-                        return nwc;
+                        return _LtRtSurroundMix;
                     }
                     set
                     {
-                        if (string.Equals(nwc, value, StringComparison.Ordinal))
+                        if (string.Equals(_LtRtSurroundMix, value, StringComparison.Ordinal))
                         {
                             return;
                         }
-                        nwc = value;
+                        _LtRtSurroundMix = value;
                         OnPropertyChanged("LtRtSurroundMix");
                     }
                 }
 
-				private string nwd;
+				private string _DolbyDigitalSurroundEXMode;
 				[XmlElement(ElementName = "Dolby_Digital_Surround_EX_Mode")]
 				[Description("Dolby Digital Surround EX Mode")]
 				public string DolbyDigitalSurroundEXMode
                 {
                     get
                     {
-                        return nwd;
+                        return _DolbyDigitalSurroundEXMode;
                     }
                     set
                     {
-                        if (string.Equals(nwd, value, StringComparison.Ordinal))
+                        if (string.Equals(_DolbyDigitalSurroundEXMode, value, StringComparison.Ordinal))
                         {
                             return;
                         }
-                        nwd = value;
+                        _DolbyDigitalSurroundEXMode = value;
                         OnPropertyChanged("DolbyDigitalSurroundEXMode");
                     }
                 }
 
-				private string nwe;
+				private string _HeadphoneMode;
 				[XmlElement(ElementName = "Headphone_Mode")]
 				[Description("Headphone Mode")]
 				public string HeadphoneMode
                 {
                     get
                     {
-                        return nwe;
+                        return _HeadphoneMode;
                     }
                     set
                     {
-                        if (string.Equals(nwe, value, StringComparison.Ordinal))
+                        if (string.Equals(_HeadphoneMode, value, StringComparison.Ordinal))
                         {
                             return;
                         }
-                        nwe = value;
+                        _HeadphoneMode = value;
                         OnPropertyChanged("HeadphoneMode");
                     }
                 }
 
-				private string nwf;
+				private string _ADCType;
 				[XmlElement(ElementName = "ADC_Type")]
 				[Description("ADC Type")]
 				public string ADCType
                 {
                     get
                     {
-                        return nwf;
+                        return _ADCType;
                     }
                     set
                     {
-                        if (string.Equals(nwf, value, StringComparison.Ordinal))
+                        if (string.Equals(_ADCType, value, StringComparison.Ordinal))
                         {
                             return;
                         }
-                        nwf = value;
+                        _ADCType = value;
                         OnPropertyChanged("ADCType");
                     }
                 }
 
-				private string nwg;
+				private string _AudioProductionInfo;
 				[XmlElement(ElementName = "Audio_Production_Info")]
 				[Description("Audio Production Info")]
 				public string AudioProductionInfo
                 {
                     get
                     {
-                        return nwg;
+                        return _AudioProductionInfo;
                     }
                     set
                     {
-                        if (string.Equals(nwg, value, StringComparison.Ordinal))
+                        if (string.Equals(_AudioProductionInfo, value, StringComparison.Ordinal))
                         {
                             return;
                         }
-                        nwg = value;
+                        _AudioProductionInfo = value;
                         OnPropertyChanged("AudioProductionInfo");
                     }
                 }
 
-				private string nwh;
+				private string _OriginalBitstream;
 				[XmlElement(ElementName = "Original_Bitstream")]
 				[Description("Original Bitstream")]
 				public string OriginalBitstream
                 {
                     get
                     {
-                        return nwh;
+                        return _OriginalBitstream;
                     }
                     set
                     {
-                        if (string.Equals(nwh, value, StringComparison.Ordinal))
+                        if (string.Equals(_OriginalBitstream, value, StringComparison.Ordinal))
                         {
                             return;
                         }
-                        nwh = value;
+                        _OriginalBitstream = value;
                         OnPropertyChanged("OriginalBitstream");
                     }
                 }
 
-				private string nwi;
+				private string _CopyrightBit;
 				[XmlElement(ElementName = "Copyright_Bit")]
 				[Description("Copyright Bit")]
 				public string CopyrightBit
                 {
                     get
                     {
-                        return nwi;
+                        return _CopyrightBit;
                     }
                     set
                     {
-                        if (string.Equals(nwi, value, StringComparison.Ordinal))
+                        if (string.Equals(_CopyrightBit, value, StringComparison.Ordinal))
                         {
                             return;
                         }
-                        nwi = value;
+                        _CopyrightBit = value;
                         OnPropertyChanged("CopyrightBit");
                     }
                 }
 
-				private string nwj;
+				private string _RFCompressionProfile;
 				[XmlElement(ElementName = "RF_Compression_Profile")]
 				[Description("RF Compression Profile")]
 				public string RFCompressionProfile
                 {
                     get
                     {
-                        return nwj;
+                        return _RFCompressionProfile;
                     }
                     set
                     {
-                        if (string.Equals(nwj, value, StringComparison.Ordinal))
+                        if (string.Equals(_RFCompressionProfile, value, StringComparison.Ordinal))
                         {
                             return;
                         }
-                        nwj = value;
+                        _RFCompressionProfile = value;
                         OnPropertyChanged("RFCompressionProfile");
                     }
                 }
 
-				private string nwk;
+				private string _LineModeCompressionProfile;
 				[XmlElement(ElementName = "Line_Mode_Compression_Profile")]
 				[Description("Line Mode Compression Profile")]
 				public string LineModeCompressionProfile
                 {
                     get
                     {
-                        return nwk;
+                        return _LineModeCompressionProfile;
                     }
                     set
                     {
-                        if (string.Equals(nwk, value, StringComparison.Ordinal))
+                        if (string.Equals(_LineModeCompressionProfile, value, StringComparison.Ordinal))
                         {
                             return;
                         }
-                        nwk = value;
+                        _LineModeCompressionProfile = value;
                         OnPropertyChanged("LineModeCompressionProfile");
                     }
                 }
 
-				private string nwl;
+				private string _DCHighpassFilter;
 				[XmlElement(ElementName = "DC_Highpass_Filter")]
 				[Description("DC Highpass Filter")]
 				public string DCHighpassFilter
                 {
                     get
                     {
-                        return nwl;
+                        return _DCHighpassFilter;
                     }
                     set
                     {
-                        if (string.Equals(nwl, value, StringComparison.Ordinal))
+                        if (string.Equals(_DCHighpassFilter, value, StringComparison.Ordinal))
                         {
                             return;
                         }
-                        nwl = value;
+                        _DCHighpassFilter = value;
                         OnPropertyChanged("DCHighpassFilter");
                     }
                 }
 
-				private string nwm;
+				private string _BandwidthLowpassFilter;
 				[XmlElement(ElementName = "Bandwidth_Lowpass_Filter")]
 				[Description("Bandwidth Lowpass Filter")]
 				public string BandwidthLowpassFilter
                 {
                     get
                     {
-                        return nwm;
+                        return _BandwidthLowpassFilter;
                     }
                     set
                     {
-                        if (string.Equals(nwm, value, StringComparison.Ordinal))
+                        if (string.Equals(_BandwidthLowpassFilter, value, StringComparison.Ordinal))
                         {
                             return;
                         }
-                        nwm = value;
+                        _BandwidthLowpassFilter = value;
                         OnPropertyChanged("BandwidthLowpassFilter");
                     }
                 }
 
-				private string nwn;
+				private string _LFELowpassFilter;
 				[XmlElement(ElementName = "LFE_Lowpass_Filter")]
 				[Description("LFE Lowpass Filter")]
 				public string LFELowpassFilter
                 {
                     get
                     {
-                        return nwn;
+                        return _LFELowpassFilter;
                     }
                     set
                     {
-                        if (string.Equals(nwn, value, StringComparison.Ordinal))
+                        if (string.Equals(_LFELowpassFilter, value, StringComparison.Ordinal))
                         {
                             return;
                         }
-                        nwn = value;
+                        _LFELowpassFilter = value;
                         OnPropertyChanged("LFELowpassFilter");
                     }
                 }
 
-				private string nwo;
+				private string _Surround90DegreePhaseShiftFilter;
 				[XmlElement(ElementName = "Surround_90_Degree_Phase_Shift_Filter")]
 				[Description("Surround 90 Degree Phase Shift Filter")]
 				public string Surround90DegreePhaseShiftFilter
                 {
                     get
                     {
-                        return nwo;
+                        return _Surround90DegreePhaseShiftFilter;
                     }
                     set
                     {
-                        if (string.Equals(nwo, value, StringComparison.Ordinal))
+                        if (string.Equals(_Surround90DegreePhaseShiftFilter, value, StringComparison.Ordinal))
                         {
                             return;
                         }
-                        nwo = value;
+                        _Surround90DegreePhaseShiftFilter = value;
                         OnPropertyChanged("Surround90DegreePhaseShiftFilter");
                     }
                 }
 
-				private string nwp;
+				private string _Surround_3dB_Attenuator;
 				/// <summary>
 				/// The property name here keeps underscores, and the notified name must match it
 				/// exactly or bound views will not refresh.
@@ -475,20 +475,20 @@ namespace CommonControls.Code.MainPlayer.Data
                 {
                     get
                     {
-                        return nwp;
+                        return _Surround_3dB_Attenuator;
                     }
                     set
                     {
-                        if (string.Equals(nwp, value, StringComparison.Ordinal))
+                        if (string.Equals(_Surround_3dB_Attenuator, value, StringComparison.Ordinal))
                         {
                             return;
                         }
-                        nwp = value;
+                        _Surround_3dB_Attenuator = value;
                         OnPropertyChanged("Surround_3dB_Attenuator");
                     }
                 }
 
-				private string nwq;
+				private string _RF_Overmodulation_Protection;
 				/// <summary>
 				/// As with Surround_3dB_Attenuator, the notification string must stay identical to
 				/// the underscored property name.
@@ -499,15 +499,15 @@ namespace CommonControls.Code.MainPlayer.Data
                 {
                     get
                     {
-                        return nwq;
+                        return _RF_Overmodulation_Protection;
                     }
                     set
                     {
-                        if (string.Equals(nwq, value, StringComparison.Ordinal))
+                        if (string.Equals(_RF_Overmodulation_Protection, value, StringComparison.Ordinal))
                         {
                             return;
                         }
-                        nwq = value;
+                        _RF_Overmodulation_Protection = value;
                         OnPropertyChanged("RF_Overmodulation_Protection");
                     }
                 }
