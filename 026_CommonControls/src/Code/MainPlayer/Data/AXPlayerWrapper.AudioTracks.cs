@@ -17,14 +17,14 @@ namespace CommonControls.Code.MainPlayer.Data
         /// notifications for both this private name and the public read-only mirror, so bindings to
         /// either refresh together.
         /// </summary>
-        int __audioInputChannelsCountFromData;
+        int _audioInputChannelsCountFromDataValue;
         int _audioInputChannelsCountFromData
         {
-            get { return __audioInputChannelsCountFromData; }
+            get { return _audioInputChannelsCountFromDataValue; }
             set
             {
-                if (__audioInputChannelsCountFromData == value) return;
-                __audioInputChannelsCountFromData = value;
+                if (_audioInputChannelsCountFromDataValue == value) return;
+                _audioInputChannelsCountFromDataValue = value;
                 OnPropertyChanged(nameof(audioInputChannelsCountFromData));
                 OnPropertyChanged(nameof(_audioInputChannelsCountFromData));
             }
