@@ -16,7 +16,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Subtitles
         /// Format this viewer shows; only entries keyed by this value in the handler's dictionary
         /// are taken.
         /// </summary>
-        private CommonControls.Code.MainPlayer.Data.Subtitles.E_CCTYPES ejj;
+        private CommonControls.Code.MainPlayer.Data.Subtitles.E_CCTYPES _subtitleFormat;
 
         private AXPlayerController axPlayerController = AXPlayerController.Instance(null, false, null);
         /// <summary>
@@ -46,17 +46,17 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Subtitles
         private const int m_mediumFontSize = 14;
         private const int m_largeFontSize = 20;
 
-        private eFontSize ejn;
+        private eFontSize _fontSize;
 
         //! <summary>The current font size constant.</summary>
         public eFontSize fontSize
         {
-            get { return ejn; }
+            get { return _fontSize; }
             set
             {
-                if (this.ejn == value)
+                if (this._fontSize == value)
                     return;
-                this.ejn = value;
+                this._fontSize = value;
                 this.OnPropertyChanged("fontSize");
             }
         }
@@ -71,12 +71,12 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Subtitles
 
         public CommonControls.Code.MainPlayer.Data.Subtitles.E_CCTYPES subtitleFormat
         {
-            get { return ejj; }
+            get { return _subtitleFormat; }
             set
             {
-                if (this.ejj == value)
+                if (this._subtitleFormat == value)
                     return;
-                this.ejj = value;
+                this._subtitleFormat = value;
                 // isLiveSubtitle depends on this format, so bindings to it (the gray-out
                 // foreground) must be told it changed too.
                 this.OnPropertyChanged("isLiveSubtitle");
@@ -90,16 +90,16 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Subtitles
         private bool m_bClearOnNewFile = false;
         private bool m_bHistoryView = false;
 
-        private ObservableCollection<ReceivedSubtitleEventData> ejk;
+        private ObservableCollection<ReceivedSubtitleEventData> _CaptionsText;
 
         public ObservableCollection<ReceivedSubtitleEventData> CaptionsText
         {
-            get { return this.ejk; }
+            get { return this._CaptionsText; }
             set
             {
-                if (object.Equals((object)this.ejk, (object)value))
+                if (object.Equals((object)this._CaptionsText, (object)value))
                     return;
-                this.ejk = value;
+                this._CaptionsText = value;
                 this.OnPropertyChanged("CaptionsText");
             }
         }
@@ -111,16 +111,16 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Subtitles
         /// </summary>
         private string m_sLastText = null;
 
-        private string ejl;
+        private string _currentText;
 
         public string currentText
         {
-            get { return this.ejl; }
+            get { return this._currentText; }
             set
             {
-                if (string.Equals(this.ejl, value, StringComparison.Ordinal))
+                if (string.Equals(this._currentText, value, StringComparison.Ordinal))
                     return;
-                this.ejl = value;
+                this._currentText = value;
                 this.OnPropertyChanged("currentText");
             }
         }
@@ -133,16 +133,16 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Subtitles
         }
 
 
-        private bool ejm = false;
+        private bool _isActive = false;
 
         public bool isActive
         {
-            get { return this.ejm; }
+            get { return this._isActive; }
             set
             {
-                if (ejm == value)
+                if (_isActive == value)
                     return;
-                ejm = value;
+                _isActive = value;
                 this.OnPropertyChanged("isActive");
             }
         }
