@@ -13,15 +13,15 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Subtitles
 {
     public partial class CustomTeletextPage : IXVELIO.WPF.Windows.RWindow.RWindow, INotifyPropertyChanged
     {
-        private ObservableCollection<int> ejq;
+        private ObservableCollection<int> _currentPageList;
         public ObservableCollection<int> currentPageList
         {
-            get { return this.ejq; }
+            get { return this._currentPageList; }
             set
             {
-                if (object.Equals((object)this.ejq, (object)value))
+                if (object.Equals((object)this._currentPageList, (object)value))
                     return;
-                this.ejq = value;
+                this._currentPageList = value;
                 this.OnPropertyChanged("currentPageList");
             }
         }
