@@ -90,19 +90,19 @@ namespace CommonControls.Controls.MainPlayer.Options.Pages
         /// Backing field for testConnectionProcess; raising a change only when the reference
         /// differs keeps bindings from refreshing for no reason.
         /// </summary>
-        TestConnectionProcess dtv;
+        TestConnectionProcess _testConnectionProcess;
         public TestConnectionProcess testConnectionProcess
         {
             get
             {
-                return dtv;
+                return _testConnectionProcess;
             }
             set
             {
-                if (object.Equals(dtv, value))
+                if (object.Equals(_testConnectionProcess, value))
                     return;
 
-                dtv = value;
+                _testConnectionProcess = value;
                 OnPropertyChanged("testConnectionProcess");
             }
         }
