@@ -17,18 +17,18 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Curio
         
         private string m_sToken;
         private string m_sUri;
-        private string etn;
+        private string _ItemID;
         CaptionsContent captionsContent;
 
         public string ItemID
         {
-            get { return etn; }
+            get { return _ItemID; }
             set
             {
-                if (string.Equals(etn, value, StringComparison.Ordinal))
+                if (string.Equals(_ItemID, value, StringComparison.Ordinal))
                     return;
 
-                etn = value;
+                _ItemID = value;
                 OnPropertyChanged(nameof(ItemID));
             }
         }
