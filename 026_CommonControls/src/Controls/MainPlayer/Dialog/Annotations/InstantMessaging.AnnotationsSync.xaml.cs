@@ -338,17 +338,17 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
 
         }
 
-        private bool flo;
-        private bool flp;
+        private bool _selectedFirstAnnotation;
+        private bool _selectedLastAnnotation;
 
         public bool selectedFirstAnnotation
         {
-            get { return flo; }
+            get { return _selectedFirstAnnotation; }
             set
             {
-                if (flo != value)
+                if (_selectedFirstAnnotation != value)
                 {
-                    flo = value;
+                    _selectedFirstAnnotation = value;
                     // The availability property derives from this flag, so its change is raised
                     // too.
                     OnPropertyChanged("prevAnnotationAvailable");
@@ -359,12 +359,12 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
 
         public bool selectedLastAnnotation
         {
-            get { return flp; }
+            get { return _selectedLastAnnotation; }
             set
             {
-                if (flp != value)
+                if (_selectedLastAnnotation != value)
                 {
-                    flp = value;
+                    _selectedLastAnnotation = value;
                     OnPropertyChanged("nextAnnotationAvailable");
                     OnPropertyChanged("selectedLastAnnotation");
                 }
