@@ -34,22 +34,22 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
 
         public SortCriteria sortCriteria
         {
-            get { return fab; }
+            get { return _sortCriteria; }
             set
             {
-                if (fab == value) return;
-                fab = value;
+                if (_sortCriteria == value) return;
+                _sortCriteria = value;
                 this.OnPropertyChanged("sortCriteria");
             }
         }
 
         public bool SortAscending
         {
-            get { return fac; }
+            get { return _SortAscending; }
             set
             {
-                if (fac == value) return;
-                fac = value;
+                if (_SortAscending == value) return;
+                _SortAscending = value;
                 this.OnPropertyChanged("SortAscending");
             }
         }

@@ -51,8 +51,8 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
 
     // Backing fields and state used by the other WorkspaceViewer parts.
     private AXPlayerController axPlayerController = AXPlayerController.Instance();
-    private SortCriteria fab;
-    private bool fac;
+    private SortCriteria _sortCriteria;
+    private bool _SortAscending;
     private readonly object thisLock = new object();
     private DateTime m_lastLeftClick = DateTime.MinValue;
     private ObservableCollection<ProjectNode> m_thumbnailsToRefresh = new ObservableCollection<ProjectNode>();
