@@ -546,7 +546,7 @@ namespace CommonControls.Code.MainPlayer.Projects
 			return result;
 		}
 
-		private void loi()
+		private void LogoutAutoLoggedInUser()
 		{
 			annotations.LogoutAutoLoggedInUser();
 		}
