@@ -27,11 +27,11 @@ namespace IrisDB
                 return null;
             }
             int index = 0;
-            var queryBillingProjects = new Dictionary<string, object>();
-            StringBuilder billingProjectssb = new StringBuilder("insert into metadatatemplates " +
+            var queryParameters = new Dictionary<string, object>();
+            StringBuilder insertSql = new StringBuilder("insert into metadatatemplates " +
                 "(description,template_json,activation_code,user_id) " +
                 "values ");
-            foreach (var billingProject in metadataTemplates)
+            foreach (var metadataTemplate in metadataTemplates)
             {
 
                 string sdescription = "@Description" + index.ToString();
@@ -39,10 +39,10 @@ namespace IrisDB
                 string sactivation_code = "@ActivationCode" + index.ToString();
                 string suser_id = "@UserID" + index.ToString();
 
-                queryBillingProjects.Add(sdescription, billingProject.Description);
-                queryBillingProjects.Add(stemplate_json, billingProject.TemplateJSON);
-                queryBillingProjects.Add(sactivation_code, billingProject.ActivationCode);
-                queryBillingProjects.Add(suser_id, billingProject.NewUserID);
+                queryParameters.Add(sdescription, metadataTemplate.Description);
+                queryParameters.Add(stemplate_json, metadataTemplate.TemplateJSON);
+                queryParameters.Add(sactivation_code, metadataTemplate.ActivationCode);
+                queryParameters.Add(suser_id, metadataTemplate.NewUserID);
 
                 StringBuilder sb = new StringBuilder();
 
@@ -61,12 +61,12 @@ namespace IrisDB
                 sb.Append(suser_id);
                 sb.Append(')');
 
-                billingProjectssb.Append(sb);
+                insertSql.Append(sb);
 
                 index += 1;
 
             }
-            return m_DBConnector.ExecuteSQL_to_DataTable(billingProjectssb.ToString() + " returning id", queryBillingProjects);
+            return m_DBConnector.ExecuteSQL_to_DataTable(insertSql.ToString() + " returning id", queryParameters);
 
         }
 
@@ -778,43 +778,43 @@ end as thumbnail_exists
 
             int index = 0;
 
-            var queryBillingProjects = new Dictionary<string, object>();
-            StringBuilder billingProjectssb = new StringBuilder("insert into projectmembers " +
+            var queryParameters = new Dictionary<string, object>();
+            StringBuilder insertSql = new StringBuilder("insert into projectmembers " +
                 "(project_id,member_id,asset_settings,project_asset_metadata," +
                 "project_settings,view_message_history,date_added,start_date,end_date," +
                 "user_rights,thumbnail,asset_metadata,full_asset_metadata) " +
                 "values ");
 
-            foreach (var billingProject in projectMembers)
+            foreach (var projectMember in projectMembers)
             {
 
                 string sid = "@ProjectID" + index.ToString();
-                string sremote_project_id = "@MemberID" + index.ToString();
-                string ssource_project_id = "@AssetSettings" + index.ToString();
-                string ssource_asset_id = "@ProjectAssetMetadata" + index.ToString();
-                string ssource_status = "@ProjectSettings" + index.ToString();
-                string sdate_created = "@ViewMessageHistory" + index.ToString();
-                string sdate_last_logon = "@DateAdded" + index.ToString();
-                string scloud = "@StartDate" + index.ToString();
-                string scloud_bucket = "@EndDate" + index.ToString();
-                string scloud_region = "@UserRights" + index.ToString();
-                string scurrent_plan = "@Thumbnail" + index.ToString();
-                string sinformation = "@AssetMetadata" + index.ToString();
-                string samount_credit = "@FullAssetMetadata" + index.ToString();
+                string smember_id = "@MemberID" + index.ToString();
+                string sasset_settings = "@AssetSettings" + index.ToString();
+                string sproject_asset_metadata = "@ProjectAssetMetadata" + index.ToString();
+                string sproject_settings = "@ProjectSettings" + index.ToString();
+                string sview_message_history = "@ViewMessageHistory" + index.ToString();
+                string sdate_added = "@DateAdded" + index.ToString();
+                string sstart_date = "@StartDate" + index.ToString();
+                string send_date = "@EndDate" + index.ToString();
+                string suser_rights = "@UserRights" + index.ToString();
+                string sthumbnail = "@Thumbnail" + index.ToString();
+                string sasset_metadata = "@AssetMetadata" + index.ToString();
+                string sfull_asset_metadata = "@FullAssetMetadata" + index.ToString();
 
-                queryBillingProjects.Add(sid, billingProject.NewProjectID);
-                queryBillingProjects.Add(sremote_project_id, billingProject.NewMemberID);
-                queryBillingProjects.Add(ssource_project_id, billingProject.AssetSettings);
-                queryBillingProjects.Add(ssource_asset_id, billingProject.ProjectAssetMetadata);
-                queryBillingProjects.Add(ssource_status, billingProject.ProjectSettings);
-                queryBillingProjects.Add(sdate_created, billingProject.ViewMessageHistory);
-                queryBillingProjects.Add(sdate_last_logon, billingProject.DateAdded);
-                queryBillingProjects.Add(scloud, billingProject.StartDate);
-                queryBillingProjects.Add(scloud_bucket, billingProject.EndDate);
-                queryBillingProjects.Add(scloud_region, billingProject.ProjectUserRights);
-                queryBillingProjects.Add(scurrent_plan, billingProject.Thumbnail);
-                queryBillingProjects.Add(sinformation, billingProject.AssetMetadata);
-                queryBillingProjects.Add(samount_credit, billingProject.FullAssetMetadata);
+                queryParameters.Add(sid, projectMember.NewProjectID);
+                queryParameters.Add(smember_id, projectMember.NewMemberID);
+                queryParameters.Add(sasset_settings, projectMember.AssetSettings);
+                queryParameters.Add(sproject_asset_metadata, projectMember.ProjectAssetMetadata);
+                queryParameters.Add(sproject_settings, projectMember.ProjectSettings);
+                queryParameters.Add(sview_message_history, projectMember.ViewMessageHistory);
+                queryParameters.Add(sdate_added, projectMember.DateAdded);
+                queryParameters.Add(sstart_date, projectMember.StartDate);
+                queryParameters.Add(send_date, projectMember.EndDate);
+                queryParameters.Add(suser_rights, projectMember.ProjectUserRights);
+                queryParameters.Add(sthumbnail, projectMember.Thumbnail);
+                queryParameters.Add(sasset_metadata, projectMember.AssetMetadata);
+                queryParameters.Add(sfull_asset_metadata, projectMember.FullAssetMetadata);
 
                 StringBuilder sb = new StringBuilder();
 
@@ -827,38 +827,38 @@ end as thumbnail_exists
                 sb.Append('(');
                 sb.Append(sid);
                 sb.Append(',');
-                sb.Append(sremote_project_id);
+                sb.Append(smember_id);
                 sb.Append(',');
-                sb.Append(ssource_project_id);
+                sb.Append(sasset_settings);
                 sb.Append(',');
-                sb.Append(ssource_asset_id);
+                sb.Append(sproject_asset_metadata);
                 sb.Append(',');
-                sb.Append(ssource_status);
+                sb.Append(sproject_settings);
                 sb.Append(',');
-                sb.Append(sdate_created);
+                sb.Append(sview_message_history);
                 sb.Append(',');
-                sb.Append("TO_TIMESTAMP(" + sdate_last_logon + ",'YYYY-MM-DD HH24:MI:SS')");
+                sb.Append("TO_TIMESTAMP(" + sdate_added + ",'YYYY-MM-DD HH24:MI:SS')");
                 sb.Append(',');
-                sb.Append("TO_TIMESTAMP(" + scloud + ",'YYYY-MM-DD HH24:MI:SS')");
+                sb.Append("TO_TIMESTAMP(" + sstart_date + ",'YYYY-MM-DD HH24:MI:SS')");
                 sb.Append(',');
-                sb.Append("TO_TIMESTAMP(" + scloud_bucket + ",'YYYY-MM-DD HH24:MI:SS')");
+                sb.Append("TO_TIMESTAMP(" + send_date + ",'YYYY-MM-DD HH24:MI:SS')");
                 sb.Append(',');
-                sb.Append(scloud_region);
+                sb.Append(suser_rights);
                 sb.Append(',');
-                sb.Append(scurrent_plan);
+                sb.Append(sthumbnail);
                 sb.Append(',');
-                sb.Append(sinformation);
+                sb.Append(sasset_metadata);
                 sb.Append(',');
-                sb.Append(samount_credit);
+                sb.Append(sfull_asset_metadata);
                 sb.Append(')');
 
-                billingProjectssb.Append(sb);
+                insertSql.Append(sb);
 
                 index += 1;
 
             }
 
-            m_DBConnector.ExecuteNonQuery(billingProjectssb.ToString(), queryBillingProjects);
+            m_DBConnector.ExecuteNonQuery(insertSql.ToString(), queryParameters);
 
         }
 

@@ -987,9 +987,9 @@ limit 1
 
                 // The whole stored value is decrypted first and then parsed as JSON; any failure
                 // yields null.
-                var encryptedCredentials = Newtonsoft.Json.JsonConvert.DeserializeObject<ActiveDirectory_LDAPQueryCredentials>(new Encryption.CredentialsEncryptor().Decrypt(value1));
+                var credentials = Newtonsoft.Json.JsonConvert.DeserializeObject<ActiveDirectory_LDAPQueryCredentials>(new Encryption.CredentialsEncryptor().Decrypt(value1));
 
-                return encryptedCredentials;
+                return credentials;
             }
             catch (Exception)
             {

@@ -621,7 +621,7 @@ $$ language plpgsql;", null);
             m_DBConnector.ExecuteNonQuery("ALTER TABLE projects ALTER COLUMN name TYPE text; ", null);
             m_DBConnector.ExecuteNonQuery("ALTER TABLE workspaces ALTER COLUMN name TYPE text; ", null);
 
-            DataTable urow;
+            DataTable statuses;
 
             if (!TableExists("metadatatemplates"))
             {
@@ -759,11 +759,11 @@ $$ language plpgsql;", null);
             m_DBConnector.ExecuteNonQuery(@"create trigger InsertSharedFolderFlagTrigger before insert on Folders
             for each row execute procedure HandleSharedFolderFlag();", null);
 
-            urow = Status_GetStatuses();
+            statuses = Status_GetStatuses();
 
             // Rows[0] requires at least one status row; with none, this throws. A result of -1
             // means SuperUser already exists, so only its privileges are refreshed.
-            if (AddDefaultUser(Convert.ToInt32(urow.Rows[0]["status_id"])) == -1)
+            if (AddDefaultUser(Convert.ToInt32(statuses.Rows[0]["status_id"])) == -1)
             {
                 //this is already added to the database
                 Users_UpdateUser("SuperUser", AllPrivileges);
