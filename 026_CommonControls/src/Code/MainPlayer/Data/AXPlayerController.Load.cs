@@ -1152,7 +1152,7 @@ namespace CommonControls.Code.MainPlayer.Data
                             }
                             AudioWaveformViewerControl.SetReadyState();
                             this.loadingDialogState = LoadingDialogState.LOADING_AUDIO_WAVEFORM;
-                            this.audioWaveformViewer.WaveformVisibility = (Visibility)(!assetPackage.IsEmpty()
+                            this.audioWaveformViewer.WaveformVisibility = (!assetPackage.IsEmpty()
                                 ? Visibility.Visible
                                 : Visibility.Hidden);
                             this.audioWaveformViewer.SetAll(this.mainFileDuration.TotalSeconds);

@@ -151,7 +151,7 @@ namespace CommonControls.Code.MainPlayer.Data
             if (iFoundFrame == -1)
                 return null;
 
-            return (long)iFoundFrame;
+            return iFoundFrame;
         }
 
         long FindFrameMatchingTC(long iStartFrame, string sMatchTC)

@@ -576,7 +576,7 @@ namespace CommonControls.Code.MainPlayer.Data
             if (param == null)
                 return null;
             if (param.mode == StepJogCustomParam.Mode.FRAME)
-                 return param.frameValue ?? null;
+                 return param.frameValue;
             else if (param.mode == StepJogCustomParam.Mode.TIME) {
                 if (!param.timeValueInMilliSeconds.HasValue)
                     return null;
@@ -693,9 +693,9 @@ namespace CommonControls.Code.MainPlayer.Data
             if (!isLoadedAndPause) return;
             // Showing the player is marshalled to the UI thread and blocks the caller until that
             // thread has run it.
-            Application.Current.Dispatcher.Invoke((Action)(() => {
+            Application.Current.Dispatcher.Invoke(() => {
                 OnShowPlayer(new ShowPlayerEventArgs { show = true });
-            }));
+            });
             currentPosition = pos;
         }
 
