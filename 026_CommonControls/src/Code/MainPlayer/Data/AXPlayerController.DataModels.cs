@@ -645,7 +645,7 @@ namespace CommonControls.Code.MainPlayer.Data
                     this.OnPropertyChanged("Success");
                 }
             }
-            private bool _Success = default(bool);
+            private bool _Success;
 
             public bool Cancelled
             {
@@ -657,7 +657,7 @@ namespace CommonControls.Code.MainPlayer.Data
                     this.OnPropertyChanged("Cancelled");
                 }
             }
-            private bool _Cancelled = default(bool);
+            private bool _Cancelled;
 
             public AXPlayerWrapper.LoadFileResult.ErrorCode? ErrCode
             {
