@@ -708,7 +708,7 @@ namespace CommonControls.Code.MainPlayer.Data
 
             get
             {
-                var flags = (uint)_AXPlayer.VectorscopeModeFlags;
+                var flags = _AXPlayer.VectorscopeModeFlags;
                 var color = VectorscopeColorMatrix.Auto;
                 // Returns the first matrix bit found in enum declaration order.
                 foreach (VectorscopeColorMatrix mat in Enum.GetValues(typeof(VectorscopeColorMatrix)).OfType<VectorscopeColorMatrix>())
@@ -750,7 +750,7 @@ namespace CommonControls.Code.MainPlayer.Data
 
             get
             {
-                var flags = (uint)_AXPlayer.VectorscopeModeFlags;
+                var flags = _AXPlayer.VectorscopeModeFlags;
                 var range = VectorscopeColorRange.Auto;
                 foreach (VectorscopeColorRange rng in Enum.GetValues(typeof(VectorscopeColorRange)).OfType<VectorscopeColorRange>())
                 {
