@@ -269,7 +269,7 @@ namespace CommonControls.Code.MainPlayer.Data
         public bool ScaledMaintainAspect
         {
             // The player reports an integer, and any value above 0 counts as true.
-            get { return (_AXPlayer.ScaledMaintainAspect > 0) ? true : false; }
+            get { return (_AXPlayer.ScaledMaintainAspect > 0); }
             set
             {
                 if (ScaledMaintainAspect == value) { return; }
@@ -386,7 +386,7 @@ namespace CommonControls.Code.MainPlayer.Data
 
         public bool enableBluefish
         {
-            get { return (_AXPlayer.EnableBluefish > 0) ? true : false; }
+            get { return (_AXPlayer.EnableBluefish > 0); }
             set
             {
                 if (enableBluefish == value)
@@ -451,7 +451,7 @@ namespace CommonControls.Code.MainPlayer.Data
 
         public bool bluefishForceDualCards
         {
-            get { return (_AXPlayer.BluefishForceDualCards > 0) ? true : false; }
+            get { return (_AXPlayer.BluefishForceDualCards > 0); }
             set
             {
                 if (bluefishForceDualCards == value)
@@ -466,7 +466,7 @@ namespace CommonControls.Code.MainPlayer.Data
 
         public bool bluefishCGIRange
         {
-            get { return (_AXPlayer.BluefishCGIRange > 0) ? true : false; }
+            get { return (_AXPlayer.BluefishCGIRange > 0); }
             set
             {
                 if (bluefishCGIRange == value)
@@ -481,7 +481,7 @@ namespace CommonControls.Code.MainPlayer.Data
 
         public bool bluefishAllowVANC
         {
-            get { return (_AXPlayer.BluefishAllowVANC > 0) ? true : false; }
+            get { return (_AXPlayer.BluefishAllowVANC > 0); }
             set
             {
                 if (bluefishAllowVANC == value)
@@ -496,7 +496,7 @@ namespace CommonControls.Code.MainPlayer.Data
 
         public bool SDIDigitalSDVanc
         {
-            get { return (_AXPlayer.SDIDigitalSDVanc > 0) ? true : false; }
+            get { return (_AXPlayer.SDIDigitalSDVanc > 0); }
             set
             {
                 if (SDIDigitalSDVanc == value) { return; }
@@ -506,7 +506,7 @@ namespace CommonControls.Code.MainPlayer.Data
         }
         public bool bluefishForcePSF
         {
-            get { return (_AXPlayer.BluefishForcePSF > 0) ? true : false; }
+            get { return (_AXPlayer.BluefishForcePSF > 0); }
             set
             {
                 if (bluefishForcePSF == value)
@@ -521,7 +521,7 @@ namespace CommonControls.Code.MainPlayer.Data
 
         public bool bluefishDualLink
         {
-            get { return (_AXPlayer.BluefishDualLink > 0) ? true : false; }
+            get { return (_AXPlayer.BluefishDualLink > 0); }
             set
             {
                 if (bluefishDualLink == value)
@@ -536,7 +536,7 @@ namespace CommonControls.Code.MainPlayer.Data
 
         public bool bluefish3GLevelB
         {
-            get { return (_AXPlayer.Bluefish3GLevelB > 0) ? true : false; }
+            get { return (_AXPlayer.Bluefish3GLevelB > 0); }
             set
             {
                 if (bluefish3GLevelB == value)
@@ -551,7 +551,7 @@ namespace CommonControls.Code.MainPlayer.Data
 
         public bool SdiTsi
         {
-            get { return (_AXPlayer.SdiTsi > 0) ? true : false; }
+            get { return (_AXPlayer.SdiTsi > 0); }
             set
             {
                 if (SdiTsi == value) { return; }
@@ -574,7 +574,7 @@ namespace CommonControls.Code.MainPlayer.Data
 
         public bool bluefishAutoColorAndDepth
         {
-            get { return (_AXPlayer.BluefishAutoColorAndDepth > 0) ? true : false; }
+            get { return (_AXPlayer.BluefishAutoColorAndDepth > 0); }
             set
             {
                 if (bluefishAutoColorAndDepth == value) { return; }
@@ -787,7 +787,7 @@ namespace CommonControls.Code.MainPlayer.Data
 
         public bool SDIOverlayEnabled
         {
-            get { return (_AXPlayer.EnableSDIOverlay > 0) ? true : false; }
+            get { return (_AXPlayer.EnableSDIOverlay > 0); }
             set
             {
                 if (SDIOverlayEnabled == value)
@@ -801,7 +801,7 @@ namespace CommonControls.Code.MainPlayer.Data
         }
         public bool SDI_HDR_Enabled
         {
-            get { return (_AXPlayer.EnableSDIHDR > 0) ? true : false; }
+            get { return (_AXPlayer.EnableSDIHDR > 0); }
             set
             {
                 if (SDI_HDR_Enabled == value)
@@ -841,12 +841,12 @@ namespace CommonControls.Code.MainPlayer.Data
 
         public bool isDropFrame
         {
-            get { return (_AXPlayer.DropFrame > 0) ? true : false; }
+            get { return (_AXPlayer.DropFrame > 0); }
         }
 
         public bool isCTCDropFrame
         {
-            get { return (_AXPlayer.DropFrameCTC > 0) ? true : false; }
+            get { return (_AXPlayer.DropFrameCTC > 0); }
         }
 
 
@@ -1019,7 +1019,7 @@ namespace CommonControls.Code.MainPlayer.Data
 
         public bool isInterlaced
         {
-            get { return (_AXPlayer.Interlaced > 0) ? true : false; }
+            get { return (_AXPlayer.Interlaced > 0); }
         }
 
         public long videoBitRate

@@ -559,7 +559,7 @@ namespace CommonControls.Code.MainPlayer.Data
 
         public bool EnableVectorscope {
             get {
-                return (_AXPlayer.EnableVectorscope == 0) ? false : true;
+                return !(_AXPlayer.EnableVectorscope == 0);
             }
             set {
                 // The setter returns early when the value is unchanged, so no redundant control
@@ -573,7 +573,7 @@ namespace CommonControls.Code.MainPlayer.Data
 		
 		public bool EnableWaveform {
 			get {
-				return (_AXPlayer.EnableWaveform == 0) ? false : true;
+				return !(_AXPlayer.EnableWaveform == 0);
 			}
 			set {
 				if (EnableWaveform == value) return;
@@ -585,7 +585,7 @@ namespace CommonControls.Code.MainPlayer.Data
 
 		public bool EnableSpectrascope {
 			get {
-				return (_AXPlayer.EnableSpectrascope == 0) ? false : true;
+				return !(_AXPlayer.EnableSpectrascope == 0);
 			}
 			set {
 				if (EnableSpectrascope == value) return;
@@ -597,7 +597,7 @@ namespace CommonControls.Code.MainPlayer.Data
 
 		public bool EnableAudioMeter {
 			get {
-				return (_AXPlayer.EnableAudioMeter == 0) ? false : true;
+				return !(_AXPlayer.EnableAudioMeter == 0);
 			}
 			set {
 				if (EnableAudioMeter == value) return;
@@ -609,7 +609,7 @@ namespace CommonControls.Code.MainPlayer.Data
 
 		public bool EnableAudioWaveform {
 			get {
-				return (_AXPlayer.EnableAudioWaveform == 0) ? false : true;
+				return !(_AXPlayer.EnableAudioWaveform == 0);
 			}
 			set {
 				if (EnableAudioWaveform == value) return;
@@ -621,7 +621,7 @@ namespace CommonControls.Code.MainPlayer.Data
 
 		public bool EnableAudioPhase {
 			get {
-				return (_AXPlayer.EnableAudioPhase == 0) ? false : true;
+				return !(_AXPlayer.EnableAudioPhase == 0);
 			}
 			set {
 				if (EnableAudioPhase == value) return;
