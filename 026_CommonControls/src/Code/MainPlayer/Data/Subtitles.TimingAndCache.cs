@@ -591,7 +591,7 @@ namespace CommonControls.Code.MainPlayer.Data
                 // page number is set.
                 axPlayerController.subtitles.SelectLiveSubtitleFormat((int)AXPlayerController.enumSubtitlesFormat.TELETEXT); // select teletext subtitle format
                 axPlayerController.TeletextPageNumber = iPage;
-                ((ObjectWithNotifyChanges)axPlayerController).OnPropertyChanged("TeletextPageNumber");
+                axPlayerController.OnPropertyChanged("TeletextPageNumber");
             }
         }
         internal void SelectTeletextPageCmd_Executed(object sender, System.Windows.Input.ExecutedRoutedEventArgs e)

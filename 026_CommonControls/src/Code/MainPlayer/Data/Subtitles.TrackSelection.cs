@@ -658,8 +658,8 @@ namespace CommonControls.Code.MainPlayer.Data
                 PACCodePageSelector pacCodePageSelector = new PACCodePageSelector();
                 // Each code page selector in the dialog is enabled only when its setting is
                 // OnDemand.
-                pacCodePageSelector.EnablePacCodeSelectors((AppSettings.Subtitle.PACSubtitleCodePage)subtitle.pacSubtitleCodePage == AppSettings.Subtitle.PACSubtitleCodePage.OnDemand,
-                    (AppSettings.Subtitle.PACSubtitleCodePage)subtitle.pacSubtitleCodePage2 == AppSettings.Subtitle.PACSubtitleCodePage.OnDemand);
+                pacCodePageSelector.EnablePacCodeSelectors(subtitle.pacSubtitleCodePage == AppSettings.Subtitle.PACSubtitleCodePage.OnDemand,
+                    subtitle.pacSubtitleCodePage2 == AppSettings.Subtitle.PACSubtitleCodePage.OnDemand);
                 pacCodePageSelector.SetDefaultCodePages(subtitle.pacSubtitleCodePage, subtitle.pacSubtitleCodePage2);
 
                 pacCodePageSelector.Owner = axPlayerController.mainWindowAsOwner;
