@@ -149,7 +149,7 @@ namespace CommonControls.Code.MainPlayer.ApplicationSettings
             // anchorable first appears.
             DoActionWhenActualLayoutAnchroableIsReady(newPanel);
 
-            newPanel.panelID = (AppDockPanel.PanelID)(usePersistMode ? AppDockPanel.PanelID.DynamicCreatedAndPersist : AppDockPanel.PanelID.DynamicCreated);
+            newPanel.panelID = (usePersistMode ? AppDockPanel.PanelID.DynamicCreatedAndPersist : AppDockPanel.PanelID.DynamicCreated);
             // The panel is registered in appDockPanels only after it has been added to the layout.
             // Every later layout apply walks that list to re-resolve each panel's anchorable.
             newPanel.layoutAnchorable.AddToLayout(dockingMgr, AnchorableShowStrategy.Most);

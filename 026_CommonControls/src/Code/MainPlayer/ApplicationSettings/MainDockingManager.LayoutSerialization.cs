@@ -179,7 +179,7 @@ namespace CommonControls.Code.MainPlayer.ApplicationSettings
                                         {
                                             adp.control = new Control();
                                         }
-                                        var cv = adp.control as FrameworkElement;
+                                        var cv = adp.control;
                                         if (adp.controlPreparedCallback != null)
                                         {
                                             // The prepared callback may replace the displayed
