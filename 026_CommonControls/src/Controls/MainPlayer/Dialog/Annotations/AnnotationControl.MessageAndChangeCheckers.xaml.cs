@@ -741,7 +741,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
                                 // Int32.MaxValue throw.
                                 long tempFrameNumber = Convert.ToInt32(FrameNumbersKeyValue[1]);
 
-                                anno.frameNumber = (long)Convert.ToInt32(tempFrameNumber);
+                                anno.frameNumber = tempFrameNumber;
                                 // Time is derived from the new frame and the player's frame rate,
                                 // so frame and time stay in agreement. For example, frame 250 at
                                 // 25 fps gives 10 s.

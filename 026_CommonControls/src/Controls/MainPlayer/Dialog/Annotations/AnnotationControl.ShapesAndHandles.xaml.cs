@@ -449,7 +449,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
 
 		void DrawHandles(double dblStartX, double dblStartY, double dblWidth, double dblLength, int iShapeID, double dblThickness)
 		{
-			SolidColorBrush colourBrush = new SolidColorBrush(Color.FromRgb((byte)0, (byte)0, (byte)0));
+			SolidColorBrush colourBrush = new SolidColorBrush(Color.FromRgb(0, 0, 0));
 			Path shape=null;
 			shape = CommonControls.Code.MainPlayer.Data.Annotations.DrawRectangle(dblStartX - m_iHandleSize / 2, dblStartY - m_iHandleSize / 2, m_iHandleSize, m_iHandleSize, false, AnnotationDrawingShape.eLineType.Dashed, dblThickness, colourBrush);
 			shape.Tag = iShapeID.ToString();
@@ -464,7 +464,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
 			shape.Tag = iShapeID.ToString();
 			canvasAnnotation.Children.Add(shape);
 
-			colourBrush = new SolidColorBrush(Color.FromRgb((byte)255, (byte)255, (byte)255));
+			colourBrush = new SolidColorBrush(Color.FromRgb(255, 255, 255));
 			shape = CommonControls.Code.MainPlayer.Data.Annotations.DrawRectangle(dblStartX - m_iHandleSize / 2, dblStartY - m_iHandleSize / 2, m_iHandleSize, m_iHandleSize, true, AnnotationDrawingShape.eLineType.Dashed, dblThickness, colourBrush);
 			shape.Tag = iShapeID.ToString();
 			canvasAnnotation.Children.Add(shape);
