@@ -1033,7 +1033,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
                             // Now goto that cell, advance the play head to that point...
                             GoToAnnotation(currentData,
                                 nCellColIndex == ((int)eCellColumns.TC_START) || nCellColIndex == ((int)eCellColumns.DURATION) ||
-                                nCellColIndex == ((int)eCellColumns.TITLE) ? true : false);
+                                nCellColIndex == ((int)eCellColumns.TITLE));
 
                         }// end if-elseif
                 }// end if

@@ -555,7 +555,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
             // deleted.
             m_bDeletedCurrentAnnotation = (((annotationIDBeforeDelete != -1) &&
                                            (AnnotationIDs != null) &&
-                                           (AnnotationIDs.Any(x => (long)x == annotationIDBeforeDelete))));
+                                           (AnnotationIDs.Any(x => x == annotationIDBeforeDelete))));
             axPlayerController.annotations.DeleteAnnotationByIDs(AnnotationIDs);
             // After the delete, -1 means no annotation is current. The chat contacts and the
             // selection are then cleared, otherwise the chat for a deleted annotation is shown
