@@ -229,7 +229,7 @@ public class BindingProxy : Freezable
 
     public object Data
     {
-        get { return (object)GetValue(DataProperty); }
+        get { return GetValue(DataProperty); }
         set { SetValue(DataProperty, value); }
     }
 }
