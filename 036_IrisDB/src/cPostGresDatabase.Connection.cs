@@ -868,7 +868,7 @@ from domainlicenses", null);
         {
             Dictionary<string, object> pars = new Dictionary<string, object>();
             pars.Add("@iMessageID", iMessageID);
-            bool bExist = (int)m_DBConnector.ExecuteSQL_to<int>("SELECT COUNT(message_id) FROM GeneralMessages WHERE message_id=@iMessageID", pars) > 0;
+            bool bExist = m_DBConnector.ExecuteSQL_to<int>("SELECT COUNT(message_id) FROM GeneralMessages WHERE message_id=@iMessageID", pars) > 0;
             return bExist;
         }
 
@@ -880,7 +880,7 @@ from domainlicenses", null);
             // Counts other messages in both GeneralMessages and Messages that use the same folder.
             // The given id is excluded from each table, so a message does not conflict with
             // itself.
-            bool bExist = (int)m_DBConnector.ExecuteSQL_to<int>(@"select (SELECT COUNT(message_id) FROM GeneralMessages WHERE folder_location=@FTPUploadedLocation
+            bool bExist = m_DBConnector.ExecuteSQL_to<int>(@"select (SELECT COUNT(message_id) FROM GeneralMessages WHERE folder_location=@FTPUploadedLocation
 and message_id != @iMessageID)
 +
 (SELECT COUNT(message_id) FROM Messages WHERE folder_location=@FTPUploadedLocation

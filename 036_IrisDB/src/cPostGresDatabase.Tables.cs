@@ -299,7 +299,7 @@ namespace IrisDB
             var parameters = new Dictionary<string, Object>();
             parameters.Add("@sDBName", sDatabaseName);
             //Check whether the database has been created yet
-            if (Convert.ToInt32(m_DBConnector.ExecuteSQL_to<int>("select count(*) from pg_catalog.pg_database where datname = @sDBName", parameters)) == 0)
+            if (m_DBConnector.ExecuteSQL_to<int>("select count(*) from pg_catalog.pg_database where datname = @sDBName", parameters) == 0)
             {
                 //if it doesn't then create the database
                 m_DBConnector.ExecuteNonQuery("CREATE DATABASE " + QuotePgIdentifier(sDatabaseName) + " WITH OWNER = " + QuotePgIdentifier(sUserID) + " ENCODING = 'UTF8' CONNECTION LIMIT = -1;", null);

@@ -1008,7 +1008,7 @@ type = @settingName
             {
                 // Only a stored value of 1 turns the allow list on. Any other number leaves it
                 // disabled.
-                isEnabled = Convert.ToInt32(value1) == 1;
+                isEnabled = value1 == 1;
             }
             catch (Exception)
             {
