@@ -220,7 +220,7 @@ namespace Captions_Decoder
 											break;
 										case TSReadStage.USER_DATA_TYPE_CODE:
 
-											if ((int)q2 - p2 < 3)
+											if (q2 - p2 < 3)
 											{
 												leftover = q2 - p2;
 												p2 = q2;
@@ -249,7 +249,7 @@ namespace Captions_Decoder
 										case TSReadStage.CDP:
 											if (em_data_flag)
 											{
-												if ((int)q2 - p2 < cc_count)
+												if (q2 - p2 < cc_count)
 												{
 													leftover = q2 - p2;
 													p2 = q2;
@@ -631,7 +631,7 @@ namespace Captions_Decoder
 						// On a match iIndex points just past the pattern. On a miss it is set to
 						// the buffer end. A pattern cut off by the end of the buffer counts as a
 						// miss.
-						iIndex = i + (int)pattern.Length;
+						iIndex = i + pattern.Length;
 						return true;
 					}
 				}
@@ -657,7 +657,7 @@ namespace Captions_Decoder
 					}
 					if (j == pattern1.Length)
 					{   //Match
-						iIndex = i + (int)pattern1.Length;
+						iIndex = i + pattern1.Length;
 						return 1;
 					}
 				}
@@ -672,7 +672,7 @@ namespace Captions_Decoder
 					}
 					if (j == pattern2.Length)
 					{   //Match
-						iIndex = i + (int)pattern2.Length;
+						iIndex = i + pattern2.Length;
 						return 2;
 					}
 				}
