@@ -1044,7 +1044,7 @@ namespace CommonControls.Code.MainPlayer.Data
 
         public bool dolbyVisionStreamEnableDecoding
         {
-            get { return (_AXPlayer.DolbyVisionStreamEnableDecoding == 0) ? false : true; }
+            get { return !(_AXPlayer.DolbyVisionStreamEnableDecoding == 0); }
             set
             {
                 if (dolbyVisionStreamEnableDecoding == value) { return; }

@@ -477,12 +477,12 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
 			shape = CommonControls.Code.MainPlayer.Data.Annotations.DrawRectangle(dblStartX - m_iHandleSize / 2, dblStartY + dblLength - m_iHandleSize / 2, m_iHandleSize, m_iHandleSize, true, AnnotationDrawingShape.eLineType.Dashed, dblThickness, colourBrush);
 			shape.Tag = iShapeID.ToString();
 			canvasAnnotation.Children.Add(shape);
-			colourBrush = new SolidColorBrush(Color.FromRgb((byte)0, (byte)0, (byte)0));
+			colourBrush = new SolidColorBrush(Color.FromRgb(0, 0, 0));
 			shape = CommonControls.Code.MainPlayer.Data.Annotations.DrawRectangle(dblStartX, dblStartY, dblWidth, dblLength, false, AnnotationDrawingShape.eLineType.Dashed, dblThickness, colourBrush);
 			shape.Tag = iShapeID.ToString();
 			canvasAnnotation.Children.Add(shape);
 
-			colourBrush = new SolidColorBrush(Color.FromRgb((byte)255, (byte)255, (byte)255));
+			colourBrush = new SolidColorBrush(Color.FromRgb(255, 255, 255));
 			shape = CommonControls.Code.MainPlayer.Data.Annotations.DrawRectangle(dblStartX, dblStartY, dblWidth, dblLength, true, AnnotationDrawingShape.eLineType.Dashed, dblThickness, colourBrush);
 			shape.Tag = iShapeID.ToString();
 			canvasAnnotation.Children.Add(shape);
