@@ -283,17 +283,17 @@ namespace CommonControls.Code.MainPlayer.Data
             int annID = -1;
             Annotation? ann = null;
 
-            var bool1 = AppSettingsManager.Instance.data.annotations.allowImportAnnotationsWithIdenticalTiming;
-            var bool2 = (annListFromDB?.Count > 0);
-            if(!bool1 && bool2) {
+            var allowIdenticalTimings = AppSettingsManager.Instance.data.annotations.allowImportAnnotationsWithIdenticalTiming;
+            var hasExistingAnnotations = (annListFromDB?.Count > 0);
+            if(!allowIdenticalTimings && hasExistingAnnotations) {
                 // Existing annotations are wrapped so their first data detection can be compared
                 // with the imported one.
-                var dataDeletionsFromDB = ConvertAnnotationsToDataDetections(annListFromDB!);
+                var dataDetectionsFromDB = ConvertAnnotationsToDataDetections(annListFromDB!);
                 AnnotationsXML.ImportedAnnotation? match = null;
                 // Only one of frame, time and timecode is non-null, as set above, so exactly one
                 // branch runs.
                 if (frame != null) {
-                    foreach (var anDataFromDB in dataDeletionsFromDB) {
+                    foreach (var anDataFromDB in dataDetectionsFromDB) {
                         bool bStart = anDataFromDB.annotation.frameNumber == frame;
                         bool bEnd = anDataFromDB.annotation.frameNumber_end == frameEnd;
                         bool bDataDetection = DataDetectionsAreSame(anDataFromDB.DataDetection!, annotation.DataDetection!);
@@ -303,7 +303,7 @@ namespace CommonControls.Code.MainPlayer.Data
                         }
                     }
                 } else if (time != null) {
-                    foreach (var anDataFromDB in dataDeletionsFromDB) {
+                    foreach (var anDataFromDB in dataDetectionsFromDB) {
                         // null checks before comparison
                         if (anDataFromDB.annotation.time == null || anDataFromDB.annotation.time_end == null) {
                             continue;
@@ -318,7 +318,7 @@ namespace CommonControls.Code.MainPlayer.Data
                         }
                     }
                 } else if (timecode != null) {
-                    foreach (var anDataFromDB in dataDeletionsFromDB) {
+                    foreach (var anDataFromDB in dataDetectionsFromDB) {
                         // null checks before comparison
                         if (anDataFromDB.annotation.timecode == null || anDataFromDB.annotation.timecode_end == null) {
                             continue;

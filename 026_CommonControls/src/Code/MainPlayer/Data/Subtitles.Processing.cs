@@ -581,15 +581,15 @@ namespace CommonControls.Code.MainPlayer.Data
 
             // This runs whether or not m_tracks is null, so TX3G tracks from sVideoFile are always
             // put at the front of m_subtitlesList.
-            List<Dorvorio.SubtitleEdit.Logic.Subtitle> teletextList = ProcessTX3G(sVideoFile);
-            if (teletextList != null)
+            List<Dorvorio.SubtitleEdit.Logic.Subtitle> tx3gSubtitles = ProcessTX3G(sVideoFile);
+            if (tx3gSubtitles != null)
             {
-                teletextList.Reverse(); // To ensure the tracks stay in the same order as just passed in
-                foreach (Dorvorio.SubtitleEdit.Logic.Subtitle teletextSubtitle in teletextList)
+                tx3gSubtitles.Reverse(); // To ensure the tracks stay in the same order as just passed in
+                foreach (Dorvorio.SubtitleEdit.Logic.Subtitle tx3gSubtitle in tx3gSubtitles)
                 {
-                    if (teletextSubtitle != null && teletextSubtitle.Paragraphs != null && teletextSubtitle.Paragraphs.Count > 0)
+                    if (tx3gSubtitle != null && tx3gSubtitle.Paragraphs != null && tx3gSubtitle.Paragraphs.Count > 0)
                     {
-                        m_subtitlesList.Insert(0, teletextSubtitle);
+                        m_subtitlesList.Insert(0, tx3gSubtitle);
                     }
                 }
             }

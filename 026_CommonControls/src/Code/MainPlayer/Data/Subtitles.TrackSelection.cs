@@ -857,7 +857,7 @@ namespace CommonControls.Code.MainPlayer.Data
             // does nothing when the folder already exists.
             Directory.CreateDirectory(m_sTempLocation);
 
-            var iDelayInFrames2 = new CaptionsDecoderLibrary.CaptionsDecoderLibrary(
+            var captionsDecoder = new CaptionsDecoderLibrary.CaptionsDecoderLibrary(
                 m_sCachedSubtitleFile, null, sFilename, m_sTempLocation + "\\External",
                 false, false, false,
                 pacCodePages, m_bIgnorePositioning, false,
@@ -876,12 +876,12 @@ namespace CommonControls.Code.MainPlayer.Data
             // The decoder runs on its own thread while this thread polls every millisecond until
             // it ends, so the call still returns only after decoding completes; results are read
             // only after the thread has finished.
-            var thread = new Thread(() => captionsDecoderProcess(iDelayInFrames2));
+            var thread = new Thread(() => captionsDecoderProcess(captionsDecoder));
             thread.Start();
             while (thread.IsAlive)
                 Thread.Sleep(1);
 
-            return iDelayInFrames2.GetSubtitlesList();
+            return captionsDecoder.GetSubtitlesList();
         }
 
         /// <summary>

@@ -567,9 +567,9 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
                     {
                         if(checkbox.IsChecked.Value==true)
                         {
-                            foreach (ProjectAnnotation even in filteredProjectAnnotations)
+                            foreach (ProjectAnnotation annotation in filteredProjectAnnotations)
                             {
-                                even.select = true;
+                                annotation.select = true;
                             } 
                         } 
                     } 
@@ -577,9 +577,9 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
                     {
                         if(checkbox.IsChecked.Value==false)
                         {
-                            foreach (ProjectAnnotation even in filteredProjectAnnotations)
+                            foreach (ProjectAnnotation annotation in filteredProjectAnnotations)
                             {
-                                even.select = false;
+                                annotation.select = false;
                             } 
                         }
                     } 
@@ -597,12 +597,12 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
                 // the opposite of the current IsChecked state.
                 e.Handled = true;
                 CheckBox checkbox = sender as CheckBox;
-                ProjectAnnotation filteredevenent = checkbox.DataContext as ProjectAnnotation;
-                if (filteredevenent != null)
+                ProjectAnnotation projectAnnotation = checkbox.DataContext as ProjectAnnotation;
+                if (projectAnnotation != null)
                 {
                     if (checkbox.IsChecked.HasValue)
                     {
-                        filteredevenent.select = checkbox.IsChecked == false;
+                        projectAnnotation.select = checkbox.IsChecked == false;
                     }
                 }
                 // This check expects filteredProjectAnnotations to be non-null, unlike
