@@ -916,8 +916,8 @@ namespace IrisWebServerLibrary
 			}
 
 			// Replaced, not filled: reading into the list in place would append the saved ports
-			// to the defaults. Left out of the JSON when it
-			// holds the defaults (ShouldSerializecgiPorts), so loading keeps the constructor's list.
+			// to the defaults. Left out of the JSON when it holds the defaults
+			// (ShouldSerializecgiPorts), so loading keeps the constructor's list.
 			[JsonProperty(ObjectCreationHandling = ObjectCreationHandling.Replace, DefaultValueHandling = DefaultValueHandling.Ignore)]
 			public List<int> cgiPorts
 			{
