@@ -125,6 +125,21 @@ http {
         }
 
         [Fact]
+        public void ConnectionManagerRaisesACredentialsFileItCannotWrite()
+        {
+            string saved = ConnectionManager.Paths.CredentialsFile;
+            ConnectionManager.Paths.CredentialsFile = Path.Combine(fixture.WorkDir, Unique("missing"), "db.json");
+            try
+            {
+                Assert.Throws<IOException>(() => ConnectionManager.Instance.SaveCredentials());
+            }
+            finally
+            {
+                ConnectionManager.Paths.CredentialsFile = saved;
+            }
+        }
+
+        [Fact]
         public void ResetSetsANewPasswordAndMailsItThroughTheStoredSmtpSettings()
         {
             using (var smtp = new SmtpListener())

@@ -44,7 +44,10 @@ namespace IrisWebServerLibrary.Database
 
         public void SaveCredentials()
         {
-            SaveCredentials(credentials, Paths.CredentialsFile);
+            if (!SaveCredentials(credentials, Paths.CredentialsFile))
+            {
+                throw new IOException("Could not save credentials to " + Paths.CredentialsFile);
+            }
         }
          
         public static string GetConnectionString(Credentials credentials)
@@ -55,9 +58,9 @@ namespace IrisWebServerLibrary.Database
                 Port = credentials.Port ?? 5432,
                 Password = credentials.Password,
                 Username = credentials.UserName,
-                SslMode = SslMode.Require,
+                SslMode = SslMode.VerifyFull,
                 Database = IrisDB.cPostGresDatabase.DBName,
-                TrustServerCertificate = true
+                TrustServerCertificate = false
             };
 
             return csb.ConnectionString;

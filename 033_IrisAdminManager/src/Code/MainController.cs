@@ -48,8 +48,8 @@ namespace IrisAdminManager.Code
                 sb.Port = credential.Port.HasValue ? credential.Port.Value : 5432;
                 sb.Password = credential.Password;
                 sb.Username = credential.UserName;
-                sb.SslMode = Npgsql.SslMode.Require;
-                sb.TrustServerCertificate = true; //for ignore ssl cert checking
+                sb.SslMode = Npgsql.SslMode.VerifyFull;
+                sb.TrustServerCertificate = false;
                 using (var npg = new Npgsql.NpgsqlConnection(sb.ConnectionString))
                 {
                     await npg.OpenAsync();
