@@ -337,11 +337,9 @@ namespace CDPProcessor
                         if (bIsPreProcessed == true)
                             psPreProcessedAST += sb;
                         sResultantDVBAST.Append(Environment.NewLine);
-                        sResultantDVBAST.Append(sDVBAST);
                     }
                 }
-                else
-                    sResultantDVBAST.Append(sDVBAST);
+                sResultantDVBAST.Append(sDVBAST);
 
                 // Copies are stored, because currentASTList is cleared and rebuilt on the next
                 // call.
@@ -674,6 +672,9 @@ namespace CDPProcessor
                     tempList.Add(cdp);
                 }
 
+                tempList = tempList.OrderBy(o => o.SequenceNumber).ToList();
+                cdpListCopy.AddRange(tempList);
+
                 cdpList = cdpListCopy;
 
                 return;
@@ -747,7 +748,7 @@ namespace CDPProcessor
                         entry.Value.captionDecoder.WriteSCTE128CaptionsToASTFiles(sFolder + "\\PreProcessed\\Track" + iTrackNumber.ToString(), sTrackTypeName);
 
                     if (entry.Value.DVBdata.sDVBASTFile.Length > 0)
-                        GenerateDVBAST(sFolder + "\\PreProcessed\\Track" + iTrackNumber.ToString(), sTrackTypeName, iTrackNumber, entry.Value.trackTypeName, entry.Value.DVBdata.sDVBASTFile);
+                        GenerateDVBAST(sFolder + "\\PreProcessed\\Track" + iTrackNumber.ToString(), sTrackTypeName, iTrackNumber, sTrackTypeName, entry.Value.DVBdata.sDVBASTFile);
 
                     iTrackNumber++;
                 }

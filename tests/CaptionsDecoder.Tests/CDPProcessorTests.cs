@@ -107,5 +107,23 @@ namespace CaptionsDecoder.Tests
             Assert.Contains("Text=HELLO TELETEXT", File.ReadAllText(file));
             Directory.Delete(folder, true);
         }
+
+        [Fact]
+        public void DvbEntriesOfATrackResetWithoutANameAreWrittenToItsFile()
+        {
+            var processor = NewProcessor();
+            string folder = Path.Combine(Path.GetTempPath(), "CDPProcessorTests", Guid.NewGuid().ToString("N"));
+            processor.ResetCDPProcessor(false, -1, null, Track, Path.Combine(folder, "cache"));
+            // A packet without segments still opens one empty entry, which the next one closes.
+            processor.ProcessPreProcessedDVBPacket(new byte[] { 0x20, 0x00 }, 25, 25.0, Track);
+            processor.ProcessPreProcessedDVBPacket(new byte[] { 0x20, 0x00 }, 75, 25.0, Track);
+            processor.WriteASTFiles(folder);
+
+            string file = Path.Combine(folder, "PreProcessed", "Track1", "DVBTrack.ast");
+            string ast = File.ReadAllText(file);
+            Assert.Contains("Type=Unknown track type", ast);
+            Assert.Contains("ID=250000", ast);
+            Directory.Delete(folder, true);
+        }
     }
 }
