@@ -411,10 +411,9 @@ namespace CaptionsDecoderLibrary
                     {
                         Directory.Delete(sTempLocation, true);
                     }
-                    // The parent folder is also removed once it has no subfolders left.
-                    // GetDirectories does not count loose files in it.
+                    // The parent folder is also removed once it has no subfolders or files left.
                     var parent = Directory.GetParent(sTempLocation).FullName;
-                    if (Directory.GetDirectories(parent).Length == 0)
+                    if (Directory.GetFileSystemEntries(parent).Length == 0)
                     {
                         Directory.Delete(parent, true);
                     }
@@ -1189,7 +1188,10 @@ namespace CaptionsDecoderLibrary
         {
             m_sCurrentDecodedFile = sVideoFile;
             m_bCancelExtractingSubtitles = false;
-            m_sSubtitleSourceFiles = m_subtitlesfile;
+            if (String.IsNullOrEmpty(m_sSubtitleSourceFiles))
+            {
+                m_sSubtitleSourceFiles = m_subtitlesfile;
+            }
             m_sProgress = new List<int>();
             subtitleExtractProcesses = new List<Process>();
 
@@ -1377,14 +1379,18 @@ namespace CaptionsDecoderLibrary
                     foreach (var file in Directory.GetFiles(Path.Combine(sTempLocation, iSubtitleFileNumber.ToString())))
                     {
                         // When TTML was reported, each split file is queued as TTML. The first one
-                        // replaces the video path in m_extSubtitlesfile, and later ones are
-                        // appended.
+                        // replaces the video path in m_extSubtitlesfile when it is listed there;
+                        // otherwise, and for later ones, the file is appended.
                         if (m_sMediaInfoTTML.ToString().ToLower().Contains("ttml"))
                         {
                             m_subFilenameToSubType[file] = "TTML";
-                            if (bFirstPreProcessedFile)
+                            if (bFirstPreProcessedFile && m_extSubtitlesfile != null && m_extSubtitlesfile.Contains(sVideoFile))
                             {
                                 m_extSubtitlesfile = m_extSubtitlesfile.Replace(sVideoFile, Path.Combine(sTempLocation,iSubtitleFileNumber.ToString(),file));
+                            }
+                            else if (String.IsNullOrEmpty(m_extSubtitlesfile))
+                            {
+                                m_extSubtitlesfile = Path.Combine(sTempLocation, iSubtitleFileNumber.ToString(), file);
                             }
                             else
                             {
@@ -2136,7 +2142,7 @@ namespace CaptionsDecoderLibrary
                     {
                         foreach (var sub in subs)
                         {
-                            if (m_bEncryptedDCPSubtitles)
+                            if (m_bEncryptedDCPSubtitles && sub != null)
                             {
                                 sub.EncryptedDCP = true;
                             }
@@ -2264,10 +2270,9 @@ namespace CaptionsDecoderLibrary
                                 {
                                     FileToSubtitleTracks[sub.FileName2].Add(iSubTrack);
                                 }
-                                // The track counter moves by the number of subtitles from this
-                                // file. Names and FileToSubtitleTracks entries use the pre-step
-                                // value.
-                                iSubTrack += subs.Count; // Ensure Tracks are ordered the same as the for loops which fills in the subs.m_subtitleNames list.
+                                // The track counter moves by one per subtitle added. Names and
+                                // FileToSubtitleTracks entries use the pre-step value.
+                                iSubTrack++; // Ensure Tracks are ordered the same as the for loops which fills in the subs.m_subtitleNames list.
                                 sub.SegmentNumber = m_iFileNumber;
                                 m_subtitlesList.Add(sub);
                                 // Uses files.Length - 1 - ii, so the first file sets the last

@@ -49,6 +49,31 @@ namespace CaptionsDecoder.Tests
             Assert.Contains(subtitle.Paragraphs, p => p.Text.Contains("HELLO"));
         }
 
+        [Fact]
+        public void TracksOfOneFileAreNumberedByTheirPlaceInTheList()
+        {
+            string ast = Path.Combine(dir, "two.ast");
+            File.WriteAllText(ast, "[Track_1]\r\n[00:00:01.000-00:00:02.000]\r\nText=ONE\r\n[Track_2]\r\n[00:00:03.000-00:00:04.000]\r\nText=TWO\r\n");
+
+            var library = NewLibrary(null, null, ast);
+            library.ProcessSubtitles(false);
+
+            Assert.Equal(2, library.GetSubtitlesList().Count);
+            Assert.Equal(new[] { "Track 0 ", "Track 1 " }, library.GetSubtitlesNames().Select(n => n.Substring(0, 8)));
+        }
+
+        [Fact]
+        public void FilesBesideTheExtractionFolderAreKeptWhenItIsCleared()
+        {
+            string keep = Path.Combine(dir, "work", "keep.txt");
+            File.WriteAllText(keep, "kept");
+
+            NewLibrary(null, null, null);
+
+            Assert.False(Directory.Exists(Path.Combine(dir, "work", "temp")));
+            Assert.Equal("kept", File.ReadAllText(keep));
+        }
+
         /// <summary>
         /// The library runs mediainfo from its start folder as mediainfo.exe; here that is
         /// Debian's mediainfo under that name.
