@@ -76,7 +76,7 @@ namespace AXUtilities
                         {
                             // Values go through Int16, so anything outside -32768..32767 or
                             // non-numeric throws. The catch below then skips all the remaining
-                            // work silently.
+                            // work, reports the error and sets exit code 1.
                             iResolution = Convert.ToInt16(pair.Value.Trim());
                         }
                         else if (pair.Key.ToLower() == "offset")
@@ -226,11 +226,13 @@ namespace AXUtilities
                 }
                 catch (Exception ex)
                 {
+                    Console.Error.WriteLine(ex.ToString());
+                    Environment.ExitCode = 1;
                 }
             }
 
             // shutdown
-            Current.Shutdown();
+            Current.Shutdown(Environment.ExitCode);
         }
 
         private bool GenerateMultipleThumbnailsToFile(axUtilities axu, AssetPackage asset, int iResolution, ThumbnailMode thumbnailMode, string sOutputFilename, List<int> frameNumbers)
