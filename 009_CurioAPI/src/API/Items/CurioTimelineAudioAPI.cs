@@ -29,6 +29,7 @@ namespace CurioAPI.API.Items
             List<AudioType> audioTypeList = new List<AudioType>();
             // Each child of "audio" is cast to JProperty, so "audio" must be a JSON object keyed
             // by audio type name; an array there makes the cast throw.
+            if (jObject.audio != null)
             foreach (var data in jObject.audio)
             {
                 JProperty audioTypeData = (JProperty)data;

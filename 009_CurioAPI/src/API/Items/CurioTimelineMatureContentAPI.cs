@@ -27,8 +27,9 @@ namespace CurioAPI.API.Items
         {
             JObject jObject = JObject.Parse(GetMatureContentWithResponse(webRequest, sItemID));
             List<MatureContentType> matureContentTypeList = new List<MatureContentType>();
-            // If the response has no "mature_content" key the indexer returns null and the foreach
-            // throws.
+            // If the response has no "mature_content" key the indexer returns null and the list
+            // stays empty.
+            if (jObject["mature_content"] != null)
             foreach (var data in jObject["mature_content"])
             {
                 JProperty matureContentData = (JProperty)data;

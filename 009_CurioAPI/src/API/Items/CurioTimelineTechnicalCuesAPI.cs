@@ -27,6 +27,7 @@ namespace CurioAPI.API.Items
         {
             JObject jObject = JObject.Parse(GetTechnicalCuesWithResponse(webRequest, sItemID));
             List<TechnicalCuesType> technicalCuesTypeList = new List<TechnicalCuesType>();
+            if (jObject["technical_cues"] != null)
             foreach (var data in jObject["technical_cues"])
             {
                 JProperty technicalCuesData = (JProperty)data;
