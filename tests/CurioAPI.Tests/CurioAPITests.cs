@@ -351,6 +351,18 @@ namespace CurioAPI.Tests
         }
 
         [Fact]
+        public void ScopesAreAddedToTheGivenRole()
+        {
+            using (var server = Serve("POST /roles/r1", "{\"res\":[{\"name\":\"Items\",\"scopes\":[{\"name\":\"write\"}]}]}"))
+            {
+                var re = new ScopesAPi().AddScopes(Client(server).webRequests, "r1", new ListScopes { scopes = new List<string> { "write" } });
+
+                Assert.Equal("write", re.res[0].scopes[0].name);
+                Assert.Equal("write", (string)Body(server, 0)["scopes"][0]);
+            }
+        }
+
+        [Fact]
         public void UsersAndGroupsAreReadAndCreatedAndGroupsUpdatedAndDeleted()
         {
             using (var server = Serve(

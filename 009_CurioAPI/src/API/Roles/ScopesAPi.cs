@@ -25,7 +25,7 @@ namespace CurioAPI.API.Roles
         /// </summary>
         public ScopesContent AddScopes(HTTPWebRequests webRequest, string sID, ListScopes data)
         {
-            var sFullURL = string.Format(m_sListScopesGetRequestString, sID);
+            var sFullURL = string.Format(m_sAddScopePostRequestString, sID);
             var jsonString = JsonConvert.SerializeObject(data);
             return JsonConvert.DeserializeObject<ScopesContent>(webRequest.Post(jsonString, sFullURL));
         }
