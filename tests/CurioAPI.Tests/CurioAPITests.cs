@@ -367,7 +367,7 @@ namespace CurioAPI.Tests
         {
             using (var server = Serve(
                 "GET /api/data/users/u1", "{\"id\":\"u1\",\"email\":\"ann@x.org\"}",
-                "GET /api/data/users?email=ann@x.org", "{\"id\":\"u1\",\"first_name\":\"Ann\"}",
+                "GET /api/data/users?email=ann%40x.org", "{\"id\":\"u1\",\"first_name\":\"Ann\"}",
                 "GET /api/data/users", "{\"users\":[{\"id\":\"u1\"}]}",
                 "POST /api/data/users", "{\"id\":\"u2\"}",
                 "POST /api/data/groups", "{\"id\":\"g1\"}",
@@ -392,6 +392,15 @@ namespace CurioAPI.Tests
                 Assert.Equal("bo@x.org", (string)Body(server, 3)["email"]);
                 Assert.Equal("{\"name\":\"QC team\",\"description\":null}", server.Requests[5].Body);
                 Assert.Equal(9, server.Requests.Count);
+            }
+        }
+
+        [Fact]
+        public void UserLookupKeepsThePlusOfAnEmail()
+        {
+            using (var server = Serve("GET /api/data/users?email=ann%2Bqc%40x.org", "{\"id\":\"u3\",\"first_name\":\"Ann QC\"}"))
+            {
+                Assert.Equal("Ann QC", new UserAPI().GetUserByEmail(Client(server).webRequests, "ann+qc@x.org").first_name);
             }
         }
 

@@ -12,8 +12,8 @@ namespace CurioAPI.API.UserandGroups
     {
         public static string m_sGetUserRequestString = "/api/data/users/{0}";
         /// <summary>
-        /// The email is placed in the query string unescaped, so characters such as '+' or '&amp;'
-        /// reach the server as written.
+        /// The email is escaped before it is placed in the query string, so characters such as '+' or '&amp;'
+        /// reach the server as data.
         /// </summary>
         public static string m_sGetUserByEmailRequestString = "/api/data/users?email={0}";
         public static string m_sGetAllUserRequestString = "/api/data/users";
@@ -41,7 +41,7 @@ namespace CurioAPI.API.UserandGroups
 
         public string GetUserByEmailWithResponse(HTTPWebRequests webRequest, string sID)
         {
-            string rsAddress = String.Format(m_sGetUserByEmailRequestString, sID);
+            string rsAddress = String.Format(m_sGetUserByEmailRequestString, Uri.EscapeDataString(sID));
             return webRequest.Get(rsAddress, null, null);
         }
 
