@@ -930,6 +930,7 @@ namespace CurioAPI
 
                             long lReadOffset = 0;
                             int iResultSize = 0;
+                            bool bReadFailed = false;
 
                             try
                             {
@@ -978,6 +979,7 @@ namespace CurioAPI
                             }
                             catch (Exception)
                             {
+                                bReadFailed = true;
                                 results.DownloadedState = false;
                             }
 
@@ -998,10 +1000,12 @@ namespace CurioAPI
                             {
                                 results.Downloading = false;
 
-                                // The download counts as complete only when the number of bytes
-                                // received equals file_size exactly. A short or over-long stream
-                                // is marked as failed, and no location is recorded.
-                                if (lReadOffset != lFileSize)       // Somethings gone wrong - as we have not got enough bytes!
+                                // An original counts as complete only when the number of bytes
+                                // received equals file_size exactly. A proxy counts as complete
+                                // when the stream ended without error and matches any length the
+                                // response declared. Otherwise it is marked as failed, and no
+                                // location is recorded.
+                                if (results.IsProxy ? (bReadFailed || (response.ContentLength >= 0 && lReadOffset != response.ContentLength)) : lReadOffset != lFileSize)       // Somethings gone wrong - as we have not got enough bytes!
                                 {
                                     results.DownloadedState = false;
                                 }

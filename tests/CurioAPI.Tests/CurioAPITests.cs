@@ -459,6 +459,26 @@ namespace CurioAPI.Tests
         }
 
         [Fact]
+        public void ProxyDownloadIsCompleteWhenItsStreamEndsThoughTheOriginalIsLarger()
+        {
+            byte[] proxy = Enumerable.Range(0, 3000).Select(i => (byte)i).ToArray();
+            using (var server = new LocalServer((r, rs) => r.Path == "/api/files/i1/video_previews/preview.mp4" && r.Authorization == "Bearer tok" ? (object)proxy : null))
+            {
+                string target = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".proxy.mp4");
+                // file_size is the original's size, not the proxy's.
+                var item = new CurioItemData { _id = "i1", file_size = 50000, Downloading = true };
+
+                Assert.True(Client(server).DownloadFile(target, item, true));
+                for (int i = 0; i < 100 && item.DownloadedState == null; i++) Thread.Sleep(50);
+
+                Assert.True(item.DownloadedState);
+                Assert.Equal(target, item.DownloadedLocation);
+                Assert.Equal(proxy, File.ReadAllBytes(target));
+                File.Delete(target);
+            }
+        }
+
+        [Fact]
         public void ThumbnailIsDecodedIntoABitmap()
         {
             byte[] png;
