@@ -216,8 +216,8 @@ namespace CurioAPI
         }
 
         /// <summary>
-        /// Returns a Bitmap built from the response stream, which is disposed right after
-        /// construction.
+        /// Returns a Bitmap built from an in-memory copy of the response stream, which is disposed
+        /// right after construction.
         /// </summary>
         public Bitmap GetBitmapFromGet(string sUrl, string sTokenType = null, string sToken = null)
         {
@@ -231,9 +231,12 @@ namespace CurioAPI
                 using (HttpWebResponse response = (HttpWebResponse)httpWebRequest.GetResponse())
                 {
                   OnResponseReceivedEvent(response);
-                  // GDI+ may need the source stream for the lifetime of the Bitmap, and this
-                  // stream is closed when the using block exits.
-                  return new Bitmap(response.GetResponseStream());
+                  // GDI+ may need the source stream for the lifetime of the Bitmap, so the body is
+                  // copied into a memory stream that stays open with the Bitmap.
+                  var memoryStream = new MemoryStream();
+                  response.GetResponseStream().CopyTo(memoryStream);
+                  memoryStream.Position = 0;
+                  return new Bitmap(memoryStream);
                 }
             }
             catch (WebException wex)
