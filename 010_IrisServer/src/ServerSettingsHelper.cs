@@ -61,9 +61,9 @@ namespace IrisServer
 
 
             }
-            // Only reached when serialization or encryption threw; json is then null or the
-            // unencrypted JSON text.
-            return json;
+            // Only reached when serialization or encryption threw; null is then returned so
+            // no unencrypted JSON text leaves this method.
+            return null;
         }
 
 
