@@ -197,17 +197,16 @@ namespace DoviXML
         /// <summary>
         /// Reads the ColorPrimary X/Y pairs into one flat list in document order. Each stored
         /// integer is scaled by 2/100000, so 34000 becomes 0.68. The return value is true when a
-        /// value is invalid. Reading stops adding a pair at the first bad X or Y, but the loop
-        /// still goes on to later primaries, so an invalid flag set earlier can be cleared by a
-        /// later good pair.
+        /// value is invalid. Reading stops at the first bad X or Y, and later primaries are not
+        /// read, so the invalid flag is kept.
         /// </summary>
         public bool GetMasteringDisplay(out List<double> chromaticties)
         {
             chromaticties = new List<double>();
             XmlNode root = xml.DocumentElement;
-            // This throws if the document had no RGBADescriptor, because the cached node is null
-            // then.
-            XmlNodeList node = RGBADescriptorNode.SelectNodes("ColorPrimary");
+            // If the document had no RGBADescriptor, the cached node is null and the value is
+            // reported as invalid.
+            XmlNodeList node = RGBADescriptorNode == null ? null : RGBADescriptorNode.SelectNodes("ColorPrimary");
             int iColorPrimary = 0;
             bool bInvalid = false;
 
@@ -217,7 +216,7 @@ namespace DoviXML
             }
             else
             {
-                for (int i = 0; i < node.Count; i++)
+                for (int i = 0; i < node.Count && !bInvalid; i++)
                 {
                     XmlNode childNodeX = node[i].SelectSingleNode("X");
                     bInvalid = CheckIntValue(childNodeX as XmlElement, out iColorPrimary);
@@ -258,7 +257,7 @@ namespace DoviXML
         {
             chromaticties = new List<double>();
             XmlNode root = xml.DocumentElement;
-            XmlNode node = RGBADescriptorNode.SelectSingleNode("MasteringDisplayWhitePointChromaticity");
+            XmlNode node = RGBADescriptorNode == null ? null : RGBADescriptorNode.SelectSingleNode("MasteringDisplayWhitePointChromaticity");
             int iChromaticity = 0;
             bool bInvalid = false;
 
