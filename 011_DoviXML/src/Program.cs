@@ -322,9 +322,10 @@ namespace DoviXML
                 sWorkingDirectory = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
             }
 
+            List<string> errors = new List<string>();
+
             try
             {
-                List<string> errors = new List<string>();
                 List<Process> procs = new List<Process>();
 
                 Process proc = ExtractDoviMetadata(sFilename, sWorkingDirectory, errors);
@@ -477,9 +478,14 @@ namespace DoviXML
                 }
 
             }
-            catch (Exception)
+            catch (Exception exc)
             {
+                foreach (string sError in errors)
+                {
+                    Console.WriteLine(sError);
+                }
 
+                Console.WriteLine(exc.Message);
             }
             finally
             {
