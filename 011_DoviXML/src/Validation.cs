@@ -1144,10 +1144,18 @@ namespace DoviXML
             string sApplicationType = null;
             if (sVersion == Common.Version500 || sVersion == Common.Version510)
             {
-                // Assumes ApplicationType is present in 5.0 and 5.1. SelectSingleNode returns null
-                // when it is not, and FirstChild is then read from null.
+                // ApplicationType is required in 5.0 and 5.1. A missing node is reported as an
+                // error and leaves sApplicationType null.
                 XmlNode xAppType = parent.SelectSingleNode(XMLConstants.ApplicationType);
-                sApplicationType = xAppType.FirstChild.Value;
+                if (xAppType == null)
+                {
+                    AddError(string.Format(Strings.UnableToFind, XMLConstants.ApplicationType, parent.Name), sOutput);
+                    bError = true;
+                }
+                else
+                {
+                    sApplicationType = xAppType.FirstChild.Value;
+                }
             }
 
             XmlNodeList xDiagonalSize = parent.SelectNodes(XMLConstants.DiagonalSize);
@@ -1173,7 +1181,7 @@ namespace DoviXML
             {
                 // Only the mastering display must be ALL. A target may be HOME, CINEMA or MOBILE,
                 // matched after trimming surrounding spaces, or ALL.
-                if (sApplicationType != "ALL")
+                if (sApplicationType != null && sApplicationType != "ALL")
                 {
                     if (parent.Name == XMLConstants.MasteringDisplay)
                     {
@@ -1665,11 +1673,9 @@ namespace DoviXML
                                 {
                                     if (entry.Value != null)
                                     {
-                                        // Contains is a substring test. With this test, TID "1"
-                                        // already stored makes "10" or "11" look like duplicates,
-                                        // and "10" stored makes "1" a duplicate. Keep this in mind
-                                        // when changing the TID format.
-                                        if (entry.Value.Where(x => x.Contains(sTid)).FirstOrDefault() != null)
+                                        // TIDs are compared as whole strings, so "1" and "10"
+                                        // are distinct targets.
+                                        if (entry.Value.Where(x => x == sTid).FirstOrDefault() != null)
                                         {
                                             AddError(string.Format(Strings.Level2NotValidDuplicateTargetDisplay, sTid, shot.uniqueID, shot.recordIn, shot.recordIn + shot.recordDuration - 1), sOutput);
                                             bError = true;
@@ -2068,7 +2074,7 @@ namespace DoviXML
                                 {
                                     if (entry.Value != null)
                                     {
-                                        if (entry.Value.Where(x => x.Contains(sTid)).FirstOrDefault() != null)
+                                        if (entry.Value.Where(x => x == sTid).FirstOrDefault() != null)
                                         {
                                             AddError(string.Format(Strings.Level8NotValidDuplicateTargetDisplay, sTid) + shotIDMessage, sOutput);
                                             bError = true;
@@ -2364,9 +2370,8 @@ namespace DoviXML
 
                         if (!bError)
                         {
-                            // A count mismatch is warned about separately. The per-index compare
-                            // below then assumes master.chromaticities has at least 8 entries when
-                            // it is not null.
+                            // A count mismatch is warned about separately. Indexes past the end of
+                            // master.chromaticities count as a difference below.
                             if (master.chromaticities == null || values.Length != master.chromaticities.Count)
                             {
                                 AddWarning(Strings.Level9NotMatchMasteringDisplay + sShotinfo, sOutput);
@@ -2376,7 +2381,7 @@ namespace DoviXML
                             bool bLevel9EqualsMasteringDisplay = false;
                             for (int i = 0; i < values.Length && !bError; ++i)
                             {                                
-                                if (master.chromaticities == null || values[i] != master.chromaticities[i])
+                                if (master.chromaticities == null || i >= master.chromaticities.Count || values[i] != master.chromaticities[i])
                                 {
                                     bLevel9EqualsMasteringDisplay = true;
                                 }
@@ -2589,6 +2594,7 @@ namespace DoviXML
             imageCharacters = new double[3];
 
             bool bError = false;
+            bool bLevel11Error = false;
 
             // Uses the shot-ID form of the message. The Level11 check under this node reports with
             // it.
@@ -2597,12 +2603,12 @@ namespace DoviXML
             XmlNodeList xPluginNodeList = parent.SelectNodes(XMLConstants.PluginNode);
             if (xPluginNodeList != null && xPluginNodeList.Count > 0)
             {
-                // A Level11 parse result is replaced by the DVDynamicData check below when that
-                // node is present.
+                // A Level11 parse error is added to the result, but does not stop the
+                // DVDynamicData checks below.
                 XmlNodeList xLevel11List = xPluginNodeList[0].SelectNodes(XMLConstants.Level11);
                 if (xLevel11List != null && xLevel11List.Count > 0)
                 {
-                    bError = ParseLevel11(xLevel11List[0] as XmlElement, sOutput, shotIDMessage);
+                    bLevel11Error = ParseLevel11(xLevel11List[0] as XmlElement, sOutput, shotIDMessage);
                 }
 
                 XmlNodeList xDynamicDataList = xPluginNodeList[0].SelectNodes(XMLConstants.DVDynamicData);
@@ -2644,7 +2650,7 @@ namespace DoviXML
                         for (int i = 0; i < xNodeLevels.Count; ++i)
                         {
                             XmlElement node = xNodeLevels[i] as XmlElement;
-                            if (node.Name.StartsWith(XMLConstants.Level) && node.HasAttribute(XMLConstants.level))
+                            if (node != null && node.Name.StartsWith(XMLConstants.Level) && node.HasAttribute(XMLConstants.level))
                             {
                                 int iLevel = 0;
                                 bool bRet = GetIntAttribute(node, XMLConstants.level, out iLevel);
@@ -2681,7 +2687,7 @@ namespace DoviXML
                         for (int i = 0; i < xNodeLevels.Count; ++i)
                         {
                             XmlElement node = xNodeLevels[i] as XmlElement;
-                            if (node.Name.StartsWith(XMLConstants.Level) && node.HasAttribute(XMLConstants.level))
+                            if (node != null && node.Name.StartsWith(XMLConstants.Level) && node.HasAttribute(XMLConstants.level))
                             {
                                 int iLevel = 0;
                                 bool bRet = GetIntAttribute(node, XMLConstants.level, out iLevel);
@@ -2718,7 +2724,7 @@ namespace DoviXML
                                                     foreach (var tIdList in appTypeCurrent.Value)
                                                     {
                                                         // List.Contains here is exact string equality,
-                                                        // unlike the substring tests in ParseLevel2. These
+                                                        // as are the duplicate tests in ParseLevel2. These
                                                         // flags are reset only per shot in ParseShot402, so
                                                         // they stay set across the shot's frames.
                                                         if (tIdList.Value != null && tIdList.Value.Contains("1"))
@@ -2841,8 +2847,8 @@ namespace DoviXML
                             {
                                 // Any child of DVDynamicData that is not a Level element with a
                                 // level attribute, including whitespace-free text or comment
-                                // nodes, fails the node. The node.Name access above assumes every
-                                // child is an XmlElement.
+                                // nodes, fails the node. Children that are not XmlElement nodes
+                                // take this branch too.
                                 bError = true;
                                 AddErrorWithMetafierSuggestion(Strings.CannotParseLevel, sOutput);
                             }
@@ -3014,7 +3020,7 @@ namespace DoviXML
                     }
                 }
             }
-            return bError;
+            return bError || bLevel11Error;
         }
 
         private bool ParsePlugin205(XmlElement parent, Dictionary<OutputType, List<string>> sOutput, 
@@ -3564,16 +3570,12 @@ namespace DoviXML
                 {
                     AddError(sFrameMessage, sOutput);
                 }
-                if (bShotDoesntContainTargetTrim)
-                { 
-                    // The target-trim warning is written only when an out-of-range frame message
-                    // exists or there are no frames. Shots without Frame elements skip this whole
-                    // block.
-                    if(sFrameMessage != null || xFrameList.Count == 0)
-                    {
-                        AddWarning(string.Format(Strings.ShotDoesNotContainTagrgetTrim, shot.uniqueID, shot.recordIn, shot.recordIn + shot.recordDuration - 1), sOutput);
-                    }
-                }                
+            }
+            if (bShotDoesntContainTargetTrim)
+            { 
+                // The target-trim warning is written whenever the shot or its frames carry L2 or
+                // L8 blocks without a trim for target 1, with or without Frame elements.
+                AddWarning(string.Format(Strings.ShotDoesNotContainTagrgetTrim, shot.uniqueID, shot.recordIn, shot.recordIn + shot.recordDuration - 1), sOutput);
             }
 
             shot.error = bError;
@@ -3667,16 +3669,17 @@ namespace DoviXML
                     {
                         bError = true;
                         AddError(string.Format(Strings.UnableToFind, XMLConstants.PluginNode, XMLConstants.Track), sOutput);
+                        return bError;
                     }
                     
-                    // The [0] index is taken even when the count check above found nothing, so
-                    // this line needs at least one PluginNode. The same applies to DVGlobalData on
-                    // the lines below.
+                    // The method returns above when no PluginNode exists, and below when no
+                    // DVGlobalData exists, so the [0] index is always present here.
                     XmlNodeList xDVGlobalData = xPluginNode[0].SelectNodes(XMLConstants.DVGlobalData);
                     if(xDVGlobalData == null || xDVGlobalData.Count == 0)
                     {
                         bError = true;
                         AddError(string.Format(Strings.UnableToFind, XMLConstants.DVGlobalData, XMLConstants.PluginNode), sOutput);
+                        return bError;
                     }
 
                     XmlNodeList xMasteringDisplay = xDVGlobalData[0].SelectNodes(XMLConstants.MasteringDisplay);

@@ -86,6 +86,24 @@ namespace DoviXML.Tests
         }
 
         [Fact]
+        public void TargetIDThatContainsAnotherIsNoDuplicateTarget()
+        {
+            // A second target, ID 21, trimmed before target 1 in each shot.
+            string text = File.ReadAllText(ValidFile)
+                .Replace("</TargetDisplay>", "</TargetDisplay>\n<TargetDisplay><ID>21</ID><Name>1000-nit, P3, D65, ST.2084, Full</Name>" +
+                    "<Primaries><Red>0.68 0.32</Red><Green>0.265 0.69</Green><Blue>0.15 0.06</Blue></Primaries><WhitePoint>0.3127 0.329</WhitePoint>" +
+                    "<PeakBrightness>1000</PeakBrightness><MinimumBrightness>0</MinimumBrightness><EOTF>pq</EOTF><DiagonalSize>42</DiagonalSize></TargetDisplay>")
+                .Replace("<Level2 level=\"2\">", "<Level2 level=\"2\"><TID>21</TID><Trim>0 0 0 0 0 0 0 0 0</Trim></Level2>\n<Level2 level=\"2\">");
+            string path = Path.Combine(tempDir, "twotargets.xml");
+            File.WriteAllText(path, text);
+
+            string output = RunDoviXML("--validateMetadata", path);
+
+            Assert.DoesNotContain("duplicate target display", output);
+            Assert.Contains("L2 validation: PASS", output);
+        }
+
+        [Fact]
         public void TextThatIsNotXMLCannotBeParsed()
         {
             string path = Path.Combine(tempDir, "notxml.xml");
