@@ -94,6 +94,37 @@ class Installer { static void Main(string[] a) { System.IO.File.WriteAllText(Sys
         }
 
         [Fact]
+        public void InstallerExitingWithAnErrorCodeButNoTextFailsTheJob()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            Directory.CreateDirectory(dir);
+            var installer = Path.Combine(dir, "installer.exe");
+            var compiled = new CSharpCodeProvider().CompileAssemblyFromSource(new CompilerParameters { GenerateExecutable = true, OutputAssembly = installer },
+                @"[assembly: System.Reflection.AssemblyProduct(""DorsaDex Iris Admin"")] class Installer { static int Main() { return 3; } }");
+            Assert.Empty(compiled.Errors);
+
+            var port = FreePort();
+            var listener = new HttpListener();
+            listener.Prefixes.Add($"http://127.0.0.1:{port}/");
+            listener.Start();
+            var server = new Thread(() =>
+            {
+                var ctx = listener.GetContext();
+                var bytes = File.ReadAllBytes(installer);
+                ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                ctx.Response.Close();
+            });
+            server.Start();
+
+            var (result, job) = RunJob($"http://127.0.0.1:{port}/setup/IrisAdmin.exe", dir);
+            listener.Stop();
+
+            Assert.False((bool)result["Success"]);
+            Assert.Equal(UpgradeJobStatus.Fail, job.status);
+            Assert.Contains("3", job.err_msg);
+        }
+
+        [Fact]
         public void UnreachableDownloadFailsTheJob()
         {
             var dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());

@@ -294,6 +294,10 @@ namespace IrisAdminUpgradeHelper.Code.AdminUpgrade
 						{
 							errMsg = pr.output;
 						}
+						if (errMsg.IsNullOrEmpty(true))
+						{
+							errMsg = $"Installer exited with code {pr.exitCode}";
+						}
 					}
 
 					if (!errMsg.IsNullOrEmpty(true))
