@@ -44,6 +44,26 @@ namespace SubtitleConverter.Tests
         }
 
         [Fact]
+        public void AstOpenEventEndsWhereTheNextOpenEventBegins()
+        {
+            using (var dir = new TempFolder())
+            {
+                string file = dir.File("out.ast");
+                ASTSubtitle s = new ASTSubtitle();
+                s.properties.Add(new ASTSubtitleProperty { BeginTime = "00:00:01.000", EndTime = "-1", Text = "One" });
+                s.properties.Add(new ASTSubtitleProperty { BeginTime = "00:00:03.000", EndTime = "-1", Text = "Two" });
+                s.properties.Add(new ASTSubtitleProperty { BeginTime = "00:00:05.000", EndTime = "00:00:06.000", Text = "Three" });
+
+                new ASTFileWriter(file).ConvertToAST(s, 0, false);
+
+                string text = File.ReadAllText(file);
+                Assert.Contains("[00:00:01.000-00:00:03.000]", text);
+                Assert.Contains("[00:00:03.000-00:00:06.000]", text);
+                Assert.Contains("[00:00:05.000-00:00:06.000]", text);
+            }
+        }
+
+        [Fact]
         public void MfsWrittenFileReadsBackWithoutTags()
         {
             using (var dir = new TempFolder())

@@ -954,8 +954,10 @@ namespace SubtitleConverter.Converters
                                         {
                                             // This overwrites EndTime on the shared property
                                             // object, so the change is still there after this
-                                            // method returns.
-                                            property.EndTime = subtitle.properties[offcount].EndTime;
+                                            // method returns. A later entry with no end of its
+                                            // own ends this one where it begins.
+                                            string sNextEndTime = subtitle.properties[offcount].EndTime;
+                                            property.EndTime = (sNextEndTime == null || sNextEndTime == "-1") ? subtitle.properties[offcount].BeginTime : sNextEndTime;
                                         }
                                         else
                                         {
