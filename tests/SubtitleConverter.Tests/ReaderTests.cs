@@ -40,6 +40,28 @@ namespace SubtitleConverter.Tests
         }
 
         [Fact]
+        public void DCinemaFontWithoutIdAndRightToLeftTextAreRead()
+        {
+            using (var dir = new TempFolder())
+            {
+                string file = dir.File("a.xml",
+                    "<?xml version=\"1.0\" encoding=\"UTF-8\"?>\n" +
+                    "<SubtitleReel xmlns=\"http://www.smpte-ra.org/schemas/428-7/2010/DCST\">\n" +
+                    "<Id>urn:uuid:00000000-0000-0000-0000-000000000002</Id><Language>he</Language>\n" +
+                    "<EditRate>24 1</EditRate><TimeCodeRate>24</TimeCodeRate>\n" +
+                    "<SubtitleList><Font Size=\"42\">\n" +
+                    "<Subtitle SpotNumber=\"1\" TimeIn=\"00:00:01:00\" TimeOut=\"00:00:02:12\" FadeUpTime=\"00:00:00:00\" FadeDownTime=\"00:00:00:00\">\n" +
+                    "<Text Valign=\"bottom\" Vposition=\"10\" Direction=\"rtl\">a &amp; b</Text></Subtitle>\n" +
+                    "</Font></SubtitleList></SubtitleReel>\n");
+
+                Subtitle s = new Converters.SMPTE.SMPTE4287().Decode(file);
+
+                Paragraph p = Assert.Single(s.Paragraphs);
+                Assert.Equal("<fg(255,255,255)>b & a</fg>", Assert.Single(p.properties).Text);
+            }
+        }
+
+        [Fact]
         public void SccPopOnCaptionRunsFromDisplayToErase()
         {
             using (var dir = new TempFolder())

@@ -337,7 +337,7 @@ namespace SubtitleConverter.Converters.SMPTE
                             {
                                 // Only this outermost Font's ID and properties are passed down.
                                 // Nested Font elements below it do not change them.
-                                bError = ProcessSubtitlesList(TMSubtitleListElement, sFilename, fontId.Value, fp);//Parent tag is a Font tag, continue to check it's children
+                                bError = ProcessSubtitlesList(TMSubtitleListElement, sFilename, fontId != null ? fontId.Value : null, fp);//Parent tag is a Font tag, continue to check it's children
                             }
                         }
                         else
@@ -683,7 +683,7 @@ namespace SubtitleConverter.Converters.SMPTE
                             // Direction other than "rtl" or "vertical" is ignored.
                             if (directionAtrrib.Value == "rtl")
                             {
-                                lineOfText = ReverseChars(textElement.Value);
+                                lineOfText = new string(textElement.Value.Reverse().ToArray());
                             }
                             else if (directionAtrrib.Value == "vertical")
                             {
