@@ -83,6 +83,25 @@ namespace SubtitleConverter.Tests
         }
 
         [Fact]
+        public void SccSpecialCharactersAreSentTwiceAndIndentsKeepTheirColumn()
+        {
+            using (var dir = new TempFolder())
+            {
+                // PAC row 15 indent 4, two music notes (each sent twice), "HELLO", EOC; EDM at 3 s.
+                string file = dir.File("a.scc",
+                    "Scenarist_SCC V1.0\r\n\r\n" +
+                    "00:00:01:00\t9420 9420 94ae 94ae 94f2 94f2 9137 9137 9137 9137 c845 4c4c 4f80 942f 942f\r\n\r\n" +
+                    "00:00:03:00\t942c 942c\r\n\r\n");
+
+                Subtitle s = new Converters.ScenaristClosedCaption.ScenaristClosedCaption().Decode(file, 29.97, 29.97);
+
+                Paragraph p = Assert.Single(s.Paragraphs);
+                Assert.Equal("\u266a\u266aHELLO", p.properties[0].Text.Trim());
+                Assert.Equal(4, p.properties[0].X);
+            }
+        }
+
+        [Fact]
         public void VideotronCapReadsShiftJisEntriesAndContinuationLines()
         {
             using (var dir = new TempFolder())

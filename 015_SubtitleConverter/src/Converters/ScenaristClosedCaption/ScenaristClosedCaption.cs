@@ -232,7 +232,7 @@ namespace SubtitleConverter.Converters.ScenaristClosedCaption
         /// <summary>
         /// The iRollUp4.
         /// </summary>
-        private const int iRollUp4 = 0x9427;
+        private const int iRollUp4 = 0x94A7;
         #endregion
 
         #region Music Note
@@ -1461,9 +1461,14 @@ namespace SubtitleConverter.Converters.ScenaristClosedCaption
                 else if (bSpecialCommand == true)
                 {
                     string s = HandleSpecialNorthAmericanCharacterSet(iLowByte);
-                    if (string.IsNullOrEmpty(s) == false)
+                    if (string.IsNullOrEmpty(s) == false && iInstruction != iPrevInstruction)
                     {
                         m_paragraph.properties[m_iCurrentStyleIndex].Text += s;
+                    }
+                    else if (iInstruction == iPrevInstruction)
+                    {
+                        // Only the redundant copy is skipped, so a third copy adds the character again.
+                        iInstruction = -1;
                     }
 
                 }
@@ -1684,9 +1689,9 @@ namespace SubtitleConverter.Converters.ScenaristClosedCaption
                         break;
                     }
             }
-            // Bit 4 of byte2 decides the meaning. When it is set, the colour is used and the
-            // column is 0. When it is clear, the indent is used and the colour is left as it was.
-            bool bForeColourChange = IsBitSet(byte2, 4);
+            // Bit 4 of byte2 decides the meaning. When it is clear, the colour is used and the
+            // column is 0. When it is set, the indent is used and the colour is left as it was.
+            bool bForeColourChange = !IsBitSet(byte2, 4);
 
 
             // Update their properties.
