@@ -74,6 +74,7 @@ namespace SubtitleConverter.Converters.SMPTE
         private const string FontTag = "Font";
         public Subtitle Decode(string sFilename)
         {
+            m_subtitle = new Subtitle();
             m_subtitle.UseSafeArea = false;
             m_subtitle.FileName2 = sFilename;
             m_subtitle.FriendlyName2 = "SMPTE 428-7";

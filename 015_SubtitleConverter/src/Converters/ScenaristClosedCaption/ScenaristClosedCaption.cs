@@ -543,8 +543,9 @@ namespace SubtitleConverter.Converters.ScenaristClosedCaption
         /// <returns>The decoded subtitle, or null if decoding failed.</returns>
         public Subtitle Decode(string sFilename, double dblSCCFrameRate = 29.97002997002997, double dblVideoFrameRate = 29.97002997002997)
         {
-            // These counters are reset on every call. The Subtitle and the paragraph being built
-            // are not reset, so a second call on the same instance adds to the earlier result.
+            // These counters and the Subtitle are reset on every call, so a second call on the
+            // same instance does not add to the earlier result.
+            m_subtitle = new Subtitle();
             m_iFailedAttempts = 0;
             iCurrentLine = 0;
             iPrevInstruction = -1;

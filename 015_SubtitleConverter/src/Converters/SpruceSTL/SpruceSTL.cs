@@ -99,6 +99,7 @@ namespace SubtitleConverter.Converters.SpruceSTL
         /// </summary>
         public Subtitle Decode(string sFilename)
         {
+            m_subtitle = new Subtitle();
             m_subtitle.UseSafeArea = true;
             m_subtitle.FileName2 = sFilename;
             m_subtitle.FriendlyName2 = "Spruce STL";

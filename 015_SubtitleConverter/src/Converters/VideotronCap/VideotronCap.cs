@@ -56,6 +56,7 @@ namespace SubtitleConverter.Converters.VideotronCap
         public Subtitle Decode(string sFilename)
         {
 
+            m_subtitle = new Subtitle();
             // A Unicode font is set so that the Japanese text can be rendered.
             m_subtitle.FontFamily = "Arial Unicode MS"; //let's set a Unicode to be sure.
           

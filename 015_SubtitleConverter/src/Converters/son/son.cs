@@ -31,6 +31,7 @@ namespace SubtitleConverter.Converters.son
             SONFrameRateData SONFrameRate
         )
         {
+            m_subtitle = new Subtitle();
             m_SONFrameRate = SONFrameRate;
 
             // With no rate supplied, the script is taken to be 29.97 fps drop-frame timecode.
