@@ -209,6 +209,27 @@ namespace SubtitleConverter.Tests
         }
 
         [Fact]
+        public void AstBackgroundsAreReadForEachTrackAndParagraph()
+        {
+            using (var dir = new TempFolder())
+            {
+                string file = dir.File("a.ast",
+                    "[Track_0]\nType=A\nBackColor=0,0,0\nBackTransparent=1\n\n" +
+                    "[00:00:01.000-00:00:02.000]\nBackColor=0,0,0\nBackTransparent=1\nText=One\n\n" +
+                    "[00:00:03.000-00:00:04.000]\nBackColor=255,0,0\nBackTransparent=0\nText=Two\n\n" +
+                    "[Track_1]\nType=B\nBackColor=0,0,255\nBackTransparent=0\n\n[00:00:05.000-00:00:06.000]\nText=Three\n");
+
+                List<Subtitle> tracks = new ASTFileReader(file).ReadAST();
+
+                Assert.Equal(2, tracks.Count);
+                Assert.Equal(Color.Transparent, tracks[0].BackColor);
+                Assert.Equal(Color.Transparent, tracks[0].Paragraphs[0].properties[0].background_colour);
+                Assert.Equal(Color.FromArgb(255, 0, 0), tracks[0].Paragraphs[1].properties[0].background_colour);
+                Assert.Equal(Color.FromArgb(0, 0, 255), tracks[1].BackColor);
+            }
+        }
+
+        [Fact]
         public void MfsSectionsBecomeParagraphs()
         {
             using (var dir = new TempFolder())

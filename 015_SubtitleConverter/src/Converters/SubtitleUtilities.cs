@@ -583,7 +583,7 @@ namespace SubtitleConverter.Converters
                         m_subtitle.BackColor = System.Drawing.Color.FromArgb(Convert.ToInt16(sRGB[0]), Convert.ToInt16(sRGB[1]), Convert.ToInt16(sRGB[2]));
                     }
                 }
-                else if (sLine.StartsWith("BackTransparent="))
+                else if (sLine.StartsWith("BackTransparent=") && sValue.Trim() == "1")
                 {
                     m_subtitle.BackColor = System.Drawing.Color.Transparent;
                     m_bProcessedTransparent = true;
@@ -627,6 +627,7 @@ namespace SubtitleConverter.Converters
             {
                 m_iCurrentTrack++;
                 m_subtitle = new Subtitle();
+                m_bProcessedTransparent = false;
                 m_subtitle.FriendlyName2 = "DorsaDex AST";
                 m_subtitles.Add(m_subtitle);
             }
@@ -659,6 +660,7 @@ namespace SubtitleConverter.Converters
 
                         // The index equals the current track because tracks are only ever appended
                         // as they are opened.
+                        m_bProcessedTransparentLocalStyle = false;
                         m_subtitles[m_iCurrentTrack].Paragraphs.Add(m_paragraph);
                     }
                 }
@@ -925,6 +927,8 @@ namespace SubtitleConverter.Converters
                                 if (iCurrentProperty < (subtitle.properties.Count - 1))
                                 {
                                     property.EndTime = subtitle.properties[iCurrentProperty + 1].BeginTime;
+                                    if (property.EndTime == null)
+                                        bToBeProcessed = false;
                                 }
                                 else
                                 {
