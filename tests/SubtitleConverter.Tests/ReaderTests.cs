@@ -107,7 +107,10 @@ namespace SubtitleConverter.Tests
             using (var dir = new TempFolder())
             {
                 string file = dir.File("a.cap");
-                File.WriteAllText(file, "VERSION\r\nTITLE\r\n0001 00003185/00003354 1800180016202340 情報\r\n続き\r\n",
+                // In/out, then the CAP positions, then the text; continuation lines carry positions
+                // and text only.
+                File.WriteAllText(file, "VERSION\r\nTITLE\r\n00003185/00003354      1800180016202340 情報\r\n" +
+                                        "                       25002540270029506290634066106910 続き\r\n",
                                   Encoding.GetEncoding("shift-jis"));
 
                 Subtitle s = new Converters.VideotronCap.VideotronCap().Decode(file);
@@ -115,7 +118,7 @@ namespace SubtitleConverter.Tests
                 Paragraph p = Assert.Single(s.Paragraphs);
                 Assert.Equal("00:00:31:85", p.StartTC);
                 Assert.Equal("00:00:33:54", p.EndTC);
-                Assert.Equal("1800180016202340 情報\r\n続き", p.properties[0].Text);
+                Assert.Equal("情報\r\n続き", p.properties[0].Text);
             }
         }
 

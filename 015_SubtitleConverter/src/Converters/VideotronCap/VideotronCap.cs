@@ -127,9 +127,9 @@ namespace SubtitleConverter.Converters.VideotronCap
             {
                 // Get Start and iEnd Time
 
-                string[] m_StartAndEndTimeComponents = m_components[1].Split('/');
+                string[] m_StartAndEndTimeComponents = m_components[0].Split('/');
                
-                // When the second field does not split into exactly two parts on '/', the whole
+                // When the first field does not split into exactly two parts on '/', the whole
                 // line, with its leading blanks removed, is appended as a new line to the last
                 // text of the previous paragraph.
                 if (m_StartAndEndTimeComponents == null || m_StartAndEndTimeComponents.Length != 2)
@@ -165,16 +165,18 @@ namespace SubtitleConverter.Converters.VideotronCap
                     return null;
                 }
             }
-            else if (m_components != null && m_components.Length == 1)
+            else if (m_components != null && (m_components.Length == 1 || m_components.Length == 2))
             {
-                // A line with a single field continues the most recently added paragraph. If no
-                // paragraph has been added yet, the line is dropped.
+                // A line with one or two fields continues the most recently added paragraph, and its
+                // last field is the text. If no paragraph has been added yet, the line is dropped.
                 if (m_subtitle.Paragraphs.Count > 0)
                 {
                     // Append to previous text if possible (multiline)
                     PositionAndStyle pLast = m_subtitle.Paragraphs[m_subtitle.Paragraphs.Count - 1].properties[0];
-                    pLast.Text += "\r\n" + m_components[0];
-
+                    pLast.Text += "\r\n" + m_components[m_components.Length - 1];
+                    // prevParagraph stays on the paragraph that was added, so a later
+                    // continuation line with more fields is appended to it too.
+                    return null;
                 }
                 else
                 {
