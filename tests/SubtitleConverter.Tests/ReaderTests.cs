@@ -188,6 +188,23 @@ namespace SubtitleConverter.Tests
         }
 
         [Fact]
+        public void HlsMapWithLocalFirstAndMillisecondsUnder100KeepTheirTimes()
+        {
+            using (var dir = new TempFolder())
+            {
+                dir.File("s1.webvtt", "WEBVTT\nX-TIMESTAMP-MAP=LOCAL:00:00:00.000,MPEGTS:900000\n\n00:00:01.000 --> 00:00:02.000\nOne\n");
+                dir.File("s2.webvtt", "WEBVTT\nX-TIMESTAMP-MAP=LOCAL:00:00:00.000,MPEGTS:1440000\n\n00:00:01.080 --> 00:00:02.000\nTwo\n");
+                string playlist = dir.File("a.m3u8", "#EXTM3U\n#EXT-X-TARGETDURATION:6\n#EXTINF:6.0,\ns1.webvtt\n#EXTINF:6.0,\ns2.webvtt\n#EXT-X-ENDLIST\n");
+
+                Subtitle s = new m3u8().Decode(playlist, dir.File("out/merged.webvtt"), "en", 25, false, 0);
+
+                Assert.Equal(2, s.Paragraphs.Count);
+                Assert.Equal("Two", s.Paragraphs[1].properties[0].Text);
+                Assert.Equal(7080, s.Paragraphs[1].StartTime.TotalMilliseconds);
+            }
+        }
+
+        [Fact]
         public void AstTracksCarryTheirHeaderAndEntryAttributes()
         {
             using (var dir = new TempFolder())

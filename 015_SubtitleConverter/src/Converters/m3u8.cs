@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.IO;
+using System.Globalization;
 
 using Dorvorio.SubtitleEdit.Logic;
 using Dorvorio.SubtitleEdit.Logic.SubtitleFormats;
@@ -106,9 +107,9 @@ namespace SubtitleConverter.Converters
                             return null;
                         }
 
-                        // TryParse uses the current culture, so on machines that use a decimal
-                        // comma, "6.0" can fail to parse or be read as another value.
-                        if (!Double.TryParse(FileDurationTokens[1], out dblFileDuration))
+                        // TryParse uses the invariant culture, so "6.0" parses the same on
+                        // every machine.
+                        if (!Double.TryParse(FileDurationTokens[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out dblFileDuration))
                         {
                             // Cannot get filesequence offset from the m3u8 file
                             return null;
@@ -374,7 +375,7 @@ namespace SubtitleConverter.Converters
         /// <summary>
         /// Reads the MPEGTS value on a 90 kHz clock. For example,
         /// "X-TIMESTAMP-MAP=MPEGTS:900000,LOCAL:..." gives 10000 ms. The value is taken from the
-        /// text after the first ':' in the part before the first comma.
+        /// text after the first ':' in the comma-separated part that holds MPEGTS.
         /// </summary>
         private double? GetTimestampOffset(string sLine, int iFileSequence)
         {
@@ -385,7 +386,8 @@ namespace SubtitleConverter.Converters
             }
 
             // Cue in timestamps
-            string[] sTimestampMapTokens = Tokens[0].Split(':');
+            string sMpegTsToken = Tokens.FirstOrDefault(t => t.Contains("MPEGTS")) ?? Tokens[0];
+            string[] sTimestampMapTokens = sMpegTsToken.Split(':');
             if (sTimestampMapTokens.Length < 2)
             {
                 // Incorrect Length
@@ -490,10 +492,10 @@ namespace SubtitleConverter.Converters
 
             TimeCode tcEnd = new TimeCode(iHours, iMinutes, iSeconds, iMilliseconds);
             tcEnd.AddTime(dblTimeStampOffset);
-            // Milliseconds are formatted with D2, so values under 100 print as two digits. For
-            // example, 5 ms prints as "05".
-            return  tcStart.Hours.ToString("D2") + ":" + tcStart.Minutes.ToString("D2") + ":" + tcStart.Seconds.ToString("D2") + "." + tcStart.Milliseconds.ToString("D2") + " --> " +
-                    tcEnd.Hours.ToString("D2") + ":" + tcEnd.Minutes.ToString("D2") + ":" + tcEnd.Seconds.ToString("D2") + "." + tcEnd.Milliseconds.ToString("D2") + sAttributes;
+            // Milliseconds are formatted with D3, so values under 100 print as three digits. For
+            // example, 5 ms prints as "005".
+            return  tcStart.Hours.ToString("D2") + ":" + tcStart.Minutes.ToString("D2") + ":" + tcStart.Seconds.ToString("D2") + "." + tcStart.Milliseconds.ToString("D3") + " --> " +
+                    tcEnd.Hours.ToString("D2") + ":" + tcEnd.Minutes.ToString("D2") + ":" + tcEnd.Seconds.ToString("D2") + "." + tcEnd.Milliseconds.ToString("D3") + sAttributes;
         }
     }
 }
