@@ -167,6 +167,25 @@ namespace SubtitleConverter.Tests
         }
 
         [Fact]
+        public void SonBackgroundColourInParenthesesIsRead()
+        {
+            using (var dir = new TempFolder())
+            {
+                using (var bmp = new Bitmap(8, 4))
+                    bmp.Save(dir.File("t1.tif"), ImageFormat.Tiff);
+                string file = dir.File("a.son",
+                    "BASE_TIME 01:00:00:00\r\n" +
+                    "BG (16 32 48)\r\n" +
+                    "0001 01:00:01:00 01:00:02:00 t1.tif\r\n");
+
+                Subtitle s = new son().Decode(file, dir.File("tmp/x"), 25, false, new SONFrameRateData { SONFrameRate = 25, dropFrame = false });
+
+                Assert.Single(s.Paragraphs);
+                Assert.Equal(Color.FromArgb(16, 32, 48), s.colorKey);
+            }
+        }
+
+        [Fact]
         public void HlsPlaylistJoinsWebVttSegmentsOnOneTimeline()
         {
             using (var dir = new TempFolder())

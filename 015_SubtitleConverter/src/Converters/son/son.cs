@@ -139,13 +139,14 @@ namespace SubtitleConverter.Converters.son
 
         private string TiffToPNG(string sTiffFilename, string sPathToTiffFile, string sTempLocation)
         {
-            Image imOriginal = Image.FromFile(sPathToTiffFile);
-
-            //Clone the image to a bitmap that won't be disposed of - otherwise exceptions throws when
+            using (Image imOriginal = Image.FromFile(sPathToTiffFile))
+            //Clone the image to a bitmap that stays valid while in use - otherwise exceptions throws when
             //trying to access properties
-            Bitmap imIntermediate = new Bitmap(imOriginal, imOriginal.Width, imOriginal.Height);
-            Bitmap imCloned = new Bitmap(imOriginal.Width, imOriginal.Height);
-            Graphics.FromImage(imCloned).DrawImage(imOriginal, 0, 0, imOriginal.Width, imOriginal.Height);
+            using (Bitmap imIntermediate = new Bitmap(imOriginal, imOriginal.Width, imOriginal.Height))
+            using (Bitmap imCloned = new Bitmap(imOriginal.Width, imOriginal.Height))
+            {
+            using (Graphics gfx = Graphics.FromImage(imCloned))
+                gfx.DrawImage(imOriginal, 0, 0, imOriginal.Width, imOriginal.Height);
 
             // The PNG keeps the TIFF's base name, so two entries with the same name in different
             // folders would write to the same file.
@@ -155,6 +156,7 @@ namespace SubtitleConverter.Converters.son
             imCloned.Save(sPNGPath, System.Drawing.Imaging.ImageFormat.Png);
 
             return sPNGPath;
+            }
         }
 
         /// <summary>
@@ -206,11 +208,12 @@ namespace SubtitleConverter.Converters.son
                             r = sParts[i].Substring(1);
                         }
                         g = sParts[i + 1];
-                        b = sParts[i + 2];
+                        b = sParts[i + 2].TrimEnd(')');
 
                         // The red value is read only when the first token starts with "(";
-                        // otherwise it stays null. Any ")" left on the blue token makes Convert
-                        // throw, and the exception aborts the whole file through the outer catch.
+                        // otherwise it stays null. A closing ")" on the blue token is dropped; a
+                        // value that still cannot be converted makes Convert throw, and the
+                        // exception aborts the whole file through the outer catch.
                         m_subtitle.colorKey = Color.FromArgb(Convert.ToInt16(r), Convert.ToInt16(g), Convert.ToInt16(b));
                     }
                 }
