@@ -218,6 +218,7 @@ namespace SubtitleConverter
             _mxfAncilliaryDecrypter.StartInfo.UseShellExecute = false;
             _mxfAncilliaryDecrypter.StartInfo.RedirectStandardOutput = true;
             _mxfAncilliaryDecrypter.Start();
+            _mxfAncilliaryDecrypter.BeginOutputReadLine();
             _mxfAncilliaryDecrypter.WaitForExit();
         }
 
@@ -498,6 +499,7 @@ namespace SubtitleConverter
                                 bContainerFound = false;
                                 bContainerHasLink = false;
                                 bEssenceContainerDataFound = false;
+                                bEssenceStreamFound = false;
                             }
                         }
                     }
