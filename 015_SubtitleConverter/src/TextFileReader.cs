@@ -23,8 +23,8 @@ namespace SubtitleConverter
         }
 
         /// <summary>
-        /// The finalizer is the only place the reader is closed, so the file stays open until
-        /// garbage collection.
+        /// The reader is closed when the end of the file is reached; the finalizer closes it
+        /// if the file was not read to the end.
         /// </summary>
         ~TextFileReader()
         {
@@ -54,7 +54,13 @@ namespace SubtitleConverter
         /// <returns></returns>
         public string ReadNextLine()
         {
-            return m_file.ReadLine();
+            string sLine = m_file.ReadLine();
+            if (sLine == null)
+            {
+                m_file.Close();
+                m_file = StreamReader.Null;
+            }
+            return sLine;
         }
 
 
