@@ -458,7 +458,7 @@ namespace Captions_Decoder
                             // Same carry rule as the header, using the declared packet length. The
                             // bytes left in this chunk are kept and the rest is expected from the
                             // next chunk.
-                            if (intIndex <= iCount - iDataPacketLength - iThreeByteBufferNeeded)
+                            if (intIndex <= iCount - iDataPacketLength + iThreeByteBufferNeeded)
                             {
                                 Buffer.BlockCopy(abtOriginalFileBuffer, intIndex, abtCCData, intBufLocation, iDataPacketLength - iThreeByteBufferNeeded);
                                 intIndex = intIndex + iDataPacketLength - iThreeByteBufferNeeded;
@@ -506,6 +506,7 @@ namespace Captions_Decoder
                                     iThreeByteBufferNeeded);
                                 intIndex = intIndex + iThreeByteBufferNeeded;
                                 intBufLocation = intBufLocation + iThreeByteBufferNeeded;
+                                iThreeByteBufferNeeded = intBufLocation;
                             }
                         }
                         #endregion
