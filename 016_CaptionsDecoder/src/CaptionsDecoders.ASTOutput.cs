@@ -152,6 +152,8 @@ namespace Captions_Decoder
 
                                             stringBuilder.Append(sData);
 
+                                            iRolledUpBufferCount = rolledUpTextBuffer[iLoop1, iIndex].Count;
+
                                             // For each expired line, the rolled-up rows still held
                                             // in the buffer are written again with the same
                                             // timing, so every row visible on screen gets the same
@@ -942,7 +944,7 @@ namespace Captions_Decoder
                     var item = listMergedTextToReplace[i];
 
                     // The first piece sets the text. The last piece is appended with trailing
-                    // spaces trimmed. A middle piece replaces the text outright.
+                    // spaces trimmed. A middle piece is appended as is.
                     if (i == 0)
                     {
                         newAstProperties[textPositions.Key].Text = item.originalText;
@@ -954,7 +956,7 @@ namespace Captions_Decoder
                     }
                     else
                     {
-                        newAstProperties[textPositions.Key].Text = item.originalText;
+                        newAstProperties[textPositions.Key].Text += item.originalText;
                     }
                 }
             }
