@@ -286,15 +286,15 @@ namespace Captions_Decoder
 			}
 			catch (ArgumentException ae)
 			{
-
+				throw;
 			}
 			catch (OverflowException oe)
 			{
-
+				throw;
 			}
 			catch (Exception ce)
 			{
-
+				throw;
 			}
 		}
 
@@ -872,8 +872,10 @@ namespace Captions_Decoder
 										break;
 
 									case MPEGElementaryReadStage.SCTE20CDPCOUNT:
-										cc_count708 = packetbuffer[dataIndex++] >> 3;
-										var iBits = (NUM_BITS_IN_SCTE20_CC_BLOCK * cc_count708) + 5;
+										// dataIndex is on the vbi_data_flag byte (0x81); the next byte
+										// holds cc_count in its top five bits and is kept whole.
+										cc_count708 = packetbuffer[++dataIndex];
+										var iBits = (NUM_BITS_IN_SCTE20_CC_BLOCK * (cc_count708 >> 3)) + 5;
 										// This converts the bit count to whole bytes, rounding up.
 										// One is subtracted because the count byte has already
 										// been consumed.
@@ -979,6 +981,7 @@ namespace Captions_Decoder
 			}
 			catch (System.Exception e)
 			{
+				throw;
 			}
 
 			return cdpList;
@@ -1018,6 +1021,19 @@ namespace Captions_Decoder
 
 				currentIPFrameCCList.Add(vCCPacket);
 				m_iCurrentFrame++;
+			}
+
+			currentIPFrameCCList = currentIPFrameCCList.OrderBy(o => o.SequenceNumber).ToList();
+			foreach (var vCCPacket2 in currentIPFrameCCList)
+			{
+				if ((((iOptions & 0x01) == 0x01)) && (vCCPacket2.SCTE128CTP != null))
+				{
+					ProcessCCDataPacket(vCCPacket2.SCTE128CTP);
+				}
+				if ((((iOptions & 0x02) == 0x02)) && (vCCPacket2.SCTE20CTP != null))
+				{
+					ProcessCCDataPacketSCTE20(vCCPacket2.SCTE20CTP);
+				}
 			}
 		}
 	}

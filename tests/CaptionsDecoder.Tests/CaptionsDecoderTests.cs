@@ -72,6 +72,21 @@ namespace CaptionsDecoder.Tests
         }
 
         [Fact]
+        public void CaptionsInTheLastGroupOfPicturesAreDecoded()
+        {
+            var pairs = Streams.HelloPairs().Take(9).Concat(Streams.HelloPairs().Skip(36).Take(6)).ToList();
+            string output = Run("onegop.m2v", Streams.ElementaryStreamOneGroup(pairs), 2);
+            Assert.Contains("Text=HELLO", File.ReadAllLines(Path.Combine(output, "608CC0Field1.ast")));
+        }
+
+        [Fact]
+        public void Scte20CaptionsAreDecoded()
+        {
+            string output = Run("scte20.m2v", Streams.Scte20ElementaryStream(Streams.HelloPairs()), 2);
+            Assert.Contains("Text=HELLO", File.ReadAllLines(Path.Combine(output, "608CCSD20.ast")));
+        }
+
+        [Fact]
         public void GxfAncillaryCdpsAreDecoded()
         {
             AssertHello(Run("cc.gxf", Streams.Gxf(Streams.HelloPairs()), 3));

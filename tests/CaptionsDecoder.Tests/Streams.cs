@@ -74,6 +74,51 @@ namespace CaptionsDecoder.Tests
             return ms.ToArray();
         }
 
+        /// <summary>
+        /// One group only: an I picture, then P pictures with temporal references 1, 2, ... (at
+        /// most 20 pictures). No later picture closes the group.
+        /// </summary>
+        public static byte[] ElementaryStreamOneGroup(List<byte[]> pairs)
+        {
+            var ms = new MemoryStream();
+            for (int i = 0; i < pairs.Count; i++)
+            {
+                byte[] header = { 0, 0, 1, 0, (byte)(i >> 2), (byte)(((i & 3) << 6) | ((i == 0 ? 1 : 2) << 3)), 0xFF, 0xF8 };
+                var picture = header.Concat(UserData(pairs[i])).ToArray();
+                ms.Write(picture, 0, picture.Length);
+            }
+            return ms.ToArray();
+        }
+
+        /// <summary>
+        /// SCTE 20 picture user data (03 81, then cc_count 3) with two field-1 pairs per picture
+        /// and a field-2 pair between them, as with 3:2 pulldown; caption bytes are sent least
+        /// significant bit first. Every picture is an I picture.
+        /// </summary>
+        public static byte[] Scte20ElementaryStream(List<byte[]> pairs)
+        {
+            var ms = new MemoryStream();
+            var all = pairs.Concat(new[] { P(0x80, 0x80), P(0x80, 0x80) }).ToList();
+            for (int n = 0; n + 1 < all.Count; n += 2)
+            {
+                var bits = new StringBuilder("00011");
+                foreach (var block in new[] { Tuple.Create("01", all[n]), Tuple.Create("10", P(0x80, 0x80)), Tuple.Create("01", all[n + 1]) })
+                {
+                    bits.Append("00" + block.Item1 + "01011");
+                    foreach (byte b in new[] { Parity(block.Item2[0]), Parity(block.Item2[1]) })
+                        for (int i = 0; i < 8; i++) bits.Append((b >> i) & 1);
+                    bits.Append('1');
+                }
+                while (bits.Length % 8 != 0) bits.Append('0');
+                var data = new List<byte> { 0, 0, 1, 0xB2, 0x03, 0x81 };
+                for (int i = 0; i < bits.Length; i += 8)
+                    data.Add(Convert.ToByte(bits.ToString(i, 8), 2));
+                var picture = PictureHeader.Concat(data).Concat(new byte[] { 0xFF }).ToArray();
+                ms.Write(picture, 0, picture.Length);
+            }
+            return ms.ToArray();
+        }
+
         /// <summary>A SMPTE 334-2 CDP at 29.97 fps with cc_data and the service-active flag.</summary>
         public static byte[] Cdp(byte[] triples, int sequence)
         {
