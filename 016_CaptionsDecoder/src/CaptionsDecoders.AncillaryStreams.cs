@@ -299,6 +299,12 @@ namespace Captions_Decoder
                                             cdp_buffer[0] = Cdp_HeaderId_b0;
                                             cdp_buffer[1] = Cdp_HeaderId_b1;
                                         }
+                                        else if (iCDPLength < 2)
+                                        {
+                                            iBufferIndex += 1;
+                                            m_stage = Stage.NONE;
+                                            iCDPLength = -1;
+                                        }
                                     }
                                     // Copies as much of the CDP body as this read holds;
                                     // iPacketIndex counts body bytes after the two header bytes.
@@ -334,6 +340,7 @@ namespace Captions_Decoder
                                             // length byte is skipped and the search starts again.
                                             iBufferIndex += 1;
                                             m_stage = Stage.NONE;
+                                            iCDPLength = -1;
                                         }
                                     }
                                 }
@@ -418,8 +425,8 @@ namespace Captions_Decoder
                     {
                         lReadBytes += iRetVal;
 
-                        // Percentage read thus far of the source file.
-                        double readPercentage = (double)lReadBytes / (double)filesize * 100;
+                        // Percentage of the source file read before this read.
+                        double readPercentage = (double)(lReadBytes - iRetVal) / (double)filesize * 100;
 
                         // maximum percertage search already exceeded, jump out...
                         if ((int)readPercentage >= iMaxFilePercentToSearch)
@@ -438,6 +445,12 @@ namespace Captions_Decoder
                                     {
                                         cdp_buffer[0] = Cdp_HeaderId_b0;
                                         cdp_buffer[1] = Cdp_HeaderId_b1;
+                                    }
+                                    else if (iCDPLength < 2)
+                                    {
+                                        iBufferIndex += 1;
+                                        m_stage = Stage.NONE;
+                                        iCDPLength = -1;
                                     }
                                 }
                                 if (iPacketIndex < iCDPLength - 2)
@@ -467,6 +480,7 @@ namespace Captions_Decoder
                                     {
                                         iBufferIndex += 1;
                                         m_stage = Stage.NONE;
+                                        iCDPLength = -1;
                                     }
                                 }
                             }
@@ -779,7 +793,12 @@ namespace Captions_Decoder
                                     break;
 
                                 case GXFStage.FIND610101:
-                                    if (buffer[iBufferIndex + 4] == 0x61 && buffer[iBufferIndex + 5] == 0x01 && buffer[iBufferIndex + 6] == 0x01 && buffer[iBufferIndex + 7] == 0x01)
+                                    if (iBufferIndex + 7 >= iRetVal)
+                                    {
+                                        stage = GXFStage.FIND_PAYLOAD;
+                                        iBufferIndex = iRetVal;
+                                    }
+                                    else if (buffer[iBufferIndex + 4] == 0x61 && buffer[iBufferIndex + 5] == 0x01 && buffer[iBufferIndex + 6] == 0x01 && buffer[iBufferIndex + 7] == 0x01)
                                     {
                                         stage = GXFStage.FIND9669;
                                         iBufferIndex += 4;
@@ -815,6 +834,11 @@ namespace Captions_Decoder
                                             cdp_buffer[1] = Cdp_HeaderId_b1;
                                             cdp_buffer[2] = Cdp_HeaderId_b2;
                                             cdp_buffer[3] = Cdp_HeaderId_b3;
+                                        }
+                                        else if (iCDPLength < 4)
+                                        {
+                                            stage = GXFStage.FIND_PAYLOAD;
+                                            iCDPLength = -1;
                                         }
                                     }
                                     else if (iPacketIndex < iCDPLength - 4)
