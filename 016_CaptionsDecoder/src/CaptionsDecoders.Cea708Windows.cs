@@ -190,10 +190,9 @@ namespace Captions_Decoder
 
                 foreach (ASTSubtitleProperty subtitleProperty in win.subtitleProperties708)
                 {
-                    // Begin times are cleared so the entries pick up a begin time again when they
-                    // are later flushed. FlushWindowText then falls back to the first entry's
-                    // begin time.
-                    subtitleProperty.BeginTime = null;
+                    // Begin times are set to the moment the window is shown, so the entries are
+                    // timed from when they appear on screen.
+                    subtitleProperty.BeginTime = ConvertFrameToTime(m_iCurrentFrame);
                     AddToRealTimeSubtitles(subtitleProperty);
                 }
                 win.BeginTime = ConvertFrameToTime(m_iCurrentFrame);
@@ -1016,6 +1015,7 @@ namespace Captions_Decoder
                 while (iCharIndex > -1 && win.Text[iCharIndex] == '>')
                 {
                     iCharIndex--;
+                    bTagStartFound = false;
                     for (; iCharIndex > -1 && !bTagStartFound; iCharIndex--)
                     {
                         if (win.Text[iCharIndex] == '<')
@@ -1067,7 +1067,7 @@ namespace Captions_Decoder
                     {
                         if (subFlushProperty.EndTime == null || subFlushProperty.EndTime == "-1")
                         {
-                            int iFrame = (int)VideoMaths.ConvertTimeToFrames(subtitleProperty.BeginTime, m_dblFramRate);
+                            int iFrame = m_iCurrentFrame;
                             // The previous item ends one frame after the new one begins, so
                             // neighbouring items touch and leave no gap.
                             subFlushProperty.EndTime = ConvertFrameToTime(iFrame + 1);
