@@ -403,9 +403,9 @@ namespace Captions_Decoder
                 astSubtitleProperty.BeginTime = this.ConvertFrameToTime(this.m_iCurrentFrame);
             }
 
-            // This checks the field-1 mode array for both fields. In roll-up mode, a non-blank
+            // This checks the mode array of the given field. In roll-up mode, a non-blank
             // line is shown at once, marked incomplete, before it has an end time.
-            if ((this.m_captionMode608Field1[iChannel] == CaptioningMode608.ROLL_UP) && (astSubtitleProperty.Text != null) && (astSubtitleProperty.Text.Trim() != ""))
+            if (((iField == 1 ? this.m_captionMode608Field1 : this.m_captionMode608Field2)[iChannel] == CaptioningMode608.ROLL_UP) && (astSubtitleProperty.Text != null) && (astSubtitleProperty.Text.Trim() != ""))
             {
                 astSubtitleProperty.ID = i608SubtitleID++;
                 astSubtitleProperty.InComplete = true;
@@ -428,7 +428,7 @@ namespace Captions_Decoder
                 else
                 {
                     prop.BeginTime = astSubtitleProperty.BeginTime;
-                    if ((this.m_captionMode608Field1[iChannel] == CaptioningMode608.ROLL_UP) && (prop.Text != null) && (prop.Text.Trim() != ""))
+                    if (((iField == 1 ? this.m_captionMode608Field1 : this.m_captionMode608Field2)[iChannel] == CaptioningMode608.ROLL_UP) && (prop.Text != null) && (prop.Text.Trim() != ""))
                     {
                         prop.ID = i608SubtitleID++;
                         if (!m_bPreProcess)
@@ -888,8 +888,8 @@ namespace Captions_Decoder
                     return;
                 }
 
-                // The mode is always read from field 1, even when ccType is field 2.
-                if (m_captionMode608Field1[iChannel] == CaptioningMode608.PAINT_ON)
+                // The mode is read from the field given by ccType.
+                if ((ccType == CC_TYPE.NTSC_CC_FIELD1 ? m_captionMode608Field1 : m_captionMode608Field2)[iChannel] == CaptioningMode608.PAINT_ON)
                 {
                     s = new StringBuilder(HandleDoubleChars(s608SubtitleText_FieldPaintOn[iChannel], sChars[iChar]));
                 }
