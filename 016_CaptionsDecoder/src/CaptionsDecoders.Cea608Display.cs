@@ -62,10 +62,11 @@ namespace Captions_Decoder
                     }
                     else
                     {
-                        // Only field 1 records the paint-on mode in its per-channel mode array;
-                        // field 2 sets just the property's DisplayFormat.
+                        // Field 2 records the paint-on mode in its per-channel mode array, as
+                        // field 1 does.
                         if (ccType == CC_TYPE.NTSC_CC_FIELD2)
                         {
+                            m_captionMode608Field2[GetCurrentChannel()] = CaptioningMode608.PAINT_ON;
                             if (currentSubtitleProperty608_Field2[GetCurrentChannel()].BeginTime == null || currentSubtitleProperty608_Field2[GetCurrentChannel()].BeginTime == "-1")
                             {
                                 currentSubtitleProperty608_Field2[GetCurrentChannel()].BeginTime = ConvertFrameToTime(m_iCurrentFrame);
@@ -737,7 +738,7 @@ namespace Captions_Decoder
                                 AppendSubtitleText(ccType, "<i>");
                             piNumItalicChanges[iChannel]++;
                         }
-                        else
+                        else if (piNumItalicChanges[iChannel] > 0)
                         {
                             piNumItalicChanges[iChannel]--;
                             if (piNumItalicChanges[iChannel] == 0)
@@ -749,7 +750,7 @@ namespace Captions_Decoder
                                 AppendSubtitleText(ccType, "<ul>");
                             piNumUnderlineChanges[iChannel]++;
                         }
-                        else
+                        else if (piNumUnderlineChanges[iChannel] > 0)
                         {
                             piNumUnderlineChanges[iChannel]--;
                             if (piNumUnderlineChanges[iChannel] == 0)
@@ -778,18 +779,20 @@ namespace Captions_Decoder
         /// </summary>
         bool PreviousCharCausesDoubleTab(CC_TYPE ccType)
         {
-            string[] sPaintOn = m_s608SubtitleText_Field1PopOn;
+            string[] sPaintOn = m_s608SubtitleText_Field1PaintOn;
             string[] sPopOn = m_s608SubtitleText_Field1PopOn;
+            CaptioningMode608[] captionMode608 = m_captionMode608Field1;
             if (ccType == CC_TYPE.NTSC_CC_FIELD2)
             {
-                sPaintOn = m_s608SubtitleText_Field2PopOn;
+                sPaintOn = m_s608SubtitleText_Field2PaintOn;
                 sPopOn = m_s608SubtitleText_Field2PopOn;
+                captionMode608 = m_captionMode608Field2;
             }
             string sPrev = null;
-            if (m_captionMode608Field2[GetCurrentChannel()] == CaptioningMode608.PAINT_ON)
-                sPrev = sPopOn[GetCurrentChannel()];
-            else
+            if (captionMode608[GetCurrentChannel()] == CaptioningMode608.PAINT_ON)
                 sPrev = sPaintOn[GetCurrentChannel()];
+            else
+                sPrev = sPopOn[GetCurrentChannel()];
             // double-tab will cause a space character that is not on a cell boundary (i.e. char 
             // before the space char is not a space char) - ignore this
             if ((null != sPrev) && (sPrev.Length > 0) && (sPrev[sPrev.Length - 1] == ' ') &&
@@ -805,13 +808,15 @@ namespace Captions_Decoder
         void AppendSubtitleText(CC_TYPE ccType, string sStringToAppend)
         {
             string[] sPopOn = m_s608SubtitleText_Field1PopOn;
-            string[] sPaintOn = m_s608SubtitleText_Field1PopOn;
+            string[] sPaintOn = m_s608SubtitleText_Field1PaintOn;
+            CaptioningMode608[] captionMode608 = m_captionMode608Field1;
             if (ccType == CC_TYPE.NTSC_CC_FIELD2)
             {
                 sPopOn = m_s608SubtitleText_Field2PopOn;
-                sPaintOn = m_s608SubtitleText_Field2PopOn;
+                sPaintOn = m_s608SubtitleText_Field2PaintOn;
+                captionMode608 = m_captionMode608Field2;
             }
-            if (m_captionMode608Field2[GetCurrentChannel()] == CaptioningMode608.PAINT_ON)
+            if (captionMode608[GetCurrentChannel()] == CaptioningMode608.PAINT_ON)
                 sPaintOn[GetCurrentChannel()] += sStringToAppend;
             else
                 sPopOn[GetCurrentChannel()] += sStringToAppend;
