@@ -117,7 +117,7 @@ namespace Captions_Decoder
             {
                 iRow = iRollUpRows - 1;
             }
-            if (m_captionMode608Field1[GetCurrentChannel()] == CaptioningMode608.ROLL && iRow == currentSubtitleProperty[GetCurrentChannel()].Y)//417
+            if (capMode608[GetCurrentChannel()] == CaptioningMode608.ROLL && iRow == currentSubtitleProperty[GetCurrentChannel()].Y)//417
             {
                 return;
             }
@@ -713,7 +713,7 @@ namespace Captions_Decoder
 
             List<ASTSubtitleProperty> properties = ast608Sub[iChannel].properties;
             int iIndex = properties.Count - 1;
-            if (m_captionMode608Field1[GetCurrentChannel()] == CaptioningMode608.PAINT_ON)
+            if (captionMode[iChannel] == CaptioningMode608.PAINT_ON)
             {
                 bool bReachedEnd = false;
                 // This walks back over consecutive still-open roll-up entries and re-shows them
@@ -1084,7 +1084,7 @@ namespace Captions_Decoder
             {
                 set
                 {
-                    GetCurrentSubtitleProperty().YExtent = value;
+                    GetCurrentSubtitleProperty().XExtent = value;
                 } // 15518
             }
             public int YExtent
