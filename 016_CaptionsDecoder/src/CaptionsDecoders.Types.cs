@@ -108,12 +108,12 @@ namespace Captions_Decoder
             }
 
             /// <summary>
-            /// Shifts every stored subtitle property up by the screen position of row iNumRows.
-            /// That position includes the window's anchor offset, not only the row height.
+            /// Shifts every stored subtitle property up by the height of iNumRows rows.
+            /// Each row is 1/16 of the screen height, and the window's anchor offset is not added.
             /// </summary>
             public void MoveSubtitlesUpRow(int iNumRows)
             {
-                int diff = CalculateDisplayRowNum(iNumRows);
+                int diff = (int)((iNumRows / 16d) * 100);
                 foreach (var ast in subtitleProperties708)
                 {
                     ast.Y -= diff;
