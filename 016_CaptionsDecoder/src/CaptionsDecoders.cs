@@ -428,10 +428,9 @@ namespace Captions_Decoder
                     i = 0;
                     while (i < iRead)
                     {
-                        // The check uses BUF_SIZE rather than iRead, so near the end of a short
-                        // final read the marker test and the CDP copy can look at bytes left over
-                        // from the previous read.
-                        if (i < BUF_SIZE - 6) // need at least 6 chars in buffer
+                        // The check uses iRead, so the marker test and the CDP copy look only at
+                        // bytes from the current read.
+                        if (i < iRead - 6) // need at least 6 chars in buffer
                         {
                             // CDP data (GA94)
                             if ((buf[i] == 71) && (buf[i + 1] == 65) && (buf[i + 2] == 57) && (buf[i + 3] == 52))
@@ -457,7 +456,7 @@ namespace Captions_Decoder
 
                                     i++;
 
-                                    if (process_cc_data_flag)
+                                    if (process_cc_data_flag && (i + ccount * 3 <= iRead))
                                     {
                                         cdpBuf = new byte[ccount * 3];
                                         // Blockcopy use number bytes NOT count of array units
@@ -531,6 +530,7 @@ namespace Captions_Decoder
                     byte[] sequenceNALTest = new byte[65536];
                     int iSequenceNALTestCount = 0;
                     int cdpPacketIndex = 0;
+                    int cdpCount = 0;
                     while ((iRead = sr.Read(buf, 0, buf.Length)) > 0)
                     {
                         iTotalBytesRead += iRead;
@@ -539,7 +539,6 @@ namespace Captions_Decoder
                             iProgress = (int)((double)iTotalBytesRead / iFileSizeBytes * 100);
                             Console.WriteLine("Packet decoding=" + iProgress + "%");
                         }
-                        int cdpCount = 0;
                         int i = 0;
                         int lenToRead = Math.Min(BUF_SIZE, iRead);
                         while (i < lenToRead)
