@@ -90,7 +90,7 @@ namespace Captions_Decoder
             }
             catch (Exception)
             {
-                sr = null;
+                return null;
             }
 
             if (sr != null)
@@ -149,7 +149,7 @@ namespace Captions_Decoder
                     }
                     else
                     {
-                        sOutputFolder = sTempFolder;
+                        sOutputFolder = Path.Combine(sTempFolder, Path.GetRandomFileName());
                     }
 
                     // The decoder output is written to temporary AST files and read back, so that
@@ -310,8 +310,9 @@ namespace Captions_Decoder
                         }
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    m_subtitle.Errors.Add("The file '" + sFilename + "' could not be decoded: " + ex.Message);
                 }
             }
 

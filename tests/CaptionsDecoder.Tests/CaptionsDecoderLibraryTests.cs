@@ -74,6 +74,22 @@ namespace CaptionsDecoder.Tests
             Assert.Equal("kept", File.ReadAllText(keep));
         }
 
+        [Fact]
+        public void SccDecodeLeavesTheGivenTempFolderAndItsFiles()
+        {
+            string scc = Path.Combine(dir, "sidecar.scc");
+            File.WriteAllText(scc, "Scenarist_SCC V1.0\r\n\r\n00:00:01:00\t9420 9420 94d0 94d0 c845 4c4c 4f80 942f 942f\r\n\r\n00:00:03:00\t942c 942c\r\n\r\n");
+            string temp = Path.Combine(dir, "work", "temp");
+            string other = Path.Combine(temp, "other.txt");
+            File.WriteAllText(other, "kept");
+
+            var subtitle = new Captions_Decoder.ScenaristClosedCaption().Decode(temp, scc,
+                new Captions_Decoder.ScenaristClosedCaption.SCCFrameRateData { SCCFrameRate = 29.97, dropFrame = false });
+
+            Assert.Contains(subtitle.Paragraphs, p => p.Text.Contains("HELLO"));
+            Assert.True(File.Exists(other));
+        }
+
         /// <summary>
         /// The library runs mediainfo from its start folder as mediainfo.exe; here that is
         /// Debian's mediainfo under that name.
