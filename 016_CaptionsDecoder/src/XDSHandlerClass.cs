@@ -87,8 +87,8 @@ namespace Captions_Decoder
         private byte[] bXDSFutureProgramAspectRatio = { 0x03, 0x09 };
         private byte[] bXDSCurrentCompositePacket1 = { 0x01, 0x0c };
         private byte[] bXDSFutureCompositePacket1 = { 0x03, 0x0c };
-        private byte[] bXDSCurrentCompositePacket2 = { 0x01, 0x0c };
-        private byte[] bXDSFutureCompositePacket2 = { 0x03, 0x0c };
+        private byte[] bXDSCurrentCompositePacket2 = { 0x01, 0x0d };
+        private byte[] bXDSFutureCompositePacket2 = { 0x03, 0x0d };
         private byte[] bXDSNetworkName = { 0x05, 0x01 };
         private byte[] bXDSCallLetters = { 0x05, 0x02 };
         private byte[] bXDSTapeDelay = { 0x05, 0x03 };
@@ -112,8 +112,8 @@ namespace Captions_Decoder
 
         /// <summary>
         /// Sets the position to the start of a packet and fills the lookup tables. Only the types
-        /// given an entry in dictXDSTypes here can be recognised by ProcessXDS; the other byte-pair
-        /// fields are not put into the table.
+        /// given an entry in dictXDSTypes here can be recognised by ProcessXDS; every byte-pair
+        /// field is put into the table.
         /// </summary>
         public XDSHandlerClass()
         {
@@ -132,6 +132,30 @@ namespace Captions_Decoder
             dictXDSTypes[XDS_TYPE.XDSFutureProgramRating] = bXDSFutureProgramRating;
             dictXDSTypes[XDS_TYPE.XDSCurrentCopyGenerationManagementSystem] = bXDSCurrentCopyGenerationManagementSystem;
             dictXDSTypes[XDS_TYPE.XDSFutureCopyGenerationManagementSystem] = bXDSFutureCopyGenerationManagementSystem;
+            dictXDSTypes[XDS_TYPE.XDSCurrentAudioStreams] = bXDSCurrentAudioStreams;
+            dictXDSTypes[XDS_TYPE.XDSFutureAudioStreams] = bXDSFutureAudioStreams;
+            dictXDSTypes[XDS_TYPE.XDSCurrentCaptionStreams] = bXDSCurrentCaptionStreams;
+            dictXDSTypes[XDS_TYPE.XDSFutureCaptionStreams] = bXDSFutureCaptionStreams;
+            dictXDSTypes[XDS_TYPE.XDSCurrentProgramAspectRatio] = bXDSCurrentProgramAspectRatio;
+            dictXDSTypes[XDS_TYPE.XDSFutureProgramAspectRatio] = bXDSFutureProgramAspectRatio;
+            dictXDSTypes[XDS_TYPE.XDSCurrentCompositePacket1] = bXDSCurrentCompositePacket1;
+            dictXDSTypes[XDS_TYPE.XDSFutureCompositePacket1] = bXDSFutureCompositePacket1;
+            dictXDSTypes[XDS_TYPE.XDSCurrentCompositePacket2] = bXDSCurrentCompositePacket2;
+            dictXDSTypes[XDS_TYPE.XDSFutureCompositePacket2] = bXDSFutureCompositePacket2;
+            dictXDSTypes[XDS_TYPE.XDSNetworkName] = bXDSNetworkName;
+            dictXDSTypes[XDS_TYPE.XDSCallLetters] = bXDSCallLetters;
+            dictXDSTypes[XDS_TYPE.XDSTapeDelay] = bXDSTapeDelay;
+            dictXDSTypes[XDS_TYPE.XDSTransmissionSignalIdentifier] = bXDSTransmissionSignalIdentifier;
+            dictXDSTypes[XDS_TYPE.XDSTimeOfDay] = bXDSTimeOfDay;
+            dictXDSTypes[XDS_TYPE.XDSImpulseCaptureID] = bXDSImpulseCaptureID;
+            dictXDSTypes[XDS_TYPE.XDSSupplementalDataLocation] = bXDSSupplementalDataLocation;
+            dictXDSTypes[XDS_TYPE.XDSLocalTimeZone] = bXDSLocalTimeZone;
+            dictXDSTypes[XDS_TYPE.XDSOutOfBandChannel] = bXDSOutOfBandChannel;
+            dictXDSTypes[XDS_TYPE.XDSChannelMapPointer] = bXDSChannelMapPointer;
+            dictXDSTypes[XDS_TYPE.XDSChannelMapHeader] = bXDSChannelMapHeader;
+            dictXDSTypes[XDS_TYPE.XDSChannelMapPacket] = bXDSChannelMapPacket;
+            dictXDSTypes[XDS_TYPE.XDSNationalWeatherServiceBulletin] = bXDSNationalWeatherServiceBulletin;
+            dictXDSTypes[XDS_TYPE.XDSNationalWeatherServiceMessage] = bXDSNationalWeatherServiceMessage;
 
             dictProgramTypes[0x20] = "Education";
             dictProgramTypes[0x21] = "Entertainment";
@@ -720,7 +744,7 @@ namespace Captions_Decoder
         }
 
         /// <summary>
-        /// Builds a 3-bit code from bits 6, 4 and 3, in that order of weight. Example: 0x18 sets
+        /// Builds a 3-bit code from bits 5, 4 and 3, in that order of weight. Example: 0x18 sets
         /// bits 3 and 4, which gives French. All eight combinations have a branch, so the final
         /// null is not reached.
         /// </summary>
@@ -728,7 +752,7 @@ namespace Captions_Decoder
         {
             bool b1 = Helper.IsBitSet(byte1, 3);
             bool b2 = Helper.IsBitSet(byte1, 4);
-            bool b3 = Helper.IsBitSet(byte1, 6);
+            bool b3 = Helper.IsBitSet(byte1, 5);
 
             if (!b3 && !b2 && !b1)
             {
@@ -1491,7 +1515,7 @@ namespace Captions_Decoder
                                 // carry type codes, with byte2 of the pair at 6 holding the
                                 // rating. Byte numbers 8 to 10 carry length, and 12 onward carry
                                 // the name.
-                                XDSText.Append(GetProgramType(byte1, byte2, iXDSByteNumber-0x02,true));
+                                XDSText.Append(GetProgramType(byte1, byte2, iXDSByteNumber-0x02,iXDSByteNumber == 0x06));
                                 if (iXDSByteNumber == 0x06)
                                 {
                                     XDSText.Append(GetMPAProgramRating(byte2));
@@ -1526,7 +1550,7 @@ namespace Captions_Decoder
                             }
                             else if (iXDSByteNumber > 0x01 && iXDSByteNumber < 0x08)
                             {
-                                XDSText.Append(GetProgramType(byte1, byte2, iXDSByteNumber - 0x02,true));
+                                XDSText.Append(GetProgramType(byte1, byte2, iXDSByteNumber - 0x02,iXDSByteNumber == 0x06));
                                 if (iXDSByteNumber == 0x06)
                                 {
                                     XDSText.Append(GetMPAProgramRating(byte2));

@@ -101,4 +101,19 @@ namespace CaptionsDecoder.Tests
             Assert.DoesNotContain(files.SelectMany(File.ReadAllLines), l => l.StartsWith("Text="));
         }
     }
+
+    /// <summary>XDS packets as the 608 decoder hands them over, one byte pair at a time.</summary>
+    public class XDSHandlerTests
+    {
+        [Fact]
+        public void AudioStreamsPacketGivesTheLanguages()
+        {
+            var xds = new Captions_Decoder.XDSHandlerClass();
+            xds.ProcessXDS(0x01, 0x06);
+            xds.ProcessXDS(0x21, 0x13);
+
+            Assert.Contains("Main Audio : Type = Mono Language = German", xds.XDSText.ToString());
+            Assert.Contains("Second Audio : Type = Non-program Audio Language = Spanish", xds.XDSText.ToString());
+        }
+    }
 }
