@@ -243,7 +243,16 @@ namespace IXVELIO.Certificates
                     throw new FormatException("DEK information is invalid or truncated.");
             }
 
-            return null;
+            return _decodeRsaPrivateKey(body);
+        }
+
+        private static byte[] _padInt(byte[] value, int length)
+        {
+            if (value.Length >= length)
+                return value;
+            var padded = new byte[length];
+            Array.Copy(value, 0, padded, length - value.Length, value.Length);
+            return padded;
         }
 
         private static Func<BinaryReader, byte[]> _readInt = r =>
@@ -338,16 +347,17 @@ namespace IXVELIO.Certificates
                     byte[] IQ = _readInt(reader);
 
                     var provider = new RSACryptoServiceProvider();
+                    var half = (MODULUS.Length + 1) / 2;
                     var paras = new RSAParameters()
                     {
                         Modulus = MODULUS,
                         Exponent = E,
-                        D = D,
-                        P = P,
-                        Q = Q,
-                        DP = DP,
-                        DQ = DQ,
-                        InverseQ = IQ
+                        D = _padInt(D, MODULUS.Length),
+                        P = _padInt(P, half),
+                        Q = _padInt(Q, half),
+                        DP = _padInt(DP, half),
+                        DQ = _padInt(DQ, half),
+                        InverseQ = _padInt(IQ, half)
                     };
 
                     provider.ImportParameters(paras);
