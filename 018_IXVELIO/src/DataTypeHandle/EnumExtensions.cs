@@ -11,12 +11,12 @@ namespace IXVELIO.DataTypeHandle
     public static class EnumExtensions
     {
         /// <summary>
-        /// Holds a value widened to 64 bits. For long or ulong underlying types it is stored as
+        /// Holds a value widened to 64 bits. For uint or ulong underlying types it is stored as
         /// unsigned and for every other type as signed, so the OR in SetFlag never overflows.
         /// </summary>
         private sealed class _Value
         {
-            private static readonly Type _UInt32 = typeof(long);
+            private static readonly Type _UInt32 = typeof(uint);
 
             private static readonly Type _UInt64 = typeof(ulong);
 
