@@ -58,8 +58,8 @@ namespace IXVELIO.DataTypeHandle
 
             foreach (var dt in self)
             {
-                // Renames the key column inside the caller's table, so each input table is changed
-                // permanently.
+                // Renames the key column inside the caller's table for the join; the original name
+                // is put back once the rows are copied.
                 dt.Columns[joinColumnName].ColumnName = columnNameForDuplicate;
 
                 var newDt = targetDt.Clone();
@@ -75,6 +75,8 @@ namespace IXVELIO.DataTypeHandle
                 {
                     newDt.Rows.Add(newRow);
                 }
+
+                dt.Columns[columnNameForDuplicate].ColumnName = joinColumnName;
 
                 // After removal only targetDt's key column stays, so the next join can use it
                 // again.
