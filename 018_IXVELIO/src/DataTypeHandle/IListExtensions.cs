@@ -165,7 +165,7 @@ namespace IXVELIO.DataTypeHandle
 					// target 0 and is also left, keeping the block together.
 					if (lastBlockIndex != null && lastBlockIndex == targetIndex)
 					{
-						lastBlockIndex = null;
+						lastBlockIndex = itemIndex;
 					}
 					else
 					{
