@@ -112,9 +112,9 @@ namespace IXVELIO.DataTypeHandle
                 return null;
             }
 
-            // Throws on a flags combination or an undefined value, because GetField returns null
+            // A flags combination or an undefined value gives null, because GetField returns null
             // for a name that is not a member.
-            var attribute = value.GetType().GetField(value.ToString()).GetCustomAttributes(typeof(DescriptionAttribute), true).FirstOrDefault() as DescriptionAttribute;
+            var attribute = value.GetType().GetField(value.ToString())?.GetCustomAttributes(typeof(DescriptionAttribute), true).FirstOrDefault() as DescriptionAttribute;
 
             if (attribute == null)
             {

@@ -1,6 +1,7 @@
 using Newtonsoft.Json;
 using System;
 using System.Collections;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -66,10 +67,10 @@ namespace IXVELIO.DataTypeHandle
         public static IEnumerable<PropertiesPair> GetPropertiesByAttribute<T>(this object obj,
             BindingFlags bindingFlags = BindingFlags.Public | BindingFlags.Instance, bool recursive = false)
         {
-            // Each value is read from the root obj, so a property found on a nested object during
-            // a recursive walk can fail or read the wrong instance. The result is a list, so
+            // Each value is read from the object that owns the property, including nested objects
+            // during a recursive walk. The result is a list, so
             // reflection runs at call time.
-            return GetProperties(obj, bindingFlags, recursive).Where(f => f.propertyInfo.IsDefined(typeof(T), false)).Select(f => new PropertiesPair() { obj = f.propertyInfo.GetValue(obj, null), propertyInfo = f.propertyInfo }).ToList();
+            return GetProperties(obj, bindingFlags, recursive).Where(f => f.propertyInfo.IsDefined(typeof(T), false)).Select(f => new PropertiesPair() { obj = f.propertyInfo.GetValue(f.obj, null), propertyInfo = f.propertyInfo }).ToList();
         }
 
         public static IEnumerable<T> GetPropertiesByType<T>(this object obj)
@@ -82,14 +83,14 @@ namespace IXVELIO.DataTypeHandle
         public static IEnumerable<object> GetPropertiesValueByAttribute<T>(this object obj,
             BindingFlags bindingFlags = BindingFlags.Public | BindingFlags.Instance, bool recursive = false)
         {
-            // Reads values from the root obj, the same as GetPropertiesByAttribute, and returns a
+            // Reads each value from its owning object, the same as GetPropertiesByAttribute, and returns a
             // materialized list.
-            return GetProperties(obj, bindingFlags, recursive).Where(f => f.propertyInfo.IsDefined(typeof(T), false)).Select(f => f.propertyInfo.GetValue(obj, null)).ToList();
+            return GetProperties(obj, bindingFlags, recursive).Where(f => f.propertyInfo.IsDefined(typeof(T), false)).Select(f => f.propertyInfo.GetValue(f.obj, null)).ToList();
         }
         /// <summary>
         /// Only enum values are handled; any other input gives null. A combined flags value whose
-        /// ToString has no matching member name makes GetMember return an empty array, and indexing
-        /// it throws.
+        /// ToString has no matching member name makes GetMember return an empty array, and null is
+        /// returned.
         /// </summary>
         public static T GetAttribute<T>(this object value) where T : Attribute
         {
@@ -97,7 +98,12 @@ namespace IXVELIO.DataTypeHandle
             {
                 return null;
             }
-            var attributes = value.GetType().GetMember(value.ToString())[0].GetCustomAttributes(typeof(T), false);
+            var members = value.GetType().GetMember(value.ToString());
+            if (members.Length == 0)
+            {
+                return null;
+            }
+            var attributes = members[0].GetCustomAttributes(typeof(T), false);
 
             return attributes.Length > 0
                 ? (T)attributes[0]
@@ -220,6 +226,8 @@ namespace IXVELIO.DataTypeHandle
             return self?.ToString();
         }
 
+        private static readonly ConcurrentDictionary<Tuple<Type, XmlAttributeOverrides>, XmlSerializer> xmlSerializerCache = new ConcurrentDictionary<Tuple<Type, XmlAttributeOverrides>, XmlSerializer>();
+
         /// <summary>
         /// 自分自身をXML 文字列にシリアライズし、文字列として返す。
         /// </summary>
@@ -234,7 +242,9 @@ namespace IXVELIO.DataTypeHandle
 
             // Uses the runtime type, so the XML root is named after the concrete class. Throws on
             // null self.
-            var serializer = new XmlSerializer(self.GetType(), xmlAttributeOverrides);
+            var serializer = xmlAttributeOverrides == null
+                ? new XmlSerializer(self.GetType())
+                : xmlSerializerCache.GetOrAdd(Tuple.Create(self.GetType(), xmlAttributeOverrides), k => new XmlSerializer(k.Item1, k.Item2));
             using (var sw = new IO.ExtentedStringWriter(encoding))
             {
                 serializer.Serialize(sw, self);
