@@ -17,5 +17,15 @@ namespace IXVELIO.Tests
 
             Assert.Equal(new[] { "a", "b", "c", "d" }, target);
         }
+
+        [Fact]
+        public void NamesEndingInTheirNumberGiveAPattern()
+        {
+            var data = "shot9".AnalyzeStringPatternFormat("shot10");
+
+            Assert.True(data.isValid);
+            Assert.Equal("shot%01d", data.strFormat);
+            Assert.Equal(9, data.startNumber);
+        }
     }
 }

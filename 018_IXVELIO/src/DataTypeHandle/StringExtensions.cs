@@ -230,11 +230,11 @@ namespace IXVELIO.DataTypeHandle
 			}
 
 			s2aim = s2aim.Substring(firstDifferentIndex, s2aim.Length - firstDifferentIndex);
-			int lastNumberPosition = 0;
+			int lastNumberPosition = s2aim.Length;
 
 			for (int i = 0; i < s2aim.Length; i++)
 			{
-				// Stops at the first non-digit; if the tail is all digits, the position stays 0.
+				// Stops at the first non-digit; if the tail is all digits, the position is its length.
 				if (!char.IsNumber(s2aim[i]))
 				{
 					lastNumberPosition = i;
