@@ -15,7 +15,7 @@ namespace IXVELIO.DataTypeHandle
 		{
 			foreach (TreeViewItem item in self.Items.OfType<TreeViewItem>())
 			{
-				foreach (var c in item.GetChildren(c => c.Items.Cast<TreeViewItem>()))
+				foreach (var c in item.GetChildren(c => c.Items.OfType<TreeViewItem>()))
 				{
 					action?.Invoke(c);
 					yield return c;
@@ -34,8 +34,14 @@ namespace IXVELIO.DataTypeHandle
 		{
 			foreach (var value in items.Items)
 			{
-				// Children are handled before the parent; only realized containers are reached,
+				// When expanding, the parent is expanded before its children; when collapsing, children
+				// are handled before the parent. Only realized containers are reached,
 				// since ContainerFromItem returns null for ungenerated ones.
+				if (expand && items.ItemContainerGenerator.ContainerFromItem(value) is TreeViewItem expandingItem)
+				{
+					expandingItem.IsExpanded = true;
+				}
+
 				if (items.ItemContainerGenerator.ContainerFromItem(value) is ItemsControl subitems)
 				{
 					ExpandAll(subitems, expand);
