@@ -76,8 +76,8 @@ namespace IXVELIO.IO
                 return true;
 
 
-            using (FileStream fs1 = new FileStream(file1, FileMode.Open))
-            using (FileStream fs2 = new FileStream(file2, FileMode.Open))
+            using (FileStream fs1 = new FileStream(file1, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+            using (FileStream fs2 = new FileStream(file2, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             {
                 return FilesEqual(fs1, fs2);
             }
@@ -105,7 +105,7 @@ namespace IXVELIO.IO
             }
 
             using (MemoryStream fs1 = new MemoryStream(file1))
-            using (FileStream fs2 = new FileStream(file2, FileMode.Open))
+            using (FileStream fs2 = new FileStream(file2, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             {
                 return FilesEqual(fs1, fs2);
             }
