@@ -14,8 +14,11 @@ namespace IXVELIO.Network
         protected override WebRequest GetWebRequest(Uri uri)
         {
             WebRequest w = base.GetWebRequest(uri);
-            w.Timeout = Timeout;
-            ((HttpWebRequest)w).ReadWriteTimeout = Timeout;
+            if (Timeout != 0)
+            {
+                w.Timeout = Timeout;
+                ((HttpWebRequest)w).ReadWriteTimeout = Timeout;
+            }
             return w;
         }
     }
