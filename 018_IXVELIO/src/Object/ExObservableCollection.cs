@@ -18,6 +18,7 @@ namespace IXVELIO.Object
 
         public ExObservableCollection(IEnumerable<T> collection) : base(collection)
         {
+            Subscribe(this);
         }
 
         protected override void OnCollectionChanged(NotifyCollectionChangedEventArgs e)
