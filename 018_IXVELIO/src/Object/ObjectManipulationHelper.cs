@@ -77,6 +77,9 @@ namespace IXVELIO.Object
 
             foreach (var property in props)
             {
+                if (property.GetIndexParameters().Length > 0)
+                    continue;
+
                 if (callback(new LoopThroughObjectPropertiesEntry
                 {
                     Value = property.GetValue(obj),
