@@ -24,6 +24,17 @@ namespace IXVELIO.Object.PropertyPathHelper
         /// <returns></returns>
         public static bool LoopThrough(JToken obj, LoopThroughCallback callback, string parentPropertyPath = null)
         {
+            if (obj.Type == JTokenType.Array)
+            {
+                var idx = 0;
+                foreach (var item in (JArray)obj)
+                {
+                    if (LoopThrough(item, callback, $"{parentPropertyPath}[{idx++}]") == false)
+                        return false;
+                }
+                return true;
+            }
+
             foreach (var o in obj)
             {
                 var prop = (JProperty)o;
