@@ -31,13 +31,13 @@ namespace IXVELIO.ProgramPattern.Threads {
             Cancel();
 
             this.cancellationTokenSource = new CancellationTokenSource();
+            CancellationToken token = this.cancellationTokenSource.Token;
             new Thread(new ThreadStart(() => {
 
                 try {
-                    // The lambda reads the cancellationTokenSource property when it runs, not when
-                    // it starts, so a Cancel that nulls the property first makes this call throw,
-                    // and the exception is swallowed.
-                    this.processFunc(cancellationTokenSource.Token);
+                    // The token is taken before the thread starts, so a later Cancel or restart
+                    // does not change which token this call receives.
+                    this.processFunc(token);
 
                 }
                 catch (Exception) { }
