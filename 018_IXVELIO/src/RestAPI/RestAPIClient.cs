@@ -23,7 +23,7 @@ namespace IXVELIO.RestAPI {
         public RestAPIClient(string schemeAndIP, string apiPath) {
             // Path.Combine joins with a backslash on Windows unless schemeAndIP already ends with
             // a slash.
-            EndPoint = Path.Combine(schemeAndIP, apiPath);
+            EndPoint = Path.Combine(schemeAndIP, apiPath.TrimStart('/'));
             ContentType = ContentTypes.JSON;
         }
 
@@ -75,9 +75,8 @@ namespace IXVELIO.RestAPI {
                 request.ContentType = ContentType;
 
                 if (postData.IsNullOrEmpty() == false) {
-                    // The body is encoded as ISO-8859-1 while the default ContentType declares
-                    // utf-8. Characters outside Latin-1 are not preserved.
-                    var bytes = Encoding.GetEncoding("iso-8859-1").GetBytes(postData);
+                    // The body is encoded as UTF-8, matching the default ContentType.
+                    var bytes = Encoding.UTF8.GetBytes(postData);
                     request.ContentLength = bytes.Length;
 
                     using (var newStream = request.GetRequestStream()) {
