@@ -83,6 +83,10 @@ namespace IXVELIO.Security.Cryptography.Certificates.SelfSigned {
 
 
 
+            // Mark the certificate as a CA that may sign certificates and CRLs.
+            certificateGenerator.AddExtension(X509Extensions.BasicConstraints, true, new BasicConstraints(true));
+            certificateGenerator.AddExtension(X509Extensions.KeyUsage, true, new KeyUsage(KeyUsage.KeyCertSign | KeyUsage.CrlSign));
+
             const string signatureAlgorithm = "SHA512WITHRSA";
 
 
