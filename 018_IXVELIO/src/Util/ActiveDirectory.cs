@@ -260,11 +260,15 @@ namespace IXVELIO.Util
                     if (queryCollection != null && queryCollection.Count > 0)
                     {
                         DirectoryEntry parentGroup = queryCollection[0].GetDirectoryEntry();
-                        // The member DN is assembled, not looked up. It assumes the group lives in
-                        // CN=Users under the root, e.g. "CN=Sales,CN=Users,DC=corp,DC=local". Only
-                        // the first group found with the parent's name is changed.
-                        parentGroup.Properties["member"].Add("CN=" + sGroupName + ",CN=Users," + dentry.Properties["distinguishedName"].Value?.ToString());
-                        parentGroup.CommitChanges();
+                        // The member DN is looked up by the group's name, wherever the group
+                        // lives. Only the first group found with the parent's name is changed.
+                        searcher.Filter = "(&(objectCategory=group)(name=" + EscapeLdapSearchFilter(sGroupName) + "))";
+                        SearchResult childResult = searcher.FindOne();
+                        if (childResult != null)
+                        {
+                            parentGroup.Properties["member"].Add(childResult.GetDirectoryEntry().Properties["distinguishedName"].Value?.ToString());
+                            parentGroup.CommitChanges();
+                        }
                     }
                 }
                 else
@@ -427,7 +431,7 @@ namespace IXVELIO.Util
                                 {
                                     try
                                     {
-                                        DirectoryEntry de = GetInitDirectoryEntry(sServerIP, iPort, bUseSSL, sEmail, sPassword);
+                                        DirectoryEntry de = new DirectoryEntry("LDAP://" + sServerIP + ":" + iPort.ToString() + "/" + (string)ldapgroups[j], sEmail, sPassword, bUseSSL ? AuthenticationTypes.Encryption : AuthenticationTypes.Secure);
                                         if(de.Name != null)
                                         {
                                             string groupName = null;
@@ -1044,6 +1048,12 @@ namespace IXVELIO.Util
                             }
                         }
 
+                        if (guids.Count == 0)
+                        {
+                            result.success = true;
+                            return result;
+                        }
+
                         // Each converted GUID becomes its own objectGUID clause; GUID strings that
                         // fail to parse were dropped above and add no clause.
                         sGuid = guids.Select(guid => "(objectGUID=" + guid + ")").sJoin("");
@@ -1127,7 +1137,7 @@ namespace IXVELIO.Util
                 string sConfigurationNamingContext = (string)entry.Properties["configurationNamingContext"].Value;
                 // The search runs under the configuration partition, where each domain's partition
                 // entry carries NETBIOSName and dnsroot.
-                DirectorySearcher searcher = new DirectorySearcher(new DirectoryEntry("LDAP://" + sConfigurationNamingContext))
+                DirectorySearcher searcher = new DirectorySearcher(new DirectoryEntry("LDAP://" + sServerIP + ":" + iPort.ToString() + "/" + sConfigurationNamingContext, sUsername, sPassword))
                 {
                     Filter = "(NETBIOSName=*)",
                 };
