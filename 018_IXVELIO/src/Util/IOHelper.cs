@@ -42,7 +42,7 @@ namespace IXVELIO.Util
 						var attrExcludeSystem = FileAttributes.System;
 						// Folders with the System attribute are not descended into, which also
 						// skips protected links such as the ones under ProgramData.
-						if ((dir.Attributes & attrExcludeSystem) != attrExcludeSystem)
+						if ((dir.Attributes & attrExcludeSystem) != attrExcludeSystem && (dir.Attributes & FileAttributes.ReparsePoint) == 0)
 						{
 							directories.Push(dir);
 						}
