@@ -50,14 +50,16 @@ namespace IXVELIO.Validations
 					return true;
 				}
 
-				// True as soon as any one validator is valid, not only when all are.
-				return ( this.validators.Any( r => r.isValid ) );
+				// True only when every validator is valid.
+				return ( this.validators.All( r => r.isValid ) );
 			}
 			set
 			{
 				var _classValidator	= this;
 
-				if ( this.isValid == value )
+				// Compared with "any validator has a passing rule", so assigning false still
+				// resets a class whose validators fail only in part.
+				if ( ( this.validators.IsNullOrEmpty() || this.validators!.Any( v => v.rules.IsNullOrEmpty() || v.rules!.Any( r => r.validationResult.isValid ) ) ) == value )
 				{
 					return;
 				}
@@ -85,8 +87,8 @@ namespace IXVELIO.Validations
 
 			foreach ( var _path in path.Split( '.' ) )
 			{
-				// A null object or a null intermediate value makes GetType throw here.
-				var _pi		= value.GetType().GetProperty( _path );
+				// A null object or a null intermediate value leaves the path unresolved.
+				var _pi		= value?.GetType().GetProperty( _path );
 
 				if ( _pi == null )
 				{
