@@ -99,8 +99,8 @@ namespace IXVELIO.Validations.ValidationRules
 		/* Methods */
 		private long GetActualValue(object value)
 		{
-			// Unboxing requires a boxed long exactly; an int or null value throws here.
-			return ((long)value);
+			// Converts any numeric value to long; a null value yields zero.
+			return ( Convert.ToInt64( value ) );
 		}
 
 		public override void Validate( object? value )
