@@ -74,14 +74,16 @@ namespace IXVELIO.Validations
 					return true;
 				}
 
-				// One passing rule is enough for the validator to count as valid.
-				return ( this.rules.Any( r => r.validationResult.isValid ) );
+				// Every rule must pass for the validator to count as valid.
+				return ( this.rules!.All( r => r.validationResult.isValid ) );
 			}
 			set
 			{
 				var _validator		= this;
 
-				if ( this.isValid == value )
+				// Compared with "any rule passes", so assigning false still resets a validator
+				// whose rules fail only in part.
+				if ( ( this.rules.IsNullOrEmpty() || this.rules!.Any( r => r.validationResult.isValid ) ) == value )
 				{
 					return;
 				}
