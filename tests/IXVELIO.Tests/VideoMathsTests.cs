@@ -37,5 +37,12 @@ namespace IXVELIO.Tests
             Assert.Equal("00:00:01.040", VideoMaths.GetTimeFromFrame(26, 25, true, '.'));
             Assert.Equal("00:00:02:05", VideoMaths.AddFramesToTimecode(10, "00:00:01:20", 25));
         }
+
+        [Fact]
+        public void TimespanNearTheNextSecondCarriesIntoTheSeconds()
+        {
+            var tc = IXVELIO.Video.TimecodeData.ParseFromTimespan(TimeSpan.FromMilliseconds(1990), 25);
+            Assert.Equal("00:00:02:00", tc.getDisplayString);
+        }
     }
 }

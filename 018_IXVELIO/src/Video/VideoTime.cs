@@ -261,6 +261,11 @@ namespace IXVELIO.Video
         public static TimecodeData ParseFromTimespan(TimeSpan ts, double frameRate)
         {
             var round_frame = (int)Math.Round((ts.Milliseconds / 1000.0 * frameRate), 0, MidpointRounding.AwayFromZero); //Math.Round will round 0.5 to 0 and round 1.5 to 2. Round AwayFromZero are better way
+            if (round_frame >= frameRate)
+            {
+                ts = new TimeSpan(ts.Days, ts.Hours, ts.Minutes, ts.Seconds + 1);
+                round_frame = 0;
+            }
             return new TimecodeData() { hours = ts.Hours, minutes = ts.Minutes, seconds = ts.Seconds, frames = round_frame };
         }
 
