@@ -179,6 +179,11 @@ namespace IXVELIO.WPF.AttachedProperty
 
         public static void SetIsExpand(DependencyObject obj, bool value) => obj.SetValue(IsExpandedProperty, value);
 
+        public static bool GetIsExpanded(DependencyObject obj) => (bool)obj.GetValue(IsExpandedProperty);
+
+
+        public static void SetIsExpanded(DependencyObject obj, bool value) => obj.SetValue(IsExpandedProperty, value);
+
         #endregion #! IsExpanded
 
         #region #? HasError
