@@ -50,7 +50,7 @@ namespace IXVELIO.WPF.AttachedProperty
         private static CustomPopupPlacement[] GetPopupPlacement_TopRight(
             Size popupSize, Size targetSize, Point offset, Popup popup)
         {
-            Point point = new Point(offset.X, offset.Y);
+            Point point = new Point();
             point.X += targetSize.Width - popupSize.Width;
             point.X += popup.HorizontalOffset;
             point.Y -= popupSize.Height;
