@@ -45,14 +45,18 @@ namespace IXVELIO.WPF.AttachedProperty
         private static void OnTextBoxViewMarginChanged(
             TextBox textBox, Thickness? margin)
         {
-            // Before load the template parts do not exist yet, so the change is retried at Loaded
-            // priority with the value captured now. If the value is set again before load, each
+            // Before load the template parts do not exist yet, so the change is retried when the
+            // Loaded event fires, with the value captured now. If the value is set again before load, each
             // retry runs in order and the last one wins.
             if (!textBox.IsLoaded)
             {
-                textBox.Dispatcher.BeginInvoke(
-                    System.Windows.Threading.DispatcherPriority.Loaded,
-                    new Action(() => OnTextBoxViewMarginChanged(textBox, margin)));
+                RoutedEventHandler handler = null;
+                handler = (s, args) =>
+                {
+                    textBox.Loaded -= handler;
+                    OnTextBoxViewMarginChanged(textBox, margin);
+                };
+                textBox.Loaded += handler;
                 return;
             }
 
