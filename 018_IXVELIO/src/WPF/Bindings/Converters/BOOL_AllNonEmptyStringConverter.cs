@@ -25,8 +25,8 @@ namespace IXVELIO.WPF.Bindings.Converters
         /// </summary>
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            // The direct cast throws InvalidCastException for a value that is not a string.
-            string sValue = (string)value;
+            // A value that is not a string counts as null.
+            string sValue = value as string;
 
             if (sValue != null)
             { 
@@ -75,7 +75,7 @@ namespace IXVELIO.WPF.Bindings.Converters
             for (int i = 0; ( i < values.Length && !breturn ); i++)
             {
                 // (OR)
-                if ((((string)values[i]).IsNullOrEmpty(/*ignoreWhiteSpace*/ false)) == true)
+                if (((values[i] as string).IsNullOrEmpty(/*ignoreWhiteSpace*/ false)) == true)
                 {
                     breturn = true;
                 }
