@@ -121,7 +121,7 @@ namespace IXVELIO.WPF.Bindings.Converters
                 // Stays -1 unless a keyword is found as a whole word.
                 int idxBackgroundTextStart = -1;
 
-                if (!string.IsNullOrEmpty(sMatchText))
+                if (!string.IsNullOrWhiteSpace(sMatchText))
                 {
                     idxMatchedTextStart = sFullText.IndexOf(sMatchText.Trim(), StringComparison.OrdinalIgnoreCase);
                 }
@@ -196,7 +196,7 @@ namespace IXVELIO.WPF.Bindings.Converters
 
                     int aEnd, bEnd;
                     // Inclusive end indexes: a 4-letter match at 2 ends at 5.
-                    aEnd = idxMatchedTextStart + sMatchText.Length - 1;
+                    aEnd = idxMatchedTextStart + sMatchText.Trim().Length - 1;
                     // Inclusive end of the keyword, compared against aEnd to find overlaps.
                     bEnd = idxBackgroundTextStart + matchedBackgroundTextWord.Length - 1;
 
@@ -233,9 +233,9 @@ namespace IXVELIO.WPF.Bindings.Converters
                         });
 
                         // Background Matched : [Op1] :: [DauK] <- padding. 
-                        int aRemainingLen = sMatchText.Length - bRunUntil;
-                        // aRemainingLen is the overlap length; it assumes the untrimmed search
-                        // length matches the found text.
+                        int aRemainingLen = sMatchText.Trim().Length - bRunUntil;
+                        // aRemainingLen is the overlap length, measured with the trimmed search
+                        // text that was found.
                         inlines.Add(new Run
                         {
                             Text = sFullText.Substring(idxBackgroundTextStart, aRemainingLen),
@@ -308,12 +308,12 @@ namespace IXVELIO.WPF.Bindings.Converters
                         inlines.Add(new Run
                         {
                             Text = sFullText.Substring(idxBackgroundTextStart + matchedBackgroundTextWord.Length,
-                            sMatchText.Length - restTextToHighlight),
+                            sMatchText.Trim().Length - restTextToHighlight),
                             Foreground = brush
                         });
 
                         // Loop remainder + Search Text + match numbers + Matches count
-                        var posStart = idxMatchedTextStart + sMatchText.Length;
+                        var posStart = idxMatchedTextStart + sMatchText.Trim().Length;
                         // The keyword ends inside the search match, so it continues after the
                         // search match.
                         BuildText(inlines, sFullText.Substring(posStart), sMatchText,
@@ -338,10 +338,10 @@ namespace IXVELIO.WPF.Bindings.Converters
                         int iTextAfter = 0;
 
                         // first part i.e. the text up to the word.
-                        if (idxMatchedTextStart >= 0)
+                        if (idxMatchedTextStart >= 0 && (idxBackgroundTextStart < 0 || idxMatchedTextStart < idxBackgroundTextStart))
                         {
-                            // When both are found without overlap, the search match wins here and
-                            // the earlier keyword is found again in the remainder.
+                            // When both are found without overlap, the earlier one is emitted here
+                            // and the other is found again in the remainder.
                             inlines.Add(new Run { Text = sFullText.Substring(0, idxMatchedTextStart) });
 
                             // Apply Current Match-Number-Colour if in the match position
@@ -349,7 +349,7 @@ namespace IXVELIO.WPF.Bindings.Converters
                             {
                                 inlines.Add(new Run
                                 {
-                                    Text = sFullText.Substring(idxMatchedTextStart, sMatchText.Length),
+                                    Text = sFullText.Substring(idxMatchedTextStart, sMatchText.Trim().Length),
                                     FontWeight = FontWeights.Bold,
                                     Foreground = currentMatchedTextColour
                                 });
@@ -358,17 +358,17 @@ namespace IXVELIO.WPF.Bindings.Converters
                             {
                                 inlines.Add(new Run
                                 {
-                                    Text = sFullText.Substring(idxMatchedTextStart, sMatchText.Length),
+                                    Text = sFullText.Substring(idxMatchedTextStart, sMatchText.Trim().Length),
                                     FontWeight = FontWeights.Bold,
                                     Foreground = matchedTextColour
                                 });
                             }
                             // Position just after the match, where the next recursive call starts.
-                            iTextAfter = idxMatchedTextStart + sMatchText.Length;
+                            iTextAfter = idxMatchedTextStart + sMatchText.Trim().Length;
                         }
                         else if (idxBackgroundTextStart >= 0)
                         {
-                            // Reached only when there is no search match in the remaining text.
+                            // Reached when there is no search match before the keyword.
                             inlines.Add(new Run { Text = sFullText.Substring(0, idxBackgroundTextStart) });
                             inlines.Add(new Run { Text = sFullText.Substring(idxBackgroundTextStart, matchedBackgroundTextWord.Length), Background = backgroundMatchedTextColourBrush });
                             // Position just after the keyword, where the next recursive call
