@@ -29,7 +29,8 @@ namespace IXVELIO.WPF.Controls.FormPanelManager
                 {
                     // The panel is found as the visual parent of the first item container. Only
                     // groups whose items panel is a FormPanel take part.
-                    var formPanel = VisualTreeHelper.GetParent(formGroup.ItemContainerGenerator.ContainerFromIndex(0)) as FormPanel;
+                    var firstItem = formGroup.ItemContainerGenerator.ContainerFromIndex(0);
+                    var formPanel = firstItem == null ? null : VisualTreeHelper.GetParent(firstItem) as FormPanel;
                     if (formPanel != null)
                     {
                         // Lets the panel report size changes back, which re-runs this sizing.
