@@ -171,7 +171,7 @@ namespace IXVELIO.WPF.Transversing {
 
         public static T FindNextSiblingChild<T>(this FrameworkElement self, Predicate<T> predicate = null) where T : FrameworkElement {
             // Looks only at later children of the same Panel. Returns null when the parent is not
-            // a Panel or no T follows self.
+            // a Panel or no matching T follows self.
             if (self.Parent is Panel parentPanel) {
                 var isSelfFind = false;
 
@@ -183,10 +183,9 @@ namespace IXVELIO.WPF.Transversing {
                         continue;
                     }
                     if (item is T result) {
-                        if (predicate != null) {
-                            predicate(result);
+                        if (predicate == null || predicate(result)) {
+                            return result;
                         }
-                        return result;
                     }
                 }
             }
