@@ -17,7 +17,7 @@ namespace IXVELIO.WPF.WinForms
 			System.Windows.Forms.Keys.Control,
 			System.Windows.Forms.Keys.Alt,
 			System.Windows.Forms.Keys.Shift,
-			System.Windows.Forms.Keys.Apps
+			System.Windows.Forms.Keys.LWin
 		};
 
 
@@ -49,7 +49,7 @@ namespace IXVELIO.WPF.WinForms
 
 			if ( !IsEqual ) {
 				foreach ( var item in modifierKeys ) {
-					if ( key.HasFlag( item ) ) {
+					if ( ( item & System.Windows.Forms.Keys.Modifiers ) != 0 && key.HasFlag( item ) ) {
 						return true;
 					}
 				}
