@@ -98,14 +98,17 @@ namespace IXVELIO.WPF.Windows
                     win.IsVisibleChanged += Win_IsVisibleChanged;
                 }
             }
+            var ownerWindow = win.Owner;
             win.Owner.StateChanged -= OwnerWindowStateChanged;
             win.Owner.StateChanged += OwnerWindowStateChanged;
+            win.Closed += (cl_sender, cl_e) => ownerWindow.StateChanged -= OwnerWindowStateChanged;
 
             // A child that loads while its owner is already minimized is minimized at once. Its
             // StateChanged handler stays detached until the owner leaves the minimized state.
             if (win.Owner.WindowState == WindowState.Minimized && win.Visibility == Visibility.Visible)
             {
                 win.StateChanged -= Win_StateChanged;
+                SetPreviousWindowStateToWindow(win, new PreviousWindowState { windowState = win.WindowState });
                 if (win.WindowState == WindowState.Maximized)
                 {
                     SystemCommands.RestoreWindow(win);
@@ -189,6 +192,7 @@ namespace IXVELIO.WPF.Windows
             if (ownerWin != null && ownerWin.WindowState == WindowState.Minimized && win.Visibility == Visibility.Visible)
             {
                 win.StateChanged -= Win_StateChanged;
+                SetPreviousWindowStateToWindow(win, new PreviousWindowState { windowState = win.WindowState });
                 if (win.WindowState == WindowState.Maximized)
                 {
                     SystemCommands.RestoreWindow(win);
