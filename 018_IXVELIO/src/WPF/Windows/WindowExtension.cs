@@ -35,7 +35,7 @@ namespace IXVELIO.WPF.Windows
 
         public static bool IsClosed(this Window win)
         {
-            return Application.Current.Windows.OfType<Window>().Any(w => w == win);
+            return !Application.Current.Windows.OfType<Window>().Any(w => w == win);
         }
     }
 }
