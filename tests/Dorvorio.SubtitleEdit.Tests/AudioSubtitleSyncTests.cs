@@ -23,10 +23,10 @@ public class AudioSubtitleSyncTests
     }
 
     /// <summary>Peaks at 50 per second: loud where the cues, moved by <paramref name="shift"/>, are spoken.</summary>
-    private static WavePeakData2 MakePeaks(List<(double Start, double End)> lines, double shift)
+    private static WavePeakData2 MakePeaks(List<(double Start, double End)> lines, double shift, int length = 200)
     {
         var peaks = new List<WavePeak2>();
-        for (var i = 0; i < 50 * 200; i++)
+        for (var i = 0; i < 50 * length; i++)
         {
             var seconds = i / 50.0;
             var speaking = lines.Exists(l => seconds >= l.Start + shift && seconds < l.End + shift);
@@ -48,6 +48,17 @@ public class AudioSubtitleSyncTests
         Assert.Equal(2.5, result.OffsetSeconds, 2);
         Assert.False(result.IsFrameRateChanged);
         Assert.True(result.Confidence >= AudioSubtitleSync.LowConfidence);
+    }
+
+    [Fact]
+    public void FindsOffsetOfShortClipWithWideSearch()
+    {
+        var lines = MakeLines().FindAll(l => l.End < 35);
+        var speech = AudioSubtitleSync.SpeechFromPeaks(MakePeaks(lines, 5, 40));
+
+        var result = AudioSubtitleSync.Find(speech, lines, new AudioSubtitleSync.Options(MaxOffsetSeconds: 120, TryFrameRates: false));
+
+        Assert.Equal(5, result.OffsetSeconds, 1);
     }
 
     [Fact]

@@ -314,8 +314,9 @@ public static class AudioSubtitleSync
         // candidate.
         var neededLength = (int)Math.Ceiling(lines.Max(l => l.End) * ratios.Max(c => c.Ratio) * Rate) + 1;
         // Padding to at least the sum of both lengths keeps the circular correlation from wrapping
-        // real overlap onto other lags.
-        var length = NextPowerOfTwo(reference.Length + neededLength);
+        // real overlap onto other lags. The searched lags and their baseline span must fit as well,
+        // so positive and negative lags never read the same bins.
+        var length = NextPowerOfTwo(Math.Max(reference.Length + neededLength, Math.Max(reference.Length, neededLength) + maxLag + BaselineFrames));
         var fft = new RealFFT(length);
 
         var referenceTransform = new double[length];
