@@ -464,11 +464,11 @@ namespace Dorvorio.SubtitleEdit.Features.Ytt
 
         internal void KeyDown(object sender, KeyEventArgs e)
         {
-            // Enter closes the dialog without setting OkPressed or building Header.
+            // Enter applies the edits and closes the dialog, the same as Ok.
             if (e.Key == Key.Enter)
             {
                 e.Handled = true;
-                Close();
+                Ok();
                 return;
             }
 
