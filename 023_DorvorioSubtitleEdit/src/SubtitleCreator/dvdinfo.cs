@@ -357,7 +357,7 @@ namespace SubtitleCreator
                 }
 
                 //loads the subtitle language information
-                s.Seek(0x24D, SeekOrigin.Begin);
+                s.Seek(0x255, SeekOrigin.Begin);
                 bytFlags = br.ReadByte();
                 // The subtitle count is capped at 32 to match the 32 sub-picture status words read
                 // for each PGC.
@@ -671,13 +671,13 @@ namespace SubtitleCreator
                 {
                     mySettings.backgndFile = Path.GetDirectoryName(Application.ExecutablePath) +
                     Path.DirectorySeparatorChar + "Data" + Path.DirectorySeparatorChar + "NTSC720x480.JPG";
-                    this.IsPAL = false;
+                    this.isPAL = false;
                 }
                 else
                 {
                     mySettings.backgndFile = Path.GetDirectoryName(Application.ExecutablePath) +
                     Path.DirectorySeparatorChar + "Data" + Path.DirectorySeparatorChar + "Pal720x576.JPG";
-                    this.IsPAL = true;
+                    this.isPAL = true;
                 }
             }
             catch
