@@ -26,6 +26,7 @@ namespace VDCPService.CommService
         private ISrvContractPlayer proxy;
         private BackgroundWorker backgroundWorkerConnect;
         private BackgroundWorker backgroundWorkerSendCmd;
+        private readonly object sendLock = new object();
 
         /// <summary>
         /// These send fields are read by the send worker when it runs, so set them before calling
@@ -54,6 +55,7 @@ namespace VDCPService.CommService
 
             backgroundWorkerSendCmd = new BackgroundWorker();
             backgroundWorkerSendCmd.DoWork += new DoWorkEventHandler(backgroundWorkerSendCmd_DoWork);
+            backgroundWorkerSendCmd.RunWorkerCompleted += new RunWorkerCompletedEventHandler(backgroundWorkerSendCmd_RunWorkerCompleted);
             backgroundWorkerSendCmd.WorkerSupportsCancellation = true;
         }
 
@@ -209,10 +211,25 @@ namespace VDCPService.CommService
             // Set before the busy check so that a worker already running loops once more and picks
             // up the newest values; commands arriving meanwhile replace one another, and only the
             // last is sent.
-            bSendPending = true;
-            if (!backgroundWorkerSendCmd.IsBusy)
+            lock (sendLock)
             {
-                backgroundWorkerSendCmd.RunWorkerAsync();
+                bSendPending = true;
+                if (!backgroundWorkerSendCmd.IsBusy)
+                {
+                    backgroundWorkerSendCmd.RunWorkerAsync();
+                }
+            }
+        }
+
+        private void backgroundWorkerSendCmd_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        {
+            // A command queued while the worker was finishing is sent by a new run.
+            lock (sendLock)
+            {
+                if (bSendPending && !backgroundWorkerSendCmd.IsBusy)
+                {
+                    backgroundWorkerSendCmd.RunWorkerAsync();
+                }
             }
         }
 
