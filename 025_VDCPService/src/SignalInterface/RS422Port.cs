@@ -219,12 +219,16 @@ namespace VDCPService.SignalInterface
             }
             else // No receiver attached, send a single byte reply
             {
-                // With no subscriber a single byte is still sent back, so the other end always
-                // gets some reply.
+                // With no subscriber a single byte is still sent back through the reply
+                // handler, when one is attached.
                 byte[] Packet = new byte[1] { 0x04 };
 
                 // Fire the event that we've got data to send!
-                serialDataReply(this, new SerialDataEventArgs(Packet));
+                EventHandler<SerialDataEventArgs> reply = serialDataReply;
+                if (reply != null)
+                {
+                    reply(this, new SerialDataEventArgs(Packet));
+                }
             }
         }
 
