@@ -154,7 +154,8 @@ namespace VDCPService.SignalInterface
         public void OpenPort()
         {
             interpretationWorker.WorkerSupportsCancellation = true;
-            interpretationWorker.RunWorkerAsync();
+            if (!interpretationWorker.IsBusy)
+                interpretationWorker.RunWorkerAsync();
 
             if (!ioPort.IsOpen)
                 ioPort.Open();
@@ -765,7 +766,7 @@ namespace VDCPService.SignalInterface
                     // This sets the service state directly, and no player request is made.
                     srvParent.nVTRStatus = VTRStatus.vtrERROR;
                 }
-                else if (e.Data[1] == 0x31)
+                else if (e.Data[1] == 0x31 && e.Data.Length >= 7)
                 {
                     srvParent.playerClient.sendVTRStatus = VTRStatus.vtrCUE;
                     // A new array on each cue, filled from the four data bytes after the command
