@@ -416,6 +416,8 @@ namespace CommonControls.Code.DCP.Encryption
             }
             else
             {
+                // A run already in progress performs the same work, so no second run is started.
+                if (bwUseMachineCertificate.IsBusy) { return; }
                 bwUseMachineCertificate.CancelAsync();
             }
 
