@@ -49,7 +49,7 @@ namespace CommonControls.Code.DCP.Encryption
             }
             if (passphraseTryList == null)
             {
-                passphraseTryList = new List<string>();
+                passphraseTryList = new List<string> { null };
             }
             // Sorting puts a null or empty entry first, so an unencrypted key is tried before any
             // passphrase. The caller's list is reordered in place.
