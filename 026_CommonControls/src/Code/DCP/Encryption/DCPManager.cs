@@ -8,6 +8,7 @@ namespace CommonControls.Code.DCP.Encryption
     {
         public static BackgroundWorker initBW { get; set; }
         public static DCPManager instance { get; set; }
+        private static string initIdentityID;
         /// <summary>
         /// Lazy singleton built on a background thread. The first call starts the build and returns
         /// null at once, so the first caller has to call again.
@@ -23,7 +24,13 @@ namespace CommonControls.Code.DCP.Encryption
                     {
                         instance = new DCPManager(e.Argument as string);
                     };
-                    initBW.RunWorkerAsync(identityID);
+                    initBW.RunWorkerCompleted += (sender, e) =>
+                    {
+                        if (e.Error != null) initBW = null;
+                    };
+                    // A build started again after a failed one keeps the identity given first.
+                    initIdentityID = identityID ?? initIdentityID;
+                    initBW.RunWorkerAsync(initIdentityID);
                 }
                 else
                 {
@@ -33,8 +40,8 @@ namespace CommonControls.Code.DCP.Encryption
                     while (initBW.IsBusy)
                     {
                         Thread.Sleep(10);
-                        // If the worker threw, instance stays null and later calls return null,
-                        // because initBW is never reset.
+                        // If the worker threw, instance stays null and this call returns null;
+                        // initBW is then reset, so a later call starts a new build.
                         System.Windows.Application.Current.DoEvents();
                     }
                 }
