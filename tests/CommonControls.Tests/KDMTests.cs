@@ -19,14 +19,15 @@ namespace CommonControls.Tests
 
         static byte[] Uuid(string hex) => Enumerable.Range(0, 16).Select(i => Convert.ToByte(hex.Substring(i * 2, 2), 16)).ToArray();
 
-        // A KDM whose encrypted key block (SMPTE layout, 138 bytes) is sealed with the given certificate.
-        static byte[] MakeKDM(System.Security.Cryptography.X509Certificates.X509Certificate2 recipient, byte[] contentKey)
+        // A KDM whose encrypted key block (SMPTE layout, 138 bytes; Interop, 134 bytes without the
+        // key type) is sealed with the given certificate.
+        static byte[] MakeKDM(System.Security.Cryptography.X509Certificates.X509Certificate2 recipient, byte[] contentKey, bool interop = false)
         {
             var block = new List<byte>();
             block.AddRange(new byte[16]);                                              // structure id
             block.AddRange(new byte[20]);                                              // signer thumbprint
             block.AddRange(Uuid("11111111222233334444555555555555"));                 // CPL id
-            block.AddRange(Encoding.ASCII.GetBytes("MDIK"));
+            if (!interop) block.AddRange(Encoding.ASCII.GetBytes("MDIK"));
             block.AddRange(Uuid("aaaaaaaabbbbccccddddeeeeeeeeeeee"));                 // key id
             block.AddRange(Encoding.ASCII.GetBytes("2024-01-01T00:00:00+00:00"));
             block.AddRange(Encoding.ASCII.GetBytes("2034-01-01T00:00:00+00:00"));
@@ -74,6 +75,28 @@ namespace CommonControls.Tests
             var foreign = new KDMs.KDM { fileData = MakeKDM(leafCert, contentKey) };
             foreign.DecryptAndValid(other);
             Assert.Equal(KDMs.KDM.Status.NOT_VALID, foreign.status);
+        }
+
+        [Fact]
+        public void InteropKDMGivesItsContentKeyBack()
+        {
+            var res = CertificateGenerator.GenerateCertificateChain(new CertificateGenerator.CertificateConfig { OutputDirectory = dir, PrivateKeyPassphrase = "secret", KeySize = 2048 });
+            Assert.True(res.Success, res.Error);
+            var leafCert = CryptoHelper.LoadPublicCertificate(File.ReadAllBytes(res.PublicCertPath));
+            var leaf = new CertificateManager.Certificate
+            {
+                publicCert = leafCert,
+                privateKeyData = CryptoHelper.LoadPrivateKeyFromPEM(File.ReadAllBytes(res.PrivateKeyPath), new List<string> { "secret" }),
+            };
+
+            var kdm = new KDMs.KDM { fileData = MakeKDM(leafCert, Enumerable.Range(1, 16).Select(i => (byte)i).ToArray(), interop: true) };
+            kdm.DecryptAndValid(leaf);
+
+            Assert.Equal(KDMs.KDM.Status.READY, kdm.status);
+            var key = kdm.ciphers.Single();
+            Assert.Equal("0102030405060708090a0b0c0d0e0f10", key.keyData);
+            Assert.Equal("aaaaaaaa-bbbb-cccc-dddd-eeeeeeeeeeee", key.keyID);
+            Assert.Equal(new DateTime(2034, 1, 1, 0, 0, 0, DateTimeKind.Utc), key.notValidAfter.ToUniversalTime());
         }
 
         [Fact]

@@ -149,11 +149,12 @@ namespace CommonControls.Code.DCP.Encryption
                     ret.structureID = Processors.structureID(dataList.GetRange(0, 16).ToArray());     // 16 bytes
                     ret.signerThumbprint = Processors.signerThumbprint(dataList.GetRange(16, 20).ToArray());     // 20 bytes
                     ret.cplID = Processors.cplID(dataList.GetRange(36, 16).ToArray());    // 16 bytes
-                    ret.keyType = Processors.keyType(dataList.GetRange(52, 4).ToArray());                     // 4 bytes
-                    ret.keyID = Processors.keyID(dataList.GetRange(56, 16).ToArray());    // 16 bytes
-                    ret.notValidBefore = Processors.notValidBefore(dataList.GetRange(72, 25).ToArray()); // 25 bytes
-                    ret.notValidAfter = Processors.notValidAfter(dataList.GetRange(97, 25).ToArray());
-                    ret.keyData = Processors.keyData(dataList.GetRange(122, 16).ToArray());
+                    int o = messageType == MessageType.INTEROP ? 0 : 4;
+                    if (messageType != MessageType.INTEROP) ret.keyType = Processors.keyType(dataList.GetRange(52, 4).ToArray());                     // 4 bytes
+                    ret.keyID = Processors.keyID(dataList.GetRange(52 + o, 16).ToArray());    // 16 bytes
+                    ret.notValidBefore = Processors.notValidBefore(dataList.GetRange(68 + o, 25).ToArray()); // 25 bytes
+                    ret.notValidAfter = Processors.notValidAfter(dataList.GetRange(93 + o, 25).ToArray());
+                    ret.keyData = Processors.keyData(dataList.GetRange(118 + o, 16).ToArray());
 
                     return ret;
                 }
@@ -545,7 +546,7 @@ namespace CommonControls.Code.DCP.Encryption
             bw.WorkerSupportsCancellation = true;
             bw.DoWork += (sender, e) =>
             {
-                this.DecryptAndValidAllKDM();
+                this.DecryptAndValidAllKDM((BackgroundWorker)sender);
             };
             bw.RunWorkerCompleted += (sender, e) =>
             {
@@ -557,16 +558,22 @@ namespace CommonControls.Code.DCP.Encryption
 
         public void DecryptAndValidAllKDM()
         {
+            DecryptAndValidAllKDM(bwDecrypt);
+        }
+
+        private void DecryptAndValidAllKDM(BackgroundWorker worker)
+        {
             this.kdmDecrypting = true;
-            foreach (KDM k in kdms)
+            List<KDM> list = kdms.ToList();
+            foreach (KDM k in list)
             {
                 k.status = KDM.Status.PENDING;
-                if (bwDecrypt != null && bwDecrypt.CancellationPending) return;
+                if (worker != null && worker.CancellationPending) return;
             }
-            foreach (KDM k in kdms)
+            foreach (KDM k in list)
             {
                 k.DecryptAndValid(cert);
-                if (bwDecrypt != null && bwDecrypt.CancellationPending) return;
+                if (worker != null && worker.CancellationPending) return;
             }
 
             this.kdmDecrypting = false;
