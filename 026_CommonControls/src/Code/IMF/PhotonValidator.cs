@@ -538,13 +538,13 @@ namespace CommonControls.Code.IMF
                                 });
                             }
 
-                            // Output with no ERROR or WARN lines counts as passed, even if the
-                            // patterns matched nothing.
-                            if (entry.summary.errorCount == 0 && entry.summary.warningCount == 0)
+                            // Output with no ERROR or WARN lines counts as passed, but only when
+                            // the patterns matched at least one line; otherwise it stays PROCESS_FAIL.
+                            if (ms.Count > 0 && entry.summary.errorCount == 0 && entry.summary.warningCount == 0)
                             {
                                 entry.result = Result.ValidateEntry.ValidateResult.PASSED;
                             }
-                            else
+                            else if (ms.Count > 0)
                             {
                                 entry.result = Result.ValidateEntry.ValidateResult.NOT_PASSED;
                             }
