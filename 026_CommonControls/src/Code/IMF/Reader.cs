@@ -121,10 +121,8 @@ namespace CommonControls.Code.IMF
             };
             foreach (var pl in oAssetMap.packingLists)
             {
-                // Each packing list node is built from the asset map's XML element rather than the
-                // packing list's own, so all of them show the same details and differ only in
-                // header and filename.
-                var pklTD = TData.FromXmlElement(oAssetMap.XmlElement);
+                // Each packing list node is built from the packing list's own XML element.
+                var pklTD = TData.FromXmlElement(pl.XmlElement);
                 pklTD.Header = "Packing List (" + pl.Id + ")";
                 pklTD.Children.Insert(0, new TData()
                 {
