@@ -107,7 +107,7 @@ namespace CommonControls.Code.MainPlayer.AnnotationProject.DocumentViewer
             // inside OpenFile.
             if (openedFileSetting is object)
             {
-                if (!openedFileSetting.FilePath.IsNullOrEmpty(true) && OpenFile(openedFileSetting.FilePath).Success == false)
+                if (openedFileSetting.FilePath.IsNullOrEmpty(true) || OpenFile(openedFileSetting.FilePath).Success == false)
                 {
                     OpenedFile = openedFileSetting;
                 }
