@@ -91,6 +91,8 @@ namespace CommonControls.Code.MainPlayer.AnnotationProject
                 specialLink = "<a href=\"" + specialLink + "\">" + specialLink + "</a>";
 
                 receiverEmailWithName = System.Net.WebUtility.HtmlEncode(receiverEmailWithName);
+                workspaceName = System.Net.WebUtility.HtmlEncode(workspaceName);
+                projectName = System.Net.WebUtility.HtmlEncode(projectName);
                 senderEmail = System.Net.WebUtility.HtmlEncode(senderEmail);
             }
 
