@@ -50,9 +50,9 @@ namespace CommonControls.Code.MainPlayer.AnnotationProject
                 return rs;
             }
 
-            // The null-conditional covers only the missing api. If api is null, the awaited task
-            // is null and the await throws.
-            var apiResult = await AXPlayerController.Instance().api?.MetadataTemplates.GetMetadataTemplates(refLastUpdatedAt);
+            // When api is missing, no call is made and apiResult stays null.
+            var api = AXPlayerController.Instance().api;
+            var apiResult = api is null ? null : await api.MetadataTemplates.GetMetadataTemplates(refLastUpdatedAt);
             if (apiResult is null || apiResult.APIResponse is null || apiResult.APIResponse.Status == Code.API.Data.APIResponse.eStatus.INVALID_ENDPOINT)
             {
                 rs.isApiAvailable = false;
@@ -150,7 +150,12 @@ namespace CommonControls.Code.MainPlayer.AnnotationProject
                 return rs;
             }
 
-            var result = await AXPlayerController.Instance().api?.MetadataTemplates.CheckMetadataTemplatesStillExists(idsToCheck);
+            var api = AXPlayerController.Instance().api;
+            if (api is null)
+            {
+                return null;
+            }
+            var result = await api.MetadataTemplates.CheckMetadataTemplatesStillExists(idsToCheck);
             if (result.Success)
             {
                 return result.DeletedIds;
