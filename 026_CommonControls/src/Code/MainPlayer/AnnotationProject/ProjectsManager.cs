@@ -473,6 +473,13 @@ namespace CommonControls.Code.MainPlayer.AnnotationProject
                 }
                 rs.ErrMsg = ex.Message;
             }
+            finally
+            {
+                if (db != null)
+                {
+                    db.Dispose();
+                }
+            }
 
             return rs;
         }

@@ -103,8 +103,8 @@ namespace CommonControls.Code.MainPlayer.WebSocket.Account
                 var loggedInUser = annotationProjectManager.loggedInUser;
                 var sError = "";
 
-                var db = annotationProjectManager.getDbNewInstance();
-
+                using (var db = annotationProjectManager.getDbNewInstance())
+                {
                 if (!(AXPlayerController.Instance().annotations.loggedInUser.ActiveDirectoryLogin))
                 {
                     System.Windows.Application.Current.Dispatcher.Invoke(() =>
@@ -115,6 +115,7 @@ namespace CommonControls.Code.MainPlayer.WebSocket.Account
                 }
                 else
                     throw new Exception(CommonControls.resources.Strings.ChangeUserDetailsNotValidForADAccounts);
+                }
 
                 r.Success = true;
             }
