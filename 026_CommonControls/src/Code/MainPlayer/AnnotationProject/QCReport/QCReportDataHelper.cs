@@ -128,7 +128,7 @@ namespace CommonControls.Code.MainPlayer.AnnotationProject.QCReport
                 {
                     return null;
                 }
-                long? frame = VideoHelper.GetFrameFromTimecode(timecode, frameRate, startTimecode.getDisplayString);
+                long? frame = VideoHelper.GetFrameFromTimecode(timecode, frameRate, startTimecode?.getDisplayString);
                 if (frame.HasValue)
                 {
                     frame = VideoHelper.GetNearestFrameNo(frame.Value);
@@ -288,7 +288,7 @@ namespace CommonControls.Code.MainPlayer.AnnotationProject.QCReport
                     double frameRateForComputation = frameRate;
                     // With custom settings the duration uses the custom rate, matching the
                     // positions already converted above.
-                    if (customSettings != null)
+                    if (customSettings != null && customSettings.FrameRate > 0)
                     {
                         frameRateForComputation = customSettings.FrameRate;
                     }
