@@ -320,7 +320,8 @@ namespace CommonControls.Code.MainPlayer.AnnotationProject.QCReport
             {
                 return;
             }
-            var result = await AXPlayerController.Instance().api?.QcReportConfigs?.GetActiveQcReportConfig(null, true);
+            var task = AXPlayerController.Instance().api?.QcReportConfigs?.GetActiveQcReportConfig(null, true);
+            var result = task == null ? null : await task;
             if (result != null && result.APIResponse != null && result.APIResponse.Status == CommonControls.Code.API.Data.APIResponse.eStatus.SUCCESS)
             {
                 SchemaSupported = true;
@@ -549,7 +550,8 @@ namespace CommonControls.Code.MainPlayer.AnnotationProject.QCReport
         private async Task<GetQCReportConfig_ForIris_Result> GetQCReportConfig_ForIris(IrisDB.cPostGresDatabase.QCReport_Data lastFetchConfigData = null)
         {
             GetQCReportConfig_ForIris_Result frs = new GetQCReportConfig_ForIris_Result();
-            var result = await AXPlayerController.Instance().api?.QcReportConfigs?.GetActiveQcReportConfig(lastFetchConfigData);
+            var task = AXPlayerController.Instance().api?.QcReportConfigs?.GetActiveQcReportConfig(lastFetchConfigData);
+            var result = task == null ? null : await task;
             frs.rawResponse = result;
             if (result == null)
             {
@@ -1415,13 +1417,20 @@ namespace CommonControls.Code.MainPlayer.AnnotationProject.QCReport
                     });
                     return;
                 }
-                var dialog2 = new CommonOpenFileDialog()
+                string selectedPath = null;
+                Application.Current.Dispatcher.Invoke(() =>
                 {
-                    IsFolderPicker = true,
-                };
-                if (dialog2.ShowDialog() == CommonFileDialogResult.Ok)
+                    var dialog2 = new CommonOpenFileDialog()
+                    {
+                        IsFolderPicker = true,
+                    };
+                    if (dialog2.ShowDialog() == CommonFileDialogResult.Ok)
+                    {
+                        selectedPath = dialog2.FileName;
+                    }
+                });
+                if (selectedPath != null)
                 {
-                    string selectedPath = dialog2.FileName;
                     try
                     {
                         var owcd = reportEntry.OutputWithCopiedDirectory;
