@@ -226,7 +226,10 @@ namespace CommonControls.Code.MainPlayer.AnnotationProject.QCResultManager
       if (!apm.IsLogin)
         return;
 
-      var res = await Code.MainPlayer.Data.AXPlayerController.Instance(null, false, null).api?.QcResultForm?.GetActiveQcResultForm(null, true);
+      Code.API.Controllers.QcResultFormController.GetActiveQcResultForm_APIResult res = null;
+      var task = Code.MainPlayer.Data.AXPlayerController.Instance(null, false, null).api?.QcResultForm?.GetActiveQcResultForm(null, true);
+      if (task != null)
+        res = await task;
       // A successful reply from the service is enough to mark the schema as supported. The
       // database is asked only when the service does not answer successfully.
       if (res?.APIResponse != null && res.APIResponse.Status == Code.API.Data.APIResponse.eStatus.SUCCESS)
@@ -481,7 +484,10 @@ namespace CommonControls.Code.MainPlayer.AnnotationProject.QCResultManager
         return;
       }
 
-      var res = await Code.MainPlayer.Data.AXPlayerController.Instance(null, false, null).api?.QcResultStatusList?.GetQcResultStatusList();
+      Code.API.Controllers.QcResultStatusListController.GetQcResultStatusList_APIResult res = null;
+      var task = Code.MainPlayer.Data.AXPlayerController.Instance(null, false, null).api?.QcResultStatusList?.GetQcResultStatusList();
+      if (task != null)
+        res = await task;
       if (res?.APIResponse != null && res.APIResponse.Status == Code.API.Data.APIResponse.eStatus.SUCCESS)
       {
         QCResult_Settings _settings = new QCResult_Settings();
@@ -681,7 +687,10 @@ namespace CommonControls.Code.MainPlayer.AnnotationProject.QCResultManager
     {
       var frs = new GetQCResultForm_ForIris_Result();
 
-      var res = await Code.MainPlayer.Data.AXPlayerController.Instance(null, false, null).api?.QcResultForm?.GetActiveQcResultForm(lastFetchFormData, false);
+      Code.API.Controllers.QcResultFormController.GetActiveQcResultForm_APIResult res = null;
+      var task = Code.MainPlayer.Data.AXPlayerController.Instance(null, false, null).api?.QcResultForm?.GetActiveQcResultForm(lastFetchFormData, false);
+      if (task != null)
+        res = await task;
       frs.rawResponse = res;
 
       // A null reply or a failed status leaves success false and qcResultForm null.
