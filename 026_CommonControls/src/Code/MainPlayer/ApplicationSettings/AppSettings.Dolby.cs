@@ -752,7 +752,7 @@ namespace CommonControls.Code.MainPlayer.ApplicationSettings
                 /// is outside the declared range. The setter still accepts it.
                 /// </summary>
                 private long _overrideLatencySamples = 0;
-                [DefaultValue(0)]
+                [DefaultValue((long)0)]
                 [Range(0, long.MaxValue)]
                 public long overrideLatencySamples
                 {

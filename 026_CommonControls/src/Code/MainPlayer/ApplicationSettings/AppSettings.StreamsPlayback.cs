@@ -20,7 +20,7 @@ namespace CommonControls.Code.MainPlayer.ApplicationSettings
                 /// Frame offset for instance sync. Assigning the same value raises no change
                 /// notification.
                 /// </summary>
-                [System.ComponentModel.DefaultValue(0)]
+                [System.ComponentModel.DefaultValue((long)0)]
                 public long positionFrameOffset
                 {
                     get => _positionFrameOffset;

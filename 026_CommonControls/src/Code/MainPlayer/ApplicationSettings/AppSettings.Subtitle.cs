@@ -496,7 +496,7 @@ namespace CommonControls.Code.MainPlayer.ApplicationSettings
             /// be negative.
             /// </summary>
             [OptionInIrisAnywhere]
-            [DefaultValue(0)]
+            [DefaultValue((long)0)]
             public long startOffset
             {
                 get

@@ -1170,7 +1170,7 @@ namespace CommonControls.Code.MainPlayer.Data
                     }
                 }
                 [Range(0, long.MaxValue, ErrorMessage = "Value for {0} must be between {1} and {2}.")]
-                [DefaultValue(0)]
+                [DefaultValue((long)0)]
                 public long frameNo
                 {
                     get { return _frameNo; }
