@@ -396,6 +396,14 @@ namespace CommonControls.Code.MainPlayer.ApplicationSettings
                 var collection = customReadStreamConfigs ?? new();
                 collection.CollectionChanged -= CustomReadStreamConfigs_CollectionChanged;
                 collection.CollectionChanged += CustomReadStreamConfigs_CollectionChanged;
+                foreach (ReadStreamConfig item in collection)
+                {
+                    getAllPropertiesValue<ObjectWithNotifyChanges>(item).ForEach(p =>
+                    {
+                        p.PropertyChanged -= CustomReadStreamConfig_PropertyChanged;
+                        p.PropertyChanged += CustomReadStreamConfig_PropertyChanged;
+                    });
+                }
                 customReadStreamConfigs = collection;
             }
 
