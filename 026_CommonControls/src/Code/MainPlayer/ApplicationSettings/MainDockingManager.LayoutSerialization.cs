@@ -410,12 +410,17 @@ namespace CommonControls.Code.MainPlayer.ApplicationSettings
                     if (anchorables.Attribute("PreviousContainerId") == null)
                     {
                         var contentID = anchorables.Attribute("ContentId").Value;
+                        var knownPanel = appPanels.FirstOrDefault(ap => ap.layoutAnchorable.ContentId == contentID);
+                        if (knownPanel == null)
+                        {
+                            continue;
+                        }
                         if (!panelsToAdd.Any(adp => adp.layoutAnchorable.ContentId == contentID))
                         {
                             // The queued panel is taken from appPanels, which holds the panel
                             // state as it is now. The ContentId of the XML element only locates
                             // it.
-                            panelsToAdd.Add(appPanels.First(ap => ap.layoutAnchorable.ContentId == contentID));
+                            panelsToAdd.Add(knownPanel);
                         }
                         removedAnchorables.Add(anchorables);
                     }
