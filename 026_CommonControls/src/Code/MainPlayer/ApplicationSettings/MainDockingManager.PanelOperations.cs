@@ -728,7 +728,7 @@ namespace CommonControls.Code.MainPlayer.ApplicationSettings
             if (adp == null)
                 return false;
 
-            return adp.actualLayoutAnchorable.IsVisible;
+            return adp.actualLayoutAnchorable?.IsVisible == true;
         }
 
         public AppDockPanel GetPanelByContentID(string contentID)
