@@ -217,15 +217,25 @@ namespace CommonControls.Code.MainPlayer.ApplicationSettings
 				}
 			}
 			/// <summary>
-			/// Reads an array of objects and always returns a List&lt;LayoutAnchorable&gt;, even
-			/// when asked for a single anchorable, which matches WriteJson only when the target
-			/// property is a collection.
+			/// Reads an array of objects and returns a List&lt;LayoutAnchorable&gt;; when the
+			/// reader is already on an object, reads only that object and returns one anchorable.
 			/// </summary>
 			public override object ReadJson( JsonReader reader,
 				Type objectType, object existingValue, JsonSerializer serializer )
 			{
 				var layoutAnchorables = new List<LayoutAnchorable>();
 				LayoutAnchorable la = null;
+
+				if( reader.TokenType == JsonToken.StartObject )
+				{
+					la = new LayoutAnchorable();
+					while( reader.Read() && reader.TokenType != JsonToken.EndObject )
+					{
+						if( reader.TokenType == JsonToken.PropertyName )
+							SetProperty( reader, la );
+					}
+					return la;
+				}
 
 				while( reader.Read() )
 				{
