@@ -179,12 +179,14 @@ namespace CommonControls.Code.MainPlayer.Applications
 
 
             InternetExplorerBrowserEmulation.SetBrowserEmulationVersion(BrowserEmulationVersion.Version11);
-            // The registration web server certificate is wrong hence Disabling Certificate Validation.
+            // Server certificates are accepted only when standard validation succeeds, except the
+            // registration web server's, whose certificate is wrong.
             ServicePointManager.ServerCertificateValidationCallback = new RemoteCertificateValidationCallback(
                 (a, b, c, d) =>
                 {
-                    // There is nothing we can done for this, trust it!
-                    return true;
+                    // Trust the certificate only if it has no policy errors or comes from the registration web server.
+                    return d == SslPolicyErrors.None
+                        || (a is HttpWebRequest r && string.Equals(r.RequestUri.Host, new Uri(Config.Paths.WEBAPI_URL_BASE).Host, StringComparison.OrdinalIgnoreCase));
                 }
             );
 
