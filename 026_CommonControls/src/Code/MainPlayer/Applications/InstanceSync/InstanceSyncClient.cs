@@ -35,6 +35,8 @@ namespace CommonControls.Code.MainPlayer.Applications.InstanceSync
 
         string serviceInstanceUniqueID;
         SyncServiceClient serviceClient;
+        // The callback of each client, so that destroying a client can release it.
+        readonly System.Runtime.CompilerServices.ConditionalWeakTable<SyncServiceClient, ClientCallback> clientCallbacks = new System.Runtime.CompilerServices.ConditionalWeakTable<SyncServiceClient, ClientCallback>();
         InstanceSyncHost host;
         public SyncServiceBuilder.Config serviceClientConfig;
 
@@ -182,12 +184,14 @@ namespace CommonControls.Code.MainPlayer.Applications.InstanceSync
             
             var serviceEndpointAddress = SyncServiceBuilder.ServiceEndpointAddress(config);
 
-            var instanceForClient = new InstanceContext(new ClientCallback(this, axPlayerController));
+            var callback = new ClientCallback(this, axPlayerController);
+            var instanceForClient = new InstanceContext(callback);
             var channel = SyncServiceBuilder.GetTCPBinding();
             channel.OpenTimeout = OPEN_TIMEOUT;
             var serviceAddress = new EndpointAddress(serviceEndpointAddress);
 
             var client = new SyncServiceClient(instanceForClient, channel, serviceAddress);
+            clientCallbacks.Add(client, callback);
             // Replaces the address passed to the constructor with a fresh EndpointAddress built
             // from the same string, so the endpoint always targets the configured port and
             // instance ID.
@@ -242,6 +246,7 @@ namespace CommonControls.Code.MainPlayer.Applications.InstanceSync
         void DestroyServiceClient(SyncServiceClient client, bool serviceHasShutdown = false)
         {
             if(client == null) return;
+            ReleaseCallback(client);
             // Disconnect and Close are blocking network calls, so they run on a worker thread; the
             // client is passed as the argument rather than captured.
             var bw = new BackgroundWorker();
@@ -273,6 +278,18 @@ namespace CommonControls.Code.MainPlayer.Applications.InstanceSync
 
             };
             bw.RunWorkerAsync(client);
+        }
+
+        /// <summary>
+        /// The callback of a destroyed client stops following the offset setting.
+        /// </summary>
+        void ReleaseCallback(SyncServiceClient client)
+        {
+            ClientCallback callback;
+            if(clientCallbacks.TryGetValue(client, out callback))
+            {
+                callback.Release();
+            }
         }
 
         /// <summary>
@@ -422,6 +439,16 @@ namespace CommonControls.Code.MainPlayer.Applications.InstanceSync
 
                 monitorDependencyObject.PropertyChanged -= monitorDependencyObject_PropertyChanged;
                 monitorDependencyObject.PropertyChanged += monitorDependencyObject_PropertyChanged;
+            }
+
+            internal void Release()
+            {
+                var obj = monitorDependencyObject;
+                if(obj == null) return;
+                obj.PropertyChanged -= monitorDependencyObject_PropertyChanged;
+                Application.Current?.Dispatcher.BeginInvoke(new Action(()=>{
+                    System.Windows.Data.BindingOperations.ClearBinding(obj, MonitorDependencyObject.positionFrameOffsetProperty);
+                }));
             }
 
             void monitorDependencyObject_PropertyChanged(object sender , System.ComponentModel.PropertyChangedEventArgs e)
