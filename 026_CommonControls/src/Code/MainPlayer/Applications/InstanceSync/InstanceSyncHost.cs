@@ -37,6 +37,7 @@ namespace CommonControls.Code.MainPlayer.Applications.InstanceSync
 
 
 		private ServiceHost host;
+		private readonly ManualResetEventSlim hostClosed = new ManualResetEventSlim(true);
 		private SyncService _service;
 		private string serviceInstanceUniqueID;
 		private SyncServiceBuilder.Config _config;
@@ -217,6 +218,9 @@ namespace CommonControls.Code.MainPlayer.Applications.InstanceSync
         private void Start()
         {
 			Stop();
+
+			// Wait until a previous host has released the port before opening a new one.
+			hostClosed.Wait();
 
 			var baseAddresses = SyncServiceBuilder.ServiceBaseAddresses(config: config);
 
@@ -403,13 +407,21 @@ namespace CommonControls.Code.MainPlayer.Applications.InstanceSync
 				var worker = new BackgroundWorker();
 				worker.DoWork += (sender, e) =>
 				{
-					var serviceHost = e.Argument as ServiceHost;
-					if (serviceHost != null && serviceHost.State == CommunicationState.Opened)
+					try
 					{
-						serviceHost.Close();
+						var serviceHost = e.Argument as ServiceHost;
+						if (serviceHost != null && serviceHost.State == CommunicationState.Opened)
+						{
+							serviceHost.Close();
+						}
+					}
+					finally
+					{
+						hostClosed.Set();
 					}
 				};
 
+				hostClosed.Reset();
 				worker.RunWorkerAsync(host);
 
 				host.Faulted -= Host_Faulted;
