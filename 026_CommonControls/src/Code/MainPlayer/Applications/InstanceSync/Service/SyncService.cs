@@ -73,13 +73,12 @@ namespace CommonControls.Code.MainPlayer.Applications.InstanceSync.Service
         public void Connect()
         {
             ISyncCallback clientCallback = CurrentClientCallback;
-            // This check runs outside the lock, so two concurrent Connect calls from one channel
-            // can both pass it.
-            var isServiceAlreadyExist = clients.Any(c => c.Callback == clientCallback);
-            
-            if (isServiceAlreadyExist == false)
+            lock (syncObj)
             {
-                lock (syncObj)
+                // The check and the add run under the same lock.
+                var isServiceAlreadyExist = clients.Any(c => c.Callback == clientCallback);
+
+                if (isServiceAlreadyExist == false)
                 {
                     clients.Add
                     (
@@ -128,8 +127,13 @@ namespace CommonControls.Code.MainPlayer.Applications.InstanceSync.Service
         /// </summary>
         private void DoAction(Action<ClientData> action)
         {
-            // The list is enumerated without the lock while workers may remove entries from it.
-            clients
+            // A copy of the list is taken under the lock; workers may remove entries from the list meanwhile.
+            List<ClientData> snapshot;
+            lock (syncObj)
+            {
+                snapshot = clients.ToList();
+            }
+            snapshot
                 .AsParallel()
                 .ForAll(
                     (c) =>
