@@ -300,8 +300,9 @@ namespace CommonControls.Code.MainPlayer.AssetMetadataValidations
 						}
 					}
 				}
-				catch (JsonReaderException)
+				catch (JsonReaderException ex)
 				{
+					throw new JsonSerializationException("Template text could not be read.", ex);
 				}
 			}
 		}
