@@ -19,7 +19,7 @@ namespace CommonControls.Code.MainPlayer.AssetMetadataValidations
 
                 self.Replace(template, (item, idx) => {
                     OnlineTemplate comparison = item as OnlineTemplate;
-                    return comparison != null && comparison.onlineData.id == onlineTemplate.onlineData.id;
+                    return comparison != null && comparison.onlineData != null && comparison.onlineData.id == onlineTemplate.onlineData.id;
                 });
             }
             else

@@ -380,7 +380,7 @@ namespace CommonControls.Code.MainPlayer.AssetMetadataValidations
             int? templateID = currentWorkspace.MetadataTemplateID;
             OnlineTemplate template = templateList
                 .OfType<OnlineTemplate>()
-                .FirstOrDefault(t => t.onlineData.id == templateID);
+                .FirstOrDefault(t => t.onlineData?.id == templateID);
 
             if (template == null)
             {
@@ -388,7 +388,7 @@ namespace CommonControls.Code.MainPlayer.AssetMetadataValidations
 
                 template = templateList
                     .OfType<OnlineTemplate>()
-                    .FirstOrDefault(t => t.onlineData.id == templateID);
+                    .FirstOrDefault(t => t.onlineData?.id == templateID);
             }
 
             this.currentTemplate = template;
@@ -700,7 +700,7 @@ namespace CommonControls.Code.MainPlayer.AssetMetadataValidations
 
             if (onlineTemplate != null)
             {
-                OnlineTemplate propertyTemplate = this.templateList.OfType<OnlineTemplate>().FirstOrDefault(t => t.onlineData.id == onlineTemplate.onlineData.id);
+                OnlineTemplate propertyTemplate = this.templateList.OfType<OnlineTemplate>().FirstOrDefault(t => t.onlineData?.id == onlineTemplate.onlineData.id);
                 return propertyTemplate;
             }
 
@@ -1403,7 +1403,7 @@ namespace CommonControls.Code.MainPlayer.AssetMetadataValidations
             }
             foreach (OnlineTemplate t in result.templates)
             {
-                if (onlineTemplates.Any(ot => ot.onlineData.id == t.onlineData.id))
+                if (onlineTemplates.Any(ot => ot.onlineData?.id == t.onlineData.id))
                 {
                     // The current template's id is read now, before the dispatcher runs the
                     // replacement. After ReplaceTemplate swaps the instance, the new instance can
