@@ -448,8 +448,11 @@ namespace CommonControls.Code.MainPlayer.AssetMetadataValidations
                 {
                     path = file,
                 };
-                JObject json = JObject.Parse(File.ReadAllText(file));
-                t.description = json["description"].Value<string>();
+                try
+                {
+                    JObject json = JObject.Parse(File.ReadAllText(file));
+                    t.description = json["description"].Value<string>();
+                } catch { continue; }
                 ocTemplates.Add(t);
             }
             // The default entry read from the directory is swapped for the fully loaded default
@@ -774,6 +777,7 @@ namespace CommonControls.Code.MainPlayer.AssetMetadataValidations
 
                 try
                 {
+                    if (!(template is OnlineTemplate) && template.isLoaded == false) template = this.LoadTemplate(template);
                     string content = template.Serialize();
                     File.WriteAllText(dialog.FileName, content);
                 }
