@@ -1288,9 +1288,7 @@ namespace CommonControls.Code.MainPlayer.AudioLoudnessManager {
                 InvalidateReadingProcess();
             } else
             if (e.PropertyName == nameof(axPlayerController.playState)) {
-                if (!axPlayerController.isPlaying) {
-                    InvalidateReadingProcess();
-                }
+                InvalidateReadingProcess();
             } else {
                 if (e.PropertyName == nameof(axPlayerController.currentAudioTracksInfoHasChanged)) {
                     prepareLoudnessMeasurementWorks();
