@@ -404,7 +404,7 @@ namespace CommonControls.Code.MainPlayer.AudioMixerManager.Profiles.ProfileHandl
 							}
 							else
 							{
-								resultProfilesOnline.Add(new MixingProfileOnlineGroup
+								resultProfilesOnline.Add(new MixingProfileOnline
 								{
 									ID = profile.id,
 									Name = profile.description,
