@@ -101,6 +101,8 @@ namespace CommonControls.Code.MainPlayer.AudioRoutingManager
 
         public bool ProfileApplied { get; }
 
+        bool _applyWhileDisabled;
+
         public AudioRoutingManager()
         {
             // The profile managers are created first because LoadDefault at the end of the
@@ -158,7 +160,15 @@ namespace CommonControls.Code.MainPlayer.AudioRoutingManager
         {
             if (!FeaturesMgr.Instance.IsEnable(FeaturesMgr.Feature.AUDIO_ROUTING))
             {
-                ResetRouting();
+                _applyWhileDisabled = true;
+                try
+                {
+                    ResetRouting();
+                }
+                finally
+                {
+                    _applyWhileDisabled = false;
+                }
             }
         }
 
@@ -295,7 +305,7 @@ namespace CommonControls.Code.MainPlayer.AudioRoutingManager
         /// </summary>
         public void ApplyProfile(AudioRoutingProfile settingProfile, bool fireProfileAppliedEvent = true)
         {
-            if (!FeaturesMgr.Instance.IsEnable(FeaturesMgr.Feature.AUDIO_ROUTING))
+            if (!FeaturesMgr.Instance.IsEnable(FeaturesMgr.Feature.AUDIO_ROUTING) && !_applyWhileDisabled)
             {
                 return;
             }
