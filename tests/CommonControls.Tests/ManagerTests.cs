@@ -124,6 +124,31 @@ namespace CommonControls.Tests
         }
 
         [Fact]
+        public void OverwritingAnAudioRoutingProfileUpdatesTheListedEntry()
+        {
+            var mgr = new ProfilesManager_Local(null);
+            var path = mgr.PrepareFilePath("Routing " + Guid.NewGuid().ToString("N"));
+            var first = new AudioRoutingProfile.Setting();
+            first.audioChannels.Add(new AudioRoutingProfile.Setting.AudioChannel { OutputChannelNo = 0, DataChannelNo = new List<int> { 1 } });
+            var second = new AudioRoutingProfile.Setting();
+            second.audioChannels.Add(new AudioRoutingProfile.Setting.AudioChannel { OutputChannelNo = 0, DataChannelNo = new List<int> { 3 } });
+            try
+            {
+                Assert.Equal(ProfilesManager_Local.SaveResult.State.SUCCESS, mgr.Save(new AudioRoutingProfile_Local { path = path, settings = first }).state);
+                // As a confirmed overwrite saves it: a new profile of the same path.
+                Assert.Equal(ProfilesManager_Local.SaveResult.State.SUCCESS, mgr.Save(new AudioRoutingProfile_Local { path = path, settings = second }).state);
+
+                // The listed entry, which Load applies, holds what the file holds.
+                var listed = mgr.profiles.Single(p => p.path == path);
+                Assert.Equal(new[] { 3 }, listed.settings.audioChannels[0].DataChannelNo);
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
+        [Fact]
         public void LoudnessMeasurementTypeIsChosenForEachChannelLayout()
         {
             var custom = new LoudnessMeasurementConfig

@@ -129,9 +129,14 @@ namespace CommonControls.Code.MainPlayer.AudioRoutingManager
                 {
                     // Saving over an existing path rewrites the file but adds no second entry, so
                     // overwriting a profile leaves the list with one item per path.
-                    if (!this.profiles.Any(p => string.Equals(p.path, profile.path, StringComparison.OrdinalIgnoreCase)))
+                    int existingIndex = this.profiles.ToList().FindIndex(p => string.Equals(p.path, profile.path, StringComparison.OrdinalIgnoreCase));
+                    if (existingIndex < 0)
                     {
                         this.profiles.Add(profile);
+                    }
+                    else if (!ReferenceEquals(this.profiles[existingIndex], profile))
+                    {
+                        this.profiles[existingIndex] = profile;
                     }
                 }
                 if (addedOnFirst)
