@@ -186,14 +186,13 @@ namespace CommonControls.Code.MainPlayer.AudioRoutingManager
 
         private void CheckDBExceptionForAudioRoutingFromWorkspace(Exception ex)
         {
-            if(!(ex is NpgsqlException pgEx)) return;
-            switch(pgEx.ErrorCode)
+            if(!(ex is PostgresException pgEx)) return;
+            switch(pgEx.SqlState)
             {
-                // Npgsql's NpgsqlException.ErrorCode is an int HResult, not the five-character
-                // SQLSTATE text, so this case compares that HResult against 42703. When it
-                // matches, per-workspace routing is switched off until the next login sets the
-                // flag back to true; any other error leaves it on.
-                case 42703:
+                // PostgresException.SqlState is the five-character SQLSTATE text, and 42703 is
+                // undefined_column. When it matches, per-workspace routing is switched off until
+                // the next login sets the flag back to true; any other error leaves it on.
+                case "42703":
                     dbSupportedForWorkspace = false;
                     break;
             }
