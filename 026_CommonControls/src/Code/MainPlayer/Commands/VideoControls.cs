@@ -1249,9 +1249,8 @@ namespace CommonControls.Code.MainPlayer.Commands
 
         internal void SetMarkOut_Compar_CanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
-            // Here the rule is the opposite of SetMarkIn_Compar: this command is disabled while
-            // sync is on.
-            if (crPlayerController?.MediaMatch_SyncEnable is true)
+            // Same rule as SetMarkIn_Compar: this command is enabled only while sync is on.
+            if (crPlayerController?.MediaMatch_SyncEnable != true)
             {
                 e.CanExecute = false;
                 return;
