@@ -839,7 +839,7 @@ namespace CommonControls.Code.MainPlayer.CompareFileDifference
         /// <summary>
         /// Parses the two frame lists written by the player, builds the markers and the position
         /// maps, rebuilds playback, and stores the result. Both temp lists are deleted whatever the
-        /// outcome. On an exception, workStatus stays at the parser phase.
+        /// outcome. On an exception, the error is logged and workStatus becomes Fail.
         /// </summary>
         public void StartAnalyzingFrameDifferences_ByDiffPatchParser()
         {
@@ -882,9 +882,13 @@ namespace CommonControls.Code.MainPlayer.CompareFileDifference
             try
             {
                 FileDiffHelper.DiffResult diffResult = FileDiffHelper.GetFileDifferences(source1_outputFile, source1_totalNoOfFrames, source2_outputFile, source2_totalNoOfFrames);
-                // A null result leaves workStatus at the parser phase. The finally block still
-                // deletes the temp files.
-                if (diffResult == null) return;
+                // A null result means the lists could not be parsed, so the work fails. The
+                // finally block still deletes the temp files.
+                if (diffResult == null)
+                {
+                    compareFileDifferenceWork.workStatus = CompareFileDifferenceWork.WorkStatus.Fail;
+                    return;
+                }
 
                 var source1_frameRate = axPlayerController.FrameRate;
                 var source2_frameRate = axPlayerController_CompareSource.FrameRate;
@@ -1003,7 +1007,14 @@ namespace CommonControls.Code.MainPlayer.CompareFileDifference
             }
             catch (Exception ex)
             {
-
+                var log = Log.Instance;
+                log.AddAccessToFile("Failed in StartAnalyzingFrameDifferences_ByDiffPatchParser.");
+                log.AddAccessToFile(ex.Message);
+                log.AddAccessToFile(ex.StackTrace);
+                if (compareFileDifferenceWork != null)
+                {
+                    compareFileDifferenceWork.workStatus = CompareFileDifferenceWork.WorkStatus.Fail;
+                }
             }
             finally
             {
