@@ -189,10 +189,10 @@ namespace CommonControls.Code.MainPlayer.Data {
 
 							AssetPackage ap = null;
 
-							if (fileCacheManager != null)
+							if (fileCacheManager != null && annotations.loggedInUser != null)
 							{
-								// annotations.loggedInUser is dereferenced here without the null
-								// check used in the log region above.
+								// The cache is looked up only when a user is logged in, as in the
+								// log region above.
 								ap = fileCacheManager.getAssetPackageWithFilesFromCache(assetPackage, annotations.loggedInUser.userName);
 							}
 
@@ -740,10 +740,10 @@ namespace CommonControls.Code.MainPlayer.Data {
 						KDMs kdms = dcpMgr.data.kdms;
 					}
 
-					LoadingAsset loadingDialog = new LoadingAsset()
+					LoadingAsset loadingDialog = Application.Current.Dispatcher.Invoke(() => new LoadingAsset()
 					{
 						assetPackage = assetPackage,
-					};
+					});
 
 					// Each load status only adds a timing entry that names the next stage. The
 					// statuses are expected in the order load started, video, timecode, audio.
