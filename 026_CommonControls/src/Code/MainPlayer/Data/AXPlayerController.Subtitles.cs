@@ -654,7 +654,7 @@ namespace CommonControls.Code.MainPlayer.Data
                 this.subtitles.RemoveExcludedSubtitles(subtitles);
 
                 // SRT, WEBVTT, SCR
-                this.subtitles.UpdateTimedSubtitlesWithOffset(subtitles, dblOffset, FrameRate, subtitles.FriendlyName2.ToLower() != "timed text 1.0", !subtitles.isEBUSTL);
+                this.subtitles.UpdateTimedSubtitlesWithOffset(subtitles, dblOffset, FrameRate, subtitles.FriendlyName2?.ToLower() != "timed text 1.0", !subtitles.isEBUSTL);
             }
 
             if (AppSettingsManager.Instance.data.subtitle.startOffsetType == AppSettings.Subtitle.StartOffsetType.Time)
@@ -663,7 +663,7 @@ namespace CommonControls.Code.MainPlayer.Data
             }
             else
             {
-                double totalOffset = this.GetOffsetFromTC(subtitles);
+                double totalOffset = dblOffset;
 
                 UpdateTimeCodedSubtitlesWithTimeOffset(subtitles, totalOffset);
             }

@@ -130,7 +130,7 @@ namespace CommonControls.Code.MainPlayer.Data
                 ConvertSubtitleTCRToTime(subtitle);
                 // Timed Text 1.0 and EBU STL files get different flag values here. The comparison
                 // uses ToLower, so the name matches regardless of case.
-                UpdateTimedSubtitlesWithOffset(subtitle, dblOffset, axPlayerController.FrameRate, subtitle.FriendlyName2.ToLower() != "timed text 1.0", !subtitle.isEBUSTL);
+                UpdateTimedSubtitlesWithOffset(subtitle, dblOffset, axPlayerController.FrameRate, subtitle.FriendlyName2?.ToLower() != "timed text 1.0", !subtitle.isEBUSTL);
             }
         }
         public void UpdateSubtitleOffsets(bool bResetTimes = false)

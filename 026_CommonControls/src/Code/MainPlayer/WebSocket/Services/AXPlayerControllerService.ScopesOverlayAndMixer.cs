@@ -466,7 +466,7 @@ namespace CommonControls.Code.MainPlayer.WebSocket.Services
                             Subtitle subtitle = axPlayerController.subtitles.m_subtitlesList[iIndex];
                             subtitle.offsetSettings = offsetSettings;
                             axPlayerController.subtitles.ApplyOffsetToAssetPackage(subtitle);
-                            double offsetMS = subtitle.GetOffsetMSFromSettings(axPlayerController.FrameRate, axPlayerController.isDropFrame);
+                            double offsetMS = axPlayerController.GetOffsetFromTC(subtitle) + subtitle.GetOffsetMSFromSettings(axPlayerController.FrameRate, axPlayerController.isDropFrame);
                             axPlayerController.subtitles.UpdateSubtitleOffsets(subtitle, offsetMS);
                             axPlayerController.UpdateSubtitlesWithOffset(subtitle, offsetMS);
                             axPlayerController.subtitles.ReloadASTFiles();
