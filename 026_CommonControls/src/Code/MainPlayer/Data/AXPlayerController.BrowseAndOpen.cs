@@ -151,9 +151,9 @@ namespace CommonControls.Code.MainPlayer.Data
         /// </summary>
         public void ToggleWaveformShowGraticules()
         {
-            // The new state comes from the saved setting, not the live field. For a non-main
-            // instance the setting never changes, so every call produces the same value.
-            var toggle = this.appSet.waveforms.showGraticules;
+            // The new state comes from the live field, so a non-main instance toggles even though
+            // its saved setting never changes.
+            var toggle = this.waveformShowGraticles;
             toggle = !toggle;
             this.waveformShowGraticles = toggle;
             if (!this.notForMainInstance)
