@@ -629,7 +629,7 @@ namespace CommonControls.Code.MainPlayer.Data
 
             newTrackID = _AXPlayer.AddAudioTrack(trackName, noOfChannels);
 
-            var success = newTrackID >= 0;
+            var success = (long)newTrackID >= 0;
             if (success)
             {
                 // Active channel state has to be refreshed before the counts are compared, because
