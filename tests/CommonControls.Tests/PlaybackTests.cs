@@ -1,5 +1,7 @@
+using System.Globalization;
 using System.IO;
 using System.Text;
+using System.Threading;
 using AxIrisVideoPlayerLib;
 using CommonControls.Code.MainPlayer.Data;
 using CommonControls.Code.MainPlayer.Playlist;
@@ -30,6 +32,42 @@ namespace CommonControls.Tests
             Assert.Equal("/media/reel1.mxf", copy.videos[0].path);
             Assert.Same(item, copy.playlistItem);
             Assert.Same(imf, copy.extData);
+        }
+
+        // Keeps the trim list the player is given and answers with the trims it works out.
+        class DolbyVisionPlayer : AxVideoPlayer
+        {
+            public string sentTrims;
+            public override int AddDolbyVisionParamsString(long frameIndex, long duration, double imageChar0, double imageChar1, double imageChar2, string trimStrings, ref string pRetTrimString, int retTrimStringSize)
+            {
+                sentTrims = trimStrings;
+                pRetTrimString = "0.25,1.5";
+                return 0;
+            }
+        }
+
+        [Fact]
+        public void DolbyVisionTrimsReachThePlayerAndComeBackWithPointDecimalsInADecimalCommaCulture()
+        {
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                var player = new DolbyVisionPlayer();
+                var wrapper = (AXPlayerWrapper)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(AXPlayerWrapper));
+                wrapper._AXPlayer = player;
+                var display = new AXPlayerWrapper.DolbyVision_TargetDisplay_Frame_Trim { MinimumBrightness = 0.005, PeakBrightness = 100, RedX = 0.68, RedY = 0.32, trim0 = 0.5 };
+
+                var trims = wrapper.AddDolbyVisionParams(0, 24, 0, 0, 0, new[] { display });
+
+                // 19 numbers separated by commas, one display.
+                Assert.Equal("0.005,100,0.68,0.32,0,0,0,0,0,0,0.5,0,0,0,0,0,0,0,0", player.sentTrims);
+                Assert.Equal(new[] { 0.25, 1.5 }, trims);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         [Fact]

@@ -17,6 +17,7 @@ using IXVELIO.DataTypeHandle;
 using Newtonsoft.Json;
 using static CommonControls.Code.MainPlayer.Data.AXPlayerWrapper;
 using System.Runtime.Remoting.Lifetime;
+using System.Globalization;
 using System.Collections;
 using IXVELIO.ProgramPattern;
 
@@ -1061,18 +1062,17 @@ namespace CommonControls.Code.MainPlayer.Data
         public List<double> AddDolbyVisionParams(long frameIndex, long duration, double imageChar0, double imageChar1, double imageChar2, IEnumerable<DolbyVision_TargetDisplay_Frame_Trim> listOfParams)
         {
             // Each target display becomes 19 comma-separated numbers, and the displays are joined
-            // with ';'. The numbers use ToString, so they follow the current culture's number
-            // format.
-            string listOfParamsString = listOfParams.Select((p) => p.MinimumBrightness.ToString() + "," + p.PeakBrightness.ToString() + "," +
-            p.RedX.ToString() + "," + p.RedY.ToString() + "," + p.GreenX.ToString() + "," + p.GreenY.ToString() + "," + p.BlueX.ToString() + "," +
-            p.BlueY.ToString() + "," + p.WhitePointX.ToString() + "," + p.WhitePointY.ToString() + "," + p.trim0.ToString() + "," + p.trim1.ToString() + "," +
-            p.trim2.ToString() + "," + p.trim3.ToString() + "," + p.trim4.ToString() + "," + p.trim5.ToString() + "," + p.trim6.ToString() + "," +
-            p.trim7.ToString() + "," + p.trim8.ToString()).sJoin(";");
+            // with ';'. The numbers use the invariant culture's number format.
+            string listOfParamsString = listOfParams.Select((p) => p.MinimumBrightness.ToString(CultureInfo.InvariantCulture) + "," + p.PeakBrightness.ToString(CultureInfo.InvariantCulture) + "," +
+            p.RedX.ToString(CultureInfo.InvariantCulture) + "," + p.RedY.ToString(CultureInfo.InvariantCulture) + "," + p.GreenX.ToString(CultureInfo.InvariantCulture) + "," + p.GreenY.ToString(CultureInfo.InvariantCulture) + "," + p.BlueX.ToString(CultureInfo.InvariantCulture) + "," +
+            p.BlueY.ToString(CultureInfo.InvariantCulture) + "," + p.WhitePointX.ToString(CultureInfo.InvariantCulture) + "," + p.WhitePointY.ToString(CultureInfo.InvariantCulture) + "," + p.trim0.ToString(CultureInfo.InvariantCulture) + "," + p.trim1.ToString(CultureInfo.InvariantCulture) + "," +
+            p.trim2.ToString(CultureInfo.InvariantCulture) + "," + p.trim3.ToString(CultureInfo.InvariantCulture) + "," + p.trim4.ToString(CultureInfo.InvariantCulture) + "," + p.trim5.ToString(CultureInfo.InvariantCulture) + "," + p.trim6.ToString(CultureInfo.InvariantCulture) + "," +
+            p.trim7.ToString(CultureInfo.InvariantCulture) + "," + p.trim8.ToString(CultureInfo.InvariantCulture)).sJoin(";");
             string trimsFromProcessed = null;
             // AUDIO_INPUT_CHANNEL_MAX is passed as the last argument of the player call exactly as
             // it stands here.
             _AXPlayer.AddDolbyVisionParamsString(frameIndex, duration, imageChar0, imageChar1, imageChar2, listOfParamsString, ref trimsFromProcessed, AUDIO_INPUT_CHANNEL_MAX);
-            return trimsFromProcessed.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select((t) => Convert.ToDouble(t)).ToList();
+            return trimsFromProcessed.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select((t) => Convert.ToDouble(t, CultureInfo.InvariantCulture)).ToList();
         }
 
 
