@@ -94,8 +94,8 @@ namespace CommonControls.Code.MainPlayer.Data
                     }
                 }
                 // Once resolved, the mode is returned from the cache until the setter assigns a
-                // new one.
-                return _positionDisplayMode.Value;
+                // new one. While unresolved, the enum's default value is returned.
+                return _positionDisplayMode.GetValueOrDefault();
             }
             set
             {
