@@ -518,6 +518,10 @@ namespace CommonControls.Code.MainPlayer.Data
                     //Cannot authenticate user with AD, the user possibly doesnt have permission to contact the server/exist.
                     returnValue = ELOGINRESULT.CANNOT_AUTHENTICATE_USER_WITH_ACTIVE_DIRECTORY;
                 }
+                else
+                {
+                    returnValue = ELOGINRESULT.CANNOT_AUTHENTICATE_USER_WITH_ACTIVE_DIRECTORY;
+                }
 
                 LogData(logger, "LDAP Sign in - Authentication process completed with result code " + returnValue.ToString(), Logger.LogState.LOG);
                 return returnValue;
