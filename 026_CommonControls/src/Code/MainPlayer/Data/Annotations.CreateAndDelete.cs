@@ -207,9 +207,8 @@ namespace CommonControls.Code.MainPlayer.Data
                 
                     // When no workspace name is given, the name comes from the asset's file name.
                     // The numeric suffix of the last returned name that ends in digits is taken,
-                    // and one is added to it. For example, if the last name is "clip.mov7", the
-                    // last character of the asset name is replaced with 8. The number of
-                    // characters cut from the asset name equals the length of that suffix.
+                    // and one is added to it. For example, if the last name is "clip.mov7", 8 is
+                    // appended to the asset name.
                     if (sWorkspaceName == null)
                     {
                         sWorkspaceName = sAssetName;
@@ -228,7 +227,7 @@ namespace CommonControls.Code.MainPlayer.Data
                                     {
                                         // int.TryParse fails when the suffix is too long for an
                                         // int. In that case the name is left unchanged.
-                                        sWorkspaceName = sWorkspaceName.Substring(0, sWorkspaceName.Length - match.Value.Length) + (res1 + 1);
+                                        sWorkspaceName = sWorkspaceName + (res1 + 1);
                                     }
                                 }
                                 else
@@ -701,6 +700,7 @@ namespace CommonControls.Code.MainPlayer.Data
                                 currentProject = new PersonalProjectDetails
                                 {
                                     ProjectID = iProjID,
+                                    WorkspaceID = iWorkspaceID,
                                     ProjectName = sProjectName,
                                     OriginalAssets = sAssets,
                                     DateCreated = sDateCreated,
