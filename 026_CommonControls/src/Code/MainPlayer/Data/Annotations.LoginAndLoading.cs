@@ -10,6 +10,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Data;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Windows;
@@ -456,8 +457,8 @@ namespace CommonControls.Code.MainPlayer.Data
                     string[] points = pointsSequences[0].Split(',');
                     if (points.Length == 2)
                     {
-                        double x1 = Convert.ToDouble(points[0]);
-                        double y1 = Convert.ToDouble(points[1]);
+                        double x1 = Convert.ToDouble(points[0], CultureInfo.InvariantCulture);
+                        double y1 = Convert.ToDouble(points[1], CultureInfo.InvariantCulture);
 
                         // The bounds grow over every parsed point. A first point still counts even
                         // when its segment's second point is malformed and no line is added.
@@ -477,8 +478,8 @@ namespace CommonControls.Code.MainPlayer.Data
                         points = pointsSequences[1].Split(',');
                         if (points.Length == 2)
                         {
-                            double x2 = Convert.ToDouble(points[0]);
-                            double y2 = Convert.ToDouble(points[1]);
+                            double x2 = Convert.ToDouble(points[0], CultureInfo.InvariantCulture);
+                            double y2 = Convert.ToDouble(points[1], CultureInfo.InvariantCulture);
 
                             if (dblxStart == null || dblxStart > x2)
                                 dblxStart = x2;
@@ -542,8 +543,8 @@ namespace CommonControls.Code.MainPlayer.Data
                         double dblNewWidth = newBottomRight.X - newTopLeft.X;
                         double dblNewHeight = newBottomRight.Y - newTopLeft.Y;
 
-                        double dblWidthRatio = dblNewWidth / dblOldWidth;
-                        double dblHeightRatio = dblNewHeight / dblOldHeight;
+                        double dblWidthRatio = dblOldWidth > 0 ? dblNewWidth / dblOldWidth : 0d;
+                        double dblHeightRatio = dblOldHeight > 0 ? dblNewHeight / dblOldHeight : 0d;
 
                         // recalculate points
 
@@ -564,8 +565,8 @@ namespace CommonControls.Code.MainPlayer.Data
 
                                 // The output uses the same "x1,y1-x2,y2;..." format that
                                 // GetLineSequencePoints reads, so the result can be fed back in.
-                                // Default ToString uses the current culture.
-                                newPoints.Append(newPoint1.X.ToString() + "," + newPoint1.Y.ToString() + "-" + newPoint2.X.ToString() + "," + newPoint2.Y.ToString());
+                                // Numbers are written with the invariant culture.
+                                newPoints.Append(newPoint1.X.ToString(CultureInfo.InvariantCulture) + "," + newPoint1.Y.ToString(CultureInfo.InvariantCulture) + "-" + newPoint2.X.ToString(CultureInfo.InvariantCulture) + "," + newPoint2.Y.ToString(CultureInfo.InvariantCulture));
                             }
                         }
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Windows;
@@ -305,7 +306,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
                 {
                     if (sbPoints.Length > 0)
                         sbPoints.Append(";");
-                    sbPoints.Append(line.StartPoint.X + "," + line.StartPoint.Y + "-" + line.EndPoint.X + "," + line.EndPoint.Y);
+                    sbPoints.Append(line.StartPoint.X.ToString(CultureInfo.InvariantCulture) + "," + line.StartPoint.Y.ToString(CultureInfo.InvariantCulture) + "-" + line.EndPoint.X.ToString(CultureInfo.InvariantCulture) + "," + line.EndPoint.Y.ToString(CultureInfo.InvariantCulture));
                 }
                 shape.Text = sbPoints.ToString();
 
