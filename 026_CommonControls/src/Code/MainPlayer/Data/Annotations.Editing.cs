@@ -467,11 +467,9 @@ namespace CommonControls.Code.MainPlayer.Data
                 // A new annotation is inserted only when a valid current frame is set (above -1).
                 if (annotationFrame > -1)
                 {
-                    InsertAnnotation(annotation, annotations);
-                    // The index is assumed to be the last one, but InsertAnnotation places the
-                    // annotation by frame order, so this holds only when the annotation lands at
-                    // the end.
-                    AnnotationIndexAtCurrentPos = annotations.Count() - 1;
+                    // InsertAnnotation places the annotation by frame order and returns the index
+                    // where it landed.
+                    AnnotationIndexAtCurrentPos = InsertAnnotation(annotation, annotations);
 
                 }
             }
