@@ -200,12 +200,12 @@ namespace CommonControls.Code.MainPlayer.Data
                     if (annotation.frameNumber != null)
                     {
                         GoToAnnotation((long)annotation.frameNumber);
-                    }
 
-                    // This and the next line use frameNumber.Value, so an annotation with a null
-                    // frame throws here even though the seek above was skipped.
-                    controller.annotations.OnAnnotationTabsClickEvent((int)annotation.frameNumber.Value);
-                    controller.annotations.OnMarkersClickEvent(new SelectFrameEventArgs() { FrameNumber = (int)annotation.frameNumber.Value });
+                        // This and the next line use frameNumber.Value, so they run only for an
+                        // annotation with a frame, together with the seek above.
+                        controller.annotations.OnAnnotationTabsClickEvent((int)annotation.frameNumber.Value);
+                        controller.annotations.OnMarkersClickEvent(new SelectFrameEventArgs() { FrameNumber = (int)annotation.frameNumber.Value });
+                    }
                 }
             }
 
@@ -272,10 +272,10 @@ namespace CommonControls.Code.MainPlayer.Data
                     if (annotation.frameNumber != null)
                     {
                         GoToAnnotation((long)annotation.frameNumber);
-                    }
 
-                    controller.annotations.OnAnnotationTabsClickEvent((int)annotation.frameNumber.Value);
-                    controller.annotations.OnMarkersClickEvent(new SelectFrameEventArgs() { FrameNumber = (int)annotation.frameNumber.Value });
+                        controller.annotations.OnAnnotationTabsClickEvent((int)annotation.frameNumber.Value);
+                        controller.annotations.OnMarkersClickEvent(new SelectFrameEventArgs() { FrameNumber = (int)annotation.frameNumber.Value });
+                    }
                 }
             }
 
@@ -314,7 +314,7 @@ namespace CommonControls.Code.MainPlayer.Data
         public void PrevAnnotationMarker()
         {
             Annotation annotation = null;
-            if (annotations != null)
+            if (annotations != null && SelectedAnnotationIndex > 0)
                 annotation = annotations[(int)SelectedAnnotationIndex - 1];
 
             if (annotation != null)
@@ -322,10 +322,10 @@ namespace CommonControls.Code.MainPlayer.Data
                 if (annotation.frameNumber != null)
                 {
                     GoToAnnotation((long)annotation.frameNumber);
-                }
 
-                AXPlayerController.Instance(null).annotations.OnAnnotationTabsClickEvent((int)annotation.frameNumber.Value);
-                AXPlayerController.Instance(null).annotations.OnMarkersClickEvent(new SelectFrameEventArgs() { FrameNumber = (int)annotation.frameNumber.Value });
+                    AXPlayerController.Instance(null).annotations.OnAnnotationTabsClickEvent((int)annotation.frameNumber.Value);
+                    AXPlayerController.Instance(null).annotations.OnMarkersClickEvent(new SelectFrameEventArgs() { FrameNumber = (int)annotation.frameNumber.Value });
+                }
             }
         }
 
@@ -341,7 +341,7 @@ namespace CommonControls.Code.MainPlayer.Data
             // null and nothing happens.
             if (annotations != null)
                 if (SelectedAnnotationIndex == null)
-                    annotation = annotations[0];
+                    annotation = annotations.FirstOrDefault();
                 else if (SelectedAnnotationIndex + 1 < annotations.Count)
                     annotation = annotations[(int)SelectedAnnotationIndex + 1];
 
@@ -351,9 +351,9 @@ namespace CommonControls.Code.MainPlayer.Data
                 if (annotation.frameNumber != null)
                 {
                     GoToAnnotation((long)annotation.frameNumber);
+                    AXPlayerController.Instance(null).annotations.OnAnnotationTabsClickEvent((int)annotation.frameNumber.Value);
+                    AXPlayerController.Instance(null).annotations.OnMarkersClickEvent(new SelectFrameEventArgs() { FrameNumber = (int)annotation.frameNumber.Value });
                 }
-                AXPlayerController.Instance(null).annotations.OnAnnotationTabsClickEvent((int)annotation.frameNumber.Value);
-                AXPlayerController.Instance(null).annotations.OnMarkersClickEvent(new SelectFrameEventArgs() { FrameNumber = (int)annotation.frameNumber.Value });
             }
         }
 
