@@ -163,5 +163,43 @@ namespace CommonControls.Tests
 
             Assert.Equal(Convert.ToInt32(fixture.Db.Users_GetUserByEmail("System")["user_id"]), annotations.SystemUserID);
         }
+
+        [Fact]
+        public void AWorkspaceMadeAfterTheTwelfthIsOfferedForExportInADayFirstCulture()
+        {
+            var annotations = (Annotations)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(Annotations));
+            annotations.loggedInUser = new IrisUser { ID = fixture.UserID, userName = "reviewer@example.com" };
+            int workspaceID = Convert.ToInt32(fixture.Db.Workspace_CreateWorkspace("Export " + Guid.NewGuid().ToString("N"), IrisDB.cPostGresDatabase.AllPrivileges, -1, fixture.UserID, null, 1)["ws_id"]);
+            var created = new DateTime(2026, 3, 25, 10, 30, 0);
+            var connection = new Npgsql.NpgsqlConnectionStringBuilder
+            {
+                Host = Environment.GetEnvironmentVariable("PGHOST"), Port = int.Parse(Environment.GetEnvironmentVariable("PGPORT")),
+                Username = Environment.GetEnvironmentVariable("PGUSER"), Password = Environment.GetEnvironmentVariable("PGPASSWORD"),
+                Database = "Britedex QC Player", SslMode = Npgsql.SslMode.VerifyFull, Pooling = false
+            };
+            // Outside of any ambient transaction a pool thread may hold (see PlayerDatabase).
+            using (new System.Transactions.TransactionScope(System.Transactions.TransactionScopeOption.Suppress))
+            using (var connector = new DatabaseCOM.cNpgsqlConnector(connection.ConnectionString))
+                connector.ExecuteNonQuery("update workspaces set creation_date = @created where workspace_id = @id",
+                    new Dictionary<string, object> { { "@created", created }, { "@id", workspaceID } });
+
+            var britishEnglish = new System.Globalization.CultureInfo("en-GB");
+            var previousCulture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            var previous = cPostGresDatabase.instance;
+            cPostGresDatabase.instance = fixture.Db;
+            System.Threading.Thread.CurrentThread.CurrentCulture = britishEnglish;
+            IrisDB.WorkspacesExporter.WorkspaceExportDetails workspace;
+            try
+            {
+                workspace = annotations.GetWorkspacesToBeExported(workspaceID);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = previousCulture;
+                cPostGresDatabase.instance = previous;
+            }
+
+            Assert.Equal(DateTime.SpecifyKind(created, DateTimeKind.Utc).ToLocalTime().ToString(britishEnglish), workspace.CreationDate);
+        }
     }
 }

@@ -492,7 +492,7 @@ namespace CommonControls.Code.MainPlayer.Data
 						DateTime dateTime = IrisDB.cPostGresDatabase.GetStartDate(row["creation_date"]);
 						// Formatting and reparsing drops fractions of a second before the value is
 						// converted to local time.
-						dateTime = Convert.ToDateTime(dateTime.ToString(@"MM-dd-yyyy HH:mm:ss"));
+						dateTime = DateTime.ParseExact(dateTime.ToString(@"MM-dd-yyyy HH:mm:ss", CultureInfo.InvariantCulture), @"MM-dd-yyyy HH:mm:ss", CultureInfo.InvariantCulture);
 						dateTime = dateTime.ToLocalTime();
 						workspace.CreationDate = dateTime.ToString(CultureInfo.CurrentCulture);
 
@@ -531,7 +531,7 @@ namespace CommonControls.Code.MainPlayer.Data
 					workspace.Creator = dr["creator"].ToString();
 
 					DateTime dateTime = IrisDB.cPostGresDatabase.GetStartDate(dr["creation_date"]);
-					dateTime = Convert.ToDateTime(dateTime.ToString(@"MM-dd-yyyy HH:mm:ss"));
+					dateTime = DateTime.ParseExact(dateTime.ToString(@"MM-dd-yyyy HH:mm:ss", CultureInfo.InvariantCulture), @"MM-dd-yyyy HH:mm:ss", CultureInfo.InvariantCulture);
 					dateTime = dateTime.ToLocalTime();
 					workspace.CreationDate = dateTime.ToString(CultureInfo.CurrentCulture);
 				}
