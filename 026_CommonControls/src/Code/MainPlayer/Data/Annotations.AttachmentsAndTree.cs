@@ -62,11 +62,19 @@ namespace CommonControls.Code.MainPlayer.Data
             else if (acceptedThumbnailImages.Contains(extension))
             {
               attachmentType = ChatMessage.Attachments.eAttachmentType.IMAGE;
-              // Image files are decoded, scaled to a 128x72 thumbnail and stored as PNG bytes. Any
-              // decode failure here is not caught and ends the whole loop, unlike the icon
-              // fallback below.
-              thumbnailBytes = ImageHelper.ConvertBMPToPNG(ImageHelper.ResizeImage(ImageHelper.ConvertByteArrayToBitmap(File.ReadAllBytes(filePath)), new System.Drawing.Size(128, 72)));
-              thumbnail = ImageHelper.GetBitmapFromByteArray(thumbnailBytes);
+              // Image files are decoded, scaled to a 128x72 thumbnail and stored as PNG bytes. A
+              // decode failure here treats the file as binary and uses the icon fallback below.
+              try
+              {
+                thumbnailBytes = ImageHelper.ConvertBMPToPNG(ImageHelper.ResizeImage(ImageHelper.ConvertByteArrayToBitmap(File.ReadAllBytes(filePath)), new System.Drawing.Size(128, 72)));
+                thumbnail = ImageHelper.GetBitmapFromByteArray(thumbnailBytes);
+              }
+              catch (Exception ex)
+              {
+                thumbnailBytes = null;
+                thumbnail = null;
+                attachmentType = ChatMessage.Attachments.eAttachmentType.BINARY;
+              }
             }
             else if (Config.FileDialogFilters.IS_SUPPORTED_VIDEO(filePath) && (extension.ToLower() != "xml"))
             {
@@ -187,8 +195,17 @@ namespace CommonControls.Code.MainPlayer.Data
             else if (acceptedThumbnailImages.Contains(extension))
             {
               attachmentType = ChatMessage.Attachments.eAttachmentType.IMAGE;
-              thumbnailBytes = ImageHelper.ConvertBMPToPNG(ImageHelper.ResizeImage(ImageHelper.ConvertByteArrayToBitmap(File.ReadAllBytes(filePath)), new System.Drawing.Size(128, 72)));
-              thumbnail = ImageHelper.GetBitmapFromByteArray(thumbnailBytes);
+              try
+              {
+                thumbnailBytes = ImageHelper.ConvertBMPToPNG(ImageHelper.ResizeImage(ImageHelper.ConvertByteArrayToBitmap(File.ReadAllBytes(filePath)), new System.Drawing.Size(128, 72)));
+                thumbnail = ImageHelper.GetBitmapFromByteArray(thumbnailBytes);
+              }
+              catch (Exception ex)
+              {
+                thumbnailBytes = null;
+                thumbnail = null;
+                attachmentType = ChatMessage.Attachments.eAttachmentType.BINARY;
+              }
             }
             else if (Config.FileDialogFilters.IS_SUPPORTED_VIDEO(filePath) && (extension.ToLower() != "xml"))
             {
