@@ -498,7 +498,7 @@ namespace CommonControls.Code.MainPlayer.Data
       List<int> statuseDisallow = new List<int>();
       statuseDisallow.Add(5); //deleting
       statuseDisallow.Add(1); //error
-      cPostGresDatabase db = dbHelper.GetDB();
+      cPostGresDatabase db = dbHelper?.GetDB();
       if (db != null)
       {
         return (db.Projects_ProjectNameExists(iUserID, sProjectName, statuseDisallow));
@@ -907,7 +907,7 @@ namespace CommonControls.Code.MainPlayer.Data
     /// <returns></returns>
     public WorkspaceDetails GetWorkspaceDetails(int iWorkspaceID)
     {
-      cPostGresDatabase db = dbHelper.GetDB();
+      cPostGresDatabase db = dbHelper?.GetDB();
       if (db != null)
       {
         return (WorkspaceTree.GetWorkspaceDetails(db, iWorkspaceID, true));

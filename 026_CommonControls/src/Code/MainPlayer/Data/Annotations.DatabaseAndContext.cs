@@ -319,7 +319,7 @@ namespace CommonControls.Code.MainPlayer.Data
         {
             if (dataDetections != null && dataDetections.DataDetectionList != null)
             {
-                cPostGresDatabase db = dbHelper.GetDB();
+                cPostGresDatabase db = dbHelper?.GetDB();
                 if (db != null)
                 {
                     db.annoations_UpdateDataDetections(iAnnotationID, JsonConvert.SerializeObject(dataDetections));
@@ -333,7 +333,7 @@ namespace CommonControls.Code.MainPlayer.Data
         /// </summary>
         public DataRow AddAnnotationMessage(long iAnnotationID, string sMessage, int iUserID)
         {
-            cPostGresDatabase db = dbHelper.GetDB();
+            cPostGresDatabase db = dbHelper?.GetDB();
             if (db != null)
             {
                 return db.Messages_InsertMessage(sMessage, iUserID, null, iAnnotationID);
@@ -344,7 +344,7 @@ namespace CommonControls.Code.MainPlayer.Data
 
         public DataRow AddGeneralMessage(int iProjectID, string sMessage, int iUserID)
         {
-            cPostGresDatabase db = dbHelper.GetDB();
+            cPostGresDatabase db = dbHelper?.GetDB();
             if (db != null)
             {
                 return db.GeneralMessages_InsertGeneralMessage(sMessage, iUserID, iProjectID);
@@ -699,6 +699,10 @@ namespace CommonControls.Code.MainPlayer.Data
 
                     db.Commit();
                     return true;
+                }
+                else
+                {
+                    db.Commit();
                 }
             }
             catch (NpgsqlException e)

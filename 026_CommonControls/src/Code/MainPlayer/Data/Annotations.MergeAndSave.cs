@@ -846,7 +846,7 @@ namespace CommonControls.Code.MainPlayer.Data
 
         public void SaveAssetsPackageToProject(AssetPackage assetPackage, PersonalProjectDetails? project, bool bUseTransaction = true, bool bClearThumbnails = true)
         {
-            cPostGresDatabase db = dbHelper.GetDB();
+            cPostGresDatabase db = dbHelper?.GetDB();
             if (db != null)
             {
                 SaveAssetsPackageToProject(db, assetPackage, project, bUseTransaction, false);
