@@ -488,6 +488,8 @@ namespace CommonControls.Code.MainPlayer.Data
                     // frame shows only the video and the annotations drawn below are not doubled.
                     // It is restored afterwards.
                     bool bPCOverlayEnabled = TemporarilyDisableOverlays(axPlayerController);
+                    try
+                    {
                     string sBitmapFile = axPlayerController.GetScreenBitmap(mode);
                     bitmap = CaptureAnnotationScreen(sBitmapFile, mode);
                     if (bitmap != null)
@@ -506,7 +508,11 @@ namespace CommonControls.Code.MainPlayer.Data
                     {
 
                     }
-                    RestoreOverlay(axPlayerController, bPCOverlayEnabled);
+                    }
+                    finally
+                    {
+                        RestoreOverlay(axPlayerController, bPCOverlayEnabled);
+                    }
                 }
             );
             return bitmap;

@@ -223,6 +223,7 @@ namespace CommonControls.Code.MainPlayer.Data {
 				// switched off first so they are not captured, and restored after the insert.
 				Application.Current.Dispatcher.Invoke(delegate {
 					var temporarilyDisabledOverlays = TemporarilyDisableOverlays(ax);
+					try {
 					byte[] theThumbnailToStore = null;
 					var path = ax.GetScreenBitmap(AXPlayerController.eScreenGrabMode.ACTUAL_SIZE);
 
@@ -253,7 +254,9 @@ namespace CommonControls.Code.MainPlayer.Data {
 
 					ax.annotations.CurrentAnnotationTabID = ax.annotations.annotationID;
 
-					RestoreOverlay(ax, temporarilyDisabledOverlays);
+					} finally {
+						RestoreOverlay(ax, temporarilyDisabledOverlays);
+					}
 				});
 			} else {
 				ax.annotations.GetAnnotationByIndex(ax.annotations.AnnotationIndexAtCurrentPos);
