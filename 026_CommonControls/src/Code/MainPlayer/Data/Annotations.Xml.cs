@@ -647,7 +647,7 @@ namespace CommonControls.Code.MainPlayer.Data
                     AddAnnotations(outputDoc, annotationsElement, annotations, db);
 
                     // The file is only created after the whole document is built. Any exception is
-                    // swallowed here, so the worker's result still reports success.
+                    // passed on to the caller, so the worker's result reports failure.
                     using (XmlWriter writer = XmlWriter.Create(sOutputFile, settings))
                     {
                         // save XML
@@ -657,7 +657,7 @@ namespace CommonControls.Code.MainPlayer.Data
             }
             catch (Exception ex)
             {
-
+                throw;
             }
         }
 
