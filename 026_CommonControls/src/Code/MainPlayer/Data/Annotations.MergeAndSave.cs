@@ -849,7 +849,7 @@ namespace CommonControls.Code.MainPlayer.Data
             cPostGresDatabase db = dbHelper?.GetDB();
             if (db != null)
             {
-                SaveAssetsPackageToProject(db, assetPackage, project, bUseTransaction, false);
+                SaveAssetsPackageToProject(db, assetPackage, project, bUseTransaction, bClearThumbnails);
             }
         }
 
