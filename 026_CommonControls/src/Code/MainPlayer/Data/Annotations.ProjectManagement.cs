@@ -726,6 +726,7 @@ namespace CommonControls.Code.MainPlayer.Data
                 AxCPostGresDatabase.BeginTransaction();
                 if (sWorkspaceName == null)
                 {
+                    AxCPostGresDatabase.Rollback();
                     result.errorMessage = resources.Strings.ProjectNameNotSpecified;
                     result.success = false;
                     return result;
