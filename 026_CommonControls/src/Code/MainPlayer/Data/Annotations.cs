@@ -268,6 +268,10 @@ namespace CommonControls.Code.MainPlayer.Data
             return (sEntry == "." || sEntry == "..") ? "" : sEntry;
         }
 
+        // Package files the user chose to keep rather than overwrite; they stay in the package
+        // but are not downloaded.
+        private readonly HashSet<ChatMessage.Attachments.UploadFiles> m_packageFilesKept = new HashSet<ChatMessage.Attachments.UploadFiles>();
+
         public void DownloadPackage(ProjectNode node, bool bOpenAfterDownload = false)
         {
             int? iAttachmentID = node.ID;
@@ -306,6 +310,8 @@ namespace CommonControls.Code.MainPlayer.Data
                             bool bCheckedAlready = false;
                             foreach (ChatMessage.Attachments.UploadFiles file in SelectedAttachment.Files)
                             {
+                                lock (m_packageFilesKept)
+                                    m_packageFilesKept.Remove(file);
                                 // Each file's previous DownloadedPath is used only for its parent
                                 // folder name, and is then overwritten with the new local target.
                                 string[] sPath = Path.GetDirectoryName(file.DownloadedPath).Split('\\');
@@ -357,7 +363,9 @@ namespace CommonControls.Code.MainPlayer.Data
                                                 {
                                                     // Answering No for a single existing file skips only
                                                     // that file, which then does not add its folder to
-                                                    // DownloadPaths.
+                                                    // DownloadPaths and is not downloaded.
+                                                    lock (m_packageFilesKept)
+                                                        m_packageFilesKept.Add(file);
                                                     continue;
                                                 }
                                             }
@@ -523,6 +531,14 @@ namespace CommonControls.Code.MainPlayer.Data
             CurrentAttachmentDownloading.AwaitingDownload = false;
             if (CurrentAttachmentDownloading.Files != null)
             {
+                // Files the user chose to keep are passed over. If none is left, the transfer that
+                // just finished completes the package.
+                lock (m_packageFilesKept)
+                    while (CurrentAttachmentDownloading.FileNumber < CurrentAttachmentDownloading.Files.Count && m_packageFilesKept.Remove(CurrentAttachmentDownloading.Files[CurrentAttachmentDownloading.FileNumber]))
+                        ++CurrentAttachmentDownloading.FileNumber;
+                if (CurrentAttachmentDownloading.FileNumber >= CurrentAttachmentDownloading.Files.Count)
+                    return;
+
                 // FileNumber must be below Files.Count here. For downloads, DownloadedPath is the
                 // local target and UploadedPath is the server source.
                 string sFilenamePath = CurrentAttachmentDownloading.Files[CurrentAttachmentDownloading.FileNumber].DownloadedPath;
@@ -707,12 +723,13 @@ namespace CommonControls.Code.MainPlayer.Data
                     CurrentAttachmentUploading.UploadProgress = 0;
                     CurrentAttachmentUploading.StartedUpload = false;
 
-                    // Queue the upload folder, without its last two levels, for deletion on the server
+                    // Queue the attachment's own folder (the asset folder for a package) for deletion on the server
                     string[] sFolders = CurrentAttachmentUploading.UploadedFolder.Split('/');
+                    int iKeep = CurrentAttachmentUploading.Files == null ? sFolders.Length : 2;
                     StringBuilder sbPath = new StringBuilder();
-                    if (sFolders != null && sFolders.Length > 2)
+                    if (sFolders != null && sFolders.Length >= 2)
                     {
-                        for (int i = 0; i < sFolders.Length - 2; i++)
+                        for (int i = 0; i < iKeep; i++)
                         {
                             if (i > 0)
                             {
