@@ -112,6 +112,24 @@ namespace CommonControls.Tests
         }
 
         [Fact]
+        public void AssetMetadataNumbersAreReadAlikeInEveryCulture()
+        {
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                var video = AssetMetadataManager.ParseAssetMetadata(
+                    "<fileproperty><General /><Video><Track_0><display_aspect>1.78</display_aspect><frame_rate>29.97</frame_rate></Track_0></Video></fileproperty>").videos.Single();
+                Assert.Equal(1.78, video.display_aspect);
+                Assert.Equal(29.97, video.frame_rate);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
         public void LoginWithTheRightPasswordSucceedsAndWithAWrongOneIsRefused()
         {
             var db = fixture.Db;

@@ -561,7 +561,7 @@ namespace CommonControls.Code.MainPlayer.Data
                         // Conversion failures are swallowed so one malformed value cannot abort
                         // the whole object. An empty element text for an int fails here and leaves
                         // 0.
-                        var propValue = TypeDescriptor.GetConverter(type).ConvertFromString(val);
+                        var propValue = TypeDescriptor.GetConverter(type).ConvertFromInvariantString(val);
                         prop.SetValue(rs, propValue);
                     }
                     catch (Exception) { }
