@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using Newtonsoft.Json.Serialization;
 using IXVELIO.DataTypeHandle;
 using IXVELIO.Object;
 
@@ -13,7 +14,18 @@ namespace CommonControls.Code.MainPlayer.Data {
 	public partial class AssetPackage : CommonClass.Data.AssetPackage {
 		private static JsonSerializerSettings JsonSerializerSettings = new JsonSerializerSettings {
 			TypeNameHandling = TypeNameHandling.Auto,
+			SerializationBinder = new AssetPackageSerializationBinder(),
 		};
+
+		private sealed class AssetPackageSerializationBinder : DefaultSerializationBinder {
+			public override System.Type BindToType(string assemblyName, string typeName) {
+				var t = base.BindToType(assemblyName, typeName);
+				if(t.Assembly != typeof(AssetPackage).Assembly && t.Assembly != typeof(CommonClass.Data.AssetPackage).Assembly) {
+					throw new JsonSerializationException("Type is not allowed: " + typeName);
+				}
+				return t;
+			}
+		}
 
 		public FileSequencesProperties fileSequencesProperties {
 			get { return this.__fileSequencesProperties; }
