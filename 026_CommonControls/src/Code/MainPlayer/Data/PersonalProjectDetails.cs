@@ -675,9 +675,12 @@ namespace CommonControls.Code.MainPlayer.Data
                         }
                     }
 
-                    // This is set from every row, not only the logged-in user's, so the value from
-                    // the last row read is the one kept.
-                    harvestedState = Convert.ToInt32(row["harvested_state"]);
+                    // This is set only from the logged-in user's row, so other members' rows do
+                    // not change it.
+                    if (iMember == APC.annotations.loggedInUser.ID)
+                    {
+                        harvestedState = Convert.ToInt32(row["harvested_state"]);
+                    }
 
                     members.Add(new IrisUser()
                     {
