@@ -561,7 +561,7 @@ namespace CommonControls.Code.MainPlayer.Data
 						string sContentId = ((LayoutContent)panel).ContentId;
 						// Content ids are expected as "SubtitleViewer" (14 characters) followed by
 						// the window index, for example "SubtitleViewer2" gives index 2.
-						if (sContentId != null && sContentId.Substring(0, 14) == "SubtitleViewer") {
+						if (sContentId != null && sContentId.StartsWith("SubtitleViewer", StringComparison.Ordinal)) {
 							try
 							{
 								// A suffix that is not a number is ignored by the empty catch, and
