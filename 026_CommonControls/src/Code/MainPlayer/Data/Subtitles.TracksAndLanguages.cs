@@ -182,10 +182,13 @@ namespace CommonControls.Code.MainPlayer.Data
                             Application.Current.Dispatcher.Invoke(() =>
                             {
                                 // The lambda runs synchronously through Invoke, so i is still the
-                                // value for this pass. The index is not range-checked here, unlike
+                                // value for this pass. The index is range-checked here, as in
                                 // the default-track loop.
-                                SubtitleTrackDetails sub = subtitleTrackDetailsList[i + NumLiveEmbeddedTracks];
-                                SelectSubtitleTrack(sub);
+                                if (i + NumLiveEmbeddedTracks < subtitleTrackDetailsList.Count)
+                                {
+                                    SubtitleTrackDetails sub = subtitleTrackDetailsList[i + NumLiveEmbeddedTracks];
+                                    SelectSubtitleTrack(sub);
+                                }
                             });
                         }
                     }
@@ -540,8 +543,15 @@ namespace CommonControls.Code.MainPlayer.Data
                                         // Results carry the sidecar index, and live tracks sit
                                         // first in subtitleTrackDetailsList, so the index is
                                         // offset by NumLiveEmbeddedTracks. The list is written
-                                        // from the worker thread here.
-                                        subtitleTrackDetailsList[result.trackNumber+NumLiveEmbeddedTracks].DetectedLanguage = result.rawJsonResult;
+                                        // on the UI thread.
+                                        Application.Current.Dispatcher.Invoke(() =>
+                                        {
+                                            int index = result.trackNumber + NumLiveEmbeddedTracks;
+                                            if (backgroundWorkerLangDetect.CancellationPending == false && index < subtitleTrackDetailsList.Count)
+                                            {
+                                                subtitleTrackDetailsList[index].DetectedLanguage = result.rawJsonResult;
+                                            }
+                                        });
                                     }
                                 }
                             }
@@ -892,9 +902,8 @@ namespace CommonControls.Code.MainPlayer.Data
                     // The loop index doubles as the caption subtype and the caption track number,
                     // so live track i is matched to subtype value i.
                     param.trackSubType = (AssetPackage.FileSequencesProperties.FileSequenceProperties.GetSubtitleTrackParam.TrackSubType)i;
-                    // assetPackage is not checked for null here, so this line depends on an asset
-                    // package already being loaded.
-                    AssetPackage.SubtitleLogicalTrackBase liveTrack = assetPackage.getSubtitleTrackFileSequencePropertiesByCaptionTrackNo(axPlayerController, i, param);
+                    // With no asset package loaded, no live track metadata is found.
+                    AssetPackage.SubtitleLogicalTrackBase liveTrack = assetPackage?.getSubtitleTrackFileSequencePropertiesByCaptionTrackNo(axPlayerController, i, param);
 
                     if (liveTrack != null && liveTrack.userDefinedMetadata != null)
                     {
@@ -999,9 +1008,11 @@ namespace CommonControls.Code.MainPlayer.Data
                     for (int k = 0; k < 10; k++)
                     {
                         PanelID? iLiveCaptionsViewerID = GetLiveCCCaptionsViewer(k);
-                        // .Value throws if a viewer ID is not found; the first branch guards
-                        // against that case and this one does not.
-                        dockingManager.ResetPanelTitle(iLiveCaptionsViewerID.Value);
+                        // A viewer ID that is not found is skipped, as in the first branch.
+                        if (iLiveCaptionsViewerID != null)
+                        {
+                            dockingManager.ResetPanelTitle(iLiveCaptionsViewerID.Value);
+                        }
                     }
                 });
             }
