@@ -693,7 +693,7 @@ namespace CommonControls.Code.MainPlayer.Data
                     case "29.97":
                         return 29.97002997002997;  // all should be in driver : dblFrameRateNTSC;
                     default:
-                        return Convert.ToDouble(sFrameRate);
+                        return Convert.ToDouble(sFrameRate, System.Globalization.CultureInfo.InvariantCulture);
                 }
             }
 
@@ -713,18 +713,7 @@ namespace CommonControls.Code.MainPlayer.Data
             bUnresolvedSCC = false;
             bUnresolvedPAC = false;
             string sTmpFilename = sFilename.Trim();
-            // A .scc file with no override defaults to the NTSC30 rate, keeping the drop frame
-            // flag of the video.
-            if (OverrideFrameRate == null && sTmpFilename.ToLower().EndsWith(".scc"))
-            {
-                OverrideFrameRate = new SCCFrameRateData();
-                OverrideFrameRate.SCCFrameRate = IXVELIO.Util.VideoMaths.NTSC30;
-                OverrideFrameRate.dropFrame = bVideoIsDropFrame;
-            }
-
-            // This check only runs when OverrideFrameRate is still null, but the block above has
-            // already filled it for every .scc file, so with the shown order this branch does not
-            // set bUnresolvedSCC for .scc input.
+            // This check only runs when OverrideFrameRate is still null.
             if (AppSettingsManager.Instance.data.subtitle.overrideSCCFrameRate && OverrideFrameRate == null && sTmpFilename.ToLower().EndsWith(".scc"))
             {
                 bool b23_98tc = false;
@@ -755,6 +744,15 @@ namespace CommonControls.Code.MainPlayer.Data
                     return null;
                 }
             }
+            // A .scc file with no override defaults to the NTSC30 rate, keeping the drop frame
+            // flag of the video.
+            if (OverrideFrameRate == null && sTmpFilename.ToLower().EndsWith(".scc"))
+            {
+                OverrideFrameRate = new SCCFrameRateData();
+                OverrideFrameRate.SCCFrameRate = IXVELIO.Util.VideoMaths.NTSC30;
+                OverrideFrameRate.dropFrame = bVideoIsDropFrame;
+            }
+
             // A PAC file is decoded only when both code page overrides are supplied; if either is
             // null the caller is told through bUnresolvedPAC and gets null, so it can ask and call
             // again with both values.
@@ -821,10 +819,14 @@ namespace CommonControls.Code.MainPlayer.Data
                 CodePage1 = iPacCodePage,
                 CodePage2 = iPacCodePage2
             };
-            // An explicit override replaces only CodePage1; CodePage2 keeps the value from the
-            // settings.
+            // An explicit override replaces CodePage1, and CodePage2 when a second override is
+            // given.
             if (OverridePACCode != null)
+            {
                 pacCodePages.CodePage1 = (int)OverridePACCode;
+                if (OverridePACCode2 != null)
+                    pacCodePages.CodePage2 = (int)OverridePACCode2;
+            }
             else
                 // allow changing only for on-demand, if either track is set for on-demand
                 if ((iPacCodePage == (int)AppSettings.Subtitle.PACSubtitleCodePage.OnDemand) ||
