@@ -409,10 +409,12 @@ namespace CommonControls.Code.MainPlayer.Data
 
 						if (currentParagraph.properties != null)
 						{
+							// If the first paragraph of the run has no properties list yet, its
+							// own text becomes the first, unpositioned record of a new list.
+							if (mainParagraph.properties == null)
+								mainParagraph.properties = new List<PositionAndStyle> { new PositionAndStyle { Text = mainParagraph.Text } };
 							foreach (PositionAndStyle prop in currentParagraph.properties)
 							{
-								// This assumes the first paragraph of the run has a non-null
-								// properties list; if it is null, this line throws.
 								mainParagraph.properties.Add(prop);
 							}
 						}
