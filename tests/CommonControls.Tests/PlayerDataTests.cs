@@ -130,6 +130,14 @@ namespace CommonControls.Tests
         }
 
         [Fact]
+        public void LiveCaptionTextKeepsItsCommas()
+        {
+            var handler = new LiveSubtitlesHandler();
+            handler.HandleReceivedLiveSubtitles("Time=10:00:01,F=1" + Environment.NewLine + "Text=Hello, world");
+            Assert.Equal("Hello, world", handler.dictReceivedSubtitleEventData[Subtitles.E_CCTYPES.CC2].SubtitleText);
+        }
+
+        [Fact]
         public void LoginWithTheRightPasswordSucceedsAndWithAWrongOneIsRefused()
         {
             var db = fixture.Db;

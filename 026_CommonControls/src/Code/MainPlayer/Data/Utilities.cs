@@ -161,11 +161,13 @@ namespace CommonControls.Code.MainPlayer.Data
                             // split, so they stay inside a single attribute's text.
                             String str = lines[i].Replace("\\r\\n", "\r\n");
 
-                            // Only the first comma splits a line, so any further commas stay in
-                            // the second attribute's value. For example, "Time=10:00:01,Text=Hi,
+                            // Only the first comma splits a line, and a line that starts with a
+                            // "Text" attribute is not split, so any further commas stay in the
+                            // text. For example, "Time=10:00:01,Text=Hi,
                             // there" yields the attributes "Time=10:00:01" and "Text=Hi, there".
                             int firstCommaInx = str.IndexOf(',');
-                            if (firstCommaInx > -1)
+                            int firstEqualsInx = str.IndexOf('=');
+                            if (firstCommaInx > -1 && !(firstEqualsInx > -1 && firstEqualsInx < firstCommaInx && str.Substring(0, firstEqualsInx).Trim() == "Text"))
                             {
                                 listAttributes.Add(str.Substring(0, firstCommaInx));
                                 listAttributes.Add(str.Substring(firstCommaInx + 1));
