@@ -1257,7 +1257,7 @@ namespace CommonControls.Code.MainPlayer.Data
                 
                 public bool isValid()
                 {
-                    return message.IsNullOrEmpty(true);
+                    return !message.IsNullOrEmpty(true);
                 }
 
                 /// <summary>
