@@ -138,6 +138,24 @@ namespace CommonControls.Tests
         }
 
         [Fact]
+        public void FolderSearchForAnyOfSeveralNamesFindsOnlyTheFoldersNamedSo()
+        {
+            var tree = (WorkspaceTree)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(WorkspaceTree));
+            tree.rootFolderNode = new RootNode
+            {
+                nodes = new System.Collections.ObjectModel.ObservableCollection<BaseNode>
+                {
+                    new FolderNode { ID = 1, Name = "Dailies" },
+                    new FolderNode { ID = 2, Name = "Trailers" },
+                    new FolderNode { ID = 3, Name = "Archive" },
+                }
+            };
+            var results = new List<BaseNode>();
+            tree.FindFolderNodesByName(new List<string> { "dail", "trail" }, (int)SearchOperator.SO_OR, results, new List<List<FolderNode>>());
+            Assert.Equal(new[] { "Dailies", "Trailers" }, results.Select(n => n.Name));
+        }
+
+        [Fact]
         public void LoginWithTheRightPasswordSucceedsAndWithAWrongOneIsRefused()
         {
             var db = fixture.Db;

@@ -119,8 +119,8 @@ namespace CommonControls.Code.MainPlayer.Data
                         }
 
                         // parentfolderid changed
-                        int iParentID = Convert.ToInt32(row["parent_folder_id"]);
-                        if (iParentID != wsnode.ParentID)
+                        int iParentID = row["parent_folder_id"] != DBNull.Value ? Convert.ToInt32(row["parent_folder_id"]) : iRootNodeID;
+                        if (iParentID != (wsnode.ParentID ?? iRootNodeID))
                         {
                             DataTable dt2;
 
@@ -193,7 +193,7 @@ namespace CommonControls.Code.MainPlayer.Data
                         foreach (DataRow row in foundinsertedrows)
                         {
                             string sFolderName = row["name"].ToString();
-                            int? iParentID = node.ParentID;
+                            int? iParentID = null;
                             bool bShared = false;
 
                             if (row["shared_folder"] != DBNull.Value)
@@ -219,7 +219,7 @@ namespace CommonControls.Code.MainPlayer.Data
                                 // Only a top-level folder takes its shared flag from the row. A
                                 // nested folder copies the shared flag of its parent folder
                                 // instead.
-                                if(node.ParentID.GetValueOrDefault() == iRootNodeID)
+                                if((node.ParentID ?? iRootNodeID) == iRootNodeID)
                                 {
                                     ((FolderNode)node).Shared = bShared;
                                 } else
@@ -230,7 +230,7 @@ namespace CommonControls.Code.MainPlayer.Data
                                 }
                             }
 
-                            if (iParentID != node.ParentID)
+                            if ((iParentID ?? iRootNodeID) != (node.ParentID ?? iRootNodeID))
                             {
                                 FolderNode findFolderNode;
                                 findFolderNode = FindFolderNodeByIDFromDict(iParentID);
@@ -282,7 +282,7 @@ namespace CommonControls.Code.MainPlayer.Data
         {
             if (folderNode.nodes != null)
             {
-                for (int iCount = iStartIndex; iCount < folderNode.nodes.Count - 1; iCount++)
+                for (int iCount = iStartIndex; iCount < folderNode.nodes.Count; iCount++)
                 {
                     if (folderNode.nodes[iCount].GetType() == typeof(WorkspaceNode))
                     {
@@ -723,7 +723,7 @@ namespace CommonControls.Code.MainPlayer.Data
                     bFound = false;
                 else
                 {
-                    bFound = true;
+                    bFound = iSearchOperator != (int)SearchOperator.SO_OR;
                     for (int i = 0; i < sSearchStrings.Count && !bBreakSearch; i++)
                     {
                         var temp = sSearchStrings[i];
@@ -739,7 +739,7 @@ namespace CommonControls.Code.MainPlayer.Data
                         }
                         // With AND, the first term that is missing ends the search as not found.
                         // With OR, the first term found ends the search as found. If OR finds no
-                        // term at all, bFound stays true from its start value.
+                        // term at all, bFound stays false from its start value.
                         if (iSearchOperator == (int)SearchOperator.SO_AND && !partFound)
                         {
                             bFound = false;
@@ -747,6 +747,7 @@ namespace CommonControls.Code.MainPlayer.Data
                         }
                         else if (iSearchOperator == (int)SearchOperator.SO_OR && partFound)
                         {
+                            bFound = true;
                             bBreakSearch = true;
                         }
                     }
@@ -1397,7 +1398,7 @@ namespace CommonControls.Code.MainPlayer.Data
                 // Nodes are added straight into parentFolder's collection without setting a
                 // parent, sorting or registering them. When that collection is null, they go into
                 // a local list that is then discarded.
-                ObservableCollection<BaseNode> nodeList = parentFolder.nodes;
+                ObservableCollection<BaseNode> nodeList = (parentFolder ?? rootFolderNode).nodes;
                 if (nodeList == null)
                     nodeList = new ObservableCollection<BaseNode>();                
 
@@ -1673,7 +1674,6 @@ namespace CommonControls.Code.MainPlayer.Data
         {
             ObservableCollection<WorkspaceDetails.WorkspaceUser> users = new ObservableCollection<WorkspaceDetails.WorkspaceUser>();
             IrisUser loggedInUser = AXPlayerController.Instance(null).annotations.loggedInUser;
-            int iRights = 0;
             int iFullRights = Annotations.AllPrivileges;            
 
             // this query will remove duplicate users, merging rights
@@ -1699,9 +1699,10 @@ namespace CommonControls.Code.MainPlayer.Data
                 int iIndividualProjectUserRights = Convert.ToInt32(row["individual_rights"]);
                 bool bControlledByGroup = false;
 
-                // iRights carries over from one row to the next. Once a row whose creator is the
-                // logged-in user is seen, full rights remain for every later group row.
-                if (loggedInUser.ID == iCreator)
+                // iRights is worked out for each row on its own, so one member's rights never pass
+                // to the next row; rows of the same member are merged below.
+                int iRights = 0;
+                if (loggedInUser.ID == iCreator && iMemberID == loggedInUser.ID)
                 {
                     iRights = iFullRights;
                 }
@@ -2563,9 +2564,9 @@ namespace CommonControls.Code.MainPlayer.Data
             bool bReturn = false;
             FolderNode parentNode = FindFolderNodeByIDFromDict(targetNode.ParentID);
 
-            // A target with no resolvable parent is always refused, and so is a move into a parent
-            // of the target that is itself being moved.
-            if (parentNode == null || sourceNodes.Contains(parentNode))
+            // A target with no resolvable parent is always refused, and so is a move into a target
+            // below a folder that is itself being moved.
+            if (parentNode == null || sourceNodes.Contains(parentNode) || getNodeParents(targetNode).Any(p => sourceNodes.Contains(p)))
                 bReturn = true;
             else
             {
