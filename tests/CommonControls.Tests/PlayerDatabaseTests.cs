@@ -93,6 +93,26 @@ namespace CommonControls.Tests
         }
 
         [Fact]
+        public void UsersAddedToAWorkspaceBecomeMembersOfItsProjects()
+        {
+            int projectID = NewProject("Episode", out int workspaceID);
+            int[] added = new[] { "editor", "colourist" }.Select(name => db.Users_InsertUser(1, fixture.GroupID, name, name + "." + Guid.NewGuid().ToString("N") + "@example.com", "secret", IrisDB.cPostGresDatabase.AllPrivileges)).ToArray();
+            var users = added.Select(id => new WorkspaceDetails.WorkspaceUser { workspaceUser = new IrisUser() { ID = id, individualRights = 3 } }).ToList();
+            var owner = new List<WorkspaceDetails.WorkspaceUser> { new WorkspaceDetails.WorkspaceUser { workspaceUser = new IrisUser() { ID = fixture.UserID, individualRights = IrisDB.cPostGresDatabase.AllPrivileges } } };
+
+            db.ProjectMembers_AddAndRemoveProjectMembers(workspaceID, users, null, owner);
+
+            var members = db.ProjectMembers_GetMembersByProjectID(projectID).Rows.Cast<DataRow>().Select(r => Convert.ToInt32(r["member_id"])).ToList();
+            Assert.Contains(added[0], members);
+            Assert.Contains(added[1], members);
+
+            // With no member to refresh, or nothing at all to do, the call changes nothing.
+            db.ProjectMembers_AddAndRemoveProjectMembers(workspaceID, users, null, null);
+            db.ProjectMembers_AddAndRemoveProjectMembers(workspaceID, null, null, null);
+            Assert.Equal(members.Count, db.ProjectMembers_GetMembersByProjectID(projectID).Rows.Count);
+        }
+
+        [Fact]
         public void ProjectIsMovedToAnotherWorkspace()
         {
             int projectID = NewProject("Trailer", out int fromID);

@@ -816,9 +816,8 @@ where a.column_b not in (select upsert.member_id from upsert)";
             StringBuilder sbWorkspaceValues = new StringBuilder("values ");
             StringBuilder sbStringboard = new StringBuilder();
 
-            // sbStringboard is replaced on each pass, so only the last user's project-member
-            // insert statement reaches the batch.
-            for (int iIndex = 0; iIndex < usersToAdd.Count; iIndex++)
+            // sbStringboard collects one project-member insert statement per user.
+            for (int iIndex = 0; usersToAdd != null && iIndex < usersToAdd.Count; iIndex++)
             {
                 CommonControls.Code.MainPlayer.Data.WorkspaceDetails.WorkspaceUser user = usersToAdd[iIndex];
                 parameters.Add("@userID" + iIndex.ToString(), user.workspaceUser.ID);
@@ -855,7 +854,7 @@ where a.column_b not in (select upsert.member_id from upsert)";
                     + iIndex.ToString() + ",'MM-dd-yyyy HH24:MI:SS'),@viewMessageHistory" + iIndex.ToString() + ",false)");
                 sbWorkspaceValues.Append("(@workspaceID,@userID" + iIndex.ToString() + ")");
 
-                sbStringboard = new StringBuilder("insert into projectmembers (project_id,member_id,user_rights,start_date,end_date,date_added,view_message_history) \r\n" +
+                sbStringboard.Append((iIndex > 0 ? ";" : "") + "insert into projectmembers (project_id,member_id,user_rights,start_date,end_date,date_added,view_message_history) \r\n" +
                     "select project_id,@userID" + iIndex.ToString() + ",@userRights" + iIndex.ToString() +
                     ",TO_TIMESTAMP(@startTime" + iIndex.ToString() + ",'MM-dd-yyyy HH24:MI:SS'),TO_TIMESTAMP(@endTime" + iIndex.ToString() + ",'MM-dd-yyyy HH24:MI:SS'),TO_TIMESTAMP(@insertTime" + iIndex.ToString()
                     + ",'MM-dd-yyyy HH24:MI:SS'),@viewMessageHistory" + iIndex.ToString() + " from projects where workspace_id=@workspaceID on conflict do nothing");
@@ -879,7 +878,7 @@ where a.column_b not in (select upsert.member_id from upsert)";
 
             // The member and parent upserts are skipped when there are no users to add, which
             // avoids empty VALUES lists.
-            if (usersToAdd.Count > 0)
+            if (usersToAdd != null && usersToAdd.Count > 0)
                 AppendSQL(sbQuery, sqlWSMembers);
 
             string sqlWorkspaceParents = @"with upsert as
@@ -896,7 +895,7 @@ select column_a,column_c from
 (" + sbWorkspaceValues.ToString() + @") a(column_a,column_c)
 where a.column_c not in (select upsert.user_id from upsert)";
 
-            if (usersToAdd.Count > 0)
+            if (usersToAdd != null && usersToAdd.Count > 0)
                 AppendSQL(sbQuery, sqlWorkspaceParents);
 
             var sqlMemberToDelete = "";
@@ -944,8 +943,8 @@ where a.column_c not in (select upsert.user_id from upsert)";
                 }
             }
 
-            // If usersInWorkspace is null or empty, this produces "values )", which is invalid
-            // SQL.
+            // If usersInWorkspace is null or empty, this would produce "values )", which is
+            // invalid SQL, so the update is then skipped.
             StringBuilder sbWSMemberQuery = new StringBuilder("update workspacemembers as w set start_date = c.start_date,\r\n" +
                         "end_date = c.end_date,\r\n" +
                         "user_rights = c.user_rights,\r\n" +
@@ -953,7 +952,8 @@ where a.column_c not in (select upsert.user_id from upsert)";
                         "member_id = c.member_id\r\n" +
                         "from (values " + sbWSValues.ToString());
             sbWSMemberQuery.Append(") as c(start_date,end_date,user_rights,view_message_history,member_id) where c.member_id = w.member_id and w.workspace_id=@workspaceID;");
-            AppendSQL(sbQuery, sbWSMemberQuery.ToString());
+            if (sbWSValues.Length > 0)
+                AppendSQL(sbQuery, sbWSMemberQuery.ToString());
 
             if (sbQuery.Length > 0)
             {
@@ -1628,7 +1628,7 @@ returning workspacerightsoverrides.*
 insert into workspacerightsoverrides (workspace_id,login,override_rights)
 select column_a,column_b,column_c from
 (" + sb.ToString() + @") a(column_a,column_b,column_c)
-where a.column_a not in (select upsert.workspace_id from upsert) and a.column_b not in (select upsert.login from upsert)";
+where a.column_b not in (select upsert.login from upsert)";
 
             this.m_DBConnector.ExecuteNonQuery(sqlInsert, parameters);
         }
@@ -1662,7 +1662,7 @@ where a.column_a not in (select upsert.workspace_id from upsert) and a.column_b 
 
 
             // Dates are inlined as UTC text through TO_TIMESTAMP. The insert filter has the same
-            // workspace-wide not-in condition as the rights-override upsert.
+            // not-in condition as the rights-override upsert.
             string sqlInsert =
                 @"with upsert as
 (
@@ -1676,7 +1676,7 @@ returning workspacemembergroups.*
 insert into workspacemembergroups (workspace_id,group_id,start_date,end_date)
 select column_a,column_b,column_c,column_d from
 (" + sb.ToString() + @") a(column_a,column_b,column_c,column_d)
-where a.column_a not in (select upsert.workspace_id from upsert) and a.column_b not in (select upsert.group_id from upsert)";
+where a.column_b not in (select upsert.group_id from upsert)";
 
             m_DBConnector.ExecuteNonQuery(sqlInsert, parameters);
         }
@@ -3015,10 +3015,8 @@ where a.udomain in (select lower(trim(SUBSTRING(login FROM POSITION('@' IN login
                                     else // already exists in the dictionary, we don't want to add duplicates
                                     {
                                         qcAnnotation = dicAnnotationsToInsertByFrame[iFrameNumberStart + "," + iFrameNumberEnd];
-                                        // Reads the ID from the earlier item in this batch. That
-                                        // ID is the one the insert wrote back only if the code
-                                        // stores it there; otherwise it is still -1 and a new row
-                                        // is inserted.
+                                        // Reads the ID from the earlier item in this batch, which
+                                        // the insert below wrote back to it.
                                         iAnnotationID = qcAnnotation.annotation.AnnotationID;
                                     }
                                 }
@@ -3141,6 +3139,7 @@ where a.udomain in (select lower(trim(SUBSTRING(login FROM POSITION('@' IN login
                                 annotationQuery.Append(annotationString);
                                 annotationQuery.Append(" returning annotation_id"); // we want to use this to get its ID and insert messages into the database
                                 iAnnotationID = m_DBConnector.ExecuteSQL_to<int>(annotationQuery.ToString(), parameters);
+                                qcAnnotation.annotation.AnnotationID = iAnnotationID;
                             }
                             else
                             {
@@ -3155,14 +3154,14 @@ where a.udomain in (select lower(trim(SUBSTRING(login FROM POSITION('@' IN login
                                 }
                             }
 
-                            // insert the message to the message table
-                            if (qcAnnotation.annotationMessages != null)
+                            // insert the incoming item's messages, on the earlier item of the batch when it was swapped
+                            if (tmpQCAnnotation.annotationMessages != null)
                             {
                                 StringBuilder annotationMessageQuery = new StringBuilder();
                                 bPreviousRow = false;
-                                for (int j = 0; j < qcAnnotation.annotationMessages.Count; j++, j++)
+                                for (int j = 0; j < tmpQCAnnotation.annotationMessages.Count; j++)
                                 {
-                                    string sAnnotationMessage = qcAnnotation.annotationMessages[j];
+                                    string sAnnotationMessage = tmpQCAnnotation.annotationMessages[j];
 
                                     // Message parameters are written by indexer, so the same
                                     // "@message" names are reused across annotations in the shared
