@@ -124,7 +124,7 @@ namespace CommonControls.Code.MainPlayer.DolbyVision.Data
             // Lists every file, including those with empty results, each under its "File :" header
             // and separated by a blank line; Trim drops the trailing newline.
             return datas.Select(d => $"File : {d.FilePath}{Environment.NewLine}{Environment
-                    .NewLine}{regex_stripANSI.Replace(d.ValidateByMetafierResult, "")}{Environment.NewLine}")
+                    .NewLine}{regex_stripANSI.Replace(d.ValidateByMetafierResult ?? "", "")}{Environment.NewLine}")
                 .sJoin(Environment.NewLine, "", "", "")
                 .Trim();
         }
