@@ -474,13 +474,16 @@ namespace CommonControls.Code.MainPlayer.Encompass
                         // positions, formatted the way the player currently displays them, not
                         // from the stored StartTimecode/EndTimecode.
                         string somTimecodeText = axPlayerController.GetCurrentTimecodeString_ForCurrentDisplay_ByCalculation(CommonControls.Controls.MainPlayer.Timeline.Util.GetPlayPosition(tm.CurrentStart));
-                        string eomTimecodeText = axPlayerController.GetCurrentTimecodeString_ForCurrentDisplay_ByCalculation(CommonControls.Controls.MainPlayer.Timeline.Util.GetPlayPosition(tm.CurrentEnd.Value));
+                        string eomTimecodeText = tm.CurrentEnd.HasValue ? axPlayerController.GetCurrentTimecodeString_ForCurrentDisplay_ByCalculation(CommonControls.Controls.MainPlayer.Timeline.Util.GetPlayPosition(tm.CurrentEnd.Value)) : null;
 
                         XElement somNode = new XElement("som") { Value = somTimecodeText };
                         rootNode.Add(somNode);
 
-                        XElement eomNode = new XElement("eom") { Value = eomTimecodeText };
-                        rootNode.Add(eomNode);
+                        if (eomTimecodeText != null)
+                        {
+                            XElement eomNode = new XElement("eom") { Value = eomTimecodeText };
+                            rootNode.Add(eomNode);
+                        }
 
                         // The new ext data is parsed back from the exact text being written, so it
                         // matches the file. It is only collected here; applying it to the markers
@@ -488,7 +491,7 @@ namespace CommonControls.Code.MainPlayer.Encompass
                         EncompassTimelineMarkerData ext = new EncompassTimelineMarkerData()
                         {
                             StartTimecode = IXVELIO.Video.TimecodeData.ParseFromString(somTimecodeText),
-                            EndTimecode = IXVELIO.Video.TimecodeData.ParseFromString(eomTimecodeText),
+                            EndTimecode = eomTimecodeText != null ? IXVELIO.Video.TimecodeData.ParseFromString(eomTimecodeText) : default(IXVELIO.Video.TimecodeData),
                         };
                         returnResult.TimelineMarker_UpdateExtData.Add(tm, ext);
                     }
