@@ -167,6 +167,11 @@ namespace CommonControls.Code.MainPlayer.EnvironmentManager.Profiles.ProfileHand
         {
             newName = newName?.Trim();
             ProfilesManager.RenameProfileResult result = new ProfilesManager.RenameProfileResult();
+            if (string.IsNullOrEmpty(newName))
+            {
+                result.Error = ProfilesManager.RenameProfileResult.ErrorType.EmptyName;
+                return result;
+            }
 
             // This comparison is exact and case-sensitive, so a rename that only changes case
             // skips it and goes on to the duplicate check, where the profile itself is excluded.
