@@ -653,11 +653,17 @@ namespace CommonControls.Code.MainPlayer.AudioMixerManager.Profiles.ProfileHandl
 						ret.Error = ProfilesManager.SaveProfileResult.ErrorType.ProfileNotExist;
 						if (profile is MixingProfileOnlineGroup)
 						{
-							profilesManager.ProfilesOnlineGroup.Remove(profile as MixingProfileOnlineGroup);
+							Application.Current.Dispatcher.Invoke(() =>
+							{
+								profilesManager.ProfilesOnlineGroup.Remove(profile as MixingProfileOnlineGroup);
+							});
 						}
 						else if (profile is MixingProfileOnline)
 						{
-							profilesManager.ProfilesOnline.Remove(profile as MixingProfileOnline);
+							Application.Current.Dispatcher.Invoke(() =>
+							{
+								profilesManager.ProfilesOnline.Remove(profile as MixingProfileOnline);
+							});
 						}
 					}
 				}
@@ -838,11 +844,17 @@ namespace CommonControls.Code.MainPlayer.AudioMixerManager.Profiles.ProfileHandl
 						ret.Error = ProfilesManager.RenameProfileResult.ErrorType.ProfileNotExist;
 						if (profile is MixingProfileOnlineGroup)
 						{
-							profilesManager.ProfilesOnlineGroup.Remove(profile as MixingProfileOnlineGroup);
+							Application.Current.Dispatcher.Invoke(() =>
+							{
+								profilesManager.ProfilesOnlineGroup.Remove(profile as MixingProfileOnlineGroup);
+							});
 						}
 						else if (profile is MixingProfileOnline)
 						{
-							profilesManager.ProfilesOnline.Remove(profile as MixingProfileOnline);
+							Application.Current.Dispatcher.Invoke(() =>
+							{
+								profilesManager.ProfilesOnline.Remove(profile as MixingProfileOnline);
+							});
 						}
 					}
 				}

@@ -444,13 +444,19 @@ namespace CommonControls.Code.MainPlayer.EnvironmentManager.Profiles.ProfileHand
 
 						if (profile is EnvironmentProfileOnlineGroup)
 						{
-							// This removal runs directly on the calling thread, unlike the
-							// dispatched updates in SaveNewProfile.
-							profilesManager.ProfilesOnlineGroup.Remove(profile as EnvironmentProfileOnlineGroup);
+							// Like the updates in SaveNewProfile, this removal is dispatched to the
+							// UI thread.
+							Application.Current.Dispatcher.Invoke(() =>
+							{
+								profilesManager.ProfilesOnlineGroup.Remove(profile as EnvironmentProfileOnlineGroup);
+							});
 						}
 						else if (profile is EnvironmentProfileOnline)
 						{
-							profilesManager.ProfilesOnline.Remove(profile as EnvironmentProfileOnline);
+							Application.Current.Dispatcher.Invoke(() =>
+							{
+								profilesManager.ProfilesOnline.Remove(profile as EnvironmentProfileOnline);
+							});
 						}
 						return result;
 					}
@@ -501,11 +507,17 @@ namespace CommonControls.Code.MainPlayer.EnvironmentManager.Profiles.ProfileHand
 
 						if (profile is EnvironmentProfileOnlineGroup)
 						{
-							profilesManager.ProfilesOnlineGroup.Remove(profile as EnvironmentProfileOnlineGroup);
+							Application.Current.Dispatcher.Invoke(() =>
+							{
+								profilesManager.ProfilesOnlineGroup.Remove(profile as EnvironmentProfileOnlineGroup);
+							});
 						}
 						else if (profile is EnvironmentProfileOnline)
 						{
-							profilesManager.ProfilesOnline.Remove(profile as EnvironmentProfileOnline);
+							Application.Current.Dispatcher.Invoke(() =>
+							{
+								profilesManager.ProfilesOnline.Remove(profile as EnvironmentProfileOnline);
+							});
 						}
 					}
 				}
@@ -711,11 +723,17 @@ namespace CommonControls.Code.MainPlayer.EnvironmentManager.Profiles.ProfileHand
 
 						if (profile is EnvironmentProfileOnlineGroup)
 						{
-							profilesManager.ProfilesOnlineGroup.Remove(profile as EnvironmentProfileOnlineGroup);
+							Application.Current.Dispatcher.Invoke(() =>
+							{
+								profilesManager.ProfilesOnlineGroup.Remove(profile as EnvironmentProfileOnlineGroup);
+							});
 						}
 						else if (profile is EnvironmentProfileOnline)
 						{
-							profilesManager.ProfilesOnline.Remove(profile as EnvironmentProfileOnline);
+							Application.Current.Dispatcher.Invoke(() =>
+							{
+								profilesManager.ProfilesOnline.Remove(profile as EnvironmentProfileOnline);
+							});
 						}
 					}
 				}
