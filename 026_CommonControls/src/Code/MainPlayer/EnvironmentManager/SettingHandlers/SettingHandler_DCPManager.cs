@@ -70,8 +70,8 @@ namespace CommonControls.Code.MainPlayer.EnvironmentManager.SettingHandlers
             // Load from DCPManager
             var dcpMgr = DCPManager.Instance();
             // The certificate passphrase is encrypted and the plain value cleared before the
-            // setting is read a second time below.
-            var dcp_kdm_Setting = dcpMgr.data.Get_DCP_KDM_Setting();
+            // setting is stored below.
+            var dcp_kdm_Setting = dcpMgr.data?.Get_DCP_KDM_Setting();
 
             // Encrypt cert's private password and key
             if (dcp_kdm_Setting != null)
@@ -81,14 +81,20 @@ namespace CommonControls.Code.MainPlayer.EnvironmentManager.SettingHandlers
                 {
                     if (!cert.privateKeyPassphrase.IsNullOrEmpty(false))
                     {
-                        cert.privateKeyPassphrase_Encrypted = dcpMgr.data.certMgr.TextEncrypt(cert.privateKeyPassphrase);
-                        cert.privateKeyPassphrase = null;
+                        // The certificate is the live one, so a copy holds the encrypted
+                        // passphrase and the live certificate keeps its plain one.
+                        dcp_kdm_Setting.Certificate = new CertificateManager.CertificateBinaryData
+                        {
+                            privateKeyFile = cert.privateKeyFile,
+                            publicCertFile = cert.publicCertFile,
+                            privateKeyPassphrase_Encrypted = dcpMgr.data.certMgr.TextEncrypt(cert.privateKeyPassphrase),
+                        };
                     }
                 }
             }
 
-            // Reads the setting again rather than reusing the one just modified.
-            dcpMgrSetting.DCP_KDM_Setting = dcpMgr.data.Get_DCP_KDM_Setting();
+            // Reuses the setting just modified.
+            dcpMgrSetting.DCP_KDM_Setting = dcp_kdm_Setting;
 
             data.DCPMgrSetting = dcpMgrSetting;
         }
