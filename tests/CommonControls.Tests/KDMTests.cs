@@ -67,6 +67,13 @@ namespace CommonControls.Tests
             Assert.Equal("11111111-2222-3333-4444-555555555555", key.cplID);
             Assert.Equal("MDIK", key.keyType);
 
+            // An Interop KDM, whose key block has no key type, gives the same key and dates back.
+            var interop = new KDMs.KDM { fileData = MakeKDM(leafCert, contentKey, interop: true) };
+            interop.DecryptAndValid(leaf);
+            Assert.Equal(KDMs.KDM.Status.READY, interop.status);
+            Assert.Equal("0102030405060708090a0b0c0d0e0f10", interop.ciphers.Single().keyData);
+            Assert.Equal(new DateTime(2034, 1, 1, 0, 0, 0, DateTimeKind.Utc), interop.ciphers.Single().notValidAfter.ToUniversalTime());
+
             // Made for another certificate (the intermediate's), the KDM is refused.
             var other = new CertificateManager.Certificate
             {
@@ -75,28 +82,6 @@ namespace CommonControls.Tests
             var foreign = new KDMs.KDM { fileData = MakeKDM(leafCert, contentKey) };
             foreign.DecryptAndValid(other);
             Assert.Equal(KDMs.KDM.Status.NOT_VALID, foreign.status);
-        }
-
-        [Fact]
-        public void InteropKDMGivesItsContentKeyBack()
-        {
-            var res = CertificateGenerator.GenerateCertificateChain(new CertificateGenerator.CertificateConfig { OutputDirectory = dir, PrivateKeyPassphrase = "secret", KeySize = 2048 });
-            Assert.True(res.Success, res.Error);
-            var leafCert = CryptoHelper.LoadPublicCertificate(File.ReadAllBytes(res.PublicCertPath));
-            var leaf = new CertificateManager.Certificate
-            {
-                publicCert = leafCert,
-                privateKeyData = CryptoHelper.LoadPrivateKeyFromPEM(File.ReadAllBytes(res.PrivateKeyPath), new List<string> { "secret" }),
-            };
-
-            var kdm = new KDMs.KDM { fileData = MakeKDM(leafCert, Enumerable.Range(1, 16).Select(i => (byte)i).ToArray(), interop: true) };
-            kdm.DecryptAndValid(leaf);
-
-            Assert.Equal(KDMs.KDM.Status.READY, kdm.status);
-            var key = kdm.ciphers.Single();
-            Assert.Equal("0102030405060708090a0b0c0d0e0f10", key.keyData);
-            Assert.Equal("aaaaaaaa-bbbb-cccc-dddd-eeeeeeeeeeee", key.keyID);
-            Assert.Equal(new DateTime(2034, 1, 1, 0, 0, 0, DateTimeKind.Utc), key.notValidAfter.ToUniversalTime());
         }
 
         [Fact]

@@ -28,6 +28,26 @@ class Installer { static void Main(string[] a) { System.IO.File.WriteAllText(Sys
             return port;
         }
 
+        // Serves the file once under /setup/IrisAdmin.exe and returns its URL; the path asked for
+        // is handed to onRequest.
+        static HttpListener ServeOnce(string file, out string url, Action<string> onRequest = null)
+        {
+            var port = FreePort();
+            var listener = new HttpListener();
+            listener.Prefixes.Add($"http://127.0.0.1:{port}/");
+            listener.Start();
+            new Thread(() =>
+            {
+                var ctx = listener.GetContext();
+                onRequest?.Invoke(ctx.Request.Url.AbsolutePath);
+                var bytes = File.ReadAllBytes(file);
+                ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                ctx.Response.Close();
+            }).Start();
+            url = $"http://127.0.0.1:{port}/setup/IrisAdmin.exe";
+            return listener;
+        }
+
         static (JObject result, UpgradeJob job) RunJob(string downloadUrl, string dir)
         {
             // Under Mono the public documents folder is empty, so the job file lies under the working folder.
@@ -67,22 +87,10 @@ class Installer { static void Main(string[] a) { System.IO.File.WriteAllText(Sys
             var compiled = new CSharpCodeProvider().CompileAssemblyFromSource(new CompilerParameters { GenerateExecutable = true, OutputAssembly = installer }, Installer);
             Assert.Empty(compiled.Errors);
 
-            var port = FreePort();
-            var listener = new HttpListener();
-            listener.Prefixes.Add($"http://127.0.0.1:{port}/");
-            listener.Start();
             string requested = null;
-            var server = new Thread(() =>
-            {
-                var ctx = listener.GetContext();
-                requested = ctx.Request.Url.AbsolutePath;
-                var bytes = File.ReadAllBytes(installer);
-                ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                ctx.Response.Close();
-            });
-            server.Start();
+            var listener = ServeOnce(installer, out var url, path => requested = path);
 
-            var (result, job) = RunJob($"http://127.0.0.1:{port}/setup/IrisAdmin.exe", dir);
+            var (result, job) = RunJob(url, dir);
             listener.Stop();
 
             Assert.True((bool)result["Success"], (string)result["ErrMsg"]);
@@ -103,20 +111,9 @@ class Installer { static void Main(string[] a) { System.IO.File.WriteAllText(Sys
                 @"[assembly: System.Reflection.AssemblyProduct(""DorsaDex Iris Admin"")] class Installer { static int Main() { return 3; } }");
             Assert.Empty(compiled.Errors);
 
-            var port = FreePort();
-            var listener = new HttpListener();
-            listener.Prefixes.Add($"http://127.0.0.1:{port}/");
-            listener.Start();
-            var server = new Thread(() =>
-            {
-                var ctx = listener.GetContext();
-                var bytes = File.ReadAllBytes(installer);
-                ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                ctx.Response.Close();
-            });
-            server.Start();
+            var listener = ServeOnce(installer, out var url);
 
-            var (result, job) = RunJob($"http://127.0.0.1:{port}/setup/IrisAdmin.exe", dir);
+            var (result, job) = RunJob(url, dir);
             listener.Stop();
 
             Assert.False((bool)result["Success"]);

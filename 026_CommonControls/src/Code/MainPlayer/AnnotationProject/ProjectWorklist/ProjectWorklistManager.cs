@@ -97,7 +97,6 @@ namespace CommonControls.Code.MainPlayer.AnnotationProject.ProjectWorklist
                 Stop();
 
                 var db = apm.getDbNewInstance();
-                db?.Dispose();
                 // This local hides the BW property; the assignment below is what publishes it, so
                 // Stop can find it.
                 BackgroundWorker BW = new BackgroundWorker()

@@ -226,10 +226,8 @@ namespace CommonControls.Code.MainPlayer.AnnotationProject.QCResultManager
       if (!apm.IsLogin)
         return;
 
-      Code.API.Controllers.QcResultFormController.GetActiveQcResultForm_APIResult res = null;
       var task = Code.MainPlayer.Data.AXPlayerController.Instance(null, false, null).api?.QcResultForm?.GetActiveQcResultForm(null, true);
-      if (task != null)
-        res = await task;
+      var res = task == null ? null : await task;
       // A successful reply from the service is enough to mark the schema as supported. The
       // database is asked only when the service does not answer successfully.
       if (res?.APIResponse != null && res.APIResponse.Status == Code.API.Data.APIResponse.eStatus.SUCCESS)
@@ -484,10 +482,8 @@ namespace CommonControls.Code.MainPlayer.AnnotationProject.QCResultManager
         return;
       }
 
-      Code.API.Controllers.QcResultStatusListController.GetQcResultStatusList_APIResult res = null;
       var task = Code.MainPlayer.Data.AXPlayerController.Instance(null, false, null).api?.QcResultStatusList?.GetQcResultStatusList();
-      if (task != null)
-        res = await task;
+      var res = task == null ? null : await task;
       if (res?.APIResponse != null && res.APIResponse.Status == Code.API.Data.APIResponse.eStatus.SUCCESS)
       {
         QCResult_Settings _settings = new QCResult_Settings();
@@ -687,10 +683,8 @@ namespace CommonControls.Code.MainPlayer.AnnotationProject.QCResultManager
     {
       var frs = new GetQCResultForm_ForIris_Result();
 
-      Code.API.Controllers.QcResultFormController.GetActiveQcResultForm_APIResult res = null;
       var task = Code.MainPlayer.Data.AXPlayerController.Instance(null, false, null).api?.QcResultForm?.GetActiveQcResultForm(lastFetchFormData, false);
-      if (task != null)
-        res = await task;
+      var res = task == null ? null : await task;
       frs.rawResponse = res;
 
       // A null reply or a failed status leaves success false and qcResultForm null.
