@@ -130,6 +130,16 @@ namespace CommonControls.Tests
         }
 
         [Fact]
+        public void AS11TitleWithAnAmpersandIsReadFromTheMXFDump()
+        {
+            string dump = "Header Metadata:\n  DMSchemes\n    DMScheme = AS-11 core metadata scheme\n" +
+                "  DMFramework -> Strong Reference to DM_AS_11_Core_Framework\n  DM_AS_11_Core_Framework\n" +
+                "    InstanceUID = {1}\n    ProgrammeTitle = Tom & Jerry <Part 1>\n";
+            var xml = new CommonControls.Code.MainPlayer.MXFDumpManager.MXFDumpManager.AS11Extracter().Extract(dump);
+            Assert.Equal("Tom & Jerry <Part 1>", AssetMetadataManager.DeserializeAS11Metadata(xml).Core_Framework.programmetitle);
+        }
+
+        [Fact]
         public void LiveCaptionTextKeepsItsCommas()
         {
             var handler = new LiveSubtitlesHandler();

@@ -394,8 +394,8 @@ namespace CommonControls.Code.MainPlayer.MXFDumpManager
                     }
 
                     // The element name is the lower-cased key and displayname keeps the original
-                    // case; the value is inserted as is, without XML escaping.
-                    sNewOutput = "                     <" + output[0].Trim().ToLower() + " displayname=\"" + output[0].Trim() + "\">" + output[1].Trim() + "</" + output[0].Trim().ToLower() + ">\r\n";
+                    // case; the value is inserted XML-escaped.
+                    sNewOutput = "                     <" + output[0].Trim().ToLower() + " displayname=\"" + output[0].Trim() + "\">" + System.Security.SecurityElement.Escape(output[1].Trim()) + "</" + output[0].Trim().ToLower() + ">\r\n";
                 }
 
 
