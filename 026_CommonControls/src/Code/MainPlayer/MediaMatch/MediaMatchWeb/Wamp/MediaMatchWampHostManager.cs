@@ -33,6 +33,7 @@ namespace CommonControls.Code.MainPlayer.MediaMatch.MediaMatchWeb.Wamp
 
         Timer timerForNotBeingConnectedWhenStarted { get; set; }
         Timer timerForShutdownWhenDisconnected { get; set; }
+        private int openSessionCount;
 
         public MediaMatchWampHostManager(AXPlayerController inAXPlayerController, FeaturesMgr inFeatureMgr, MediaMatchForWebStartConfig inMediaMatchForWebStartConfig)
         {
@@ -213,13 +214,15 @@ namespace CommonControls.Code.MainPlayer.MediaMatch.MediaMatchWeb.Wamp
 
         private void Realm_SessionCreated(object sender, WampSessionCreatedEventArgs e)
         {
+            System.Threading.Interlocked.Increment(ref openSessionCount);
             timerForNotBeingConnectedWhenStarted.Stop();
             timerForShutdownWhenDisconnected.Stop();
         }
 
         private void Realm_SessionClosed(object sender, WampSessionCloseEventArgs e)
         {
-            if (mediaMatchForWebStartConfig.MakeIrisQuitWhenNoConnection == true)
+            int remainingSessions = System.Threading.Interlocked.Decrement(ref openSessionCount);
+            if (remainingSessions <= 0 && mediaMatchForWebStartConfig.MakeIrisQuitWhenNoConnection == true)
             {
                 timerForShutdownWhenDisconnected.Start();
             }
