@@ -68,7 +68,8 @@ namespace CommonControls.Code.MainPlayer.OpenFileManager
                           if (i.IsNullOrEmpty(true)) return;
                           // Leading and trailing slashes are trimmed from each entry so
                           // Path.Combine does not treat it as rooted and drop the base path.
-                          var full = Path.Combine(basePath, i.Trim('/', '\\'));
+                          // Without a base path the entry is used as it is.
+                          var full = basePath == null ? i : Path.Combine(basePath, i.Trim('/', '\\'));
                           results.Add(full);
                       });
                     return results;
