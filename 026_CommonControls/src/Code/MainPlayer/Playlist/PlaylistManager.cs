@@ -629,6 +629,10 @@ namespace CommonControls.Code.MainPlayer.Playlist
             SavePlaylist(playlist);
 
             currentPlaylist = playlist;
+
+            // Appending keeps the same reference, so the assignment raises nothing and the loop
+            // mode is applied here.
+            if (toAppendItemToCurrent) { HandlePlaylistMode(); }
         }
 
         /// <summary>
