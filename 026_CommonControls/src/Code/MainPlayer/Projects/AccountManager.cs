@@ -166,7 +166,8 @@ namespace CommonControls.Code.MainPlayer.Projects
             try
             {
                 if(iLoginResult == ELOGINRESULT.CANNOT_AUTHENTICATE_USER_WITH_ACTIVE_DIRECTORY || 
-                    iLoginResult == ELOGINRESULT.USER_DOES_NOT_EXIST)
+                    iLoginResult == ELOGINRESULT.USER_DOES_NOT_EXIST ||
+                    iLoginResult == ELOGINRESULT.OTP_NOT_VERIFIED)
                 {
                     db.UpdateFailedLoginCount(sLoginUsername);
                 }
@@ -717,7 +718,7 @@ namespace CommonControls.Code.MainPlayer.Projects
                 }
             }
 
-            if (accountDetails.currentPassword != null)
+            if (accountDetails.currentPassword != null || accountDetails.newPassword != null)
             {
                 if (accountDetails.currentPassword == null)
                 {
@@ -801,14 +802,14 @@ namespace CommonControls.Code.MainPlayer.Projects
                 }
             }
 
-            if (annotations.UpdatteUser(annotations.loggedInUser.userName, annotations.loggedInUser.userName, accountDetails.newPassword, accountDetails.firstName.Trim(), accountDetails.lastName.Trim(), accountDetails.company.Trim(), accountDetails.telephone_dialling_code.Trim(), accountDetails.telephone_number.Trim(), accountDetails.telephone_extension.Trim(), accountDetails.country.Trim(), customerID, null, CommonControls.Code.MainPlayer.ApplicationSettings.Config.ProductInfo.LicAppTypeInString) > -1)
+            if (annotations.UpdatteUser(annotations.loggedInUser.userName, annotations.loggedInUser.userName, accountDetails.newPassword, accountDetails.firstName.Trim(), accountDetails.lastName.Trim(), accountDetails.company.Trim(), accountDetails.telephone_dialling_code?.Trim(), accountDetails.telephone_number.Trim(), accountDetails.telephone_extension?.Trim(), accountDetails.country.Trim(), customerID, null, CommonControls.Code.MainPlayer.ApplicationSettings.Config.ProductInfo.LicAppTypeInString) > -1)
             {
                 annotations.loggedInUser.firstName = accountDetails.firstName.Trim();
                 annotations.loggedInUser.lastName = accountDetails.lastName.Trim();
                 annotations.loggedInUser.company = accountDetails.company.Trim();
-                annotations.loggedInUser.dialling_code = accountDetails.telephone_dialling_code.Trim();
+                annotations.loggedInUser.dialling_code = accountDetails.telephone_dialling_code?.Trim();
                 annotations.loggedInUser.telephone_number = accountDetails.telephone_number.Trim();
-                annotations.loggedInUser.extension = accountDetails.telephone_extension.Trim();
+                annotations.loggedInUser.extension = accountDetails.telephone_extension?.Trim();
                 annotations.loggedInUser.country = accountDetails.country.Trim();
 
                 if (customerID != null)
