@@ -385,12 +385,14 @@ namespace CommonControls.Code.MainPlayer.TimelineManager
 
                 if (existMarker is null)
                 {
-                    // A marker for an annotation without both frameNumber and frameNumber_end
-                    // keeps default positions and gets no ExtData, so later syncs can never match,
-                    // update or delete it.
-                    var newMarker = ConvertAnnotationToMarker(anno);
-                    markersGotUpdated.Add(newMarker);
-                    series.Markers.Add(newMarker);
+                    // An annotation without both frameNumber and frameNumber_end gets no marker,
+                    // since a marker without ExtData could never be matched, updated or deleted.
+                    if (anno.frameNumber.HasValue && anno.frameNumber_end.HasValue)
+                    {
+                        var newMarker = ConvertAnnotationToMarker(anno);
+                        markersGotUpdated.Add(newMarker);
+                        series.Markers.Add(newMarker);
+                    }
                 }
                 else
                 {
@@ -476,9 +478,13 @@ namespace CommonControls.Code.MainPlayer.TimelineManager
 
                 if (existMarker is null)
                 {
-                    var newMarker = ConvertAnnotationToMarker(anno);
-                    markersGotUpdated.Add(newMarker);
-                    series.Markers.Add(newMarker);
+                    // As for annotations: no marker without both frame numbers.
+                    if (anno.frameNumber.HasValue && anno.frameNumber_end.HasValue)
+                    {
+                        var newMarker = ConvertAnnotationToMarker(anno);
+                        markersGotUpdated.Add(newMarker);
+                        series.Markers.Add(newMarker);
+                    }
                 }
                 else
                 {
@@ -611,6 +617,31 @@ namespace CommonControls.Code.MainPlayer.TimelineManager
                 OnPropertyChanged(new System.ComponentModel.PropertyChangedEventArgs("Count"));
                 OnPropertyChanged(new System.ComponentModel.PropertyChangedEventArgs("Item[]"));
             }
+        }
+
+        protected override void InsertItem(int index, T item)
+        {
+            lock (lockObj) { base.InsertItem(index, item); }
+        }
+
+        protected override void RemoveItem(int index)
+        {
+            lock (lockObj) { base.RemoveItem(index); }
+        }
+
+        protected override void SetItem(int index, T item)
+        {
+            lock (lockObj) { base.SetItem(index, item); }
+        }
+
+        protected override void MoveItem(int oldIndex, int newIndex)
+        {
+            lock (lockObj) { base.MoveItem(oldIndex, newIndex); }
+        }
+
+        protected override void ClearItems()
+        {
+            lock (lockObj) { base.ClearItems(); }
         }
 
         protected override void OnCollectionChanged(NotifyCollectionChangedEventArgs e)
