@@ -597,10 +597,10 @@ namespace CommonControls.Code.MainPlayer.TimelineManager {
 					categoryInsight.PropertyChanged += CategoryIsExpanded_PropertyChanged;
 					var categoryInsightChildren = new List<TimelineNode>();
 
-					// A single insight without a combined timeline drops the whole Insights
-					// category, not only that insight.
+					// An insight without a combined timeline is skipped; the other insights
+					// are still shown.
 					if (insight.combined_timeline == null) {
-						return null;
+						continue;
 					}
 					var combined_speech = insight.combined_timeline.speech_to_text;
 					if (!combined_speech.IsNullOrEmpty()) {
