@@ -199,7 +199,8 @@ namespace CommonControls.Code.MainPlayer.TranscodeVideoExport
                     var secDiff = DateTime.Now.Subtract(now).TotalSeconds;
                     if (secDiff > 5 * 60) //wait for max 5 mins
                     {
-                        // On timeout the status stays STARTED; nothing marks the job as finished.
+                        // On timeout the job is marked as finished with an error.
+                        this.exportingJob.status = ExportingJob.ExportingStatus.FINISH_WITH_ERROR;
                         return;
                     }
 
