@@ -105,6 +105,16 @@ namespace CommonControls.Code.MainPlayer.WebSocket.Options
                 return _SerializeSetting;
             }
         }
+        static bool IsOptionMemberAccepted(ObjectPropertyPathHelper.PropertyResult propResult)
+        {
+            JsonObjectContract contract = SerializeSetting.ContractResolver.ResolveContract(propResult.parentObj.GetType()) as JsonObjectContract;
+            if (contract == null)
+            {
+                return true;
+            }
+            JsonProperty jp = contract.Properties.FirstOrDefault((JsonProperty p) => { return p.UnderlyingName == propResult.prop.Name; });
+            return jp == null || jp.ShouldDeserialize == null || jp.ShouldDeserialize(propResult.parentObj);
+        }
         public class SettingsForClient
         {
             public ApplicationSettings.AppSettings appSet { get; set; }
@@ -211,7 +221,11 @@ namespace CommonControls.Code.MainPlayer.WebSocket.Options
                             {
                                 return null;
                             }
-                            object propValue = value.ToObject(propResult.prop.PropertyType);
+                            if (!IsOptionMemberAccepted(propResult))
+                            {
+                                return value.Type == JTokenType.Object ? new JTokenPropertyPathHelper.LoopThroughCallbackReturn() { skipCurrentLoop = true } : null;
+                            }
+                            object propValue = value.ToObject(propResult.prop.PropertyType, JsonSerializer.Create(new JsonSerializerSettings() { ContractResolver = SerializeSetting.ContractResolver }));
                             // The client sends its own file path; it is mapped to the local path
                             // before it is stored. An empty path is stored as it is.
                             if(propertyPath== "overlays.imageOverlay.FilePath")
