@@ -332,7 +332,7 @@ namespace CommonControls.Code.MainPlayer.WebSocket.Services
                 //Override browserClientDockingLayout with the docking layout of the loaded environment profile
                 if (profileLoaded != null && profileLoaded.Data != null && profileLoaded.Data.IrisAnywhereSetting != null)
                 {
-                    var dockingLayout = (profileLoaded.Data.IrisAnywhereSetting.WebClient as JObject)["dockingLayout"];
+                    var dockingLayout = (profileLoaded.Data.IrisAnywhereSetting.WebClient as JObject)?["dockingLayout"];
                     if (dockingLayout != null)
                     {
                         var dockingLayoutString = dockingLayout.ToString();
