@@ -81,6 +81,7 @@ namespace CommonControls.Code.MainPlayer.WebSocket
         public PackageReaderManager packageReaderManager;
         private Timer timerForNotBeingConnectedWhenStarted;
         private Timer timerForShutdownWhenDisconnected;
+        private int openSessionCount;
 
         private string assetsDirectoryBasePath = null;
 
@@ -477,14 +478,15 @@ namespace CommonControls.Code.MainPlayer.WebSocket
         private void Realm_SessionCreated(object sender, WampSessionCreatedEventArgs e)
         {
             // Any session cancels both pending shutdowns.
+            System.Threading.Interlocked.Increment(ref openSessionCount);
             timerForNotBeingConnectedWhenStarted.Stop();
             timerForShutdownWhenDisconnected.Stop();
         }
         private void Realm_SessionClosed(object sender, WampSessionCloseEventArgs e)
         {
-            // Any closed session starts the countdown, even if other sessions are still open; a
-            // new session stops it.
-            if (irisCloudConfig.MakeIrisQuitWhenNoConnection)
+            // The countdown starts only when the last open session closes; a new session stops it.
+            if (System.Threading.Interlocked.Decrement(ref openSessionCount) <= 0 &&
+                irisCloudConfig.MakeIrisQuitWhenNoConnection)
                 timerForShutdownWhenDisconnected.Start();
         }
 
