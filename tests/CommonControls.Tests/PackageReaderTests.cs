@@ -80,6 +80,13 @@ namespace CommonControls.Tests
             Assert.Equal(71, cpl.TimeInfo.EndFrame);
             Assert.Equal(TimeSpan.FromSeconds(3), cpl.TotalTimeInfo.Video);
             Assert.Equal(Path.Combine(dir, "video.mxf"), data.GetAssetFilePath(Vid).Replace('\\', '/'));
+            // Listening to the asset map returns; a handler added twice and removed once hears once.
+            var map = data.assetMapList.Single();
+            int heard = 0;
+            System.ComponentModel.PropertyChangedEventHandler h = (s, e) => heard++;
+            Assert.True(System.Threading.Tasks.Task.Run(() => { map.PropertyChanged += delegate { }; map.PropertyChanged += h; map.PropertyChanged += h; map.PropertyChanged -= h; }).Wait(5000));
+            map.Id = "urn:uuid:other";
+            Assert.Equal(1, heard);
 
             // Files are checked against the packing list: the picture's hash matches, the sound's
             // stated hash does not.

@@ -133,27 +133,31 @@ namespace CommonControls.Code.PackageReader.Datas
             {
                 PropertyChangedEventHandler handler = propertyChanged;
                 PropertyChangedEventHandler newHandler;
+                PropertyChangedEventHandler previous;
                 // Lock-free subscribe. The new delegate is stored only if no other thread changed
                 // the field since it was read, and the loop retries until that holds.
                 do
                 {
-                    newHandler = (PropertyChangedEventHandler)Delegate.Combine(handler, value);
-                    handler = System.Threading.Interlocked.CompareExchange(ref propertyChanged, newHandler, handler);
+                    previous = handler;
+                    newHandler = (PropertyChangedEventHandler)Delegate.Combine(previous, value);
+                    handler = System.Threading.Interlocked.CompareExchange(ref propertyChanged, newHandler, previous);
                 }
-                while (!ReferenceEquals(handler, (object)newHandler));
+                while (!ReferenceEquals(handler, (object)previous));
             }
             remove
             {
                 PropertyChangedEventHandler handler = propertyChanged;
                 PropertyChangedEventHandler newHandler;
+                PropertyChangedEventHandler previous;
                 do
                 {
                     // Same retry loop as add. Removing a handler that was never added leaves the
                     // list unchanged.
-                    newHandler = (PropertyChangedEventHandler)Delegate.Remove(handler, value);
-                    handler = System.Threading.Interlocked.CompareExchange(ref propertyChanged, newHandler, handler);
+                    previous = handler;
+                    newHandler = (PropertyChangedEventHandler)Delegate.Remove(previous, value);
+                    handler = System.Threading.Interlocked.CompareExchange(ref propertyChanged, newHandler, previous);
                 }
-                while (!ReferenceEquals(handler, (object)newHandler));
+                while (!ReferenceEquals(handler, (object)previous));
             }
         }
 
