@@ -117,7 +117,7 @@ namespace CommonControls.Code.Playback.Playlist.M3U {
                             continue;
                         }
                     }
-                    else if (!line.GetValueIfStartWithHeader(Headers.EXT_X_DISCONTINUITY, StringComparison.OrdinalIgnoreCase).IsNullOrEmpty() && !m3u.mediaSegments.IsNullOrEmpty()) {
+                    else if (line.Equals(Headers.EXT_X_DISCONTINUITY, StringComparison.OrdinalIgnoreCase) && !m3u.mediaSegments.IsNullOrEmpty()) {
                         m3u.mediaSegments.Last().isDiscontinuity = true;
                         continue;
                     }
