@@ -1091,6 +1091,8 @@ namespace CommonControls.Controls.AudioMeter
             {
                 foreach (var channel in inputChannels)
                 {
+                    if ((channel.DataChannelNo < VisibleChannelStartNo) || (channel.DataChannelNo >= visibleChannEnd)) continue;
+
                     //加入新的DataChannel
                     var existingEle = audioMeterData.FirstOrDefault(dd2 => dd2.DataChannelNo == channel.DataChannelNo);
                     if (existingEle != null)
@@ -1129,9 +1131,10 @@ namespace CommonControls.Controls.AudioMeter
                 }
 
                 //處理不存在設備的資料
-                for(var i = inputChannelCount; i < audioMeterData.Count; i++)
+                for(var i = 0; i < audioMeterData.Count; i++)
                 {
-                    audioMeterData[i].Clear();
+                    var meterItem = audioMeterData[i];
+                    if (!inputChannels.Any(c => c.DataChannelNo == meterItem.DataChannelNo)) meterItem.Clear();
                 }
             }
 
@@ -1179,9 +1182,8 @@ namespace CommonControls.Controls.AudioMeter
                 // channel to update.
                 if (meterChannel.DataChannelNo < 0) return;
 
-                // Data is read here without a null check, so a mute change assumes Data holds a
-                // collection.
-                var DataChannel = Data.FirstOrDefault(d => d.DataChannelNo == meterChannel.DataChannelNo);
+                // When Data is null there is no source channel to update.
+                var DataChannel = Data?.FirstOrDefault(d => d.DataChannelNo == meterChannel.DataChannelNo);
                 if (DataChannel != null)
                 {
                     DataChannel.IsMute = meterChannel.IsMute;
