@@ -817,9 +817,9 @@ namespace CommonControls.Controls.AudioMeter {
 				handler.ValueFrom = prevValue;
 				// The cap at Maximum + 1 keeps the top part inside the meter. The default red
 				// threshold of 1000 becomes 1, so red covers -10 to 0.
-				handler.ValueTo = Math.Min(threshold.Threshold, Maximum + 1);
+				handler.ValueTo = Math.Max(handler.ValueFrom, Math.Min(threshold.Threshold, Maximum + 1));
 				thresholds.Add(handler);
-				prevValue = threshold.Threshold;
+				prevValue = handler.ValueTo;
 			}
 			ThresholdColorHandlers = thresholds;
 			UpdateThresholdColorHandlerRenderParams();
