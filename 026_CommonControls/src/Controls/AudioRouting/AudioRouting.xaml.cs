@@ -541,8 +541,8 @@ namespace CommonControls.Controls.AudioRouting
                         routingChannel.ChannelNo = channel.ChannelNo;
 
                         // Setting DataChannelNo rewrites every Mapped flag. With these handlers
-                        // still attached, each flag change would overwrite
-                        // Data[ChannelNo].DataChannelNo in the middle of the copy.
+                        // still attached, each flag change would overwrite the bound channel's
+                        // DataChannelNo in the middle of the copy.
                         foreach (RoutingChannel.Mapping mapping in routingChannel.DataChannelMapped)
                         {
                             mapping.PropertyChanged -= mapping_PropertyChanged;
@@ -617,10 +617,9 @@ namespace CommonControls.Controls.AudioRouting
 
                             if (Data != null)
                             {
-                                // The row's ChannelNo is used as an index into Data, so it must
-                                // lie within 0..Data.Count-1. The mapping's position in the row is
-                                // the input number stored.
-                                Data[d.ChannelNo].DataChannelNo = new List<int>() { index };
+                                // The row's position in _Data is used as an index into Data. The
+                                // mapping's position in the row is the input number stored.
+                                Data[_Data.IndexOf(d)].DataChannelNo = new List<int>() { index };
                             }
                         }
                         else
@@ -629,7 +628,7 @@ namespace CommonControls.Controls.AudioRouting
                             {
                                 if (Data != null)
                                 {
-                                    Data[d.ChannelNo].DataChannelNo = new List<int>();
+                                    Data[_Data.IndexOf(d)].DataChannelNo = new List<int>();
                                 }
                             }
                         }
@@ -1141,10 +1140,10 @@ namespace CommonControls.Controls.AudioRouting
                 return null;
             }
 
-            // Example: index 2 with values[2] of 16 skips 32 mappings and then takes 2. The take
-            // count is the index value itself, not the page width.
+            // Example: index 2 with values[2] of 16 skips 32 mappings and then takes 16. The take
+            // count is the page width.
             var start = index.Value * verticalChannelDisplayChannelNo.Value;
-            var count = index.Value;
+            var count = verticalChannelDisplayChannelNo.Value;
 
             return dataChannelMapped.Skip(start).Take(count);
         }
