@@ -352,7 +352,7 @@ namespace CommonControls.Controls.FilesSelectionPanel
                 return;
 
             // Holds the index of an entry that could not move because it was already at the edge.
-            // It is cleared once the next item has been handled.
+            // It is cleared once the next item has moved, and passed on when that item stays too.
             int? skip = null;
             foreach (var obj in items)
             {
@@ -381,7 +381,7 @@ namespace CommonControls.Controls.FilesSelectionPanel
                             skip == newIdx
                         )
                         {
-                            skip = null;
+                            skip = foundIdx;
                             continue;
                         }
 
