@@ -31,7 +31,7 @@ namespace CommonControls.Controls.FormPanelManager
             {
                 fg = ItemContainerGenerator.ContainerFromIndex(i) as FormGroup;
                 // Groups whose container is not generated yet, or that have no items, are skipped.
-                if (fg != null && fg.Items.Count > 0)
+                if (fg != null && fg.Items.Count > 0 && fg.ItemContainerGenerator.ContainerFromIndex(0) != null)
                 {
                     // The FormPanel must be the direct visual parent of the group's first item
                     // container, or the group is left out.
