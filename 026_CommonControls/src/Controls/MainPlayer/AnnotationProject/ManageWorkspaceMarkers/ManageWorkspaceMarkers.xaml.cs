@@ -133,8 +133,11 @@ namespace CommonControls.Controls.MainPlayer.AnnotationProject.ManageWorkspaceMa
             this.InitializeComponent();
 
             this.Loaded += ManageProjectsSettings_Loaded;
+            this.Unloaded += ManageWorkspaceMarkers_Unloaded;
 
             this.PropertyChanged += ManageWorkspaceSettings_PropertyChanged;
+            // Removed on Unloaded and restored on Loaded, so the workspace manager does not keep a
+            // closed control alive.
             AnnotationProjectManager apm = Singleton<AnnotationProjectManager>.Instance;
             apm.workspaceManager.PropertyChanged += Wm_PropertyChanged;
             AXPlayerController pc = AXPlayerController.Instance();
@@ -275,6 +278,14 @@ namespace CommonControls.Controls.MainPlayer.AnnotationProject.ManageWorkspaceMa
         }
 
         private void ManageProjectsSettings_Loaded(object sender, RoutedEventArgs e) {
+            var wm = Singleton<AnnotationProjectManager>.Instance.workspaceManager;
+            wm.PropertyChanged -= Wm_PropertyChanged;
+            wm.PropertyChanged += Wm_PropertyChanged;
+            if(wm.currentWorkspace != null) {
+                wm.currentWorkspace.PropertyChanged -= CurrentWorkspace_PropertyChanged;
+                wm.currentWorkspace.PropertyChanged += CurrentWorkspace_PropertyChanged;
+            }
+
             Window win = Window.GetWindow(this);
             if(win != null) {
                 // Loaded can fire several times, for example on re-parenting, so the handler is
@@ -282,6 +293,12 @@ namespace CommonControls.Controls.MainPlayer.AnnotationProject.ManageWorkspaceMa
                 win.Closing -= win_Closing;
                 win.Closing += win_Closing;
             }
+        }
+
+        private void ManageWorkspaceMarkers_Unloaded(object sender, RoutedEventArgs e) {
+            var wm = Singleton<AnnotationProjectManager>.Instance.workspaceManager;
+            wm.PropertyChanged -= Wm_PropertyChanged;
+            if(wm.currentWorkspace != null) wm.currentWorkspace.PropertyChanged -= CurrentWorkspace_PropertyChanged;
         }
 
         private void win_Closing(object sender, System.ComponentModel.CancelEventArgs e) {

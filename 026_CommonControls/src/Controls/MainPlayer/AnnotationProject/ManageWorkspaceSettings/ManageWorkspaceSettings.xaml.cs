@@ -80,10 +80,11 @@ namespace CommonControls.Controls.MainPlayer.AnnotationProject.ManageWorkspaceSe
             LostFocus += ManageWorkspaceSettings_LostFocus;
             InitializeComponent();
             Loaded += ManageProjectsSettings_Loaded;
+            Unloaded += ManageWorkspaceSettings_Unloaded;
             PropertyChanged += ManageWorkspaceSettings_PropertyChanged;
 
-            // Subscribed for the control's lifetime and never removed, so the workspace manager
-            // keeps this control alive.
+            // Removed on Unloaded and restored on Loaded, so the workspace manager does not
+            // keep a closed control alive.
             IXVELIO.ProgramPattern.Singleton<AnnotationProjectManager>.Instance.workspaceManager.PropertyChanged += Wm_PropertyChanged;
 
             var axPlayerController = Code.MainPlayer.Data.AXPlayerController.Instance();
@@ -185,6 +186,15 @@ namespace CommonControls.Controls.MainPlayer.AnnotationProject.ManageWorkspaceSe
 
         private void ManageProjectsSettings_Loaded(object sender, RoutedEventArgs e)
         {
+            var wm = IXVELIO.ProgramPattern.Singleton<AnnotationProjectManager>.Instance.workspaceManager;
+            wm.PropertyChanged -= Wm_PropertyChanged;
+            wm.PropertyChanged += Wm_PropertyChanged;
+            if (wm.currentWorkspace != null)
+            {
+                wm.currentWorkspace.PropertyChanged -= CurrentWorkspace_PropertyChanged;
+                wm.currentWorkspace.PropertyChanged += CurrentWorkspace_PropertyChanged;
+            }
+
             Window win = System.Windows.Window.GetWindow(this);
             // GetWindow returns null if the control is not hosted in a window yet, in which case
             // closing is not guarded.
@@ -195,6 +205,14 @@ namespace CommonControls.Controls.MainPlayer.AnnotationProject.ManageWorkspaceSe
                 win.Closing -= win_Closing;
                 win.Closing += win_Closing;
             }
+        }
+
+        private void ManageWorkspaceSettings_Unloaded(object sender, RoutedEventArgs e)
+        {
+            var wm = IXVELIO.ProgramPattern.Singleton<AnnotationProjectManager>.Instance.workspaceManager;
+            wm.PropertyChanged -= Wm_PropertyChanged;
+            if (wm.currentWorkspace != null)
+                wm.currentWorkspace.PropertyChanged -= CurrentWorkspace_PropertyChanged;
         }
 
         private void win_Closing(object sender, System.ComponentModel.CancelEventArgs e)
