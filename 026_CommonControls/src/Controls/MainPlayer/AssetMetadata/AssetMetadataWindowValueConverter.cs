@@ -92,8 +92,7 @@ namespace CommonControls.Controls.MainPlayer.AssetMetadata
     {
         public object Convert(object[] values, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            // Only two values are checked here, but values[4] is read below, so the binding has to
-            // supply at least five values or indexing throws.
+            // Only two values are needed; values[4], the loudness work, is read only when given.
             if (values.Length < 2) return null;
             var od = values[0] as IXVELIO.WPF.Bindings.Converters.ObjectDisplay;
             if (od == null) return null;
@@ -110,7 +109,7 @@ namespace CommonControls.Controls.MainPlayer.AssetMetadata
 
             // The loudness check runs even when the validator passed, so a field can fail on
             // loudness alone.
-            var result = BOOL_IsValidatedConverter.ValidateAudioTrackIntegratedLoudness(od, values[4] as Code.MainPlayer.AudioLoudnessManager.LoudnessMeasurementWork);
+            var result = BOOL_IsValidatedConverter.ValidateAudioTrackIntegratedLoudness(od, values.Length > 4 ? values[4] as Code.MainPlayer.AudioLoudnessManager.LoudnessMeasurementWork : null);
             if(result?.IsValid == false)
             {
                 errMsgs.Add(result.ErrorMsg);

@@ -50,7 +50,7 @@ namespace CommonControls.Controls.MainPlayer.AssetMetadata
             // A passing or undecided check falls through to the general validator.
             if(odc.path == "integrated_loudness")
             {
-                var algorithm = values[4] as LoudnessMeasurementWork;
+                var algorithm = values.Length > 4 ? values[4] as LoudnessMeasurementWork : null;
                 var result = ValidateAudioTrackIntegratedLoudness(odc, algorithm);
                 if (result?.IsValid == false)
                     return false;
