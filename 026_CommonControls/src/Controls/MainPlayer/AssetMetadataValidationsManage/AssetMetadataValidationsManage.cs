@@ -172,7 +172,7 @@ namespace CommonControls.Controls.MainPlayer.AssetMetadataValidationsManage
                 var vm = IXVELIO.ProgramPattern.Singleton<ValidationManager>.Instance;
 
                 previousTemplate = template;
-                previousCurrentTemplateJSON = GetTemplateJsonString();
+                previousCurrentTemplateJSON = template == null ? null : GetTemplateJsonString();
             }
             public void ClearPreviousTemplate()
             {
