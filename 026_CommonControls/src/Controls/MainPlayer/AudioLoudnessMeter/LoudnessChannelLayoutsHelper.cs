@@ -139,8 +139,12 @@ namespace CommonControls.Controls.MainPlayer.AudioLoudnessMeter
 
                         // Subscribed only after all null checks pass, so early returns never leave
                         // a dangling handler. Conversions that return items attach a fresh handler
-                        // each time, and it stays until the next SelectionChanged fires.
-                        cb.SelectionChanged += restoreSelectedItemHandler;
+                        // only when there is a selection to restore, and it stays until the next
+                        // SelectionChanged fires.
+                        if (selectedValue != null)
+                        {
+                            cb.SelectionChanged += restoreSelectedItemHandler;
+                        }
 
                         return items;
                     }
@@ -165,7 +169,10 @@ namespace CommonControls.Controls.MainPlayer.AudioLoudnessMeter
                             return false;
                         });
 
-                        cb.SelectionChanged += restoreSelectedItemHandler;
+                        if (selectedValue != null)
+                        {
+                            cb.SelectionChanged += restoreSelectedItemHandler;
+                        }
 
                         return items;
                     }
