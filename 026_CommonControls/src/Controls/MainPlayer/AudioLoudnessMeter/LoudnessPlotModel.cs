@@ -76,6 +76,7 @@ namespace CommonControls.Controls.MainPlayer.AudioLoudnessMeter
                     }
 
                     WeakEventManager<AudioLoudnessManager, PropertyChangedEventArgs>.RemoveHandler(AudioLoudnessManager.Instance, "PropertyChanged", alm_PropertyChanged);
+                    AudioLoudnessManager.Instance.ResetLoudnessEvent -= ResetLoudness;
 
                     if (monitorDependencyObject != null)
                     {
