@@ -3,6 +3,7 @@ using CommonControls.Controls.AudioMeter;
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;
+using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 
@@ -17,10 +18,13 @@ namespace CommonControls.Controls.MainPlayer.AudioMeter
             // values[0] is the threshold settings and values[1] the AudioMeter whose colours are
             // copied.
             AppSettings.AudioMeter.Threshold audioMeterThreshold = values[0] as AppSettings.AudioMeter.Threshold;
+            CommonControls.Controls.AudioMeter.AudioMeter audioMeter = values[1] as CommonControls.Controls.AudioMeter.AudioMeter;
+            if (audioMeterThreshold == null || audioMeter == null)
+                return DependencyProperty.UnsetValue;
 
             // A new collection is built from the meter's colours; index 0 takes the yellow
             // threshold and index 1 the red, so at least two entries are required.
-            ObservableCollection<CommonControls.Controls.AudioMeter.AudioMeter.ThresholdColor> thresholdColors = new ObservableCollection<CommonControls.Controls.AudioMeter.AudioMeter.ThresholdColor>((values[1] as CommonControls.Controls.AudioMeter.AudioMeter).ThresholdColors.ToList());
+            ObservableCollection<CommonControls.Controls.AudioMeter.AudioMeter.ThresholdColor> thresholdColors = new ObservableCollection<CommonControls.Controls.AudioMeter.AudioMeter.ThresholdColor>(audioMeter.ThresholdColors.ToList());
             thresholdColors[0].Threshold = audioMeterThreshold.yellow;
             thresholdColors[1].Threshold = audioMeterThreshold.red;
 
