@@ -69,7 +69,7 @@ namespace CommonControls.Controls.AudioMeter
                 var ft = new FormattedText(string.Format("{0}", tick), System.Globalization.CultureInfo.InvariantCulture, FlowDirection.LeftToRight, new System.Windows.Media.Typeface("Verdana"), 9, this.Fill, dpiSource.DpiScaleX);
                 if (this.Placement == TickBarPlacement.Top || this.Placement == TickBarPlacement.Bottom)
                 {
-                    var x = Math.Abs(tick - this.Minimum) / range * size.Width;
+                    var x = (tick - this.Minimum) / range * size.Width;
                     p1.X = x;
                     p2.X = x;
                     p3.X = x - ft.Width / 2;
@@ -78,7 +78,7 @@ namespace CommonControls.Controls.AudioMeter
                 {
                     // Y is flipped so the minimum sits at the bottom and higher values rise toward
                     // the top.
-                    var y = size.Height - Math.Abs(tick - this.Minimum) / range * size.Height;
+                    var y = size.Height - (tick - this.Minimum) / range * size.Height;
                     p1.Y = y;
                     p2.Y = y;
                     // The label is centred on its tick by moving it up half its height; on

@@ -52,7 +52,7 @@ namespace CommonControls.Controls.MainPlayer.AudioMixer.LevelSlider
                     // Map the tick value to a Y offset: Minimum sits at the bottom edge and
                     // Maximum at the top. With Minimum -80, Maximum 0 and height 200, tick -20
                     // gives 200 - 60/80*200 = 50.
-                    double dec = MyDimension.Height - Math.Abs(tick - Minimum) / range * MyDimension.Height;
+                    double dec = MyDimension.Height - (tick - Minimum) / range * MyDimension.Height;
 
                     StartPoint.Y = EndPoint.Y = dec;
                     // Center the label vertically on its tick line.
