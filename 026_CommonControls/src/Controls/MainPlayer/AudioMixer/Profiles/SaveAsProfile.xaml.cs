@@ -466,10 +466,9 @@ namespace CommonControls.Controls.MainPlayer.AudioMixer.Profiles
                 }
                 else if (profileMgr.CurrentSaveProfileType == ProfileType.ONLINE_GROUP)
                 {
-                    // Throws if selectedGroups is null, i.e. when the user has no groups; with
-                    // groups but none checked an empty list is passed and the manager can report
-                    // NoSelectedGroup.
-                    SaveProfileOnlineGroup.Groups = selectedGroups.Select(g => g.group).ToList();
+                    // When the user has no groups, or none are checked, an empty list is passed
+                    // and the manager can report the error.
+                    SaveProfileOnlineGroup.Groups = (selectedGroups ?? new List<GroupSelection>()).Select(g => g.group).ToList();
                     profileToSave = SaveProfileOnlineGroup;
                 }
                 else
