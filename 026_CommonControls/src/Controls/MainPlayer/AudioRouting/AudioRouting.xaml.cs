@@ -116,12 +116,11 @@ namespace CommonControls.Controls.MainPlayer.AudioRouting
         {
             var appSet = SettingsManagerBase<AppSettingsManager, AppSettings>.Instance.data;
             if (!CanDoLast(appSet)) return;
-            // The integer division truncates, so with pageSize 100 this gives 1024 / 100 = 10,
-            // minus 1 = page 9, and the last 24 entries are not reached by Last even though Next
-            // can reach page 10. A pageSize of zero throws here.
-            var lastPage = (int)Math.Truncate((double)((32 * 32) / appSet.audioRouting.pageSize)) - 1;
-            // A pageSize above 1024 makes the division 0 and the result -1, so the page is clamped
-            // to the first one.
+            // The division rounds up, so with pageSize 100 this gives (1024 + 99) / 100 = 11,
+            // minus 1 = page 10, the same last page that Next can reach. A pageSize of zero
+            // throws here.
+            var lastPage = (32 * 32 + appSet.audioRouting.pageSize - 1) / appSet.audioRouting.pageSize - 1;
+            // A result below zero is clamped to the first page.
             if (lastPage < 0)
                 lastPage = 0;
             appSet.audioRouting.pageNo = lastPage;
