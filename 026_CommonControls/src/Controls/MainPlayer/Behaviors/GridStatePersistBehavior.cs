@@ -30,7 +30,7 @@ namespace CommonControls.Controls.MainPlayer.Behaviors
             if (state != null)
             {
                 state.Restore(this.AssociatedObject);
-                if (!hasRightPane)
+                if (hasRightPane)
                 {
                     sSet.timeline.CD_TimelineSeriesEditor_ColumnState.Collapsed = true;
                 }
