@@ -30,10 +30,10 @@ namespace CommonControls.Controls.MainPlayer.ContextMenus
             if (flagToCheck == null)
                 return false;
 
-            // A single parameter cannot equal both CustomImage and CustomText, so this branch
-            // never returns true.
-            if(OverlayFlagToCheck == AXPlayerWrapper.OverlayFlag.CustomImage && 
-                OverlayFlagToCheck == AXPlayerWrapper.OverlayFlag.CustomText && 
+            // When the parameter is CustomImage or CustomText and those overlays are disabled
+            // by permission, this branch returns true.
+            if((OverlayFlagToCheck == AXPlayerWrapper.OverlayFlag.CustomImage || 
+                OverlayFlagToCheck == AXPlayerWrapper.OverlayFlag.CustomText) && 
                 axPlayerController.IsImageOrTextOverlayDisabledByPermission)
             {
                 return true;
