@@ -302,6 +302,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.AccountManagement
                     // user in place.
                     controller.annotations.loggedInUser = null;
                     ELOGINRESULT iResult = ELOGINRESULT.SUCCESS;
+                    Exception workerError = null;
 
                     this.tbWaitMessage.Text = "Please wait - signing in";
                     this.spinningControl.IsAdornerVisible = true;
@@ -316,8 +317,15 @@ namespace CommonControls.Controls.MainPlayer.Dialog.AccountManagement
                     bw.DoWork += new DoWorkEventHandler(
     delegate (object o, DoWorkEventArgs args1)
     {
-        loginResultInfo = controller.annotations.projectController.LoginAndSetupUserAccount(db, sLoginUsername, sEncryptedPassword, args.groupID, args.groupName, bAutoLoginAD, controller.annotations.GetActiveDirectoryGroup, null, false, bAutoLoginAD);
-        iResult = loginResultInfo.loginResult;
+        try
+        {
+            loginResultInfo = controller.annotations.projectController.LoginAndSetupUserAccount(db, sLoginUsername, sEncryptedPassword, args.groupID, args.groupName, bAutoLoginAD, controller.annotations.GetActiveDirectoryGroup, null, false, bAutoLoginAD);
+            iResult = loginResultInfo.loginResult;
+        }
+        catch (Exception ex)
+        {
+            workerError = ex;
+        }
     });
 
                     // start the background worker, which starts the event for DoWork
@@ -334,6 +342,10 @@ namespace CommonControls.Controls.MainPlayer.Dialog.AccountManagement
 
                     this.spinningControl.IsAdornerVisible = false;
 
+                    if (workerError != null)
+                    {
+                        throw workerError;
+                    }
 
                     // The panel is closed before any follow-up import or project opening, so those
                     // run without the sign-in panel on screen.
