@@ -8,6 +8,7 @@ using Npgsql;
 using IXVELIO.Util;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Data;
 using System.IO;
 using System.Text;
@@ -384,9 +385,9 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
                         }
                         else if (file.AttachmentType == ChatMessage.Attachments.UploadFiles.eAttachmentType.AUDIO)
                         {
-                            // Only the first audio channel is updated. This check assumes
-                            // audioChannels holds at least one element whenever it is not null.
-                            if (destAsset.audioChannels != null && destAsset.audioChannels[0].audios != null && iAudioIndex < destAsset.audioChannels[0].audios.Count)
+                            // Only the first audio channel is updated, and only when at least
+                            // one audio channel exists.
+                            if (destAsset.audioChannels != null && destAsset.audioChannels.Any() && destAsset.audioChannels[0].audios != null && iAudioIndex < destAsset.audioChannels[0].audios.Count)
                             {
                                 if (file.Filename == Path.GetFileName(destAsset.audioChannels[0].audios[iAudioIndex].path))
                                 {
