@@ -407,6 +407,11 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
                                     }
                                     catch (Exception ex)
                                     {
+                                        Debug.WriteLine(ex);
+                                        for (int index = 0; index < 5000 && !worker.CancellationPending; index += 50)
+                                        {
+                                            Thread.Sleep(50);
+                                        }
                                     }
                                 }
                             }
@@ -1020,6 +1025,11 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
                                     }
                                     catch (Exception ex)
                                     {
+                                        Debug.WriteLine(ex);
+                                        for (int i = 0; i < m_iSleepCountRepetition && !worker.CancellationPending; i++)
+                                        {
+                                            Thread.Sleep(100);
+                                        }
                                     }
                                 }
                             }
