@@ -69,9 +69,9 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
                                 //                          { Get Thumbnail Generation Method  - START }
                                 //*--------------------------------------------------------*
                                 System.Data.DataRow workspace = db.Workspaces_GetWorkspaceByWorkspaceID(iSelectedWorkspaceID, userTypes);
-                                // This assumes the workspace row exists and has a settings value;
-                                // if either is missing, the exception ends the worker.
-                                string strWorkspaceSettings = workspace["settings"].ToString();
+                                // A missing workspace row is read as empty settings, so the
+                                // default below is used.
+                                string strWorkspaceSettings = (workspace != null) ? workspace["settings"].ToString() : "";
                                 Settings settings = JsonConvert.DeserializeObject<Settings>(strWorkspaceSettings);
 
                                 // The default of 50 percent is used when the settings JSON
@@ -123,18 +123,16 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
                                                     if (!bFileExists)
                                                     {
                                                         pt.FileNotExists = true;
-                                                        // The status change is posted to the UI thread while
-                                                        // this thread keeps reading the same dictionary, so
-                                                        // the MISSING mark can arrive after the next checks.
-                                                        // pt.FileNotExists is set right away on this thread.
+                                                        // The missing project ID is posted to the UI thread.
+                                                        // The MISSING mark and pt.FileNotExists are set
+                                                        // right away on this thread.
+                                                        if (dictThumbnailGenerationStatuses[pt.projectID] != ThumbnailGenerationStatus.MISSING)
+                                                        {
+                                                            dictThumbnailGenerationStatuses[pt.projectID] = ThumbnailGenerationStatus.MISSING;
+                                                        }
                                                         Application.Current.Dispatcher.BeginInvoke((Action)(() =>
                                                         {
                                                             this.axPlayerController.annotations.projectIDOfMissingThumbnail = pt.projectID;
-
-                                                            if (dictThumbnailGenerationStatuses[pt.projectID] != ThumbnailGenerationStatus.MISSING)
-                                                            {
-                                                                dictThumbnailGenerationStatuses[pt.projectID] = ThumbnailGenerationStatus.MISSING;
-                                                            }
                                                         }));
                                                     }
                                                     else
