@@ -47,9 +47,8 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
                     if (mouseOverShape != null)
                     {
                         // The click replaces the selection with this shape, so any existing
-                        // handles are removed first. SelectedShapeIDs may already hold this ID
-                        // from MouseDown. Adding it again does not stop it, so the list can end up
-                        // holding the ID twice.
+                        // handles are removed first. RemoveAllHandles also empties
+                        // SelectedShapeIDs, so the ID is held once even when MouseDown added it.
                         RemoveAllHandles();
                         int iPreviouslySelectedID = m_iSelectedShapeID;
                         SelectShape(mouseOverShape.ID, iPreviouslySelectedID);
@@ -63,9 +62,9 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
             {
                 m_contextMenuMousePos = pos;
 
-                // The context menu opens only when a drawing tool is active. Cut, Copy and Delete
+                // The context menu opens only in select mode. Cut, Copy and Delete
                 // need a selection, and Paste needs something on the clipboard.
-                if (m_annotationTool != null && m_annotationTool.DrawMode != AnnotationDrawingShape.eDrawMode.None)
+                if (m_annotationTool != null && m_annotationTool.DrawMode == AnnotationDrawingShape.eDrawMode.None)
                 {
                     ContextMenu cm = this.FindResource("anContextMenu") as ContextMenu;
                     cm.PlacementTarget = sender as Button;
