@@ -246,9 +246,9 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
         {
             // The helper is created on the worker thread the first time the worker runs and is
             // then reused by later runs.
-            if (threadDBHelperGenerateProjectThumbnails == null)
+            if (threadDBHelperGenerateAnnotationThumbnails == null)
             {
-                threadDBHelperGenerateProjectThumbnails = SetThreadsDBConnections();
+                threadDBHelperGenerateAnnotationThumbnails = SetThreadsDBConnections();
             }
 
             var annotations = e.Argument as List<Code.MainPlayer.Data.Annotation>;
