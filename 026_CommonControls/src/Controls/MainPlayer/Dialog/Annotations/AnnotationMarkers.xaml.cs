@@ -448,9 +448,10 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
                                                     Code.MainPlayer.ApplicationSettings.Config.ProductName, MessageBoxButton.OK);
                             }
                         }
-                        // Annotation mode is exited for any deleted marker, not only for the one
-                        // that is open.
-                        if (axPlayerController.AnnotationMode)
+                        // Annotation mode is exited only when the deleted marker is the one that
+                        // is open.
+                        if (axPlayerController.AnnotationMode &&
+                            axPlayerController.annotations.annotationID == annotationMarker.annotation.AnnotationID)
                         {
                             axPlayerController.annotations.OnExitAnnotationEvent(new EventArgs());
                         }
