@@ -18,7 +18,8 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
     {
         /// <summary>
         /// Taken from the shared player controller. Its PropertyChanged and
-        /// AnnotationTabsClickEvent are subscribed in the constructor and never removed.
+        /// AnnotationTabsClickEvent are subscribed in the constructor, removed when the control
+        /// unloads and subscribed again when it loads.
         /// </summary>
         public AXPlayerController axPlayerController { get; set; }
 
@@ -35,6 +36,8 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
 
             axPlayerController.PropertyChanged += new PropertyChangedEventHandler(AxPlayerController_PropertyChanged);
             axPlayerController.annotations.AnnotationTabsClickEvent += Annotations_AnnotationTabsClickEvent;
+            Loaded += AnnotationMarkersReadOnly_Loaded;
+            Unloaded += AnnotationMarkersReadOnly_Unloaded;
 
             HandleImportedReportDatas();
         }
@@ -308,6 +311,20 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
 
+        }
+
+        private void AnnotationMarkersReadOnly_Loaded(object sender, RoutedEventArgs e)
+        {
+            axPlayerController.PropertyChanged -= AxPlayerController_PropertyChanged;
+            axPlayerController.annotations.AnnotationTabsClickEvent -= Annotations_AnnotationTabsClickEvent;
+            axPlayerController.PropertyChanged += AxPlayerController_PropertyChanged;
+            axPlayerController.annotations.AnnotationTabsClickEvent += Annotations_AnnotationTabsClickEvent;
+        }
+
+        private void AnnotationMarkersReadOnly_Unloaded(object sender, RoutedEventArgs e)
+        {
+            axPlayerController.PropertyChanged -= AxPlayerController_PropertyChanged;
+            axPlayerController.annotations.AnnotationTabsClickEvent -= Annotations_AnnotationTabsClickEvent;
         }
 
         private void annotationMarkerFlag_MouseDoubleClick(object sender, MouseButtonEventArgs e)
