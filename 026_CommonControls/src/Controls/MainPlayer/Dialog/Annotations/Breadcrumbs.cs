@@ -99,7 +99,10 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations {
         public Breadcrumbs BuildBreadcrumbs(FolderNode node, List<BaseNode> nodes) {
             // Clears first so that a fresh trail is never appended to an old one.
             Items.Clear();
-            return SetBreadcrumbs(node, nodes, this);
+            var result = SetBreadcrumbs(node, nodes, this);
+            OnPropertyChanged("LastItemName");
+            OnPropertyChanged("FullBreadcrumbPath");
+            return result;
         }
 
         /// <summary>
