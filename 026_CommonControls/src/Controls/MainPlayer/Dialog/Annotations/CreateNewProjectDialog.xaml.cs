@@ -32,7 +32,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
                     // extension, which needs at least one video.
                     this.tbProjectName.Text = axPlayerController.currentAssetPackage.imageSequences[0].startFilename; 
                 }
-                else
+                else if (axPlayerController.currentAssetPackage.videos.Count > 0)
                 {
                     this.tbProjectName.Text = System.IO.Path.GetFileNameWithoutExtension(axPlayerController.currentAssetPackage.videos[0].path);
                 }
