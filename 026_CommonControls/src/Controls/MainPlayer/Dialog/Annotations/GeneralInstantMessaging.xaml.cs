@@ -347,7 +347,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
         }
 
         /// <summary>
-        /// Bulk delete: removes the messages from the view first, then from the database. The
+        /// Bulk delete: removes the messages from the database first, then from the view. The
         /// returned table lists the upload folders of those messages, and each one is queued for
         /// removal on the file server.
         /// </summary>
@@ -355,8 +355,22 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
         {
             if (attachments != null)
             {
+                DataTable dtFoldersForMsg;
+                try
+                {
+                    dtFoldersForMsg = Database.cPostGresDatabase.Instance().GeneralMessages_DeleteMessages(attachments);
+                }
+                catch (Exception ex)
+                {
+                    Application.Current.Dispatcher.Invoke((Action)(() =>
+                    {
+                        Database.cPostGresDatabase.LogError(ex);
+                    }));
+
+                    this.axPlayerController.annotations.CurrentConnectionOpen = false;
+                    return;
+                }
                 m_ChatHistory.DeleteMessages(attachments);
-                DataTable dtFoldersForMsg = Database.cPostGresDatabase.Instance().GeneralMessages_DeleteMessages(attachments);
 
                 if (dtFoldersForMsg != null)
                 {

@@ -852,10 +852,10 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
         {
             if (attachments != null)
             {
-                m_ChatHistory.DeleteMessages(attachments);
-                // The local chat history is cleared before the database call, so if the call
-                // throws, the messages have already vanished from the view.
+                // The database call comes first, so if it throws, the messages stay in the
+                // view.
                 DataTable dt = cPostGresDatabase.Instance().Messages_DeleteMessages(attachments);
+                m_ChatHistory.DeleteMessages(attachments);
                 if (dt != null)
                 {
                     // Deleting the messages from the database still leaves their attachments on the server,
