@@ -77,6 +77,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
             }
         }
         private BackgroundWorker backgroundWorkerSaveGroupSettings;
+        private volatile bool saveGroupSettingsSucceeded;
         #endregion
         #region "Constructor"
 
@@ -103,6 +104,12 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
             CreateSaveGroupSettingsThread();
 
             WaitForSaveGroupSettingsThreadClosed();
+
+            if (!saveGroupSettingsSucceeded)
+            {
+                spinningControl.IsAdornerVisible = false;
+                return;
+            }
 
             DialogResult = true;
             spinningControl.IsAdornerVisible = false;
@@ -152,6 +159,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
                 List<object> parameters = new List<object>();
                 parameters.Add(WorkspaceID);
                 parameters.Add(groups.Where(x => x.IncludeGroup == true).Select(x => x.groupDetails).ToList());
+                saveGroupSettingsSucceeded = false;
                 backgroundWorkerSaveGroupSettings.RunWorkerAsync(parameters);
             }
         }
@@ -203,6 +211,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
                         dbWork.Workspaces_RemoveWorkspaceMemberGroups(workspaceID);
                         dbWork.Workspaces_AddWorkspaceMembersGroup(workspaceID, groups);
                         dbWork.Commit();
+                        saveGroupSettingsSucceeded = true;
                     }
                     catch (NpgsqlException ex)
                     {
