@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Controls;
@@ -39,10 +40,9 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
             InitializeComponent();
             AXPlayerController playerController = AXPlayerController.Instance();
 
-            if (playerController.currentAssetPackage != null)
+            if (playerController.currentAssetPackage != null && playerController.currentAssetPackage.videos.Any())
             {
-                // Uses the first video's file name, so an asset package with no videos throws
-                // here.
+                // Uses the first video's file name when the asset package has any videos.
                 tbProjectName.Text = System.IO.Path.GetFileNameWithoutExtension(playerController.currentAssetPackage.videos[0].path);
             }
             tbProjectName.Focus();
