@@ -161,9 +161,9 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
                 }
                 else
                 {
-                    // The default is Yes, so outside GUI mode a failed send is retried without
-                    // asking. In GUI mode, No is the default button.
-                    MessageBoxResult messageBoxResult = MessageBoxResult.Yes;
+                    // The default is No, so outside GUI mode a failed send is not retried.
+                    // In GUI mode, No is the default button.
+                    MessageBoxResult messageBoxResult = MessageBoxResult.No;
                     if (AXPlayerController.Instance().isGUIMode())
                     {
                         messageBoxResult = System.Windows.MessageBox.Show("The last message was not sent successfully. Do you want to try again?", "Confirmation", MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.No);
@@ -171,9 +171,8 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
 
                     if (messageBoxResult == MessageBoxResult.Yes && selectedAnnotation != null)
                     {
-                        // The retry sends to the annotation that is selected now, not necessarily
-                        // to iAnnotationID, and it always sends as the logged-in user.
-                        AddMessage(sMessage, selectedAnnotation.annotationID);
+                        // The retry sends to the same annotation, as the same user.
+                        AddMessage(sMessage, iAnnotationID, bIsSystemUser);
                     }
                 }
             }
@@ -273,8 +272,9 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
                     List<string> okFileNames = new List<string>();
                     List<string> errorFileNames = new List<string>();
 
-                    // FileSizesAreOK sorts the given files into the two lists. Attachments are
-                    // added only when it returns true.
+                    // FileSizesAreOK puts the files that are too big in its first list and the
+                    // accepted ones in its second, so errorFileNames holds the files to attach.
+                    // Attachments are added only when it returns true.
                     if (axPlayerController.annotations.FileSizesAreOK(okFileNames, errorFileNames, files))
                     {
                         axPlayerController.annotations.AddFileAttachments(errorFileNames, iAnnotationID, axPlayerController.annotations.currentWorkspace.WorkspaceID);
@@ -332,7 +332,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
 						}
 						else
 						{
-                            MessageBoxResult messageBoxResult = MessageBoxResult.Yes;
+                            MessageBoxResult messageBoxResult = MessageBoxResult.No;
                             if (AXPlayerController.Instance().isGUIMode())
                             {
                                 messageBoxResult = System.Windows.MessageBox.Show("The last message was not sent successfully. Do you want to try again?", "Confirmation", MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.No);
@@ -340,9 +340,8 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
 
                             if (messageBoxResult == MessageBoxResult.Yes)
                             {
-                                // The retry passes no bIsSystemUser, so it always inserts as the
-                                // logged-in user.
-                                AddAttachment(attachment);
+                                // The retry inserts as the same user.
+                                AddAttachment(attachment, bIsSystemUser);
                             }
                         }
 					}
