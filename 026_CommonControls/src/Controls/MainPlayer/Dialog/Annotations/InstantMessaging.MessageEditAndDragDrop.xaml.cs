@@ -394,7 +394,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
                 }
 
                 ObservableCollection<BaseNode> nodes = e.Data.GetData(typeof(ObservableCollection<BaseNode>)) as ObservableCollection<BaseNode>;
-                if (nodes != null && nodes.Count > 0)
+                if (nodes != null && nodes.Count > 0 && axPlayerController.annotations.loggedInUser != null)
                 {
                     List<int> lstIds = nodes.Select(x => x.ID).ToList();
                     cPostGresDatabase postGres = cPostGresDatabase.Instance();
@@ -468,7 +468,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
                 }
 
                 ObservableCollection<BaseNode> nodes = e.Data.GetData(typeof(ObservableCollection<BaseNode>)) as ObservableCollection<BaseNode>;
-                if (nodes != null && nodes.Count > 0)
+                if (nodes != null && nodes.Count > 0 && axPlayerController.annotations.loggedInUser != null)
                 {
                     List<int> lstIds = nodes.Select(x => x.ID).ToList();
                     cPostGresDatabase postGres = cPostGresDatabase.Instance();
