@@ -363,9 +363,10 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
             AppSettings appSettings = AppSettingsManager.Instance.data;
             m_ctcOffset = appSettings.playback.controlTimeCodeStart;
 
-            // The count worker starts as soon as the control is constructed and keeps looping
-            // until it is cancelled.
-            CreateUpdateSegmentCountsThreadThread();
+            // The count worker starts when the control is loaded and keeps looping
+            // until it is cancelled when the control is unloaded.
+            Loaded += (s, e) => CreateUpdateSegmentCountsThreadThread();
+            Unloaded += (s, e) => CloseCheckAnnotationsThread();
         }
         ~InstantMessaging()
         {
