@@ -3762,7 +3762,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
                             iIndex += 1;
                     }
                 }
-                while (!bSelected && iIndex < searchResults.Count);
+                while (!bSelected && iIndex >= 0 && iIndex < searchResults.Count);
             }
 
             return bSelected;
