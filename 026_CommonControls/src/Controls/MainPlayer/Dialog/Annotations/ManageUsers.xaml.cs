@@ -399,10 +399,10 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
 
         private void ManageUsersCheckBox_Click(object sender, RoutedEventArgs e)
         {
-            // The edit is recorded even for an indeterminate box. The change goes to the selected
-            // row, not to the row that owns the box, so the row has to be selected first.
+            // The edit is recorded even for an indeterminate box. The change goes to the row that
+            // owns the box, whether or not that row is selected.
             this.m_bRequireSave = true;
-            IrisUser selectedItem = (IrisUser)this.IncludedMembers.SelectedItem;
+            IrisUser selectedItem = (IrisUser)((FrameworkElement)sender).DataContext;
             bool? isChecked = ((CheckBox)sender).IsChecked;
             if (!isChecked.HasValue)
                 return;
@@ -422,7 +422,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
         private void ManageProjectsCheckBox_Click(object sender, RoutedEventArgs e)
         {
             this.m_bRequireSave = true;
-            IrisUser selectedItem = (IrisUser)this.IncludedMembers.SelectedItem;
+            IrisUser selectedItem = (IrisUser)((FrameworkElement)sender).DataContext;
             bool? isChecked = ((CheckBox)sender).IsChecked;
             if (!isChecked.HasValue)
                 return;
@@ -439,7 +439,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
         private void MessageBoardCheckBox_Click(object sender, RoutedEventArgs e)
         {
             this.m_bRequireSave = true;
-            IrisUser selectedItem = (IrisUser)this.IncludedMembers.SelectedItem;
+            IrisUser selectedItem = (IrisUser)((FrameworkElement)sender).DataContext;
             bool? isChecked = ((CheckBox)sender).IsChecked;
             if (!isChecked.HasValue)
                 return;
@@ -456,7 +456,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
         private void AnnotationMessagesCheckBox_Click(object sender, RoutedEventArgs e)
         {
             this.m_bRequireSave = true;
-            IrisUser selectedItem = (IrisUser)this.IncludedMembers.SelectedItem;
+            IrisUser selectedItem = (IrisUser)((FrameworkElement)sender).DataContext;
             bool? isChecked = ((CheckBox)sender).IsChecked;
             if (!isChecked.HasValue)
                 return;
@@ -473,7 +473,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
         private void AnnotationDrawingsCheckBox_Click(object sender, RoutedEventArgs e)
         {
             this.m_bRequireSave = true;
-            IrisUser selectedItem = (IrisUser)this.IncludedMembers.SelectedItem;
+            IrisUser selectedItem = (IrisUser)((FrameworkElement)sender).DataContext;
             bool? isChecked = ((CheckBox)sender).IsChecked;
             if (!isChecked.HasValue)
                 return;
@@ -490,7 +490,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
         private void DeleteMessagesCheckBox_Click(object sender, RoutedEventArgs e)
         {
             this.m_bRequireSave = true;
-            IrisUser selectedItem = (IrisUser)this.IncludedMembers.SelectedItem;
+            IrisUser selectedItem = (IrisUser)((FrameworkElement)sender).DataContext;
             bool? isChecked = ((CheckBox)sender).IsChecked;
             if (!isChecked.HasValue)
                 return;
@@ -546,16 +546,15 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
         {
             if (this.currentProjectDetails != null && this.m_bRequireSave)
             {
-                // Cleared before validation, so a failed date check returns false with the flag
-                // already false. A second save with no further edits then returns true.
-                this.m_bRequireSave = false;
+                // Cleared only once the members are written (or the control is closing), so a
+                // failed date check or write leaves the edits pending.
                 List<IrisUser> list1 = this.addedUsers.ToList<IrisUser>();
                 ObservableCollection<IrisUser> observableCollection = new ObservableCollection<IrisUser>();
                 foreach (IrisUser irisUser1 in list1)
                 {
                     // Checked for every member before anything is written. The first bad pair
-                    // stops the save and reports that user.
-                    if (irisUser1.currentProjectEndDate < irisUser1.currentProjectStartDate)
+                    // stops the save and reports that user. An empty end date (MinValue) passes.
+                    if (irisUser1.currentProjectEndDate != DateTime.MinValue && irisUser1.currentProjectEndDate < irisUser1.currentProjectStartDate)
                     {
                         int num = (int)MessageBox.Show("The expiry date must not be earlier than the start date for user " + irisUser1.userName, "", MessageBoxButton.OK, MessageBoxImage.Hand);
                         return false;
@@ -584,12 +583,14 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
                     List<int> list2 = this.currentProjectDetails.ProjectMembers.Select<IrisUser, int>((Func<IrisUser, int>)(iu => iu.ID)).ToList<int>();
                     List<int> list3 = observableCollection.Select<IrisUser, int>((Func<IrisUser, int>)(iu => iu.ID)).ToList<int>();
                     IEnumerable<int> iEnumerable = list2.Except<int>((IEnumerable<int>)list3);
+                    bool bWritten = false;
                     try
                     {
                         // Additions and removals go through in one call. list1 holds the live user
                         // objects, not the copies, so any rights or dates edited after this point
                         // are not part of this save.
                         instance.ProjectMembers_AddAndRemoveProjectMembers(this.currentProjectDetails.ProjectID, list1, iEnumerable);
+                        bWritten = true;
                     }
                     catch (NpgsqlException ex)
                     {
@@ -622,9 +623,11 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
                         if (bIsClosing)
                             this.OnExit(new EventArgs());
                     }
+                    if (!bWritten && !bIsClosing)
+                        return false;
+                    this.m_bRequireSave = false;
                     // The saved set becomes the new baseline for the next removal diff, ordered by
-                    // login. This runs even after a handled failure, so a later save diffs against
-                    // this set and not against what the database really holds.
+                    // login. After a handled failure this runs only when the control is closing.
                     this.currentProjectDetails.ProjectMembers = new ObservableCollection<IrisUser>(observableCollection.OrderBy<IrisUser, string>((Func<IrisUser, string>)(i => i.userName)));
                 }
                 finally
@@ -751,7 +754,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
             if (this.ProjectsList.Items.Count <= 0 || this.ProjectsList.Columns.Count <= 0)
                 return;
             if (iIndex > -1)
-                this.ProjectsList.SelectedItem = this.ProjectsList.Items[iIndex];
+                this.ProjectsList.SelectedItem = this.projectDetails[iIndex];
             else
                 this.ProjectsList.SelectedItem = (object)null;
         }
@@ -761,7 +764,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
             int projectIndex = this.FindProject(this.tbSearch.Text);
             if (projectIndex > -1)
             {
-                this.ProjectsList.ScrollIntoView(this.ProjectsList.Items[projectIndex]);
+                this.ProjectsList.ScrollIntoView(this.projectDetails[projectIndex]);
                 this.SelectItem(projectIndex);
             }
             else
