@@ -250,8 +250,8 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
 
         public ModifyUser()
         {
-            // Runs before InitializeComponent, so on a database failure ExitEvent fires before the
-            // hosting dialog has subscribed, and the control stays open with users left null.
+            // Runs before InitializeComponent, so on a database failure ExitEvent is raised once
+            // the control is loaded, when the hosting dialog has subscribed.
             GetUsers();
             InitializeComponent();
 
@@ -265,8 +265,8 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
         void Search_Executed(object sender, ExecutedRoutedEventArgs e)
         {
 
-            // Matches the login case-insensitively; with users null this throws.
-            IrisUser user = users.FirstOrDefault(u => String.Compare(u.userName, addUserSearchText, true) == 0);
+            // Matches the login case-insensitively; with users null no user is found.
+            IrisUser user = users == null ? null : users.FirstOrDefault(u => String.Compare(u.userName, addUserSearchText, true) == 0);
             if (user == null)
             {
                 System.Windows.MessageBox.Show("User account does not exist", "", MessageBoxButton.OK, MessageBoxImage.Error);
@@ -316,7 +316,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
                                         {
                                             cPostGresDatabase.LogError(ex);
                                         }));
-                OnExit(new EventArgs());
+                Loaded += (s, a) => OnExit(new EventArgs());
                 iplayer.annotations.CurrentConnectionOpen = false;
             }
             catch (System.IO.IOException ex)
@@ -325,7 +325,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
                                         {
                                             cPostGresDatabase.LogError(ex);
                                         }));
-                OnExit(new EventArgs());
+                Loaded += (s, a) => OnExit(new EventArgs());
                 iplayer.annotations.CurrentConnectionOpen = false;
             }
             catch (UnrecognisedPglException ex)
@@ -334,7 +334,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
                                         {
                                             cPostGresDatabase.LogError(ex);
                                         }));
-                OnExit(new EventArgs());
+                Loaded += (s, a) => OnExit(new EventArgs());
                 iplayer.annotations.CurrentConnectionOpen = false;
             }
             catch (Exception ex)
@@ -343,7 +343,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
                                         {
                                             cPostGresDatabase.LogError(ex);
                                         }));
-                OnExit(new EventArgs());
+                Loaded += (s, a) => OnExit(new EventArgs());
                 iplayer.annotations.CurrentConnectionOpen = false;
             }
         }
