@@ -347,7 +347,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
                     bool bOriginalEnabled = true;
                     if (i < originalAudioChannels)
                     {
-                        if (j < originalAssetsToUse.audioChannels[i].audios.Count)
+                        if (j < iOriginalAudioForChannel)
                         {
                             original = originalAssetsToUse.audioChannels[i].audios[j].path;
                             bOriginalEnabled = originalAssetsToUse.audioChannels[i].audios[j].enabled;
@@ -359,7 +359,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
                     bool bCurrentEnabled = true;
                     if (i < currentAudioChannels)
                     {
-                        if (j < currentAssets.audioChannels[i].audios.Count)
+                        if (j < iCurrentAudioForChannel)
                         {
                             current = currentAssets.audioChannels[i].audios[j].path;
                             if (!File.Exists(current))
@@ -801,13 +801,13 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
 
         /// <summary>
         /// Matches tracks by exact path, so every track with that path in any channel is toggled.
-        /// audioChannels and each audios list must be non-null.
+        /// audioChannels must be non-null; a channel with a null audios list has no tracks.
         /// </summary>
         private void EnableAudioFileInAssetPackage(CommonControls.Code.MainPlayer.Data.AssetPackage assets, string sFilename, bool bEnabled)
         {
             for (int i = 0; i < assets.audioChannels.Count; i++)
             {
-                for (int j = 0; j < assets.audioChannels[i].audios.Count; j++)
+                for (int j = 0; assets.audioChannels[i].audios != null && j < assets.audioChannels[i].audios.Count; j++)
                 {
                     if (assets.audioChannels[i].audios[j].path == sFilename)
                     {
@@ -818,12 +818,12 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
         }
 
         /// <summary>
-        /// Acts on the grid's selected row, not necessarily the row whose checkbox raised the
+        /// Acts on the row whose checkbox raised the
         /// event. The binding is OneWay, so IncludeCurrent is set here by hand.
         /// </summary>
         private void cbIncludeAudioCurrent_Checked(object sender, RoutedEventArgs e)
         {
-            var row = gridAudioAssetMapper.SelectedItem;
+            var row = (sender as FrameworkElement)?.DataContext;
             if (row != null && row.GetType() == typeof(AssetFile))
             {
                 AssetFile selectedRow = (AssetFile)row;
@@ -833,12 +833,12 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
         }
         
         /// <summary>
-        /// Mirrors the Checked handler: it updates the selected row and every current track with
+        /// Mirrors the Checked handler: it updates the clicked row and every current track with
         /// the same path.
         /// </summary>
         private void cbIncludeAudioCurrent_Unchecked(object sender, RoutedEventArgs e)
         {
-            var row = gridAudioAssetMapper.SelectedItem;
+            var row = (sender as FrameworkElement)?.DataContext;
             if (row != null && row.GetType() == typeof(AssetFile))
             {
                 AssetFile selectedRow = (AssetFile)row;
