@@ -92,7 +92,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
             projectDetails = projDetails;
 
             // Fresh lists are created first so bindings see a new instance; items are then added
-            // to the lists already published.
+            // and the filled lists are published again as new instances.
             this.fileListBoxValues = new List<string>();
             this.audioListBoxValues = new List<string>();
             this.subtitleListBoxValues = new List<string>();
@@ -141,6 +141,10 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
                     }
                 }
             }
+
+            this.fileListBoxValues = new List<string>(this.fileListBoxValues);
+            this.audioListBoxValues = new List<string>(this.audioListBoxValues);
+            this.subtitleListBoxValues = new List<string>(this.subtitleListBoxValues);
         }
 
         /// <summary>
