@@ -76,8 +76,8 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
 			this.InitializeComponent();
 			this.PropertyChanged += new PropertyChangedEventHandler(this.DeleteUser_PropertyChanged);
 			this.CommandBindings.Add(new CommandBinding(GeneralRoutedUICommands.OK, this.OK_Executed, this.OK_CanExecute));
-			// Loads the list during construction; on a database failure ExitEvent fires before any
-			// handler is attached, so the dialog stays open showing an empty list.
+			// Loads the list during construction; on a database failure ExitEvent is raised once
+			// the control is loaded, when the hosting dialog has subscribed.
 			GetUsers();
 		}
 
@@ -120,25 +120,25 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
 			{
                 // Logging goes through the UI dispatcher; Invoke blocks until it has run.
                 Application.Current.Dispatcher.Invoke(new Action(() => { cPostGresDatabase.LogError(exception); }));
-                this.OnExit(new EventArgs());
+                if (this.IsLoaded) this.OnExit(new EventArgs()); else this.Loaded += (s, a) => this.OnExit(new EventArgs());
 				controller.annotations.CurrentConnectionOpen = false;
 			}
 			catch (System.IO.IOException exception)
 			{
                 Application.Current.Dispatcher.Invoke(new Action(() => { cPostGresDatabase.LogError(exception); }));
-                this.OnExit(new EventArgs());
+                if (this.IsLoaded) this.OnExit(new EventArgs()); else this.Loaded += (s, a) => this.OnExit(new EventArgs());
 				controller.annotations.CurrentConnectionOpen = false;
 			}
 			catch (DatabaseCOM.UnrecognisedPglException exception)
 			{
                 Application.Current.Dispatcher.Invoke(new Action(() => { cPostGresDatabase.LogError(exception); }));
-                this.OnExit(new EventArgs());
+                if (this.IsLoaded) this.OnExit(new EventArgs()); else this.Loaded += (s, a) => this.OnExit(new EventArgs());
 				controller.annotations.CurrentConnectionOpen = false;
 			}
 			catch (Exception exception)
 			{
                 Application.Current.Dispatcher.Invoke(new Action(() => { cPostGresDatabase.LogError(exception); }));
-                this.OnExit(new EventArgs());
+                if (this.IsLoaded) this.OnExit(new EventArgs()); else this.Loaded += (s, a) => this.OnExit(new EventArgs());
 				controller.annotations.CurrentConnectionOpen = false;
 			}
 		}

@@ -17,8 +17,8 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
 		public DeleteUserDialog()
 		{
 			InitializeComponent();
-			// The handler is attached only after the child's constructor has run, so an ExitEvent
-			// raised during its initial load does not close this window.
+			// The handler is attached only after the child's constructor has run; an ExitEvent
+			// from its initial load is raised once the child is loaded, so it still closes this window.
 			this.deleteUser.ExitEvent += new EventHandler<EventArgs>(projectUsersManagement_ExitEvent);
 		}
 

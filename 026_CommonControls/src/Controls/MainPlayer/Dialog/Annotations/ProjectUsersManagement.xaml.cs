@@ -154,6 +154,11 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
                             user = new CommonControls.Code.MainPlayer.Data.IrisUser { ID = projectMemberID, userName = newUserName, rights = CommonControls.Code.MainPlayer.Data.Annotations.AllPrivileges };
                             users.Add(user);
                         }
+                        else
+                        {
+                            System.Windows.MessageBox.Show("The user account could not be created", "", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
+                            return;
+                        }
                     }
                     else
                         projectMemberID = user.ID;
@@ -230,10 +235,8 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
             List<CommonControls.Code.MainPlayer.Data.IrisUser> tempUserList = addedUsers.ToList();
             foreach (CommonControls.Code.MainPlayer.Data.IrisUser user in tempUserList)
             {
-                // A date of DateTime.MinValue (no date) on the end side passes only when the start
-                // is also MinValue. For example, a start of 2 March with no end date fails this
-                // check.
-                if (user.currentProjectEndDate < user.currentProjectStartDate)
+                // An end date of DateTime.MinValue (no date) always passes this check.
+                if (user.currentProjectEndDate != DateTime.MinValue && user.currentProjectEndDate < user.currentProjectStartDate)
                 {
                     System.Windows.MessageBox.Show("The expiry date must not be earlier than the start date for user " + user.userName, "", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
                     return;
@@ -285,28 +288,40 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
                     // If the user declines a retry, the dialog is closed. If the user accepts, the
                     // method returns with the dialog open so OK can be pressed again.
                     if (!cPostGresDatabase.AskRetryOnDBException())
+                    {
                         OnExit(new System.EventArgs());
+                        return;
+                    }
                     else
                         return;
                 }
                 catch (System.IO.IOException)
                 {
                     if (!cPostGresDatabase.AskRetryOnDBException())
+                    {
                         OnExit(new System.EventArgs());
+                        return;
+                    }
                     else
                         return;
                 }
                 catch (DatabaseCOM.UnrecognisedPglException)
                 {
                     if (!cPostGresDatabase.AskRetryOnDBException())
+                    {
                         OnExit(new System.EventArgs());
+                        return;
+                    }
                     else
                         return;
                 }
                 catch (Exception)
                 {
                     if (!cPostGresDatabase.AskRetryOnDBException())
+                    {
                         OnExit(new System.EventArgs());
+                        return;
+                    }
                     else
                         return;
                 }
@@ -415,40 +430,40 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
             {
                 // Logging is sent to the UI dispatcher. Invoke blocks until the log call finishes.
                 Application.Current.Dispatcher.Invoke(new Action(() => cPostGresDatabase.LogError(pe)));
-                OnExit(new System.EventArgs());
+                Loaded += (s, a) => OnExit(new System.EventArgs());
                 AXControllerInstance.annotations.CurrentConnectionOpen = false;
             }
             catch (System.IO.IOException ioe)
             {
                 Application.Current.Dispatcher.Invoke(new Action(() => cPostGresDatabase.LogError(ioe)));
-                OnExit(new System.EventArgs());
+                Loaded += (s, a) => OnExit(new System.EventArgs());
                 AXControllerInstance.annotations.CurrentConnectionOpen = false;
             }
             catch (DatabaseCOM.UnrecognisedPglException upe)
             {
                 Application.Current.Dispatcher.Invoke(new Action(() => cPostGresDatabase.LogError(upe)));
-                OnExit(new System.EventArgs());
+                Loaded += (s, a) => OnExit(new System.EventArgs());
                 AXControllerInstance.annotations.CurrentConnectionOpen = false;
             }
             catch (Exception e)
             {
                 Application.Current.Dispatcher.Invoke(new Action(() => cPostGresDatabase.LogError(e)));
-                OnExit(new System.EventArgs());
+                Loaded += (s, a) => OnExit(new System.EventArgs());
                 AXControllerInstance.annotations.CurrentConnectionOpen = false;
             }
         }
         #endregion
 
         /// <summary>
-        /// This changes the grid's selected item, not necessarily the row whose box was clicked.
+        /// This changes the user of the row whose box was clicked.
         /// Math.Pow(2, n) and 1 &lt;&lt; n give the same mask. For example, n = 3 gives 8. Setting
         /// ORs the bit in, and clearing ANDs with its complement, so other rights are kept.
         /// </summary>
         private void ManageUsersCheckBox_Click(object sender, RoutedEventArgs e)
         {
-            CommonControls.Code.MainPlayer.Data.IrisUser user = (CommonControls.Code.MainPlayer.Data.IrisUser)IncludedMembers.SelectedItem;
+            CommonControls.Code.MainPlayer.Data.IrisUser user = ((CheckBox)sender).DataContext as CommonControls.Code.MainPlayer.Data.IrisUser;
             // A three-state box can report null. In that case the rights are left unchanged.
-            if (((CheckBox)sender).IsChecked.HasValue)
+            if (user != null && ((CheckBox)sender).IsChecked.HasValue)
             {
                 if (((CheckBox)sender).IsChecked.Value)
                     user.rights = user.rights | (int)Math.Pow(2, Convert.ToInt32(CreateUser.eUserRights.MANAGE_USERS));
@@ -459,8 +474,8 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
 
         private void ManageProjectsCheckBox_Click(object sender, RoutedEventArgs e)
         {
-            CommonControls.Code.MainPlayer.Data.IrisUser user = (CommonControls.Code.MainPlayer.Data.IrisUser)IncludedMembers.SelectedItem;
-            if (((CheckBox)sender).IsChecked.HasValue)
+            CommonControls.Code.MainPlayer.Data.IrisUser user = ((CheckBox)sender).DataContext as CommonControls.Code.MainPlayer.Data.IrisUser;
+            if (user != null && ((CheckBox)sender).IsChecked.HasValue)
             {
                 if (((CheckBox)sender).IsChecked.Value)
                     user.rights = user.rights | (int)Math.Pow(2, Convert.ToInt32(CreateUser.eUserRights.CREATE_PROJECTS));
@@ -471,8 +486,8 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
 
         private void MessageBoardCheckBox_Click(object sender, RoutedEventArgs e)
         {
-            CommonControls.Code.MainPlayer.Data.IrisUser user = (CommonControls.Code.MainPlayer.Data.IrisUser)IncludedMembers.SelectedItem;
-            if (((CheckBox)sender).IsChecked.HasValue)
+            CommonControls.Code.MainPlayer.Data.IrisUser user = ((CheckBox)sender).DataContext as CommonControls.Code.MainPlayer.Data.IrisUser;
+            if (user != null && ((CheckBox)sender).IsChecked.HasValue)
             {
                 if (((CheckBox)sender).IsChecked.Value)
                     user.rights = user.rights | (int)Math.Pow(2, Convert.ToInt32(CreateUser.eUserRights.MESSAGE_BOARD));
@@ -483,8 +498,8 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
 
         private void AnnotationMessagesCheckBox_Click(object sender, RoutedEventArgs e)
         {
-            CommonControls.Code.MainPlayer.Data.IrisUser user = (CommonControls.Code.MainPlayer.Data.IrisUser)IncludedMembers.SelectedItem;
-            if (((CheckBox)sender).IsChecked.HasValue)
+            CommonControls.Code.MainPlayer.Data.IrisUser user = ((CheckBox)sender).DataContext as CommonControls.Code.MainPlayer.Data.IrisUser;
+            if (user != null && ((CheckBox)sender).IsChecked.HasValue)
             {
                 if (((CheckBox)sender).IsChecked.Value)
                     user.rights = user.rights | (int)Math.Pow(2, Convert.ToInt32(CreateUser.eUserRights.ANNOTATION_MESSAGES));
@@ -495,8 +510,8 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
 
         private void AnnotationDrawingsCheckBox_Click(object sender, RoutedEventArgs e)
         {
-            CommonControls.Code.MainPlayer.Data.IrisUser user = (CommonControls.Code.MainPlayer.Data.IrisUser)IncludedMembers.SelectedItem;
-            if (((CheckBox)sender).IsChecked.HasValue)
+            CommonControls.Code.MainPlayer.Data.IrisUser user = ((CheckBox)sender).DataContext as CommonControls.Code.MainPlayer.Data.IrisUser;
+            if (user != null && ((CheckBox)sender).IsChecked.HasValue)
             {
                 if (((CheckBox)sender).IsChecked.Value)
                     user.rights = user.rights | (int)Math.Pow(2, Convert.ToInt32(CreateUser.eUserRights.ANNOTATION_DRAWINGS));
@@ -507,8 +522,8 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
 
         private void DeleteMessagesCheckBox_Click(object sender, RoutedEventArgs e)
         {
-            CommonControls.Code.MainPlayer.Data.IrisUser user = (CommonControls.Code.MainPlayer.Data.IrisUser)IncludedMembers.SelectedItem;
-            if (((CheckBox)sender).IsChecked.HasValue)
+            CommonControls.Code.MainPlayer.Data.IrisUser user = ((CheckBox)sender).DataContext as CommonControls.Code.MainPlayer.Data.IrisUser;
+            if (user != null && ((CheckBox)sender).IsChecked.HasValue)
             {
                 if (((CheckBox)sender).IsChecked.Value)
                     user.rights = user.rights | (int)Math.Pow(2, Convert.ToInt32(CreateUser.eUserRights.DELETE_MESSAGES));
