@@ -6,7 +6,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
 {
     /// <summary>
     /// Turns an enum value into its integer for a selection binding; ConvertBack maps an integer
-    /// back to the member name of the target enum type.
+    /// back to the matching member of the target enum type.
     /// </summary>
     public class ProjectUsersRightsSelectionConverter : IValueConverter
     {
@@ -31,7 +31,8 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
             if (value != null)
             {
                 // GetName returns null when the value matches no member of targetType.
-                return Enum.GetName(targetType, value);
+                string name = Enum.GetName(targetType, value);
+                return name != null ? Enum.Parse(targetType, name) : null;
             }
             else
             {
