@@ -610,8 +610,8 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations.ReadOnly
                         {
                             if (checkedMenuItem != null)
                             {
-                                // The priority comes from the menu item's Tag, and the cast of the
-                                // tab's Tag below expects an Annotation object.
+                                // The priority comes from the menu item's Tag, and the annotation
+                                // ID from the tab's "id,frame" Tag.
                                 int iPriority = Convert.ToInt16(checkedMenuItem.Tag);
                                 ContextMenu cxtMenu = (ContextMenu)parentMenuItem.Parent;
                                 if (cxtMenu != null)
@@ -621,9 +621,12 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations.ReadOnly
                                     {
                                         if (jumpToTab.Tag != null)
                                         {
-                                            Annotation annotationData = (Annotation)jumpToTab.Tag;
+                                            int iAnnotationID = GetAnnotationIDFromTag(jumpToTab);
                                             // set locally and via db
-                                            axPlayerController.annotations.SetPriority(new AnnotationPriority() { AnnotationID = annotationData.AnnotationID, Priority = iPriority });
+                                            if (iAnnotationID != -1)
+                                            {
+                                                axPlayerController.annotations.SetPriority(new AnnotationPriority() { AnnotationID = iAnnotationID, Priority = iPriority });
+                                            }
                                         }
                                     }
                                 }
