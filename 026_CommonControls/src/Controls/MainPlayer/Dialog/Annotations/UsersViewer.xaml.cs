@@ -83,6 +83,8 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
         {
             CloseGetUsersThread();
             users = new List<WorkspaceUser>();
+            m_CurrentWorkspace = null;
+            OnPropertyChanged("CurrentWorkspace");
             waitControl.IsAdornerVisible = true;
         }
         /// <summary>
@@ -963,6 +965,13 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
 
             bool bAdded = false;
 
+            List<WorkspaceUser> usersToCheck;
+
+            lock (usersLock)
+            {
+                usersToCheck = users;
+            }
+
             foreach (DataRow row in dt.Rows)
             {
                 if (!Convert.ToBoolean(row["group_created_user"]))
@@ -1009,6 +1018,12 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
                         Application.Current.Dispatcher.Invoke(
                                                     new System.Action(delegate ()
                                                     {
+                            // Workspace was switched while processing?
+                            if (!ReferenceEquals(users, usersToCheck))
+                            {
+                                return;
+                            }
+
                             WorkspaceDetails.WorkspaceUser newUser = new WorkspaceDetails.WorkspaceUser()
                             {
                                 workspaceUser = new IrisUser
@@ -1510,8 +1525,8 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
         /// <summary>
         /// Writes pending adds, removals and date edits only when something marked the list dirty;
         /// with no workspace or nothing pending it returns true without touching the database. The
-        /// flag is cleared before the write, so a failed write is not retried by the next call
-        /// unless another edit sets it again.
+        /// flag is cleared only after the write succeeds, so a failed write is retried by the next
+        /// call.
         /// </summary>
         public bool SaveUsers(bool bIsClosing)
         {
@@ -1522,7 +1537,6 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
                 SuspendGetUsersThread();
 
                 //Changing the users
-                m_bRequireSave = false;
 
                 // Both lists are snapshots taken before the write; flags are reset on every member
                 // afterwards, so a member added and then removed before a save is sent in both
@@ -1552,6 +1566,8 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
                         addUsers,
                         removedUsersIDs,
                         users);
+
+                    m_bRequireSave = false;
 
                     // Flags are reset only after the database call returns, so a thrown exception
                     // leaves them set for the next save.
@@ -1631,10 +1647,11 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
                     ResumeGetUsersThread();
                     axPlayerController.isBusy = false;
                 }
+
+                return false;
             }
 
-            // Reached when there was nothing to save, or after a caught exception whose reconnect
-            // helper returned true.
+            // Reached when there was nothing to save.
             return true;
         }
 
