@@ -604,7 +604,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
                 }
                 // Audio channels and subtitles are gathered only inside this branch, so they are
                 // collected only for assets with at least one video.
-                if (asset.videos.Count > 0)
+                if (asset.videos != null && asset.videos.Count > 0)
                 {
                     if (asset.videos != null)
                     {
