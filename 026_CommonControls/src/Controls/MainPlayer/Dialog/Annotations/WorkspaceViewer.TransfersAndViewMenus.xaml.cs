@@ -133,13 +133,16 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
                     CommonControls.Code.MainPlayer.Data.PersonalProjectDetails personalProjDetails = CommonControls.Code.MainPlayer.Data.PersonalProjectDetails.GetPersonalProjectDetails(pd, db);                    
                     if (personalProjDetails != null)
                     {
-                        // Any failure while collecting or queuing files is swallowed, so the user
-                        // gets no message when the upload could not be started.
+                        // Any failure while collecting or queuing files is shown to the user, so
+                        // they know when the upload could not be started.
                         try
                         {
                             UploadAttachment(personalProjDetails);
                         }
-                        catch (Exception) { }
+                        catch (Exception ex)
+                        {
+                            MessageBox.Show(ex.Message, CommonControls.Code.MainPlayer.ApplicationSettings.Config.ProductName, MessageBoxButton.OK, MessageBoxImage.Error);
+                        }
                     }
                 }        
             }
