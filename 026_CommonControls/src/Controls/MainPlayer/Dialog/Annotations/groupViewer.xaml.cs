@@ -182,7 +182,8 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
             var dt = cPostGresDatabase.Instance().Workspaces_GetWorkspaceMemberGroups(iWorkspaceID);
             // The group information is inside the DataTable. Need to extract and rearrange as required
             groups = axPlayerController.annotations.GetGroupDetailsFromDataTable(dt, iWorkspaceID);
-            CreateGetWorkspaceGroupsThread(iWorkspaceID);
+            if (IsLoaded)
+                CreateGetWorkspaceGroupsThread(iWorkspaceID);
         }
 
         private bool m_bRequireSave;
@@ -296,8 +297,18 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
             InitializeComponent();
             // Get the central instance
             axPlayerController = AXPlayerController.Instance(null);
+            // The handlers on the singleton and the poller live only while the control is loaded.
+            Loaded += groupsViewerControl_Loaded;
+        }
+
+        private void groupsViewerControl_Loaded(object sender, RoutedEventArgs e)
+        {
+            axPlayerController.annotations.ReconnectDBEvent -= Annotations_ReconnectDBEvent;
+            axPlayerController.annotations.PropertyChanged -= Annotations_PropertyChanged;
             axPlayerController.annotations.ReconnectDBEvent += Annotations_ReconnectDBEvent;
             axPlayerController.annotations.PropertyChanged += Annotations_PropertyChanged;
+            if (CurrentWorkspace != null)
+                CreateGetWorkspaceGroupsThread(CurrentWorkspace.WorkspaceID);
         }
 
         private void Annotations_PropertyChanged(object sender, PropertyChangedEventArgs e)
@@ -472,6 +483,9 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
         {
             if (!SaveGroupSettings(true))
                 e.Handled = true;
+            CloseGetWorkspaceGroupsThread();
+            axPlayerController.annotations.ReconnectDBEvent -= Annotations_ReconnectDBEvent;
+            axPlayerController.annotations.PropertyChanged -= Annotations_PropertyChanged;
         }
 
         #endregion
