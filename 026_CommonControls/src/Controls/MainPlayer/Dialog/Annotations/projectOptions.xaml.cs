@@ -245,9 +245,9 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
                     else
                     {
                         db.Project_ChangeEnvironmentProfile((int)ProjectID, null);
-                        // CurrentProfile here may be the placeholder created by Clear, so only its
-                        // id is reset and its name is kept.
-                        CurrentProfile.ProfileID = null;
+                        // CurrentProfile here may be a row of the list, so a new placeholder is
+                        // set instead of changing it.
+                        CurrentProfile = new EnvironmentProfiles() { Name = "<unspecified>", ProfileID = null };
                         Edited = true;
                         OriginalID = null;
                     }
@@ -356,6 +356,8 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
 
                         tvi.DateCreated = strDate + " " + strTime;
 
+                        environmentProfiles.Add(tvi);
+
                         if (iEnvironmentProfileID == tvi.ProfileID)
                         {
                             CurrentProfile = tvi;
@@ -365,8 +367,6 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
                         // Counts only rows that were added, so it matches the item's index in
                         // environmentProfiles and the grid.
                         row++;
-
-                        environmentProfiles.Add(tvi);
                     }
                 }
             }            
