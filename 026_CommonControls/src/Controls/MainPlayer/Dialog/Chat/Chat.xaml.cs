@@ -941,6 +941,8 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Chat {
 
                 if (innerText != null) {
                     List<Inline> newInlines = new List<Inline>();
+                    bToEnd = false;
+                    iSearchStartIndex = 0;
                     while (!bToEnd) {
                         int index;
                         if (sTextToSearch.IsNullOrEmpty()) {
@@ -971,8 +973,8 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Chat {
                     }
                     if (iv is Run) {
                         ivList.Remove(iv);
-                        ivList.AddRange(newInlines);
-                        i += newInlines.Count;
+                        ivList.InsertRange(i, newInlines);
+                        i += newInlines.Count - 1;
                     }
                     else if (iv is Hyperlink) {
                         Hyperlink link = iv as Hyperlink;
@@ -1128,7 +1130,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Chat {
         /// <summary>
         /// Rebuilds the search state from scratch. With keepPrevSearchStatus, the old cursor
         /// position is copied back onto the rebuilt state, so new messages do not move the red hit.
-        /// The position is not checked against the new hit list.
+        /// The position is kept only when that hit still exists in the new hit list.
         /// </summary>
         private void Search(string sText, bool keepPrevSearchStatus = false)
         {
@@ -1161,10 +1163,11 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Chat {
                 searchText = "";
             }
             if (currentSearchStatus != null) {
-                if (prevItemIdx >= 0) {
+                bool prevStillValid = currentSearchStatus.itemStatus.Any(item => item.itemIdx == prevItemIdx && prevMatchIdx < item.totalMatchCnt);
+                if (prevItemIdx >= 0 && prevStillValid) {
                     currentSearchStatus.currentItemIdx = prevItemIdx;
                 }
-                if (prevMatchIdx >= 0) {
+                if (prevMatchIdx >= 0 && prevStillValid) {
                     currentSearchStatus.currentMatchIdx = prevMatchIdx;
                 }
 
