@@ -177,9 +177,9 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Chat
                 return;
 
             // A message whose id is already present only has its text updated; stamps, sender and
-            // attachment stay as first added, and no event is raised. A null iID matches any
-            // existing message with a null id.
-            ChatMessage existingMessage = chatMessages.FirstOrDefault(x => x.id == iID);
+            // attachment stay as first added, and no event is raised. A null iID never matches an
+            // existing message.
+            ChatMessage existingMessage = iID.HasValue ? chatMessages.FirstOrDefault(x => x.id == iID) : null;
             if (existingMessage != null)
             {
                 if (sMessage != existingMessage.messageText)
