@@ -586,7 +586,10 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Curio
         {
             if (e.PropertyName == "positionDisplayMode")
             {
-                UpdateTimes();
+                if (displayData != null)
+                {
+                    UpdateTimes();
+                }
             }
             else if (e.PropertyName == "currentAssetPackage")
             {
@@ -652,6 +655,11 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Curio
                             }
                         }
                         iRow++;
+                    }
+
+                    if (!bFoundData)
+                    {
+                        found = null;
                     }
 
                     // Only one row is highlighted at a time. The previous row is cleared first
@@ -849,7 +857,10 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Curio
                         // Saves the AutoScroll state before editing, so playback cannot scroll the
                         // edited row out of view. DgCurioAPIViewerControl_CellEditEnding restores
                         // it.
-                        m_bPrevAutoScroll = AutoScroll;
+                        if (!m_bPrevAutoScroll.HasValue)
+                        {
+                            m_bPrevAutoScroll = AutoScroll;
+                        }
                         AutoScroll = false;
                         EditCell((DataGridCell)sender, currentData);
                     }
@@ -978,6 +989,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Curio
             if (m_bPrevAutoScroll.HasValue)
             {
                 AutoScroll = m_bPrevAutoScroll.Value;
+                m_bPrevAutoScroll = null;
             }
         }
 
@@ -1324,7 +1336,10 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Curio
                         {
                             if (m_iCurrentMatchRow == -1)
                             {
-                                m_bPrevAutoScroll = AutoScroll;
+                                if (!m_bPrevAutoScroll.HasValue)
+                                {
+                                    m_bPrevAutoScroll = AutoScroll;
+                                }
                                 AutoScroll = false;
                                 m_iCurrentMatchRow = iRow;
                                 m_lCurrentMatchNumber = 1;
@@ -1370,7 +1385,10 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Curio
                     {
                         if (m_iCurrentMatchRow == -1)
                         {
-                            m_bPrevAutoScroll = AutoScroll;
+                            if (!m_bPrevAutoScroll.HasValue)
+                            {
+                                m_bPrevAutoScroll = AutoScroll;
+                            }
                             AutoScroll = false;
                             m_iCurrentMatchRow = iRow;
                             m_lCurrentMatchNumber = 1;
@@ -1406,6 +1424,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Curio
                 if (m_bPrevAutoScroll.HasValue)
                 {
                     AutoScroll = m_bPrevAutoScroll.Value;
+                    m_bPrevAutoScroll = null;
                 }
             }
             else if (m_lTotalMatches == 0)
@@ -1459,7 +1478,10 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Curio
                         buttonPrevMatch.IsEnabled = false;
                     }
 
-                    m_bPrevAutoScroll = AutoScroll;
+                    if (!m_bPrevAutoScroll.HasValue)
+                    {
+                        m_bPrevAutoScroll = AutoScroll;
+                    }
                     AutoScroll = false;
                     dgCurioAPIViewerControl.ScrollIntoView(displayData[m_iCurrentMatchRow]);
                 }
@@ -1618,7 +1640,10 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Curio
                         buttonNextMatch.IsEnabled = false;
                     }
 
-                    m_bPrevAutoScroll = AutoScroll;
+                    if (!m_bPrevAutoScroll.HasValue)
+                    {
+                        m_bPrevAutoScroll = AutoScroll;
+                    }
                     AutoScroll = false;
                     dgCurioAPIViewerControl.ScrollIntoView(displayData[m_iCurrentMatchRow]);
                 }
