@@ -78,6 +78,9 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Curio
 
         private void BackgroundWorkerGetCaptions_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (sender != backgroundWorkerGetCaptions)
+                return;
+
             // On cancellation apiHandler keeps its previous value, unlike the tags panel which
             // clears it.
             if (e.Cancelled is false)
@@ -98,6 +101,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Curio
                 else
                 {
                     apiHandler = null;
+                    curioAPIViewerControl.SetData(null, 1, SourceName, false, false, false);
                 }
             }
             // Always ends the loading state, whether the fetch succeeded, failed or was cancelled.
@@ -129,9 +133,9 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Curio
             }
             catch (Exception ex)
             {
-                // Exceptions are turned into a cancellation so RunWorkerCompleted never sees
+                // Exceptions are turned into an empty result so RunWorkerCompleted never sees
                 // e.Error.
-                e.Cancel = true;
+                e.Cancel = false;
                 e.Result = null;
             }
         }
@@ -150,7 +154,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Curio
                 case "curioInfo":
                     {
                         // if null dismiss
-                        if (axPlayerController.curioInfo != null)
+                        if (axPlayerController.curioInfo != null && axPlayerController.curioInfo.curioItem != null && axPlayerController.curioInfo.curioItem._id != null)
                         {
                             CreateGetCaptionsThread();
                         }
