@@ -83,11 +83,11 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Curio
 
                             foreach (var t in c.transcript)
                             {
-                                // Newlines in the trimmed text are replaced with null characters,
+                                // Newlines in the trimmed text are replaced with spaces,
                                 // so each entry keeps a single line.
                                 APIViewerData viewerData = new APIViewerData
                                 {
-                                    text = t.text.Trim().Replace('\n', '\0'),
+                                    text = t.text.Trim().Replace('\n', ' '),
                                     start = t.start_at,
                                     end = t.end_at
                                 };
