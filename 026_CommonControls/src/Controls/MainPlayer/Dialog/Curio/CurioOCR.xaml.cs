@@ -105,6 +105,9 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Curio
         /// </summary>
         private void BackgroundWorkerGetOCR_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (sender != backgroundWorkerGetOCR)
+                return;
+
             if (e.Cancelled != true)
             {
                 if (e.Result != null)
@@ -170,14 +173,14 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Curio
         }
 
         /// <summary>
-        /// Unlike the constructor, this only checks curioInfo itself. A missing curioItem or _id
-        /// then fails inside DoWork and ends as a cancellation.
+        /// Like the constructor, this checks curioInfo, its curioItem and _id; without them the
+        /// viewer is emptied.
         /// </summary>
         private void CurioOCR_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             if (e.PropertyName == "curioInfo")
             {
-                if (axPlayerController.curioInfo != null)
+                if (axPlayerController.curioInfo != null && axPlayerController.curioInfo.curioItem != null && axPlayerController.curioInfo.curioItem._id != null)
                 {
                     //Creates a thread that will get the OCR of the Cario Item as long as it is signed in to curio
                     CreateGetOCRThread();
