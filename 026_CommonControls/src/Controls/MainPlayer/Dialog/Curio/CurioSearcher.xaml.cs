@@ -455,14 +455,15 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Curio
         }
 
         /// <summary>
-        /// This runs on a worker thread. It reads the worker through the field, which may already
-        /// point to a newer worker by the time the check runs.
+        /// This runs on a worker thread. It checks the worker passed as sender, so a newer
+        /// worker's cancel flag is never read in place of its own.
         /// </summary>
         private void BackgroundWorkerSummary_DoWork(object sender, DoWorkEventArgs e)
         {
+            var bw = sender as BackgroundWorker;
             try
             {
-                if (backgroundWorkerSummary.CancellationPending)
+                if (bw.CancellationPending)
                 {
                     e.Cancel = true;
                     e.Result = null;
@@ -472,7 +473,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Curio
                 if (id != null)
                 {
                     SummaryContent content = axPlayerController.curioManager.api.GetSummary(id);
-                    if (!backgroundWorkerSummary.CancellationPending && content !=null)
+                    if (!bw.CancellationPending && content !=null)
                     {
                         e.Result = content;
                         return;
@@ -1072,6 +1073,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Curio
                         // redirect, with escapes decoded. When no extension can be found, ".mp4"
                         // is assumed.
                         string sOrgDownload = Uri.UnescapeDataString(response.ResponseUri.ToString());
+                        response.Close();
                         if (sOrgDownload != null)
                         {
                             results.ProxyExt = System.IO.Path.GetExtension(sOrgDownload);
@@ -1085,6 +1087,10 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Curio
                     }
                     else
                     {
+                        if (response != null)
+                        {
+                            response.Close();
+                        }
                         MessageBox.Show(Strings.ProxyNotAvailable, ApplicationSettings.Config.ProductName, MessageBoxButton.OK, MessageBoxImage.Exclamation);
                     }
                 }
@@ -1122,7 +1128,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Curio
         {
             // This needs a pagination object from an earlier search; before one exists, pagination
             // is null.
-            if (currentPage < pagination.totalNumPages)
+            if (pagination != null && currentPage < pagination.totalNumPages)
             {
                 currentPage = currentPage + 1;
                 waitControl.IsAdornerVisible = true;
@@ -1141,7 +1147,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Curio
 
             // Page numbers outside 1..totalNumPages are rejected. With no results totalNumPages is
             // 0, so every entry is refused.
-            if (iPageNum <= 0 || iPageNum > pagination.totalNumPages)
+            if (pagination == null || iPageNum <= 0 || iPageNum > pagination.totalNumPages)
             {
                 MessageBox.Show("please input valid Page number", "INPUT ERROR", MessageBoxButton.OK, MessageBoxImage.Hand);
                 return;
@@ -1474,7 +1480,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Curio
                     return;
                 }
 
-                if (iPageNum <= 0 || iPageNum > pagination.totalNumPages)
+                if (pagination == null || iPageNum <= 0 || iPageNum > pagination.totalNumPages)
                 {
                     MessageBox.Show("please input valid Page number", "INPUT ERROR", MessageBoxButton.OK, MessageBoxImage.Hand);
                     return;
