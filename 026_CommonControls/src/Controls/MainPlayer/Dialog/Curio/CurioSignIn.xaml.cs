@@ -80,7 +80,8 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Curio
                 var curioManager = axPlayerController.curioManager;
                 // The password is read on the UI thread before the background task starts. The
                 // sign-in itself runs off the UI thread so the dialog stays responsive.
-                bool bSucceed = await Task.Run(() => curioManager.CurioSignIn(PB_Password.Password));
+                string password = PB_Password.Password;
+                bool bSucceed = await Task.Run(() => curioManager.CurioSignIn(password));
                 // This expects the control to be hosted in a window. A null window throws, and the
                 // empty catch swallows it.
                 Window window = Window.GetWindow(this);
