@@ -103,10 +103,14 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Curio
 
         /// <summary>
         /// Runs on the UI thread. A completion from an earlier, cancelled worker can arrive after a
-        /// newer load has started, and it clears apiHandler and calls LoadedData.
+        /// newer load has started, and it is ignored.
         /// </summary>
         private void BackgroundWorkerGetSpeechToText_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (sender != backgroundWorkerGetSpeechToText)
+            {
+                return;
+            }
             // Cancelled covers an explicit cancel, a null handler and any exception thrown in
             // DoWork, since DoWork catches them all and sets Cancel. Every such case leaves
             // apiHandler null, so edit and delete do nothing.
@@ -136,8 +140,8 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Curio
             {
                 apiHandler = null;
             }
-            // Runs on every path, so each LoadingData call made when a load starts is matched
-            // here.
+            // Runs on every path of the current worker, so the LoadingData call made when the
+            // latest load started is matched here.
             curioAPIViewerControl.LoadedData();
         }
 
@@ -181,14 +185,14 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Curio
         }
 
         /// <summary>
-        /// A non-null curioInfo starts a load even when curioItem or its _id is null, unlike the
-        /// check in the constructor. The worker then fails and the viewer is left without data.
+        /// A load starts only when curioInfo, its curioItem and _id are set, as in the
+        /// constructor; otherwise the viewer is emptied.
         /// </summary>
         private void CurioSpeechToText_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             if (e.PropertyName == "curioInfo")
             {
-                if (axPlayerController.curioInfo != null)
+                if (axPlayerController.curioInfo != null && axPlayerController.curioInfo.curioItem != null && axPlayerController.curioInfo.curioItem._id != null)
                 {
                     CreateGetSpeechToTextThread();
                 }
