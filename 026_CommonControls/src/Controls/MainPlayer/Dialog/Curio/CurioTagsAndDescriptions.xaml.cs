@@ -171,6 +171,10 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Curio
         {
             // Cancelled or empty results clear apiHandler, so edits are ignored until the next
             // successful fetch.
+            if (!ReferenceEquals(sender, backgroundWorkerGetTagsAndDescriptions))
+            {
+                return;
+            }
             if (e.Cancelled is false)
             {
                 if (e.Result != null)
@@ -240,7 +244,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Curio
                 case "curioInfo":
                     {
                         // if null dismiss
-                        if (axPlayerController.curioInfo != null)
+                        if (axPlayerController.curioInfo != null && axPlayerController.curioInfo.curioItem != null && axPlayerController.curioInfo.curioItem._id != null)
                         {
                             CreateGetTagsAndDescriptionsThreadThread();
                         }
