@@ -56,10 +56,14 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Curio
         public object Convert(object[] values, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
 
-            // Binding order is paragraph first, insight list second; a null paragraph throws at
-            // the next line.
+            // Binding order is paragraph first, insight list second; a null paragraph returns an
+            // empty string here.
             List<CurioAPI.Data.Summary.Insights> insights = values[1] as List < CurioAPI.Data.Summary.Insights > ;          
             Paragraph paragraph = values[0] as Paragraph;
+            if (paragraph == null)
+            {
+                return "";
+            }
             InlineCollection inLines = paragraph.Inlines;
             inLines.Clear();
 

@@ -38,9 +38,14 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Curio
         {
 
             List< CurioAPI.Data.Summary.Common> commons = values[1] as List<CurioAPI.Data.Summary.Common>;
-            // Binding order is paragraph first, list second; a non-paragraph first value throws
-            // here.
-            InlineCollection inLines = (values[0] as Paragraph).Inlines;
+            // Binding order is paragraph first, list second; a non-paragraph first value returns
+            // an empty string here.
+            Paragraph paragraph = values[0] as Paragraph;
+            if (paragraph == null)
+            {
+                return "";
+            }
+            InlineCollection inLines = paragraph.Inlines;
             inLines.Clear();
             if (commons!=null)
             {
