@@ -49,6 +49,23 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Curio
         }
 
         /// <summary>
+        /// Returns the first whole-word occurrence of the word, or the first occurrence when none
+        /// stands alone.
+        /// </summary>
+        private static int IndexOfWord(String sText, String sWord, char[] wordBreakChar)
+        {
+            String sTrimmed = sWord.Trim();
+            int iFirst = sText.IndexOf(sTrimmed, StringComparison.OrdinalIgnoreCase);
+            for (int iIndex = iFirst; iIndex >= 0 && iIndex < sText.Length; iIndex = sText.IndexOf(sTrimmed, iIndex + 1, StringComparison.OrdinalIgnoreCase))
+            {
+                int endIndex = iIndex + sWord.Length;
+                if ((iIndex == 0 || wordBreakChar.Contains(sText[iIndex - 1])) && (endIndex == sText.Length || (endIndex < sText.Length && wordBreakChar.Contains(sText[endIndex]))))
+                    return iIndex;
+            }
+            return iFirst;
+        }
+
+        /// <summary>
         /// Splits the text into runs at the first search match and the first whole-word tag match,
         /// then recurses on the rest. iMatches counts highlighted matches across all recursion
         /// levels so the run whose count equals iMatchNumber gets the current-match colour.
@@ -56,6 +73,8 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Curio
         private void BuildText(InlineCollection inlines, String sFullText, String sMatchText, List<tagProperties> sBackgroundMatchText, int iMatchNumber, ref int iMatches, int iCurrentBackgroundTextMatches, int iBackgroundTextMatches)
         {
             int iBackgroundMatchesInner = iCurrentBackgroundTextMatches;
+            if (sMatchText != null)
+                sMatchText = sMatchText.Trim();
             // With nothing to look for, the whole text goes out as one plain run.
             if ((String.IsNullOrEmpty(sMatchText) && (sBackgroundMatchText == null || sBackgroundMatchText.Count == 0)))
             {
@@ -84,7 +103,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Curio
                     {
                         if (sBackgroundMatchText[i] != null)
                         {
-                            int iIndex = sFullText.IndexOf(sBackgroundMatchText[i].word.Trim(), StringComparison.OrdinalIgnoreCase);
+                            int iIndex = IndexOfWord(sFullText, sBackgroundMatchText[i].word, wordBreakChar);
                             if (iIndex == -1)
                                 sBackgroundMatchText.RemoveAt(i);
                             else if (iIndex <  iIndexMatchBackgroundText || iIndexMatchBackgroundText == -1)
@@ -98,10 +117,12 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Curio
                                     {
                                         iIndexMatchBackgroundText = iIndex;
                                         sSelectedBackgroundMatchText = sBackgroundMatchText[i].word;
+                                        sBackgroundMatchedTextColour = backgroundMatchedTextColour;
+                                        sForegroundMatchedTextColour = null;
                                         // Only the tag occurrence whose ordinal equals
                                         // iBackgroundTextMatches takes the tag's own colours; any
                                         // other occurrence gets no background.
-                                        if (iBackgroundMatchesInner == iBackgroundTextMatches)
+                                        if (iCurrentBackgroundTextMatches == iBackgroundTextMatches)
                                         {
                                             if (sBackgroundMatchText[i].backcolor != null)
                                                 sBackgroundMatchedTextColour = (Brush)new BrushConverter().ConvertFromString(sBackgroundMatchText[i].backcolor);
