@@ -102,9 +102,9 @@ namespace CommonControls.Controls.MainPlayer.Dialog.ImportExport
             CommandBindings.Add(new CommandBinding(IXVELIO.WPF.Commands.GeneralRoutedUICommands.OK, OK_Executed, OK_CanExecute));
             CommandBindings.Add(new CommandBinding(IXVELIO.WPF.Commands.GeneralRoutedUICommands.Cancel, Cancel_Executed));
 
-            // If loading fails below, this stays null, the error is logged and the connection is
+            // If loading fails below, this stays empty, the error is logged and the connection is
             // flagged as closed.
-            workspaceExportDetails = null;
+            workspaceExportDetails = new ObservableCollection<WorkspaceExportDetails>();
             try
             {
                 workspaceExportDetails = axPlayerController.annotations.GetWorkspacesToBeExported();
