@@ -79,9 +79,11 @@ namespace CommonControls.Controls.MainPlayer.Dialog.ImportExport
             {
                 // Any failure in loading or parsing lands in the catch below, which leaves the
                 // previous file name, list and Import button as they were.
-                doc = WorkspacesImporter.LoadWorkspaceXML(sXMLFile);
+                XDocument newDoc = WorkspacesImporter.LoadWorkspaceXML(sXMLFile);
+                var newDetails = WorkspacesImporter.GetWorkspaceElements(newDoc, sEmail);
+                doc = newDoc;
                 m_sXMLFilename = sXMLFile;
-                workspaceImportDetails = WorkspacesImporter.GetWorkspaceElements(doc, sEmail);
+                workspaceImportDetails = newDetails;
                 // An empty or null list means the user belongs to none of the projects in the
                 // file, so importing is disabled and the grid and file name are left unchanged by
                 // returning early.
@@ -120,19 +122,19 @@ namespace CommonControls.Controls.MainPlayer.Dialog.ImportExport
         /// </summary>
         private void ImportButton_Click(object sender, System.Windows.RoutedEventArgs e)
         {
-            // The cancel button is disabled for the whole import and re-enabled only after the
-            // result has been reported, so WorkspacesImporter.CancelImport cannot be set from this
-            // button while ImportWorkspace is running.
+            // The cancel button is enabled as ImportWorkspace starts, so
+            // WorkspacesImporter.CancelImport can be set from this button during the import.
             ButtonCancel.IsEnabled = false;
             if (doc != null && workspaceImportDetails != null && workspaceImportDetails.Count > 0)
             {
                 this.DisplayWaitMessage = true;
                 this.Progress.Value = 0;
                 tbProgress.Text = "";
-                // The import runs synchronously on the UI thread, so this call blocks until it
-                // returns; the progress callback marshals through the dispatcher with Invoke,
-                // which runs inline when already on the UI thread. Result "1" means success, "2"
-                // means cancelled, and any other string is shown as the failure reason.
+                // ImportWorkspace pumps UI events while its worker runs, so the progress renders
+                // and the cancel button can be clicked; the progress callback marshals through the
+                // dispatcher with Invoke. Result "1" means success, "2" means cancelled, and any
+                // other string is shown as the failure reason.
+                ButtonCancel.IsEnabled = true;
                 string sResult = axPlayerController.annotations.ImportWorkspace(m_sXMLFilename, doc, workspaceImportDetails, (i) => { this.UpdateProgress(i); });
                 if (sResult == "1")
                     MessageBox.Show(this, CommonControls.resources.Strings.SuccessImportProject, CommonControls.resources.Strings.ImportProject);
