@@ -1175,9 +1175,8 @@ namespace CommonControls.Code.MainPlayer.Data
                         {
                             Log.Instance.AddAccessToFile(e.Message);
                             Log.Instance.AddAccessToFile(e.StackTrace);
-                            loadFileResult.ErrMsgs.Add(e.Message);
-                            // Logs the error and records the message, then rethrows to the dialog
-                            // runner. The outer catch or finally then reports it.
+                            // Logs the error, then rethrows to the dialog runner, which rethrows it
+                            // here; the outer catch records the message and the finally reports it.
                             throw;
                         }
 

@@ -9,6 +9,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.ComponentModel;
+using System.Runtime.ExceptionServices;
 
 
 using Path = System.IO.Path;
@@ -87,6 +88,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.LoadingAsset {
 
 			loadingDiag.Width = target.ActualWidth;
 			loadingDiag.Height = target.ActualHeight;
+			Exception workError = null;
 
 			// The worker starts on Loaded, so the work only begins once the modal window is
 			// showing; ShowDialog then blocks until the completion handler closes it.
@@ -97,7 +99,11 @@ namespace CommonControls.Controls.MainPlayer.Dialog.LoadingAsset {
 					work(loadingDiag);
 				};
 				worker.RunWorkerCompleted += (s, workerArgs) => {
-					if (workFinish != null)
+					if (workerArgs.Error != null)
+					{
+						workError = workerArgs.Error;
+					}
+					else if (workFinish != null)
 					{
 						workFinish(loadingDiag);
 					}
@@ -117,6 +123,10 @@ namespace CommonControls.Controls.MainPlayer.Dialog.LoadingAsset {
 			if (controller.loadingDiag == loadingDiag)
 			{
 				controller.loadingDiag = null;
+			}
+			if (workError != null)
+			{
+				ExceptionDispatchInfo.Capture(workError).Throw();
 			}
 		}
 
