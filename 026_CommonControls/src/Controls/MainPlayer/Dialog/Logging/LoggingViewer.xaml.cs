@@ -54,6 +54,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Logging
 
         public LoggingViewer()
         {
+            InitializeComponent();
             axPlayerController.logHandler.PropertyChanged += LogHandler_PropertyChanged;
         }
 
@@ -71,9 +72,8 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Logging
                 {
                     LogClass logData = items[0] as LogClass;
 
-                    // Items.Count already includes the new row, so this index is one past its
-                    // position.
-                    SearchLogData(logData, sMatchValue, dgLogGrid.Items.Count);
+                    // Items.Count already includes the new row, so its position is one less.
+                    SearchLogData(logData, sMatchValue, dgLogGrid.Items.Count - 1);
                 }
             }
         }
@@ -213,6 +213,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Logging
             Int64 lMatchesInLine = IXVELIO.Util.strings.FindMatch(lowerCheckingText, sMatchValue.ToLower());
             if (checkingText != null && lMatchesInLine > 0)
             {
+                logData.matchNumber = 0;
                 // The first matching row becomes the current match, numbered 1.
                 if (m_iCurrentMatchRow == -1)
                 {
