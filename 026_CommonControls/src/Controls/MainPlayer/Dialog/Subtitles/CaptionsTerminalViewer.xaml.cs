@@ -277,10 +277,11 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Subtitles
 								// The entry is queued here and the callback removes index 0, so
 								// each callback handles the oldest pending entry even if several
 								// are queued.
-								cachedCaptions.Add(value);
+								lock (cachedCaptions) cachedCaptions.Add(value);
 								Application.Current.Dispatcher.BeginInvoke(new Action(delegate
 								{
 
+									lock (cachedCaptions)
 									if (cachedCaptions.Count > 0)
 									{
 										// Blank or whitespace-only captions are not added to
