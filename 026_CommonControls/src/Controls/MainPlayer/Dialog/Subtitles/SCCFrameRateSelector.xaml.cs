@@ -106,10 +106,11 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Subtitles
 				{
 					SCCFrameRateData ad = availableSCCFrameRates[i];
 					// Rates are compared by truncating to hundredths, so 29.97002 and 29.97 both
-					// give 2997. This test depends only on dbFrameRate, so for a 29.97 input every
-					// entry is matched on dropFrame alone, and the first whose dropFrame equals
+					// give 2997. For a 29.97 input the 29.97 entries are matched on dropFrame
+					// alone, and the first whose dropFrame equals
 					// bDropFrame (null, true or false) wins.
-					if ((int)(IXVELIO.Util.VideoMaths.NTSC30 * 100.0) == (int)((dbFrameRate ?? 0) * 100.0))
+					if ((int)(IXVELIO.Util.VideoMaths.NTSC30 * 100.0) == (int)((dbFrameRate ?? 0) * 100.0)
+						&& (int)(IXVELIO.Util.VideoMaths.NTSC30 * 100.0) == (int)(ad.SCCFrameRate * 100.0))
 					{
 						if (ad.dropFrame == bDropFrame)
 						{
