@@ -2189,23 +2189,36 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Subtitles
                 int iCTCTrack = axPlayerController.timeCodeTrack;
                 axPlayerController.GetTimeCodeString(iCTCTrack, 0, ref sStartTC, false);
                 long lStartFrame = IXVELIO.Util.VideoMaths.ConvertTimeCodeToFrame(sStartTC, dblFrameRate, bDropFrame);
-                long lMilliSecs = TimeToMs(sActualStart);
-
-                p.StartTime = new Dorvorio.SubtitleEdit.Logic.TimeCode(lMilliSecs);
-                p.StartTC = ConvertTimeToTC(lMilliSecs, bDropFrame, lStartFrame, dblFrameRate);
-                lMilliSecs = TimeToMs(sActualEnd);
-                p.EndTime = new Dorvorio.SubtitleEdit.Logic.TimeCode(lMilliSecs);
-                p.EndTC = ConvertTimeToTC(lMilliSecs, bDropFrame, lStartFrame, dblFrameRate);
-                lMilliSecs = TimeToMs(sOffsetStart);
-                p.OffsetStartTime = new Dorvorio.SubtitleEdit.Logic.TimeCode(lMilliSecs);
-                p.OffsetStartTC = ConvertTimeToTC(lMilliSecs, bDropFrame, lStartFrame, dblFrameRate);
-                lMilliSecs = TimeToMs(sOffsetEnd);
-                p.OffsetEndTime = new Dorvorio.SubtitleEdit.Logic.TimeCode(lMilliSecs);
-                p.OffsetEndTC = ConvertTimeToTC(lMilliSecs, bDropFrame, lStartFrame, dblFrameRate);
+                long lMilliSecs;
+                if (sActualStart != null)
+                {
+                    lMilliSecs = TimeToMs(sActualStart);
+                    p.StartTime = new Dorvorio.SubtitleEdit.Logic.TimeCode(lMilliSecs);
+                    p.StartTC = ConvertTimeToTC(lMilliSecs, bDropFrame, lStartFrame, dblFrameRate);
+                }
+                if (sActualEnd != null)
+                {
+                    lMilliSecs = TimeToMs(sActualEnd);
+                    p.EndTime = new Dorvorio.SubtitleEdit.Logic.TimeCode(lMilliSecs);
+                    p.EndTC = ConvertTimeToTC(lMilliSecs, bDropFrame, lStartFrame, dblFrameRate);
+                }
+                if (sOffsetStart != null)
+                {
+                    lMilliSecs = TimeToMs(sOffsetStart);
+                    p.OffsetStartTime = new Dorvorio.SubtitleEdit.Logic.TimeCode(lMilliSecs);
+                    p.OffsetStartTC = ConvertTimeToTC(lMilliSecs, bDropFrame, lStartFrame, dblFrameRate);
+                }
+                if (sOffsetEnd != null)
+                {
+                    lMilliSecs = TimeToMs(sOffsetEnd);
+                    p.OffsetEndTime = new Dorvorio.SubtitleEdit.Logic.TimeCode(lMilliSecs);
+                    p.OffsetEndTC = ConvertTimeToTC(lMilliSecs, bDropFrame, lStartFrame, dblFrameRate);
+                }
             }
             p.Text = sText;
             // The text is copied into every position and style entry so the edit reaches every
             // rendered variant of the paragraph.
+            if (p.properties != null)
             foreach (PositionAndStyle ps in p.properties)
             {
                 ps.Text = sText;
@@ -2295,13 +2308,13 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Subtitles
                 // the result is doubled. For example, at 50 fps a value counted at 25 fps is
                 // multiplied by 2.
                 lOffsetInFrames = IXVELIO.Util.SMPTE12M.ConvertTimeStringToFrame(sTimeComponents, dblFrameRate > IXVELIO.Util.SMPTE12M.SMPTE12M_FRAMERATE_LIMIT ? dblFrameRate/2 : dblFrameRate, bDropFrame);
-                // The offset is converted to frames as ms/1000 × fps. For example, 2000 ms at 25
-                // fps is 50 frames. The file's start frame is also removed.
-                lOffsetInFrames -= ((long)(lOffset / 1000.0 * dblFrameRate) + lStartFrame); // (frames) = (ms / 1000) * (frames/s)
                 if (dblFrameRate > IXVELIO.Util.SMPTE12M.SMPTE12M_FRAMERATE_LIMIT)
                 {
                     lOffsetInFrames *= 2;
                 }
+                // The offset is converted to frames as ms/1000 × fps. For example, 2000 ms at 25
+                // fps is 50 frames. The file's start frame is also removed.
+                lOffsetInFrames -= ((long)(lOffset / 1000.0 * dblFrameRate) + lStartFrame); // (frames) = (ms / 1000) * (frames/s)
             }
             else
             {
@@ -2406,8 +2419,8 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Subtitles
                 UpdateSubtitle(
                     iOriginalIndex,
                     iRowIndex,
-                    UpdateWithOffset(sOffsettedTCIn),
-                    UpdateWithOffset(sOffsettedTCOut),
+                    sOffsettedTCIn == null ? null : UpdateWithOffset(sOffsettedTCIn),
+                    sOffsettedTCOut == null ? null : UpdateWithOffset(sOffsettedTCOut),
                     sOffsettedTCIn,
                     sOffsettedTCOut,
                     sText);
@@ -2680,6 +2693,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Subtitles
                 }
                 catch (Exception)
                 {
+                    DisplayWaitMessage = false;
                     ShowError("Could not save the subtitles file " + dlg.FileName + ". Please check the file is not locked by another application.");
                 }
             }
@@ -2833,7 +2847,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Subtitles
                     else
                     {
                         // Calculate the equivalent number of frames from total offset
-                        long lAbsoluteTCInFrames = IXVELIO.Util.VideoMaths.ConvertTimeToFrame(appSettings.subtitle.startOffsetTimecode.hour, appSettings.subtitle.startOffsetTimecode.min, appSettings.subtitle.startOffsetTimecode.sec, appSettings.subtitle.startOffsetTimecode.frame, false, axPlayerController.FrameRate);
+                        long lAbsoluteTCInFrames = IXVELIO.Util.VideoMaths.ConvertTimeToFrame(appSettings.subtitle.startOffsetTimecode.hour, appSettings.subtitle.startOffsetTimecode.min, appSettings.subtitle.startOffsetTimecode.sec, appSettings.subtitle.startOffsetTimecode.frame, axPlayerController.isDropFrame, axPlayerController.FrameRate);
                         if (appSettings.subtitle.startOffsetTimecode.isNegative)
                         {
                             lAbsoluteTCInFrames = -lAbsoluteTCInFrames;
