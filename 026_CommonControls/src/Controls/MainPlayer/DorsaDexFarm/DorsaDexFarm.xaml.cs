@@ -415,7 +415,9 @@ namespace CommonControls.Controls.MainPlayer.DorsaDexFarm
 				Uri uri = uriBuilder.Uri;
 
 				HttpWebRequest webRequest = WebRequest.Create(uri) as HttpWebRequest;
-				string cookie = webRequest.GetResponse().Headers[HttpResponseHeader.SetCookie];
+				string cookie;
+				using (WebResponse response = await webRequest.GetResponseAsync())
+					cookie = response.Headers[HttpResponseHeader.SetCookie];
 
 				InternetSetCookie(uri.ToString(), null, cookie);
 			}
@@ -698,10 +700,10 @@ namespace CommonControls.Controls.MainPlayer.DorsaDexFarm
 			downloadingProcess.saveAsDialogResult = false;
 			if (saveFileDialog.ShowDialogWithoutException().GetValueOrDefault())
 			{
-				this.downloadingProcess.saveFilePath = saveFileDialog.FileName;
+				downloadingProcess.saveFilePath = saveFileDialog.FileName;
 
 				// later case: save file path set before finish downloading job
-				if (this.downloadingProcess.downloadFinished)
+				if (downloadingProcess.downloadFinished)
 				{
 					FinishDownloading(downloadClient);
 				}
@@ -711,7 +713,7 @@ namespace CommonControls.Controls.MainPlayer.DorsaDexFarm
 			else
 			{
 				// if not downloaded, cancel the downloading
-				if (!this.downloadingProcess.downloadFinished)
+				if (!downloadingProcess.downloadFinished)
 				{
 					downloadClient.CancelAsync();
 					DownloadClearUp(downloadClient);
@@ -769,8 +771,8 @@ namespace CommonControls.Controls.MainPlayer.DorsaDexFarm
 			if (!downloadingProcess.downloadFinished)
 				return;
 
-			File.Copy(this.downloadingProcess.tmpFilepath, this.downloadingProcess.saveFilePath, true);
-			string savedFilename = this.downloadingProcess.saveFilePath;
+			File.Copy(downloadingProcess.tmpFilepath, downloadingProcess.saveFilePath, true);
+			string savedFilename = downloadingProcess.saveFilePath;
 
 			DownloadClearUp(downloadClient);
 
