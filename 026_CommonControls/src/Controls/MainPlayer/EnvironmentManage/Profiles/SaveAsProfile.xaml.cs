@@ -189,7 +189,7 @@ namespace CommonControls.Controls.MainPlayer.EnvironmentManage.Profiles
       get
       {
         // Returns null, not an empty list, when there are no groups; the ONLINE_GROUP branch of
-        // OK_Executed calls Select on this result, so it must not be null there.
+        // OK_Executed uses an empty list in that case.
         if (groups.IsNullOrEmpty()) { return null; }
         return groups.Where(g => g.isSelected).ToList();
       }
@@ -460,7 +460,7 @@ namespace CommonControls.Controls.MainPlayer.EnvironmentManage.Profiles
         {
           // The groups that are ticked now are copied in just before the save, so toggles made
           // after the dialog opened are included.
-          this.SaveProfileOnlineGroup.Groups = selectedGroups.Select(g => g.group).ToList();
+          this.SaveProfileOnlineGroup.Groups = (selectedGroups ?? new List<GroupSelection>()).Select(g => g.group).ToList();
 
           profile = this.SaveProfileOnlineGroup;
         }
