@@ -432,10 +432,9 @@ namespace CommonControls.Controls.MainPlayer.Markers
                         marker.uiData = uiData;
                     }
 
-                    // The span is reduced by 1. For example, Min 0, Max 101 and width 500 give
-                    // value 50 → 50 / 100 × 500 = 250. A span of exactly 1 gives a range of 0 and
-                    // an infinite position.
-                    double range = this.Max - this.Min - 1;
+                    // The span maps onto the container width. For example, Min 0, Max 100 and
+                    // width 500 give value 50 → 50 / 100 × 500 = 250.
+                    double range = this.Max - this.Min;
                     double displayCanvasLeft = (marker.value - this.markers.Min) / range * this.ItemsContainerWidth;
                     uiData.displayCanvasLeft = displayCanvasLeft;
 
