@@ -613,7 +613,7 @@ namespace CommonControls.Controls.MainPlayer.OpenAsset.EditableAssetTracks
 				insertIndex = null;
 				// insertIndex only blocks the item right after a pinned one. It is cleared before
 				// this test, so a gap in the selection lets movement start again.
-				if (cachedInsertIndex.HasValue && targetIndex == cachedInsertIndex.Value) continue;
+				if (cachedInsertIndex.HasValue && targetIndex == cachedInsertIndex.Value) { insertIndex = index; continue; }
 				if (index != targetIndex)
 				{
 					datas.Move(index, targetIndex);
