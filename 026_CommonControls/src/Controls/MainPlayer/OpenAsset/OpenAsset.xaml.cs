@@ -300,13 +300,13 @@ namespace CommonControls.Controls.MainPlayer.OpenAsset
                 }
 
                 // Only a selection of exactly one CPL node keeps the full package type. Anything
-                // else counts as a custom pick, for example CUSTOM becomes DCP_CUSTOM and IMF
+                // else counts as a custom pick, for example DCP becomes DCP_CUSTOM and IMF
                 // becomes IMF_CUSTOM.
                 var first = selected.FirstOrDefault();
                 if (selected.Count() != 1 || first.Type != TData.NodeType.CPL)
                 {
                     // select per Segment
-                    if (assetPackage.type == AssetPackage.Type.CUSTOM)
+                    if (assetPackage.type == AssetPackage.Type.DCP)
                     {
                         assetPackage.type = AssetPackage.Type.DCP_CUSTOM;
                     }
