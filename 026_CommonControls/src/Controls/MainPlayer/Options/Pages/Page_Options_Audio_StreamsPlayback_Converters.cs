@@ -75,6 +75,7 @@ public class StreamsPlayback_ActiveReadStreamConfig_Converter : IMultiValueConve
 
         var activeReadStreamConfig = values[0] as CommonControls.Code.MainPlayer.ApplicationSettings.AppSettings.StreamsPlayback.ActiveReadStreamConfig;
         var AvailableActiveReadStreamConfigs = values[1] as ExObservableCollection<CommonControls.Code.MainPlayer.ApplicationSettings.AppSettings.StreamsPlayback.ActiveReadStreamConfig>;
+        if (AvailableActiveReadStreamConfigs is null) return null;
 
         if (activeReadStreamConfig is not null)
         {
