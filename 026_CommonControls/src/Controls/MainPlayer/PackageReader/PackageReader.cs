@@ -91,13 +91,17 @@ namespace CommonControls.Controls.MainPlayer.PackageReader
 
         public static readonly DependencyProperty PackageDataProperty = DependencyProperty.Register("PackageData", typeof(AData), typeof(PackageReader), new PropertyMetadata(null, PackageDataPropertyChanged));
         /// <summary>
-        /// Assumes the new value is never null; setting PackageData to null throws here on the
-        /// searchingMissingAsset read.
+        /// A null new value, such as when PackageData is cleared, is ignored here.
         /// </summary>
         private static void PackageDataPropertyChanged(DependencyObject element, DependencyPropertyChangedEventArgs e)
         {
             PackageReader packageReader = element as PackageReader;
-            bool v = (e.NewValue as AData).searchingMissingAsset;
+            AData newData = e.NewValue as AData;
+            if (newData == null)
+            {
+                return;
+            }
+            bool v = newData.searchingMissingAsset;
             // If no search is running, prompt for missing assets right away; otherwise wait for
             // the flag to drop through PropertyChanged.
             if (!v)
@@ -237,10 +241,13 @@ namespace CommonControls.Controls.MainPlayer.PackageReader
         /// </summary>
         private void PopSearchingMissingAsset()
         {
-            if (this.treeView != null)
+            Application.Current.Dispatcher.Invoke(() =>
             {
-                this.treeView.SelectDefaultFirstItem(true);
-            }
+                if (this.treeView != null)
+                {
+                    this.treeView.SelectDefaultFirstItem(true);
+                }
+            });
 
             AData ap = null;
             // PackageData is a dependency property, so it is read on the UI thread because this
