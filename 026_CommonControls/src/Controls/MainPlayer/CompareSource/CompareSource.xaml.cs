@@ -279,7 +279,7 @@ namespace CommonControls.Controls.MainPlayer.CompareSource
 
                     // A newer seek cancels this one; checking here, before the jump, avoids
                     // seeking to an outdated position after the pause.
-                    if (trackBW.CancellationPending)
+                    if (((BackgroundWorker)sender).CancellationPending)
                     {
                         e.Cancel = true;
                         return;

@@ -412,9 +412,9 @@ namespace CommonControls.Controls.MainPlayer.PlayerControlForCompar
                             axPlayerController.positionForTrack = pos;
                         }
                     }
-                    // This reads the trackBW field, which may already be a newer worker. The check
-                    // therefore reflects the latest request, not necessarily this worker's own.
-                    if (trackBW.CancellationPending)
+                    // This reads the worker that raised DoWork, so the check reflects this
+                    // worker's own cancellation, not the latest request.
+                    if (((BackgroundWorker)sender).CancellationPending)
                     {
                         e.Cancel = true;
                         return;
