@@ -648,7 +648,7 @@ namespace CommonControls.Controls.MainPlayer.PositionSearchInline
         /// </summary>
         private bool IsContextMenuOpened()
         {
-            return AllControls.Any(c => c.ContextMenu != null && c.ContextMenu.IsOpen);
+            return AllControls.Any(c => c != null && c.ContextMenu != null && c.ContextMenu.IsOpen);
         }
 
         /// <summary>
