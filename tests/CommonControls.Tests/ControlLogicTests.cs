@@ -56,6 +56,15 @@ namespace CommonControls.Tests
         }
 
         [Fact]
+        public void EditingTheStartOfASavedRangeMarkerKeepsItsEnd()
+        {
+            var marker = new CommonControls.Controls.MainPlayer.Timeline.Data.TimelineMarker { Start = 10, End = 20 };
+            marker.CurrentStart = 12;
+            Assert.Equal(20, marker.CurrentEnd);
+            Assert.True(marker.IsRangeMarker);
+        }
+
+        [Fact]
         public void TimelineShowsDropFrameTimecodeWithoutAFileLoaded()
         {
             // 1800 frames at 29.97 drop-frame is one minute and two frames: frames 0 and 1 of

@@ -95,7 +95,7 @@ namespace CommonControls.Controls.MainPlayer.Timeline.Data
                 if (CurrentStart == value) return;
                 // The first edit creates UIData, and from then on it shadows Start and End; until
                 // then the saved values are shown.
-                if (UI == null) UI = new UIData();
+                if (UI == null) UI = new UIData() { Start = Start, End = End };
                 UI.Start = value;
                 // Widening a point into a range: if the new start passes the current end, the end
                 // is dragged along so the edited range never inverts. With a null end the
@@ -120,7 +120,7 @@ namespace CommonControls.Controls.MainPlayer.Timeline.Data
             set
             {
                 if (CurrentEnd == value) return;
-                if (UI == null) UI = new UIData();
+                if (UI == null) UI = new UIData() { Start = Start, End = End };
                 // The end is clamped to the current start, so a drag before the start collapses
                 // the marker onto it (start 5, requested end 3 gives end 5). A null value compares
                 // false and is stored as is.
