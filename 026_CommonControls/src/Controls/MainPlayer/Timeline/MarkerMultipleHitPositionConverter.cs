@@ -54,7 +54,7 @@ namespace CommonControls.Controls.MainPlayer.Timeline
             // marker, 4 units under its bottom edge.
             if (point.Y - childSize.Height < 0)
             {
-                yValue = areaPixel.Y2 + 4;
+                yValue = itemsControl.PixelValueToPointValue(areaPixel.Y2) + 4;
                 System.Windows.Forms.Screen s = System.Windows.Forms.Screen.FromPoint(System.Windows.Forms.Cursor.Position);
                 // Screen bounds are in device pixels and are converted to the same units as the
                 // popup offsets before comparing.
