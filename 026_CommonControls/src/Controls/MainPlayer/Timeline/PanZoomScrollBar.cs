@@ -152,9 +152,9 @@ namespace CommonControls.Controls.MainPlayer.Timeline
                 // it moves.
                 double mousedx = mousePos.X - initialMousePos.X;
                 if (mousedx == 0) return;
-                // Setting Width fixes the thumb's width, so it no longer follows ViewportSize
-                // until the value is cleared.
-                thumb.Width = thumb.ActualWidth + mousedx;
+                // Dragging the tail right grows ViewportSize from the value stored at grab time,
+                // so the thumb keeps following ViewportSize.
+                this.ViewportSize = Math.Max(0, ResizingData.originalViewportSize + mousedx);
             }
             else
             {
