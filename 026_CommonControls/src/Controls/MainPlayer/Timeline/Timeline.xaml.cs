@@ -747,7 +747,7 @@ namespace CommonControls.Controls.MainPlayer.Timeline
             if (null == this.LB_Markers) return;
             TimelineMarkerSeries tms = e.Parameter as TimelineMarkerSeries;
             // The command is enabled only for series that are actually visible.
-            e.CanExecute = tms.IsActualVisible;
+            e.CanExecute = null != tms && tms.IsActualVisible;
         }
         #endregion //ScrollToTimelineSeries
         #region EnableDisableLogAssetsErrors
@@ -783,6 +783,7 @@ namespace CommonControls.Controls.MainPlayer.Timeline
         {
             bool enable = false;
             TimelineMarkerSeries tms = e.Parameter as TimelineMarkerSeries;
+            if (null == tms) { e.CanExecute = false; return; }
             if (tms.ExtData is VideoErrorsTimelineSeriesHandler.VideoErrors_Waveforms_TimelineData)
             {
                 enable = true;
@@ -819,6 +820,7 @@ namespace CommonControls.Controls.MainPlayer.Timeline
         {
             bool enable = false;
             TimelineMarkerSeries tms = e.Parameter as TimelineMarkerSeries;
+            if (null == tms) { e.CanExecute = false; return; }
             var appSettings = Code.MainPlayer.ApplicationSettings.SettingsManagerBase<Code.MainPlayer.ApplicationSettings.AppSettingsManager, Code.MainPlayer.ApplicationSettings.AppSettings>.Instance.data;
             var timelineAppSettings = appSettings.timeline;
 
@@ -1298,6 +1300,7 @@ namespace CommonControls.Controls.MainPlayer.Timeline
 
         private void DoZoom(int delta, Point mousePos, double displayMinimum, double displayMaximum, double zoomFactor)
         {
+            if (null == this.TTB_TickBar) return;
             // The zoom stays anchored at the value under the pointer, so that value keeps its
             // screen position after scaling.
             double mousePosX = this.TTB_TickBar.GetValueByPointXRelativeToElement(mousePos.X);
