@@ -719,6 +719,10 @@ namespace CommonControls.Controls.MainPlayer.Timeline
                 {
                     DragView(pos);
                 }
+                else
+                {
+                    DragZoom(pos);
+                }
             }
             else
             {
@@ -1213,15 +1217,15 @@ namespace CommonControls.Controls.MainPlayer.Timeline
 
 
             // Do Delete
-            lock (lockObj)
+            DoActionWithLockIfAvailable(this.Data, data =>
             {
-                // Removal happens under lockObj while Data raises Remove notifications, which
+                // Removal happens under the collection's lock while Data raises Remove notifications, which
                 // update the selection and clipboard.
                 foreach (var i in toBeDel)
                 {
-                    this.Data.Remove(i);
+                    data.Remove(i);
                 }
-            }
+            });
 
 
 
