@@ -26,11 +26,14 @@ namespace CommonControls.Controls.MainPlayer.Timeline
                 return null;
             }
 
-            // values[1] must be a boxed double; a missing series in values[0] throws on the next
-            // line but one rather than returning null.
-            double topMargin = (double)values[1];
+            // values[1] must be a boxed double and values[0] a marker series; otherwise null is
+            // returned.
+            if (values[1] is not double topMargin || values[0] is not TimelineMarkerSeries series)
+            {
+                return null;
+            }
+
             int TopMarginForFirstCategory = 1;
-            TimelineMarkerSeries series = values[0] as TimelineMarkerSeries;
             Category parentCategory = series.CategoryParent;
             if (parentCategory == null)
             {
