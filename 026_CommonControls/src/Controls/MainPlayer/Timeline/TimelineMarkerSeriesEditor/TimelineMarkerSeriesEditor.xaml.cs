@@ -48,7 +48,7 @@ namespace CommonControls.Controls.MainPlayer.Timeline.TimelineMarkerSeriesEditor
 
         /// <summary>
         /// Filled from the template, so it stays null until OnApplyTemplate has run. Every use
-        /// except the one in TimelineMarkersSort checks for null first.
+        /// checks for null first.
         /// </summary>
         DataGrid DG_Markers;
         #endregion
@@ -781,7 +781,9 @@ namespace CommonControls.Controls.MainPlayer.Timeline.TimelineMarkerSeriesEditor
             // True means the collection was reordered. The grid's selection is cleared, then
             // restored and tm scrolled into view after the grid has rebuilt its rows.
             if(Util.TimelineMarkersSort(this.Data.Markers, tm)) {
-                this.DG_Markers.SelectedItem = null;
+                if (this.DG_Markers != null) {
+                    this.DG_Markers.SelectedItem = null;
+                }
                 this.Dispatcher.BeginInvoke(
                     new Action(
                         () => {
