@@ -39,6 +39,11 @@ namespace CommonControls.Controls.MainPlayer.Timeline
                 return ms;
             }
 
+            if (values[1] == DependencyProperty.UnsetValue)
+            {
+                return null;
+            }
+
             // The second value must be a boxed HighlightType, otherwise this cast throws.
             AXPlayerController.PositionInfo.HighlightType type = (AXPlayerController.PositionInfo.HighlightType)values[1];
             return DisplayHelper.GetDisplayString(ms, type);
