@@ -175,6 +175,7 @@ namespace CommonControls.Controls.MainPlayer.Timeline
         private static void EnableUIPanningPropertyChanged(DependencyObject element, DependencyPropertyChangedEventArgs e)
         {
             TimelineTickBar ins = (TimelineTickBar)element;
+            ins.UpdateUIHandlers();
             ins.OnPropertyChanged(nameof(EnableUIPanning));
         }
         public bool EnableUIPanning
@@ -197,6 +198,7 @@ namespace CommonControls.Controls.MainPlayer.Timeline
         private static void EnableUIZoomingPropertyChanged(DependencyObject element, DependencyPropertyChangedEventArgs e)
         {
             TimelineTickBar ins = (TimelineTickBar)element;
+            ins.UpdateUIHandlers();
             ins.OnPropertyChanged(nameof(EnableUIZooming));
         }
         public bool EnableUIZooming
@@ -307,6 +309,19 @@ namespace CommonControls.Controls.MainPlayer.Timeline
         public TimelineTickBar()
         {
             axPlayerController = AXPlayerController.Instance();
+            UpdateUIHandlers();
+            this.axPlayerController.AppSettingsApplied -= AxPlayerController_AppSettingsApplied;
+            this.axPlayerController.AppSettingsApplied += AxPlayerController_AppSettingsApplied;
+        }
+
+        private void UpdateUIHandlers()
+        {
+            this.PreviewMouseLeftButtonDown -= TimelineTickBar_PreviewMouseLeftButtonDown;
+            this.PreviewMouseLeftButtonUp -= TimelineTickBar_PreviewMouseLeftButtonUp;
+            this.PreviewMouseMove -= TimelineTickBar_PreviewMouseMove;
+            this.PreviewMouseWheel -= TimelineTickBar_PreviewMouseWheel;
+            this.MouseLeave -= TimelineTickBar_MouseLeave;
+            this.PropertyChanged -= TimelineTickBar_PropertyChanged;
             if (EnableUIPanning)
             {
                 this.PreviewMouseLeftButtonDown += TimelineTickBar_PreviewMouseLeftButtonDown;
@@ -324,8 +339,6 @@ namespace CommonControls.Controls.MainPlayer.Timeline
                 this.MouseLeave += TimelineTickBar_MouseLeave;
                 this.PropertyChanged += TimelineTickBar_PropertyChanged;
             }
-            this.axPlayerController.AppSettingsApplied -= AxPlayerController_AppSettingsApplied;
-            this.axPlayerController.AppSettingsApplied += AxPlayerController_AppSettingsApplied;
         }
 
         private void AxPlayerController_AppSettingsApplied(object sender, EventArgs e)
