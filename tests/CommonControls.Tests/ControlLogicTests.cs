@@ -28,6 +28,8 @@ namespace CommonControls.Tests
             Assert.Equal(15, TimelineUtil.SnapToTick(13, 0, 100, 5));
             // The last tick is clamped to max: 99 with ticks of 30 snaps to 100, not 90 or 120.
             Assert.Equal(100, TimelineUtil.SnapToTick(99, 0, 100, 30));
+            // 99 with ticks of 60 snaps to 100, never to the tick 120 past max.
+            Assert.Equal(100, TimelineUtil.SnapToTick(99, 0, 100, 60));
 
             var drag = new TimelineUtil.DragViewHelper.DraggingViewObject { originalDisplayMin = 10, originalDisplayMax = 40 };
             var left = drag.CalculateNewValuesForMinMax(-15, 0, 100);

@@ -33,8 +33,8 @@ namespace CommonControls.Controls.MainPlayer.Timeline
 
             if (DoubleUtil.GreaterThan(tickFrequency, 0.0d))
             {
-                // For value 7, min 0 and tick 5, the round gives previousTick 5 and nextTick 10.
-                previousTick = min + Math.Round(((value - min) / tickFrequency)) * tickFrequency;
+                // For value 7, min 0 and tick 5, the floor gives previousTick 5 and nextTick 10.
+                previousTick = min + Math.Floor(((value - min) / tickFrequency)) * tickFrequency;
                 // A tick frequency of zero or less leaves the ticks at min and max, so value snaps
                 // to whichever end is nearer.
                 nextTick = Math.Min(max, previousTick + tickFrequency);
