@@ -923,7 +923,7 @@ namespace CommonControls.Controls.MainPlayer.TimelineForDiffDisplay
 			#endregion Clip Start Position
 			#region Clip End Position
 			// At the end of the timeline, the extra one-position width is dropped. This local
-			// value feeds the tail position and the graph width below.
+			// value feeds the tail position below.
 			if (endPos >= renderParam.max)
 			{
 				eachPosWidth = 0;
@@ -1042,7 +1042,7 @@ namespace CommonControls.Controls.MainPlayer.TimelineForDiffDisplay
 				#endregion Render Marker & Selection Bound
 
 				#region Diff Magnitude Graph
-				if (drawMagnitudeGraph)
+				if (drawMagnitudeGraph && md != null)
 				{
 					// Y2 grows by the graph band, but the returned hit area uses Y1 + headHeight.
 					// Hover and selection therefore cover only the marker bar, not the graph.
@@ -1069,7 +1069,7 @@ namespace CommonControls.Controls.MainPlayer.TimelineForDiffDisplay
 						// offset.
 						copyLength = Math.Min((md.diff.diffMagnitudesInPercentPerFrame == null ? 0 : md.diff.diffMagnitudesInPercentPerFrame.Count) - offsetStart, copyLength);
 					}
-					graphEndX = (int)(graphStartX + ((double)copyLength * eachPosWidth));
+					graphEndX = (int)(graphStartX + ((double)copyLength * renderParam.eachPosWidth));
 					// The graph is kept at least one pixel wide so a zero-length range still
 					// shows.
 					if (graphEndX == graphStartX)
@@ -1086,7 +1086,7 @@ namespace CommonControls.Controls.MainPlayer.TimelineForDiffDisplay
 								{
 									list = md.diff.diffMagnitudesInPercentPerFrame;
 								}
-								else
+								else if (!md.diff.diffMagnitudesInPercentPerFrame.IsNullOrEmpty() && copyLength > 0)
 								{
 									list = md.diff.diffMagnitudesInPercentPerFrame.GetRange(offsetStart, copyLength);
 								}
