@@ -390,7 +390,7 @@ namespace CommonControls.Controls.MainPlayer.Util.UI
 
                     winPlayerControls.Width = VisualHelper.PixelsToPoint(screen.Bounds.Width);
                     winPlayerControls.Left = VisualHelper.PixelsToPoint(screen.Bounds.Left);
-                    winPlayerControls.Top = VisualHelper.PixelsToPoint(screen.Bounds.Size.Height) 
+                    winPlayerControls.Top = VisualHelper.PixelsToPoint(screen.Bounds.Bottom) 
                                             - winPlayerControlsHeight;
 
                     // Controls have to be shown here or than HandleMouseMove will be called 
@@ -399,7 +399,7 @@ namespace CommonControls.Controls.MainPlayer.Util.UI
 
                     // When the Height is automatic
                     // this line is necessary
-                    winPlayerControls.Top = VisualHelper.PixelsToPoint(screen.Bounds.Size.Height) 
+                    winPlayerControls.Top = VisualHelper.PixelsToPoint(screen.Bounds.Bottom) 
                                             - winPlayerControls.ActualHeight;
                     // The bar takes focus while shown; when it is hidden, focus goes back to the
                     // main window.
@@ -424,7 +424,8 @@ namespace CommonControls.Controls.MainPlayer.Util.UI
         private void AxHostElementWrapper_MouseMove(object sender, MouseEventArgs e)
         {
             var position = e.GetPosition(null);
-            HandleMouseMove(position.Y);
+            var toDevice = PresentationSource.FromVisual(mainWindow).CompositionTarget.TransformToDevice;
+            HandleMouseMove(toDevice.Transform(position).Y);
         }
 
         private void AxHost_MouseMove(object sender, System.Windows.Forms.MouseEventArgs e)
