@@ -625,6 +625,10 @@ namespace CommonControls.Controls.Track
 				{
 					this.SetCurrentValue(EndProperty, inValue);
 				}
+				if (inValue < Start)
+				{
+					this.SetCurrentValue(StartProperty, inValue);
+				}
 			}
 			else if (type == RangeParmeterSetType.MIN)
 			{
@@ -635,6 +639,10 @@ namespace CommonControls.Controls.Track
 				if (inValue > Start)
 				{
 					this.SetCurrentValue(StartProperty, inValue);
+				}
+				if (inValue > End)
+				{
+					this.SetCurrentValue(EndProperty, inValue);
 				}
 			}
 		}
@@ -724,7 +732,7 @@ namespace CommonControls.Controls.Track
 		{
 			// Dragging the start marker onto or past the play position counts as a drag, so
 			// outside Value updates are ignored until the drag completes.
-			if (trackStart.Thumb.IsDragging && Start >= slider.Value)
+			if (trackStart != null && trackStart.Thumb.IsDragging && Start >= slider.Value)
 			{
 				this.SetCurrentValue(IsDraggingProperty, true);
 			}
@@ -738,7 +746,7 @@ namespace CommonControls.Controls.Track
 
 			// The start track's decrease button is hooked only on the first start change, because
 			// trackStart is not found until the main slider has loaded.
-			if (!startDecreasedButtonEventBind)
+			if (!startDecreasedButtonEventBind && trackStart != null)
 			{
 				startDecreasedButtonEventBind = true;
 				trackStart.DecreaseRepeatButton.SizeChanged -= DecreaseRepeatButton_SizeChanged;
@@ -750,7 +758,7 @@ namespace CommonControls.Controls.Track
 		{
 			// Dragging the end marker onto or before the play position counts as a drag, so the
 			// position is held while the marker moves.
-			if (trackEnd.Thumb.IsDragging && End <= slider.Value)
+			if (trackEnd != null && trackEnd.Thumb.IsDragging && End <= slider.Value)
 			{
 				this.SetCurrentValue(IsDraggingProperty, true);
 			}
@@ -761,7 +769,7 @@ namespace CommonControls.Controls.Track
 			}
 
 			// Hooked once so a resize of the end marker's offset recalculates the pixel layout.
-			if (!endDecreasedButtonEventBind)
+			if (!endDecreasedButtonEventBind && trackEnd != null)
 			{
 				endDecreasedButtonEventBind = true;
 				trackEnd.DecreaseRepeatButton.SizeChanged -= DecreaseRepeatButton_SizeChanged;
