@@ -211,6 +211,8 @@ namespace CommonControls.Controls.TreeViewExtend
         {
             base.OnPreviewMouseDown(e);
 
+            if (e.ChangedButton != MouseButton.Left) return;
+
             // The cast throws if the source is not a FrameworkElement, such as a Run in text.
             var framework = (FrameworkElement)e.OriginalSource;
 
