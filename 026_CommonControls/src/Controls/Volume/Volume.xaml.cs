@@ -25,6 +25,11 @@ namespace CommonControls.Controls.Volume
         /// </summary>
         private bool setVolumeByMute = false;
 
+        /// <summary>
+        /// Set while this control writes IsMuteProperty itself, so the IsMute callback leaves Value alone.
+        /// </summary>
+        private bool setMuteFromCode = false;
+
         private Slider slider;
        
         #endregion
@@ -59,7 +64,7 @@ namespace CommonControls.Controls.Volume
                     bool mute = value;
                     this.setVolumeByMute = true;
 
-                    SetValue(IsMuteProperty, mute);
+                    SetMuteFromCode(mute);
 
                     if (mute == true)
                     {
@@ -136,6 +141,43 @@ namespace CommonControls.Controls.Volume
             (element as Volume).OnValuePropertyChanged(e.NewValue);
         }
 
+        private void SetMuteFromCode(bool mute)
+        {
+            setMuteFromCode = true;
+            try
+            {
+                SetValue(IsMuteProperty, mute);
+            }
+            finally
+            {
+                setMuteFromCode = false;
+            }
+        }
+
+        private static void IsMutePropertyChanged(DependencyObject element, DependencyPropertyChangedEventArgs e)
+        {
+            (element as Volume).OnIsMutePropertyChanged((bool)e.NewValue);
+        }
+
+        private void OnIsMutePropertyChanged(bool mute)
+        {
+            // Changes made by this control already keep Value in step.
+            if (setMuteFromCode) return;
+
+            if (mute)
+            {
+                this.muteVolumeValue = Value;
+                this.setVolumeByMute = Value != Min;
+                this.Value = Min;
+            }
+            else if (this.muteVolumeValue != null && muteVolumeValue != Min)
+            {
+                this.setVolumeByMute = Value != muteVolumeValue;
+                this.Value = (double)this.muteVolumeValue;
+            }
+            OnPropertyChanged("IsMute");
+        }
+
 
 
         private void OnValuePropertyChanged(object value)
@@ -149,11 +191,11 @@ namespace CommonControls.Controls.Volume
                 //设置IsMute属性
                 if (newValue == Min)
                 {
-                    if (!IsMute) this.SetValue(IsMuteProperty, true);
+                    if (!IsMute) SetMuteFromCode(true);
                 }
                 else
                 {
-                    this.SetValue(IsMuteProperty, false);
+                    SetMuteFromCode(false);
                 }
             }
 
@@ -279,12 +321,12 @@ namespace CommonControls.Controls.Volume
                         // Storing Min marks this mute as dragged to the bottom, so a later unmute
                         // does not restore a level.
                         muteVolumeValue = Min;
-                        this.SetValue(IsMuteProperty, true);
+                        SetMuteFromCode(true);
                     }
                 }
                 else
                 {
-                    this.SetValue(IsMuteProperty, false);
+                    SetMuteFromCode(false);
                 }
             }
 
@@ -446,7 +488,7 @@ namespace CommonControls.Controls.Volume
         private PropertyChangedEventHandler propertyChanged;
 
         public static readonly DependencyProperty IsMuteProperty = DependencyProperty.Register("IsMute", typeof(bool), typeof(Volume),
-    new PropertyMetadata(false));
+    new PropertyMetadata(false, IsMutePropertyChanged));
 
         public static readonly DependencyProperty MaxProperty = DependencyProperty.Register("Max", typeof(double), typeof(Volume),
     new PropertyMetadata(0D));
