@@ -128,6 +128,8 @@ namespace DatabaseCOM
                 // throw exception to avoid the wrong reuslt occured.
                 throw new Exception("The database connection is closed or broken. It is fail to reestablish the connection.");
             }
+            // The worker started by the open is stopped again; it resumes after the command.
+            this.SuspendKeepAlive();
         }
 
         private void CNpgsqlConnector_PreExecute(object sender, string sql)
@@ -297,7 +299,7 @@ namespace DatabaseCOM
         /// </summary>
         private void SuspendKeepAlive()
         {
-            if (UseKeepAlive == false)
+            if (UseKeepAlive == false || backgroundWorkerSendKeepAlive == null)
             {
                 return;
             }
@@ -344,12 +346,14 @@ namespace DatabaseCOM
             {
                 // When the begin fails the keep-alive is restarted here, because no Commit or
                 // Rollback will follow to do it.
+                this.InTransaction = false;
                 this.ResumeKeepAlive();
                 throw;
             }
             catch (Exception e)
             {
 
+                this.InTransaction = false;
                 this.ResumeKeepAlive();
                 // Only the message and inner exception of the original are kept; its own stack
                 // trace is not.
@@ -494,10 +498,10 @@ namespace DatabaseCOM
                         expanded_params.Add(sParamName+i.ToString(), o);
                     }
 
-                    // The text is rewritten only when no parameter with the plain name exists yet.
+                    // The text is rewritten only when the first numbered parameter does not exist yet.
                     // Replace is a plain substring replace, so it also hits any other name that
                     // starts with this one, such as ":ids" inside ":idsx".
-                    if (!m_cmd.Parameters.Contains(sParamName))
+                    if (!m_cmd.Parameters.Contains(sParamName + "0"))
                     {
                         m_cmd.CommandText = m_cmd.CommandText.Replace(
                             sParamName, string.Join(",",
