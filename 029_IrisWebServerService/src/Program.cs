@@ -16,6 +16,9 @@ namespace IrisWebServerService
         /// </summary>
         static WebServerService.Service runningService;
 
+        // Keeps the console control handler delegate reachable while native code can call it.
+        static HandlerRoutine consoleCtrlHandler;
+
         [System.Runtime.InteropServices.DllImport("Kernel32", SetLastError = false, CallingConvention = System.Runtime.InteropServices.CallingConvention.Winapi)]
         public static extern bool SetConsoleCtrlHandler(HandlerRoutine Handler, bool Add);
 
@@ -39,7 +42,8 @@ namespace IrisWebServerService
             // host's Ctrl-C/SIGTERM handling stops the service.
             if (Environment.OSVersion.Platform == PlatformID.Win32NT)
             {
-                SetConsoleCtrlHandler(new HandlerRoutine(ConsoleCtrlCheck), true);
+                consoleCtrlHandler = new HandlerRoutine(ConsoleCtrlCheck);
+                SetConsoleCtrlHandler(consoleCtrlHandler, true);
             }
             HostFactory.Run(x =>
             {
