@@ -235,9 +235,8 @@ namespace DbConnection
                                             logger.Log(json, Logger.LogState.Error, true, null, "Check Database");
                                             WriteToConsole(bOutputToConsole, "Check log files at " + logLocation);
                                             // A failure while checking or switching the database
-                                            // returns 0, the same code as a database with no
-                                            // users.
-                                            return 0;
+                                            // returns -1, like any other connection failure.
+                                            return -1;
 
                                         }
 
@@ -262,6 +261,7 @@ namespace DbConnection
                                             string json = JsonConvert.SerializeObject(exUsers);
                                             logger.Log(json, Logger.LogState.Error, true, null, "Check Database");
                                             WriteToConsole(bOutputToConsole, "Check log files at " + logLocation);
+                                            return -1;
                                         }
                                         finally
                                         {
