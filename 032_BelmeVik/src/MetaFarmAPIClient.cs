@@ -642,8 +642,8 @@ namespace BelmeVik.RestAPI.Admin
 
             /// <summary>
             /// Parses "key=value" mount options into a dictionary. Keys are lowercased, and a later
-            /// duplicate overwrites an earlier one. A bare flag such as "rw" maps to null. Only the
-            /// text between the first and second '=' is kept, so "a=b=c" gives a→"b". Throws if
+            /// duplicate overwrites an earlier one. A bare flag such as "rw" maps to null. All
+            /// text after the first '=' is kept, so "a=b=c" gives a→"b=c". Throws if
             /// options is null.
             /// </summary>
             public Dictionary<string, string> GetOptions()
@@ -651,7 +651,7 @@ namespace BelmeVik.RestAPI.Admin
                 Dictionary<string, string> dicOptions = new Dictionary<string, string>();
                 foreach (var s in options)
                 {
-                    var arrs = s.Split('=');
+                    var arrs = s.Split(new[] { '=' }, 2);
                     // Split always returns at least one element, so every entry is processed,
                     // including an empty string, which becomes the key "".
                     if (arrs.Length >= 1)
@@ -793,7 +793,7 @@ namespace BelmeVik.RestAPI.Admin
                         CreateOrUpdateErrorResult.ErrorResult errRst = new CreateOrUpdateErrorResult.ErrorResult()
                         {
                             device = data.device,
-                            errMsg = r.errMsg + r.responseError.error,
+                            errMsg = r.errMsg + r.responseError?.error,
                         };
                         errResults.Add(errRst);
                     }
@@ -816,7 +816,7 @@ namespace BelmeVik.RestAPI.Admin
                 var r_delete = Delete(datasToRemove);
                 if (r_delete.success == false)
                 {
-                    deleteErrMsg = r_delete.responseError.ToString();
+                    deleteErrMsg = r_delete.errMsg + r_delete.responseRaw;
                 }
             }
 
