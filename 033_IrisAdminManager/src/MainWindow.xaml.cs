@@ -829,7 +829,9 @@ namespace IrisAdminManager
 										}
 										else
 										{
-											MessageBox.Show(this, "The database was successfully restored from file " + this.RestoreSelectedFilePath, "Restore Completed", MessageBoxButton.OK);
+											PerformingAction = new PerformAction();
+											MessageBox.Show(this, "The file format is not supported for restore.", "Restore Failed", MessageBoxButton.OK, MessageBoxImage.Error);
+											return;
 										}
 										
 										// The busy overlay is cleared before the result box
@@ -845,9 +847,10 @@ namespace IrisAdminManager
 										}
 										return;
 									}
-									catch (Exception)
+									catch (Exception restoreEx)
 									{
 										PerformingAction = new PerformAction();
+										MessageBox.Show(this, "Restore failed: " + restoreEx.Message, "Restore Failed", MessageBoxButton.OK, MessageBoxImage.Error);
 										return;
 									}
 								}
