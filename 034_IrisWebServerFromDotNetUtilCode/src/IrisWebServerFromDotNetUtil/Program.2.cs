@@ -358,7 +358,7 @@ namespace IrisWebServerFromDotNetUtil
                     // which keeps credentials off the command line; when it is, the real
                     // parameters are read from that file.
                     var AuthenticationParamsFiles_=JsonConvert.DeserializeObject<AuthenticationManger.AuthenticationParamsFromFile>(AuthenticationParamsFile);
-                    if (AuthenticationParamsFiles_!=null)
+                    if (AuthenticationParamsFiles_!=null && AuthenticationParamsFiles_.paramsFilePath!=null)
                     {
                         var AuthenticationParamsFilePath = AuthenticationParamsFiles_.paramsFilePath;
                         if (File.Exists(AuthenticationParamsFilePath)==false)
@@ -661,6 +661,7 @@ namespace IrisWebServerFromDotNetUtil
                     }
                     catch (Exception)
                     {
+                        Environment.Exit(1);
                     }
                 }
                 else if (opt.GetNginxPortNo)

@@ -392,7 +392,7 @@ namespace IrisWebServerFromDotNetUtil
 					if (!result.Success)
 						System.Environment.Exit(1);
 				}
-				catch (Exception) { }
+				catch (Exception) { System.Environment.Exit(1); }
 			}
 			else if (opt.GetNginxPortNo)
 			{
