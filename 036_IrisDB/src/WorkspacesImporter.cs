@@ -420,7 +420,7 @@ namespace IrisDB
 
         static void ImportMetaDataTemplateUser(ImportedDetails importedDetails, XElement metadataTemplateUser, int iUserID)
         {
-            XElement userElement = metadataTemplateUser.Element("User");
+            XElement userElement = metadataTemplateUser;
 
             if (importedDetails.importedUsers.Find(x => x.UserID == iUserID) == null)
             {
@@ -1712,6 +1712,7 @@ namespace IrisDB
                 }
                 displayProgressMethod?.Invoke((int)((50 + (int)(11 / (double)iNumDBTasks * 50)) / (double)iNumPages + (100 / (double)iNumPages * iPageNumber)));
 
+                InsertAnnotationReceivedMessagesIntoDB(importedDetails, db);
                 if (CancelImport)
                 {
                     db.Rollback();
