@@ -340,9 +340,9 @@ namespace IrisDB
             dParameters.Add("@messageID", iMessageID);
             dParameters.Add("@messageReceived", bMessageReceived);
 
-            // This writes to receivedmessages, not generalreceivedmessages, even though the
-            // existence check in the caller reads GeneralReceivedMessages.
-            m_DBConnector.ExecuteNonQuery("UPDATE receivedmessages set receiver_id=@receiverId, message_id=@messageID, \r\n" +
+            // This writes to GeneralReceivedMessages, the same table the existence check in the
+            // caller reads.
+            m_DBConnector.ExecuteNonQuery("UPDATE GeneralReceivedMessages set receiver_id=@receiverId, message_id=@messageID, \r\n" +
                 "message_received=@messageReceived where received_message_id=@receivedMessageId", dParameters);
 
 

@@ -123,6 +123,8 @@ namespace IrisDB.Tests
             Assert.Equal("hello", waiting["message_text"].ToString().Trim());
             db.GeneralReceivedMessages_SetGeneralReceivedMessageAsReceived(receivedID);
             Assert.Empty(db.GeneralReceivedMessages_GetNewGeneralReceivedMessages(receiverID, projectID).Rows);
+            db.GeneralReceivedMessages_UpdateGeneralReceivedMessage(receivedID, receiverID, messageID, false);
+            Assert.Single(db.GeneralReceivedMessages_GetNewGeneralReceivedMessages(receiverID, projectID).Rows);
         }
 
         [Fact]
