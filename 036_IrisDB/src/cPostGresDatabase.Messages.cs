@@ -356,13 +356,13 @@ values ");
             dctParams.Add("@ProjectID", iProjectID);
 
             // The right join keeps every annotation in the project. Annotations with no messages
-            // give a row with message_id and message_text null, and annotation_id is also null,
-            // because it comes from m.
+            // give a row with message_id and message_text null, and annotation_id is still set,
+            // because it comes from a.
             DataTable dt = m_DBConnector.ExecuteSQL_to_DataTable(@"
 SELECT
 m.message_id,
 m.message_text,
-m.annotation_id
+a.annotation_id
 FROM messages m
 RIGHT JOIN annotations a
 ON a.annotation_id = m.annotation_id
