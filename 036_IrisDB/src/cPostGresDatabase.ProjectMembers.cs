@@ -14,6 +14,7 @@ using DatabaseCOM;
 using System.Data.SqlClient;
 using Npgsql.Schema;
 using Microsoft.Win32;
+using System.Text.RegularExpressions;
 
 
 namespace IrisDB
@@ -140,7 +141,7 @@ namespace IrisDB
         public DataTable GetMatchingFilenames(int iUserID, List<string> filenames)
         {
             string matchingFilenamesString =
-                EnumerableExtensions.sJoin(filenames, '|');
+                EnumerableExtensions.sJoin(filenames.Select(f => Regex.Escape(f)), '|');
 
             Dictionary<string, object> queryDictionary = new Dictionary<string, object>();
             queryDictionary.Add("@userID", iUserID);
@@ -204,7 +205,7 @@ namespace IrisDB
             int retIndex = m_DBConnector.ExecuteSQL_to<int>("Update ProjectMembers set Thumbnail=@image,asset_metadata=@metadata," +
                 "full_asset_metadata=@fullmetadata" +
                 @"
-                where project_id=@projectID and Thumbnail is null", queryDictionary);
+                where project_id=@projectID and member_id=@memberID and Thumbnail is null", queryDictionary);
 
         }
 
@@ -522,6 +523,8 @@ namespace IrisDB
                 {
                     m_DBConnector.Rollback();
                 }
+
+                throw;
             }
 
 
@@ -554,6 +557,7 @@ namespace IrisDB
             catch
             {
                 m_DBConnector.Rollback();
+                throw;
             }
 
         }

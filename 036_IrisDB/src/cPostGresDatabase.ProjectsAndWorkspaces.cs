@@ -464,13 +464,13 @@ where workspaces.status in {sStatuses} and workspacemembers.member_id=@userID
 
         /// <summary>
         /// Finds names equal to sName regardless of case, or names that match sName followed by
-        /// digits in brackets as a case-insensitive regex. sName itself becomes part of the
-        /// pattern, so any regex characters in it take effect.
+        /// digits in brackets as a case-insensitive regex. sName is escaped, so any regex
+        /// characters in it match themselves.
         /// </summary>
         public DataTable Workspace_GetWorkspaceNamesEndingInNumeric(string sName)
         {
             Dictionary<string, object> thePairs = new Dictionary<string, object>();
-            thePairs.Add("@name", sName + "(\\d+)");
+            thePairs.Add("@name", System.Text.RegularExpressions.Regex.Escape(sName ?? "") + "(\\d+)");
             return m_DBConnector.ExecuteSQL_to_DataTable(@"select name from workspaces where lower(name)=lower(@name) or name ~* @name order by name asc", thePairs);
         }
 
