@@ -18,7 +18,7 @@ namespace IrisDB
         {
             Dictionary<String, Object> param = new Dictionary<String, Object>();
             param.Add("@ProjectID", iProjectID);
-            DataTable dt=m_DBConnector.ExecuteSQL_to_DataTable("SELECT message_id,sender_id,message_text,login,sent_time from projects where project_id=@ProjectID",param);
+            DataTable dt=m_DBConnector.ExecuteSQL_to_DataTable("SELECT * from projects where project_id=@ProjectID",param);
             // Only the first row is returned, and null is returned when nothing is found.
             if (dt!=null &&dt.Rows!=null && dt.Rows.Count>0)
             {
