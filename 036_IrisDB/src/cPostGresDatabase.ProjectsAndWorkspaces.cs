@@ -167,9 +167,9 @@ namespace IrisDB
             Dictionary<string, object> thePairs = new Dictionary<string, object>();
 
             string sProjectIDs = projectIDs.Select(x => x.ToString()).sJoin(',');
-            // DateTime.ToString() follows the current culture, while the SQL parses 'MM-dd-yyyy
+            // The time is formatted with the invariant culture to match the SQL pattern 'MM-dd-yyyy
             // HH24:MI:SS'. The two must agree for the comparison to be right.
-            string sLastUpdated = lastUpdatedTimeInUTC.ToString();
+            string sLastUpdated = lastUpdatedTimeInUTC.ToString("MM-dd-yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
             thePairs.Add("@projectIDs", sProjectIDs);
             thePairs.Add("@updatedTime", sLastUpdated);
             return m_DBConnector.ExecuteSQL_to_DataTable("\r\nselect id,project_id,custom_column_id,value,updated_time from CustomMetaData \r\n" +
@@ -184,7 +184,7 @@ namespace IrisDB
         {
             Dictionary<string, object> thePairs = new Dictionary<string, object>();
 
-            string sLastUpdated = lastUpdatedTimeInUTC.ToString();
+            string sLastUpdated = lastUpdatedTimeInUTC.ToString("MM-dd-yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
             thePairs.Add("@projectID", iProjectID);
             thePairs.Add("@updatedTime", sLastUpdated);
             return m_DBConnector.ExecuteSQL_to_DataTable("\r\nselect a.id,project_id,custom_column_id,header,value,updated_time from CustomMetaData a\r\n" +
@@ -312,9 +312,9 @@ project_id = @projectID";
             thePairs.Add("@userID", iUserID);
             thePairs.Add("@projectID", iProjectID);
 
-            // This heartbeat uses now() without "at time zone 'utc'", unlike the heartbeat refresh
+            // This heartbeat uses now() at time zone 'utc', like the heartbeat refresh
             // and the staleness checks.
-            return m_DBConnector.ExecuteSQL_to<int>("INSERT INTO openedprojects(user_id,project_id,heartbeat) select @userID,@projectID,now()\r\n" +
+            return m_DBConnector.ExecuteSQL_to<int>("INSERT INTO openedprojects(user_id,project_id,heartbeat) select @userID,@projectID,now() at time zone 'utc'\r\n" +
                 "where not exists (select 1 from openedprojects where project_id=@projectID and user_id=@userID)\r\n" +
                 "returning id", thePairs);
 
