@@ -178,7 +178,7 @@ declare
 	f_name text;
 
 begin
-	select into user_name name, acc_type account_type, f_name first_name from public.users where user_id=usr_id;
+	select name, account_type, first_name into user_name, acc_type, f_name from public.users where user_id=usr_id;
 	
 	if (acc_type != 0) then
 		return false;
@@ -461,7 +461,7 @@ begin
     update workspacemembers set start_date=subquery.start_date,end_date=subquery.end_date 
     from 
     (
-        select old.start_date,old.end_date,workspacemembers.member_id from workspacemembers
+        select new.start_date,new.end_date,workspacemembers.member_id from workspacemembers
         inner join users
         on users.user_id=workspacemembers.member_id and workspacemembers.workspace_id=old.workspace_id
         inner join groups
