@@ -137,12 +137,21 @@ namespace IrisDB
 
         #region private void SetUerPasswordsIfNotSet()
         /// <summary>
-        /// Gives every user without a password a generated one, built from the padded user id,
-        /// three random characters and two random characters from (!@#$%^&amp;*()-_=+[]{})
+        /// Gives every user without a password a generated one, a separate random
+        /// password produced for each user
         /// </summary>
         private void SetUerPasswordsIfNotSet()
         {
-            m_DBConnector.ExecuteNonQuery("update users\r\nset password=md5(\r\n    lpad(user_id::text, 10, '0') ||\r\n    substring(md5(random()::text || clock_timestamp()::text) from 1 for 3) ||\r\n    substring('!@#$%^&*()-_=+[]{}' from (floor(random() * 18)::int + 1) for 1) ||\r\n    substring('!@#$%^&*()-_=+[]{}' from (floor(random() * 18)::int + 1) for 1)\r\n)\r\nwhere password is null", null);
+            DataTable oUsers = m_DBConnector.ExecuteSQL_to_DataTable("select user_id from users where password is null", null);
+            if (oUsers == null)
+                return;
+            foreach (DataRow oRow in oUsers.Rows)
+            {
+                var parameters = new Dictionary<string, Object>();
+                parameters.Add("@user_id", Convert.ToInt32(oRow["user_id"]));
+                parameters.Add("@pass", Membership.GeneratePassword(15, 2));
+                m_DBConnector.ExecuteNonQuery("update users set password=md5(@pass) where user_id=@user_id and password is null", parameters);
+            }
         }
         #endregion
 
@@ -232,22 +241,22 @@ namespace IrisDB
             }
             //We change userdomain relationship
             DataTable oDataTable = m_DBConnector.ExecuteSQL_to_DataTable(
-                "select a.domain_code,a.countUsers,a.user_id,userdomainrelationship.id from\r\n" +
+                "select a.domain_code,a.countUsers,a.user_id,a.app_id,userdomainrelationship.id from\r\n" +
                 "(\r\n" +
-                "select domain_code,count(user_id) as countUsers,user_id from userdomainrelationship\r\n" +
-                "group by user_id,domain_code\r\n" +
+                "select domain_code,count(user_id) as countUsers,user_id,app_id from userdomainrelationship\r\n" +
+                "group by user_id,domain_code,app_id\r\n" +
                 ") as a\r\n" +
                 "inner join userdomainrelationship\r\n" +
-                "on userdomainrelationship.domain_code=a.domain_code and userdomainrelationship.user_id=a.user_id\r\n" +
+                "on userdomainrelationship.domain_code=a.domain_code and userdomainrelationship.user_id=a.user_id and userdomainrelationship.app_id=a.app_id\r\n" +
                 "where a.countUsers > 1\r\n" + 
-                "order by userdomainrelationship.id\r\n", null);
+                "order by userdomainrelationship.user_id,userdomainrelationship.domain_code,userdomainrelationship.app_id,userdomainrelationship.id\r\n", null);
             if (oDataTable != null)
             {
                 string sPreviousDomainCode = null;
                 foreach (DataRow oRow in oDataTable.Rows)
                 {
                     int userdomainrelationship_id = Convert.ToInt32(oRow["id"]);
-                    string sDomainCode = oRow["domain_code"].ToString();
+                    string sDomainCode = oRow["user_id"] + "\0" + oRow["domain_code"] + "\0" + oRow["app_id"];
                     if (sDomainCode != sPreviousDomainCode)
                     {
                         sPreviousDomainCode = sDomainCode;

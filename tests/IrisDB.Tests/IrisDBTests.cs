@@ -38,12 +38,18 @@ namespace IrisDB.Tests
             string besideAssembly = Path.GetDirectoryName(typeof(cPostGresDatabase).Assembly.Location);
             Assert.Equal(File.ReadAllBytes(Path.Combine(besideAssembly, "QCReportConfig.zip")), db.QCReport_GetConfig_ForIris(null).data);
             Assert.Equal(File.ReadAllBytes(Path.Combine(besideAssembly, "QCResultForm.zip")), db.QCResult_GetDefaultForm().data);
+            // One user's customer code in two apps: two rows, not duplicates.
+            int userID = NewUser(Unique("customer") + "@example.com", "pw");
+            db.Users_UpdateUserCustomerID(userID, "CODE", "App1");
+            db.Users_UpdateUserCustomerID(userID, "CODE", "App2");
 
             db.BeginTransaction();
             db.Setup();
             db.PrepareIrisDB();
             db.Commit();
             Assert.Single(db.QCReport_GetConfig(null, new[] { cPostGresDatabase.QCReport_ConfigID.DefaultFromInstaller }));
+            using (var connector = new cNpgsqlConnector(Server.ConnectionString(cPostGresDatabase.DBName)))
+                Assert.Equal(2, connector.ExecuteSQL_to<int>("select count(*) from userdomainrelationship where user_id = @user", new Dictionary<string, object> { { "@user", userID } }));
         }
 
         [Fact]
