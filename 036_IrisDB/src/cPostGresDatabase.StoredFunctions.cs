@@ -602,7 +602,7 @@ where projectmembers.member_id=a.creator_id loop
 			projectmembers.user_rights,
 			projectmembers.full_asset_metadata
 			from projectmembers
-			where projectmembers.member_id=tt.creator_id
+			where projectmembers.member_id=tt.creator_id and projectmembers.project_id=tt.creator_project_id
             on conflict do nothing;
 		
 			insert into user_asset_packages (member_id,login,asset_settings,
@@ -1401,7 +1401,7 @@ begin
 
     insert into projects (original_assets,name,status_id,creation_date,user_id,workspace_id,addedpredefinedannotations,
     timecoded_annotations,folder_location,description,asset_metadata,settings,added_description,previous_project_id)
-    select original_assets,projects.name,status_id,projects.creation_date,user_id,projects.workspace_id,addedpredefinedannotations,
+    select original_assets,projects.name,status_id,projects.creation_date,user_id,workspaces.workspace_id,addedpredefinedannotations,
     timecoded_annotations,folder_location,description,asset_metadata,projects.settings,added_description,project_id from projects
     inner join workspaces
     on workspaces.previous_workspace_id=projects.workspace_id;
@@ -1880,7 +1880,7 @@ declare
 	where group_id in (select(unnest(grp_ids)))
 	and workspace_id not in
 	(
-		select workspace_id from workspacemembers where member_id=u_id and group_created_user=true
+		select workspace_id from workspacemembers where member_id=u_id
 	);
 
 begin
@@ -2284,7 +2284,7 @@ begin
             insert into projectmembers (project_id,member_id,asset_settings,harvested_state,new_download,asset_metadata,thumbnail,project_asset_metadata,project_settings,view_message_history,date_added,start_date,end_date,user_rights,full_asset_metadata)
             select new_p_id,user_record.member_id,asset_settings,harvested_state,new_download,asset_metadata,thumbnail,project_asset_metadata,project_settings,view_message_history,date_added,start_date,end_date,user_rights,full_asset_metadata 
             from projectmembers
-            where projectmembers.project_id=old_p_id limit 1;
+            where projectmembers.project_id=old_p_id and projectmembers.member_id=user_record.member_id limit 1;
         end if;
         
     end loop;

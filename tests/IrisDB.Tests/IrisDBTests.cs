@@ -90,11 +90,16 @@ namespace IrisDB.Tests
             Assert.Equal(workspaceID, db.Workspaces_GetWorkspaceIDFromProjectID(projectID));
             Assert.Contains(memberID, db.ProjectMembers_GetMembersByProjectID(projectID).Rows.Cast<DataRow>().Select(r => Convert.ToInt32(r["member_id"])));
 
+            // The member also joins the workspace; the copy keeps his own rights.
+            using (var connector = new cNpgsqlConnector(Server.ConnectionString(cPostGresDatabase.DBName)))
+                connector.ExecuteNonQuery("select add_user_to_workspace(@ws, @member, 3)", new Dictionary<string, object> { { "@ws", workspaceID }, { "@member", memberID } });
+
             // The copy stays in the workspace and takes the workspace's members.
             int copyID = db.Projects_CopyProject(projectID);
             Assert.Equal("Copy of project", db.Project_GetProjectDetails(copyID).Rows[0]["name"].ToString());
             Assert.Equal(workspaceID, db.Workspaces_GetWorkspaceIDFromProjectID(copyID));
             Assert.Contains(ownerID, db.ProjectMembers_GetMembersByProjectID(copyID).Rows.Cast<DataRow>().Select(r => Convert.ToInt32(r["member_id"])));
+            Assert.Equal(3, Convert.ToInt32(db.ProjectMembers_GetMembersByProjectID(copyID).Rows.Cast<DataRow>().Single(r => Convert.ToInt32(r["member_id"]) == memberID)["user_rights"]));
         }
 
         [Fact]
