@@ -947,13 +947,11 @@ sender_id=@senderID, sent_time=TO_TIMESTAMP(@sentTime,'MM-dd-yyyy HH24:MI:SS') w
     FROM GeneralMessages m
     INNER JOIN users u 
         ON u.user_id = m.sender_id
-    LEFT JOIN GeneralReceivedMessages r 
-        ON m.message_id = r.message_id
     WHERE 
         m.project_id = :projectID
         AND (
             m.sender_id = :senderID 
-            OR (r.receiver_id = :senderID AND r.message_received = TRUE)
+            OR EXISTS (SELECT 1 FROM GeneralReceivedMessages r WHERE r.message_id = m.message_id AND r.receiver_id = :senderID AND r.message_received = TRUE)
         )
     ORDER BY m.sent_time, m.message_id;", pars);
         }
