@@ -112,7 +112,7 @@ namespace IrisDB
             try
             {
                 this.m_DBConnector.BeginTransaction();
-                int res = this.Users_InsertUser(iStatusID, iGroupID, sName, sLogin, sPassword, iRights, false);
+                int res = this.Users_InsertUser(iStatusID, iGroupID, sName, sLogin, sPassword, iRights, bSuperUser);
                 this.Users_UpdateLicense(sLogin, sLicense, iLicenseType);
                 this.m_DBConnector.Commit();
                 return res;
