@@ -451,7 +451,7 @@ WHERE table_name=@users and column_name=@columnName", conditionParams);
             string passwordUpdate = bPasswordAlreadyEncrypted ? "@password" : "md5(@password)";
             int iCount = m_DBConnector.ExecuteSQL_to<int>(@"UPDATE users SET login=@username, password=" + passwordUpdate + @" WHERE account_type=@type;
                 INSERT INTO users (status_id, group_id, name, login, password, user_rights, account_type) 
-                select @statusId, @groupID, @name, @username, md5(@password), @rights, @type
+                select @statusId, @groupID, @name, @username, " + passwordUpdate + @", @rights, @type
                 WHERE NOT EXISTS (SELECT 1 FROM users WHERE account_type=@type);", conditionParams);
             return (iCount > 0);
         }
@@ -645,7 +645,7 @@ where not exists(select * from upsert);
             }
             else
             {
-                sql += "delete from LoggedInUserDomainRelationShip where lower(login)=lower(@email);";
+                sql += "delete from LoggedInUserDomainRelationShip where user_id in (select user_id from users where lower(login)=lower(@email));";
             }
             m_DBConnector.ExecuteNonQuery(sql, conditionParams);
         }
