@@ -100,9 +100,8 @@ where workspacemembers.member_id=@userID and workspacemembers.workspace_id=@work
             Dictionary<string, object> sqlParameters = new Dictionary<string, object>();
             sqlParameters.Add("@userID", iUserID);
             StringBuilder sSql = new StringBuilder();
-            // Each workspace ID gets its own parameter, @IDs0, @IDs1 and so on. The same list is
-            // used both in the override join and in the WHERE filter, so both limit to the same
-            // set.
+            // Each workspace ID gets its own parameter, @IDs0, @IDs1 and so on. The list is used
+            // in the WHERE filter, and the override join matches each row's own workspace.
             for (int i = 0; i < workspaceIDs.Count; i++)
             {
                 sqlParameters.Add("@IDs" + i.ToString(), workspaceIDs[i]);
@@ -128,7 +127,7 @@ on workspacemembergroups.workspace_id=WorkspaceMembers.workspace_id
 left join groups
 on groups.group_id=workspacemembergroups.group_id or groups.group_id = any({groupsText})
 left join WorkspaceRightsOverrides
-on WorkspaceRightsOverrides.workspace_id in ({sSql.ToString()}) and lower(trim(WorkspaceRightsOverrides.login))=lower(trim(Users.login))
+on WorkspaceRightsOverrides.workspace_id=WorkspaceMembers.workspace_id and lower(trim(WorkspaceRightsOverrides.login))=lower(trim(Users.login))
 where workspacemembers.member_id=@userID and workspacemembers.workspace_id in ({sSql.ToString()})", sqlParameters);
         }
 
@@ -235,7 +234,7 @@ where workspacemembers.member_id=@userID and workspacemembers.workspace_id in ({
                     AND LOWER(TRIM(wro.login)) = LOWER(TRIM(u.login))
 
                 ORDER BY
-                    name ASC,
+                    {(sortByCreationDate ? "" : "name ASC,")}
                     node_type,
                     parent_folder_id NULLS FIRST,
 
