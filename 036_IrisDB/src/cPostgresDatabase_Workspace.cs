@@ -264,16 +264,16 @@ where workspace_id in ({0})", SanitiseIDList(sWorkspaceIDs));
 
         private static string SanitiseIDList(string sIDs)
         {
-            // Null or empty input is returned as is, so the caller's IN clause is left empty.
+            // Null or empty input gives NULL, so the caller's IN clause matches no row.
             if (string.IsNullOrEmpty(sIDs))
             {
-                return sIDs;
+                return "NULL";
             }
 
             // Keeps only comma-separated pieces that parse as int, after trimming. For " 4, x,12"
-            // the result is "4,12". If every piece is dropped the result is empty and the IN list
-            // becomes "in ()", which PostgreSQL rejects as a syntax error.
-            return string.Join(",", sIDs.Split(',').Select(s => s.Trim()).Where(s => { int iID; return int.TryParse(s, out iID); }));
+            // the result is "4,12". If every piece is dropped the result is NULL as above.
+            string sList = string.Join(",", sIDs.Split(',').Select(s => s.Trim()).Where(s => { int iID; return int.TryParse(s, out iID); }));
+            return sList.Length > 0 ? sList : "NULL";
         }
 
         public DataRow Workspaces_GetWorkspaceFromProject(int iProjectID)
