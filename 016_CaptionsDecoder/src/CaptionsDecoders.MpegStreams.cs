@@ -1002,18 +1002,7 @@ namespace Captions_Decoder
 					//Process CCData
 					if (currentIPFrameCCList != null)
 					{
-						currentIPFrameCCList = currentIPFrameCCList.OrderBy(o => o.SequenceNumber).ToList();
-						foreach (var vCCPacket2 in currentIPFrameCCList)
-						{
-							if ((((iOptions & 0x01) == 0x01)) && (vCCPacket2.SCTE128CTP != null))
-							{
-								ProcessCCDataPacket(vCCPacket2.SCTE128CTP);
-							}
-							if ((((iOptions & 0x02) == 0x02)) && (vCCPacket2.SCTE20CTP != null))
-							{
-								ProcessCCDataPacketSCTE20(vCCPacket2.SCTE20CTP);
-							}
-						}
+						ProcessGroup(currentIPFrameCCList);
 					}
 					//Reset list
 					currentIPFrameCCList = new List<MPEGCDP>();
@@ -1023,16 +1012,22 @@ namespace Captions_Decoder
 				m_iCurrentFrame++;
 			}
 
-			currentIPFrameCCList = currentIPFrameCCList.OrderBy(o => o.SequenceNumber).ToList();
-			foreach (var vCCPacket2 in currentIPFrameCCList)
+			// The last group has no following type 1 picture to close it.
+			ProcessGroup(currentIPFrameCCList);
+
+			void ProcessGroup(List<MPEGCDP> ccList)
 			{
-				if ((((iOptions & 0x01) == 0x01)) && (vCCPacket2.SCTE128CTP != null))
+				ccList = ccList.OrderBy(o => o.SequenceNumber).ToList();
+				foreach (var vCCPacket2 in ccList)
 				{
-					ProcessCCDataPacket(vCCPacket2.SCTE128CTP);
-				}
-				if ((((iOptions & 0x02) == 0x02)) && (vCCPacket2.SCTE20CTP != null))
-				{
-					ProcessCCDataPacketSCTE20(vCCPacket2.SCTE20CTP);
+					if ((((iOptions & 0x01) == 0x01)) && (vCCPacket2.SCTE128CTP != null))
+					{
+						ProcessCCDataPacket(vCCPacket2.SCTE128CTP);
+					}
+					if ((((iOptions & 0x02) == 0x02)) && (vCCPacket2.SCTE20CTP != null))
+					{
+						ProcessCCDataPacketSCTE20(vCCPacket2.SCTE20CTP);
+					}
 				}
 			}
 		}
