@@ -285,7 +285,7 @@ public partial class SyncToAudioViewModel : ObservableObject
         ResultConfidenceText = string.Format(CultureInfo.CurrentCulture, Se.Language.Video.SyncToAudioResultConfidenceX, Math.Round(result.Confidence * 100).ToString(CultureInfo.CurrentCulture));
         // Confidence is a 0–1 fraction shown as a percentage. Below 0.25 the UI flags the result
         // as low confidence.
-        IsLowConfidence = result.Confidence < 0.25;
+        IsLowConfidence = result.Confidence < AudioSubtitleSync.LowConfidence;
         HasResult = true;
     }
 
