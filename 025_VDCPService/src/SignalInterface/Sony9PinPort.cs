@@ -178,7 +178,7 @@ namespace VDCPService.SignalInterface
         {
             byte[] payload = new byte[3];
             //ACK SDU
-            payload[0] = 0x10;
+            payload[0] = (byte)commandTypes.ACK;
             payload[1] = 0x01;
             payload[2] = 0x11;
 
