@@ -482,7 +482,7 @@ namespace CommonControls.Code.MainPlayer.Data {
         /// </summary>
         public CommonControls.Controls.MainPlayer.MainPlayer mainPlayer {
             get { return _mainPlayer; }
-            set { SetValue(ref _mainPlayerValue, (object)value, "mainPlayer"); }
+            set { SetValue(ref _mainPlayerValue, value, "mainPlayer"); }
         }
         #endregion
 

@@ -65,7 +65,7 @@ namespace CommonControls.Code.MainPlayer.TimelineManager
                     new FrameworkPropertyMetadata(OnTimelineMarkersChanged));
             public Object timelineMarkersChanged
             {
-                get => (Object)GetValue(timelineMarkersChangedProperty);
+                get => GetValue(timelineMarkersChangedProperty);
                 set
                 {
                     if (Object.Equals(timelineMarkersChanged, value)) return;

@@ -142,7 +142,7 @@ namespace CommonControls.Code.PackageReader.Datas
                     newHandler = (PropertyChangedEventHandler)Delegate.Combine(previous, value);
                     handler = System.Threading.Interlocked.CompareExchange(ref propertyChanged, newHandler, previous);
                 }
-                while (!ReferenceEquals(handler, (object)previous));
+                while (!ReferenceEquals(handler, previous));
             }
             remove
             {
@@ -157,7 +157,7 @@ namespace CommonControls.Code.PackageReader.Datas
                     newHandler = (PropertyChangedEventHandler)Delegate.Remove(previous, value);
                     handler = System.Threading.Interlocked.CompareExchange(ref propertyChanged, newHandler, previous);
                 }
-                while (!ReferenceEquals(handler, (object)previous));
+                while (!ReferenceEquals(handler, previous));
             }
         }
 
