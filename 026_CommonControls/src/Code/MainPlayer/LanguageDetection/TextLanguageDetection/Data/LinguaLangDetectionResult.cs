@@ -43,7 +43,7 @@ namespace CommonControls.Code.MainPlayer.LanguageDetection.TextLanguageDetection
         return JsonConvert.DeserializeObject<LinguaLangDetectionResult>(json);
       }
       catch (Exception ex) { }
-      return (LinguaLangDetectionResult) null;
+      return null;
     }
 
     public class LangDetectedEntry : ObjectWithApplyDefaultValue {

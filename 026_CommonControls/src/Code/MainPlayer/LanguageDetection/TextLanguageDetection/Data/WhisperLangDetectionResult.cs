@@ -58,7 +58,7 @@ namespace CommonControls.Code.MainPlayer.LanguageDetection.TextLanguageDetection
         return JsonConvert.DeserializeObject<WhisperLangDetectionResult>(json);
       }
       catch (Exception ex) { }
-      return (WhisperLangDetectionResult) null;
+      return null;
     }
     
     public class ErrorMessage : ObjectWithApplyDefaultValue {
