@@ -502,7 +502,7 @@ namespace CommonControls.Code.MainPlayer.AudioMeterManager {
             o.OnPropertyChanged("audioMeterRangeMin");
         }
         public object audioMeterRangeMin {
-            get { return (object)GetValue(audioMeterRangeMinProperty); }
+            get { return GetValue(audioMeterRangeMinProperty); }
             set {
                 // object.Equals compares boxed values by value. A change of type alone, such as an
                 // int becoming a double of the same size, still counts as a change.
@@ -523,7 +523,7 @@ namespace CommonControls.Code.MainPlayer.AudioMeterManager {
             o.OnPropertyChanged("audioMeterRangeMax");
         }
         public object audioMeterRangeMax {
-            get { return (object)GetValue(audioMeterRangeMaxProperty); }
+            get { return GetValue(audioMeterRangeMaxProperty); }
             set {
                 if (object.Equals(this.audioMeterRangeMax, value)) return;
 
@@ -542,7 +542,7 @@ namespace CommonControls.Code.MainPlayer.AudioMeterManager {
             o.OnPropertyChanged("audioMeterRangeStep");
         }
         public object audioMeterRangeStep {
-            get { return (object)GetValue(audioMeterRangeStepProperty); }
+            get { return GetValue(audioMeterRangeStepProperty); }
             set {
                 if (object.Equals(this.audioMeterRangeStep, value)) return;
 

@@ -584,7 +584,7 @@ namespace CommonControls.Code.MainPlayer.Commands
         {
             // The manager is cast from the shared project manager instance. A different runtime
             // type would throw here.
-            QCReportManager qcReportManager = (QCReportManager)AnnotationProjectManager.Instance.qcReportManager;
+            QCReportManager qcReportManager = AnnotationProjectManager.Instance.qcReportManager;
             // The report entry arrives as the command parameter. With a missing or wrongly typed
             // parameter the command returns unhandled and nothing is generated.
             QCReportManager.QCReportConfig.ReportEntry report = e.Parameter as QCReportManager.QCReportConfig.ReportEntry;
@@ -598,7 +598,7 @@ namespace CommonControls.Code.MainPlayer.Commands
 
         internal void GenerateQCReportForAssetPackage_CanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
-            QCReportManager qcReportManager = (QCReportManager)AnnotationProjectManager.Instance.qcReportManager;
+            QCReportManager qcReportManager = AnnotationProjectManager.Instance.qcReportManager;
             // Enablement comes entirely from the report manager. No login or project check is made
             // here.
             e.CanExecute = qcReportManager.CanGenerateReport;
@@ -606,7 +606,7 @@ namespace CommonControls.Code.MainPlayer.Commands
 
         internal void GenerateQCReportForAssetPackage_WithCustomSettings_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            QCReportManager qcReportManager = (QCReportManager)AnnotationProjectManager.Instance.qcReportManager;
+            QCReportManager qcReportManager = AnnotationProjectManager.Instance.qcReportManager;
             QCReportManager.QCReportConfig.ReportEntry report = e.Parameter as QCReportManager.QCReportConfig.ReportEntry;
             if (report == null)
                 return;
@@ -621,7 +621,7 @@ namespace CommonControls.Code.MainPlayer.Commands
 
         internal void GenerateQCReportForAssetPackage_WithCustomSettings_CanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
-            QCReportManager qcReportManager = (QCReportManager)AnnotationProjectManager.Instance.qcReportManager;
+            QCReportManager qcReportManager = AnnotationProjectManager.Instance.qcReportManager;
             e.CanExecute = qcReportManager.CanGenerateReport;
         }
 

@@ -1296,7 +1296,7 @@ namespace CommonControls.Code.MainPlayer.CompareFileDifference
                                 SegmentIndex = segmentIndex++,
                                 valueType = Asset.CompositionData.ValueType.FRAME,
                                 entryPoint = newMarkIn + timelinePositionIndex,
-                                duration = (long)duration_for_v_ready,
+                                duration = duration_for_v_ready,
                                 editRate = frameRate
                             };
                             newVideos.Add(v_ready);
@@ -1311,7 +1311,7 @@ namespace CommonControls.Code.MainPlayer.CompareFileDifference
                                 SegmentIndex = segmentIndex++,
                                 valueType = Asset.CompositionData.ValueType.FRAME,
                                 entryPoint = 0,
-                                duration = (long)durationForBlankVideo,
+                                duration = durationForBlankVideo,
                                 editRate = frameRate
                             }
                         };

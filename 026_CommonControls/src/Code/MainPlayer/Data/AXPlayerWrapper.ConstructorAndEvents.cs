@@ -51,9 +51,9 @@ namespace CommonControls.Code.MainPlayer.Data
         public void SetSpectrascopeMode(SpectrascopeMode flag, bool enable = true)
         {
             if (enable)
-                spectrascopeModeFlags = (uint)Bitwise.setBitEnable(flag, spectrascopeModeFlags);
+                spectrascopeModeFlags = Bitwise.setBitEnable(flag, spectrascopeModeFlags);
             else
-                spectrascopeModeFlags = (uint)Bitwise.setBitDisable(flag, spectrascopeModeFlags);
+                spectrascopeModeFlags = Bitwise.setBitDisable(flag, spectrascopeModeFlags);
         }
         public void ToggleSpectrascopeMode(SpectrascopeMode flag)
         {

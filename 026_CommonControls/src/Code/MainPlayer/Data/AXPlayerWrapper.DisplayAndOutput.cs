@@ -322,7 +322,7 @@ namespace CommonControls.Code.MainPlayer.Data
                 if (isFullScreen == value) { return; }
                 // Only the full-screen bit is toggled, which leaves the size and zoom bits of the
                 // mode as they were.
-                direct3dDisplayMode = (value) ? (uint)Bitwise.setBitEnable(fullScreenBit, direct3dDisplayMode) : (uint)Bitwise.setBitDisable(fullScreenBit, direct3dDisplayMode);
+                direct3dDisplayMode = (value) ? Bitwise.setBitEnable(fullScreenBit, direct3dDisplayMode) : Bitwise.setBitDisable(fullScreenBit, direct3dDisplayMode);
                 OnPropertyChanged();
             }
         }

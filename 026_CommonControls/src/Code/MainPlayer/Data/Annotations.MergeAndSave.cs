@@ -534,7 +534,7 @@ namespace CommonControls.Code.MainPlayer.Data
                     
                     OnNewAnnotationMessage(new NewAnnotationMessagesEventArgs()
                     {
-                        anID = (long)annotationID,
+                        anID = annotationID,
                         message = sMessage
                     });
                 }

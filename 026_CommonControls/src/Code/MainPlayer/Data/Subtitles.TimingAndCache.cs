@@ -621,7 +621,7 @@ namespace CommonControls.Code.MainPlayer.Data
             CustomTeletextPage dlg = null;
             dlg = new CustomTeletextPage();
             dlg.SetPageList(allTeletextPageNumbers);
-            dlg.Owner = (Window)axPlayerController.mainWindowAsOwner;
+            dlg.Owner = axPlayerController.mainWindowAsOwner;
             dlg.WindowStartupLocation = WindowStartupLocation.CenterOwner;
             if (dlg.ShowDialog() == true)
             {

@@ -598,7 +598,7 @@ namespace CommonControls.Code.MainPlayer.Data
 
                     // For clock based subtitles the row shows times rounded to milliseconds, while
                     // the frame numbers below use the unrounded seconds.
-                    subTitleRow = new SubtitleRow((Int32)iIndex
+                    subTitleRow = new SubtitleRow(iIndex
                                                   , ((Object)timecodeStart).ToString()
                                                   , ((Object)timecodeEnd).ToString()
                                                   , sSubtitleText
@@ -607,7 +607,7 @@ namespace CommonControls.Code.MainPlayer.Data
                                                   , paragraph.ForcedSubtitle
                                                   , property.DisplayFormat
                                                   , dblx, dbly, dblxextent, dblyextent
-                                                  , (Int32)property.PositioningMeasurementUnit
+                                                  , property.PositioningMeasurementUnit
                                                   , property.Justify
                                                   , property.VerticalAlign
                                                   , property.SubtitleType
@@ -733,9 +733,9 @@ namespace CommonControls.Code.MainPlayer.Data
                                 }
                             }
                         }
-                        subTitleRow = new SubtitleRow((Int32)iIndex, sInPoint, sOutPoint, sSubtitleText, dbInInSeconds, dbOutInSeconds, paragraph.ForcedSubtitle, property.DisplayFormat
+                        subTitleRow = new SubtitleRow(iIndex, sInPoint, sOutPoint, sSubtitleText, dbInInSeconds, dbOutInSeconds, paragraph.ForcedSubtitle, property.DisplayFormat
                                          , dblx, dbly, dblxextent, dblyextent
-                                        , (Int32)property.PositioningMeasurementUnit
+                                        , property.PositioningMeasurementUnit
                                         , property.Justify
                                         , property.VerticalAlign
                                         , property.SubtitleType

@@ -3255,7 +3255,7 @@ where a.udomain in (select lower(trim(SUBSTRING(login FROM POSITION('@' IN login
                 parameters = new Dictionary<string, object>();
                 // Distinct frame numbers, possibly including null, are used for one lookup of
                 // existing annotations instead of one query per frame.
-                List<long?> lstFrames = (List<long?>)annotationsMessages.Select(a => a.annotation.frameNumber).Distinct().ToList();
+                List<long?> lstFrames = annotationsMessages.Select(a => a.annotation.frameNumber).Distinct().ToList();
                 if (lstFrames.Count > 0)
                 {
                     string sqlQuery = @"

@@ -603,7 +603,7 @@ namespace CommonControls.Code.MainPlayer.AnnotationProject.ProjectWorklist
                         var changedItem = itemsToAdd.FirstOrDefault(ritem => ritem.ID == item.ID);
                         if (changedItem != null)
                         {
-                            item.Data = (WorklistItemData_ForGroup)changedItem.Data.CloneByJsonSerialization();
+                            item.Data = changedItem.Data.CloneByJsonSerialization();
 
                             itemsToAdd.Remove(changedItem);
                         }

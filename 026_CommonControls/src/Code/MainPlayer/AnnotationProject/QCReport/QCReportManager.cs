@@ -1068,7 +1068,7 @@ namespace CommonControls.Code.MainPlayer.AnnotationProject.QCReport
                             string prev_xmlstr = Data.GetSerializedXML(null, QcReportXmlAttributeOverrides);
                             {
                                 var converted_qcresult = JsonConvert.SerializeObject(Data.QCResult);
-                                XmlDocument f_el = JsonConvert.DeserializeXmlNode(converted_qcresult, "QCResult") as XmlDocument;
+                                XmlDocument f_el = JsonConvert.DeserializeXmlNode(converted_qcresult, "QCResult");
                                 if (f_el != null && f_el.ChildNodes.Count > 0)
                                 {
                                     XmlNode f_node = f_el.ChildNodes[0];

@@ -193,7 +193,7 @@ namespace CommonControls.Code.MainPlayer.CompareFileDifference.FileDiff
 					startTimelinePos = lastDiff.timelinePosIndexEnd + 1;
 					// Unchanged frames resume at the frame after the previous diff; for
 					// placeholders that is the frameNoAfter computed from the offsets.
-					startSource2Pos = (long)(lastDiff.frameNoAfter);
+					startSource2Pos = lastDiff.frameNoAfter;
 				}
 				int noOfPosWithoutMatching = 0;
 				//insert all the non changed pos
