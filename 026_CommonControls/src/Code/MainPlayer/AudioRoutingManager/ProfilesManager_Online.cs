@@ -424,8 +424,7 @@ namespace CommonControls.Code.MainPlayer.AudioRoutingManager
             return loadProcess.WrapperForAsyncTask(
                 async (process, cancelToken) =>
                 {
-                    var _rs = await GetAllProfilesFromDBAsync(cancelToken).ConfigureAwait(false);
-                    var rs = _rs as LoadProfilesResult;
+                    var rs = await GetAllProfilesFromDBAsync(cancelToken).ConfigureAwait(false);
                     // Results are applied only when this token still belongs to the process's
                     // current call. A newer call replaces the token, so a late result from an
                     // older call is returned to its caller but never stored.
@@ -562,8 +561,7 @@ namespace CommonControls.Code.MainPlayer.AudioRoutingManager
             return deleteProcess.WrapperForAsyncTask(
                 async (process, cancelToken) =>
                 {
-                    var _rs = await DeleteAsync(cancelToken, profile).ConfigureAwait(false);
-                    var rs = _rs as DeleteResult;
+                    var rs = await DeleteAsync(cancelToken, profile).ConfigureAwait(false);
                     if (process.IsCallingCancelToken(cancelToken))
                     {
                         process.lastResult = rs;
@@ -744,8 +742,7 @@ namespace CommonControls.Code.MainPlayer.AudioRoutingManager
                     // The mode is chosen from the id before the save runs: null means an insert,
                     // otherwise an update of that row.
                     saveProcess.mode = profile.id == null? SaveMode.ADD_NEW: SaveMode.UPDATE;
-                    var _rs = await SaveAsync(cancelToken, profile).ConfigureAwait(false);
-                    var rs = _rs as SaveResult;
+                    var rs = await SaveAsync(cancelToken, profile).ConfigureAwait(false);
                     if (process.IsCallingCancelToken(cancelToken))
                     {
                         process.lastResult = rs;
