@@ -3,11 +3,10 @@ namespace CommonControls.Code.MainPlayer.ApplicationSettings
     public partial class AppSettings
     {
         /// <summary>
-        /// Live captions (missing in the first commit, written from Data/Subtitles*.cs). The
-        /// streams are the player's live subtitle formats, numbered as Subtitles.E_CCTYPES (NONE,
-        /// CC1-CC4, Service_1-6, XDS, WST); the teletext kinds are the live track types the player
-        /// reports (OP47 6, EN300472 7), which Subtitles compares with the same enum; a DVB track
-        /// (type 8) is shown as bitmap subtitles (IMAGE).
+        /// Live captions. The streams are the player's live subtitle formats, numbered as
+        /// Subtitles.E_CCTYPES (NONE, CC1-CC4, Service_1-6, XDS, WST); the teletext kinds are the
+        /// live track types the player reports (OP47 6, EN300472 7), which Subtitles compares with
+        /// the same enum; a DVB track (type 8) is shown as bitmap subtitles (IMAGE).
         /// </summary>
         public class CaptionSettings
         {

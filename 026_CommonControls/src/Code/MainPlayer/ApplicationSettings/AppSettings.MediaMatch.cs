@@ -5,7 +5,7 @@ using IXVELIO.Object;
 namespace CommonControls.Code.MainPlayer.ApplicationSettings
 {
     // The media-match log settings that MediaMatchManager and CompareFileDifferenceManager bind to
-    // as data.mediaMatch.* (missing in the first commit; written from those bindings).
+    // as data.mediaMatch.*.
     public partial class AppSettings
     {
         [UserScopedSetting]

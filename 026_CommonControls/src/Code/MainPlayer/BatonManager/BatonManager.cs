@@ -9,7 +9,6 @@ namespace CommonControls.Code.MainPlayer.BatonManager
     /// <summary>
     /// Opens Baton QC reports through the report manager, as AuroraManager and QScanManager do
     /// for theirs (OpenAsset tries each report reader on a dropped file).
-    /// (Missing in the first commit; written after AuroraManager.)
     /// </summary>
     public class BatonManager : Singleton<BatonManager>, INotifyPropertyChanged
     {

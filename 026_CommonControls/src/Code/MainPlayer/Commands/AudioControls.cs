@@ -6,9 +6,9 @@ using CommonControls.Code.MainPlayer.Data;
 namespace CommonControls.Code.MainPlayer.Commands
 {
     /// <summary>
-    /// The AudioControls command group that Data/Commands creates and binds (missing in the first commit;
-    /// written from that caller). No file, menu, resource or shortcut profile names a command of
-    /// this group, so it binds none and offers none for shortcut editing.
+    /// The AudioControls command group that Data/Commands creates and binds. No file, menu,
+    /// resource or shortcut profile names a command of this group, so it binds none and offers
+    /// none for shortcut editing.
     /// </summary>
     public class AudioControls : CommandBase
     {

@@ -10,9 +10,8 @@ using CommonControls.Code.MainPlayer.ApplicationSettings;
 namespace CommonControls.Code.MainPlayer.Data
 {
     /// <summary>
-    /// Members Load (AXPlayerController.Load.cs) uses and no part defines (missing in the first
-    /// commit), written from that caller: the file-load task, the steps after a load, and the
-    /// display, waveform and timeline pieces Load drives.
+    /// Members Load (AXPlayerController.Load.cs) uses: the file-load task, the steps after a
+    /// load, and the display, waveform and timeline pieces Load drives.
     /// </summary>
     public partial class AXPlayerController
     {

@@ -4,8 +4,7 @@ using System.Windows;
 namespace CommonControls.Code.MainPlayer.Data
 {
     /// <summary>
-    /// Members Load (AXPlayerController.Load.cs) uses and no part defines (missing in the first
-    /// commit), written from that caller.
+    /// Members Load (AXPlayerController.Load.cs) uses.
     /// </summary>
     public partial class AXPlayerController
     {

@@ -15,8 +15,7 @@ using eUserRights = CommonControls.Controls.MainPlayer.Dialog.Annotations.Create
 namespace CommonControls.Code.MainPlayer.Data
 {
     /// <summary>
-    /// Members the other Annotations halves use and none defines (missing in the first commit),
-    /// written from their callers.
+    /// Members the other Annotations parts use.
     /// </summary>
     public partial class Annotations
     {

@@ -7,9 +7,8 @@ using IXVELIO.DataTypeHandle;
 
 namespace CommonControls.Code.MainPlayer.Data {
 	/// <summary>
-	/// Members Load (AXPlayerController.Load.cs) uses and no part defines (missing in the first
-	/// commit), written from that caller: the package's main playlist, its preview, the copy it
-	/// plays, and the choice of reachable file sources.
+	/// Members Load (AXPlayerController.Load.cs) uses: the package's main playlist, its preview,
+	/// the copy it plays, and the choice of reachable file sources.
 	/// </summary>
 	public partial class AssetPackage {
 		/// <summary>

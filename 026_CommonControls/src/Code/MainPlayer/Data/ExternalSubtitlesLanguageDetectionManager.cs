@@ -7,8 +7,8 @@ namespace CommonControls.Code.MainPlayer.Data
     /// Follows the text language detection switch of the player (feature and
     /// textLanguageDetection setting, applied to AXPlayerController.enableTextLanguageDetect):
     /// turning it on starts detection over the external subtitles of the open file, turning it off
-    /// stops it, and the all-completed state is published again. (Missing in the first commit;
-    /// written from its caller, AXPlayerController's initialisation.)
+    /// stops it, and the all-completed state is published again. AXPlayerController's
+    /// initialisation creates it.
     /// </summary>
     public class ExternalSubtitlesLanguageDetectionManager
     {

@@ -1,8 +1,8 @@
 namespace CommonControls.Code.MainPlayer.Data
 {
     /// <summary>
-    /// How several search names combine in WorkspaceTree.FindFolderNodesByName (missing in the
-    /// first commit): all must match, or any.
+    /// How several search names combine in WorkspaceTree.FindFolderNodesByName: all must match,
+    /// or any.
     /// </summary>
     public enum SearchOperator
     {

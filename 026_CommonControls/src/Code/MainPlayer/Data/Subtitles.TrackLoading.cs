@@ -7,9 +7,8 @@ using IXVELIO.DataTypeHandle;
 namespace CommonControls.Code.MainPlayer.Data
 {
     /// <summary>
-    /// Members Load (AXPlayerController.Load.cs) uses and no part defines (missing in the first
-    /// commit), written from that caller: the subtitle tracks of the loaded package, cleared
-    /// or decoded, and the clock the subtitles follow.
+    /// Members Load (AXPlayerController.Load.cs) uses: the subtitle tracks of the loaded
+    /// package, cleared or decoded, and the clock the subtitles follow.
     /// </summary>
     public partial class Subtitles
     {

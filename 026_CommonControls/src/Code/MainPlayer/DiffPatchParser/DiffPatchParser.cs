@@ -11,7 +11,6 @@ namespace CommonControls.Code.MainPlayer.DiffPatchParser
     /// the frame number FileDiffHelper expects. A block holding lines of both files is a change;
     /// each such pair of lines gets its change as a percent of its characters, and a block whose
     /// paired lines all change by no more than minChangeToConsider percent is not reported.
-    /// (Missing in the first commit; written from FileDiffHelper and ChangeBlock.)
     /// </summary>
     public class DiffPatchParser
     {

@@ -23,7 +23,6 @@ namespace CommonControls.Code.MainPlayer.DolbyVision
     /// Reads Dolby Vision metadata XML (DolbyLabsMDF) into the asset metadata's DolbyVisionData,
     /// makes a marker and a timeline marker for every shot, and hands the shots' parameters for the
     /// selected target display to the player.
-    /// (Missing in the first commit; written from its callers.)
     /// </summary>
     public class DolbyVisionManager : ObjectWithNotifyChanges
     {

@@ -8,7 +8,6 @@ namespace CommonControls.Code.MainPlayer.DolbyVisionStream
     /// <summary>
     /// Keeps the output mode chosen for a Dolby Vision stream and hands it to the player together
     /// with the stream options of the settings (Dolby, dolbyVisionStream).
-    /// (Missing in the first commit; written from its callers.)
     /// </summary>
     public class DolbyVisionStreamManager : ObjectWithNotifyChanges
     {

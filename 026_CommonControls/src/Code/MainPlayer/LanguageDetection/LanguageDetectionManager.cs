@@ -8,7 +8,6 @@ namespace CommonControls.Code.MainPlayer.LanguageDetection
     /// Tells whether the optional language detection add-ons are installed beside the program:
     /// the audio one (Whisper) and the text one (Lingua). Each is a folder holding its own
     /// Python (Python\python.exe) and the script it runs (main.py), as Data/Lingua.cs starts it.
-    /// (Missing in the first commit; written from its callers.)
     /// </summary>
     public class LanguageDetectionManager
     {

@@ -10,7 +10,6 @@ namespace CommonControls.Code.MainPlayer.LanguageDetection
     /// The Whisper models of the audio language detection add-on (LanguageDetectionManager): the
     /// add-on keeps each downloaded model as a .pt file in its "models" folder, named after the
     /// model ("base.pt", "small.pt" ...).
-    /// (Missing in the first commit; written from its callers.)
     /// </summary>
     public static class WhisperApiManager
     {

@@ -9,7 +9,6 @@ namespace CommonControls.Code.MainPlayer.TelestreamCloudManager
     /// <summary>
     /// Opens Telestream Cloud QC reports through the report manager, as AuroraManager and QScanManager do
     /// for theirs (OpenAsset tries each report reader on a dropped file).
-    /// (Missing in the first commit; written after AuroraManager.)
     /// </summary>
     public class TelestreamCloudManager : Singleton<TelestreamCloudManager>, INotifyPropertyChanged
     {

@@ -12,7 +12,6 @@ namespace CommonControls.Code.MainPlayer.TimelineForFileDifferenceManager
     /// its one handler, FileDifferenceTimelineSeriesHandler, puts the "Difference" category with
     /// one marker series per source on it. Categories and series are replaced by ID as
     /// TimelineManager does for the player's own timeline.
-    /// (Missing in the first commit; written from its callers and TimelineManager.)
     /// </summary>
     public class TimelineForFileDifferenceManager : IXVELIO.Object.ObjectWithApplyDefaultValue
     {

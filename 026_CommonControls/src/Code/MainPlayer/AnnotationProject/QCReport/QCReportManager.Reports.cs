@@ -10,7 +10,6 @@ namespace CommonControls.Code.MainPlayer.AnnotationProject.QCReport
     /// The QC reports opened on the player (ReportManager.OpenReportFile adds one per file), whose
     /// markers the timeline's QC report rows show; ReportsChanged is renewed on every change so a
     /// binding to it re-reads Reports.
-    /// (Missing in the first commit; written from ReportManager and TimelineManager.)
     /// </summary>
     public partial class QCReportManager
     {
