@@ -7,6 +7,6 @@ namespace CommonControls.Code.MainPlayer.Data
     /// </summary>
     public static class SubtitleTrackType
     {
-        public const int SubtitleWebTrack = 20;
+        public const int SubtitleWebTrack = (int)Subtitles.E_TRACKTYPES.TX3G;
     }
 }
