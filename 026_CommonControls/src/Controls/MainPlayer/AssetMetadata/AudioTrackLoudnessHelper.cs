@@ -36,7 +36,7 @@ namespace CommonControls.Controls.MainPlayer.AssetMetadata
             var metadata = AXPlayerController.Instance().assetMetadata;
             // Tracks are matched by reference to the field's owner. The resulting index is what is
             // compared with IDFromOCX.
-            var trackIdx = metadata?.audios?.FindIndex(a => (object)a == (object)data.ownerObject);
+            var trackIdx = metadata?.audios?.FindIndex(a => (object)a == data.ownerObject);
             if (trackIdx == null)
                 return null;
             var works = Singleton<AudioLoudnessManager>.Instance.assetAudioTrackLoudnessMeasurementWorks;

@@ -151,7 +151,7 @@ namespace CommonControls.Controls.MainPlayer.AssetMetadataValidationsManage
                 var vm = IXVELIO.ProgramPattern.Singleton<ValidationManager>.Instance;
                 if (previousTemplate is OnlineTemplate ot)
                 {
-                    OnlineTemplate otclone = ot.Clone() as OnlineTemplate;
+                    OnlineTemplate otclone = ot.Clone();
                     otclone.Clean();
                     return otclone.Serialize();
                 }
@@ -228,7 +228,7 @@ namespace CommonControls.Controls.MainPlayer.AssetMetadataValidationsManage
             // empty validators, and if it ran after the snapshot, those additions would look like
             // unsaved edits.
             PrepareTemplate(tempCurrentTemplate);
-            currentTemplate = tempCurrentTemplate as Template;
+            currentTemplate = tempCurrentTemplate;
 
             trackingHelper.SavePreviousTemplate(currentTemplate);
 
@@ -500,14 +500,14 @@ namespace CommonControls.Controls.MainPlayer.AssetMetadataValidationsManage
                     var loadedTemplate = vm.LoadTemplate(vm.GetTemplateFromTemplate(currentTemplate))
                         .Clone();
 
-                    PrepareTemplate(loadedTemplate as Template);
+                    PrepareTemplate(loadedTemplate);
 
 
 
                     PropertyChanged -= AssetMetadataValidationsManage_PropertyChanged;
-                    templateList.ReplaceTemplate(loadedTemplate as Template);
+                    templateList.ReplaceTemplate(loadedTemplate);
 
-                    currentTemplate = loadedTemplate as Template;
+                    currentTemplate = loadedTemplate;
                     PropertyChanged += AssetMetadataValidationsManage_PropertyChanged;
                 }
                 trackingHelper.SavePreviousTemplate(currentTemplate);
@@ -620,7 +620,7 @@ namespace CommonControls.Controls.MainPlayer.AssetMetadataValidationsManage
             // A cleaned clone is sent to the manager, so the edited template stays unchanged. Its
             // description is set only after UpdateTemplate succeeds, so a failed save leaves the
             // displayed template as it was.
-            var clonedTargetTemplate = targetTemplate.Clone() as Template;
+            var clonedTargetTemplate = targetTemplate.Clone();
             clonedTargetTemplate.description = description;
             clonedTargetTemplate.Clean();
             try
@@ -657,7 +657,7 @@ namespace CommonControls.Controls.MainPlayer.AssetMetadataValidationsManage
             doSync = false;
             var vm = IXVELIO.ProgramPattern.Singleton<ValidationManager>.Instance;
             var t = vm.CreateTemplate()
-                .Clone() as Template;
+                .Clone();
 
             PrepareTemplate(t);
             PropertyChanged -= AssetMetadataValidationsManage_PropertyChanged;
@@ -678,7 +678,7 @@ namespace CommonControls.Controls.MainPlayer.AssetMetadataValidationsManage
             try
             {
                 var t = vm.CreateOnlineTemplate()
-                    .Clone() as OnlineTemplate;
+                    .Clone();
                 PrepareTemplate(t);
                 PropertyChanged -= AssetMetadataValidationsManage_PropertyChanged;
                 templateList.Add(t);

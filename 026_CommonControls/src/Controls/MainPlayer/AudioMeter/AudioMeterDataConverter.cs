@@ -65,7 +65,7 @@ namespace CommonControls.Controls.MainPlayer.AudioMeter
                 my_audioChannel.DataChannelNo = audioChannel.ChannelNo;
                 // Channels numbered at or above the output (or input) count are listed without a
                 // dB readout.
-                my_audioChannel.DisplayDbValue = (int)audioChannel.ChannelNo < noOfAudioOutputChannels ? true : false;
+                my_audioChannel.DisplayDbValue = audioChannel.ChannelNo < noOfAudioOutputChannels ? true : false;
 
                 audioMeterChannels.Add(my_audioChannel);
 

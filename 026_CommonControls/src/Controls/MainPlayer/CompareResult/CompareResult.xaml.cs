@@ -44,7 +44,7 @@ namespace CommonControls.Controls.MainPlayer.CompareResult
             // The comparison player comes from the shared controller's
             // Comparison_CompareResult_OCX. When it is null, hosting and menu wiring are skipped
             // and both screen-grab commands stay disabled.
-            crPlayerController = axPlayerController.Comparison_CompareResult_OCX?.Value as CommonControls.Code.MainPlayer.Data.AXPlayerController;
+            crPlayerController = axPlayerController.Comparison_CompareResult_OCX?.Value;
 
             // Bindings live on this control. The context menu items are pointed back here further
             // down, because a ContextMenu sits in its own visual tree and would not route commands

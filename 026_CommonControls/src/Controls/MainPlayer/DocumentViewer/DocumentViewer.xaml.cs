@@ -172,7 +172,7 @@ namespace CommonControls.Controls.MainPlayer.DocumentViewer
                 return;
             }
 
-            var textContent = (string)openedFile.TextContent;
+            var textContent = openedFile.TextContent;
 
             string textContentDataFormat = null;
             if (!openedFile.FilePath.IsNullOrEmpty(false) && string.Equals(System.IO.Path.GetExtension(openedFile.FilePath).Trim(), ".json", StringComparison.OrdinalIgnoreCase)) 
@@ -192,7 +192,7 @@ namespace CommonControls.Controls.MainPlayer.DocumentViewer
         {
             try
             {
-                var content = (string)textContent;
+                var content = textContent;
                 var barColor = ((Color)FindResource(SystemColors.ControlColorKey)).ToHex();
                 var backgroundColor = ((Color)FindResource(IXVELIO.WPF.XAMLResources.SystemColors.ControlNormalBackgroundColorKey)).ToHex();
                 var foregroundColor = ((Color)FindResource(SystemColors.ControlTextColorKey)).ToHex();

@@ -1202,7 +1202,7 @@ namespace CommonControls.Controls.MainPlayer.OpenAsset
             assetPackage = inAssetPackage;
             if (System.Windows.Application.Current != null)
             {
-                return (Window.GetWindow(this) as Window).ShowDialog();
+                return Window.GetWindow(this).ShowDialog();
             }
             return false;
         }

@@ -296,7 +296,7 @@ namespace CommonControls.Controls.MainPlayer.Playlist
         void Move(bool isMoveDown = false)
         {
             // GetSelectedItems may return a non-IList or null; in either case nothing is moved.
-            var selectedItems = LB_playlist.GetSelectedItems() as IList;
+            var selectedItems = LB_playlist.GetSelectedItems();
             if (selectedItems == null) return;
             var playlistManager = Singleton<PlaylistManager>.Instance;
             // Only PlaylistItem entries are passed on; any other selected objects are dropped by
@@ -381,7 +381,7 @@ namespace CommonControls.Controls.MainPlayer.Playlist
         #region 移除 命令
         internal void Remove_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            var selectedItems = LB_playlist.GetSelectedItems() as IList;
+            var selectedItems = LB_playlist.GetSelectedItems();
             if (selectedItems == null) return;
             var playlistManager = Singleton<PlaylistManager>.Instance;
             playlistManager.RemovePlaylistItems(selectedItems.OfType<Code.MainPlayer.Playlist.Playlist.PlaylistItem>().ToList());

@@ -132,7 +132,7 @@ namespace CommonControls.Controls.MainPlayer.PositionSearch
                     // Example: with a limit of 24, a typed frame of 29 is cut down to 24. A
                     // smaller value is left as it is.
                     if (timePosition.frame > axPlayerController.CurrentMaxFrameNumberForTimecode)
-                        timePosition.frame = (short)axPlayerController.CurrentMaxFrameNumberForTimecode;
+                        timePosition.frame = axPlayerController.CurrentMaxFrameNumberForTimecode;
                     break;
 
                 case nameof(AXPlayerController.displayFrameNoRefresh):

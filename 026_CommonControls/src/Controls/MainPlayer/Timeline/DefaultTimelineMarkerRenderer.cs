@@ -328,7 +328,7 @@ namespace CommonControls.Controls.MainPlayer.Timeline
 
             // Centres the circle vertically within bitmap height plus top and bottom margins.
             // Integer division rounds down.
-            tempRenderParams.renderY1 = (int)(tempRenderParams.entireBitmapHeight + tempMargin.top + tempMargin.bottom)/2-tempRenderParams.radius;
+            tempRenderParams.renderY1 = (tempRenderParams.entireBitmapHeight + tempMargin.top + tempMargin.bottom)/2-tempRenderParams.radius;
             tempRenderParams.renderOffsetX = -1 * tempRenderParams.radius;
 
             bitmapRenderParams = tempRenderParams;

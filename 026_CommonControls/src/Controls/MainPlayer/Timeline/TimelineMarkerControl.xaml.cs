@@ -1086,7 +1086,7 @@ namespace CommonControls.Controls.MainPlayer.Timeline
                 })
                 .ToList();
 
-                (Data as ObservableCollection<TimelineMarker>).AddRange(copied);
+                Data.AddRange(copied);
             }
             else if (clipboard.action == ClipboardData.Action.CUT) // For CUT operation, the duration of the items should be maintained
             {
@@ -2081,7 +2081,7 @@ namespace CommonControls.Controls.MainPlayer.Timeline
         /// </summary>
         public object ReRender
         {
-            get { return (object)GetValue(ReRenderProperty); }
+            get { return GetValue(ReRenderProperty); }
             set { SetValue(ReRenderProperty, value); }
         }
 

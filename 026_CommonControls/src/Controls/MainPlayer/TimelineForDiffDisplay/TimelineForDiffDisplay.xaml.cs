@@ -97,7 +97,7 @@ namespace CommonControls.Controls.MainPlayer.TimelineForDiffDisplay
 
         public object SeriesChanged
         {
-            get { return (object)GetValue(SeriesChangedProperty); }
+            get { return GetValue(SeriesChangedProperty); }
             set
             {
                 if (object.Equals(SeriesChanged, value))

@@ -350,7 +350,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
 			{
 				Point? result = null;
 
-				AnnotationDrawingShape shape = (AnnotationDrawingShape)axPlayerController.annotations.annotationDrawingShapes[i];
+				AnnotationDrawingShape shape = axPlayerController.annotations.annotationDrawingShapes[i];
 				if (shape != null)
 				{
 					if(PointInRect(pos, shape.StartX - m_iHandleSize / 2, shape.StartY - m_iHandleSize / 2, m_iHandleSize, m_iHandleSize))
@@ -386,7 +386,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
 		{
 			for (int i = axPlayerController.annotations.annotationDrawingShapes.Count - 1; i >= 0; i--)
 			{
-				AnnotationDrawingShape shape = (AnnotationDrawingShape)axPlayerController.annotations.annotationDrawingShapes[i];
+				AnnotationDrawingShape shape = axPlayerController.annotations.annotationDrawingShapes[i];
 				if (shape != null)
 				{
 					if (PointOverRectBorder(pos, shape.StartX, shape.StartY, shape.Width, shape.Length) || PointInRect(pos, shape.StartX, shape.StartY, shape.Width, shape.Length))
@@ -403,7 +403,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
 		{
 			for (int i = 0; i < canvasAnnotation.Children.Count; i++)
 			{
-				UIElement element = (UIElement)canvasAnnotation.Children[i];
+				UIElement element = canvasAnnotation.Children[i];
 				if (element != null && element.GetType() == typeof(Path))
 				{
 					Path path = (Path)element;
@@ -429,7 +429,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
 		{
 			for (int i = 0; i < canvasAnnotation.Children.Count; i++)
 			{
-				UIElement element = (UIElement)canvasAnnotation.Children[i];
+				UIElement element = canvasAnnotation.Children[i];
 				if (element != null && element.GetType() == typeof(Path))
 				{
 					Path path = (Path)element;

@@ -268,7 +268,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
             bool isHyperlink = hyperlink != null;
             // The message under the cursor is found by walking up the visual tree to an element
             // named "SentMessage". Its DataContext is the ChatMessage.
-            var sentMessageEl = originalSource.FindParentAndSelf<FrameworkElement>(x => x is FrameworkElement && ((FrameworkElement)x).Name == "SentMessage");
+            var sentMessageEl = originalSource.FindParentAndSelf<FrameworkElement>(x => x is FrameworkElement && x.Name == "SentMessage");
             if (sentMessageEl != null)
             {
                 this.currentContextMenuChatMessage = sentMessageEl.DataContext as ChatMessage;

@@ -349,7 +349,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
             {
                 if (SaveSharedGroups(e.groups, e.iFolderID, e.bShared))
                 {
-                    var node = ProjectExplorer.FindFolderNodeByID(e.iFolderID) as FolderNode;
+                    var node = ProjectExplorer.FindFolderNodeByID(e.iFolderID);
                     // Only the share flag changes locally; the node's groups are reloaded from the
                     // database.
                     node.Shared = e.bShared;

@@ -377,7 +377,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
                     // This is a double click if the gap is within the system double-click time in
                     // milliseconds. The project opens only when the same node was clicked last
                     // time and is the sole selection.
-                    if ((((TimeSpan)timeSpan).TotalMilliseconds) <= System.Windows.Forms.SystemInformation.DoubleClickTime)
+                    if ((timeSpan.TotalMilliseconds) <= System.Windows.Forms.SystemInformation.DoubleClickTime)
                     {
                         ObservableCollection<BaseNode> selItems = GetSelectedItems();
                         if ((element != null) && ((object)m_lastProjectNodeSelected == element) && (selItems != null) && (selItems.Count == 1) && (selItems[0] == element))

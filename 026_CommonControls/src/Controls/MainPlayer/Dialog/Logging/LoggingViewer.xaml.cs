@@ -66,7 +66,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Logging
         {
             if (e.Action == NotifyCollectionChangedAction.Add) 
             {
-                System.Collections.IList items = (System.Collections.IList)e.NewItems;
+                System.Collections.IList items = e.NewItems;
                 string sMatchValue = tbSearch.Text;
                 if(!string.IsNullOrEmpty(sMatchValue) && items != null && items.Count > 0)
                 {

@@ -1467,11 +1467,11 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Subtitles
                     string sTimeCode = null;
                     if (cell.Content.GetType() == typeof(TextBlock))
                     {
-                        sTimeCode = (string)(((System.Windows.Controls.TextBlock)(cell.Content)).Text);
+                        sTimeCode = ((System.Windows.Controls.TextBlock)(cell.Content)).Text;
                     }
                     else if (cell.Content.GetType() == typeof(TextBox))
                     {
-                        sTimeCode = (string)(((System.Windows.Controls.TextBox)(cell.Content)).Text);
+                        sTimeCode = ((System.Windows.Controls.TextBox)(cell.Content)).Text;
                     }
                     if (sTimeCode != null && sTimeCode != INVALID)
                     {

@@ -465,7 +465,7 @@ namespace CommonControls.Controls.MainPlayer.Options.Pages
         {
             var annotations = this.option.appSettings.annotations;
 
-            AppSettings.Annotations item = (AppSettings.Annotations)(annotations);
+            AppSettings.Annotations item = annotations;
             IrisServer.ServerSettingsHelper.ServerSettings serverSettings = new IrisServer.ServerSettingsHelper.ServerSettings();
             serverSettings.IPAddress = item.IPAddress;
             serverSettings.Port = item.portNumber;

@@ -91,7 +91,7 @@ namespace CommonControls.Controls.MainPlayer.Util.UI
                             // moves focus only once.
                             keyUpHandler = new KeyEventHandler((k_object, k_event) =>
                             {
-                                keyUpCallback((object)k_object, k_event);
+                                keyUpCallback(k_object, k_event);
                                 sud.KeyUp -= keyUpHandler;
                             });
                             sud.KeyUp -= keyUpHandler;

@@ -295,7 +295,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations.ReadOnly
             System.Windows.Media.Color? c = GetPriorityColor(iPriority);
             if (c != null)
             {
-                return (SolidColorBrush)new SolidColorBrush() { Color = (System.Windows.Media.Color)c };
+                return new SolidColorBrush() { Color = (System.Windows.Media.Color)c };
             }
             else
             {
