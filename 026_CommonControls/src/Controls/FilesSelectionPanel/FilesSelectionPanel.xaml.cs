@@ -67,7 +67,7 @@ namespace CommonControls.Controls.FilesSelectionPanel
         public virtual void OnPropertyChanged(String propertyName)
         {
             if (this.PropertyChanged != null)
-                this.PropertyChanged((object)this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
+                this.PropertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
         }
         #endregion
 

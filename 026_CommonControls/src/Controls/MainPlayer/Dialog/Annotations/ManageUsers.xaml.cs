@@ -39,7 +39,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
         protected void OnExit(EventArgs args)
         {
             if (this.ExitEvent != null)
-                this.ExitEvent((object)this, args);
+                this.ExitEvent(this, args);
         }
 
         public event PropertyChangedEventHandler PropertyChanged;
@@ -48,7 +48,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
         {
             if (this.PropertyChanged == null)
                 return;
-            this.PropertyChanged((object)this, new PropertyChangedEventArgs(propertyName));
+            this.PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
         }
 
         public ObservableCollection<ManageUsers.ProjectDetails> projectDetails
@@ -514,7 +514,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
                 return;
             new SendProjectInviteDialog()
             {
-                Owner = Window.GetWindow((DependencyObject)this),
+                Owner = Window.GetWindow(this),
                 sendProjectInviteCtrl = {
           invitationInfo = new InvitationInformation()
           {
@@ -906,7 +906,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
                 PropertyChangedEventHandler changedEventHandler = this.m_propertyChanged;
                 if (changedEventHandler == null)
                     return;
-                changedEventHandler((object)this, new PropertyChangedEventArgs(propertyName));
+                changedEventHandler(this, new PropertyChangedEventArgs(propertyName));
             }
         }
     }

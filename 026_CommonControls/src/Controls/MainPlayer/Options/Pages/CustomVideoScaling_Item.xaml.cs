@@ -54,7 +54,7 @@ namespace CommonControls.Controls.MainPlayer.Options.Pages
 
         private void OK_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            Window window = Window.GetWindow((DependencyObject) this);
+            Window window = Window.GetWindow(this);
             if (window == null)
                 return;
             // The description is trimmed first, so a description of only spaces is rejected as
@@ -85,7 +85,7 @@ namespace CommonControls.Controls.MainPlayer.Options.Pages
         {
             if (this.PropertyChanged == null)
                 return;
-            this.PropertyChanged((object) this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
+            this.PropertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
         }
     }
 }

@@ -20,7 +20,7 @@ namespace CommonControls.Controls.MainPlayer.Options.Pages
         {
             if (this.PropertyChanged == null)
                 return;
-            this.PropertyChanged((object) this, new PropertyChangedEventArgs(propertyName));
+            this.PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
         }
     }
 }

@@ -161,7 +161,7 @@ namespace CommonControls.Controls.MainPlayer.Options.Pages
             {
                 if (this.PropertyChanged == null)
                     return;
-                this.PropertyChanged((object)this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
+                this.PropertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
             }
         }
 
@@ -280,11 +280,11 @@ namespace CommonControls.Controls.MainPlayer.Options.Pages
             {
                 this.monitorDependencyObject = new MonitorDependencyObject();
                 Binding binding1 = new Binding();
-                binding1.Source = (object) this;
+                binding1.Source = this;
                 binding1.Path = new PropertyPath("CustomLoudnessMeasurementConfig.Algorithm.customLoudnessProfileParams.referenceLoudnessMeasurementType", Array.Empty<object>());
                 BindingOperations.SetBinding((DependencyObject) this.monitorDependencyObject, LoudnessMeasurement_CustomLoudnessMeasurementConfigs_Item.MonitorDependencyObject.referenceMeasurementTypeProperty, (BindingBase) binding1);
                 Binding binding2 = new Binding();
-                binding2.Source = (object) this;
+                binding2.Source = this;
                 binding2.Path = new PropertyPath("CustomLoudnessMeasurementConfig.Algorithm.dolbyDialogueIntelligenceSetting.mode", Array.Empty<object>());
                 BindingOperations.SetBinding((DependencyObject) this.monitorDependencyObject, LoudnessMeasurement_CustomLoudnessMeasurementConfigs_Item.MonitorDependencyObject.dolbyDialogueIntelligenceLoudnessModeProperty, (BindingBase) binding2);
             }));
@@ -323,7 +323,7 @@ namespace CommonControls.Controls.MainPlayer.Options.Pages
 
         private void OK_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            Window window = Window.GetWindow((DependencyObject) this);
+            Window window = Window.GetWindow(this);
             if (window == null)
                 return;
             // The description is trimmed before it is checked, so whitespace alone counts as empty
@@ -353,7 +353,7 @@ namespace CommonControls.Controls.MainPlayer.Options.Pages
         {
             if (this.PropertyChanged == null)
                 return;
-            this.PropertyChanged((object) this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
+            this.PropertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
         }
     }
 }
