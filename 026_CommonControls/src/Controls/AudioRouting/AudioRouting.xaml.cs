@@ -204,7 +204,7 @@ namespace CommonControls.Controls.AudioRouting
                 ("PageSize"
                 , typeof(int)
                 , typeof(AudioRouting)
-                , new PropertyMetadata((int)64, PageSizeChanged)
+                , new PropertyMetadata(64, PageSizeChanged)
             );
         #endregion //*) Dependency Property - PageSize
 
@@ -241,7 +241,7 @@ namespace CommonControls.Controls.AudioRouting
                 ("PageNo"
                 , typeof(int)
                 , typeof(AudioRouting)
-                , new PropertyMetadata((int)0, PageNoChanged)
+                , new PropertyMetadata(0, PageNoChanged)
             );
         #endregion //*) Dependency Property - PageNo
 
@@ -291,7 +291,7 @@ namespace CommonControls.Controls.AudioRouting
                 ("VerticalChannelMax"
                 , typeof(int)
                 , typeof(AudioRouting)
-                , new PropertyMetadata((int)(64), VerticalChannelMaxPropertyChanged)
+                , new PropertyMetadata(64, VerticalChannelMaxPropertyChanged)
             );
         #endregion //*) Dependency Property - VerticalChannelMax
 
@@ -322,7 +322,7 @@ namespace CommonControls.Controls.AudioRouting
                 ("VerticalChannelEnableCount"
                 , typeof(int)
                 , typeof(AudioRouting)
-                , new PropertyMetadata((int)0)
+                , new PropertyMetadata(0)
             );
         #endregion //*) Dependency Property - VerticalChannelEnableCount
 
