@@ -694,7 +694,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
                         // re-enter it. The handler is detached first and re-attached only when the
                         // queued work completes, so the restore itself does not trigger another
                         // save or load.
-                        this.ProjectsList.Dispatcher.BeginInvoke((Delegate)(Action)(() =>
+                        this.ProjectsList.Dispatcher.BeginInvoke((Action)(() =>
                        {
                            this.ProjectsList.SelectedItem = e.RemovedItems[0];
                            Keyboard.ClearFocus();
@@ -717,7 +717,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
             // Same restore as above, used when saving the previous project failed or was refused.
             // Its unsaved edits stay on screen until the user fixes them or chooses a different
             // project.
-            this.ProjectsList.Dispatcher.BeginInvoke((Delegate)(Action)(() =>
+            this.ProjectsList.Dispatcher.BeginInvoke((Action)(() =>
            {
                this.ProjectsList.SelectedItem = e.RemovedItems[0];
                Keyboard.ClearFocus();
