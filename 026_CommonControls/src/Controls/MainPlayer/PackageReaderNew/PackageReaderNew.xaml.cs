@@ -57,7 +57,7 @@ namespace CommonControls.Controls.MainPlayer.PackageReaderNew
             var data = e.NewValue as AData;
             if (data == null) return;
             var oldData = e.OldValue as AData;
-            if (oldData != null) ((ObjectWithNotifyChanges)oldData).PropertyChanged -= ctrl.PackageData_PropertyChanged_SearchingMissingAsset;
+            if (oldData != null) oldData.PropertyChanged -= ctrl.PackageData_PropertyChanged_SearchingMissingAsset;
             // A finished search is handled on a later dispatcher pass so the binding completes
             // first. Otherwise the control watches the flag and opens the dialog when it turns
             // false.

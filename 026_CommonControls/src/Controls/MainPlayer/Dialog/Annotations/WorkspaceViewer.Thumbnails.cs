@@ -60,7 +60,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
             {
               var details = PersonalProjectDetails.GetPersonalProjectDetails(PersonalProjectDetails.GetProjectDetails(node.ID, db), db);
               var asset = AssetPackage.Deserialize(details.OriginalAssets);
-              var videoPath = asset?.videos != null && asset.videos.Count > 0 ? ((CommonClass.Data.AssetPackage.Asset)asset.videos[0]).path : null;
+              var videoPath = asset?.videos != null && asset.videos.Count > 0 ? asset.videos[0].path : null;
               var fileExists = videoPath != null && File.Exists(videoPath);
               Application.Current.Dispatcher.BeginInvoke((Action)(() => node.FileNotExists = videoPath != null && !fileExists));
               if (!fileExists && !(asset != null && (asset.isImageSequence || asset.isNetworkStream)))
@@ -98,11 +98,11 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
               db.ProjectMembers_UpdateProjectMemberMetadataAndProjectDescription(process.ProjNode.ID, user.ID, thumbnail, metadata,
                 CommonControls.Code.MainPlayer.Data.Annotations.GenerateShortAssetMetadata(process.FileProperties), process.FileProperties);
               var node = process.ProjNode;
-              Application.Current.Dispatcher.BeginInvoke((Action)(() =>
+              Application.Current.Dispatcher.BeginInvoke(() =>
               {
                 node.imgSource = IXVELIO.Util.ImageHelper.GetBitmapFromByteArray(thumbnail);
                 m_thumbnailsToRefresh.Remove(node);
-              }));
+              });
               if (process.tempDirectory != null)
                 Directory.Delete(process.tempDirectory, true);
             }
