@@ -9,8 +9,6 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
     /// [Create new Work space]: asks for a workspace name and creates the workspace, with its first
     /// project, for the asset package open in the player (Annotations.CreateWorkspace). An empty
     /// name lets CreateWorkspace name it after the asset's file.
-    /// (Missing in the first commit; written from AXPlayerController.NewWorkspaceDialog, after
-    /// ImportProjectDialog.)
     /// </summary>
     public class NewWorkspaceDialog : RWindow
     {

@@ -6,7 +6,6 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Curio
     /// <summary>
     /// The window the player opens for Curio search (AXPlayerController.OpenCurioDialog): it holds
     /// one CurioSearcher.
-    /// (Missing in the first commit; written from its caller.)
     /// </summary>
     public class CurioSearcherDialog : RWindow
     {

@@ -5,7 +5,6 @@ namespace CommonControls.Controls.MainPlayer.Themes.Icon
     /// <summary>
     /// The title icon style of a docked panel (LayoutContent), set by MainDockingManager from the
     /// Icon_TitleIcon_* resources for the panel's title template to show.
-    /// (Missing in the first commit; written from its callers.)
     /// </summary>
     public static class AP_LayoutContent
     {
