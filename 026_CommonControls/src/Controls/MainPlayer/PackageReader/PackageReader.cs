@@ -101,10 +101,10 @@ namespace CommonControls.Controls.MainPlayer.PackageReader
             {
                 return;
             }
-            bool v = newData.searchingMissingAsset;
+            bool searchingMissingAsset = newData.searchingMissingAsset;
             // If no search is running, prompt for missing assets right away; otherwise wait for
             // the flag to drop through PropertyChanged.
-            if (!v)
+            if (!searchingMissingAsset)
             {
                 packageReader.PopSearchingMissingAsset();
             }
