@@ -278,7 +278,7 @@ public static class AssaDrawTextLine
     {
         // Unparseable hex yields 0, which is black. Alpha that doesn't fit a byte is treated as
         // opaque.
-        uint bgr = uint.TryParse(hex, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out var v) ? (uint)v : 0;
+        uint bgr = uint.TryParse(hex, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out var v) ? v : 0;
         var a = alphaHex != null && byte.TryParse(alphaHex, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out var av) ? (byte)(255 - av) : (byte)255;
         return Color.FromArgb(a, (byte)(bgr & 0xff), (byte)((bgr >> 8) & 0xff), (byte)((bgr >> 16) & 0xff));
     }
