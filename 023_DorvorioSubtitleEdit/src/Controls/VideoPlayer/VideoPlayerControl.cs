@@ -24,7 +24,7 @@ public interface IVideoPlayer
 
 /// <summary>
 /// A player that plays nothing: it keeps the file, position, track and delay it is given. It stands in where
-/// no engine is loaded (and is the stand-in for the native player here).
+/// no engine is loaded.
 /// </summary>
 public class EmptyVideoPlayer : IVideoPlayer
 {
