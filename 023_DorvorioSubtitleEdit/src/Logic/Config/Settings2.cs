@@ -7,8 +7,6 @@ namespace Dorvorio.SubtitleEdit.Logic.Config;
 /// <summary>
 /// Property names are the JSON keys, matched case-insensitively on read. Renaming one makes older
 /// files lose that value without error, because unknown keys are skipped.
-/// </summary>
-/// <summary>
 /// The shortcut, colour, surround and custom search half of the settings root; the sections are in Settings2.Sections.cs,
 /// which also holds General.
 /// </summary>
