@@ -73,8 +73,7 @@ public static class XlsxWriter
             var rowNumber = 1;
             if (includeHeader)
             {
-                var headerCells = new List<object>(headers);
-                AppendRow(sheet, rowNumber++, headerCells, 1);
+                AppendRow(sheet, rowNumber++, new List<object>(headers), 1);
             }
 
             foreach (var row in rows)
