@@ -143,8 +143,7 @@ public class TimedTextMxfWriter
         var subDescriptorIds = new List<Guid>();
         foreach (var resource in Resources)
         {
-            var id = Guid.NewGuid();
-            subDescriptorIds.Add(id);
+            subDescriptorIds.Add(Guid.NewGuid());
         }
 
         var descriptor = new MemoryStream();
