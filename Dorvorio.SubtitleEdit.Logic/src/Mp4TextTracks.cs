@@ -130,7 +130,7 @@ namespace Dorvorio.SubtitleEdit.Logic
                     break;
                 case "co64":
                     for (long n = ReadUInt32(reader); n > 0; n--)
-                        track.ChunkOffsets.Add((long)ReadUInt64(reader));
+                        track.ChunkOffsets.Add(ReadUInt64(reader));
                     break;
             }
         }
