@@ -36,10 +36,10 @@ namespace DoviXML
                     // The paths are relative to the document element, so this root must hold
                     // Preface as a direct child. The first match wins if several source packages
                     // or tracks exist.
-                    RGBAEssenceDescriptorNode = (XmlNode)root.SelectSingleNode("Preface/ContentStorage/Packages/SourcePackage/RGBAEssenceDescriptor");
+                    RGBAEssenceDescriptorNode = root.SelectSingleNode("Preface/ContentStorage/Packages/SourcePackage/RGBAEssenceDescriptor");
                     // Only the first Track is used, so edit rate and duration come from that track
                     // alone.
-                    trackNode = (XmlNode)root.SelectSingleNode("Preface/ContentStorage/Packages/SourcePackage/Tracks/Track");
+                    trackNode = root.SelectSingleNode("Preface/ContentStorage/Packages/SourcePackage/Tracks/Track");
                 }
                 else
                 {
@@ -78,7 +78,7 @@ namespace DoviXML
             {
                 // [16, 9] gives 1.77778. This expects at least two entries, and a zero second
                 // entry gives infinity instead of an error.
-                return (double)((double)aspectRatio[0] / (double)aspectRatio[1]);
+                return (double)aspectRatio[0] / (double)aspectRatio[1];
             }
             return null;
         }

@@ -243,7 +243,7 @@ namespace DoviXML
             }
 
             
-            XmlElement root = doc.DocumentElement as XmlElement;
+            XmlElement root = doc.DocumentElement;
 
             if (root == null)
             {
@@ -2702,7 +2702,7 @@ namespace DoviXML
                                     else if (iLevel == 2)
                                     {
                                         // Level 2 validation
-                                        XmlNodeList xTIDList = (node as XmlElement).SelectNodes(XMLConstants.TID);
+                                        XmlNodeList xTIDList = node.SelectNodes(XMLConstants.TID);
                                         if (xTIDList != null && xTIDList.Count > 0)
                                         {
                                             string sI = xTIDList[0].FirstChild.Value;
@@ -3646,7 +3646,7 @@ namespace DoviXML
                             {
                                 // Frame rate is numerator over denominator. For example 24000 and
                                 // 1001 give about 23.976.
-                                dblFrameRate = (double)data[0] / (double)data[1];
+                                dblFrameRate = data[0] / data[1];
                                 AddInfo(string.Format(Strings.FrameRate, dblFrameRate.ToString("#.000")), sOutput);
                             }
                         }
