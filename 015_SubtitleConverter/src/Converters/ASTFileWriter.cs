@@ -388,7 +388,7 @@ namespace SubtitleConverter.Converters
                     }
                     // A YExtent of -1 centres the text vertically and takes precedence over
                     // VerticalAlign.
-                    if ( (int) property.YExtent == -1 )
+                    if ( property.YExtent == -1 )
                     {
                         this.m_file.WriteLine("DisplayAlign=1"); // Center
                     }
@@ -592,7 +592,7 @@ namespace SubtitleConverter.Converters
 							}
 						}
 
-						this.m_file.WriteLine("PositionUnits=" + ((int) property.PositioningMeasurementUnit).ToString());
+						this.m_file.WriteLine("PositionUnits=" + property.PositioningMeasurementUnit.ToString());
 						this.m_file.WriteLine("Position=" + property.X.ToString() + "," + property.Y.ToString() + "," + xExtent.ToString() + "," + yExtent.ToString());
                         this.m_file.WriteLine("DisplayInGrid=" + (property.DisplayInGrid ? "1" : "0"));
 					}

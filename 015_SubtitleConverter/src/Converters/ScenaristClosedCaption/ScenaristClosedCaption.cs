@@ -1885,7 +1885,7 @@ namespace SubtitleConverter.Converters.ScenaristClosedCaption
         /// </summary>
         byte EnsureBasicNorthAmericanCharSet(byte ch)
         {
-            byte char1 = (byte)ch; ;
+            byte char1 = ch; ;
             switch (ch)
             {
                 case (0x2A):
