@@ -132,7 +132,7 @@ namespace Captions_Decoder
             int iInstanceField;
             if (ccType == CC_TYPE.NTSC_CC_FIELD1)
             {
-                captionMode608 = (CaptioningMode608[])m_captionMode608Field1;
+                captionMode608 = m_captionMode608Field1;
                 subtitlesToShow = subtitlesToShow1;
                 subtitleProperties = currentSubtitleProperty608_Field1;
                 subtitles = astSubtitle608_Field1;
@@ -143,7 +143,7 @@ namespace Captions_Decoder
             }
             else if (ccType == CC_TYPE.NTSC_CC_FIELD2)
             {
-                captionMode608 = (CaptioningMode608[])m_captionMode608Field2;
+                captionMode608 = m_captionMode608Field2;
                 subtitlesToShow = subtitlesToShow2;
                 subtitleProperties = currentSubtitleProperty608_Field2;
                 subtitles = astSubtitle608_Field2;

@@ -742,7 +742,7 @@ namespace Captions_Decoder
                                                 // the block size.
                                                 m_iSequence = (cdp_packet_temp[packetIndex] & 0xC0) >> 6;
                                                 byte iNumTemp = cdp_packet_temp[packetIndex];
-                                                m_iCurrentServiceNumber = (int)((cdp_packet_temp[packetIndex + 1] & 0xE0) >> 5) - 1;
+                                                m_iCurrentServiceNumber = ((cdp_packet_temp[packetIndex + 1] & 0xE0) >> 5) - 1;
                                                 iNumBytes = cdp_packet_temp[packetIndex + 1] & 0x1F;
                                                 if (m_iCurrentServiceNumber < 0)
                                                     m_iCurrentServiceNumber = 0;

@@ -326,7 +326,7 @@ namespace Captions_Decoder
         /// </summary>
         private void ProcessLine(int iLineNumber, string sLine, double dblSCCFrameRate, double dblVideoFrameRate, bool bIsDropFrame)
         {
-            string[] Words = sLine.Split(new char[] { (char)' ', (char)'\t' });
+            string[] Words = sLine.Split(new char[] { ' ', '\t' });
 
             try
             {
@@ -377,7 +377,7 @@ namespace Captions_Decoder
 
                         if (sPreviousLine != null)
                         {
-                            string[] sPreviousWords = sPreviousLine.Split(new char[] { (char)' ', (char)'\t' });
+                            string[] sPreviousWords = sPreviousLine.Split(new char[] { ' ', '\t' });
 
                             // Handle a line of caption data...
                             if (sPreviousWords != null && sPreviousWords.Length > 1)
@@ -471,7 +471,7 @@ namespace Captions_Decoder
                     {
                         bDropFrameTimecodes = sLine.Contains(';');
 
-                        string[] Frame = sLine.Split(new char[] { (char)' ', (char)'\t' });
+                        string[] Frame = sLine.Split(new char[] { ' ', '\t' });
 
                         try
                         {
@@ -495,7 +495,7 @@ namespace Captions_Decoder
         {
             bool bResult = false;
 
-            string[] TimeCodesParts = sTimeCode.Split(new char[] { (char)';', (char)':' });
+            string[] TimeCodesParts = sTimeCode.Split(new char[] { ';', ':' });
             int iFrames;
 
             // A frame count of 25 to 29 cannot occur at 24 or 25 fps, so it marks a 30-frame rate.

@@ -1272,7 +1272,7 @@ namespace Captions_Decoder
                     {
                         KeyValuePair<XDS_TYPE, byte[]>  kvpairCurrent = dictXDSTypes.ElementAt(i);
                         XDS_TYPE                        xdsCurrent = kvpairCurrent.Key;
-                        byte[]                          bCurrentTypeBytes = (byte[])kvpairCurrent.Value;
+                        byte[]                          bCurrentTypeBytes = kvpairCurrent.Value;
 
                         if (byte1 == bCurrentTypeBytes[0] && byte2 == bCurrentTypeBytes[1])
                         {
