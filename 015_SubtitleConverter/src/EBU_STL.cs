@@ -74,8 +74,8 @@ namespace SubtitleConverter
             for (int index = 0; index < subtitlesList.Count & bValid; ++index)
             {
                 STLLine subtitles = subtitlesList[index];
-                byte[] startTimeCode = (byte[])null;
-                byte[] endTimeCode = (byte[])null;
+                byte[] startTimeCode = null;
+                byte[] endTimeCode = null;
                 if (subtitles.StartTimeCode != null)
                     startTimeCode = this.ConvertTCStringToBytes(subtitles.StartTimeCode);
                 if (subtitles.EndTimeCode != null)
@@ -159,7 +159,7 @@ namespace SubtitleConverter
             }
             if (bValid)
                 return convertedSTLLineList;
-            return (List<ConvertedSTLLine>)null;
+            return null;
         }
 
         /// <summary>
@@ -281,7 +281,7 @@ namespace SubtitleConverter
             byte[] timeCodeBytes = new byte[4];
             string[] tokens = sTC.Split(new char[2] { ';', ':' });
             if (tokens.Length != 4)
-                return (byte[])null;
+                return null;
             bool bValid = true;
             for (int index = 0; index < tokens.Length & bValid; ++index)
             {
@@ -293,7 +293,7 @@ namespace SubtitleConverter
             }
             if (bValid)
                 return timeCodeBytes;
-            return (byte[])null;
+            return null;
         }
     }
 

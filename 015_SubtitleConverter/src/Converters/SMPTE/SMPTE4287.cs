@@ -227,7 +227,7 @@ namespace SubtitleConverter.Converters.SMPTE
                             if (!FontFileNames.ContainsKey(id)) // The first loaded font with the same ID will be used
                             {
                                 string filename;
-                                if (uriAttribute != null && uriAttribute.Value != (string)null)
+                                if (uriAttribute != null && uriAttribute.Value != null)
                                 {
                                     filename = FormFilename(uriAttribute.Value, sFilename);
                                 }
