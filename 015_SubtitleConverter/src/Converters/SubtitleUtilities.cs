@@ -503,7 +503,7 @@ namespace SubtitleConverter.Converters
                 else if (sLine.StartsWith("PositionUnits="))
                 {
                     // The numeric value is cast straight to the enum without a range check.
-                    localProperty.PositioningMeasurementUnit = (int)(PositionAndStyle.POSITION_UNIT)Convert.ToInt32(sValue);
+                    localProperty.PositioningMeasurementUnit = Convert.ToInt32(sValue);
                 }
                 else if (sLine.StartsWith("Orientation="))
                 {
