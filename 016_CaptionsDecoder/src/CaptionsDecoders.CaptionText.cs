@@ -98,18 +98,18 @@ namespace Captions_Decoder
 
             int row = win.Row;
             int count = subtitlePropertyList.Count;
-            int num3 = count - 2;
+            int propertyIndex = count - 2;
             int numRollUpRows = win.NumRollUpRows;
 
             // Walks back through the property list two entries at a time, at most NumRollUpRows
             // steps, and stops before index 1. A "\r\n" entry marks a line break; it is replaced
             // by a copy of the entry before it, moved up one row and reopened at the current frame
             // with no end time. Example: count 9 and 3 rows visits indices 7, 5 and 3.
-            for (int i = numRollUpRows; (i > 0) && (num3 > 1); num3 -= 2)
+            for (int i = numRollUpRows; (i > 0) && (propertyIndex > 1); propertyIndex -= 2)
             {
-                if (subtitlePropertyList[num3].Text == "\r\n")
+                if (subtitlePropertyList[propertyIndex].Text == "\r\n")
                 {
-                    subtitlePropertyList[num3] = new ASTSubtitleProperty(subtitlePropertyList[num3 - 1])
+                    subtitlePropertyList[propertyIndex] = new ASTSubtitleProperty(subtitlePropertyList[propertyIndex - 1])
                     {
                         BeginTime = endTime,
                         EndTime = null,
@@ -132,11 +132,11 @@ namespace Captions_Decoder
                 {
                     this.rolledUpTextBuffer[this.m_iCurrentServiceNumber, win.WindowNumber].Add(subtitleProperty2);
                 }
-                int num5 = this.rolledUpTextBuffer[this.m_iCurrentServiceNumber, win.WindowNumber].Count;
+                int rolledUpCount = this.rolledUpTextBuffer[this.m_iCurrentServiceNumber, win.WindowNumber].Count;
                 // The buffer holds at most NumRollUpRows - 1 lines plus the one just added. When
-                // it overflows, the oldest line is dropped and num5 is reduced to match, so the
+                // it overflows, the oldest line is dropped and rolledUpCount is reduced to match, so the
                 // placement loop below indexes only valid entries.
-                if (num5 > (numRollUpRows - 1))
+                if (rolledUpCount > (numRollUpRows - 1))
                 {
                     if (this.m_bPreProcess)
                     {
@@ -155,7 +155,7 @@ namespace Captions_Decoder
                         }
                     }
                     this.rolledUpTextBuffer[this.m_iCurrentServiceNumber, win.WindowNumber].RemoveAt(0);
-                    num5--;
+                    rolledUpCount--;
                 }
 
                 // Re-stacks the buffered lines from the newest down, moving one row per line.
@@ -164,7 +164,7 @@ namespace Captions_Decoder
                 // row.
                 for (int k = 0; k < (numRollUpRows - 1); k++)
                 {
-                    if (((num5 - 1) - k) >= 0)
+                    if (((rolledUpCount - 1) - k) >= 0)
                     {
                         if (win.AnchorID < 3)
                         {
@@ -174,7 +174,7 @@ namespace Captions_Decoder
                         {
                             row++;
                         }
-                        this.rolledUpTextBuffer[this.m_iCurrentServiceNumber, win.WindowNumber][(num5 - 1) - k].Y = win.CalculateDisplayRowNum(row, win.RowCount);
+                        this.rolledUpTextBuffer[this.m_iCurrentServiceNumber, win.WindowNumber][(rolledUpCount - 1) - k].Y = win.CalculateDisplayRowNum(row, win.RowCount);
                     }
                 }
             }
