@@ -165,7 +165,7 @@ namespace Xceed.Wpf.AvalonDock
 
         internal ContentControl CreateContentView(LayoutContent content)
         {
-            ContentControl view = content is LayoutAnchorable a ? new LayoutAnchorableControl(a) : (ContentControl)new LayoutDocumentControl(content);
+            ContentControl view = content is LayoutAnchorable a ? new LayoutAnchorableControl(a) : new LayoutDocumentControl(content);
             view.SetBinding(ContentControl.ContentProperty, new System.Windows.Data.Binding(nameof(LayoutContent.Content)) { Source = content });
             contentControls.Add(view);
             return view;

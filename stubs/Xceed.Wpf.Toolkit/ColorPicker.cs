@@ -50,7 +50,7 @@ namespace Xceed.Wpf.Toolkit
             if (selecting)
                 return;
             var rect = SelectedItem as Rectangle;
-            SelectedColor = rect == null ? (Color?)null : (Color)rect.Tag;
+            SelectedColor = rect == null ? null : (Color)rect.Tag;
         }
 
         private void OnSelectedColorChanged(Color? oldColor, Color? newColor)

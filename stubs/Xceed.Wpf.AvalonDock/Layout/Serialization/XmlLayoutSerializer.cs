@@ -214,7 +214,7 @@ namespace Xceed.Wpf.AvalonDock.Layout.Serialization
 
         private static LayoutContent ReadContent(XElement x)
         {
-            LayoutContent content = x.Name.LocalName == "LayoutDocument" ? new LayoutDocument() : (LayoutContent)new LayoutAnchorable();
+            LayoutContent content = x.Name.LocalName == "LayoutDocument" ? new LayoutDocument() : new LayoutAnchorable();
             using (var reader = x.CreateReader())
             {
                 reader.MoveToContent();
