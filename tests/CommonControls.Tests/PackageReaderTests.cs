@@ -106,8 +106,8 @@ namespace CommonControls.Tests
             var cpl = data.cplList.Single();
             Assert.Equal("Trailer", cpl.ContentTitle);
             var reel = cpl.SegmentList.Single();
-            var video = (CommonControls.Code.DCP.Datas.Video)reel.videos.Single();
-            var audio = (CommonControls.Code.DCP.Datas.Audio)reel.audios.Single();
+            var video = reel.videos.Single();
+            var audio = reel.audios.Single();
             Assert.Equal(24, video.EditRate);
             Assert.Equal(48, video.Duration);
             Assert.Equal("urn:uuid:key-v", video.KeyId);
