@@ -141,7 +141,7 @@ namespace IrisDBSetup.Tests
         {
             c.Scalar("create table if not exists reset_marker (id int)");
             // In a folder of its own: 004's Manager.UpdateNginxPortNo fails on the config.json that
-            // the fixture's dbsetup saved (its baseDir comes back null), see the report.
+            // the fixture's dbsetup saved (its baseDir comes back null).
             string dir = Directory.CreateDirectory(Tmp("reset")).FullName;
             var r = c.SetupIn(dir, "yes\n", "localhost", Port, ClusterFixture.User, ClusterFixture.Password, "0",
                 ClusterFixture.AdminLogin, "admin-pw", "0", "8080", "8443", Tmp("reset.txt"), "-resetdb");
