@@ -244,20 +244,20 @@ namespace SubtitleConverter
                                 // TTI block n starts at 1024 + n*128. For example, line 3 starts
                                 // at byte 1408. The timecodes are at +5 and +9 and the text is at
                                 // +16, which match the constants above.
-                                long offset = (long)(1024 + convertedStlLine.LineNumber * 128);
+                                long offset = (long)(m_iGSIBlockSize + convertedStlLine.LineNumber * m_iTTIBlockSize);
                                 // A null timecode means the string was missing or could not be
                                 // parsed, and that block's existing timecode is left unchanged.
                                 if (convertedStlLine.StartTimeCode != null)
                                 {
-                                    output.Seek(offset + 5L, SeekOrigin.Begin);
+                                    output.Seek(offset + m_iTCInOffset, SeekOrigin.Begin);
                                     output.Write(convertedStlLine.StartTimeCode, 0, 4);
                                 }
                                 if (convertedStlLine.EndTimeCode != null)
                                 {
-                                    output.Seek(offset + 9L, SeekOrigin.Begin);
+                                    output.Seek(offset + m_iTCOutOffset, SeekOrigin.Begin);
                                     output.Write(convertedStlLine.EndTimeCode, 0, 4);
                                 }
-                                output.Seek(offset + 16L, SeekOrigin.Begin);
+                                output.Seek(offset + m_iTextOffset, SeekOrigin.Begin);
                                 output.Write(convertedStlLine.Text, 0, EBUSTL.MAX_TEXTLEN);
                             }
                             output.Close();
