@@ -150,7 +150,7 @@ namespace IrisDB
                 (workspaceExportOptions.AnnotationDrawings ? "" : " and false") + "\r\n" +
                 "where annotations.project_id in (" + sProjectIDs + ") order by annotations.annotation_id, annotationshapes.shape_id";
 
-            return m_DBConnector.ExecuteSQL_to_DataTable(sSQL, (Dictionary<string, object>)null);
+            return m_DBConnector.ExecuteSQL_to_DataTable(sSQL, null);
         }
 
         public DataTable Messages_InsertMessages(List<MessageDetails> messages)
