@@ -420,11 +420,9 @@ namespace IrisDB
 
         static void ImportMetaDataTemplateUser(ImportedDetails importedDetails, XElement metadataTemplateUser, int iUserID)
         {
-            XElement userElement = metadataTemplateUser;
-
             if (importedDetails.importedUsers.Find(x => x.UserID == iUserID) == null)
             {
-                if (userElement != null)
+                if (metadataTemplateUser != null)
                 {
                     bool bSuperUser = Convert.ToBoolean(metadataTemplateUser.Element("SuperUser").Value);
                     int iStatusID = (int)UserStatus.PENDING;
