@@ -122,10 +122,6 @@ namespace IrisDB
         }
 
         /// <summary>
-        /// This builds a single multi-row insert. The rows returned by "returning message_id" are
-        /// expected in the same order as the input list, so callers can map old IDs to new ones.
-        /// </summary>
-        /// <summary>
         /// The annotations of the given projects, one row per shape (shape columns empty for an
         /// annotation without shapes, or for all when drawings are not exported), ordered by
         /// annotation.
@@ -153,6 +149,10 @@ namespace IrisDB
             return m_DBConnector.ExecuteSQL_to_DataTable(sSQL, null);
         }
 
+        /// <summary>
+        /// This builds a single multi-row insert. The rows returned by "returning message_id" are
+        /// expected in the same order as the input list, so callers can map old IDs to new ones.
+        /// </summary>
         public DataTable Messages_InsertMessages(List<MessageDetails> messages)
         {
             if (messages == null || messages.Count == 0)
