@@ -110,8 +110,6 @@ namespace IrisDB
             return m_DBConnector.ExecuteSQL_to_DataTable(query, (Dictionary<string, object>)null);
         }
 
-        // GeneralMessageDetails: one class with the importer's members, in cPostGresDatabase.Types.cs.
-
         /// <summary>
         /// Builds one multi-row INSERT and returns the generated message_id values, one row per
         /// inserted message. Returns null for a null or empty list.
@@ -412,8 +410,6 @@ namespace IrisDB
 
             return null;
         }
-
-        // GeneralReceivedMessageDetails: in cPostGresDatabase.Types.cs.
 
         /// <summary>
         /// Bulk insert of received entries, built the same way as the message bulk insert. Returns
