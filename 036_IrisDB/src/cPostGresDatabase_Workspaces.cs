@@ -790,18 +790,18 @@ order by workspace_id,users.login
             int count = 0;
             Dictionary<string, object> sqlParameters = new Dictionary<string, object>();
 
-            StringBuilder str = new StringBuilder(@"insert into workspaces 
+            StringBuilder insertSql = new StringBuilder(@"insert into workspaces 
 (name,creation_date,settings,status,creator,metadata_template_id) 
 values ");
 
             foreach (WorkspaceDetails info in workspaces)
             {
-                string param1 = "@Name" + count.ToString();
-                string param2 = "@CreationDate" + count.ToString();
-                string param3 = "@Settings" + count.ToString();
-                string param4 = "@Status" + count.ToString();
-                string param5 = "@Creator" + count.ToString();
-                string param6 = "@MetadataTemplateID" + count.ToString();
+                string nameParam = "@Name" + count.ToString();
+                string creationDateParam = "@CreationDate" + count.ToString();
+                string settingsParam = "@Settings" + count.ToString();
+                string statusParam = "@Status" + count.ToString();
+                string creatorParam = "@Creator" + count.ToString();
+                string metadataTemplateIDParam = "@MetadataTemplateID" + count.ToString();
                 string workspaceName = info.Name;
                 // Names longer than MaxWorkspaceNameLength are cut, not rejected. For example,
                 // with a limit of 50, a 60-character name keeps its first 50 characters.
@@ -809,41 +809,41 @@ values ");
                 {
                     workspaceName = workspaceName.Substring(0, MaxWorkspaceNameLength);
                 }
-                sqlParameters.Add(param1, workspaceName);
-                sqlParameters.Add(param2, info.CreationDate);
-                sqlParameters.Add(param3, info.Settings);
-                sqlParameters.Add(param4, info.Status);
-                sqlParameters.Add(param5, info.NewCreator);
-                sqlParameters.Add(param6, info.NewMetadataTemplateID);
+                sqlParameters.Add(nameParam, workspaceName);
+                sqlParameters.Add(creationDateParam, info.CreationDate);
+                sqlParameters.Add(settingsParam, info.Settings);
+                sqlParameters.Add(statusParam, info.Status);
+                sqlParameters.Add(creatorParam, info.NewCreator);
+                sqlParameters.Add(metadataTemplateIDParam, info.NewMetadataTemplateID);
 
-                StringBuilder str2 = new StringBuilder();
+                StringBuilder rowValues = new StringBuilder();
                 if (count > 0)
                 {
-                    str2.Append(',');
+                    rowValues.Append(',');
                 }
-                str2.Append('(');
-                str2.Append(param1);
-                str2.Append(',');
+                rowValues.Append('(');
+                rowValues.Append(nameParam);
+                rowValues.Append(',');
                 // CreationDate is parsed in SQL with the format 'YYYY-MM-DD HH24:MI:SS', so it
                 // must arrive in exactly that text form.
-                str2.Append("TO_TIMESTAMP(" + param2 + ",'YYYY-MM-DD HH24:MI:SS')");
-                str2.Append(',');
-                str2.Append(param3);
-                str2.Append(',');
-                str2.Append(param4);
-                str2.Append(',');
-                str2.Append(param5);
-                str2.Append(',');
-                str2.Append(param6);
-                str2.Append(')');
+                rowValues.Append("TO_TIMESTAMP(" + creationDateParam + ",'YYYY-MM-DD HH24:MI:SS')");
+                rowValues.Append(',');
+                rowValues.Append(settingsParam);
+                rowValues.Append(',');
+                rowValues.Append(statusParam);
+                rowValues.Append(',');
+                rowValues.Append(creatorParam);
+                rowValues.Append(',');
+                rowValues.Append(metadataTemplateIDParam);
+                rowValues.Append(')');
 
-                str.Append(str2);
+                insertSql.Append(rowValues);
 
                 count++;
             }
 
             // A single multi-row insert. It returns one workspace_id row per inserted workspace.
-            return m_DBConnector.ExecuteSQL_to_DataTable(str.ToString()+@" returning workspace_id",sqlParameters);
+            return m_DBConnector.ExecuteSQL_to_DataTable(insertSql.ToString()+@" returning workspace_id",sqlParameters);
         }
 
         #endregion
