@@ -1219,9 +1219,9 @@ namespace IrisDB
             // First, get the user ids for the users by email
             List<string> lUserEmails = new List<string>();
 
-            int iNumUsers2 = importedDetails.importedUsers.Count;
+            int iNumImportedUsers = importedDetails.importedUsers.Count;
 
-            for (int i = 0; i < iNumUsers2; i++)
+            for (int i = 0; i < iNumImportedUsers; i++)
             {
                 lUserEmails.Add(importedDetails.importedUsers[i].Login.Trim().ToLower());
             }

@@ -124,11 +124,11 @@ namespace IrisDB
         /// </summary>
         private void ResetSpecialUsersPasswords()
         {
-            string sPass1 = Membership.GeneratePassword(15, 2);
-            string sPass2 = Membership.GeneratePassword(15, 2);
+            string sSuperUserPassword = Membership.GeneratePassword(15, 2);
+            string sSystemPassword = Membership.GeneratePassword(15, 2);
             var parameters = new Dictionary<string, Object>();
-            parameters.Add("@pass1", sPass1);
-            parameters.Add("@pass2", sPass2);
+            parameters.Add("@pass1", sSuperUserPassword);
+            parameters.Add("@pass2", sSystemPassword);
 
             m_DBConnector.ExecuteNonQuery("update users set password=md5(@pass1) where login='SuperUser'", parameters);
             m_DBConnector.ExecuteNonQuery("update users set password=md5(@pass2) where login='System'", parameters);
