@@ -119,7 +119,7 @@ namespace IrisWebServerFromDotNetUtil.Code.Annotations
 
                     foreach (var ann in aParams.annotations)
                     {
-                        var result2
+                        var timings
                         = GetAnnotationTimings(
                             ann.frame_number?.ToString(),
                             ann.frame_number_end?.ToString(),
@@ -132,14 +132,14 @@ namespace IrisWebServerFromDotNetUtil.Code.Annotations
                             dropframe == "true"
                         );
 
-                        ann.frame_number     = result2.lFrameNumberStart;
-                        ann.frame_number_end = result2.lFrameNumberEnd;
-                        ann.timecode         = result2.sTimecodeStart;
-                        ann.timecode_end     = result2.sTimecodeEnd;
-                        ann.time             = result2.sTimeStart;
-                        ann.time_end         = result2.sTimeEnd;
+                        ann.frame_number     = timings.lFrameNumberStart;
+                        ann.frame_number_end = timings.lFrameNumberEnd;
+                        ann.timecode         = timings.sTimecodeStart;
+                        ann.timecode_end     = timings.sTimecodeEnd;
+                        ann.time             = timings.sTimeStart;
+                        ann.time_end         = timings.sTimeEnd;
 
-                        ann.position_reference_type = result2.annotationReference;
+                        ann.position_reference_type = timings.annotationReference;
                     }
                 }
                 catch(Exception e)
