@@ -767,7 +767,7 @@ namespace IrisAdminManager
 											}
 										}
 
-										int iExitCode2 = 0;
+										int iExitCode = 0;
 										// Custom archives go through pg_restore, and plain SQL
 										// files through psql. Either way the database is dropped
 										// and recreated empty first, so the restore starts from
@@ -778,7 +778,7 @@ namespace IrisAdminManager
 											await Task.Run(() =>
 											{
 												DropDatabase(true);
-												iExitCode2 = CreateIrisDB(
+												iExitCode = CreateIrisDB(
 												sPGCreateDBPath,
 												cm.credentials.Host,
 												cm.credentials.Port.ToString(),
@@ -786,7 +786,7 @@ namespace IrisAdminManager
 												cm.credentials.Password,
 												sDatabaseName
 												);
-												iExitCode2 = BinaryRestoreDatabase(
+												iExitCode = BinaryRestoreDatabase(
 													this.RestoreSelectedFilePath,
 													sPGRestorePath,
 													cm.credentials.Host,
@@ -804,7 +804,7 @@ namespace IrisAdminManager
 											await Task.Run(() =>
 											{
 												DropDatabase(true); 
-												iExitCode2 = CreateIrisDB(
+												iExitCode = CreateIrisDB(
 												sPGCreateDBPath,
 												cm.credentials.Host,
 												cm.credentials.Port.ToString(),
@@ -813,7 +813,7 @@ namespace IrisAdminManager
 												sDatabaseName
 												);
 											
-												iExitCode2 = TextRestoreDatabase(
+												iExitCode = TextRestoreDatabase(
 													this.RestoreSelectedFilePath,
 													sPGPsqlPath,
 													cm.credentials.Host,
@@ -837,13 +837,13 @@ namespace IrisAdminManager
 										// The busy overlay is cleared before the result box
 										// appears, so the message is not hidden behind it.
 										PerformingAction = new PerformAction();
-										if(iExitCode2 == 0)
+										if(iExitCode == 0)
 										{ 
 											MessageBox.Show(this, "The database was successfully restored from file " + this.RestoreSelectedFilePath, "Restore Completed", MessageBoxButton.OK);
 										}
 										else
 										{
-											MessageBox.Show(this, "Restore failed with exit code " + iExitCode2, "Restore Failed", MessageBoxButton.OK, MessageBoxImage.Error);
+											MessageBox.Show(this, "Restore failed with exit code " + iExitCode, "Restore Failed", MessageBoxButton.OK, MessageBoxImage.Error);
 										}
 										return;
 									}
