@@ -276,13 +276,13 @@ namespace IrisDB
             {
                 // create the super user initially
                 // a. Organisation - add any
-                int id2 = Organisations_InsertOrganisation(iStatusID, string.Empty);
+                int iOrganisationID = Organisations_InsertOrganisation(iStatusID, string.Empty);
 
                 // b. Group - add any for this organisation
-                int id3 = Groups_InsertGroup(iStatusID, id2, string.Empty, 0, 127);
+                int iGroupID = Groups_InsertGroup(iStatusID, iOrganisationID, string.Empty, 0, 127);
 
                 // c. User - add the default user
-                return Users_InsertUserIfNotExists(iStatusID, id3, string.Empty, "SuperUser", "SuperUser", AllPrivileges, true);
+                return Users_InsertUserIfNotExists(iStatusID, iGroupID, string.Empty, "SuperUser", "SuperUser", AllPrivileges, true);
             }
             return -1;
         }
