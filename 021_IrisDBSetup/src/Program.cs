@@ -145,7 +145,7 @@ namespace IrisDBSetup
         /// positions are required. Main works out the rest by scanning, so indices past Password
         /// can shift.
         /// </summary>
-        private enum DBSetupParameterIndex2
+        private enum DBSetupParameterIndexWithoutAdmin
         {
             Action = 0,
             IPAddress,
@@ -374,12 +374,12 @@ namespace IrisDBSetup
                 int requiredCount = 5;
                 if (args.Length < requiredCount)
                     return 1;
-                string sDbHost = args[(int)DBSetupParameterIndex2.IPAddress];
-                string sPortNo = args[(int)DBSetupParameterIndex2.Port];
-                string sDbUsername = args[(int)DBSetupParameterIndex2.Username];
-                string sDBInputPassword = args[(int)DBSetupParameterIndex2.Password];
+                string sDbHost = args[(int)DBSetupParameterIndexWithoutAdmin.IPAddress];
+                string sPortNo = args[(int)DBSetupParameterIndexWithoutAdmin.Port];
+                string sDbUsername = args[(int)DBSetupParameterIndexWithoutAdmin.Username];
+                string sDBInputPassword = args[(int)DBSetupParameterIndexWithoutAdmin.Password];
                 bool sDBIsEncrypted = false;
-                int index = (int)DBSetupParameterIndex2.PasswordIsEncrypted;
+                int index = (int)DBSetupParameterIndexWithoutAdmin.PasswordIsEncrypted;
                 // The encryption flag is optional. It is only consumed when the next argument is
                 // exactly "0" or "1", so index moves forward only in that case.
                 if (index < args.Length)
