@@ -378,7 +378,7 @@ namespace IrisDBSetup
                 string sPortNo = args[(int)DBSetupParameterIndexWithoutAdmin.Port];
                 string sDbUsername = args[(int)DBSetupParameterIndexWithoutAdmin.Username];
                 string sDBInputPassword = args[(int)DBSetupParameterIndexWithoutAdmin.Password];
-                bool sDBIsEncrypted = false;
+                bool bDBIsEncrypted = false;
                 int index = (int)DBSetupParameterIndexWithoutAdmin.PasswordIsEncrypted;
                 // The encryption flag is optional. It is only consumed when the next argument is
                 // exactly "0" or "1", so index moves forward only in that case.
@@ -388,7 +388,7 @@ namespace IrisDBSetup
                     {
                         // The post-increment on index moves the read position past the flag, so
                         // the following fields are read one slot later.
-                        sDBIsEncrypted = args[index++] == "1";
+                        bDBIsEncrypted = args[index++] == "1";
                     }
                 }
                 string sAdminUserName = string.Empty;
@@ -448,7 +448,7 @@ namespace IrisDBSetup
                 string sAdminPassword = string.Empty;
                 try
                 {
-                    sDBPassword = sDBIsEncrypted ? DecryptPassword(sDBInputPassword) : sDBInputPassword;
+                    sDBPassword = bDBIsEncrypted ? DecryptPassword(sDBInputPassword) : sDBInputPassword;
                     // With no admin block the admin password stays empty, and DBSetup then skips
                     // creating the admin user.
                     if (!string.IsNullOrEmpty(sAdminInputPassword))
