@@ -1029,12 +1029,12 @@ namespace IrisDB
                     // projects with 2 of 4 members done and iCurrentPercent 5 gives (0.3 + 0.05) *
                     // 95 + 5 = 38. Because the project counter is already incremented before its
                     // users are written, the value runs one project ahead.
-                    double a = (double)iCurrentProjectNumber / (double)iTotalProjects;
-                    double b = (double)i / (double)iNumProjectUsers * ((double)1 / (double)iTotalProjects);
-                    double iPercent = (b + a);
+                    double dProjectFraction = (double)iCurrentProjectNumber / (double)iTotalProjects;
+                    double dMemberFraction = (double)i / (double)iNumProjectUsers * ((double)1 / (double)iTotalProjects);
+                    double dFractionDone = (dMemberFraction + dProjectFraction);
                     if (displayProgressMethod != null)
                     {
-                        displayProgressMethod.Invoke(((int)(iPercent * (100 - iCurrentPercent))) + iCurrentPercent);
+                        displayProgressMethod.Invoke(((int)(dFractionDone * (100 - iCurrentPercent))) + iCurrentPercent);
                     }
                 }
             }
