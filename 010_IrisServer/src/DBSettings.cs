@@ -56,11 +56,11 @@ namespace IrisServer
                 // A missing file, bad JSON, an empty file (which leaves e null) or a failed
                 // decrypt all fall through to the defaults below.
                 StreamReader sr = new StreamReader(sDBSettingsFilename);
-                var myObject = sr.ReadLine();
+                var sJson = sr.ReadLine();
                 DBSettings e = null;
-                if (myObject != null)
+                if (sJson != null)
                 {
-                    e = JsonConvert.DeserializeObject<DBSettings>(myObject);
+                    e = JsonConvert.DeserializeObject<DBSettings>(sJson);
                 }
                 // Not reached when deserializing throws, so the reader is then left open until
                 // collected.

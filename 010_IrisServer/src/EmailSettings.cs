@@ -66,11 +66,11 @@ namespace IrisServer
         public static EmailSettings ReadSettings()
         {
             StreamReader sr = new StreamReader(sEmailSettingsFilename);
-            var myObject = sr.ReadLine();
+            var sJson = sr.ReadLine();
             EmailSettings e = null;
-            if (myObject != null)
+            if (sJson != null)
             {
-                e = JsonConvert.DeserializeObject<EmailSettings>(myObject);
+                e = JsonConvert.DeserializeObject<EmailSettings>(sJson);
 
             }
             sr.Close();
