@@ -140,21 +140,21 @@ namespace IrisWebServerLibrary
                 return;
             }
 
-            var temp = new Manager();
-            temp.LoadConfigurations();
+            var manager = new Manager();
+            manager.LoadConfigurations();
 
             if (portNo != null)
             {
-                temp.configurations.nginx.portNo = portNo.Value;
+                manager.configurations.nginx.portNo = portNo.Value;
             }
             if (portNoSSL != null)
             {
-                temp.configurations.nginx.portNoSSL = portNoSSL.Value;
+                manager.configurations.nginx.portNoSSL = portNoSSL.Value;
             }
 
-            temp.configurations.ApplyToNginxConf();
+            manager.configurations.ApplyToNginxConf();
 
-            temp.SaveConfigurations();
+            manager.SaveConfigurations();
         }
     }
 }
