@@ -213,7 +213,7 @@ namespace CommonControls.Code.MainPlayer.ApplicationSettings
                 }
             }
             [DefaultValue(16)]
-            [Range(1, 64, ErrorMessage = "Value for {0} must be between {1} and {2}.")]
+            [Range(1, PageSize_Max, ErrorMessage = "Value for {0} must be between {1} and {2}.")]
             public int pageSize
             {
                 get { return this._pageSize; }

@@ -1080,7 +1080,7 @@ namespace CommonControls.Code.MainPlayer.Data
             {
                 // Only channel numbers 0 to 15 are used, matching AUDIO_OUTPUT_CHANNEL_MAX of 16.
                 return from a in this.audioChannels
-                       where a.ChannelNo < 16
+                       where a.ChannelNo < AUDIO_OUTPUT_CHANNEL_MAX
                        select a;
             }
         }

@@ -1126,7 +1126,7 @@ namespace CommonControls.Code.MainPlayer.Data
                 /// The range matches the twelve colour slots in Settings, and the attribute is
                 /// checked only by code that runs validation; the setter itself accepts any value.
                 /// </summary>
-                [Range(1, 12, ErrorMessage = "Value for {0} must be between {1} and {2}.")]
+                [Range(1, COLOR_CODES_COUNT, ErrorMessage = "Value for {0} must be between {1} and {2}.")]
                 [DefaultValue(1)]
                 public int colorCodeValue
                 {
