@@ -18,7 +18,7 @@ namespace IXVELIO.DataTypeHandle
 			// one extra index past the viewport catches a partly shown last row.
 			var firstVisibleItem = (int)vsp.VerticalOffset;
 			var visibleItemCount = (int)vsp.ViewportHeight;
-			for (var index = (int)firstVisibleItem; index <= firstVisibleItem + visibleItemCount + 1; index++)
+			for (var index = firstVisibleItem; index <= firstVisibleItem + visibleItemCount + 1; index++)
 			{
 				if (self.ItemContainerGenerator.ContainerFromIndex(index) is FrameworkElement item)
 				{

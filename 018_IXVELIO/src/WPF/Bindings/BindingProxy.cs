@@ -15,7 +15,7 @@ namespace IXVELIO.WPF.Bindings
 
 		public object Data
 		{
-			get { return (object)GetValue(DataProperty); }
+			get { return GetValue(DataProperty); }
 			set { SetValue(DataProperty, value); }
 		}
 

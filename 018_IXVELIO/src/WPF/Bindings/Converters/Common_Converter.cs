@@ -358,7 +358,7 @@ namespace IXVELIO.WPF.Bindings.Converters
             {
                 get
                 {
-                    return (object)GetValue(valueChangedProperty);
+                    return GetValue(valueChangedProperty);
                 }
                 set
                 {
@@ -695,7 +695,7 @@ namespace IXVELIO.WPF.Bindings.Converters
             int tmpV = System.Convert.ToInt32(value);
             if (tmpV > Max)
             {
-                return string.Format((string)GreaterThanMaxValue, tmpV);
+                return string.Format(GreaterThanMaxValue, tmpV);
             }
             if (tmpV < Min)
             {
