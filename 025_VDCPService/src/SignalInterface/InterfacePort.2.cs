@@ -3,20 +3,20 @@ using System;
 namespace VDCPService.SignalInterface
 {
     /// <summary>
-    /// Serial interface used by the service; AttachEvents is to be called before any reply is sent.
+    /// Sony9PinPort raises serialDataRecieved for each complete incoming frame and serialDataReply
+    /// for each frame it sends.
     /// </summary>
-    public interface InterfacePort : IDisposable
+    interface InterfacePort
     {
         event EventHandler<SerialDataEventArgs> serialDataRecieved;
         event EventHandler<SerialDataEventArgs> serialDataReply;
 
-        void AttachEvents();
-
-        void LoadConfig();
-        void OpenPort();
-        void ClosePort();
-        void FlushBuffer();
-
-        string GetPortName();
+        string  GetPortName();
+        void    AttachEvents();
+        void    LoadConfig();
+        void    SaveConfig();
+        void    FlushBuffer();
+        void    OpenPort();
+        void    ClosePort();
     }
 }

@@ -3,20 +3,20 @@ using System;
 namespace VDCPService.SignalInterface
 {
     /// <summary>
-    /// Sony9PinPort raises serialDataRecieved for each complete incoming frame and serialDataReply
-    /// for each frame it sends.
+    /// Serial interface used by the service; AttachEvents is to be called before any reply is sent.
     /// </summary>
-    interface InterfacePort
+    public interface InterfacePort : IDisposable
     {
         event EventHandler<SerialDataEventArgs> serialDataRecieved;
         event EventHandler<SerialDataEventArgs> serialDataReply;
 
-        string  GetPortName();
-        void    AttachEvents();
-        void    LoadConfig();
-        void    SaveConfig();
-        void    FlushBuffer();
-        void    OpenPort();
-        void    ClosePort();
+        void AttachEvents();
+
+        void LoadConfig();
+        void OpenPort();
+        void ClosePort();
+        void FlushBuffer();
+
+        string GetPortName();
     }
 }

@@ -6,22 +6,17 @@ namespace IrisWebServerFromDotNetUtil.Code.Util
     class StringHelper
     {
         /// <summary>
-        /// Returns the UTF-8 text decoded from Base64, or the input unchanged when it is not valid
-        /// Base64 (including null).
+        /// Treats the input as Base64-encoded UTF-8 when it decodes, else returns it unchanged;
+        /// plain text that happens to be valid Base64 is decoded too.
         /// </summary>
-        public static String GetBase64DecodeStringIfAvailable(String str)
+        public static string GetBase64DecodeStringIfAvailable(string str)
         {
             try
-            {
-                // Plain strings that happen to be valid Base64, such as "abcd", are still decoded,
-                // into bytes that may not be readable UTF-8 text.
-                return System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(str));
-
-            }
-            catch (Exception)
-            {
-
-            }
+			{
+				var stringByte = Convert.FromBase64String(str);
+				return Encoding.UTF8.GetString(stringByte);
+			}
+            catch (Exception) { }
             return str;
         }
     }

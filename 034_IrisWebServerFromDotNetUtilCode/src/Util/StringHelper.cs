@@ -6,17 +6,22 @@ namespace IrisWebServerFromDotNetUtil.Code.Util
     class StringHelper
     {
         /// <summary>
-        /// Treats the input as Base64-encoded UTF-8 when it decodes, else returns it unchanged;
-        /// plain text that happens to be valid Base64 is decoded too.
+        /// Returns the UTF-8 text decoded from Base64, or the input unchanged when it is not valid
+        /// Base64 (including null).
         /// </summary>
-        public static string GetBase64DecodeStringIfAvailable(string str)
+        public static String GetBase64DecodeStringIfAvailable(String str)
         {
             try
-			{
-				var stringByte = Convert.FromBase64String(str);
-				return Encoding.UTF8.GetString(stringByte);
-			}
-            catch (Exception) { }
+            {
+                // Plain strings that happen to be valid Base64, such as "abcd", are still decoded,
+                // into bytes that may not be readable UTF-8 text.
+                return System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(str));
+
+            }
+            catch (Exception)
+            {
+
+            }
             return str;
         }
     }
