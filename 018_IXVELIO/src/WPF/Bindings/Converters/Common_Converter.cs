@@ -776,7 +776,7 @@ namespace IXVELIO.WPF.Bindings.Converters
                     return null;
                 }
                 int? count = 0;
-                foreach (var item in (sourceAsCollectionView as IEnumerable))
+                foreach (var item in sourceAsCollectionView)
                 {
                     if (count == elementIndex)
                     {
