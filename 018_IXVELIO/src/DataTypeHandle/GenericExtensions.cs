@@ -11,9 +11,9 @@ namespace IXVELIO.DataTypeHandle
 		/// </summary>
 		public static T Clamp<T>(this T self, T min, T max)
 		{
-			var self1 = (IComparable)self;
-			if (self1.CompareTo(max) > 0) return max;
-			else if (self1.CompareTo(min) < 0) return min;
+			var comparable = (IComparable)self;
+			if (comparable.CompareTo(max) > 0) return max;
+			else if (comparable.CompareTo(min) < 0) return min;
 			return self;
 		}
 	}

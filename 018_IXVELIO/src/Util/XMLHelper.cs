@@ -15,12 +15,12 @@ namespace IXVELIO.Util
         /// </summary>
         public static String TransformByXSLT(String xml, String xslt, Encoding encoding = null)
         {
-            using (var strReader1 = new StringReader(xslt))
-            using (XmlReader xReader1 = XmlReader.Create(strReader1))
+            using (var stringReader = new StringReader(xslt))
+            using (XmlReader xmlReader = XmlReader.Create(stringReader))
             {
                 //create xslt object passing the transfor object thru a string
                 var transformer = new XslCompiledTransform();
-                transformer.Load(xReader1);
+                transformer.Load(xmlReader);
 
                 return TransformByXSLT(xml, transformer, encoding);
             }
@@ -37,12 +37,12 @@ namespace IXVELIO.Util
                 encoding = Encoding.UTF8;
             }
 
-            using (var strReader1 = new StringReader(xml))
-            using (XmlReader xReader1 = XmlReader.Create(strReader1))
+            using (var stringReader = new StringReader(xml))
+            using (XmlReader xmlReader = XmlReader.Create(stringReader))
             using (var stringWriter = new ExtentedStringWriter(encoding))
             {
                 // Empty argument list: the stylesheet receives no parameters.
-                transform.Transform(xReader1, new XsltArgumentList(), stringWriter);
+                transform.Transform(xmlReader, new XsltArgumentList(), stringWriter);
 
                 return stringWriter.ToString();
             }

@@ -26,8 +26,8 @@ namespace IXVELIO.WPF.Transversing {
                 return fce?.Parent;
             }
 
-            DependencyObject obj1 = System.Windows.Media.VisualTreeHelper.GetParent(obj);
-            return obj1 ?? LogicalTreeHelper.GetParent(obj);
+            DependencyObject visualParent = System.Windows.Media.VisualTreeHelper.GetParent(obj);
+            return visualParent ?? LogicalTreeHelper.GetParent(obj);
         }
 
 

@@ -592,14 +592,14 @@ namespace IXVELIO.WPF.Bindings.Converters
                 {
                     o.displayName = item.Name;
                 }
-                var tmpV = item.GetValue(tmpObject);
-                o.value = tmpV;
+                var propertyValue = item.GetValue(tmpObject);
+                o.value = propertyValue;
 
-                // tmpV may be null here, since the null check comes on the next line. The
+                // propertyValue may be null here, since the null check comes on the next line. The
                 // DescriptionAttribute found on the value, for example an enum member's
                 // description, takes priority over ToString for the display text.
-                mapAttribute = tmpV.GetAttribute<DescriptionAttribute>();
-                o.valueDisplay = mapAttribute == null ? (tmpV == null ? null : tmpV.ToString()) : mapAttribute.Description;
+                mapAttribute = propertyValue.GetAttribute<DescriptionAttribute>();
+                o.valueDisplay = mapAttribute == null ? (propertyValue == null ? null : propertyValue.ToString()) : mapAttribute.Description;
                 o.path = item.Name;
                 // ownerObject must be set before AttachMonitorDependencyObjectPropertyChanged
                 // runs, because the binding it creates resolves through ownerObject and path.
@@ -633,11 +633,11 @@ namespace IXVELIO.WPF.Bindings.Converters
                 {
                     o.displayName = item.Name;
                 }
-                var tmpV = item.GetValue(tmpObject);
-                o.value = tmpV;
+                var propertyValue = item.GetValue(tmpObject);
+                o.value = propertyValue;
 
-                mapAttribute = tmpV.GetAttribute<DescriptionAttribute>();
-                o.valueDisplay = mapAttribute == null ? (tmpV == null ? null : tmpV.ToString()) : mapAttribute.Description;
+                mapAttribute = propertyValue.GetAttribute<DescriptionAttribute>();
+                o.valueDisplay = mapAttribute == null ? (propertyValue == null ? null : propertyValue.ToString()) : mapAttribute.Description;
                 o.path = item.Name;
                 o.ownerObject = value;
                 ObjectDisplayCollection_FromObjectConverter.AttachMonitorDependencyObjectPropertyChanged(o);
@@ -692,16 +692,16 @@ namespace IXVELIO.WPF.Bindings.Converters
         {
             // Max is checked before Min, so if Min is greater than Max a value above Max always
             // uses GreaterThanMaxValue. Each format receives the integer as {0}.
-            int tmpV = System.Convert.ToInt32(value);
-            if (tmpV > Max)
+            int number = System.Convert.ToInt32(value);
+            if (number > Max)
             {
-                return string.Format(GreaterThanMaxValue, tmpV);
+                return string.Format(GreaterThanMaxValue, number);
             }
-            if (tmpV < Min)
+            if (number < Min)
             {
-                return string.Format(LessThanMinValue.ToString(), tmpV);
+                return string.Format(LessThanMinValue.ToString(), number);
             }
-            return string.Format(ValueStringFormat.ToString(), tmpV);
+            return string.Format(ValueStringFormat.ToString(), number);
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
