@@ -52,14 +52,14 @@ namespace IXVELIO.DataTypeHandle
         {
             Type type = value.GetType();
             object result = value;
-            var twig = new _Value(append, type);
-            if (twig.Signed.HasValue)
+            var widenedAppend = new _Value(append, type);
+            if (widenedAppend.Signed.HasValue)
             {
-                result = Convert.ToInt64(value) | twig.Signed.Value;
+                result = Convert.ToInt64(value) | widenedAppend.Signed.Value;
             }
-            else if (twig.Unsigned.HasValue)
+            else if (widenedAppend.Unsigned.HasValue)
             {
-                result = Convert.ToUInt64(value) | twig.Unsigned.Value;
+                result = Convert.ToUInt64(value) | widenedAppend.Unsigned.Value;
             }
 
             // Enum.Parse accepts a numeric string, so combined values with no named member still

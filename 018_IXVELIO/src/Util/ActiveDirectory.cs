@@ -669,8 +669,8 @@ namespace IXVELIO.Util
 
                 // The bind uses loginAsUser's credentials when given, while the user searched for
                 // is still sUsername.
-                string sGirlsLoginPassword = sPassword;
-                string sGirlsLogin = sUsername;
+                string sBindPassword = sPassword;
+                string sBindLogin = sUsername;
                 if(loginAsUser != null)
                 {
                     if (loginAsUser.sUsername != null)
@@ -679,15 +679,15 @@ namespace IXVELIO.Util
                         {
                             bNoAt = true;
                         }
-                        sGirlsLogin = loginAsUser.sUsername;
-                        sGirlsLoginPassword = loginAsUser.sPassword;
+                        sBindLogin = loginAsUser.sUsername;
+                        sBindPassword = loginAsUser.sPassword;
                     }
                 }
                 if (!bNoAt)
                 {
-                    if (sGirlsLogin.Contains("\\"))
+                    if (sBindLogin.Contains("\\"))
                     {
-                        sGirlsLogin = sGirlsLogin.Substring(sGirlsLogin.IndexOf("\\") + 1);
+                        sBindLogin = sBindLogin.Substring(sBindLogin.IndexOf("\\") + 1);
                     }
                 }
                 string sNewUsername = sUsername;
@@ -706,14 +706,14 @@ namespace IXVELIO.Util
 
                 if (logger != null)
                 {
-                    LogData(logger, "ActiveDirectory component - Looking up user " + sGirlsLogin + " in LDAP server", Logger.LogState.INFO);
+                    LogData(logger, "ActiveDirectory component - Looking up user " + sBindLogin + " in LDAP server", Logger.LogState.INFO);
                 }
-                DirectoryEntry dentry = GetInitDirectoryEntry(sServerIP, iPort, bUseSSL, sGirlsLogin, sGirlsLoginPassword);
+                DirectoryEntry dentry = GetInitDirectoryEntry(sServerIP, iPort, bUseSSL, sBindLogin, sBindPassword);
                 if (dentry != null)
                 {
                     if (logger != null)
                     {
-                        LogData(logger, "ActiveDirectory component - Found user " + sGirlsLogin + " in LDAP server", Logger.LogState.INFO);
+                        LogData(logger, "ActiveDirectory component - Found user " + sBindLogin + " in LDAP server", Logger.LogState.INFO);
                     }
                     DirectorySearcher searcher;
 
@@ -737,10 +737,10 @@ namespace IXVELIO.Util
                     SearchResult userResult = searcher.FindOne();
                     if (userResult != null)
                     {
-                        LogData(logger, "Looking for user " + sGirlsLogin + " in path " + userResult.Path, Logger.LogState.INFO);
+                        LogData(logger, "Looking for user " + sBindLogin + " in path " + userResult.Path, Logger.LogState.INFO);
                         // The found user is re-bound with the same credentials used to search, so
                         // its attributes are read under that account's rights.
-                        DirectoryEntry user = new DirectoryEntry(userResult.Path, sGirlsLogin, sGirlsLoginPassword);
+                        DirectoryEntry user = new DirectoryEntry(userResult.Path, sBindLogin, sBindPassword);
                         if (user == null)
                         {
                             LogData(logger, "Did not find user in DirectoryEntry", Logger.LogState.INFO);

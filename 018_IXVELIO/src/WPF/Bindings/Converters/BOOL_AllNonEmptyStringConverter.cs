@@ -91,8 +91,8 @@ namespace IXVELIO.WPF.Bindings.Converters
         { 
             // The result holds one element per space-separated part and is not matched to
             // targetTypes.
-            var blockhieghts = ((string)value).Split(' ');
-            return blockhieghts;
+            var parts = ((string)value).Split(' ');
+            return parts;
         }
     }
 }

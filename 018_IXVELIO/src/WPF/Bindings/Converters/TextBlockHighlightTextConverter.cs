@@ -429,7 +429,7 @@ namespace IXVELIO.WPF.Bindings.Converters
                         // The old runs are cleared first, so repeated conversions do not pile up.
                         targetTextBlock.Inlines.Clear();
 
-                        string stb = values[2] as string;      // this is BindTextToFill
+                        string sTextToFill = values[2] as string;      // this is BindTextToFill
                         string sWhatTomatch = values[3] as string;  // this is BindMatchTextTo
                         List<BackgroundProperties> backgroundlist = null;
 
@@ -452,7 +452,7 @@ namespace IXVELIO.WPF.Bindings.Converters
                         // The numbering of matches starts at 1 in each conversion.
                         int iMatches = 0;
 
-                        BuildText(targetTextBlock.Inlines, stb, sWhatTomatch, backgroundlist, iMatchNumber, ref iMatches);
+                        BuildText(targetTextBlock.Inlines, sTextToFill, sWhatTomatch, backgroundlist, iMatchNumber, ref iMatches);
                     }
                 }
             }
