@@ -51,8 +51,8 @@ namespace IrisQCManagerWebAPI
             // Written last so it overwrites any caller-supplied "method" key.
             parameters["method"] = method;
 
-            var respones = base.MakeRequest(parameters);
-            return PrepareAPIResponse(respones);
+            var response = base.MakeRequest(parameters);
+            return PrepareAPIResponse(response);
         }
 
 
