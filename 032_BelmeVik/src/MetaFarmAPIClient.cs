@@ -223,7 +223,7 @@ namespace BelmeVik
         public string project { get; set; }
     }
 
-    public class Data2
+    public class MetaFarmHarvestData
     {
         public Options options { get; set; }
         public string type { get; set; }
@@ -231,7 +231,7 @@ namespace BelmeVik
 
     public class MetaFarmHarvestResult
     {
-        public Data2 data { get; set; }
+        public MetaFarmHarvestData data { get; set; }
         public string id { get; set; }
         public string started { get; set; }
         public string state { get; set; }
