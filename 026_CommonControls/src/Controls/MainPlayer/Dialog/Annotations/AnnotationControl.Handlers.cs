@@ -893,10 +893,10 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
                     if (changes.addedNodes.Count > 0 || changes.deletedNodes.Count > 0 || changes.changedNodes.Count > 0)
                     {
                         originalWorkspaces = results.workspaces;
-                        Application.Current.Dispatcher.BeginInvoke(() =>
+                        Application.Current.Dispatcher.BeginInvoke((Action)(() =>
                         {
                             axPlayerController.annotations.OnSyncedIATree(new CommonControls.Code.MainPlayer.Data.Annotations.SyncedIAWorkspacesEventArgs() { workspaceChanges = changes });
-                        });
+                        }));
                     }
                 }
                 catch (Exception)

@@ -362,10 +362,10 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
                 }
                 catch (Exception ex)
                 {
-                    Application.Current.Dispatcher.Invoke(() =>
+                    Application.Current.Dispatcher.Invoke((Action)(() =>
                     {
                         Database.cPostGresDatabase.LogError(ex);
-                    });
+                    }));
 
                     this.axPlayerController.annotations.CurrentConnectionOpen = false;
                     return;

@@ -98,11 +98,11 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
               db.ProjectMembers_UpdateProjectMemberMetadataAndProjectDescription(process.ProjNode.ID, user.ID, thumbnail, metadata,
                 CommonControls.Code.MainPlayer.Data.Annotations.GenerateShortAssetMetadata(process.FileProperties), process.FileProperties);
               var node = process.ProjNode;
-              Application.Current.Dispatcher.BeginInvoke(() =>
+              Application.Current.Dispatcher.BeginInvoke((Action)(() =>
               {
                 node.imgSource = IXVELIO.Util.ImageHelper.GetBitmapFromByteArray(thumbnail);
                 m_thumbnailsToRefresh.Remove(node);
-              });
+              }));
               if (process.tempDirectory != null)
                 Directory.Delete(process.tempDirectory, true);
             }
