@@ -552,6 +552,10 @@ namespace CommonControls.Controls.MainPlayer.DorsaDexFarm
 
 			if (!Config.FileDialogFilters.IS_SUPPORTED_OPENABLE_FILES(path))
 			{
+				if (MessageBox.Show(string.Format(CommonControls.resources.Strings.ReallyOpenFileAfterDownload, path), CommonControls.resources.Strings.ReallyOpenFile, MessageBoxButton.YesNo, MessageBoxImage.Question) != MessageBoxResult.Yes)
+				{
+					return false;
+				}
 				try
 				{
 					System.Diagnostics.Process.Start(path);

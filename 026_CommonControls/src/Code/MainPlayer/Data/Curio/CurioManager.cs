@@ -438,7 +438,7 @@ namespace CommonControls.Code.MainPlayer.Data.Curio
                 try
                 {
                     request = (HttpWebRequest)WebRequest.Create(System.IO.Path.Combine(url, "login").Replace("\\", "/"));
-                    request.ServerCertificateValidationCallback = new RemoteCertificateValidationCallback((a, b, c, d) => { return true; });
+                    request.ServerCertificateValidationCallback = new RemoteCertificateValidationCallback((a, b, c, d) => { return d == SslPolicyErrors.None; });
                     request.Method = "GET";
                     request.AllowAutoRedirect = false;
 
@@ -486,7 +486,7 @@ namespace CommonControls.Code.MainPlayer.Data.Curio
                 try
                 {
                     request = (HttpWebRequest)WebRequest.Create(System.IO.Path.Combine(url, location_1.TrimStart(new char[] { '/', '\\' })).Replace("\\", "/"));
-                    request.ServerCertificateValidationCallback = new RemoteCertificateValidationCallback((a, b, c, d) => { return true; });
+                    request.ServerCertificateValidationCallback = new RemoteCertificateValidationCallback((a, b, c, d) => { return d == SslPolicyErrors.None; });
                     request.Method = "POST";
                     request.ContentType = "application/x-www-form-urlencoded";
                     request.Headers.Add(HttpRequestHeader.Cookie, "gm_oauth_state=" + state);
@@ -524,7 +524,7 @@ namespace CommonControls.Code.MainPlayer.Data.Curio
                 try
                 {
                     request = (HttpWebRequest)WebRequest.Create(System.IO.Path.Combine(url, location_2.TrimStart(new char[] { '/', '\\' })).Replace("\\", "/"));
-                    request.ServerCertificateValidationCallback = new RemoteCertificateValidationCallback((a, b, c, d) => { return true; });
+                    request.ServerCertificateValidationCallback = new RemoteCertificateValidationCallback((a, b, c, d) => { return d == SslPolicyErrors.None; });
                     request.Method = "GET";
                     request.Headers.Add(HttpRequestHeader.Cookie, "gm_oauth_state=" + state);
                     request.AllowAutoRedirect = false;

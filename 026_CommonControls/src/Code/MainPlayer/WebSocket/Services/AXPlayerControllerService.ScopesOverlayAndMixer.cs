@@ -391,7 +391,7 @@ namespace CommonControls.Code.MainPlayer.WebSocket.Services
             {
                 try
                 {
-                    if (System.IO.File.Exists(sFilename))
+                    if (axPlayerController.subtitles != null && axPlayerController.subtitles.IsInTempDirList(sFilename) && System.IO.File.Exists(sFilename))
                     {
                         image = FileUtil.GetBytesFromFile(sFilename, false);
                     }
