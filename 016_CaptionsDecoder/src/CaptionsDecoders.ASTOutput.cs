@@ -524,7 +524,7 @@ namespace Captions_Decoder
                 // Unlike 708, 608 written data is handled all here when EndTime becomes available itself since it is written 
                 // in a buffer of 128 (see above). XDS data can be simply written here when EndTime is available as this 
                 // one won't ever fill up
-                if ((i608CC & m_i608MaxCols) != 0)
+                if ((i608CC & 0x20) != 0)
                 {
                     // Each XDS packet is written twice in total. First it is written with an open
                     // end of "-1". It is written again with the previous packet's closed timing
