@@ -5,7 +5,7 @@ using System.IO;
 namespace IrisServer
 {
     /// <summary>
-    /// Whole object, password included, is written as one JSON line, unencrypted.
+    /// Whole object is written as one JSON line, the password encrypted as in db.json.
     /// </summary>
     public class EmailSettings
     {
@@ -53,8 +53,10 @@ namespace IrisServer
         {
             // Creates the folder first so the first save does not fail on a fresh install.
             Directory.CreateDirectory(Path.GetDirectoryName(sEmailSettingsFilename));
+            EmailSettings saved = (EmailSettings)this.MemberwiseClone();
+            saved.Password = new IXVELIO.Security.Cryptography.StringCrypt().Encrypt(this.Password);
             StreamWriter sw = new StreamWriter(sEmailSettingsFilename, false);
-            sw.WriteLine(JsonConvert.SerializeObject(this));
+            sw.WriteLine(JsonConvert.SerializeObject(saved));
             sw.Close();
         }
 
@@ -71,6 +73,9 @@ namespace IrisServer
             if (sJson != null)
             {
                 e = JsonConvert.DeserializeObject<EmailSettings>(sJson);
+                // A file saved before the password was encrypted holds it as plain text, which
+                // does not decrypt and is kept as it is.
+                e.Password = new IXVELIO.Security.Cryptography.StringCrypt().Decrypt(e.Password) ?? e.Password;
 
             }
             sr.Close();

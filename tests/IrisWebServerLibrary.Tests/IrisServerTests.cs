@@ -46,6 +46,18 @@ namespace IrisWebServerLibrary.Tests
         }
 
         [Fact]
+        public void EmailSettingsWritesThePasswordEncryptedAndStillReadsAPlainOne()
+        {
+            new EmailSettings("qc@example.com", "QC", "mailer", "mail-pw", "127.0.0.1", 2525, EmailSettings.eEncryption.TLS).WriteSettings();
+            Assert.DoesNotContain("mail-pw", File.ReadAllText(EmailSettings.sEmailSettingsFilename));
+            Assert.Equal("mail-pw", EmailSettings.ReadSettings().Password);
+
+            // A file saved before the password was encrypted.
+            File.WriteAllText(EmailSettings.sEmailSettingsFilename, "{\"Username\":\"mailer\",\"Password\":\"old-pw\",\"Port\":25}");
+            Assert.Equal("old-pw", EmailSettings.ReadSettings().Password);
+        }
+
+        [Fact]
         public void FtpSettingsAreEncryptedAndDecrypted()
         {
             string encrypted = FTPSettings.EncryptFTPSettings("ftp.example.com", "21", "ftpuser", "ftp-pw", true);
