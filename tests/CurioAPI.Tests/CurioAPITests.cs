@@ -396,6 +396,21 @@ namespace CurioAPI.Tests
         }
 
         [Fact]
+        public void UserIsUpdatedWithPutAndPatchedAtItsAddress()
+        {
+            using (var server = Serve("PUT /api/data/users/u1", "{}", "PATCH /api/data/users/u1", "{}"))
+            {
+                var web = Client(server).webRequests;
+                new UserAPI().UpdateUser(web, "u1", new UpdateUser { first_name = "Ann", enabled = true });
+                new UserAPI().PatchUser(web, "u1", new PatchUser { last_name = "Lee" });
+
+                Assert.Equal("Ann", (string)Body(server, 0)["first_name"]);
+                Assert.Equal("Lee", (string)Body(server, 1)["last_name"]);
+                Assert.Equal(new[] { "PUT /api/data/users/u1", "PATCH /api/data/users/u1" }, server.Requests.Select(r => r.Method + " " + r.Path));
+            }
+        }
+
+        [Fact]
         public void UserLookupKeepsThePlusOfAnEmail()
         {
             using (var server = Serve("GET /api/data/users?email=ann%2Bqc%40x.org", "{\"id\":\"u3\",\"first_name\":\"Ann QC\"}"))

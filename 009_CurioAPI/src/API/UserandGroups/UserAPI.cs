@@ -68,20 +68,17 @@ namespace CurioAPI.API.UserandGroups
             return webRequest.Post(resultant, rsAddress);
         }
 
-        public string UpdateUser(HTTPWebRequests webRequest, UpdateUser data)
+        public string UpdateUser(HTTPWebRequests webRequest, string sID, UpdateUser data)
         {
-            string rsAddress = String.Format(m_sPutandPatchUserRequestString);
+            string rsAddress = String.Format(m_sPutandPatchUserRequestString, sID);
             var resultant = JsonConvert.SerializeObject(data);
-            return webRequest.Post(resultant, rsAddress);
+            return webRequest.Put(resultant, rsAddress);
         }
 
 
-        /// <summary>
-        /// String.Format inserts patchData.ToString() into {0}.
-        /// </summary>
-        public string PatchUser(HTTPWebRequests webRequest, PatchUser patchData)
+        public string PatchUser(HTTPWebRequests webRequest, string sID, PatchUser patchData)
         {
-            string rsAddress = String.Format(m_sPutandPatchUserRequestString, patchData);
+            string rsAddress = String.Format(m_sPutandPatchUserRequestString, sID);
             var resultant = JsonConvert.SerializeObject(patchData);
             return webRequest.Patch(resultant, rsAddress);
         }
