@@ -109,22 +109,27 @@ namespace SubtitleConverter
                     /* 
                      * List of accents and encodings taken from https://tech.ebu.ch/docs/tech/tech3264.pdf
                      */
-                    sSubtitleText = ReplaceSpecialCharactersWithTwoByteEncoding(sSubtitleText, ASCIIEncode.GetString(new byte[] { 0xC1 }), "ÀÈÌÒÙàèìòù", "AEIOUaeiou");
+                    sSubtitleText = ReplaceSpecialCharactersWithTwoByteEncoding(sSubtitleText, "\uE0C1", "ÀÈÌÒÙàèìòù", "AEIOUaeiou");
                     // Each accented letter becomes a prefix byte followed by its base letter. For
                     // example, "é" becomes the 0xC2 prefix and then "e". The two strings in each
-                    // call must line up position by position.
-                    sSubtitleText = ReplaceSpecialCharactersWithTwoByteEncoding(sSubtitleText, ASCIIEncode.GetString(new byte[] { 0xC2 }), "ÁĆÉÍĹŃÓŔŚÚÝŹáćéģíĺńóŕśúýź", "ACEILNORSUYZacegilnorsuyz");
-                    sSubtitleText = ReplaceSpecialCharactersWithTwoByteEncoding(sSubtitleText, ASCIIEncode.GetString(new byte[] { 0xC3 }), "ÂĈÊĜĤÎĴÔŜÛŴŶâĉêĝĥîĵôŝûŵŷ", "ACEGHIJOSUWYaceghijosuwy");
-                    sSubtitleText = ReplaceSpecialCharactersWithTwoByteEncoding(sSubtitleText, ASCIIEncode.GetString(new byte[] { 0xC4 }), "ÃĨÑÕŨãĩñõũ", "AINOUainou");
-                    sSubtitleText = ReplaceSpecialCharactersWithTwoByteEncoding(sSubtitleText, ASCIIEncode.GetString(new byte[] { 0xC5 }), "ĀĒĪŌŪāēīōū", "AEIOUaeiou");
-                    sSubtitleText = ReplaceSpecialCharactersWithTwoByteEncoding(sSubtitleText, ASCIIEncode.GetString(new byte[] { 0xC6 }), "ĂĞŬăğŭ", "AGUagu");
-                    sSubtitleText = ReplaceSpecialCharactersWithTwoByteEncoding(sSubtitleText, ASCIIEncode.GetString(new byte[] { 0xC7 }), "ĊĖĠİŻċėġıż", "CEGIZcegiz");
-                    sSubtitleText = ReplaceSpecialCharactersWithTwoByteEncoding(sSubtitleText, ASCIIEncode.GetString(new byte[] { 0xC8 }), "ÄËÏÖÜŸäëïöüÿ", "AEIOUYaeiouy");
-                    sSubtitleText = ReplaceSpecialCharactersWithTwoByteEncoding(sSubtitleText, ASCIIEncode.GetString(new byte[] { 0xCA }), "ÅŮåů", "AUau");
-                    sSubtitleText = ReplaceSpecialCharactersWithTwoByteEncoding(sSubtitleText, ASCIIEncode.GetString(new byte[] { 0xCB }), "ÇĢĶĻŅŖŞŢçķļņŗşţ", "CGKLNRSTcklnrst");
-                    sSubtitleText = ReplaceSpecialCharactersWithTwoByteEncoding(sSubtitleText, ASCIIEncode.GetString(new byte[] { 0xCD }), "ŐŰőű", "OUou");
-                    sSubtitleText = ReplaceSpecialCharactersWithTwoByteEncoding(sSubtitleText, ASCIIEncode.GetString(new byte[] { 0xCE }), "ĄĘĮŲąęįų", "AEIUaeiu");
-                    sSubtitleText = ReplaceSpecialCharactersWithTwoByteEncoding(sSubtitleText, ASCIIEncode.GetString(new byte[] { 0xCF }), "ČĎĚĽŇŘŠŤŽčďěľňřšťž", "CDELNRSTZcdelnrstz");
+                    // call must line up position by position. The passes insert a stand-in for
+                    // each prefix (U+E0C2 for 0xC2) and the stand-ins become the prefixes only
+                    // after the last pass: in the code page a prefix byte is itself an accented
+                    // letter ("Â" for 0xC2) that a later pass would replace again.
+                    sSubtitleText = ReplaceSpecialCharactersWithTwoByteEncoding(sSubtitleText, "\uE0C2", "ÁĆÉÍĹŃÓŔŚÚÝŹáćéģíĺńóŕśúýź", "ACEILNORSUYZacegilnorsuyz");
+                    sSubtitleText = ReplaceSpecialCharactersWithTwoByteEncoding(sSubtitleText, "\uE0C3", "ÂĈÊĜĤÎĴÔŜÛŴŶâĉêĝĥîĵôŝûŵŷ", "ACEGHIJOSUWYaceghijosuwy");
+                    sSubtitleText = ReplaceSpecialCharactersWithTwoByteEncoding(sSubtitleText, "\uE0C4", "ÃĨÑÕŨãĩñõũ", "AINOUainou");
+                    sSubtitleText = ReplaceSpecialCharactersWithTwoByteEncoding(sSubtitleText, "\uE0C5", "ĀĒĪŌŪāēīōū", "AEIOUaeiou");
+                    sSubtitleText = ReplaceSpecialCharactersWithTwoByteEncoding(sSubtitleText, "\uE0C6", "ĂĞŬăğŭ", "AGUagu");
+                    sSubtitleText = ReplaceSpecialCharactersWithTwoByteEncoding(sSubtitleText, "\uE0C7", "ĊĖĠİŻċėġıż", "CEGIZcegiz");
+                    sSubtitleText = ReplaceSpecialCharactersWithTwoByteEncoding(sSubtitleText, "\uE0C8", "ÄËÏÖÜŸäëïöüÿ", "AEIOUYaeiouy");
+                    sSubtitleText = ReplaceSpecialCharactersWithTwoByteEncoding(sSubtitleText, "\uE0CA", "ÅŮåů", "AUau");
+                    sSubtitleText = ReplaceSpecialCharactersWithTwoByteEncoding(sSubtitleText, "\uE0CB", "ÇĢĶĻŅŖŞŢçķļņŗşţ", "CGKLNRSTcklnrst");
+                    sSubtitleText = ReplaceSpecialCharactersWithTwoByteEncoding(sSubtitleText, "\uE0CD", "ŐŰőű", "OUou");
+                    sSubtitleText = ReplaceSpecialCharactersWithTwoByteEncoding(sSubtitleText, "\uE0CE", "ĄĘĮŲąęįų", "AEIUaeiu");
+                    sSubtitleText = ReplaceSpecialCharactersWithTwoByteEncoding(sSubtitleText, "\uE0CF", "ČĎĚĽŇŘŠŤŽčďěľňřšťž", "CDELNRSTZcdelnrstz");
+                    for (int prefix = 0xC1; prefix <= 0xCF; ++prefix)
+                        sSubtitleText = sSubtitleText.Replace(((char)(0xE000 + prefix)).ToString(), ASCIIEncode.GetString(new byte[] { (byte)prefix }));
 
                     byte[] sSubtitleByteData = ASCIIEncode.GetBytes(sSubtitleText);
 

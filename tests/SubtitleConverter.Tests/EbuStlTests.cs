@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using Dorvorio.SubtitleEdit.Logic;
 using Xunit;
@@ -48,6 +49,33 @@ namespace SubtitleConverter.Tests
                              bytes.Skip(1024 + 16).Take(11));
                 Assert.Equal(new byte[] { 10, 0, 5, 0, 10, 0, 6, 12 }, bytes.Skip(1152 + 5).Take(8));
                 Assert.Equal(Encoding.ASCII.GetBytes("Second"), bytes.Skip(1152 + 16).Take(6));
+            }
+        }
+
+        [Fact]
+        public void AccentedLettersGetOnePrefixEachOnAWesternCodePage()
+        {
+            // The writer encodes with Encoding.Default, which on a Western Windows machine is 1252.
+            FieldInfo defaultEncoding = typeof(Encoding).GetField("defaultEncoding", BindingFlags.NonPublic | BindingFlags.Static);
+            Encoding was = Encoding.Default;
+            defaultEncoding.SetValue(null, Encoding.GetEncoding(1252));
+            try
+            {
+                using (var dir = new TempFolder())
+                {
+                    string file = dir.File("a.stl");
+                    File.WriteAllBytes(file, StlFile());
+                    Subtitle s = new Subtitle();
+                    s.Paragraphs.Add(Line("10:00:01:00", "10:00:02:00", "Café à"));
+
+                    Assert.True(new EBUSTL(file).UpdateSubtitles(s));
+                    Assert.Equal(new byte[] { (byte)'C', (byte)'a', (byte)'f', 0xC2, (byte)'e', (byte)' ', 0xC1, (byte)'a', 0x8F },
+                                 File.ReadAllBytes(file).Skip(1024 + 16).Take(9));
+                }
+            }
+            finally
+            {
+                defaultEncoding.SetValue(null, was);
             }
         }
 
