@@ -121,7 +121,7 @@ namespace IXVELIO.Object
                                 {
                                     Value = enumerator.Current,
                                     ParentType = LoopThroughObjectPropertiesEntry.EntryParentType.Array,
-                                    Parent = enumerator,
+                                    Parent = obj,
                                     ParentInfo_ForArray = new LoopThroughObjectPropertiesEntry.ParentInfo_WhenParentTypeIsArray
                                     {
                                         ItemIndex = itemIndex,
