@@ -1,6 +1,11 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using IXVELIO.ProgramPattern.Tasks;
+using IXVELIO.Util;
 using Xunit;
 
 namespace IXVELIO.Tests
@@ -58,6 +63,26 @@ namespace IXVELIO.Tests
 
             Assert.Equal(TaskResult.Status.CANCEL, (await running).status);
             Assert.Null(slow.lastResult);
+        }
+
+        [Fact]
+        public void ChildProcessSearchEndsWhenReusedIdsNameEachOtherAsParent()
+        {
+            var infoType = typeof(ProcessHelper).GetNestedType("ChildProcessInfo", BindingFlags.NonPublic);
+            var snapshot = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(infoType));
+            foreach (var (id, parentId) in new[] { (20, 10), (10, 20) })
+            {
+                object info = Activator.CreateInstance(infoType);
+                infoType.GetField("processID").SetValue(info, id);
+                infoType.GetField("parentProcessID").SetValue(info, parentId);
+                snapshot.Add(info);
+            }
+            var ids = new List<int>();
+
+            typeof(ProcessHelper).GetMethod("_GetChildProcessIDs", BindingFlags.NonPublic | BindingFlags.Static)
+                .Invoke(null, new object[] { 10, snapshot, ids });
+
+            Assert.Equal(new[] { 20, 10 }, ids);
         }
     }
 }

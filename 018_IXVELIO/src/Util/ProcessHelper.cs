@@ -368,9 +368,10 @@ namespace IXVELIO.Util
 
             foreach (ChildProcessInfo childProcessInfo in allChildProcess)
             {
-                // A process listing itself as its own parent would recurse without end; ids reused
-                // by the system can also link unrelated processes.
-                if (childProcessInfo.parentProcessID == processID)
+                // Ids already collected are skipped: a process listing itself as its own parent, or reused
+                // ids naming each other as parent, would otherwise recurse without end. Ids reused by the
+                // system can still link unrelated processes.
+                if (childProcessInfo.parentProcessID == processID && !childProcessIDs.Contains(childProcessInfo.processID))
                 {
                     int iChildProcessID = childProcessInfo.processID;
 
