@@ -757,7 +757,7 @@ namespace IXVELIO.WPF.Bindings.Converters
 
             if (sourceAsList != null)
             {
-                if (elementIndex >= sourceAsList.Count)
+                if (elementIndex < 0 || elementIndex >= sourceAsList.Count)
                 {
                     return null;
                 }
