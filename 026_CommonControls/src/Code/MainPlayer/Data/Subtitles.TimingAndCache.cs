@@ -719,8 +719,7 @@ namespace CommonControls.Code.MainPlayer.Data
         // True when the file lies inside one of this load's subtitle temp folders.
         public bool IsInTempDirList(string sFilename)
         {
-            string sFullPath = System.IO.Path.GetFullPath(sFilename);
-            return tempLocationList.Any(item => item != null && sFullPath.StartsWith(System.IO.Path.GetFullPath(item).TrimEnd('\\', '/') + System.IO.Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase));
+            return tempLocationList.Any(item => item != null && Controls.MainPlayer.QCResult.QCResultDialog.IsPathInsideFolder(sFilename, item));
         }
 
         public void RemoveTempFiles()

@@ -181,7 +181,7 @@ namespace CommonControls.Controls.MainPlayer.QCResult
         /// such as "C:\tmp2" does not match the root "C:\tmp". The comparison ignores case, and any
         /// path that fails to resolve counts as outside.
         /// </summary>
-        private static bool IsPathInsideFolder(string path, string folder)
+        internal static bool IsPathInsideFolder(string path, string folder)
         {
             try
             {
