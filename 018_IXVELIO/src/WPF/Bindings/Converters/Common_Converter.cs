@@ -822,9 +822,8 @@ namespace IXVELIO.WPF.Bindings.Converters
             if (enumString == null)
                 return DependencyProperty.UnsetValue;
 
-            // Checking the box selects the named member. This also runs when the box is unchecked,
-            // so the same member is returned in that case too.
-            return Enum.Parse(targetType, enumString);
+            // Checking the box selects the named member. Unchecking leaves the source unchanged.
+            return value != null && value.Equals(true) ? Enum.Parse(targetType, enumString) : Binding.DoNothing;
         }
     }
 
