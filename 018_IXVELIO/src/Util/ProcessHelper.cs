@@ -272,9 +272,17 @@ namespace IXVELIO.Util
             }
 
             // An exited process has no module to read.
-            if (p.HasExited)
+            try
             {
-                // No need to get the process's filepath if it has already exited.
+                if (p.HasExited)
+                {
+                    // No need to get the process's filepath if it has already exited.
+                    return null;
+                }
+            }
+            catch (System.ComponentModel.Win32Exception)
+            {
+                // Denied (elevated or another account's process): no path is given, so callers skip it.
                 return null;
             }
 
