@@ -467,6 +467,8 @@ namespace CommonControls.Code.MainPlayer.Data
                 foreach (Track trk in m_tracks)
                 {
                     List<Dorvorio.SubtitleEdit.Logic.Subtitle> subtitles = new List<Dorvorio.SubtitleEdit.Logic.Subtitle>();
+                    // A track without a segment list has nothing to decode, as in the count above.
+                    if (trk.segments == null) continue;
 
                     // Each video segment decodes into the same per-track list, and subtitles from
                     // earlier segments stay in it, so fileSequenceIdentifier is reapplied to every
