@@ -288,12 +288,17 @@ namespace CommonControls.Code.MainPlayer.WebSocket.Services
                 }
 
                 // A non-FRAME search blocks this worker thread, polling every 10 ms, until the
-                // cue-complete handler sets handled. There is no timeout, so if the player never
-                // raises CueCompleteEvent this call never returns.
-                while (!positionSearchResult.handled)
+                // cue-complete handler sets handled, or for at most 40 s (as
+                // PauseAndGoToPositionAndWaitItFinish waits); a search with no cue event fails.
+                var start = DateTime.Now;
+                while (!positionSearchResult.handled && DateTime.Now.Subtract(start).TotalSeconds < 40)
                 {
                     Thread.Sleep(10);
                 }
+
+                // A late cue must not write into the cleared result below.
+                if (!positionSearchResult.handled)
+                    axPlayerController._AXPlayer.CueCompleteEvent -= _AXPlayer_CueCompleteEvent;
 
                 bool res = positionSearchResult.success;
                 // The shared result is cleared after it is read, so the next non-FRAME search
