@@ -1355,6 +1355,8 @@ end;
 
 $$ language plpgsql;");
 
+            m_DBConnector.ExecuteNonQuery(@"DROP FUNCTION if exists copy_workspace_into_folder(text, integer, integer)");
+
             // Bulk copy that tags every new row with the id it was copied from
             // (previous_workspace_id, previous_project_id, previous_annotation_id,
             // previous_message_id). It then joins on those tags to copy children at each level,
@@ -1363,7 +1365,7 @@ $$ language plpgsql;");
             // source name. Parent rows keep other members' folders, while u_id's copy goes into
             // f_id.
             m_DBConnector.ExecuteNonQuery(@"create or replace function copy_workspace_into_folder(ws_ids text, f_id integer, u_id integer) 
-returns table(ws_id int,ws_name character varying(100),ws_creation_date timestamp without time zone,ws_settings text) as $$
+returns table(ws_id int,ws_name text,ws_creation_date timestamp without time zone,ws_settings text) as $$
 
 declare
 	ids INT[];

@@ -103,6 +103,36 @@ namespace IrisDB.Tests
         }
 
         [Fact]
+        public void BulkWorkspaceCopyPutsTheProjectCopiesInTheNewWorkspace()
+        {
+            int ownerID = NewUser(Unique("copier") + "@example.com", "pw");
+            int workspaceID = Convert.ToInt32(db.Workspace_CreateWorkspace(Unique("source"), cPostGresDatabase.AllPrivileges, -1, ownerID, null, 1)["ws_id"]);
+            db.InsertProjectBasedOnAssetsIntoWorkspace("[]", "copied project", 1, ownerID, workspaceID, false, 0);
+
+            int copyID;
+            using (var connector = new cNpgsqlConnector(Server.ConnectionString(cPostGresDatabase.DBName)))
+                copyID = connector.ExecuteSQL_to<int>("select ws_id from copy_workspace_into_folder(@ids, -1, @owner)", new Dictionary<string, object> { { "@ids", workspaceID.ToString() }, { "@owner", ownerID } });
+
+            Assert.Equal("copied project", db.Workspaces_GetProjectsFromWorkspace(copyID).Rows.Cast<DataRow>().Single()["name"].ToString());
+            Assert.Single(db.Workspaces_GetProjectsFromWorkspace(workspaceID).Rows);
+        }
+
+        [Fact]
+        public void AnnotationWithoutMessagesIsNamedInTheBlankMessageRows()
+        {
+            int ownerID = NewUser(Unique("annotator") + "@example.com", "pw");
+            int workspaceID = Convert.ToInt32(db.Workspace_CreateWorkspace(Unique("notes"), cPostGresDatabase.AllPrivileges, -1, ownerID, null, 1)["ws_id"]);
+            int projectID = Convert.ToInt32(db.InsertProjectBasedOnAssetsIntoWorkspace("[]", "notes", 1, ownerID, workspaceID, false, 0)["proj_id"]);
+            DataTable annotation = db.Annotations_InsertAnnotations(new List<cPostGresDatabase.AnnotationDetails> { new cPostGresDatabase.AnnotationDetails {
+                NewProjectID = projectID, FrameNumber = 1, FrameNumberEnd = 2, Username = "annotator", Colour = "#FF0000",
+                TimeStamp = "2024-05-06 07:08:09", AnnotationText = "no replies", Priority = 1, Type = cPostGresDatabase.ANN_TYPE.STANDARD } });
+
+            DataRow blank = db.Messages_GetMessagesByProjectIDIncBlankMessages(projectID).Rows.Cast<DataRow>().Single();
+            Assert.Equal(DBNull.Value, blank["message_id"]);
+            Assert.Equal(Convert.ToInt32(annotation.Rows[0]["annotation_id"]), Convert.ToInt32(blank["annotation_id"]));
+        }
+
+        [Fact]
         public void GroupFeaturesAreReadForTheUsersGroups()
         {
             int organisationID = db.Organisations_InsertOrganisation(1, Unique("org"));
