@@ -162,15 +162,15 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Curio
                         result.Add(record);
                     }
                 }
+            }
 
 
-                // The leftover descriptions are added only when tag data came back. If there is no
-                // tag content, result stays empty and the descriptions are dropped.
-                for(int i = dataCollection.Count - 1; i >= 0; --i)
-                {
-                    var record = dataCollection[i];
-                    result.Add(record);
-                }
+            // The leftover descriptions, those no tag frame matched, are added whether or not tag
+            // data came back.
+            for(int i = dataCollection.Count - 1; i >= 0; --i)
+            {
+                var record = dataCollection[i];
+                result.Add(record);
             }
 
             // OrderBy is a stable sort, so records with equal start times keep their insertion
