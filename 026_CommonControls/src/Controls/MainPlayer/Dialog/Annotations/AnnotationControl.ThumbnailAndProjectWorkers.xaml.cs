@@ -211,11 +211,10 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
                                             System.Threading.Thread.Sleep(1);
                                         }
 
-                                        // Projects that already have a thumbnail and a file on
-                                        // disk are dropped. Missing-file projects stay, so
-                                        // projects.Count never reaches zero while one of them is
-                                        // left.
-                                        projects.RemoveAll(x => x.Thumbnail != null && !x.FileNotExists);
+                                        // Projects that already have a thumbnail, and projects
+                                        // whose file is missing on disk (marked MISSING above),
+                                        // are dropped, so the list can empty.
+                                        projects.RemoveAll(x => x.Thumbnail != null || x.FileNotExists);
 
                                         // ToList takes a copy so that entries can be removed from
                                         // the dictionary while looping over it.
@@ -386,8 +385,8 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
                                         }
 
                                         // This is the only normal way out of the loop: every
-                                        // project has been removed, either because it finished or
-                                        // because it already had a thumbnail.
+                                        // project has been removed, because it finished, already
+                                        // had a thumbnail or has no file on disk.
                                         if (projects.Count == 0)
                                         {
                                             e.Result = true;
