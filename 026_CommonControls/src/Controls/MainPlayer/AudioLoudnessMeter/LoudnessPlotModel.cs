@@ -1658,14 +1658,18 @@ namespace CommonControls.Controls.MainPlayer.AudioLoudnessMeter
 
 		public void Pan(PanDirection direction)
         {
-            // zoomValueX / 10 is integer division. Each call moves the view 0.2 s (panFactorX /
-            // 10).
-            if (direction == PanDirection.Left && zoomValueX / 10 + panXValue > 0)
+            var alm = AudioLoudnessManager.Instance;
+            double axisSpan_Whole = alm.totalDisplayPeriod / 1000 / zoomValueX;
+            double startSec_Whole = (alm.totalDisplayPeriod / 1000 - axisSpan_Whole) / 2;
+
+            // A pan is taken while panXValue is inside ±startSec_Whole, the range ScrollTo keeps
+            // it in. Each call moves the view 0.2 s (panFactorX / 10).
+            if (direction == PanDirection.Left && startSec_Whole + panXValue > 0)
             {
                 this.panXValue -= this.panFactorX / 10;
                 RefreshTimeAxis();
             }
-            else if (direction == PanDirection.Right && zoomValueX / 10 - panXValue > 0)
+            else if (direction == PanDirection.Right && startSec_Whole - panXValue > 0)
             {
                 this.panXValue += this.panFactorX / 10;
                 RefreshTimeAxis();
