@@ -261,6 +261,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
                     DataRow row = dt.Rows[i];
                     if (i == 0)
                     {
+                        selectedProject = new PersonalProjectDetails { ProjectID = intNewProjectID };
                         object tempCreationDate = row["creation_date"];
 
                         if (tempCreationDate != DBNull.Value)
@@ -268,14 +269,16 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
                             DateTime dateRegistered = Convert.ToDateTime(tempCreationDate);
                             var time = dateRegistered.ToString("HH:mm");
                             var date1 = dateRegistered.ToString("MM-dd-yyyy");
+                            selectedProject.DateCreated = date1 + " " + time;
                         }
 
                         registered = new ObservableCollection<IrisUser>();
+                        selectedProject.ProjectMembers = registered;
 
 
 
 
-                        var t = row["name"].ToString().Trim().Length;
+                        selectedProject.ProjectName = row["name"].ToString().Trim();
                     }
 
                     registered.Add(new IrisUser
@@ -288,7 +291,8 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
                 }  
             }
 
-            // selectedProject is never assigned, so currentProject is always set to null here.
+            // The new project, its name, creation date and members as read back above, becomes
+            // the current project.
             axPlayerController.annotations.currentProject = selectedProject;
             
             
