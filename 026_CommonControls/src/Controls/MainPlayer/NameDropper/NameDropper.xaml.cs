@@ -42,14 +42,14 @@ namespace CommonControls.Controls.MainPlayer.NameDropper
                 var currentIndex = datas.FirstOrDefault(nd => nd.FrameNo == this.axPlayerController.positionForTrack);
                 if (currentIndex == null) { return; }
 
-                var dg = this.DG_NameDroppers;
-                if (dg == null) { return; }
-
-                // Property changes may come from a non-UI thread, so the scroll is marshalled to
-                // the dispatcher.
+                // Property changes may come from a non-UI thread, so the grid lookup, which walks
+                // the visual tree, and the scroll are marshalled to the dispatcher.
                 System.Windows.Application.Current.Dispatcher.Invoke(
                     new Action(() =>
                     {
+                        var dg = this.DG_NameDroppers;
+                        if (dg == null) { return; }
+
                         dg.ScrollIntoView(currentIndex);
                     }));
             }
