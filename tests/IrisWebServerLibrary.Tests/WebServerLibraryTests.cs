@@ -125,6 +125,21 @@ http {
         }
 
         [Fact]
+        public void ConnectionStringWithoutUseSSLConnectsWithoutTls()
+        {
+            var credentials = fixture.Credentials.Clone();
+            credentials.UseSSL = false;
+            using (var con = new Npgsql.NpgsqlConnection(ConnectionManager.GetConnectionString(credentials)))
+            {
+                con.Open();
+                using (var cmd = new Npgsql.NpgsqlCommand("select ssl from pg_stat_ssl where pid = pg_backend_pid()", con))
+                {
+                    Assert.False((bool)cmd.ExecuteScalar());
+                }
+            }
+        }
+
+        [Fact]
         public void ConnectionManagerRaisesACredentialsFileItCannotWrite()
         {
             string saved = ConnectionManager.Paths.CredentialsFile;

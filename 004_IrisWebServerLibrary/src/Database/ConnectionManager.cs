@@ -58,7 +58,7 @@ namespace IrisWebServerLibrary.Database
                 Port = credentials.Port ?? 5432,
                 Password = credentials.Password,
                 Username = credentials.UserName,
-                SslMode = SslMode.VerifyFull,
+                SslMode = credentials.UseSSL ? SslMode.VerifyFull : SslMode.Disable,
                 Database = IrisDB.cPostGresDatabase.DBName,
                 TrustServerCertificate = false
             };
