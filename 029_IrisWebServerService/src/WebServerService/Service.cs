@@ -357,6 +357,11 @@ namespace IrisWebServerService.WebServerService
                 return false;
             }
 
+            // Reset here, not at the end of StopServer, so the same instance can start again
+            // after a restart while a watcher that sees its process exit after a stop finished
+            // still finds the flag set.
+            serviceStopping = false;
+
             // Start Additional Servers
             var cgiWorkingDir = Path.GetDirectoryName(cgiPath);
             var isDevelopment = manager.configurations.isDevelopment;
@@ -579,8 +584,6 @@ namespace IrisWebServerService.WebServerService
 
             logger.Info("Server Stop Finished");
 
-            // Reset so the same instance can start again after a restart.
-            serviceStopping = false;
             return true;
         }
 
