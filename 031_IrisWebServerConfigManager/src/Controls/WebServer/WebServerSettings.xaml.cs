@@ -129,8 +129,11 @@ namespace IrisWebServerConfigManager.Controls.WebServer
                 manager.SaveConfigurations();
 
                 var svcMan = ServiceManager.Instance;
-                svcMan.Stop();
-                svcMan.Start();
+                var result = svcMan.Stop();
+                if (result.result == ServiceManager.ServiceActionResult.Result.ERROR) { throw new Exception("Service could not be stopped"); }
+                result = svcMan.Start();
+                if (result.result == ServiceManager.ServiceActionResult.Result.ERROR) { throw new Exception("Service could not be started"); }
+                if (result.result == ServiceManager.ServiceActionResult.Result.NOT_REGISTERED) { throw new Exception("Service not registered"); }
 
                 // The baseline is reset only after everything succeeded; on any exception
                 // isChanged stays true and Save remains enabled.
