@@ -36,6 +36,47 @@ namespace CaptionsDecoder.Tests
         }
 
         /// <summary>
+        /// Field 1: pop-on, row 15, then paint-on (RDC), an italic mid-row code and "HI". The
+        /// italic tag goes into the paint-on text that is shown, whatever field 2's mode is.
+        /// </summary>
+        [Fact]
+        public void Field1PaintOnItalicIsShownWithItsTag()
+        {
+            var processor = NewProcessor();
+            var output = new StringBuilder();
+            byte[][] pairs = { new byte[] { 0x14, 0x20 }, new byte[] { 0x14, 0x70 }, new byte[] { 0x14, 0x29 }, new byte[] { 0x11, 0x2E }, new[] { (byte)'H', (byte)'I' } };
+            for (int frame = 0; frame < pairs.Length; frame++)
+                output.Append(processor.ProcessCDP(Streams.Triple(pairs[frame]), 0x01, 0, frame, 29.97, Track));
+
+            Assert.Contains("<i> HI", output.ToString());
+        }
+
+        /// <summary>
+        /// Field 1 is in roll-up while CC3 on field 2 builds a pop-on caption: "AB" on row 15, then
+        /// a second preamble on row 15 with indent 16 and "CD". The second preamble starts a new
+        /// line of its own.
+        /// </summary>
+        [Fact]
+        public void Field2PreambleIsNotSkippedForField1RollUp()
+        {
+            var processor = NewProcessor();
+            var output = new StringBuilder();
+            var triples = new List<byte[]> { Streams.Triple(new byte[] { 0x14, 0x25 }) };
+            byte[][] field2 = { new byte[] { 0x14, 0x20 }, new byte[] { 0x14, 0x70 }, new[] { (byte)'A', (byte)'B' },
+                new byte[] { 0x14, 0x78 }, new[] { (byte)'C', (byte)'D' }, new byte[] { 0x14, 0x2F } };
+            foreach (var pair in field2)
+            {
+                var triple = Streams.Triple(pair);
+                triple[0] = 0xFD;
+                triples.Add(triple);
+            }
+            for (int frame = 0; frame < triples.Count; frame++)
+                output.Append(processor.ProcessCDP(triples[frame], 0x0F, 0, frame, 29.97, Track));
+
+            Assert.Contains("Position=16,14", output.ToString());
+        }
+
+        /// <summary>
         /// A DTVCC packet for service 1: DefineWindow 0 (visible, one row of 32 columns), "HI",
         /// ETX; a later packet deletes the window.
         /// </summary>
