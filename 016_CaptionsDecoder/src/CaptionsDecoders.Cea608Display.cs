@@ -340,7 +340,10 @@ namespace Captions_Decoder
                         if (newPropList.Count > 0)
                             subtitles[iChannel].properties.AddRange(newPropList);
                     }
-                    m_iNumRowsRolledUp1++;
+                    if (ccType == CC_TYPE.NTSC_CC_FIELD1)
+                        m_iNumRowsRolledUp1++;
+                    else
+                        m_iNumRowsRolledUp2++;
                 }
             }
         }

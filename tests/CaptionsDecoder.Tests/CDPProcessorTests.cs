@@ -77,6 +77,27 @@ namespace CaptionsDecoder.Tests
         }
 
         /// <summary>
+        /// Two-row roll-up on CC3 (field 2): "AB" on row 15, roll-up and carriage return, "CD".
+        /// "AB" is still shown on row 14 above the new line.
+        /// </summary>
+        [Fact]
+        public void Field2RollUpShowsTheRolledUpRow()
+        {
+            var processor = NewProcessor();
+            var output = new StringBuilder();
+            byte[][] pairs = { new byte[] { 0x14, 0x25 }, new byte[] { 0x14, 0x70 }, new[] { (byte)'A', (byte)'B' },
+                new byte[] { 0x14, 0x25 }, new byte[] { 0x14, 0x2D }, new byte[] { 0x14, 0x70 }, new[] { (byte)'C', (byte)'D' } };
+            for (int frame = 0; frame < pairs.Length; frame++)
+            {
+                var triple = Streams.Triple(pairs[frame]);
+                triple[0] = 0xFD;
+                output.Append(processor.ProcessCDP(triple, 0x0F, 0, frame, 29.97, Track));
+            }
+
+            Assert.Contains("Text=AB\nPositionUnits=3\nPosition=0,13", output.ToString().Replace("\r", ""));
+        }
+
+        /// <summary>
         /// A DTVCC packet for service 1: DefineWindow 0 (visible, one row of 32 columns), "HI",
         /// ETX; a later packet deletes the window.
         /// </summary>
