@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
+using System.Windows.Markup;
 using System.Windows.Media;
 
 namespace IXVELIO.WPF.Controls
@@ -19,6 +20,9 @@ namespace IXVELIO.WPF.Controls
 
         private TextPointer StartSelectPosition, EndSelectPosition;
         private List<Inline> originalInlines;
+        // The block's text while it shows the copies of originalInlines that the highlight is
+        // drawn on; other text means the inlines were replaced since.
+        private string copiesText;
 
 
         protected override void OnMouseDown(MouseButtonEventArgs e)
@@ -26,9 +30,14 @@ namespace IXVELIO.WPF.Controls
             base.OnMouseDown(e);
             Point mouseDownPos = e.GetPosition(this);
 
-            originalInlines = new List<Inline>();
-            foreach (var inline in this.Inlines)
-                originalInlines.Add(inline);
+            // While the block shows the copies of the last highlight, the inlines saved before
+            // it are kept.
+            if (copiesText == null || new TextRange(this.ContentStart, this.ContentEnd).Text != copiesText)
+            {
+                originalInlines = new List<Inline>();
+                foreach (var inline in this.Inlines)
+                    originalInlines.Add(inline);
+            }
 
             m_startPoint = mouseDownPos;
 
@@ -62,13 +71,19 @@ namespace IXVELIO.WPF.Controls
 
         private string HighlightRange(Point startPos, Point endPos)
         {
+            // The highlight is drawn on fresh copies of the saved inlines, so only one span is
+            // highlighted and the saved inlines keep their own formatting. Inlines not saved at
+            // mouse-down (the press began outside the block) are saved here.
+            if (copiesText == null || new TextRange(this.ContentStart, this.ContentEnd).Text != copiesText)
+                originalInlines = new List<Inline>(this.Inlines);
+            this.Inlines.Clear();
+            foreach (var inline in originalInlines)
+                this.Inlines.Add((Inline)XamlReader.Parse(XamlWriter.Save(inline)));
+            copiesText = new TextRange(this.ContentStart, this.ContentEnd).Text;
+
             TextPointer t1 = this.GetPositionFromPoint(startPos, true);
             TextPointer t2 = this.GetPositionFromPoint(endPos, true);
 
-            // Clears the previous range first so that only one span is highlighted.
-            // ClearAllProperties also removes any formatting that span had before.
-            if (ntr != null)
-                ntr.ClearAllProperties();
             ntr = new TextRange(t1, t2);
             ntr.ApplyPropertyValue(TextElement.BackgroundProperty, new SolidColorBrush(Colors.Blue));
             ntr.ApplyPropertyValue(TextElement.ForegroundProperty, new SolidColorBrush(Colors.White));
