@@ -110,10 +110,10 @@ namespace IXVELIO.WPF.Bindings.Converters
             var eleCount = pId.Count();
             for (int i = 0; i < eleCount; i++)
             {
-                // The dynamic comparison uses the == operator chosen at run time for the two
-                // actual types, not Equals. Boxed numbers of the same type compare by value, while
-                // reference types without an overload compare by reference.
-                if ((dynamic)pId.ElementAt(i) == eleValue)
+                // Equals on the item's runtime type is used, so boxed numbers of the same type and
+                // strings compare by value, while reference types without an override compare by
+                // reference.
+                if (object.Equals(pId.ElementAt(i), eleValue))
                 {
                     return i;
                 }
