@@ -81,8 +81,8 @@ namespace SubtitleConverter
                 if (subtitles.EndTimeCode != null)
                     endTimeCode = this.ConvertTCStringToBytes(subtitles.EndTimeCode);
                 // This compares the timecode strings as text. That gives the right order only when
-                // both use the same zero-padded layout. A null start sorts before any end.
-                if (String.Compare(subtitles.StartTimeCode, subtitles.EndTimeCode) > 0)
+                // both use the same zero-padded layout. A missing start or end is not compared.
+                if (subtitles.StartTimeCode != null && subtitles.EndTimeCode != null && String.Compare(subtitles.StartTimeCode, subtitles.EndTimeCode) > 0)
                 {
                     bValid = false;
                     iErrorID = 2;

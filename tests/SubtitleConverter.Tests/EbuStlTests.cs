@@ -80,6 +80,21 @@ namespace SubtitleConverter.Tests
         }
 
         [Fact]
+        public void LineWithoutEndTimecodeKeepsTheBlocksEnd()
+        {
+            using (var dir = new TempFolder())
+            {
+                string file = dir.File("a.stl");
+                File.WriteAllBytes(file, StlFile());
+                Subtitle s = new Subtitle();
+                s.Paragraphs.Add(Line("10:00:01:00", null, "New"));
+
+                Assert.True(new EBUSTL(file).UpdateSubtitles(s));
+                Assert.Equal(new byte[] { 10, 0, 1, 0, 0, 0, 0, 0 }, File.ReadAllBytes(file).Skip(1024 + 5).Take(8));
+            }
+        }
+
+        [Fact]
         public void InvalidLineLeavesTheFileUntouched()
         {
             using (var dir = new TempFolder())
