@@ -188,7 +188,10 @@ namespace IrisDB
 
                     importedDetails.Filename = sXMLFilename;
 
-                    ImportWorkspace(importedDetails, 0, workspaceElements);
+                    for (int i = 0; i < workspaceElements.Count(); i++)
+                    {
+                        ImportWorkspace(importedDetails, i, workspaceElements);
+                    }
 
                     InsertDataIntoDB(importedDetails, db, 1, 0);
                 }

@@ -62,5 +62,24 @@ namespace IrisDB.Tests
                 fixture.Db.OpenConnection();
             }
         }
+
+        [Fact]
+        public void EveryWorkspaceInTheFileIsImported()
+        {
+            cPostGresDatabase db = fixture.Db;
+            int groupID = Convert.ToInt32(db.Groups_GetGroups().Rows[0]["group_id"]);
+            string login = "importer-" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@example.com";
+            int userID = db.Users_InsertUser(1, groupID, "Importer", login, "pw", cPostGresDatabase.AllPrivileges);
+            var details = new[] { "First", "Second" }.Select(name => new WorkspacesExporter.WorkspaceExportDetails { Export = true, Name = name,
+                OriginalID = Convert.ToInt32(db.Workspace_CreateWorkspace(name, cPostGresDatabase.AllPrivileges, -1, userID, null, 1)["ws_id"]) }).ToList();
+
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "export.xml");
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            WorkspacesExporter.ExportWorkspacesToXML(db, details, file, new WorkspacesExporter.WorkspaceExportOptions(), null);
+            WorkspacesImporter.ImportWorkspacesFromXML(file, WorkspacesImporter.LoadWorkspaceXML(file), db);
+
+            Assert.Equal(new[] { "First", "Second" }, db.Workspaces_GetWorkspacesByUserID(userID, new List<int> { 1 }).Rows.Cast<DataRow>()
+                .Select(r => r["name"].ToString()).Where(n => n.Contains(" (imported on ")).Select(n => n.Substring(0, n.IndexOf(' '))).OrderBy(n => n));
+        }
     }
 }
