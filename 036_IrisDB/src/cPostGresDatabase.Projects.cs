@@ -81,7 +81,7 @@ namespace IrisDB
             param.Add("@statusID", iStatusID);
             param.Add("@userID", iUserID);
             param.Add("@workspaceID", iWorkspaceID);
-            param.Add("@HarvestState", 0);
+            param.Add("@HarvestState", bRequireHarvesting ? 1 : 0);
             param.Add("@AnnotationTimeRef", iAnnotationTimeReference);
             return m_DBConnector.ExecuteSQL_to_DataRow("select proj_id, ts from insert_project_into_workspace(@assets,@name,@statusID,@userID,@workspaceID,@HarvestState,@AnnotationTimeRef)", param);
         }
