@@ -200,7 +200,7 @@ where workspacemembers.member_id=@userID and workspacemembers.workspace_id in ({
                     CASE
                         WHEN fh.type = 0 THEN @allPrivileges
                         WHEN wro.override_rights IS NOT NULL THEN wro.override_rights
-                        WHEN array_length({GroupIdsArray}, 1) IS NULL THEN wm.user_rights
+                        WHEN array_length({((groupIDs == null || groupIDs.Count == 0) ? "NULL::integer[]" : GroupIdsArray)}, 1) IS NULL THEN wm.user_rights
                         ELSE MergeGroupRights({GroupIdsArray})
                     END AS user_rights,
 

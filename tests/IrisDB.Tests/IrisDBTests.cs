@@ -103,6 +103,29 @@ namespace IrisDB.Tests
         }
 
         [Fact]
+        public void ProjectRequiringHarvestingIsMarkedForHarvestForTheMembers()
+        {
+            int ownerID = NewUser(Unique("harvester") + "@example.com", "pw");
+            int workspaceID = Convert.ToInt32(db.Workspace_CreateWorkspace(Unique("harvest"), cPostGresDatabase.AllPrivileges, -1, ownerID, null, 1)["ws_id"]);
+            int projectID = Convert.ToInt32(db.InsertProjectBasedOnAssetsIntoWorkspace("[]", "harvested", 1, ownerID, workspaceID, true, 0)["proj_id"]);
+
+            using (var connector = new cNpgsqlConnector(Server.ConnectionString(cPostGresDatabase.DBName)))
+                Assert.Equal(1, connector.ExecuteSQL_to<int>("select harvested_state from projectmembers where project_id = @project and member_id = @owner",
+                    new Dictionary<string, object> { { "@project", projectID }, { "@owner", ownerID } }));
+        }
+
+        [Fact]
+        public void UserWithoutGroupsSeesHisOwnWorkspaceRights()
+        {
+            int ownerID = NewUser(Unique("loner") + "@example.com", "pw");
+            int workspaceID = Convert.ToInt32(db.Workspace_CreateWorkspace(Unique("own"), 3, -1, ownerID, null, 1)["ws_id"]);
+
+            DataRow row = db.GetWorkspacesAndParentsBasedOnGroupIDs(cPostGresDatabase.AllPrivileges, ownerID, null, new List<int> { 1 }).Rows.Cast<DataRow>()
+                .Single(r => Convert.ToInt32(r["workspace_id"]) == workspaceID && Convert.ToInt32(r["type"]) == 1);
+            Assert.Equal(3, Convert.ToInt32(row["user_rights"]));
+        }
+
+        [Fact]
         public void BulkWorkspaceCopyPutsTheProjectCopiesInTheNewWorkspace()
         {
             int ownerID = NewUser(Unique("copier") + "@example.com", "pw");
