@@ -578,11 +578,11 @@ namespace CommonControls.Code.MainPlayer.ApplicationSettings
             if (data != null)
             {
                 // An APPLICATION preset is reread from disk, so any edits in the passed copy are
-                // discarded. If that read fails, data becomes null.
+                // discarded. If that read fails, the passed copy is applied as it is.
                 if (data.type == ShortcutKeyMappingSettingsData.SType.APPLICATION)
                 {
                     //重讀default
-                    data = Load(data.fileName, data.type);
+                    data = Load(data.fileName, data.type) ?? data;
                 }
             }
 
