@@ -335,6 +335,7 @@ namespace CommonControls.Code.MainPlayer.MediaMatch.MediaMatchWeb.Wamp.Services
                     if (jobParams.diffThresholdPercent != null)
                     {
                         AppSettings appSettingData = AppSettingsManager.Instance.data;
+                        appSettingData.mediaMatch.diffThresholdPercent = jobParams.diffThresholdPercent.Value;
                         axPlayerController.ApplyAppSettings_MediaMatch();
                     }
 
