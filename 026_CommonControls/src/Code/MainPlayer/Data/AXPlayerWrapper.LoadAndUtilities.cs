@@ -165,8 +165,8 @@ namespace CommonControls.Code.MainPlayer.Data
             }
             if (!assetPackage.subtitles.IsNullOrEmpty())
             {
-                // pathSubtitle joins every subtitle path, but dcpKeySubtitle is built from the
-                // case-insensitive unique list. The two can differ in count when paths repeat.
+                // pathSubtitle joins every subtitle path, repeats included, and dcpKeySubtitle
+                // takes a key for each of them, so each key keeps the position of its file.
                 pathSubtitle = assetPackage.subtitles.Select(s => s.path).sJoin("|");
 
                 foreach (AssetPackage.SubtitleAsset each in assetPackage.subtitles)
@@ -190,7 +190,7 @@ namespace CommonControls.Code.MainPlayer.Data
             // "a?b" with keys null and "K" give "?K".
             string dcpKeyVideo = videosUnique.Select(s => s.encryptedKey == null ? "" : s.encryptedKey).sJoin("?");
             string dcpKeyAudio = subListUnique.Select(s => s.encryptedKey == null ? "" : s.encryptedKey).sJoin("|");
-            string dcpKeySubtitle = subUniqueList.Select(s => s.encryptedKey == null ? "" : s.encryptedKey).sJoin("|");
+            string dcpKeySubtitle = assetPackage.subtitles.Select(s => s.encryptedKey == null ? "" : s.encryptedKey).sJoin("|");
 
             ClearScaling();
 
