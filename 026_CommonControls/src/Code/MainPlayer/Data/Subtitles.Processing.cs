@@ -407,6 +407,7 @@ namespace CommonControls.Code.MainPlayer.Data
         public void ProcessSubtitles(string sVideoFile, Action<string> displayProgressMethod, AXPlayerController.UnresolvedSubtitleFiles unresolvedSubtitleFiles)
         {
             this.m_subtitlesList = new List<Dorvorio.SubtitleEdit.Logic.Subtitle>();
+            bool bTX3GAdded = false;
             if (m_tracks != null)
             {
                 // 1 - work out number of files to process
@@ -478,11 +479,12 @@ namespace CommonControls.Code.MainPlayer.Data
                         bool bExit = PreProcess(subtitles, s, null, displayProgressMethod, iVideoFileCount, iFileCount, Subtitles.SUBTITLE_TYPE.EMBEDDED, "", unresolvedSubtitleFiles.unresolvedSCCFiles, unresolvedSubtitleFiles.unresolvedPACFiles);
 
                         // TX3G detection reads sVideoFile, the file passed to ProcessSubtitles,
-                        // not the segment's own source, so every video segment yields the same
-                        // TX3G tracks.
-                        List<Dorvorio.SubtitleEdit.Logic.Subtitle> tx3gList = ProcessTX3G(sVideoFile);
+                        // not the segment's own source, so its tracks are added only once, with
+                        // the first video segment that reads them.
+                        List<Dorvorio.SubtitleEdit.Logic.Subtitle> tx3gList = bTX3GAdded ? null : ProcessTX3G(sVideoFile);
                         if (tx3gList != null)
                         {
+                            bTX3GAdded = true;
                             // Each track is inserted at index 0, so reversing first leaves the
                             // TX3G tracks at the front in their detected order.
                             tx3gList.Reverse(); // To ensure the tracks stay in the same order as just passed in
@@ -577,13 +579,13 @@ namespace CommonControls.Code.MainPlayer.Data
                 }
 
                 // Track indexes are assigned only after forced-track merging, so they reflect the
-                // final list, and before TX3G tracks are prepended below.
+                // final list, and before any TX3G tracks are prepended below.
                 SetTrackIndex(m_subtitlesList);
             }
 
-            // This runs whether or not m_tracks is null, so TX3G tracks from sVideoFile are always
-            // put at the front of m_subtitlesList.
-            List<Dorvorio.SubtitleEdit.Logic.Subtitle> tx3gSubtitles = ProcessTX3G(sVideoFile);
+            // This runs whether or not m_tracks is null, so TX3G tracks from sVideoFile that no
+            // video segment has added already are put at the front of m_subtitlesList.
+            List<Dorvorio.SubtitleEdit.Logic.Subtitle> tx3gSubtitles = bTX3GAdded ? null : ProcessTX3G(sVideoFile);
             if (tx3gSubtitles != null)
             {
                 tx3gSubtitles.Reverse(); // To ensure the tracks stay in the same order as just passed in
