@@ -109,9 +109,8 @@ namespace IrisDB.Tests
             int workspaceID = Convert.ToInt32(db.Workspace_CreateWorkspace(Unique("harvest"), cPostGresDatabase.AllPrivileges, -1, ownerID, null, 1)["ws_id"]);
             int projectID = Convert.ToInt32(db.InsertProjectBasedOnAssetsIntoWorkspace("[]", "harvested", 1, ownerID, workspaceID, true, 0)["proj_id"]);
 
-            using (var connector = new cNpgsqlConnector(Server.ConnectionString(cPostGresDatabase.DBName)))
-                Assert.Equal(1, connector.ExecuteSQL_to<int>("select harvested_state from projectmembers where project_id = @project and member_id = @owner",
-                    new Dictionary<string, object> { { "@project", projectID }, { "@owner", ownerID } }));
+            Assert.Equal(1, Convert.ToInt32(db.Project_GetProjectPersonalProjectDetails(projectID).Rows.Cast<DataRow>()
+                .Single(r => Convert.ToInt32(r["member_id"]) == ownerID)["harvested_state"]));
         }
 
         [Fact]
