@@ -408,7 +408,6 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
             if (CurrentWorkspace != null && requireSave)
             {
                 SuspendGetWorkspaceGroupsThread();
-                requireSave = false;
                 var db = cPostGresDatabase.Instance();
                 db.BeginTransaction();
                 try
@@ -422,6 +421,10 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
                     // The modified rights are to be written back to database
                     db.Workspaces_SetWorkspaceRightsOverride(CurrentWorkspace.WorkspaceID, workspaceMemberRightsWithOverrides.ToList());
                     db.Commit();
+                    // The flag is cleared only once the edits are committed, so a failed save
+                    // keeps them for the next one and reports false.
+                    requireSave = false;
+                    return true;
                 }
                 catch (NpgsqlException ex)
                 {
@@ -471,6 +474,7 @@ namespace CommonControls.Controls.MainPlayer.Dialog.Annotations
                     // after an attempted save.
                     ResumeGetWorkspaceGroupsThread();
                 }
+                return false;
             }
             return true;
         }
